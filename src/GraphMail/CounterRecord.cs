@@ -1,0 +1,65 @@
+using System;
+
+
+
+
+namespace GraphMail
+{
+	internal sealed class CounterRecord : ICloneable
+	{
+		private long start;
+			private long end;
+			private long offset;
+			private long length;
+		private ylR label = new ylR();
+
+		/// <summary>
+		/// Values are kept in argument order with no check that end follows start or that any
+		/// counter is non-negative.
+		/// </summary>
+		public CounterRecord(long dataBlockSize, long indexBlockSize, long blobBlockSize, long lobBlockSize, string file)
+		{
+			start = dataBlockSize;
+			end = indexBlockSize;
+			offset = blobBlockSize;
+			length = lobBlockSize;
+			label.b(file);
+		}
+
+		public CounterRecord()
+		{
+			start = 0;
+			end = 0;
+			offset = 0;
+			length = 0;
+			label.b("");
+
+		}
+
+		#region Public Methods
+		public long ReadStart() { return start; }
+		public long ReadEnd() { return end; }
+		public long ReadOffset() { return offset; }
+		public long ReadLength() { return length; }
+		public string ReadLabel() { return label.b(); }
+
+		public void WriteStart(long value) { start = value; }
+		public void WriteEnd(long value) { end = value; }
+		public void WriteOffset(long value) { offset = value; }
+		public void WriteLength(long value) { length = value; }
+		public void WriteLabel(string value) { label.b(value); }
+
+		#endregion
+
+		#region ICloneable Members
+
+		public Object Clone()
+		{
+			// The arguments must keep the constructor's order of start, end, offset, length,
+			// label, or the copy gets its counters shuffled.
+			return new CounterRecord(start, end, offset, length, label.b());
+		}
+
+		#endregion
+	}
+}

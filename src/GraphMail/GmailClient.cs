@@ -1,0 +1,1607 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace GraphMail
+{
+#pragma warning disable
+	/// <summary>
+	/// Client for the Gmail REST API. Each public operation picks an integer request kind, builds
+	/// the URL for it with BuildRequestUrl and then sends and parses with ProcessRequest; both
+	/// switches must agree on the kind numbers.
+	/// </summary>
+	internal sealed class GmailClient : IStatusProvider, IMailComponentHost, IMailClient2
+	{
+		private int messagePageSize = 100;
+		private bool includeSpamTrash = false;
+		private bool resolveLabelNames = false;
+		private int responseType = 0;
+		private bool decodeData = true;
+		private string accessToken = "";
+		private bool isRefreshingList = false;
+		private bool isThreadRequest = false;
+		private string pageToken = "";
+		private string attachmentData = "";
+		private string rawData = "";
+		private string currentMessageId = "";
+		private int totalMessages = 0;
+		private int messageIndex = 0;
+		private int currentListIndex = 0;
+		private string rawMessage = "";
+		private string sentMessageId = "";
+		private string subject = "";
+		private string from = "";
+		private string to = "";
+		private string cc = "";
+		private string bcc = "";
+		private string body = "";
+		private string bodyType = "";
+		private string attachments = "";
+		private string customHeaders = "";
+		private string mimeMessage = "";
+		private string replyTo = "";
+		private BinaryBuffer rawBuffer = new BinaryBuffer();
+		private BinaryBuffer attachmentBuffer = new BinaryBuffer();
+		private ItemList parts = new ItemList();
+		private ItemList messages = new ItemList();
+		private ItemList headers = new ItemList();
+		private ItemList labels = new ItemList();
+		private JsonDocument json = null;
+		private JsonDocument requestJson = null;
+		private MimeBuilder mimeBuilder = null;
+		private Base64Encoder base64 = null;
+		private IMailComponentHost events = null;
+		private OAuthClient oauthClient = null;
+
+		/// <summary>
+		/// The owner, when it implements the host interface, receives every event re-raised by this
+		/// client.
+		/// </summary>
+		public GmailClient(object owner, object context) : base(owner, context)
+		{
+			if (owner is IMailComponentHost)
+			{
+				this.events = (IMailComponentHost)owner;
+			}
+
+			be("application/json");
+			this.json = new JsonDocument(null, context);
+			this.requestJson = new JsonDocument(null, context);
+			this.mimeBuilder = new MimeBuilder(null, context);
+			this.base64 = new Base64Encoder(null, context);
+			this.oauthClient = new OAuthClient(null, context, this);
+			this.oauthClient.k("https://accounts.google.com/o/oauth2/auth", "https://accounts.google.com/o/oauth2/token", "https://www.googleapis.com/auth/gmail.readonly https://www.googleapis.com/auth/gmail.modify https://www.googleapis.com/auth/gmail.compose https://mail.google.com/");
+		}
+
+		public override void SetAccessToken(string value)
+		{
+			this.accessToken = value;
+			base.SetAccessToken(value);
+		}
+
+		public void SetDecodeData(bool value)
+		{
+			this.decodeData = value;
+		}
+
+		public void SetPageToken(string value)
+		{
+			this.pageToken = value;
+		}
+
+		public void SetTo(string value)
+		{
+			this.to = value;
+		}
+
+		public void SetCc(string value)
+		{
+			this.cc = value;
+		}
+
+		public void SetBcc(string value)
+		{
+			this.bcc = value;
+		}
+
+		public void SetFrom(string value)
+		{
+			this.from = value;
+		}
+
+		public void SetSubject(string value)
+		{
+			this.subject = value;
+		}
+
+		public void SetBody(string value)
+		{
+			this.body = value;
+		}
+
+		public void SetBodyType(string value)
+		{
+			this.bodyType = value;
+		}
+
+		public void SetAttachments(string value)
+		{
+			this.attachments = value;
+		}
+
+		public void SelectMessage(int index)
+		{
+			this.messageIndex = index;
+			this.headers.Clear();
+			this.parts.Clear();
+			MessageSummary message = ((MessageSummary)this.messages[this.messageIndex]);
+			if (message.GetAttachments() != null && message.GetAttachments().Count > 0)
+				this.parts = message.GetAttachments();
+			if (message.GetHeaders() != null && message.GetHeaders().Count > 0)
+				this.headers = message.GetHeaders();
+		}
+
+		public void SetCustomHeaders(string value)
+		{
+			this.customHeaders = value;
+		}
+
+		public override string GetAccessToken()
+		{
+			return this.accessToken;
+		}
+
+		public bool IsDecodeData()
+		{
+			return this.decodeData;
+		}
+
+		public string GetPageToken()
+		{
+			return this.pageToken;
+		}
+
+		public string GetTo()
+		{
+			return this.to;
+		}
+
+		public string GetCc()
+		{
+			return this.cc;
+		}
+
+		public string GetBcc()
+		{
+			return this.bcc;
+		}
+
+		public string GetFrom()
+		{
+			return this.from;
+		}
+
+		public string GetSubject()
+		{
+			return this.subject;
+		}
+
+		public string GetBody()
+		{
+			return this.body;
+		}
+
+		public string GetBodyType()
+		{
+			return this.bodyType;
+		}
+
+		public string GetAttachments()
+		{
+			return this.attachments;
+		}
+
+		public int GetTotalMessages()
+		{
+			return this.totalMessages;
+		}
+
+		public int GetMessageIndex()
+		{
+			return this.messageIndex;
+		}
+
+		public byte[] GetRawBytes()
+		{
+			return this.rawBuffer.j();
+		}
+
+		public byte[] GetAttachmentBytes()
+		{
+			return this.attachmentBuffer.j();
+		}
+
+		public ItemList GetParts()
+		{
+			return this.parts;
+		}
+
+		public ItemList GetHeaders()
+		{
+			return this.headers;
+		}
+
+		public ItemList GetMessages()
+		{
+			return this.messages;
+		}
+
+		public string GetCustomHeaders()
+		{
+			return this.customHeaders;
+		}
+
+		public OAuthConfig GetOAuthToken()
+		{
+			return this.oauthClient.r();
+		}
+
+		public override void Reset()
+		{
+			this.accessToken = "";
+			this.pageToken = "";
+			this.isRefreshingList = false;
+			this.isThreadRequest = false;
+			this.attachmentData = "";
+			this.rawData = "";
+			this.currentMessageId = "";
+			this.totalMessages = 0;
+			this.rawMessage = "";
+			this.sentMessageId = "";
+			this.to = "";
+			this.from = "";
+			this.subject = "";
+			this.cc = "";
+			this.bcc = "";
+			this.body = "";
+			this.bodyType = "";
+			this.attachments = "";
+			this.customHeaders = "";
+			this.currentListIndex = 0;
+			this.rawBuffer = new BinaryBuffer();
+			this.attachmentBuffer = new BinaryBuffer();
+			this.parts.Clear();
+			this.messages.Clear();
+			this.headers.Clear();
+			this.labels.Clear();
+			this.json.v();
+			this.requestJson.v();
+			this.mimeBuilder.M();
+			this.base64.c();
+			this.oauthClient.k("https://accounts.google.com/o/oauth2/auth", "https://accounts.google.com/o/oauth2/token", "https://www.googleapis.com/auth/gmail.readonly https://www.googleapis.com/auth/gmail.modify https://www.googleapis.com/auth/gmail.compose https://mail.google.com/");
+			base.y();
+		}
+
+		protected internal override string GetOrSetSetting(ConfigQuery setting)
+		{
+			if (setting.s("MessagePageSize"))
+			{
+				if (setting.u())
+				{
+					// ToString never returns null, so the coalesce has no effect.
+					return this.messagePageSize.ToString() ?? "";
+				}
+				this.messagePageSize = setting.d();
+			}
+			else if (setting.s("IncludeSpamTrash"))
+			{
+				if (setting.u())
+				{
+					return this.includeSpamTrash.ToString() ?? "";
+				}
+				this.includeSpamTrash = setting.X();
+			}
+			else if (setting.s("ResolveLabelNames"))
+			{
+				if (setting.u())
+				{
+					return this.resolveLabelNames.ToString() ?? "";
+				}
+				this.resolveLabelNames = setting.X();
+			}
+			else if (setting.s("ResponseType"))
+			{
+				if (setting.u())
+				{
+					return this.responseType.ToString() ?? "";
+				}
+				this.responseType = setting.d();
+			}
+			else if (setting.s("MIMEMessage"))
+			{
+				if (setting.u()) return this.mimeMessage;
+				this.mimeMessage = setting.M();
+			}
+			else if (setting.s("MessageReplyTo"))
+			{
+				if (setting.u()) return this.replyTo;
+				this.replyTo = setting.M();
+			}
+			else if (setting.s("XPath"))
+			{
+				if (setting.u()) return this.json.w();
+				this.json.u(setting.M());
+			}
+			else if (setting.s("XText") && setting.u())
+			{
+				return this.json.t();
+			}
+			else if (this.oauthClient.M(setting))
+			{
+				return this.oauthClient.H(setting);
+			}
+			else if (setting.s("LogLevel"))
+			{
+				// Setting LogLevel passes the value to the OAuth client too, before the base class
+				// applies it.
+				if (setting.u()) return base.GetOrSetSetting(setting);
+				this.oauthClient.H(setting);
+				return base.GetOrSetSetting(setting);
+			}
+			else if (setting.s("SentMessageID") && setting.u())
+			{
+				return this.sentMessageId;
+			}
+			else
+			{
+				return base.GetOrSetSetting(setting);
+			}
+			return "";
+		}
+
+		public void RefreshAccessToken()
+		{
+			this.oauthClient.k(true);
+			base.SetAccessToken(this.oauthClient.d());
+		}
+
+		public void GetProfile()
+		{
+			int kind = 8;
+			BuildRequestUrl(kind);
+			ProcessRequest(kind);
+		}
+
+		public void SearchMessages(string searchKey)
+		{
+			if (MailUtils.gJ(searchKey))
+				throw new MailException(1301, "Error: The search key cannot be null.");
+
+			ListItems(7, searchKey, (string)null);
+		}
+
+		public override void TrashMessage(string messageId)
+		{
+			if (MailUtils.gJ(messageId))
+				throw new MailException(1301, "Error: The message ID cannot be null.");
+
+			// Draft ids start with "r"; this call works on messages only.
+			if (messageId.StartsWith("r", StringComparison.Ordinal))
+				throw new MailException(1301, "Error: This method does not support draft operations.");
+
+			int kind = 10;
+			BuildRequestUrl(kind, messageId);
+			ProcessRequest(kind, messageId);
+		}
+
+		public void BatchDeleteMessages(string messageIds)
+		{
+			if (MailUtils.gJ(messageIds))
+				throw new MailException(1301, "Error: The message IDs cannot be null.");
+
+			int kind = 11;
+			BuildRequestUrl(kind, messageIds);
+			ProcessRequest(kind, messageIds);
+		}
+
+		public void UntrashMessage(string messageId)
+		{
+			if (MailUtils.gJ(messageId))
+				throw new MailException(1301, "Error: The message ID cannot be null.");
+
+			int kind = 12;
+			BuildRequestUrl(kind, messageId);
+			ProcessRequest(kind, messageId);
+		}
+
+		public void SendDraft(string draftId)
+		{
+			if (MailUtils.gJ(draftId))
+				throw new MailException(1301, "Error: The draft ID cannot be null.");
+
+			int kind = 13;
+			BuildRequestUrl(kind);
+			ProcessRequest(kind, draftId);
+		}
+
+		public void UpdateDraft(string draftId)
+		{
+			if (MailUtils.gJ(draftId))
+				throw new MailException(1301, "Error: The draft ID cannot be null.");
+
+			int kind = 15;
+			BuildRequestUrl(kind, draftId);
+			ProcessRequest(kind, draftId);
+		}
+
+		public void CreateDraft()
+		{
+			int kind = 14;
+			BuildRequestUrl(kind);
+			ProcessRequest(kind);
+		}
+
+		public void SendMessage()
+		{
+			int kind = 16;
+			BuildRequestUrl(kind);
+			ProcessRequest(kind);
+		}
+
+		public void ImportMessage()
+		{
+			int kind = 17;
+			BuildRequestUrl(kind);
+			ProcessRequest(kind);
+		}
+
+		public void AddLabels(string messageId, string labelNames)
+		{
+			// The label cache is filled once on first use and not refreshed later, so labels
+			// created afterwards are not found.
+			if (this.labels == null || this.labels.Count == 0)
+				this.LoadLabels();
+
+			int kind = 18;
+			BuildRequestUrl(kind, messageId);
+			ProcessRequest(kind, messageId, labelNames);
+		}
+
+		public void RemoveLabels(string messageId, string labelNames)
+		{
+			if (this.labels == null || this.labels.Count == 0)
+				this.LoadLabels();
+
+			int kind = 19;
+			BuildRequestUrl(kind, messageId);
+			ProcessRequest(kind, messageId, labelNames);
+		}
+
+		public void ListMessages(string query, string threadId)
+		{
+			ListItems(0, query, threadId);
+		}
+
+		public void ListDrafts(string query)
+		{
+			ListItems(1, query, "");
+		}
+
+		private void ListItems(int kind, string query, string threadId)
+		{
+			if ((this.labels == null || this.labels.Count == 0) && this.resolveLabelNames)
+				this.LoadLabels();
+
+			// Must be set before the per-item fetches so that case 2/3/4 in ProcessRequest
+			// replaces entries in place rather than inserting at the front.
+			this.isRefreshingList = true;
+			BuildRequestUrl(kind, "", query, threadId);
+			ProcessRequest(kind);
+
+			// After the listing, each entry is fetched again one by one using its id, so a page of
+			// N results costs N+1 requests. This is skipped for responseType 4 and for thread
+			// listings, which already return full messages.
+			if (this.responseType != 4 && MailUtils.gJ(threadId))
+			{
+				for (int index = 0; index < this.messages.Count; index++)
+				{
+					this.currentListIndex = index;
+					MessageSummary message = ((MessageSummary)this.messages[index]);
+					kind = 3;
+					BuildRequestUrl(kind, message.GetSubject());
+					ProcessRequest(kind, message.GetSubject());
+				}
+
+				this.currentListIndex = 0;
+			}
+
+			this.isRefreshingList = false;
+		}
+
+		public void GetMessage(string messageId)
+		{
+			if (MailUtils.gJ(messageId))
+				throw new MailException(1301, "Error: The message id cannot be null.");
+
+			BuildRequestUrl(2, messageId);
+			ProcessRequest(2, messageId);
+		}
+
+		public void GetMessageMinimal(string messageId)
+		{
+			if (MailUtils.gJ(messageId))
+				throw new MailException(1301, "Error: The message id cannot be null.");
+
+			if ((this.labels == null || this.labels.Count == 0) && this.resolveLabelNames)
+				this.LoadLabels();
+
+			BuildRequestUrl(3, messageId);
+			ProcessRequest(3, messageId);
+		}
+
+		public void GetMessageFull(string messageId)
+		{
+			if (MailUtils.gJ(messageId))
+				throw new MailException(1301, "Error: The message id cannot be null.");
+
+			BuildRequestUrl(4, messageId);
+			ProcessRequest(4, messageId);
+		}
+
+		public void GetRawMessage(string messageId)
+		{
+			if (MailUtils.gJ(messageId))
+				throw new MailException(1301, "Error: The message id cannot be null.");
+
+			BuildRequestUrl(6, messageId);
+			ProcessRequest(6);
+		}
+
+		public void GetAttachment(string messageId, string attachmentId)
+		{
+			if (MailUtils.gJ(messageId))
+				throw new MailException(1301, "Error: The message id cannot be null.");
+
+			if (MailUtils.gJ(attachmentId))
+				throw new MailException(1301, "Error: The attachment id cannot be null.");
+
+			BuildRequestUrl(5, messageId, attachmentId);
+			ProcessRequest(5);
+		}
+
+		public void SendHttpRequest(string httpMethod, string url, string postData)
+		{
+			if (MailUtils.gJ(httpMethod))
+				throw new MailException(1301, "Error: http method cannot be null.");
+
+			if (MailUtils.gJ(url))
+				throw new MailException(1301, "Error: url cannot be null.");
+
+			bC(url);
+			ProcessRequest(9, httpMethod, postData);
+		}
+
+		private void LoadLabels()
+		{
+			int kind = 20;
+			BuildRequestUrl(kind);
+			ProcessRequest(kind);
+		}
+
+		private void BuildRequestUrl(int kind)
+		{
+			BuildRequestUrl(kind, "", "");
+		}
+
+		private void BuildRequestUrl(int kind, string id)
+		{
+			BuildRequestUrl(kind, id, "");
+		}
+
+		private void BuildRequestUrl(int kind, string id, string extra)
+		{
+			BuildRequestUrl(kind, id, extra, "");
+		}
+
+		private void BuildRequestUrl(int kind, string id, string extra, string threadId)
+		{
+			string url = "https://gmail.googleapis.com/gmail/v1/users";
+			switch (kind)
+			{
+				case 0:
+				case 1:
+				case 7:
+				{
+					if (kind == 1)
+						url = url + "/me/drafts";
+					else
+					{
+						// A thread id switches to the threads endpoint and sets isThreadRequest,
+						// which ProcessRequest clears after parsing. That request sends only a
+						// format and none of the paging or query parameters.
+						if (!MailUtils.gJ(threadId))
+						{
+							url = url + "/me/threads/" + threadId;
+							this.isThreadRequest = true;
+						}
+						else
+							url = url + "/me/messages";
+					}
+
+					string query;
+					if (!this.isThreadRequest)
+					{
+						query = "maxResults=" + this.messagePageSize.ToString();
+						query = query + "&includeSpamTrash=" + this.includeSpamTrash.ToString();
+						if (!MailUtils.gJ(extra))
+							query = query + "&q=" + TC(extra, true);
+						// An empty page token starts a new listing and clears the collected
+						// messages; a non-empty token appends the next page to them.
+						if (MailUtils.gJ(this.pageToken))
+						{
+							this.messages.Clear();
+						}
+						else
+						{
+							query = query + "&pageToken=" + this.pageToken;
+						}
+					}
+					else
+					{
+						string format = GetFormatString();
+						query = "format=" + format;
+					}
+
+					url = url + "?" + query;
+					break;
+				}
+
+				case 2:
+				case 3:
+				case 4:
+				{
+					if (id.StartsWith("r", StringComparison.Ordinal))
+						url = url + "/me/drafts/" + id;
+					else
+						url = url + "/me/messages/" + id;
+
+					string format = GetFormatString();
+					string query = "format=" + format;
+					url = url + "?" + query;
+					break;
+				}
+
+				case 5:
+					url = url + "/me/messages/" + id + "/attachments/" + extra;
+					break;
+				case 6:
+				{
+					url = url + "/me/messages/" + id;
+					string query = "format=RAW";
+					url = url + "?" + query;
+					break;
+				}
+
+				case 8:
+					url = url + "/me/profile";
+					break;
+				case 10:
+					url = url + "/me/messages/" + id + "/trash";
+					break;
+				case 15:
+					url = url + "/me/drafts/" + id;
+					break;
+				case 11:
+					url = url + "/me/messages/batchDelete";
+					break;
+				case 12:
+					url = url + "/me/messages/" + id + "/untrash";
+					break;
+				case 13:
+					url = url + "/me/drafts/send";
+					break;
+				case 14:
+					url = url + "/me/drafts";
+					break;
+				case 16:
+					url = url + "/me/messages/send";
+					break;
+				case 17:
+					url = url + "/me/messages/import";
+					break;
+				case 18:
+				case 19:
+					url = url + "/me/messages/" + id + "/modify";
+					break;
+				case 20:
+					url = url + "/me/labels";
+					break;
+			}
+
+			bC(url);
+		}
+
+		private string GetFormatString()
+		{
+			switch (this.responseType)
+			{
+				case 0:
+				case 1:
+					return "FULL";
+				case 2:
+					return "METADATA";
+				case 3:
+				case 4:
+					return "MINIMAL";
+				default:
+					return "FULL";
+			}
+		}
+
+		private void ProcessRequest(int kind)
+		{
+			ProcessRequest(kind, null, null);
+		}
+
+		private void ProcessRequest(int kind, object arg)
+		{
+			ProcessRequest(kind, arg, null);
+		}
+
+		private void ProcessRequest(int kind, object arg, object arg2)
+		{
+			// A token is fetched automatically only when the OAuth client allows it and no access
+			// token has been set.
+			if (this.oauthClient.H() && this.oauthClient.y() && MailUtils.gJ(this.accessToken))
+			{
+				this.oauthClient.k(false);
+				base.SetAccessToken(this.oauthClient.d());
+			}
+
+			switch (kind)
+			{
+				case 0:
+				case 1:
+				case 7:
+				{
+					bu(1);
+					this.ParseResponse();
+					// The next page token is stored for the following call, and an empty value
+					// marks the last page. A response without a messages or drafts array leaves
+					// the list untouched.
+					if (this.json.d("/json/nextPageToken"))
+					{
+						this.pageToken = this.json.t();
+					}
+					else
+					{
+						this.pageToken = "";
+					}
+
+					if (kind == 1)
+					{
+						if (this.json.X("/json/drafts"))
+							this.json.u("/json/drafts");
+						else
+							break;
+					}
+					else
+					{
+						if (this.json.X("/json/messages"))
+							this.json.u("/json/messages");
+						else
+							break;
+					}
+
+					JsonNode node = this.json.I().r();
+					while (node != null)
+					{
+						MessageSummary message;
+						if (kind == 1)
+						{
+							message = ParseMessage(node.j("message"));
+							message.SetSubject(node.j("id").Wq());
+						}
+						else
+							message = ParseMessage(node);
+
+						if (this.isThreadRequest)
+						{
+							if (this.responseType < 2)
+							{
+								this.parts.Clear();
+								JsonNode partsNode = node.j("payload").j("parts");
+								if (partsNode != null)
+								{
+									ParseParts(partsNode);
+								}
+								else
+								{
+									ParseSinglePart(node);
+								}
+
+								message.SetAttachments(this.parts);
+							}
+						}
+
+						this.messages.Add(message);
+						node = node.y();
+						FireMessageInfo(message.GetSubject(), message.GetFrom(), message.GetTo(), message.GetCc(), message.GetBcc(), message.GetReplyTo(), message.GetCharset(), message.GetMessageId(), message.GetDate(), message.GetBody(), message.GetHtmlBody(), message.GetPriority());
+					}
+
+					this.isThreadRequest = false;
+					break;
+				}
+
+				case 2:
+				case 3:
+				case 4:
+				{
+					MessageSummary message;
+					// Unless responseType is 4, an error with code 151 from the request ends this
+					// case quietly, leaving the list and events as they were. With type 4 every
+					// error is rethrown.
+					if (!(this.responseType == 4))
+					{
+						try
+						{
+							bW(1);
+						}
+						catch (MailException ex)
+						{
+							if (ex.q() == 151)
+							{
+								break;
+							}
+
+							throw ex;
+						}
+					}
+					else
+					{
+						bW(1);
+					}
+
+					this.ParseResponse();
+					// Ids starting with "r" are treated as draft ids throughout. A draft response
+					// wraps the message under "message", and the draft id replaces the message id
+					// as the stored id.
+					if (arg != null && ((string)arg).StartsWith("r", StringComparison.Ordinal))
+						this.json.u("/json/message");
+					else
+						this.json.u("/json");
+
+					message = ParseMessage(this.json.I());
+					if (arg != null && ((string)arg).StartsWith("r", StringComparison.Ordinal))
+						message.SetSubject((string)arg);
+					if (this.responseType < 2)
+					{
+						this.parts.Clear();
+						JsonNode partsNode = this.json.I().j("payload").j("parts");
+						if (partsNode != null)
+						{
+							ParseParts(partsNode);
+						}
+						else
+						{
+							ParseSinglePart(this.json.I());
+						}
+
+						message.SetAttachments(this.parts);
+					}
+
+					// During a list refresh the placeholder at currentListIndex is replaced in
+					// place, which keeps list order. A single fetch instead moves the message to
+					// the front and drops any older copy with the same id.
+					if (this.isRefreshingList)
+					{
+						this.messages.RemoveAt(this.currentListIndex);
+						this.messages.Insert(this.currentListIndex, message);
+					}
+					else
+					{
+						RemoveMessageById(message.GetSubject());
+						this.messages.Insert(0, message);
+					}
+
+					FireMessageInfo(message.GetSubject(), message.GetFrom(), message.GetTo(), message.GetCc(), message.GetBcc(), message.GetReplyTo(), message.GetCharset(), message.GetMessageId(), message.GetDate(), message.GetBody(), message.GetHtmlBody(), message.GetPriority());
+					break;
+				}
+
+				case 5:
+					bW(1);
+					this.ParseResponse();
+					this.json.u("/json");
+					this.ParseAttachmentData(this.json.I());
+					break;
+				case 6:
+				{
+					bW(1);
+					this.ParseResponse();
+					this.json.u("/json");
+					JsonNode node = this.json.I();
+					while (node != null)
+					{
+						MessageSummary message = ParseMessage(node);
+						this.messages.Add(message);
+						node = node.y();
+						FireMessageInfo(message.GetSubject(), message.GetFrom(), message.GetTo(), message.GetCc(), message.GetBcc(), message.GetReplyTo(), message.GetCharset(), message.GetMessageId(), message.GetDate(), message.GetBody(), message.GetHtmlBody(), message.GetPriority());
+					}
+
+					break;
+				}
+
+				case 8:
+					bW(1);
+					this.ParseResponse();
+					if (this.json.d("/json/messagesTotal"))
+					{
+						this.totalMessages = ParseInt(this.json.t());
+					}
+					else
+					{
+						this.totalMessages = 0;
+					}
+
+					break;
+				case 9:
+				{
+					string httpMethod = (string)arg;
+					string postData = (string)arg2;
+					if (postData.Length > 0)
+						bH(MailUtils.Jw(postData));
+					this.dQ(httpMethod);
+					bW(2);
+					break;
+				}
+
+				case 10:
+					bW(2);
+					RemoveMessageById((string)arg);
+					break;
+				case 15:
+					bW(6);
+					RemoveMessageById((string)arg);
+					break;
+				case 11:
+				{
+					string ids = (string)arg;
+					bH(MailUtils.Jw(BuildBatchDeleteJson(ids)));
+					bW(2);
+					// The whole semicolon-joined string is passed as one id, so a local entry is
+					// removed only when a single id was given.
+					RemoveMessageById((string)arg);
+					break;
+				}
+
+				case 12:
+					bW(2);
+					break;
+				case 13:
+				{
+					this.requestJson.v();
+					this.requestJson.p();
+					this.requestJson.u("id", (string)arg, 2);
+					this.requestJson.q();
+					bH(MailUtils.Jw(this.requestJson.r()));
+					bW(2);
+					this.ParseResponse();
+					this.json.u("/json");
+					MessageSummary sent = ParseMessage(this.json.I());
+					this.sentMessageId = sent.GetSubject();
+					break;
+				}
+
+				case 14:
+					bH(MailUtils.Jw(BuildMessageJson(true)));
+					bW(2);
+					this.ParseResponse();
+					this.json.u("/json");
+					this.messages.Insert(0, ParseMessage(this.json.I()));
+					break;
+				case 16:
+				case 17:
+				{
+					bH(MailUtils.Jw(BuildMessageJson(false)));
+					bW(2);
+					this.ParseResponse();
+					this.json.u("/json");
+					MessageSummary sent = ParseMessage(this.json.I());
+					this.sentMessageId = sent.GetSubject();
+					break;
+				}
+
+				case 18:
+				case 19:
+				{
+					string labelNames = (string)arg2;
+					if (kind == 18)
+						bH(MailUtils.Jw(BuildModifyLabelsJson(labelNames, true)));
+					else
+						bH(MailUtils.Jw(BuildModifyLabelsJson(labelNames, false)));
+					bW(2);
+					break;
+				}
+
+				case 20:
+					bW(1);
+					this.ParseResponse();
+					this.json.u("/json/labels");
+					for (JsonNode node = this.json.I().r(); node != null; node = node.y())
+					{
+						LoginCredentials label = ParseLabel(node);
+						this.labels.Add(label);
+					}
+
+					break;
+			}
+		}
+
+		/// <summary>
+		/// Despite the name, mode 14 on the shared encoder is what the callers here use to turn the
+		/// API's base64 fields into bytes. The encoder is reset on each call, so the result must be
+		/// read before the next call.
+		/// </summary>
+		internal byte[] EncodeBase64(string data)
+		{
+			this.base64.c();
+			this.base64.t(false);
+			this.base64.b(14);
+			this.base64.u(MailUtils.Jw(data));
+			this.base64.j();
+			return this.base64.y();
+		}
+
+		/// <summary>
+		/// Input that cannot be parsed, including null or an overflowing value, gives 0 rather than
+		/// throwing.
+		/// </summary>
+		internal static int ParseInt(string value)
+		{
+			try
+			{
+				return int.Parse(value);
+			}
+
+			catch (Exception)
+			{
+				return 0;
+			}
+		}
+
+		private void ParseResponse()
+		{
+			this.json.v();
+			this.json.s(true);
+			this.json.A(3);
+			// The whole response body is parsed; any previous document and XPath position are
+			// discarded first.
+			this.json.j(MailUtils.JO(sn()));
+			this.json.d();
+		}
+
+		private AttachmentInfo ParsePart(JsonNode partNode)
+		{
+			AttachmentInfo part = new AttachmentInfo();
+			for (JsonNode child = partNode.r(); child != null; child = child.y())
+			{
+				string name = child.d();
+				if (name.Equals("partId"))
+				{
+					part.SetFileName(child.Wq());
+				}
+				else if (name.Equals("filename"))
+				{
+					part.SetDescription(child.Wq());
+				}
+				else if (name.Equals("body"))
+				{
+					int size = ParseInt(child.j("size").Wq());
+					part.SetSize(size);
+					if (child.j("attachmentId") != null)
+					{
+						string attachmentId = child.j("attachmentId").Wq();
+						// The attachment id is stored in ContentType and the data in ContentId,
+						// matching the argument order used by FireMessagePart.
+						part.SetContentType(attachmentId);
+						if (this.responseType == 0)
+						{
+							// Only with responseType 0 does each attachment cost one extra request
+							// while parsing. ProcessRequest(5) overwrites the shared attachment
+							// buffer and attachmentData, so after a list only the last
+							// attachment's bytes remain in the buffer.
+							BuildRequestUrl(5, this.currentMessageId, attachmentId);
+							ProcessRequest(5);
+							part.SetContentId(this.attachmentData);
+						}
+					}
+					else if (child.j("data") != null)
+					{
+						string data = child.j("data").Wq();
+						if (this.decodeData)
+						{
+							string decoded = MailUtils.JO(EncodeBase64(data));
+							part.SetContentId(decoded);
+						}
+						else
+						{
+							part.SetContentId(data);
+						}
+					}
+				}
+				else if (name.Equals("mimeType"))
+				{
+					part.SetEncoding(child.Wq());
+				}
+			}
+
+			return part;
+		}
+
+		/// <summary>
+		/// Fields are stored in MessageSummary setters whose names do not match: id goes to
+		/// Subject, threadId to From, historyId to To, internalDate to Cc, snippet to HtmlBody,
+		/// sizeEstimate to Priority, labelIds to ReplyTo. Other code reads the id back through
+		/// GetSubject, so this mapping must stay consistent everywhere.
+		/// </summary>
+		private MessageSummary ParseMessage(JsonNode messageNode)
+		{
+			MessageSummary message = new MessageSummary();
+			this.rawBuffer.M();
+			for (JsonNode child = messageNode.r(); child != null; child = child.y())
+			{
+				string name = child.d();
+				if (name.Equals("id"))
+				{
+					// Remembered so that ParsePart can fetch attachment data for this message
+					// while its payload is being parsed.
+					this.currentMessageId = child.Wq();
+					message.SetSubject(this.currentMessageId);
+				}
+				else if (name.Equals("threadId"))
+				{
+					message.SetFrom(child.Wq());
+				}
+				else if (name.Equals("historyId"))
+				{
+					message.SetTo(child.Wq());
+				}
+				else if (name.Equals("internalDate"))
+				{
+					message.SetCc(child.Wq());
+				}
+				else if (name.Equals("snippet"))
+				{
+					message.SetHtmlBody(child.Wq());
+				}
+				else if (name.Equals("sizeEstimate"))
+				{
+					message.SetPriority(ParseInt(child.Wq()));
+				}
+				else if (name.Equals("labelIds"))
+				{
+					// Label ids are joined with commas. With resolveLabelNames set, each id is
+					// swapped for its display name from the loaded labels, and an id with no match
+					// is kept as it is.
+					ItemList labelNodes = child.M();
+					System.Text.StringBuilder labelText = new System.Text.StringBuilder();
+					for (int index = 0; index < child.f(); index++)
+					{
+						if (this.resolveLabelNames)
+						{
+							string labelName = ((JsonNode)labelNodes[index]).Wq();
+							for (int labelIndex = 0; labelIndex < this.labels.Count; labelIndex++)
+							{
+								if (MailUtils.bs(labelName, ((LoginCredentials)this.labels[labelIndex]).GetUserName()))
+								{
+									labelName = ((LoginCredentials)this.labels[labelIndex]).GetPassword();
+									break;
+								}
+							}
+
+							labelText.Append(labelName);
+						}
+						else
+						{
+							labelText.Append(((JsonNode)labelNodes[index]).Wq());
+						}
+
+						if (!(index == child.f() - 1)) labelText.Append(",");
+					}
+
+					message.SetReplyTo(labelText.ToString());
+				}
+				else if (name.Equals("payload") && this.responseType < 3)
+				{
+					this.headers.Clear();
+					for (int index = 0; index < child.j("headers").f(); index++)
+					{
+						// Each header object is read by position, taking its first child as the
+						// name and its second as the value, so it relies on name coming before
+						// value.
+						ItemList headerPair = child.j("headers").f(index).M();
+						string headerName = ((JsonNode)headerPair[0]).Wq();
+						string headerValue = ((JsonNode)headerPair[1]).Wq();
+						// Header values also land in mismatched setters: To or Delivered-To goes
+						// to MessageId, From to Charset, Subject to Bcc, Cc to Date, Bcc to Body.
+						// When both To and Delivered-To are present, the later one wins.
+						if (headerName.Equals("Delivered-To") || headerName.Equals("To"))
+							message.SetMessageId(headerValue);
+						else if (headerName.Equals("From"))
+							message.SetCharset(headerValue);
+						else if (headerName.Equals("Subject"))
+							message.SetBcc(headerValue);
+						else if (headerName.Equals("Cc"))
+							message.SetDate(headerValue);
+						else if (headerName.Equals("Bcc"))
+							message.SetBody(headerValue);
+						// Headers and labels reuse LoginCredentials as a name/value pair: UserName
+						// holds the name or id, Password holds the value or display name.
+						LoginCredentials header = new LoginCredentials();
+						header.SetUserName(headerName);
+						header.SetPassword(headerValue);
+						this.headers.Add(header);
+						FireMessageHeader(headerName, headerValue);
+					}
+
+					message.SetHeaders(this.headers);
+				}
+				else if (name.Equals("raw"))
+				{
+					this.rawData = child.Wq();
+					this.rawBuffer.c(EncodeBase64(this.rawData));
+					this.rawMessage = this.rawBuffer.r();
+				}
+			}
+
+			return message;
+		}
+
+		private LoginCredentials ParseLabel(JsonNode labelNode)
+		{
+			LoginCredentials label = new LoginCredentials();
+			for (JsonNode child = labelNode.r(); child != null; child = child.y())
+			{
+				string name = child.d();
+				if (name.Equals("id"))
+					label.SetUserName(child.Wq());
+				else if (name.Equals("name"))
+					label.SetPassword(child.Wq());
+			}
+
+			return label;
+		}
+
+		private void ParseAttachmentData(JsonNode attachmentNode)
+		{
+			JsonNode child = attachmentNode.r();
+			this.attachmentBuffer.M();
+			while (child != null)
+			{
+				string name = child.d();
+				if (name.Equals("data"))
+				{
+					this.attachmentData = child.Wq();
+				}
+				child = child.y();
+			}
+
+			// Left empty when the response has no data; the buffer is still cleared either way.
+			if (this.attachmentData.Length > 0)
+			{
+				if (this.decodeData)
+					this.attachmentBuffer.c(EncodeBase64(this.attachmentData));
+				else
+					this.attachmentBuffer.G(this.attachmentData);
+			}
+		}
+
+		private void ParseParts(JsonNode partsNode)
+		{
+			for (int index = 0; index < partsNode.f(); index++)
+			{
+				JsonNode partNode = partsNode.f(index);
+				AttachmentInfo part = ParsePart(partNode);
+				// Nested parts are inserted at their index within their own level, so subparts can
+				// land in front of earlier top-level entries instead of following them in document
+				// order.
+				this.parts.Insert(index, part);
+				FireMessagePart(part.GetFileName(), part.GetContentType(), part.GetDescription(), part.GetEncoding(), part.GetSize(), part.GetContentId());
+				JsonNode subParts = partNode.j("parts");
+				if (subParts != null && subParts.f() > 0)
+					ParseParts(subParts);
+			}
+		}
+
+		private void ParseSinglePart(JsonNode messageNode)
+		{
+			AttachmentInfo part = new AttachmentInfo();
+			JsonNode payload = messageNode.j("payload");
+			part.SetDescription(payload.j("filename").Wq());
+			part.SetEncoding(payload.j("mimeType").Wq());
+			part.SetFileName(payload.j("partId").Wq());
+			payload = payload.j("body");
+			part.SetSize(ParseInt(payload.j("size").Wq()));
+			if (payload.j("data") != null)
+			{
+				string data = payload.j("data").Wq();
+				if (this.decodeData)
+				{
+					string decoded = MailUtils.JO(EncodeBase64(data));
+					part.SetContentId(decoded);
+				}
+				else
+				{
+					part.SetContentId(data);
+				}
+			}
+
+			this.parts.Add(part);
+		}
+
+		/// <summary>
+		/// A set MIMEMessage is sent as is, and all other compose fields are then ignored.
+		/// Otherwise headers are written with "\n" line endings, followed by the builder's own
+		/// headers, a blank line and the body.
+		/// </summary>
+		private string BuildMessageJson(bool asDraft)
+		{
+			this.requestJson.v();
+			BinaryBuffer buffer = new BinaryBuffer();
+			if (this.mimeMessage.Length > 0)
+			{
+				buffer.G(this.mimeMessage);
+			}
+			else
+			{
+				System.Text.StringBuilder headerText = new System.Text.StringBuilder();
+				if (!MailUtils.gJ(this.subject))
+				{
+					headerText.Append("Subject: ").Append(this.subject).Append("\n");
+				}
+
+				if (!MailUtils.gJ(this.from))
+				{
+					headerText.Append("From: ").Append(this.from).Append("\n");
+				}
+
+				if (!MailUtils.gJ(this.to))
+				{
+					headerText.Append("To: ").Append(this.to).Append("\n");
+				}
+
+				if (!MailUtils.gJ(this.cc))
+				{
+					headerText.Append("Cc: ").Append(this.cc).Append("\n");
+				}
+
+				if (!MailUtils.gJ(this.bcc))
+				{
+					headerText.Append("Bcc: ").Append(this.bcc).Append("\n");
+				}
+
+				if (!MailUtils.gJ(this.replyTo))
+				{
+					headerText.Append("Reply-To: ").Append(this.replyTo).Append("\n");
+				}
+
+				if (!MailUtils.gJ(this.customHeaders))
+				{
+					// Custom headers are "Name:Value" entries separated by commas. An entry whose
+					// value contains another colon splits into more than two pieces and is
+					// skipped.
+					string[] headerEntries = MailUtils.w(this.customHeaders, ",", true);
+					for (int index = 0; index < headerEntries.Length; index++)
+					{
+						string[] pair = MailUtils.w(headerEntries[index], ":", true);
+						if (pair.Length != 2)
+							continue;
+
+						string headerName = pair[0];
+						headerText.Append(headerName).Append(": ").Append(pair[1]).Append("\n");
+					}
+				}
+
+				this.mimeBuilder.M();
+				this.mimeBuilder.JE().Add(new MimePart());
+				if (MailUtils.bs(this.bodyType, "html"))
+				{
+					((MimePart)this.mimeBuilder.JE()[0]).PV("text/html");
+				}
+				else
+				{
+					((MimePart)this.mimeBuilder.JE()[0]).PV("text/plain");
+				}
+
+				((MimePart)this.mimeBuilder.JE()[0]).PB(1);
+				((MimePart)this.mimeBuilder.JE()[0]).Px(MailUtils.Jw(this.body));
+				// Attachments are file paths separated by semicolons. When a part exposes a
+				// content id, it is wrapped in angle brackets.
+				string[] attachmentFiles = MailUtils.w(this.attachments, ";", true);
+				for (int index = 0; index < attachmentFiles.Length; index++)
+				{
+					MimePart attachmentPart = new MimePart(attachmentFiles[index]);
+					if (attachmentPart.A().Length > 0)
+					{
+						attachmentPart.PU("<" + attachmentPart.A() + ">");
+					}
+
+					this.mimeBuilder.JE().Add(attachmentPart);
+				}
+
+				this.mimeBuilder.Ja();
+				headerText.Append(this.mimeBuilder.Ju()).Append("\r\n\r\n");
+				buffer.c(MailUtils.Jw(headerText.ToString()));
+				buffer.c(this.mimeBuilder.JT());
+			}
+
+			this.requestJson.p();
+			AddJsonField(this.requestJson, "raw", MailUtils.w(buffer.j()));
+			this.requestJson.q();
+			if (asDraft)
+			{
+				// The drafts endpoints expect the raw message nested under "message"; send and
+				// import take it at the top level.
+				return "{ \"message\": " + this.requestJson.r() + " }";
+			}
+			else
+			{
+				return this.requestJson.r();
+			}
+		}
+
+		private string BuildBatchDeleteJson(string messageIds)
+		{
+			System.Text.StringBuilder builder = new System.Text.StringBuilder();
+			builder.Append("{\n\"");
+			builder.Append("ids");
+			builder.Append("\": [\n");
+			// Ids are separated by semicolons. A draft id anywhere fails the whole call before any
+			// request is made.
+			string[] ids = MailUtils.w(messageIds, ";", true);
+			for (int index = 0; index < ids.Length; index++)
+			{
+				if (ids[index].StartsWith("r", StringComparison.Ordinal))
+					throw new MailException(1301, "Error: Batch delete operations is not supported in drafts. Use DeleteDraft method instead.");
+
+				builder.Append("\"").Append(ids[index]).Append("\"");
+				if (index < ids.Length - 1)
+					builder.Append(",\n");
+			}
+
+			builder.Append("\n]\n}");
+			return builder.ToString();
+		}
+
+		private string BuildModifyLabelsJson(string labelNames, bool add)
+		{
+			System.Text.StringBuilder builder = new System.Text.StringBuilder();
+			builder.Append("{\n\"");
+			if (add)
+				builder.Append("addLabelIds");
+			else
+				builder.Append("removeLabelIds");
+			builder.Append("\": [\n");
+			// Names are matched against the loaded labels by display name and sent as label ids.
+			// An unknown name throws before anything is sent.
+			string[] names = MailUtils.w(labelNames, ";", true);
+			for (int index = 0; index < names.Length; index++)
+			{
+				bool found = false;
+				for (int labelIndex = 0; labelIndex < this.labels.Count; labelIndex++)
+				{
+					string labelName = ((LoginCredentials)this.labels[labelIndex]).GetPassword();
+					if (MailUtils.bs(labelName, names[index]))
+					{
+						builder.Append("\"").Append(((LoginCredentials)this.labels[labelIndex]).GetUserName()).Append("\"");
+						found = true;
+						break;
+					}
+				}
+
+				if (!found)
+					throw new MailException(1301, "Error: The label '" + names[index] + "' does not exist.");
+
+				if (index < names.Length - 1)
+					builder.Append(",\n");
+			}
+
+			builder.Append("\n]\n}");
+			return builder.ToString();
+		}
+
+		private void AddJsonField(JsonDocument document, string name, string value)
+		{
+			AddJsonField(document, name, value, 2);
+		}
+
+		private void AddJsonField(JsonDocument document, string name, string value, int valueType)
+		{
+			if (!MailUtils.gJ(value))
+			{
+				document.u(name, value, valueType);
+			}
+		}
+
+		private void RemoveMessageById(string messageId)
+		{
+			for (int index = 0; index < this.messages.Count; index++)
+			{
+				MessageSummary message = ((MessageSummary)this.messages[index]);
+				if (message.GetSubject().Equals(messageId))
+				{
+					this.messages.Remove(message);
+					return;
+				}
+			}
+		}
+
+		public override void FireLog(int level, string message, string logType)
+		{
+			if (this.events != null)
+			{
+				this.events.FireLog(level, message, logType);
+			}
+		}
+
+		public override void FireError(int code, string description)
+		{
+			if (this.events != null)
+			{
+				this.events.FireError(code, description);
+			}
+		}
+
+		public override void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text)
+		{
+			if (this.events != null)
+			{
+				this.events.FireTransfer(direction, bytesTransferred, percentDone, text);
+			}
+		}
+
+		public void FireMessageInfo(string id, string threadId, string historyId, string internalDate, string snippet, string sizeEstimate, string labels, string to, string from, string subject, string cc, int bccCount)
+		{
+			if (this.events != null)
+			{
+				this.events.FireMessageInfo(id, threadId, historyId, internalDate, snippet, sizeEstimate, labels, to, from, subject, cc, bccCount);
+			}
+		}
+
+		public void FireMessageHeader(string field, string value)
+		{
+			if (this.events != null)
+			{
+				this.events.FireMessageHeader(field, value);
+			}
+		}
+
+		public void FireMessagePart(string partId, string fileName, string contentType, string contentEncoding, int size, string attachmentId)
+		{
+			if (this.events != null)
+			{
+				this.events.FireMessagePart(partId, fileName, contentType, contentEncoding, size, attachmentId);
+			}
+		}
+
+		public override void FireSSLStatus(string message)
+		{
+			base.FireSSLStatus(message);
+			if (this.events != null)
+			{
+				this.events.FireSSLStatus(message);
+			}
+		}
+
+		public override void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept)
+		{
+			base.FireSSLServerAuthentication(certEncoded, certSubject, certIssuer, status, accept);
+			if (this.events != null)
+			{
+				this.events.FireSSLServerAuthentication(certEncoded, certSubject, certIssuer, status, accept);
+			}
+		}
+	}
+
+#pragma warning restore
+}

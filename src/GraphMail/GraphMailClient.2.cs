@@ -1,0 +1,1028 @@
+using System;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using System.Runtime.CompilerServices;
+namespace GraphMail {
+  internal sealed partial class GraphMailClient : GraphMail.Logger, GraphMail.IMailClient, GraphMail.IConfigurable 
+  {
+    private sealed partial class GetSettingStateMachine : IAsyncStateMachine {
+      /// <summary>
+      /// Dispatches one named setting read or write. States 0 to 5 resume after an awaited call: 0
+      /// generic OAuth forward, 1 OAuth-prefixed forward, 2 LogLevel read, 3 and 4 LogLevel write,
+      /// 5 base fallback. Any other state, including the initial one, runs the name lookup below.
+      /// </summary>
+      void IAsyncStateMachine.MoveNext() {
+        int state = State;
+        string result;
+        try {
+          TaskAwaiter<string> awaiter;
+          GetSettingStateMachine machine;
+          switch (state) {
+          case 0 :
+            // Each resume takes the stored awaiter, clears the field and sets State to -1 before
+            // GetResult, so an exception from GetResult is seen as the machine running rather than
+            // suspended.
+            awaiter = pendingAwaiter;
+            pendingAwaiter = default(TaskAwaiter<string>);
+            State = -1;
+            awaitedValue = awaiter.GetResult();
+            result = awaitedValue;
+            break;
+          case 1 :
+            awaiter = pendingAwaiter;
+            pendingAwaiter = default(TaskAwaiter<string>);
+            State = -1;
+            oauthResult = awaiter.GetResult();
+            result = oauthResult;
+            break;
+          case 2 :
+            awaiter = pendingAwaiter;
+            pendingAwaiter = default(TaskAwaiter<string>);
+            State = -1;
+            logLevelResult = awaiter.GetResult();
+            result = logLevelResult;
+            break;
+          // State 3 resumes after the OAuth client has taken the LogLevel write; its result is
+          // dropped and the base configuration must still be told, so a second await follows and
+          // may suspend again as state 4.
+          case 3 :
+            awaiter = pendingAwaiter;
+            pendingAwaiter = default(TaskAwaiter<string>);
+            State = -1;
+            awaiter.GetResult();
+            // The same Reader is passed again, so the base handler sees the original name and
+            // value, not the OAuth reply.
+            awaiter = Owner.BaseConfigAsync(Reader).GetAwaiter();
+            if (!awaiter.IsCompleted) {
+              State = 4;
+              pendingAwaiter = awaiter;
+              machine = this;
+              Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
+              return ;
+            }
+            fallbackResult = awaiter.GetResult();
+            result = fallbackResult;
+            break;
+          case 4 :
+            awaiter = pendingAwaiter;
+            pendingAwaiter = default(TaskAwaiter<string>);
+            State = -1;
+            fallbackResult = awaiter.GetResult();
+            result = fallbackResult;
+            break;
+          case 5 :
+            awaiter = pendingAwaiter;
+            pendingAwaiter = default(TaskAwaiter<string>);
+            State = -1;
+            attachmentJson = awaiter.GetResult();
+            result = attachmentJson;
+            break;
+          // Names are tested in a fixed order and the first match wins. Names the OAuth client
+          // claims through CanHandle are decided after the X navigation names and before LogLevel,
+          // so adding a local name that the OAuth client also claims only works if it is tested
+          // above that check.
+          default:
+            if (Reader.IsName("AddressFormat")) {
+              if (Reader.IsGet()) {
+                result = Owner.nameFormat.ToString();
+                break;
+              }
+              // A write returns an empty string as its result; only reads return a value.
+              Owner.nameFormat = Reader.GetInt();
+              result = "";
+              break;
+            }
+            if (Reader.IsName("CloseStreamAfterTransfer")) {
+              if (Reader.IsGet()) {
+                result = Owner.canRetry.ToString();
+                break;
+              }
+              Owner.canRetry = Reader.GetBool();
+              result = "";
+              break;
+            }
+            // TransferredData is read-only; a write with this name is not matched here and falls
+            // through to the later handlers.
+            if (Reader.IsName("TransferredData") && Reader.IsGet()) {
+              result = StringHelper.BytesToString(Owner.GetTransferredData());
+              break;
+            }
+            if (Reader.IsName("FolderPageSize")) {
+              if (Reader.IsGet()) {
+                result = Owner.folderPageSize.ToString();
+                break;
+              }
+              Owner.folderPageSize = Reader.GetInt();
+              result = "";
+              break;
+            }
+            if (Reader.IsName("MessagePageSize")) {
+              if (Reader.IsGet()) {
+                result = Owner.messagePageSize.ToString();
+                break;
+              }
+              Owner.messagePageSize = Reader.GetInt();
+              result = "";
+              break;
+            }
+            if (Reader.IsName("Prefer")) {
+              if (Reader.IsGet()) {
+                result = Owner.pendingEmail;
+                break;
+              }
+              Owner.pendingEmail = Reader.GetString();
+              result = "";
+              break;
+            }
+            // A write resizes both the name and value lists from one request, so they keep the
+            // same count; a read reports only the name list's count.
+            if (Reader.IsName("QueryParamCount")) {
+              if (Reader.IsGet()) {
+                result = Owner.queryNames.GetCount().ToString();
+                break;
+              }
+              // GetInt is called twice on the same Reader; both lists receive whatever each call
+              // returns.
+              Owner.queryNames.SetCount(Reader.GetInt());
+              Owner.queryValues.SetCount(Reader.GetInt());
+              result = "";
+              break;
+            }
+            if (Reader.IsName("QueryParamName")) {
+              nameIndex = Reader.GetIndex();
+              // Indices at or past the count give an empty string instead of throwing. There is no
+              // lower bound check here, so a negative index goes straight to GetItem or SetItem.
+              if (nameIndex >= Owner.queryNames.GetCount()) {
+                result = "";
+                break;
+              }
+              if (Reader.IsGet()) {
+                result = Owner.queryNames.GetItem(nameIndex);
+                break;
+              }
+              Owner.queryNames.SetItem(nameIndex, Reader.GetString());
+              result = "";
+              break;
+            }
+            if (Reader.IsName("QueryParamValue")) {
+              valueIndex = Reader.GetIndex();
+              // Bounded by the value list's own count, which matches the name list only while both
+              // are sized through QueryParamCount.
+              if (valueIndex >= Owner.queryValues.GetCount()) {
+                result = "";
+                break;
+              }
+              if (Reader.IsGet()) {
+                result = Owner.queryValues.GetItem(valueIndex);
+                break;
+              }
+              Owner.queryValues.SetItem(valueIndex, Reader.GetString());
+              result = "";
+              break;
+            }
+            if (Reader.IsName("BaseURL")) {
+              if (Reader.IsGet()) {
+                result = Owner.apiBaseUrl;
+                break;
+              }
+              Owner.apiBaseUrl = Reader.GetString();
+              result = "";
+              break;
+            }
+            if (Reader.IsName("UserId")) {
+              if (Reader.IsGet()) {
+                result = Owner.targetUser;
+                break;
+              }
+              Owner.targetUser = Reader.GetString();
+              result = "";
+              break;
+            }
+            if (Reader.IsName("AttachmentSimpleUploadLimit")) {
+              if (Reader.IsGet()) {
+                result = Owner.maxChunkSize.ToString();
+                break;
+              }
+              Owner.maxChunkSize = Reader.GetInt();
+              result = "";
+              break;
+            }
+            if (Reader.IsName("AttachmentFragmentSize")) {
+              if (Reader.IsGet()) {
+                result = Owner.attachmentFragmentSize.ToString();
+                break;
+              }
+              Owner.attachmentFragmentSize = Reader.GetInt();
+              result = "";
+              break;
+            }
+            if (Reader.IsName("MIMEMessage")) {
+              if (Reader.IsGet()) {
+                result = Owner.pendingBody;
+                break;
+              }
+              Owner.pendingBody = Reader.GetString();
+              result = "";
+              break;
+            }
+            // The X names move through the parsed response held by secondaryHttp: XPath sets the
+            // current position and the read-only names below report on it.
+            if (Reader.IsName("XPath")) {
+              if (Reader.IsGet()) {
+                result = Owner.secondaryHttp.GetXPath();
+                break;
+              }
+              Owner.secondaryHttp.SetXPath(Reader.GetString());
+              result = "";
+              break;
+            }
+            if (Reader.IsName("XText") && Reader.IsGet()) {
+              result = Owner.secondaryHttp.GetXText();
+              break;
+            }
+            if (Reader.IsName("XChildCount") && Reader.IsGet()) {
+              result = Owner.secondaryHttp.GetChildCount().ToString();
+              break;
+            }
+            if (Reader.IsName("XChildName") && Reader.IsGet()) {
+              childIndex = Reader.GetIndex();
+              // Out-of-range child indices, negative or at or past the count, return an empty
+              // string instead of throwing.
+              if (childIndex < 0 || childIndex >= Owner.secondaryHttp.GetChildCount()) {
+                result = "";
+                break;
+              }
+              // Every child is cast to FolderInfo; a child of any other type makes the cast throw,
+              // and the exception goes to the task.
+              result = ((FolderInfo)Owner.secondaryHttp.GetChildren()[childIndex]).GetName();
+              break;
+            }
+            if (Reader.IsName("XChildXText") && Reader.IsGet()) {
+              childTextIndex = Reader.GetIndex();
+              if (childTextIndex < 0 || childTextIndex >= Owner.secondaryHttp.GetChildCount()) {
+                result = "";
+                break;
+              }
+              result = ((FolderInfo)Owner.secondaryHttp.GetChildren()[childTextIndex]).GetInnerText();
+              break;
+            }
+            if (Reader.IsName("XElement") && Reader.IsGet()) {
+              result = Owner.secondaryHttp.GetXElement();
+              break;
+            }
+            if (Reader.IsName("XParent") && Reader.IsGet()) {
+              result = Owner.secondaryHttp.GetXParent();
+              break;
+            }
+            if (Reader.IsName("XSubTree") && Reader.IsGet()) {
+              result = Owner.secondaryHttp.GetXSubTree();
+              break;
+            }
+            // Settings the OAuth client recognises are passed to it whole and its reply is
+            // returned unchanged.
+            if (Owner.oauthClient.CanHandle(Reader)) {
+              awaiter = Owner.oauthClient.ConfigAsync(Reader).GetAwaiter();
+              if (!awaiter.IsCompleted) {
+                State = 0;
+                pendingAwaiter = awaiter;
+                machine = this;
+                Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
+                return ;
+              }
+              awaitedValue = awaiter.GetResult();
+              result = awaitedValue;
+              break;
+            }
+            // Prefixed settings are rebuilt as a request text for the OAuth client: the "OAuth"
+            // prefix is cut, an index is appended in brackets, and a write adds "=value". For
+            // example a write of OAuthScope at index 2 with value x becomes "Scope[2]=x"; a read
+            // with no index is just "Scope".
+            if (Owner.oauthClient.IsPrefixedSetting(Reader)) {
+              requestPath = Reader.GetName();
+              // The cut uses the length of "OAuth", 5 characters, and does not check that the name
+              // really starts with that text.
+              requestPath = StringHelper.SubstringFrom(requestPath, "OAuth".Length);
+              if (!StringHelper.IsNullOrEmpty(Reader.GetIndexText())) {
+                requestPath = requestPath + "[" + Reader.GetIndexText() + "]";
+              }
+              if (!Reader.IsGet()) {
+                requestPath = requestPath + "=" + Reader.GetValueText();
+              }
+              awaiter = Owner.oauthClient.ConfigAsync(new RequestContext(requestPath)).GetAwaiter();
+              if (!awaiter.IsCompleted) {
+                State = 1;
+                pendingAwaiter = awaiter;
+                machine = this;
+                Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
+                return ;
+              }
+              oauthResult = awaiter.GetResult();
+              result = oauthResult;
+              break;
+            }
+            // A LogLevel read is answered by the base configuration only. A write goes first to
+            // the OAuth client and then to the base configuration, so both share the level; the
+            // base reply is the one returned.
+            if (Reader.IsName("LogLevel")) {
+              if (Reader.IsGet()) {
+                awaiter = Owner.BaseConfigAsync(Reader).GetAwaiter();
+                if (!awaiter.IsCompleted) {
+                  State = 2;
+                  pendingAwaiter = awaiter;
+                  machine = this;
+                  Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
+                  return ;
+                }
+                logLevelResult = awaiter.GetResult();
+                result = logLevelResult;
+                break;
+              }
+              awaiter = Owner.oauthClient.ConfigAsync(Reader).GetAwaiter();
+              if (!awaiter.IsCompleted) {
+                State = 3;
+                pendingAwaiter = awaiter;
+                machine = this;
+                Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
+                return ;
+              }
+              awaiter.GetResult();
+              awaiter = Owner.BaseConfigAsync(Reader).GetAwaiter();
+              if (!awaiter.IsCompleted) {
+                State = 4;
+                pendingAwaiter = awaiter;
+                machine = this;
+                Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
+                return ;
+              }
+              fallbackResult = awaiter.GetResult();
+              result = fallbackResult;
+              break;
+            }
+            if (Reader.IsName("IncludeNestedItemAttachments")) {
+              if (Reader.IsGet()) {
+                result = Owner.isDisposed.ToString();
+                break;
+              }
+              Owner.isDisposed = Reader.GetBool();
+              result = "";
+              break;
+            }
+            if (Reader.IsName("ListItemAttachments")) {
+              if (Reader.IsGet()) {
+                result = Owner.expandItemAttachments.ToString();
+                break;
+              }
+              Owner.expandItemAttachments = Reader.GetBool();
+              result = "";
+              break;
+            }
+            // These five reads share the index check and the type check, then pick a field by
+            // name.
+            if ((Reader.IsName("ItemAttachmentFrom") || Reader.IsName("ItemAttachmentCc") || Reader.IsName("ItemAttachmentSentDate") || Reader.IsName("ItemAttachmentSubject") || Reader.IsName("ItemAttachmentTo")) && Reader.IsGet()) {
+              itemIndex = Reader.GetIndex();
+              // Bounds are checked against attachmentIds, the list the entries are read from.
+              if (itemIndex < 0 || itemIndex >= Owner.attachmentIds.Count) {
+                result = "";
+                break;
+              }
+              currentAttachment = (Attachment)Owner.attachmentIds[itemIndex];
+              // Only item attachments carry an embedded message. Any other OData type throws, so
+              // asking for these fields on a file attachment fails instead of returning an empty
+              // string.
+              if (!currentAttachment.GetODataType().Equals("#microsoft.graph.itemAttachment")) throw new GraphMail.CloudMailException2("Error: attachemnt type is " + currentAttachment.GetODataType());
+              // An item attachment with no item gives an empty string for every field.
+              if (currentAttachment.GetItem() != null) {
+                if (Reader.IsName("ItemAttachmentFrom")) {
+                  result = currentAttachment.GetItem().GetFrom();
+                  break;
+                }
+                if (Reader.IsName("ItemAttachmentCc")) {
+                  result = currentAttachment.GetItem().GetCc();
+                  break;
+                }
+                if (Reader.IsName("ItemAttachmentSentDate")) {
+                  result = currentAttachment.GetItem().GetSentDate();
+                  break;
+                }
+                if (Reader.IsName("ItemAttachmentSubject")) {
+                  result = currentAttachment.GetItem().GetSubject();
+                  break;
+                }
+                if (Reader.IsName("ItemAttachmentTo")) {
+                  result = currentAttachment.GetItem().GetTo();
+                  break;
+                }
+              }
+              // Clears the cached attachment so no reference to it outlives the request.
+              currentAttachment = null;
+              result = "";
+              break;
+            }
+            if (Reader.IsName("AttachmentJSON") && Reader.IsGet()) {
+              attachmentIndex = Reader.GetIndex();
+              if (attachmentIndex < 0 || attachmentIndex >= Owner.attachmentIds.Count) {
+                result = "";
+                break;
+              }
+              result = ((Attachment)Owner.attachmentIds[attachmentIndex]).GetJson();
+              break;
+            }
+            // Any name not matched above is passed to the base configuration; its reply becomes
+            // the result, so unknown names are answered there.
+            awaiter = Owner.BaseConfigAsync(Reader).GetAwaiter();
+            if (!awaiter.IsCompleted) {
+              State = 5;
+              pendingAwaiter = awaiter;
+              machine = this;
+              Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
+              return ;
+            }
+            attachmentJson = awaiter.GetResult();
+            result = attachmentJson;
+            break;
+          }
+        }
+        catch (Exception ex)
+        {
+          // State -2 marks the machine finished; the exception is stored in the task and not
+          // thrown to the caller of MoveNext.
+          State = -2;
+          Builder.SetException(ex);
+          return ;
+        }
+        State = -2;
+        Builder.SetResult(result);
+      }
+      void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine) {
+      }
+    }
+    /// <summary>
+    /// Refreshes the OAuth token, then applies the new authorization to this client.
+    /// ApplyAuthorization runs only after the refresh completes without error; a failed refresh
+    /// leaves the earlier authorization in place.
+    /// </summary>
+    private sealed class RefreshTokenStateMachine : IAsyncStateMachine {
+      public int State;
+      public AsyncTaskMethodBuilder Builder;
+      public GraphMailClient Owner;
+      private TaskAwaiter pendingAwaiter;
+      void IAsyncStateMachine.MoveNext() {
+        int state = State;
+        try {
+          TaskAwaiter awaiter;
+          if (state != 0) {
+            // The argument true is passed on every refresh started here.
+            awaiter = Owner.oauthClient.RefreshAsync(true).GetAwaiter();
+            if (!awaiter.IsCompleted) {
+              State = 0;
+              pendingAwaiter = awaiter;
+              RefreshTokenStateMachine machine = this;
+              Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
+              return ;
+            }
+          }
+          else {
+            awaiter = pendingAwaiter;
+            pendingAwaiter = default(TaskAwaiter);
+            State = -1;
+          }
+          awaiter.GetResult();
+          Owner.ApplyAuthorization(Owner.oauthClient.GetAuthorization());
+        }
+        catch (Exception ex)
+        {
+          State = -2;
+          Builder.SetException(ex);
+          return ;
+        }
+        State = -2;
+        Builder.SetResult();
+      }
+      void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine) {
+      }
+    }
+    /// <summary>
+    /// Builds and sends a request whose kind depends on whether a recipient was given: 0 when
+    /// Recipient is null or empty, 1 otherwise.
+    /// </summary>
+    private sealed class ForwardStateMachine : IAsyncStateMachine {
+      public int State;
+      public AsyncTaskMethodBuilder Builder;
+      public string Recipient;
+      public string Subject;
+      public GraphMailClient Owner;
+      private int optionKind;
+      private TaskAwaiter pendingAwaiter;
+      void IAsyncStateMachine.MoveNext() {
+        int state = State;
+        try {
+          TaskAwaiter awaiter;
+          if (state != 0) {
+            optionKind = StringHelper.IsNullOrEmpty(Recipient) ? 0 : 1;
+            // The URL is built before the await because CheckStatusAsync is given the same kind;
+            // both steps must use the same optionKind.
+            Owner.BuildRequestUrl(optionKind, Recipient, Owner.clientId, Subject);
+            awaiter = Owner.CheckStatusAsync(optionKind).GetAwaiter();
+            if (!awaiter.IsCompleted) {
+              State = 0;
+              pendingAwaiter = awaiter;
+              ForwardStateMachine machine = this;
+              Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
+              return ;
+            }
+          }
+          else {
+            awaiter = pendingAwaiter;
+            pendingAwaiter = default(TaskAwaiter);
+            State = -1;
+          }
+          awaiter.GetResult();
+        }
+        catch (Exception ex)
+        {
+          State = -2;
+          Builder.SetException(ex);
+          return ;
+        }
+        State = -2;
+        Builder.SetResult();
+      }
+      void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine) {
+      }
+    }
+    /// <summary>
+    /// Validates the message id, builds request kind 7 and waits for its status check.
+    /// </summary>
+    private sealed class MarkReadStateMachine : IAsyncStateMachine {
+      public int State;
+      public AsyncTaskMethodBuilder Builder;
+      public string MessageId;
+      public GraphMailClient Owner;
+      private TaskAwaiter pendingAwaiter;
+      void IAsyncStateMachine.MoveNext() {
+        int state = State;
+        try {
+          TaskAwaiter awaiter;
+          if (state != 0) {
+            // Error 1301 is raised before any request is built, so a missing id never reaches the
+            // network.
+            if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
+            Owner.BuildUrlWithFilter(7, MessageId, Owner.clientId);
+            awaiter = Owner.CheckStatusAsync(7).GetAwaiter();
+            if (!awaiter.IsCompleted) {
+              State = 0;
+              pendingAwaiter = awaiter;
+              MarkReadStateMachine machine = this;
+              Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
+              return ;
+            }
+          }
+          else {
+            awaiter = pendingAwaiter;
+            pendingAwaiter = default(TaskAwaiter);
+            State = -1;
+          }
+          awaiter.GetResult();
+        }
+        catch (Exception ex)
+        {
+          State = -2;
+          Builder.SetException(ex);
+          return ;
+        }
+        State = -2;
+        Builder.SetResult();
+      }
+      void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine) {
+      }
+    }
+    /// <summary>
+    /// Request kind 38 with the message id; the id is checked first with the same 1301 error.
+    /// </summary>
+    private sealed class CopyMessageStateMachine2 : IAsyncStateMachine {
+      public int State;
+      public AsyncTaskMethodBuilder Builder;
+      public string MessageId;
+      public GraphMailClient Owner;
+      private TaskAwaiter pendingAwaiter;
+      void IAsyncStateMachine.MoveNext() {
+        int state = State;
+        try {
+          TaskAwaiter awaiter;
+          if (state != 0) {
+            if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
+            Owner.BuildUrlWithId(38, MessageId);
+            awaiter = Owner.CheckStatusAsync(38).GetAwaiter();
+            if (!awaiter.IsCompleted) {
+              State = 0;
+              pendingAwaiter = awaiter;
+              CopyMessageStateMachine2 machine = this;
+              Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
+              return ;
+            }
+          }
+          else {
+            awaiter = pendingAwaiter;
+            pendingAwaiter = default(TaskAwaiter);
+            State = -1;
+          }
+          awaiter.GetResult();
+        }
+        catch (Exception ex)
+        {
+          State = -2;
+          Builder.SetException(ex);
+          return ;
+        }
+        State = -2;
+        Builder.SetResult();
+      }
+      void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine) {
+      }
+    }
+    /// <summary>
+    /// Request kind 8: the id goes into the URL and is also passed to HandleErrorAsync.
+    /// </summary>
+    private sealed class CreateReplyStateMachine : IAsyncStateMachine {
+      public int State;
+      public AsyncTaskMethodBuilder Builder;
+      public string MessageId;
+      public GraphMailClient Owner;
+      private TaskAwaiter pendingAwaiter;
+      void IAsyncStateMachine.MoveNext() {
+        int state = State;
+        try {
+          TaskAwaiter awaiter;
+          if (state != 0) {
+            if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
+            Owner.BuildUrlWithId(8, MessageId);
+            awaiter = Owner.HandleErrorAsync(8, MessageId).GetAwaiter();
+            if (!awaiter.IsCompleted) {
+              State = 0;
+              pendingAwaiter = awaiter;
+              CreateReplyStateMachine machine = this;
+              Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
+              return ;
+            }
+          }
+          else {
+            awaiter = pendingAwaiter;
+            pendingAwaiter = default(TaskAwaiter);
+            State = -1;
+          }
+          awaiter.GetResult();
+        }
+        catch (Exception ex)
+        {
+          State = -2;
+          Builder.SetException(ex);
+          return ;
+        }
+        State = -2;
+        Builder.SetResult();
+      }
+      void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine) {
+      }
+    }
+    /// <summary>
+    /// Same sequence as kind 8, but with request kind 9.
+    /// </summary>
+    private sealed class CopyMessageStateMachine : IAsyncStateMachine {
+      public int State;
+      public AsyncTaskMethodBuilder Builder;
+      public string MessageId;
+      public GraphMailClient Owner;
+      private TaskAwaiter pendingAwaiter;
+      void IAsyncStateMachine.MoveNext() {
+        int state = State;
+        try {
+          TaskAwaiter awaiter;
+          if (state != 0) {
+            if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
+            Owner.BuildUrlWithId(9, MessageId);
+            awaiter = Owner.HandleErrorAsync(9, MessageId).GetAwaiter();
+            if (!awaiter.IsCompleted) {
+              State = 0;
+              pendingAwaiter = awaiter;
+              CopyMessageStateMachine machine = this;
+              Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
+              return ;
+            }
+          }
+          else {
+            awaiter = pendingAwaiter;
+            pendingAwaiter = default(TaskAwaiter);
+            State = -1;
+          }
+          awaiter.GetResult();
+        }
+        catch (Exception ex)
+        {
+          State = -2;
+          Builder.SetException(ex);
+          return ;
+        }
+        State = -2;
+        Builder.SetResult();
+      }
+      void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine) {
+      }
+    }
+    /// <summary>
+    /// Needs both ids. The source id goes into the URL and the destination id is passed to
+    /// HandleErrorAsync, so the two must not be swapped.
+    /// </summary>
+    private sealed class CopyItemStateMachine : IAsyncStateMachine {
+      public int State;
+      public AsyncTaskMethodBuilder Builder;
+      public string MessageId;
+      public string DestMessageId;
+      public GraphMailClient Owner;
+      private TaskAwaiter pendingAwaiter;
+      void IAsyncStateMachine.MoveNext() {
+        int state = State;
+        try {
+          TaskAwaiter awaiter;
+          if (state != 0) {
+            if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
+            if (StringHelper.IsNullOrEmpty(DestMessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The dest message id cannot be null.");
+            Owner.BuildUrlWithId(10, MessageId);
+            awaiter = Owner.HandleErrorAsync(10, DestMessageId).GetAwaiter();
+            if (!awaiter.IsCompleted) {
+              State = 0;
+              pendingAwaiter = awaiter;
+              CopyItemStateMachine machine = this;
+              Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
+              return ;
+            }
+          }
+          else {
+            awaiter = pendingAwaiter;
+            pendingAwaiter = default(TaskAwaiter);
+            State = -1;
+          }
+          awaiter.GetResult();
+        }
+        catch (Exception ex)
+        {
+          State = -2;
+          Builder.SetException(ex);
+          return ;
+        }
+        State = -2;
+        Builder.SetResult();
+      }
+      void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine) {
+      }
+    }
+    /// <summary>
+    /// Same two-id rule as the copy above, with request kind 11.
+    /// </summary>
+    private sealed class ForwardMessageStateMachine : IAsyncStateMachine {
+      public int State;
+      public AsyncTaskMethodBuilder Builder;
+      public string MessageId;
+      public string DestMessageId;
+      public GraphMailClient Owner;
+      private TaskAwaiter pendingAwaiter;
+      void IAsyncStateMachine.MoveNext() {
+        int state = State;
+        try {
+          TaskAwaiter awaiter;
+          if (state != 0) {
+            if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
+            if (StringHelper.IsNullOrEmpty(DestMessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The dest message id cannot be null.");
+            Owner.BuildUrlWithId(11, MessageId);
+            awaiter = Owner.HandleErrorAsync(11, DestMessageId).GetAwaiter();
+            if (!awaiter.IsCompleted) {
+              State = 0;
+              pendingAwaiter = awaiter;
+              ForwardMessageStateMachine machine = this;
+              Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
+              return ;
+            }
+          }
+          else {
+            awaiter = pendingAwaiter;
+            pendingAwaiter = default(TaskAwaiter);
+            State = -1;
+          }
+          awaiter.GetResult();
+        }
+        catch (Exception ex)
+        {
+          State = -2;
+          Builder.SetException(ex);
+          return ;
+        }
+        State = -2;
+        Builder.SetResult();
+      }
+      void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine) {
+      }
+    }
+    /// <summary>
+    /// If a MIME body is stored through the MIMEMessage setting, kind 40 is sent with that body;
+    /// otherwise kind 32 is sent with Flag. States 0 and 1 resume these two branches and finish the
+    /// same way.
+    /// </summary>
+    private sealed class ListFoldersStateMachine : IAsyncStateMachine {
+      public int State;
+      public AsyncTaskMethodBuilder Builder;
+      public bool Flag;
+      public GraphMailClient Owner;
+      private TaskAwaiter pendingAwaiter;
+      void IAsyncStateMachine.MoveNext() {
+        int state = State;
+        try {
+          TaskAwaiter awaiter;
+          ListFoldersStateMachine machine;
+          if (state == 0 || state == 1) {
+            awaiter = pendingAwaiter;
+            pendingAwaiter = default(TaskAwaiter);
+            State = -1;
+            awaiter.GetResult();
+          }
+          else if (Owner.pendingBody.Length > 0) {
+            Owner.BuildSimpleUrl(40);
+            awaiter = Owner.HandleErrorAsync(40, Owner.pendingBody).GetAwaiter();
+            if (!awaiter.IsCompleted) {
+              State = 0;
+              pendingAwaiter = awaiter;
+              machine = this;
+              Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
+              return ;
+            }
+            awaiter.GetResult();
+          }
+          else {
+            Owner.BuildSimpleUrl(32);
+            awaiter = Owner.HandleErrorAsync(32, Flag).GetAwaiter();
+            if (!awaiter.IsCompleted) {
+              State = 1;
+              pendingAwaiter = awaiter;
+              machine = this;
+              Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
+              return ;
+            }
+            awaiter.GetResult();
+          }
+        }
+        catch (Exception ex)
+        {
+          State = -2;
+          Builder.SetException(ex);
+          return ;
+        }
+        State = -2;
+        Builder.SetResult();
+      }
+      void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine) {
+      }
+    }
+    /// <summary>
+    /// A draft needs both a message id and recipients; both are checked first and raise 1301 before
+    /// the kind 33 URL is built.
+    /// </summary>
+    private sealed class CreateDraftStateMachine : IAsyncStateMachine {
+      public int State;
+      public AsyncTaskMethodBuilder Builder;
+      public string MessageId;
+      public string Subject;
+      public string ToRecipients;
+      public GraphMailClient Owner;
+      private TaskAwaiter pendingAwaiter;
+      void IAsyncStateMachine.MoveNext() {
+        int state = State;
+        try {
+          TaskAwaiter awaiter;
+          if (state != 0) {
+            if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
+            if (StringHelper.IsNullOrEmpty(ToRecipients)) throw new GraphMail.CloudMailException2(1301, "Error: The toRecipients cannot be null.");
+            Owner.BuildUrlWithId(33, MessageId);
+            // Subject is not checked, so a null or empty subject is passed on as given.
+            awaiter = Owner.LogEventAsync(33, Subject, ToRecipients).GetAwaiter();
+            if (!awaiter.IsCompleted) {
+              State = 0;
+              pendingAwaiter = awaiter;
+              CreateDraftStateMachine machine = this;
+              Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
+              return ;
+            }
+          }
+          else {
+            awaiter = pendingAwaiter;
+            pendingAwaiter = default(TaskAwaiter);
+            State = -1;
+          }
+          awaiter.GetResult();
+        }
+        catch (Exception ex)
+        {
+          State = -2;
+          Builder.SetException(ex);
+          return ;
+        }
+        State = -2;
+        Builder.SetResult();
+      }
+      void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine) {
+      }
+    }
+    /// <summary>
+    /// Request kind 34 with the message id in the URL. Comment is passed as both text arguments,
+    /// and it may be null or empty because only MessageId is checked.
+    /// </summary>
+    private sealed class DeleteMessageStateMachine : IAsyncStateMachine {
+      public int State;
+      public AsyncTaskMethodBuilder Builder;
+      public string MessageId;
+      public string Comment;
+      public GraphMailClient Owner;
+      private TaskAwaiter pendingAwaiter;
+      void IAsyncStateMachine.MoveNext() {
+        int state = State;
+        try {
+          TaskAwaiter awaiter;
+          if (state != 0) {
+            if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
+            Owner.BuildUrlWithId(34, MessageId);
+            awaiter = Owner.LogEventAsync(34, Comment, Comment).GetAwaiter();
+            if (!awaiter.IsCompleted) {
+              State = 0;
+              pendingAwaiter = awaiter;
+              DeleteMessageStateMachine machine = this;
+              Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
+              return ;
+            }
+          }
+          else {
+            awaiter = pendingAwaiter;
+            pendingAwaiter = default(TaskAwaiter);
+            State = -1;
+          }
+          awaiter.GetResult();
+        }
+        catch (Exception ex)
+        {
+          State = -2;
+          Builder.SetException(ex);
+          return ;
+        }
+        State = -2;
+        Builder.SetResult();
+      }
+      void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine) {
+      }
+    }
+    /// <summary>
+    /// Request kind 35. The message id goes into the URL and FolderId is passed to
+    /// HandleErrorAsync; only the message id is checked, so an empty FolderId is passed on as
+    /// given.
+    /// </summary>
+    private sealed class MarkReadStateMachine2 : IAsyncStateMachine {
+      public int State;
+      public AsyncTaskMethodBuilder Builder;
+      public string MessageId;
+      public string FolderId;
+      public GraphMailClient Owner;
+      private TaskAwaiter pendingAwaiter;
+      void IAsyncStateMachine.MoveNext() {
+        int state = State;
+        try {
+          TaskAwaiter awaiter;
+          if (state != 0) {
+            if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
+            Owner.BuildUrlWithId(35, MessageId);
+            awaiter = Owner.HandleErrorAsync(35, FolderId).GetAwaiter();
+            if (!awaiter.IsCompleted) {
+              State = 0;
+              pendingAwaiter = awaiter;
+              MarkReadStateMachine2 machine = this;
+              Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
+              return ;
+            }
+          }
+          else {
+            awaiter = pendingAwaiter;
+            pendingAwaiter = default(TaskAwaiter);
+            State = -1;
+          }
+          awaiter.GetResult();
+        }
+        catch (Exception ex)
+        {
+          State = -2;
+          Builder.SetException(ex);
+          return ;
+        }
+        State = -2;
+        Builder.SetResult();
+      }
+      void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine) {
+      }
+    }
+  }
+}

@@ -1,0 +1,341 @@
+using System;
+using System.Threading.Tasks;
+
+namespace GraphMail {
+  internal sealed partial class GraphMailClient : Logger, IMailClient, IConfigurable {
+    /// <summary>
+    /// Mark a message as read or un-read.
+    /// </summary>
+    /// <param name="messageid">Message ID</param>
+    public async Task MarkMessageRead(string messageid) {
+      // Every public method checks its required ids before building a URL, so no request is built
+      // from an empty id.
+      if (StringHelper.DM(messageid)) throw new CloudMailException2(1301, "Error: The message id cannot be null.");
+      BuildUrlWithFilter(13, messageid, clientId);
+
+      await CheckStatusAsync(13);
+    }
+
+    /// <summary>
+    /// Upload a local file to be sent as an attachment.
+    /// </summary>
+    /// <param name="messageid">Message ID</param>
+    /// <param name="name">Attachment name</param>
+    /// <param name="pathorfiledata">File path or data</param>
+    public async Task UploadFile(string messageid,string name,string pathorfiledata) {
+      if( StringHelper.DM( messageid ) )
+        throw new CloudMailException2( 1301 , "Error: The message id cannot be null." );
+
+      Attachment attachment = null;
+      FallbackHandler fileHandler = null;
+      long fileSize = 0L;
+      // A non-empty path or data argument wins over any selected attachment; only an empty string
+      // falls through to selectedIds. A null argument throws here rather than reaching the else
+      // branch.
+      if( pathorfiledata.Length > 0 ) {
+        attachment = new Attachment();
+        attachment.A( "#microsoft.graph.fileAttachment" );
+        attachment.L( name );
+        attachment.v( pathorfiledata );
+
+        fileHandler = new FallbackHandler( pathorfiledata );
+        fileSize = fileHandler.M();
+        // The values passed to s mark which source supplied the size: 1 for the attachment's own
+        // source, 2 for a file and 3 for in-memory data.
+        attachment.s( 2 );
+      } else {
+        // With no path or data, the first selected item is the attachment to send, and it must
+        // exist.
+        if( selectedIds.Count == 0 )
+          throw new CloudMailException2( 1301 , "Error: The local file and attachment is null." );
+
+        attachment = ( Attachment )selectedIds[ 0 ];
+        // A failure while reading this size is swallowed, leaving fileSize at zero so the next
+        // sources are tried in order.
+        if( attachment.L() != null ) {
+          try {
+            fileSize = attachment.L().hU();
+            attachment.s( 1 );
+          } catch( Exception ) {
+          }
+        }
+        // Falls back to the file named by the attachment only when the first source gave no size,
+        // including when reading it threw and fileSize stayed zero.
+        if( ( fileSize == 0L ) && ( attachment.t().Length > 0 ) ) {
+          fileHandler = new FallbackHandler( attachment.t() );
+          // A file that fails this check is dropped instead of rejected, so the in-memory data
+          // below can still supply the content.
+          if( !fileHandler.A() )
+            fileHandler = null;
+          else {
+            fileSize = fileHandler.M();
+            attachment.s( 2 );
+          }
+        }
+        // In-memory data is the last resort, used only when neither the attachment's own source
+        // nor a readable file gave a non-zero size.
+        if( ( fileSize == 0L ) && ( attachment.sP() != null ) && ( attachment.sP().Length != 0 ) ) {
+          fileSize = attachment.sP().Length;
+          attachment.s( 3 );
+        }
+      }
+
+      // Only the path-argument branch can reach here with a handler that fails this check; the
+      // fallback branch already cleared it.
+      if( ( fileHandler != null ) && !fileHandler.A() )
+        throw new CloudMailException2( 1301 , "Error: The input file does not exist." );
+      // 157286400 bytes is 150 * 1024 * 1024, the 150M named in the message. The check runs before
+      // the cast below, so a size that passed always fits in an int.
+      if( fileSize > 157286400L )
+        throw new CloudMailException2( 1301 , "Error: The input file is too large, the max file size is 150M." );
+
+      // Safe from overflow only because the 150M limit was enforced just above.
+      attachment.u( ( int )fileSize );
+      attachment.sj( attachment.t() );
+
+      // Content larger than maxChunkSize takes the chunked path; anything up to and including it
+      // is sent as one request.
+      if( fileSize > maxChunkSize )
+        await SearchMessagesAsync( messageid , attachment );
+      else {
+        BuildUrlWithId( 14 , messageid );
+        await HandleErrorAsync( 14 , attachment );
+      }
+    }
+
+    /// <summary>
+    /// Upload a local message to be sent as an attachment.
+    /// </summary>
+    /// <param name="messageid">Message ID</param>
+    /// <param name="messageid2">Related message ID</param>
+    /// <param name="name">Message name</param>
+    public async Task UploadMessage(string messageid,string messageid2,string name) {
+      if( StringHelper.DM( messageid ) )
+        throw new CloudMailException2( 1301 , "Error: The message id cannot be null." );
+
+      // A related message id is optional. When it is given, it is checked first, and operation 13
+      // runs on it as well when isDisposed is set after that check.
+      if( !StringHelper.DM( messageid2 ) ) {
+        BuildUrlWithId( 7 , messageid2 );
+        await CheckStatusAsync( 7 );
+
+        // This depends on state set by the awaited call above, so the two calls must stay in this
+        // order.
+        if( isDisposed ) {
+          BuildUrlWithFilter( 13 , messageid2 , clientId );
+          await CheckStatusAsync( 13 );
+        }
+      }
+
+      Attachment attachment = new Attachment();
+      attachment.A( "#microsoft.graph.itemAttachment" );
+      attachment.y( messageid2 );
+      attachment.n( name );
+      BuildUrlWithId( 14 , messageid );
+      await HandleErrorAsync( 14 , attachment );
+    }
+
+    /// <summary>
+    /// Delete a message attachment.
+    /// </summary>
+    /// <param name="messageid">Message ID</param>
+    /// <param name="attachmentid">Attachment ID</param>
+    public async Task DeleteAttachment(string messageid,string attachmentid) {
+      if( StringHelper.DM( messageid ) )
+        throw new CloudMailException2( 1301 , "Error: The message id cannot be null." );
+      if( StringHelper.DM( attachmentid ) )
+        throw new CloudMailException2( 1301 , "Error: The attachment id cannot be null." );
+
+      BuildUrlWithFilter( 15 , messageid , attachmentid );
+
+      await CheckStatusAsync( 15 );
+    }
+
+    /// <summary>
+    /// Download a message attachment.
+    /// </summary>
+    /// <param name="messageid">Message ID</param>
+    /// <param name="attachmentid">Attachment ID</param>
+    public async Task DownloadAttachment(string messageid,string attachmentid) {
+      if( StringHelper.DM( messageid ) )
+        throw new CloudMailException2( 1301 , "Error: The message id cannot be null." );
+      if( StringHelper.DM( attachmentid ) )
+        throw new CloudMailException2( 1301 , "Error: The attachment id cannot be null." );
+
+      BuildUrlWithFilter( 16 , messageid , attachmentid );
+
+      await HandleErrorAsync( 16 , attachmentid );
+    }
+
+    /// <summary>
+    /// Reply to all recipients excluding the user.
+    /// </summary>
+    public async Task ReplyAll() {
+      BuildSimpleUrl( 17 );
+
+      await CheckStatusAsync( 17 );
+    }
+
+    /// <summary>
+    /// Create a category based on a display name.
+    /// </summary>
+    /// <param name="displayname">Display name</param>
+    /// <param name="color">Color of category</param>
+    public async Task CreateCategory(string displayname,string color) {
+      if( StringHelper.DM( displayname ) )
+        throw new CloudMailException2( 1301 , "Error: The display name cannot be null." );
+      if( StringHelper.DM( color ) )
+        throw new CloudMailException2( 1301 , "Error: The color cannot be null." );
+
+      BuildSimpleUrl( 18 );
+
+      await LogEventAsync( 18 , displayname , color );
+    }
+
+    /// <summary>
+    /// Delete a category.
+    /// </summary>
+    /// <param name="categoryid">Category ID</param>
+    public async Task DeleteCategory(string categoryid) {
+      // This check and the one in GetCategory use the constructor without the 1301 code that the
+      // other checks pass.
+      if( StringHelper.DM( categoryid ) )
+        throw new CloudMailException2( "Error: The category id cannot be null." );
+
+      BuildUrlWithId( 19 , categoryid );
+
+      await CheckStatusAsync( 19 );
+    }
+
+    /// <summary>
+    /// Update a category.
+    /// </summary>
+    /// <param name="categoryid">Category ID</param>
+    /// <param name="color">Color of category</param>
+    public async Task UpdateCategory(string categoryid,string color) {
+      if( StringHelper.DM( categoryid ) )
+        throw new CloudMailException2( 1301 , "Error: The category id cannot be null." );
+      if( StringHelper.DM( color ) )
+        throw new CloudMailException2( 1301 , "Error: The color cannot be null." );
+
+      BuildUrlWithId( 20 , categoryid );
+
+      await HandleErrorAsync( 20 , color );
+    }
+
+    /// <summary>
+    /// Get a category.
+    /// </summary>
+    /// <param name="categoryid">Category ID</param>
+    public async Task GetCategory(string categoryid) {
+      if( StringHelper.DM( categoryid ) )
+        throw new CloudMailException2( "Error: The category id cannot be null." );
+
+      BuildUrlWithId( 21 , categoryid );
+
+      await HandleErrorAsync( 21 , categoryid );
+    }
+
+    public async Task ListMessages(string folderid) {
+      // An empty folder id picks operation 22 and any other id picks 23, so an empty id is allowed
+      // and is still passed to the URL builder.
+      int operation = StringHelper.DM( folderid ) ? 22 : 23;
+      BuildUrlWithId( operation , folderid );
+
+      await CheckStatusAsync( operation );
+    }
+
+    /// <summary>
+    /// Get message categories for a user.
+    /// </summary>
+    /// <param name="messageid">Message ID</param>
+    /// <param name="position">Position</param>
+    public async Task ListCategories(string messageid,int position) {
+      // An empty message id picks operation 24 and any other id picks 2, so an empty id is not
+      // rejected here.
+      int operation = StringHelper.DM( messageid ) ? 24 : 2;
+      BuildUrlWithFilter( operation , messageid , clientId );
+      await HandleErrorAsync( operation , position );
+    }
+
+    /// <summary>
+    /// Create a folder as an immediate child of a folder.
+    /// </summary>
+    /// <param name="foldername">Folder name</param>
+    /// <param name="parentfolderid">Folder ID of parent folder.</param>
+    public async Task CreateFolder(string foldername,string parentfolderid) {
+      if( StringHelper.DM( foldername ) )
+        throw new CloudMailException2( 1301 , "Error: The folder name cannot be null." );
+
+      // Without a parent folder id the folder is created through operation 25; with one it is
+      // created under that parent through 26.
+      int operation = StringHelper.DM( parentfolderid ) ? 25 : 26;
+      BuildUrlWithId( operation , parentfolderid );
+
+      await HandleErrorAsync( operation , foldername );
+    }
+
+    /// <summary>
+    /// Get a mail folder.
+    /// </summary>
+    /// <param name="folderid">Mail folder ID</param>
+    public async Task GetFolder(string folderid) {
+      if( StringHelper.DM( folderid ) )
+        throw new CloudMailException2( 1301 , "Error: The folder id cannot be null." );
+
+      BuildUrlWithId( 27 , folderid );
+
+      await CheckStatusAsync( 27 );
+    }
+
+    /// <summary>
+    /// Get the hidden messages in a mail folder.
+    /// </summary>
+    /// <param name="folderid">Mail folder ID</param>
+    public async Task GetHiddenMessages(string folderid) {
+      if( StringHelper.DM( folderid ) )
+        throw new CloudMailException2( 1301 , "Error: The folder id cannot be null." );
+
+      BuildUrlWithId( 29 , folderid );
+
+      await HandleErrorAsync( 29 , folderid );
+    }
+
+    /// <summary>
+    /// Update a mail folder.
+    /// </summary>
+    /// <param name="folderid">Mail folder ID</param>
+    /// <param name="destfolderid">The destination folder ID</param>
+    public async Task UpdateFolder(string folderid,string destfolderid) {
+      if( StringHelper.DM( folderid ) )
+        throw new CloudMailException2( 1301 , "Error: The folder id cannot be null." );
+
+      // An empty destination is replaced with the root folder name rather than rejected, and a log
+      // entry records the substitution.
+      if( StringHelper.DM( destfolderid ) ) {
+        dH( "Dest Folder ID is null, use 'msgfolderroot' instead." );
+        destfolderid = "msgfolderroot";
+      }
+
+      BuildUrlWithId( 30 , folderid );
+
+      await HandleErrorAsync( 30 , destfolderid );
+    }
+
+    /// <summary>
+    /// Rename a mail folder.
+    /// </summary>
+    /// <param name="folderid">Mail folder ID</param>
+    /// <param name="name">New folder name</param>
+    public async Task RenameFolder(string folderid,string name) {
+      if( StringHelper.DM( folderid ) )
+        throw new CloudMailException2( 1301 , "Error: The folder id cannot be null." );
+      if( StringHelper.DM( name ) )
+        throw new CloudMailException2( 1301 , "Error: The name cannot be null." );
+
+      BuildUrlWithId( 31 , folderid );
+
+      await HandleErrorAsync( 31 , name );
+    }
+  }
+}

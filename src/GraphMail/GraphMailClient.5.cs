@@ -1,0 +1,124 @@
+using System;
+using System.Threading.Tasks;
+
+namespace GraphMail {
+  internal sealed partial class GraphMailClient : Logger, IMailClient, IConfigurable {
+    private async Task WriteAddressListAsync(string input, bool shouldSync) {
+      // Only when asked does this method open and close the enclosing list, so callers can nest it
+      // inside a list they already opened.
+      if (shouldSync) {
+        await primaryHttp.XO();
+      }
+      // Entries are split on commas, so a display name that itself holds a comma is cut into two
+      // entries.
+      string[] parts = StringHelper.v(input, ",", true);
+      for (int index = 0; index < parts.Length; index++) {
+        await primaryHttp.Xu();
+        await primaryHttp.L("emailAddress");
+        await primaryHttp.Xu();
+        if (nameFormat == 0) {
+          // Splits at the first quote-then-space; index 0 does not count, so an entry without such
+          // a separator is taken whole as the address.
+          int separatorIndex = parts[index].IndexOf("\" ", StringComparison.Ordinal);
+          string displayName = "";
+          string address = "";
+          if (separatorIndex > 0) {
+            displayName = StringHelper.aF(parts[index], 1, separatorIndex);
+            address = StringHelper.Gk(parts[index], separatorIndex + 2);
+          }
+          else {
+            address = parts[index];
+          }
+          await o(primaryHttp, "name", displayName);
+          await o(primaryHttp, "address", address);
+        }
+        else {
+          await o(primaryHttp, "address", parts[index]);
+        }
+        // Two closes match the two opens at the start of the loop body.
+        await primaryHttp.XV();
+        await primaryHttp.XV();
+      }
+      if (shouldSync) {
+        await primaryHttp.XH();
+      }
+    }
+
+    private async Task DeleteItemAsync(string input) {
+      await primaryHttp.XO();
+      string[] parts = StringHelper.v(input, ",", true);
+      for (int index = 0; index < parts.Length; index++) {
+        // Entries that do not split into exactly one name and one value are dropped without error.
+        string[] pair = StringHelper.v(parts[index], ":", true);
+        if (pair.Length != 2)
+          continue;
+        string headerName = pair[0];
+        // Prefixing is ordinal and case-sensitive, so "X-Tag" still becomes "x-X-Tag".
+        if (!headerName.StartsWith("x-", StringComparison.Ordinal)) headerName = "x-" + headerName;
+        await primaryHttp.Xu();
+        await o(primaryHttp, "name", headerName);
+        await o(primaryHttp, "value", pair[1]);
+        await primaryHttp.XV();
+      }
+      await primaryHttp.XH();
+    }
+
+    private async Task ConfigureClientAsync() {
+      await secondaryHttp.z();
+      secondaryHttp.k(true);
+      secondaryHttp.H(3);
+      secondaryHttp.M(StringHelper.DD(jP()));
+      await secondaryHttp.XX();
+    }
+
+    private async Task SendFlagAsync(ContactStore store, string key, bool flag) {
+      await store.G(key, flag.ToString(), 4);
+    }
+
+    private async Task SendCountAsync(ContactStore store, string key, int count) {
+      await store.G(key, count.ToString(), 3);
+    }
+
+    private async Task SubmitAsync(ContactStore store, string key, string tag) {
+      await S(store, key, tag, 2, false);
+    }
+
+    private async Task ConditionalLookupAsync(ContactStore store, string key, string value, int limit, bool forceSend) {
+      // An empty value is written only when the caller forces it.
+      if (forceSend || !StringHelper.DM(value)) {
+        await store.G(key, value, limit);
+      }
+    }
+
+    private async Task GroupUpdateAsync(ContactStore store, string key, string value) {
+      await g(store, key, value, false, true);
+    }
+
+    private async Task SaveIfNotEmptyAsync(ContactStore store, string key, string name) {
+      // Nothing, not even the key, is written for an empty name.
+      if (!StringHelper.DM(name)) {
+        await store.L(key);
+        await DeleteItemAsync(name);
+      }
+    }
+
+    private async Task DeleteAndFlushAsync(ContactStore store, string key, string name, bool skipCheck, bool recursive) {
+      if (skipCheck || !StringHelper.DM(name)) {
+        await store.L(key);
+        await SaveDraftAsync(name, recursive);
+      }
+    }
+
+    private async Task ConditionalSendAsync(ContactStore store, AttachmentLoader validator, string key, bool includeCount) {
+      if (validator.BN(key)) {
+        await S(store, key, includeCount.ToString(), 4, true);
+      }
+    }
+
+    private async Task ConditionalSendRetryAsync(ContactStore store, AttachmentLoader validator, string key, int count) {
+      if (validator.BN(key)) {
+        await S(store, key, count.ToString(), 3, true);
+      }
+    }
+  }
+}

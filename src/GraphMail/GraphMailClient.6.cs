@@ -1,0 +1,265 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+
+namespace GraphMail
+{
+    internal sealed partial class GraphMailClient
+    {
+      private sealed partial class ErrorStateMachine : IAsyncStateMachine
+      {
+        /// <summary>
+        /// Resumes the awaited step, then runs the following steps in order until NextStep returns
+        /// a negative value. State is -1 while running and -2 once a result or exception has been
+        /// set.
+        /// </summary>
+        void IAsyncStateMachine.MoveNext()
+        {
+          int step = this.State;
+          string result;
+          try
+          {
+            TaskAwaiter awaiter;
+            if (step >= 0)
+            {
+              awaiter = this.PendingAwaiter;
+              // Clears the stored awaiter before GetResult, so a failed step leaves no stale
+              // awaiter behind.
+              this.PendingAwaiter = default(TaskAwaiter);
+              this.State = -1;
+              awaiter.GetResult();
+            }
+            while ((step = this.NextStep(step)) >= 0)
+            {
+              awaiter = this.StartStep(step).GetAwaiter();
+              if (!awaiter.IsCompleted)
+              {
+                // Saves the step that is pending, so the next MoveNext knows which step to finish
+                // and where to continue.
+                this.State = step;
+                this.PendingAwaiter = awaiter;
+                ErrorStateMachine stateMachine = this;
+                this.Builder.AwaitUnsafeOnCompleted<TaskAwaiter, ErrorStateMachine>(ref awaiter, ref stateMachine);
+                return;
+              }
+              awaiter.GetResult();
+            }
+            result = this.Owner.primaryHttp.u();
+          }
+          catch (Exception ex)
+          {
+            this.State = -2;
+            this.Builder.SetException(ex);
+            return;
+          }
+          this.State = -2;
+          this.Builder.SetResult(result);
+        }
+
+        private int NextStep(int completed)
+        {
+          switch (completed)
+          {
+            case 5:
+              // The body object (steps 6 to 10) is written only on the first pass, and only when
+              // both the content type and the content are non-empty. Otherwise it jumps to "from".
+              return !this.HasRetried && this.Owner.redirectUri.Length > 0 && this.Owner.tenantId.Length > 0 ? 6 : 11;
+            case 11:
+              // When IsFinal is set, toRecipients is skipped.
+              return this.IsFinal ? 13 : 12;
+            case 16:
+              // The attachments array is written only when something is selected. Otherwise step
+              // 32 closes the outer object and the sequence ends.
+              return this.Owner.selectedIds.Count > 0 ? 17 : 32;
+            case 18:
+              this.AttachmentIndex = 0;
+              return this.NextAttachment();
+            case 20:
+              // Takes the encoded content once step 20 has finished, so step 26 can test its
+              // length.
+              this.ContentBase64 = StringHelper.Df(this.Uploader.M());
+              return 21;
+            case 25:
+            case 26:
+            case 27:
+            case 28:
+              // Fields 26 to 29 are optional and are skipped when empty or zero.
+              return this.NextOptionalField(completed);
+            case 30:
+              // Clears the per-attachment state before moving on, so the next item never sees
+              // values left from this one.
+              this.CurrentAttachment = null;
+              this.ContentStream = null;
+              this.Uploader = null;
+              this.ContentBase64 = null;
+              this.AttachmentIndex = this.AttachmentIndex + 1;
+              return this.NextAttachment();
+            case 32:
+              return -1;
+            default:
+              return completed + 1;
+          }
+        }
+
+        /// <summary>
+        /// Moves forward only past the step just finished. For example, after 26 with an empty
+        /// content id, a size of 0 and a set date, the next step is 29, then 30.
+        /// </summary>
+        private int NextOptionalField(int completed)
+        {
+          if (completed < 26 && this.ContentBase64.Length > 0)
+            return 26;
+          if (completed < 27 && this.CurrentAttachment.b().Length > 0)
+            return 27;
+          if (completed < 28 && this.CurrentAttachment.u() > 0)
+            return 28;
+          if (completed < 29 && this.CurrentAttachment.y().Length > 0)
+            return 29;
+          return 30;
+        }
+
+        private int NextAttachment()
+        {
+          // After the last item, step 31 closes the attachments array.
+          if (this.AttachmentIndex >= this.Owner.selectedIds.Count)
+            return 31;
+          this.PrepareAttachment();
+          return 19;
+        }
+
+        private void PrepareAttachment()
+        {
+          this.CurrentAttachment = (Attachment) this.Owner.selectedIds[this.AttachmentIndex];
+          this.ContentStream = null;
+          // A missing content type falls back to the value of q(), and to "text/plain" when that
+          // is empty too.
+          if (this.CurrentAttachment.ss().Length == 0)
+          {
+            if (this.CurrentAttachment.q().Length > 0)
+              this.CurrentAttachment.sj(this.CurrentAttachment.q());
+            else
+              this.CurrentAttachment.X("text/plain");
+          }
+          // Content comes from the attachment's own stream first, then from the file path, then
+          // from the in-memory data.
+          if (this.CurrentAttachment.L() != null)
+          {
+            this.ContentStream = this.CurrentAttachment.L();
+          }
+          else if (this.CurrentAttachment.t().Length > 0)
+          {
+            try
+            {
+              this.ContentStream = (ContentStream) (System.IO.Stream) new System.IO.BufferedStream((System.IO.Stream) new ByteContentStream(this.CurrentAttachment.t()));
+            }
+            catch (System.IO.IOException ex)
+            {
+              this.IoError = ex;
+              throw new GraphException(1301, "File \"" + this.CurrentAttachment.t() + "\" does not exist.");
+            }
+            this.FileReader = new FallbackHandler(this.CurrentAttachment.t());
+            // For file content, values read from the file overwrite those on the attachment. The
+            // name from the file is used only when none was given.
+            this.CurrentAttachment.sj(this.FileReader.u());
+            this.CurrentAttachment.u((int) this.FileReader.M());
+            if (this.CurrentAttachment.q().Length == 0)
+              this.CurrentAttachment.L(this.FileReader.u());
+            this.FileReader = null;
+          }
+          else
+          {
+            this.ContentStream = new MemoryContentStream(this.CurrentAttachment.sP());
+          }
+          // A new uploader is made for each attachment, so encoding starts fresh for every item.
+          this.Uploader = new SessionContext(null, new object());
+          this.Uploader.s(1);
+          this.Uploader.Wr(false);
+        }
+
+        private Task StartStep(int step)
+        {
+          switch (step)
+          {
+            case 0:
+              return this.Owner.primaryHttp.z();
+            case 1:
+            case 7:
+            case 21:
+              return this.Owner.primaryHttp.Xu();
+            case 2:
+              return this.Owner.o(this.Owner.primaryHttp, "subject", this.Owner.messageId);
+            case 3:
+              return this.Owner.o(this.Owner.primaryHttp, "importance", this.Owner.displayName);
+            case 4:
+              return this.Owner.SendRequestAsync(this.Owner.primaryHttp, "isDeliveryReceiptRequested", this.Owner.autoRefresh);
+            case 5:
+              return this.Owner.SendRequestAsync(this.Owner.primaryHttp, "isReadReceiptRequested", this.Owner.hasNextPage);
+            case 6:
+              return this.Owner.primaryHttp.L("body");
+            case 8:
+              return this.Owner.o(this.Owner.primaryHttp, "content", this.Owner.tenantId);
+            case 9:
+              return this.Owner.o(this.Owner.primaryHttp, "contentType", this.Owner.redirectUri);
+            case 11:
+              return this.Owner.g(this.Owner.primaryHttp, "from", this.Owner.signature, false, false);
+            case 12:
+              return this.Owner.X(this.Owner.primaryHttp, "toRecipients", this.Owner.attachmentId);
+            case 13:
+              return this.Owner.X(this.Owner.primaryHttp, "ccRecipients", this.Owner.userId);
+            case 14:
+              return this.Owner.X(this.Owner.primaryHttp, "bccRecipients", this.Owner.accessToken);
+            case 15:
+              return this.Owner.X(this.Owner.primaryHttp, "replyTo", this.Owner.folderId);
+            case 16:
+              return this.Owner.d(this.Owner.primaryHttp, "internetMessageHeaders", this.Owner.mailboxAddress);
+            case 17:
+              return this.Owner.primaryHttp.L("attachments");
+            case 18:
+              return this.Owner.primaryHttp.XO();
+            case 19:
+              return this.Uploader.O(this.ContentStream);
+            case 20:
+              return this.Uploader.I();
+            case 22:
+              return this.Owner.o(this.Owner.primaryHttp, "@odata.type", "#microsoft.graph.fileAttachment");
+            case 23:
+              return this.Owner.o(this.Owner.primaryHttp, "name", this.CurrentAttachment.q());
+            case 24:
+              return this.Owner.o(this.Owner.primaryHttp, "contentType", this.CurrentAttachment.ss());
+            case 25:
+              return this.Owner.SendRequestAsync(this.Owner.primaryHttp, "isInline", this.CurrentAttachment.j());
+            case 26:
+              return this.Owner.o(this.Owner.primaryHttp, "contentBytes", this.ContentBase64);
+            case 27:
+              return this.Owner.o(this.Owner.primaryHttp, "contentId", this.CurrentAttachment.b());
+            case 28:
+              return this.Owner.SendPagedRequestAsync(this.Owner.primaryHttp, "size", this.CurrentAttachment.u());
+            case 29:
+              return this.Owner.o(this.Owner.primaryHttp, "lastModifiedDateTime", this.CurrentAttachment.y());
+            case 31:
+              return this.Owner.primaryHttp.XH();
+            default:
+              return this.Owner.primaryHttp.XV();
+          }
+        }
+
+        void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
+        {
+        }
+      }
+
+      private sealed partial class ExportStateMachine : IAsyncStateMachine
+      {
+        public int State;
+        public AsyncTaskMethodBuilder<string> Builder;
+        public string MessageId;
+        public GraphMailClient Owner;
+
+        private AttachmentLoader Loader;
+        private int Index;
+        private string[] Paths;
+        private int Count;
+        private TaskAwaiter PendingAwaiter;
+      }
+    }
+}

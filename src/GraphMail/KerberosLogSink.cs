@@ -1,0 +1,29 @@
+namespace GraphMail
+{
+    internal sealed class KerberosLogSink : LogTarget
+    {
+		private Logger eventLogger_ = null;
+		 public KerberosLogSink(object obj, object lockobj, Logger eventlogger) : base(obj, lockobj)
+		{
+			eventLogger_ = eventlogger;
+		}
+
+		public override void LogMessage(int errc, string sender, string text)
+		{
+			// Each call rechecks the field, so messages after DetachLogger are silently dropped.
+			if (eventLogger_ != null) eventLogger_.Log(errc, "[Kerberos] " + sender, "Kerberos");
+		}
+
+		public override void LogDirection(int direction, string data)
+		{
+			// Direction notes are always logged at level 3, whatever the direction value.
+			if (eventLogger_ != null) eventLogger_.Log(3, "[Kerberos] Direction: " + direction + ", Description: " + data, "Kerberos");
+		}
+
+		public void DetachLogger() 
+		{
+			eventLogger_ = null;
+		}
+
+	}
+}

@@ -1,0 +1,2239 @@
+using System;
+using System.IO;
+
+namespace GraphMail {
+/// <summary>
+/// A Graph mail client that keeps the last listed messages, folders, categories and attachments,
+/// with their paging links, in memory between calls.
+/// </summary>
+internal sealed class MailGraphClient : IStatusProvider, IMailEngineHost, IMailClient2 {
+const System.String DefaultBaseUrl = "https://graph.microsoft.com/v1.0";
+private bool closeStreamAfterTransfer = true;
+private bool deliveryReceiptRequested = false;
+private bool readReceiptRequested = false;
+private bool includeNestedItemAttachments = false;
+private bool listItemAttachments = true;
+private int addressFormat = 0;
+private int folderPageSize = 100;
+private int messagePageSize = 100;
+private int attachmentSimpleUploadLimit = 2097152;
+private int attachmentFragmentSize = 2097152;
+private System.String accessToken = "";
+private System.String baseUrl = "";
+private System.String messagesNextLink = "";
+private System.String foldersNextLink = "";
+private System.String deltaNextLink = "";
+private System.String deltaLink = "";
+private System.String currentFolderId = "";
+private System.String bccRecipients = "";
+private System.String bodyContent = "";
+private System.String bodyContentType = "";
+private System.String ccRecipients = "";
+private System.String fromAddress = "";
+private System.String importance = "";
+private System.String internetMessageHeaders = "";
+private System.String replyToRecipients = "";
+private System.String subject = "";
+private System.String toRecipients = "";
+private System.String preferHeader = "";
+private System.String mimeContent = "";
+private System.String userId = "";
+private System.String mimeMessage = "";
+private ItemList outgoingAttachments = new ItemList();
+private ItemList attachments = new ItemList();
+private ItemList categories = new ItemList();
+private ItemList folders = new ItemList();
+private ItemList messages = new ItemList();
+private ParamList queryParamNames = new ParamList();
+private ParamList queryParamValues = new ParamList();
+private BinaryBuffer batchBuffer = new BinaryBuffer();
+private bool keepMessagesNextLink = false;
+private JsonDocument requestJson = null;
+private JsonDocument responseJson = null;
+private OAuthClient oauthClient = null;
+private IMailEngineHost host = null;
+public MailGraphClient(Object owner, Object config) : base(owner, config) {
+if (owner is IMailEngineHost) {
+host = (IMailEngineHost)owner;
+}
+be("application/json");
+requestJson = new JsonDocument(null, config);
+responseJson = new JsonDocument(null, config);
+oauthClient = new OAuthClient(null, config, this);
+oauthClient.k("https://login.microsoftonline.com/common/oauth2/v2.0/authorize", "https://login.microsoftonline.com/common/oauth2/v2.0/token", "offline_access mail.readwrite mail.send user.read");
+}
+public void SetCurrentFolderId(String value) {
+currentFolderId = value;
+}
+public void SetMessagesNextLink(String value) {
+messagesNextLink = value;
+}
+public void SetFoldersNextLink(String value) {
+foldersNextLink = value;
+}
+public void SetDeltaNextLink(String value) {
+deltaNextLink = value;
+}
+public void SetDeltaLink(String value) {
+deltaLink = value;
+}
+public void SetReadReceiptRequested(bool value) {
+readReceiptRequested = value;
+}
+public void SetDeliveryReceiptRequested(bool value) {
+deliveryReceiptRequested = value;
+}
+public void SetBccRecipients(String value) {
+bccRecipients = value;
+}
+public void SetBodyContent(String value) {
+bodyContent = value;
+}
+public void SetBodyContentType(String value) {
+bodyContentType = value;
+}
+public void SetCcRecipients(String value) {
+ccRecipients = value;
+}
+public void SetFromAddress(String value) {
+fromAddress = value;
+}
+public void SetImportance(String value) {
+importance = value;
+}
+public void SetInternetMessageHeaders(String value) {
+internetMessageHeaders = value;
+}
+public void SetReplyToRecipients(String value) {
+replyToRecipients = value;
+}
+public void SetSubject(String value) {
+subject = value;
+}
+public void SetToRecipients(String value) {
+toRecipients = value;
+}
+public String GetCurrentFolderId() {
+return currentFolderId;
+}
+public bool IsReadReceiptRequested() {
+return readReceiptRequested;
+}
+public bool IsDeliveryReceiptRequested() {
+return deliveryReceiptRequested;
+}
+public String GetMessagesNextLink() {
+return messagesNextLink;
+}
+public String GetFoldersNextLink() {
+return foldersNextLink;
+}
+public String GetDeltaNextLink() {
+return deltaNextLink;
+}
+public String GetBccRecipients() {
+return bccRecipients;
+}
+public String GetBodyContent() {
+return bodyContent;
+}
+public String GetBodyContentType() {
+return bodyContentType;
+}
+public String GetCcRecipients() {
+return ccRecipients;
+}
+public String GetFromAddress() {
+return fromAddress;
+}
+public String GetImportance() {
+return importance;
+}
+public String GetInternetMessageHeaders() {
+return internetMessageHeaders;
+}
+public String GetReplyToRecipients() {
+return replyToRecipients;
+}
+public String GetSubject() {
+return subject;
+}
+public String GetToRecipients() {
+return toRecipients;
+}
+public String GetDeltaLink() {
+return deltaLink;
+}
+public ItemList GetOutgoingAttachments() {
+return outgoingAttachments;
+}
+public ItemList GetAttachments() {
+return attachments;
+}
+public ItemList GetCategories() {
+return categories;
+}
+public ItemList GetFolders() {
+return folders;
+}
+public ItemList GetMessages() {
+return messages;
+}
+public byte[] GetBatchBytes() {
+return batchBuffer.j();
+}
+public OAuthConfig GetOAuthState() {
+return oauthClient.r();
+}
+public void SetOutgoingAttachmentStream(int index, AttachmentStream stream) {
+// The index must be below the number of outgoing attachments. Otherwise error 1301 is thrown.
+if (!(outgoingAttachments.Count > index)) throw new MailException(1301, "Error: Bad Message Attachments size.");
+((MailAttachment2)outgoingAttachments[index]).z(stream);
+}
+public override void SetAccessToken(String value) {
+accessToken = value;
+base.SetAccessToken(value);
+}
+public override String GetAccessToken() {
+return accessToken;
+}
+/// <summary>
+/// Reset clears request state and cached lists and sets up the OAuth endpoints again. Settings such
+/// as page sizes, BaseURL, UserId, the upload limits and the current folder id are kept.
+/// </summary>
+public override void Reset() {
+deliveryReceiptRequested = false;
+readReceiptRequested = false;
+accessToken = "";
+messagesNextLink = "";
+foldersNextLink = "";
+deltaNextLink = "";
+deltaLink = "";
+bccRecipients = "";
+bodyContent = "";
+bodyContentType = "";
+ccRecipients = "";
+fromAddress = "";
+importance = "";
+internetMessageHeaders = "";
+replyToRecipients = "";
+subject = "";
+toRecipients = "";
+preferHeader = "";
+mimeContent = "";
+// A new buffer is created rather than the old one being cleared, so bytes returned earlier by
+// GetBatchBytes are not reused.
+batchBuffer = new BinaryBuffer();
+outgoingAttachments.Clear();
+attachments.Clear();
+categories.Clear();
+folders.Clear();
+messages.Clear();
+requestJson.v();
+responseJson.v();
+queryParamNames.j();
+queryParamValues.j();
+oauthClient.k("https://login.microsoftonline.com/common/oauth2/v2.0/authorize", "https://login.microsoftonline.com/common/oauth2/v2.0/token", "offline_access mail.readwrite mail.send user.read");
+base.y();
+}
+protected internal override String GetProperty(ConfigQuery query) {
+if (query.s("AddressFormat")) {
+if (query.u()) {
+return addressFormat.ToString() ?? "";
+}
+addressFormat = query.d();
+}
+else if (query.s("CloseStreamAfterTransfer")) {
+if (query.u()) return closeStreamAfterTransfer.ToString() ?? "";
+closeStreamAfterTransfer = query.X();
+}
+else if (query.s("TransferredData") && query.u()) {
+return MailUtils.JO(sn());
+}
+else if (query.s("FolderPageSize")) {
+if (query.u()) {
+return folderPageSize.ToString() ?? "";
+}
+folderPageSize = query.d();
+}
+else if (query.s("MessagePageSize")) {
+if (query.u()) {
+return messagePageSize.ToString() ?? "";
+}
+messagePageSize = query.d();
+}
+else if (query.s("Prefer")) {
+if (query.u()) {
+return preferHeader;
+}
+preferHeader = query.M();
+}
+else if (query.s("QueryParamCount")) {
+if (query.u()) {
+return queryParamNames.s().ToString() ?? "";
+}
+// Both lists are resized to the same count, so a name and a value at the same index always form
+// one pair.
+queryParamNames.j(query.d());
+queryParamValues.j(query.d());
+}
+else if (query.s("QueryParamName")) {
+int nameIndex = query.s();
+// An index at or beyond the count reads and writes nothing and returns an empty string.
+if (!(nameIndex < queryParamNames.s())) return "";
+if (query.u()) {
+return queryParamNames.u(nameIndex);
+}
+queryParamNames.n(nameIndex, query.M());
+}
+else if (query.s("QueryParamValue")) {
+int valueIndex = query.s();
+if (!(valueIndex < queryParamValues.s())) return "";
+if (query.u()) {
+return queryParamValues.u(valueIndex);
+}
+queryParamValues.n(valueIndex, query.M());
+}
+else if (query.s("BaseURL")) {
+if (query.u()) {
+return baseUrl;
+}
+baseUrl = query.M();
+}
+else if (query.s("UserId")) {
+if (query.u()) {
+return userId;
+}
+userId = query.M();
+}
+else if (query.s("AttachmentSimpleUploadLimit")) {
+if (query.u()) {
+return attachmentSimpleUploadLimit.ToString() ?? "";
+}
+attachmentSimpleUploadLimit = query.d();
+}
+else if (query.s("AttachmentFragmentSize")) {
+if (query.u()) {
+return attachmentFragmentSize.ToString() ?? "";
+}
+attachmentFragmentSize = query.d();
+}
+else if (query.s("MIMEMessage")) {
+if (query.u()) {
+return mimeMessage;
+}
+mimeMessage = query.M();
+}
+else if (query.s("XPath")) {
+if (query.u()) {
+return responseJson.w();
+}
+responseJson.u(query.M());
+}
+else if (query.s("XText") && query.u()) {
+return responseJson.t();
+}
+else if (query.s("XChildCount") && query.u()) {
+return responseJson.L().ToString() ?? "";
+}
+else if (query.s("XChildName") && query.u()) {
+int childIndex = query.s();
+if (childIndex < 0 || !(childIndex < responseJson.L())) return "";
+return ((JsonNode)responseJson.j()[childIndex]).d();
+}
+else if (query.s("XChildXText") && query.u()) {
+int childTextIndex = query.s();
+if (childTextIndex < 0 || !(childTextIndex < responseJson.L())) return "";
+return ((JsonNode)responseJson.j()[childTextIndex]).Wq();
+}
+else if (query.s("XElement") && query.u()) {
+return responseJson.H();
+}
+else if (query.s("XParent") && query.u()) {
+return responseJson.s();
+}
+else if (query.s("XSubTree") && query.u()) {
+return responseJson.n();
+}
+else if (oauthClient.M(query)) {
+return oauthClient.H(query);
+}
+else if (oauthClient.e(query)) {
+String oauthSetting = query.A();
+// The 5 characters of the "OAuth" prefix come off the name before it is passed to the OAuth
+// client. Any index and value are then added back, as "Name[index]=value".
+oauthSetting = MailUtils.bg(oauthSetting, "OAuth".Length);
+if (!MailUtils.gJ(query.j())) {
+oauthSetting = oauthSetting + "[" + query.j() + "]";
+}
+if (!query.u()) {
+oauthSetting = oauthSetting + "=" + query.b();
+}
+return oauthClient.H(new ConfigQuery(oauthSetting));
+}
+else if (query.s("LogLevel")) {
+// A LogLevel write goes to the OAuth client as well, so both share one logging level.
+if (query.u()) return base.GetProperty(query);
+oauthClient.H(query);
+return base.GetProperty(query);
+}
+else if (query.s("IncludeNestedItemAttachments")) {
+if (query.u()) return includeNestedItemAttachments.ToString() ?? "";
+includeNestedItemAttachments = query.X();
+}
+else if (query.s("ListItemAttachments")) {
+if (query.u()) return listItemAttachments.ToString() ?? "";
+listItemAttachments = query.X();
+}
+else if ((query.s("ItemAttachmentFrom") || query.s("ItemAttachmentCc") || query.s("ItemAttachmentSentDate") || query.s("ItemAttachmentSubject") || query.s("ItemAttachmentTo")) && query.u()) {
+int itemIndex = query.s();
+if (itemIndex < 0 || !(itemIndex < attachments.Count)) return "";
+MailAttachment2 itemAttachment = (MailAttachment2)attachments[itemIndex];
+// The ItemAttachment properties only apply to item attachments. Any other type throws instead of
+// returning an empty string.
+if (!itemAttachment.q().Equals("#microsoft.graph.itemAttachment")) throw new MailException("Error: attachemnt type is " + itemAttachment.q());
+if (itemAttachment.TV() != null) {
+if (query.s("ItemAttachmentFrom")) return itemAttachment.TV().aT();
+if (query.s("ItemAttachmentCc")) return itemAttachment.TV().O();
+if (query.s("ItemAttachmentSentDate")) return itemAttachment.TV().aK();
+if (query.s("ItemAttachmentSubject")) return itemAttachment.TV().av();
+if (query.s("ItemAttachmentTo")) return itemAttachment.TV().aJ();
+}
+}
+else if (query.s("AttachmentJSON") && query.u()) {
+int jsonIndex = query.s();
+if (jsonIndex < 0 || !(jsonIndex < attachments.Count)) return "";
+return ((MailAttachment2)attachments[jsonIndex]).TA();
+}
+else {
+return base.GetProperty(query);
+}
+
+return "";
+}
+/// <summary>
+/// The true argument asks for a refreshed token even when one is already held. The result replaces
+/// the token in the base class, but not the local accessToken field.
+/// </summary>
+public void RefreshAccessToken() {
+oauthClient.k(true);
+base.SetAccessToken(oauthClient.d());
+}
+public void ListMessages(String folderId, String filter) {
+// An empty folder id lists messages across the whole mailbox (request 0). Otherwise only that
+// folder is listed (request 1).
+int request = MailUtils.gJ(folderId) ? 0 : 1;
+BuildRequestUrl(request, folderId, currentFolderId, filter);
+ExecuteRequest(request);
+}
+public void GetMessage(String messageId) {
+if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+BuildRequestUrl(7, messageId, currentFolderId);
+ExecuteRequest(7);
+}
+public void GetMessageMime(String messageId) {
+if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+BuildRequestUrl(38, messageId);
+ExecuteRequest(38);
+}
+public void SaveMessage(String messageId) {
+if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+BuildRequestUrl(8, messageId);
+ExecuteRequest(8, messageId);
+}
+public override void DeleteMessage(String messageId) {
+if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+BuildRequestUrl(9, messageId);
+ExecuteRequest(9, messageId);
+}
+public void CopyMessage(String messageId, String destinationId) {
+if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+if (MailUtils.gJ(destinationId)) throw new MailException(1301, "Error: The dest message id cannot be null.");
+BuildRequestUrl(10, messageId);
+ExecuteRequest(10, destinationId);
+}
+public void MoveMessage(String messageId, String destinationId) {
+if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+if (MailUtils.gJ(destinationId)) throw new MailException(1301, "Error: The dest message id cannot be null.");
+BuildRequestUrl(11, messageId);
+ExecuteRequest(11, destinationId);
+}
+public void SendMail(bool saveToSentItems) {
+// If a MIME message is set, it is sent instead of the message built from the individual fields.
+// saveToSentItems is then not used.
+if (mimeMessage.Length > 0) {
+BuildRequestUrl(40);
+ExecuteRequest(40, mimeMessage);
+}
+else {
+BuildRequestUrl(32);
+ExecuteRequest(32, (Object)saveToSentItems);
+}
+}
+public void ForwardMessage(String messageId, String comment, String recipients) {
+if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+if (MailUtils.gJ(recipients)) throw new MailException(1301, "Error: The toRecipients cannot be null.");
+BuildRequestUrl(33, messageId);
+ExecuteRequest(33, (Object)comment, (Object)recipients);
+}
+public void ReplyToMessage(String messageId, String comment) {
+if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+BuildRequestUrl(34, messageId);
+ExecuteRequest(34, (Object)comment, (Object)comment);
+}
+public void ReplyAllToMessage(String messageId, String comment) {
+if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+BuildRequestUrl(35, messageId);
+ExecuteRequest(35, comment);
+}
+public void ListAttachments(String messageId) {
+if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+BuildRequestUrl(13, messageId, currentFolderId);
+ExecuteRequest(13);
+}
+public void AddFileAttachment(String messageId, String name, String localFile) {
+FileHandle file = null;
+long size = 0;
+MailAttachment2 attachment = null;
+if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+// A local path wins over anything else. Without one, the first outgoing attachment is used, and
+// its source is tried in order: stream, then file path, then bytes.
+if (localFile.Length > 0) {
+attachment = new MailAttachment2();
+attachment.A("#microsoft.graph.fileAttachment");
+attachment.L(name);
+attachment.v(localFile);
+file = new FileHandle(localFile);
+size = file.r();
+attachment.s(2);
+}
+else {
+if (outgoingAttachments.Count == 0) throw new MailException(1301, "Error: The local file and attachment is null.");
+attachment = (MailAttachment2)outgoingAttachments[0];
+if (attachment.Tl() != null) {
+try {
+// If reading the stream size fails, the error is ignored and the size stays 0, so the file path
+// and then the bytes are tried next.
+size = attachment.Tl().KT();
+attachment.s(1);
+}
+catch (Exception) {
+}
+}
+if (size == 0 && attachment.TM().Length > 0) {
+file = new FileHandle(attachment.TM());
+// A file path that does not exist is ignored here, and the in-memory bytes are tried instead.
+if (!file.s()) {
+file = null;
+}
+else {
+size = file.r();
+attachment.s(2);
+}
+}
+if (size == 0 && attachment.TW() != null && attachment.TW().Length != 0) {
+size = attachment.TW().Length;
+attachment.s(3);
+}
+}
+// This check applies only when a local path was given and opened as a file above.
+if (file != null && !file.s()) throw new MailException(1301, "Error: The input file does not exist.");
+// The limit is 157286400 bytes (150 MB). Checking it before the cast to int also keeps the size
+// within int range.
+if (size > 150 * 1024 * 1024) throw new MailException(1301, "Error: The input file is too large, the max file size is 150M.");
+attachment.u((int)size);
+attachment.sj(attachment.TM());
+// Up to attachmentSimpleUploadLimit bytes (2097152 by default), the content is posted inline.
+// Anything larger uses an upload session.
+if (size > attachmentSimpleUploadLimit) {
+UploadLargeAttachment(messageId, attachment);
+}
+else {
+BuildRequestUrl(14, messageId);
+ExecuteRequest(14, attachment);
+}
+}
+public void AddItemAttachment(String messageId, String itemMessageId, String itemJson) {
+if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+// With no item message id, the item is built only from the supplied JSON and nothing is fetched
+// first.
+if (!MailUtils.gJ(itemMessageId)) {
+BuildRequestUrl(7, itemMessageId);
+ExecuteRequest(7);
+// The attachment listing must come after the message fetch. Request 14 reads the attachments from
+// the last parsed response and the message from messages[0].
+if (includeNestedItemAttachments) {
+BuildRequestUrl(13, itemMessageId, currentFolderId);
+ExecuteRequest(13);
+}
+}
+
+MailAttachment2 itemAttachment = new MailAttachment2();
+itemAttachment.A("#microsoft.graph.itemAttachment");
+itemAttachment.y(itemMessageId);
+itemAttachment.n(itemJson);
+BuildRequestUrl(14, messageId);
+ExecuteRequest(14, itemAttachment);
+}
+public void GetAttachment(String messageId, String attachmentId) {
+if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+if (MailUtils.gJ(attachmentId)) throw new MailException(1301, "Error: The attachment id cannot be null.");
+BuildRequestUrl(15, messageId, attachmentId);
+ExecuteRequest(15);
+}
+public void DeleteAttachment(String messageId, String attachmentId) {
+if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+if (MailUtils.gJ(attachmentId)) throw new MailException(1301, "Error: The attachment id cannot be null.");
+BuildRequestUrl(16, messageId, attachmentId);
+ExecuteRequest(16, attachmentId);
+}
+public void ListCategories() {
+BuildRequestUrl(17);
+ExecuteRequest(17);
+}
+public void CreateCategory(String displayName, String color) {
+if (MailUtils.gJ(displayName)) throw new MailException(1301, "Error: The display name cannot be null.");
+if (MailUtils.gJ(color)) throw new MailException(1301, "Error: The color cannot be null.");
+BuildRequestUrl(18);
+ExecuteRequest(18, (Object)displayName, (Object)color);
+}
+public void GetCategory(String categoryId) {
+if (MailUtils.gJ(categoryId)) throw new MailException("Error: The category id cannot be null.");
+BuildRequestUrl(19, categoryId);
+ExecuteRequest(19);
+}
+public void UpdateCategory(String categoryId, String color) {
+if (MailUtils.gJ(categoryId)) throw new MailException(1301, "Error: The category id cannot be null.");
+if (MailUtils.gJ(color)) throw new MailException(1301, "Error: The color cannot be null.");
+BuildRequestUrl(20, categoryId);
+ExecuteRequest(20, color);
+}
+public void DeleteCategory(String categoryId) {
+if (MailUtils.gJ(categoryId)) throw new MailException("Error: The category id cannot be null.");
+BuildRequestUrl(21, categoryId);
+ExecuteRequest(21, categoryId);
+}
+public void ListFolders(String parentFolderId) {
+// An empty parent lists the top-level folders. Otherwise the parent's child folders are listed.
+int request = MailUtils.gJ(parentFolderId) ? 22 : 23;
+BuildRequestUrl(request, parentFolderId);
+ExecuteRequest(request);
+}
+public void ListDeltaChanges(String folderId, int maxPageSize) {
+// An empty folder id runs a folder delta. Otherwise the messages in that folder are tracked.
+int request = MailUtils.gJ(folderId) ? 24 : 2;
+BuildRequestUrl(request, folderId, currentFolderId);
+ExecuteRequest(request, (Object)maxPageSize);
+}
+public void CreateFolder(String folderName, String parentFolderId) {
+if (MailUtils.gJ(folderName)) throw new MailException(1301, "Error: The folder name cannot be null.");
+int request = MailUtils.gJ(parentFolderId) ? 25 : 26;
+BuildRequestUrl(request, parentFolderId);
+ExecuteRequest(request, folderName);
+}
+public void GetFolder(String folderId) {
+if (MailUtils.gJ(folderId)) throw new MailException(1301, "Error: The folder id cannot be null.");
+BuildRequestUrl(27, folderId);
+ExecuteRequest(27);
+}
+public void DeleteFolder(String folderId) {
+if (MailUtils.gJ(folderId)) throw new MailException(1301, "Error: The folder id cannot be null.");
+BuildRequestUrl(29, folderId);
+ExecuteRequest(29, folderId);
+}
+public void CopyFolder(String folderId, String destinationFolderId) {
+if (MailUtils.gJ(folderId)) throw new MailException(1301, "Error: The folder id cannot be null.");
+// An empty destination means a copy to the root of the mailbox.
+if (MailUtils.gJ(destinationFolderId)) {
+dC("Dest Folder ID is null, use 'msgfolderroot' instead.");
+destinationFolderId = "msgfolderroot";
+}
+BuildRequestUrl(30, folderId);
+ExecuteRequest(30, destinationFolderId);
+}
+public void MoveFolder(String folderId, String destinationFolderId) {
+if (MailUtils.gJ(folderId)) throw new MailException(1301, "Error: The folder id cannot be null.");
+if (MailUtils.gJ(destinationFolderId)) throw new MailException(1301, "Error: The name cannot be null.");
+BuildRequestUrl(31, folderId);
+ExecuteRequest(31, destinationFolderId);
+}
+public void SendCustomRequest(String httpMethod, String url, String body) {
+if (MailUtils.gJ(httpMethod)) throw new MailException(1301, "Error: http method cannot be null.");
+if (MailUtils.gJ(url)) throw new MailException(1301, "Error: url cannot be null.");
+String requestUrl = url;
+// Any URL that does not start with the prefix is treated as relative and joined to the base URL
+// with exactly one slash. "me/messages" and "/me/messages" give the same result.
+if (!url.StartsWith(ou.ToLower(System.Globalization.CultureInfo.InvariantCulture), StringComparison.Ordinal)) {
+// An empty BaseURL falls back to the public Graph v1.0 endpoint. The same applies to every URL
+// built by this class.
+requestUrl = (baseUrl.Length > 0) ? baseUrl : DefaultBaseUrl;
+requestUrl += (url[0] == '/') ? url : "/" + url;
+}
+bC(requestUrl);
+ExecuteRequest(37, (Object)httpMethod, (Object)body);
+}
+public void CreateDraftMessage(int mode, String messageId) {
+int request = 0;
+// Mode 0 makes a new blank draft and needs no message id. Modes 3, 1 and 2 make a forward, a reply
+// and a reply-all draft of the given message.
+if (mode == 0) {
+request = 3;
+}
+else {
+if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+if (mode == 3) {
+request = 4;
+}
+else if (mode == 1) {
+request = 5;
+}
+else if (mode == 2) {
+request = 6;
+}
+}
+
+BuildRequestUrl(request, messageId);
+ExecuteRequest(request);
+}
+public void SendDraft(String messageId) {
+if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+BuildRequestUrl(12, messageId);
+ExecuteRequest(12);
+}
+public void RenameFolder(String folderId, String newName) {
+if (MailUtils.gJ(folderId)) throw new MailException(1301, "Error: The message id cannot be null.");
+if (MailUtils.gJ(newName)) throw new MailException(1301, "Error: The new folder name cannot be null.");
+BuildRequestUrl(28, folderId);
+ExecuteRequest(28, newName);
+}
+public void SearchMessages(String searchKey) {
+if (MailUtils.gJ(searchKey)) throw new MailException(1301, "Error: The search key cannot be null.");
+BuildRequestUrl(36, "", searchKey, currentFolderId);
+ExecuteRequest(36);
+}
+public void UploadLargeAttachment(String messageId, MailAttachment2 attachment) {
+BuildRequestUrl(39, messageId);
+ExecuteRequest(39, attachment);
+}
+private void BuildRequestUrl(int request) {
+BuildRequestUrl(request, "", "", "");
+}
+private void BuildRequestUrl(int request, String resourceId) {
+BuildRequestUrl(request, resourceId, "", "");
+}
+private void BuildRequestUrl(int request, String resourceId, String option) {
+BuildRequestUrl(request, resourceId, option, "");
+}
+private void BuildRequestUrl(int request, String resourceId, String option, String extra) {
+String url = (baseUrl.Length > 0) ? baseUrl : DefaultBaseUrl;
+// A non-empty UserId targets that user's mailbox. Otherwise the signed-in user's mailbox ("/me")
+// is used.
+url += (userId.Length > 0) ? "/users/" + userId : "/me";
+switch (request) {
+case 0:
+case 1:
+// A saved next link is dropped when the message list is empty, or when it belongs to another
+// folder (the folder id is not found in it). Setting keepMessagesNextLink overrides this and keeps
+// the link.
+if (!MailUtils.gJ(messagesNextLink) && (messages.Count == 0 || (request == 1 && !messagesNextLink.Contains(resourceId)))) {
+if (!keepMessagesNextLink) {
+messagesNextLink = "";
+}
+}
+// With no next link, a fresh first page is built and the cached list is cleared. A next link is
+// used as-is, so the pages add to the same list.
+if (MailUtils.gJ(messagesNextLink)) {
+url += (request == 0) ? "/messages" : "/mailFolders/" + resourceId + "/messages";
+String listQuery = "$top=" + messagePageSize.ToString();
+if (!MailUtils.gJ(option)) listQuery = listQuery + "&$select=" + TC(option, true);
+if (!MailUtils.gJ(extra)) listQuery = listQuery + "&$filter=" + TC(extra, true);
+url = url + "?" + listQuery;
+messages.Clear();
+}
+else {
+url = messagesNextLink;
+}
+break;
+case 36:
+// For searches, the link is kept only if it contains the encoded search key, so a new key starts
+// over from page one.
+if (!MailUtils.gJ(messagesNextLink) && (messages.Count == 0 || !messagesNextLink.Contains(TC(option, true)))) {
+if (!keepMessagesNextLink) {
+messagesNextLink = "";
+}
+}
+if (MailUtils.gJ(messagesNextLink)) {
+url += "/messages";
+String searchQuery = "$top=" + messagePageSize.ToString();
+if (!MailUtils.gJ(option)) searchQuery = searchQuery + "&$search=" + TC(option, true);
+if (!MailUtils.gJ(extra)) searchQuery = searchQuery + "&$select=" + TC(extra, true);
+url = url + "?" + searchQuery;
+messages.Clear();
+}
+else {
+url = messagesNextLink;
+}
+break;
+case 2:
+// A delta next link is reused only while it still refers to the same folder and some results are
+// cached.
+if (!MailUtils.gJ(deltaNextLink) && (messages.Count == 0 || !deltaNextLink.Contains(resourceId))) {
+deltaNextLink = "";
+}
+if (MailUtils.gJ(deltaNextLink)) {
+url = url + "/mailFolders/" + resourceId + "/messages/delta?$top=" + messagePageSize.ToString();
+if (!MailUtils.gJ(option)) url = url + "&$select=" + TC(option, true);
+messages.Clear();
+}
+else {
+url = deltaNextLink;
+}
+break;
+case 3:
+url += "/messages";
+break;
+case 4:
+url = url + "/messages/" + resourceId + "/createForward";
+break;
+case 5:
+url = url + "/messages/" + resourceId + "/createReply";
+break;
+case 6:
+url = url + "/messages/" + resourceId + "/createReplyAll";
+break;
+case 7:
+url = url + "/messages/" + resourceId;
+if (!MailUtils.gJ(option)) url = url + "?$select=" + TC(option, true);
+break;
+case 8:
+case 9:
+url = url + "/messages/" + resourceId;
+break;
+case 38:
+url = url + "/messages/" + resourceId + "/$value";
+break;
+case 10:
+url = url + "/messages/" + resourceId + "/copy";
+break;
+case 11:
+url = url + "/messages/" + resourceId + "/move";
+break;
+case 12:
+url = url + "/messages/" + resourceId + "/send";
+break;
+case 32:
+case 40:
+url += "/sendMail";
+break;
+case 33:
+url = url + "/messages/" + resourceId + "/forward";
+break;
+case 34:
+url = url + "/messages/" + resourceId + "/reply";
+break;
+case 35:
+url = url + "/messages/" + resourceId + "/replyAll";
+break;
+case 13:
+url = url + "/messages/" + resourceId + "/attachments";
+// Item attachments are expanded only when ListItemAttachments is on. The later $select is joined
+// with "&" or "?" to match.
+if (listItemAttachments) url += "?$expand=microsoft.graph.itemattachment/item";
+if (!MailUtils.gJ(option)) {
+url = url + (url.Contains("?") ? "&" : "?") + "$select=" + TC(option, true);
+}
+break;
+case 14:
+url = url + "/messages/" + resourceId + "/attachments";
+break;
+case 15:
+case 16:
+url = url + "/messages/" + resourceId + "/attachments/" + option;
+break;
+case 17:
+case 18:
+url += "/outlook/masterCategories";
+break;
+case 19:
+case 20:
+case 21:
+url = url + "/outlook/masterCategories/" + resourceId;
+break;
+case 22:
+// A folders next link is dropped when the folder list is empty, so a caller that cleared the list
+// gets the first page again.
+if (!MailUtils.gJ(foldersNextLink) && folders.Count == 0) {
+foldersNextLink = "";
+}
+if (MailUtils.gJ(foldersNextLink)) {
+url = url + "/mailFolders?$expand=childFolders&$top=" + folderPageSize.ToString();
+folders.Clear();
+}
+else {
+url = foldersNextLink;
+}
+break;
+case 25:
+url += "/mailFolders";
+break;
+case 24:
+if (!MailUtils.gJ(deltaNextLink) && folders.Count == 0) {
+deltaNextLink = "";
+}
+if (MailUtils.gJ(deltaNextLink)) {
+url += "/mailFolders/delta";
+if (!MailUtils.gJ(option)) url = url + "?$select=" + TC(option, true);
+folders.Clear();
+}
+else {
+url = deltaNextLink;
+}
+break;
+case 23:
+if (!MailUtils.gJ(foldersNextLink) && (folders.Count == 0 || !foldersNextLink.Contains(resourceId))) {
+foldersNextLink = "";
+}
+if (MailUtils.gJ(foldersNextLink)) {
+url = url + "/mailFolders/" + resourceId + "/childFolders?$expand=childFolders&$top=" + folderPageSize.ToString();
+folders.Clear();
+}
+else {
+url = foldersNextLink;
+}
+break;
+case 26:
+url = url + "/mailFolders/" + resourceId + "/childFolders";
+break;
+case 27:
+case 28:
+case 29:
+url = url + "/mailFolders/" + resourceId;
+break;
+case 30:
+url = url + "/mailFolders/" + resourceId + "/copy";
+break;
+case 31:
+url = url + "/mailFolders/" + resourceId + "/move";
+break;
+case 39:
+url = url + "/messages/" + resourceId + "/attachments/createUploadSession";
+break;
+}
+// Extra query parameters are added to every URL, including saved next links. The "?" or "&" is
+// chosen by whether the URL already has a query.
+if (queryParamNames.s() > 0) {
+for (int i = 0; i < queryParamNames.s(); i++) {
+url += url.Contains("?") ? "&" : "?";
+url += queryParamNames.u(i);
+url += "=";
+url += TC(queryParamValues.u(i), true);
+}
+}
+bC(url);
+}
+private void ExecuteRequest(int request) {
+ExecuteRequest(request, null, null);
+}
+private void ExecuteRequest(int request, Object arg1) {
+ExecuteRequest(request, arg1, null);
+}
+private void ExecuteRequest(int request, Object arg1, Object arg2) {
+// When no access token is held and the two OAuth checks pass, a token is obtained before the
+// request and given to the base class.
+if (oauthClient.H() && oauthClient.y() && MailUtils.gJ(accessToken)) {
+oauthClient.k(false);
+base.SetAccessToken(oauthClient.d());
+}
+switch (request) {
+case 0:
+case 1:
+case 36:
+if (!MailUtils.gJ(preferHeader)) gU("Prefer:" + preferHeader);
+bu(1);
+ParseResponse();
+// With no nextLink the saved link is cleared, so the next call starts from page one.
+if (responseJson.d("/json/@odata.nextLink")) {
+messagesNextLink = responseJson.t();
+}
+else {
+messagesNextLink = "";
+}
+responseJson.u("/json/value");
+JsonNode messageNode = responseJson.I().r();
+while (messageNode != null) {
+MailMessage listedMessage = ParseMessage(messageNode);
+messages.Add(listedMessage);
+messageNode = messageNode.y();
+FireMessageList(listedMessage.au(), listedMessage.av(), listedMessage.af(), listedMessage.aM(), listedMessage.aK(), listedMessage.n(), listedMessage.v(), listedMessage.f(), listedMessage.e());
+}
+break;
+case 2:
+int deltaPageSize = (int)arg1;
+// The page size is sent only when it is positive. Zero or a negative value leaves paging to the
+// service.
+if (deltaPageSize > 0) gU("Prefer: odata.maxpagesize=" + deltaPageSize.ToString());
+bW(1);
+ParseResponse();
+if (responseJson.d("/json/@odata.nextLink")) {
+deltaNextLink = responseJson.t();
+}
+else {
+deltaNextLink = "";
+}
+// Both links are reset on every delta page. Only the last page carries a deltaLink, for the next
+// round of changes.
+if (responseJson.d("/json/@odata.deltaLink")) {
+deltaLink = responseJson.t();
+}
+else {
+deltaLink = "";
+}
+responseJson.u("/json/value");
+for (JsonNode deltaNode = responseJson.I().r(); deltaNode != null; deltaNode = deltaNode.y()) {
+messages.Add(ParseMessage(deltaNode));
+}
+break;
+case 3:
+bH(MailUtils.Jw(BuildMessageJson()));
+bW(2);
+ParseResponse();
+responseJson.u("/json");
+messages.Insert(0, ParseMessage(responseJson.I()));
+break;
+case 4:
+case 5:
+case 6:
+bW(2);
+ParseResponse();
+responseJson.u("/json");
+messages.Insert(0, ParseMessage(responseJson.I()));
+break;
+case 7:
+if (!MailUtils.gJ(preferHeader)) gU("Prefer:" + preferHeader);
+bW(1);
+ParseResponse();
+responseJson.u("/json");
+MailMessage fetchedMessage = ParseMessage(responseJson.I());
+// Any older copy with the same id is removed first, so the list holds one entry per id and the
+// newest is first.
+RemoveMessage(fetchedMessage.au());
+messages.Insert(0, fetchedMessage);
+break;
+case 38:
+if (!MailUtils.gJ(preferHeader)) gU("Prefer:" + preferHeader);
+bW(1);
+// The raw MIME response is collected in batchBuffer and also kept as text in mimeContent.
+batchBuffer.M();
+batchBuffer.c(sn());
+mimeContent = batchBuffer.r();
+break;
+case 8:
+bH(MailUtils.Jw(BuildMessageUpdateJson((String)arg1)));
+try {
+// The method override is cleared in finally, so a failed PATCH does not turn later requests into
+// PATCH.
+dQ("PATCH");
+bW(2);
+}
+finally {
+dQ("");
+}
+
+ParseResponse();
+responseJson.u("/json");
+MailMessage savedMessage = ParseMessage(responseJson.I());
+RemoveMessage(savedMessage.au());
+messages.Insert(0, savedMessage);
+break;
+case 9:
+bW(6);
+break;
+case 10:
+requestJson.v();
+requestJson.p();
+requestJson.u("destinationId", (String)arg1, 2);
+requestJson.q();
+bH(MailUtils.Jw(requestJson.r()));
+bW(2);
+ParseResponse();
+responseJson.u("/json");
+messages.Insert(0, ParseMessage(responseJson.I()));
+break;
+case 11:
+requestJson.v();
+requestJson.p();
+requestJson.u("destinationId", (String)arg1, 2);
+requestJson.q();
+bH(MailUtils.Jw(requestJson.r()));
+bW(2);
+ParseResponse();
+responseJson.u("/json");
+messages.Insert(0, ParseMessage(responseJson.I()));
+break;
+case 12:
+requestJson.v();
+bH(MailUtils.Jw(requestJson.r()));
+bW(2);
+break;
+case 13:
+bW(1);
+ParseResponse();
+attachments.Clear();
+responseJson.u("/json/value");
+// Each listing call replaces the attachment list. Message listings, by contrast, add to theirs.
+JsonNode attachmentNode = responseJson.I().r();
+while (attachmentNode != null) {
+MailAttachment2 listedAttachment = ParseAttachment(attachmentNode);
+attachments.Add(listedAttachment);
+attachmentNode = attachmentNode.y();
+FireAttachmentList(listedAttachment.c(), listedAttachment.TT(), listedAttachment.Tx(), listedAttachment.G(), listedAttachment.TW(), listedAttachment.n(), listedAttachment.e(), listedAttachment.A(), listedAttachment.k());
+}
+break;
+case 14:
+MailAttachment2 newAttachment = (MailAttachment2)arg1;
+String contentBytes = "";
+int sourceType = newAttachment.M();
+// Source kind 1 reads the stream to its end in 4096-byte blocks. An IOException ends the read
+// early, and the bytes read so far are still sent.
+if (sourceType == 1) {
+BinaryBuffer streamBuffer = new BinaryBuffer();
+byte[] readBuffer = new byte[4096];
+int bytesRead = 0;
+try {
+while (!((bytesRead = newAttachment.Tl().KC(readBuffer)) == -1)) {
+streamBuffer.c(readBuffer, 0, bytesRead);
+}
+
+// The caller's stream is closed only when CloseStreamAfterTransfer is true. Otherwise it stays
+// open for the caller.
+if (closeStreamAfterTransfer) newAttachment.Tl().Ko();
+}
+catch (IOException) {
+}
+contentBytes = MailUtils.I(streamBuffer.j());
+}
+else if (sourceType == 3) {
+contentBytes = MailUtils.I(newAttachment.TW());
+}
+else {
+contentBytes = MailUtils.I(Base64Helper.gv(newAttachment.TM()));
+}
+
+requestJson.v();
+if (newAttachment.q().Equals("#microsoft.graph.itemAttachment")) {
+// When there is no item message id but there is raw item JSON, that JSON is sent as the whole
+// request body.
+if (MailUtils.gJ(newAttachment.I()) && !MailUtils.gJ(newAttachment.TY())) {
+requestJson.M(newAttachment.TY());
+}
+else {
+// This assumes messages[0] is the item message. AddItemAttachment fetches it with request 7 just
+// before, and that request inserts at index 0. Changing that order would attach the wrong message.
+MailMessage sourceMessage = (MailMessage)messages[0];
+requestJson.p();
+requestJson.u("@odata.type", newAttachment.q(), 2);
+requestJson.u("name", sourceMessage.av(), 2);
+requestJson.b("item");
+String itemJson = "{\"@odata.type\":\"microsoft.graph.message\",";
+// The item body is the source message's raw JSON, from its "id" key to its last closing brace,
+// placed after an injected @odata.type entry.
+int idStart = sourceMessage.ae().IndexOf("\"id\"", StringComparison.Ordinal);
+int bodyEnd = sourceMessage.ae().LastIndexOf("}", StringComparison.Ordinal);
+itemJson += MailUtils.q(sourceMessage.ae(), idStart, bodyEnd);
+if (newAttachment.TY().Length > 0) {
+itemJson = itemJson + "," + newAttachment.TY();
+}
+
+if (includeNestedItemAttachments) {
+itemJson += ",";
+// This reads the attachment list that request 13 left in responseJson. It only works if
+// AddItemAttachment's listing call is the last response parsed before this one.
+responseJson.u("/json/value");
+String nestedAttachments = MailUtils.q(responseJson.O(), responseJson.I().ibm, responseJson.I().s);
+itemJson = itemJson + "\"attachments\":" + nestedAttachments;
+}
+
+itemJson += "}";
+requestJson.s(itemJson, 6);
+requestJson.q();
+}
+}
+else {
+requestJson.p();
+requestJson.u("@odata.type", "#microsoft.graph.fileAttachment", 2);
+requestJson.u("name", newAttachment.TT(), 2);
+requestJson.u("contentBytes", contentBytes, 2);
+requestJson.u("contentType", newAttachment.Tx(), 2);
+if (newAttachment.n().Length > 0) {
+requestJson.u("contentId", newAttachment.n(), 2);
+}
+
+if (newAttachment.A()) {
+// isInline is written only when it is true, so the service default applies otherwise.
+requestJson.u("isInline", newAttachment.A().ToString() ?? "", 4);
+}
+
+requestJson.q();
+}
+
+bH(MailUtils.Jw(requestJson.r()));
+bW(2);
+ParseResponse();
+responseJson.u("/json");
+newAttachment = ParseAttachment(responseJson.I());
+// The server's copy replaces any cached attachment with the same id.
+RemoveAttachment(newAttachment.c());
+attachments.Insert(0, newAttachment);
+break;
+case 15:
+bW(1);
+ParseResponse();
+responseJson.u("/json");
+MailAttachment2 fetchedAttachment = ParseAttachment(responseJson.I());
+RemoveAttachment(fetchedAttachment.c());
+attachments.Insert(0, fetchedAttachment);
+break;
+case 16:
+bW(6);
+break;
+case 17:
+bW(1);
+ParseResponse();
+categories.Clear();
+responseJson.u("/json/value");
+JsonNode categoryNode = responseJson.I().r();
+while (categoryNode != null) {
+MailCategory listedCategory = ParseCategory(categoryNode);
+categories.Add(listedCategory);
+categoryNode = categoryNode.y();
+FireCategoryList(listedCategory.u(), listedCategory.j(), listedCategory.s());
+}
+break;
+case 18:
+requestJson.v();
+requestJson.p();
+requestJson.u("displayName", (String)arg1, 2);
+requestJson.u("color", (String)arg2, 2);
+requestJson.q();
+bH(MailUtils.Jw(requestJson.r()));
+bW(2);
+ParseResponse();
+responseJson.u("/json");
+MailCategory createdCategory = ParseCategory(responseJson.I());
+RemoveCategory(createdCategory.u());
+categories.Insert(0, createdCategory);
+break;
+case 19:
+bW(1);
+ParseResponse();
+responseJson.u("/json");
+MailCategory fetchedCategory = ParseCategory(responseJson.I());
+RemoveCategory(fetchedCategory.u());
+categories.Insert(0, fetchedCategory);
+break;
+case 20:
+requestJson.v();
+requestJson.p();
+requestJson.u("color", (String)arg1, 2);
+requestJson.q();
+bH(MailUtils.Jw(requestJson.r()));
+try {
+dQ("PATCH");
+bW(2);
+}
+finally {
+dQ("");
+}
+
+ParseResponse();
+responseJson.u("/json");
+MailCategory updatedCategory = ParseCategory(responseJson.I());
+RemoveCategory(updatedCategory.u());
+categories.Insert(0, updatedCategory);
+break;
+case 21:
+bW(6);
+break;
+case 22:
+case 23:
+bW(1);
+ParseResponse();
+if (responseJson.d("/json/@odata.nextLink")) {
+foldersNextLink = responseJson.t();
+}
+else {
+foldersNextLink = "";
+}
+responseJson.u("/json/value");
+JsonNode folderNode = responseJson.I().r();
+while (folderNode != null) {
+MailFolder listedFolder = ParseFolder(folderNode);
+folders.Add(listedFolder);
+folderNode = folderNode.y();
+FireFolderList(listedFolder.y(), listedFolder.n(), listedFolder.c(), listedFolder.k(), listedFolder.f(), listedFolder.O());
+}
+break;
+case 24:
+int folderDeltaPageSize = (int)arg1;
+if (folderDeltaPageSize > 0) gU("Prefer: odata.maxpagesize=" + folderDeltaPageSize.ToString());
+bW(1);
+ParseResponse();
+if (responseJson.d("/json/@odata.nextLink")) {
+deltaNextLink = responseJson.t();
+}
+else {
+deltaNextLink = "";
+}
+if (responseJson.d("/json/@odata.deltaLink")) {
+deltaLink = responseJson.t();
+}
+else {
+deltaLink = "";
+}
+responseJson.u("/json/value");
+for (JsonNode folderDeltaNode = responseJson.I().r(); folderDeltaNode != null; folderDeltaNode = folderDeltaNode.y()) {
+folders.Add(ParseFolder(folderDeltaNode));
+}
+break;
+case 25:
+case 26:
+requestJson.v();
+requestJson.p();
+requestJson.u("displayName", (String)arg1, 2);
+requestJson.q();
+bH(MailUtils.Jw(requestJson.r()));
+bW(2);
+ParseResponse();
+responseJson.u("/json");
+folders.Insert(0, ParseFolder(responseJson.I()));
+break;
+case 27:
+bW(1);
+ParseResponse();
+responseJson.u("/json");
+MailFolder fetchedFolder = ParseFolder(responseJson.I());
+RemoveFolder(fetchedFolder.y());
+folders.Insert(0, fetchedFolder);
+break;
+case 28:
+requestJson.v();
+requestJson.p();
+requestJson.u("displayName", (String)arg1, 2);
+requestJson.q();
+bH(MailUtils.Jw(requestJson.r()));
+try {
+dQ("PATCH");
+bW(2);
+}
+finally {
+dQ("");
+}
+
+ParseResponse();
+responseJson.u("/json");
+MailFolder renamedFolder = ParseFolder(responseJson.I());
+RemoveFolder(renamedFolder.y());
+folders.Insert(0, renamedFolder);
+break;
+case 30:
+requestJson.v();
+requestJson.p();
+requestJson.u("destinationId", (String)arg1, 2);
+requestJson.q();
+bH(MailUtils.Jw(requestJson.r()));
+bW(2);
+break;
+case 31:
+requestJson.v();
+requestJson.p();
+requestJson.u("destinationId", (String)arg1, 2);
+requestJson.q();
+bH(MailUtils.Jw(requestJson.r()));
+bW(2);
+break;
+case 29:
+bW(6);
+break;
+case 32:
+String messageJson = BuildMessageJson();
+requestJson.v();
+requestJson.p();
+requestJson.u("message", messageJson, 6);
+// The boolean is written as raw text (type 4), not as a quoted string.
+requestJson.u("saveToSentItems", "" + arg1 ?? "", 4);
+requestJson.q();
+bH(MailUtils.Jw(requestJson.r()));
+bW(2);
+break;
+case 40:
+String mime = (String)arg1;
+try {
+// The MIME body is sent as text/plain. The content type goes back to JSON afterwards, even on
+// failure.
+be("text/plain");
+bH(MailUtils.O(MailUtils.JI(mime)));
+bW(2);
+}
+finally {
+be("application/json");
+}
+
+break;
+case 33:
+String forwardComment = (String)arg1;
+String forwardMessageJson = "";
+// With an empty comment, the body set on the client becomes the comment. A message JSON is also
+// sent, without its body and toRecipients, because the recipients come from the recipients
+// argument.
+if (forwardComment.Length == 0) {
+if (bodyContent.Length > 0) forwardComment = bodyContent;
+forwardMessageJson = BuildMessageJson(true, true);
+}
+requestJson.v();
+requestJson.p();
+WriteString(requestJson, "comment", forwardComment);
+WriteAddressList(requestJson, "toRecipients", (String)arg2);
+if (forwardMessageJson.Length > 0) requestJson.u("message", forwardMessageJson, 6);
+requestJson.q();
+bH(MailUtils.Jw(requestJson.r()));
+bW(2);
+break;
+case 34:
+case 35:
+String replyComment = (String)arg1;
+String replyMessageJson = "";
+// Reply works like forward but keeps the toRecipients set on the client in the message JSON. The
+// body still goes only into the comment.
+if (replyComment.Length == 0) {
+if (bodyContent.Length > 0) replyComment = bodyContent;
+replyMessageJson = BuildMessageJson(true);
+}
+requestJson.v();
+requestJson.p();
+requestJson.u("comment", replyComment, 2);
+if (replyMessageJson.Length > 0) requestJson.u("message", replyMessageJson, 6);
+requestJson.q();
+bH(MailUtils.Jw(requestJson.r()));
+bW(2);
+break;
+case 37:
+String httpMethod = (String)arg1;
+String requestBody = (String)arg2;
+if (requestBody.Length > 0) bH(MailUtils.Jw(requestBody));
+dQ(httpMethod);
+bW(2);
+ParseResponse();
+break;
+case 39:
+int offset = 0;
+MailAttachment2 uploadAttachment = (MailAttachment2)arg1;
+requestJson.v();
+requestJson.p();
+requestJson.b("AttachmentItem");
+requestJson.p();
+requestJson.u("attachmentType", "file", 2);
+requestJson.u("name", uploadAttachment.TT(), 2);
+requestJson.u("size", uploadAttachment.k().ToString() ?? "", 3);
+requestJson.u("contentType", uploadAttachment.Tx(), 2);
+if (uploadAttachment.n().Length > 0) {
+requestJson.u("contentId", uploadAttachment.n(), 2);
+}
+
+if (uploadAttachment.A()) {
+requestJson.u("isInline", uploadAttachment.A().ToString() ?? "", 4);
+}
+
+requestJson.q();
+requestJson.q();
+bH(MailUtils.Jw(requestJson.r()));
+bW(2);
+ParseResponse();
+// Chunk requests are sent to the session's uploadUrl, not to the Graph base URL. With no uploadUrl
+// there is nowhere to send them, so the upload stops here.
+if (responseJson.d("/json/uploadUrl")) {
+bC(responseJson.t());
+}
+else {
+throw new MailException(1301, "Create upload session failed.");
+}
+
+// One buffer is reused for every chunk, so its size fixes the largest chunk that can be sent.
+byte[] chunk = new byte[attachmentFragmentSize];
+AttachmentStream uploadStream = null;
+try {
+// Source kinds match those set in AddFileAttachment: 1 is a caller stream, 3 is an in-memory byte
+// array, and anything else is a local file path.
+if (uploadAttachment.M() == 1) {
+uploadStream = uploadAttachment.Tl();
+}
+else if (uploadAttachment.M() == 3) {
+uploadStream = new ByteArrayStream(uploadAttachment.TW());
+}
+else {
+uploadStream = new ReadAheadStream(new FileContentStream(uploadAttachment.TM()));
+}
+}
+catch (IOException openError) {
+throw new MailException(openError);
+}
+
+while (offset < uploadAttachment.k()) {
+int chunkRead = 0;
+// Each chunk is attachmentFragmentSize bytes except the last, which takes the remainder. With the
+// 2097152 default and a 5000000-byte file, the chunks start at 0, 2097152 and 4194304, and the
+// last one is 805696 bytes long.
+int chunkLength = (offset + attachmentFragmentSize) < uploadAttachment.k() ? attachmentFragmentSize : uploadAttachment.k() - offset;
+// The header range is inclusive at both ends. For the last chunk in that example it reads "bytes
+// 4194304-4999999/5000000".
+String contentRange = "Content-Range:bytes " + offset.ToString() + "-" + (offset + chunkLength - 1).ToString() + "/" + uploadAttachment.k().ToString();
+try {
+chunkRead = uploadStream.Vo(chunk, 0, chunkLength);
+}
+catch (IOException readError) {
+throw new MailException(readError);
+}
+
+k(chunk, 0, chunkRead);
+// The value read here is put back in the finally block. Each chunk request then runs with its own
+// settings, and later JSON requests are not affected by them.
+String savedValue = u();
+try {
+base.d("");
+gU(contentRange);
+be("application/octet-stream");
+bW(5);
+}
+finally {
+base.d(savedValue);
+// The content type goes back to JSON and the Content-Range header is cleared even if a chunk
+// fails. Without this, every later call would carry upload headers.
+be("application/json");
+gU("");
+}
+
+ParseResponse();
+// This stops after the chunk that reached the end of the data, so no request with zero length or a
+// negative range is ever sent.
+if (!((offset + attachmentFragmentSize) < uploadAttachment.k())) {
+break;
+}
+
+if (responseJson.d("/json/nextExpectedRanges/[1]")) {
+offset = int.Parse(responseJson.t());
+}
+}
+
+try {
+// Only a stream supplied by the caller (kind 1) is closed here, and only when
+// CloseStreamAfterTransfer is on.
+if (closeStreamAfterTransfer && uploadAttachment.M() == 1) uploadAttachment.Tl().Ko();
+}
+catch (IOException) {
+}
+
+// The new attachment's id is only available from the Location response header of the final chunk.
+String[] headerLines = MailUtils.bd(sz(), "\r\n");
+for (int lineIndex = 0; lineIndex < headerLines.Length; lineIndex++) {
+String line = headerLines[lineIndex];
+if (line.StartsWith("Location:", StringComparison.Ordinal)) {
+String location = MailUtils.bg(line, line.IndexOf(":", StringComparison.Ordinal) + 1);
+// The 13 is the length of "Attachments('". The id begins right after it, and the end position of
+// Length - 2 leaves out the trailing "')".
+location = MailUtils.q(location, location.IndexOf("Attachments('", StringComparison.Ordinal) + 13, location.Length - 2);
+uploadAttachment.d(location);
+// The uploaded attachment is added only when a Location header is found. Otherwise the list is
+// left unchanged.
+attachments.Insert(0, uploadAttachment);
+break;
+}
+}
+
+break;
+}
+}
+private String ParseEmailAddress(JsonNode node) {
+String name = "";
+String address = "";
+JsonNode child = node.r().r();
+while (child != null) {
+if (child.G() == 5) {
+child = child.y();
+continue;
+}
+if (child.d().Equals("name")) {
+name = child.Wq();
+}
+else if (child.d().Equals("address")) {
+address = child.Wq();
+}
+child = child.y();
+}
+if (addressFormat == 0 && name.Length > 0) {
+return "\"" + name + "\" " + address;
+}
+return address;
+}
+private String ParseRecipients(JsonNode node) {
+String result = "";
+JsonNode child = node.r();
+while (child != null) {
+if (child.G() == 5) {
+child = child.y();
+continue;
+}
+if (result.Length > 0) result += ",";
+result += ParseEmailAddress(child);
+child = child.y();
+}
+return result;
+}
+private void WriteAddresses(String addresses, bool asArray) {
+// Single-address fields such as "from" pass false and get a bare object instead of an array.
+if (asArray) requestJson.c();
+String[] parts = MailUtils.w(addresses, ",", true);
+for (int i = 0; i < parts.Length; i++) {
+requestJson.p();
+requestJson.b("emailAddress");
+requestJson.p();
+if (addressFormat == 0) {
+int quoteEnd = parts[i].IndexOf("\" ", StringComparison.Ordinal);
+String name = "";
+String address = "";
+if (quoteEnd > 0) {
+name = MailUtils.q(parts[i], 1, quoteEnd);
+address = MailUtils.bg(parts[i], quoteEnd + 2);
+}
+else {
+address = parts[i];
+}
+WriteString(requestJson, "name", name);
+WriteString(requestJson, "address", address);
+}
+else {
+WriteString(requestJson, "address", parts[i]);
+}
+requestJson.q();
+requestJson.q();
+}
+if (asArray) requestJson.z();
+}
+private void WriteHeaderArray(String headers) {
+requestJson.c();
+String[] entries = MailUtils.w(headers, ",", true);
+int i = 0;
+while (i < entries.Length) {
+String[] pair = MailUtils.w(entries[i], ":", true);
+// Entries that are not exactly "name:value" are skipped without an error.
+if (!(pair.Length == 2)) {
+i++;
+continue;
+}
+String headerName = pair[0];
+// Names are forced to start with "x-", so "Trace:1" is sent as "x-Trace" with the value "1".
+if (!headerName.StartsWith("x-", StringComparison.Ordinal)) headerName = "x-" + headerName;
+requestJson.p();
+WriteString(requestJson, "name", headerName);
+WriteString(requestJson, "value", pair[1]);
+requestJson.q();
+i++;
+}
+requestJson.z();
+}
+private void ParseResponse() {
+responseJson.v();
+responseJson.s(true);
+responseJson.A(3);
+responseJson.j(MailUtils.JO(sn()));
+responseJson.d();
+}
+private void WriteBool(JsonDocument json, String name, bool value) {
+json.u(name, value.ToString() ?? "", 4);
+}
+private void WriteInt(JsonDocument json, String name, int value) {
+json.u(name, value.ToString() ?? "", 3);
+}
+private void WriteString(JsonDocument json, String name, String value) {
+WriteValue(json, name, value, 2, false);
+}
+private void WriteValue(JsonDocument json, String name, String value, int valueType, bool writeEmpty) {
+// Empty values are left out unless writeEmpty is set. The Changed variants set it, so a property
+// that was cleared is sent as an empty value.
+if (writeEmpty || !MailUtils.gJ(value)) {
+json.u(name, value, valueType);
+}
+}
+private void WriteAddressList(JsonDocument json, String name, String value) {
+WriteAddressProperty(json, name, value, false, true);
+}
+private void WriteAddressProperty(JsonDocument json, String name, String value, bool writeEmpty, bool asArray) {
+if (writeEmpty || !MailUtils.gJ(value)) {
+json.b(name);
+WriteAddresses(value, asArray);
+}
+}
+private void WriteHeaderProperty(JsonDocument json, String name, String value) {
+if (!MailUtils.gJ(value)) {
+json.b(name);
+WriteHeaderArray(value);
+}
+}
+private void WriteChangedBool(JsonDocument json, MailMessage message, String name, bool value) {
+// Only properties that the message reports as changed go into the PATCH body. Unchanged fields are
+// never sent.
+if (message.O(name)) {
+WriteValue(json, name, value.ToString() ?? "", 4, true);
+}
+}
+private void WriteChangedString(JsonDocument json, MailMessage message, String name, String value) {
+if (message.O(name)) {
+WriteValue(json, name, value, 2, true);
+}
+}
+private void WriteChangedRaw(JsonDocument json, MailMessage message, String name, String value, int valueType) {
+if (message.O(name)) {
+WriteValue(json, name, value, valueType, true);
+}
+}
+private void WriteChangedAddressList(JsonDocument json, MailMessage message, String name, String value) {
+if (message.O(name)) {
+WriteAddressProperty(json, name, value, true, true);
+}
+}
+private void WriteChangedAddresses(JsonDocument json, MailMessage message, String name, String value, bool asArray) {
+if (message.O(name)) {
+WriteAddressProperty(json, name, value, true, asArray);
+}
+}
+private MailAttachment2 ParseAttachment(JsonNode node) {
+MailAttachment2 attachment = new MailAttachment2();
+// The raw JSON text of the node is kept on the attachment so the AttachmentJSON property can
+// return it.
+attachment.ss(MailUtils.q(responseJson.O(), node.ibm, node.s));
+JsonNode child = node.r();
+while (child != null) {
+if (child.G() == 5) {
+child = child.y();
+continue;
+}
+String key = child.d();
+if (key.Equals("id")) {
+attachment.d(child.Wq());
+}
+else if (key.Equals("name")) {
+attachment.L(child.Wq());
+}
+else if (key.Equals("lastModifiedDateTime")) {
+attachment.t(child.Wq());
+}
+else if (key.Equals("isInline")) {
+attachment.j(bool.Parse(child.Wq()));
+}
+else if (key.Equals("size")) {
+attachment.u(int.Parse(child.Wq()));
+}
+else if (key.Equals("contentType")) {
+attachment.X(child.Wq());
+}
+else if (key.Equals("contentId")) {
+attachment.b(child.Wq());
+}
+else if (key.Equals("contentLocation")) {
+attachment.M(child.Wq());
+}
+else if (key.Equals("contentBytes")) {
+attachment.q(MailUtils.u(child.Wq()));
+}
+else if (key.Equals("@odata.type")) {
+attachment.A(child.Wq());
+}
+else if (key.Equals("item")) {
+MailMessage itemMessage = ParseMessage(child);
+attachment.sP(itemMessage);
+}
+child = child.y();
+}
+return attachment;
+}
+private MailCategory ParseCategory(JsonNode node) {
+MailCategory category = new MailCategory();
+JsonNode child = node.r();
+while (child != null) {
+if (child.G() == 5) {
+child = child.y();
+continue;
+}
+String key = child.d();
+if (key.Equals("id")) {
+category.u(child.Wq());
+}
+else if (key.Equals("displayName")) {
+category.j(child.Wq());
+}
+else if (key.Equals("color")) {
+category.s(child.Wq());
+}
+child = child.y();
+}
+return category;
+}
+private MailFolder ParseFolder(JsonNode node) {
+MailFolder folder = new MailFolder();
+JsonNode child = node.r();
+while (child != null) {
+if (child.G() == 5) {
+child = child.y();
+continue;
+}
+String key = child.d();
+if (key.Equals("id")) {
+folder.gZ(child.Wq());
+}
+else if (key.Equals("displayName")) {
+folder.gl(child.Wq());
+}
+else if (key.Equals("parentFolderId")) {
+folder.PU(child.Wq());
+}
+else if (key.Equals("childFolderCount")) {
+folder.gN(int.Parse(child.Wq()));
+}
+else if (key.Equals("unreadItemCount")) {
+folder.gJ(int.Parse(child.Wq()));
+}
+else if (key.Equals("totalItemCount")) {
+folder.gS(int.Parse(child.Wq()));
+}
+else if (key.Equals("childFolders")) {
+String childNames = "";
+JsonNode childFolder = child.r();
+while (childFolder != null) {
+JsonNode property = childFolder.r();
+while (property != null) {
+if (property.d().Equals("displayName")) {
+if (childNames.Length > 0) childNames += ",";
+childNames += property.Wq();
+break;
+}
+property = property.y();
+}
+childFolder = childFolder.y();
+}
+folder.gQ(childNames);
+}
+child = child.y();
+}
+return folder;
+}
+private MailMessage ParseMessage(JsonNode node) {
+MailMessage message = new MailMessage();
+// The raw JSON is kept so item attachments can reuse the message body later.
+message.Tq(MailUtils.q(responseJson.O(), node.ibm, node.s));
+JsonNode child = node.r();
+while (child != null) {
+if (child.G() == 5) {
+child = child.y();
+continue;
+}
+String key = child.d();
+if (key.Equals("id")) {
+message.iu(child.Wq());
+}
+else if (key.Equals("createdDateTime")) {
+message.iq(child.Wq());
+}
+else if (key.Equals("lastModifiedDateTime")) {
+message.TS(child.Wq());
+}
+else if (key.Equals("changeKey")) {
+message.@in(child.Wq());
+}
+else if (key.Equals("categories")) {
+String categoryNames = "";
+JsonNode categoryNode = child.r();
+while (categoryNode != null) {
+if (categoryNames.Length > 0) categoryNames += ",";
+categoryNames += categoryNode.Wq();
+categoryNode = categoryNode.y();
+}
+message.d(categoryNames);
+}
+else if (key.Equals("receivedDateTime")) {
+message.TT(child.Wq());
+}
+else if (key.Equals("sentDateTime")) {
+message.TO(child.Wq());
+}
+else if (key.Equals("hasAttachments")) {
+message.f(bool.Parse(child.Wq()));
+}
+else if (key.Equals("internetMessageId")) {
+message.id(child.Wq());
+}
+else if (key.Equals("subject")) {
+message.Tf(child.Wq());
+}
+else if (key.Equals("bodyPreview")) {
+message.X(child.Wq());
+}
+else if (key.Equals("importance")) {
+message.ie(child.Wq());
+}
+else if (key.Equals("parentFolderId")) {
+message.Ti(child.Wq());
+}
+else if (key.Equals("conversationId")) {
+message.iO(child.Wq());
+}
+else if (key.Equals("conversationIndex")) {
+message.@if(child.Wq());
+}
+else if (key.Equals("isDeliveryReceiptRequested")) {
+// A value that cannot be parsed becomes false here. The similar flags below do not catch parse
+// errors.
+try {
+message.q(bool.Parse(child.Wq()));
+}
+catch (Exception) {
+message.q(false);
+}
+}
+else if (key.Equals("isReadReceiptRequested")) {
+message.M(bool.Parse(child.Wq()));
+}
+else if (key.Equals("isRead")) {
+message.y(bool.Parse(child.Wq()));
+}
+else if (key.Equals("isDraft")) {
+message.n(bool.Parse(child.Wq()));
+}
+else if (key.Equals("webLink")) {
+message.Ta(child.Wq());
+}
+else if (key.Equals("inferenceClassification")) {
+message.ic(child.Wq());
+}
+else if (key.Equals("body")) {
+JsonNode bodyNode = child.r();
+while (bodyNode != null) {
+key = bodyNode.d();
+if (key.Equals("content")) {
+message.e(bodyNode.Wq());
+}
+else if (key.Equals("contentType")) {
+message.c(bodyNode.Wq());
+}
+bodyNode = bodyNode.y();
+}
+}
+else if (key.Equals("sender")) {
+message.Tk(ParseEmailAddress(child));
+}
+else if (key.Equals("from")) {
+message.iM(ParseEmailAddress(child));
+}
+else if (key.Equals("toRecipients")) {
+message.Th(ParseRecipients(child));
+}
+else if (key.Equals("ccRecipients")) {
+message.ik(ParseRecipients(child));
+}
+else if (key.Equals("bccRecipients")) {
+message.u(ParseRecipients(child));
+}
+else if (key.Equals("replyTo")) {
+message.Tl(ParseRecipients(child));
+}
+else if (key.Equals("flag")) {
+JsonNode flagNode = child.r();
+while (flagNode != null) {
+key = flagNode.d();
+if (key.Equals("flagStatus")) {
+message.iy(flagNode.Wq());
+}
+flagNode = flagNode.y();
+}
+}
+else if (key.Equals("internetMessageHeaders")) {
+String headers = "";
+JsonNode headerNode = child.r();
+while (headerNode != null) {
+JsonNode headerField = headerNode.r();
+while (headerField != null) {
+if (headerField.d().Equals("name")) {
+// Headers are joined as "name:value" lines separated by CRLF.
+if (headers.Length > 0) headers += "\r\n";
+headers = headers + headerField.Wq() + ":";
+}
+else if (headerField.d().Equals("value")) {
+headers += headerField.Wq();
+}
+headerField = headerField.y();
+}
+headerNode = headerNode.y();
+}
+message.iX(headers);
+}
+child = child.y();
+}
+message.y();
+return message;
+}
+private String BuildMessageJson() {
+return BuildMessageJson(false);
+}
+private String BuildMessageJson(bool omitBody) {
+return BuildMessageJson(omitBody, false);
+}
+private String BuildMessageJson(bool omitBody, bool omitToRecipients) {
+requestJson.v();
+requestJson.p();
+WriteString(requestJson, "subject", subject);
+WriteString(requestJson, "importance", importance);
+WriteBool(requestJson, "isDeliveryReceiptRequested", deliveryReceiptRequested);
+WriteBool(requestJson, "isReadReceiptRequested", readReceiptRequested);
+if (!omitBody && bodyContentType.Length > 0 && bodyContent.Length > 0) {
+requestJson.b("body");
+requestJson.p();
+WriteString(requestJson, "content", bodyContent);
+WriteString(requestJson, "contentType", bodyContentType);
+requestJson.q();
+}
+WriteAddressProperty(requestJson, "from", fromAddress, false, false);
+if (!omitToRecipients) {
+WriteAddressList(requestJson, "toRecipients", toRecipients);
+}
+WriteAddressList(requestJson, "ccRecipients", ccRecipients);
+WriteAddressList(requestJson, "bccRecipients", bccRecipients);
+WriteAddressList(requestJson, "replyTo", replyToRecipients);
+WriteHeaderProperty(requestJson, "internetMessageHeaders", internetMessageHeaders);
+if (outgoingAttachments.Count > 0) {
+requestJson.b("attachments");
+requestJson.c();
+// Every outgoing attachment is base64-encoded inline, so large files make the send request equally
+// large.
+for (int i = 0; i < outgoingAttachments.Count; i++) {
+MailAttachment2 attachment = (MailAttachment2)outgoingAttachments[i];
+AttachmentStream stream = null;
+// A missing content type is taken from the name if there is one, and otherwise set to text/plain.
+if (attachment.Tx().Length == 0) {
+if (attachment.TT().Length > 0) attachment.sj(attachment.TT()); else attachment.X("text/plain");
+}
+if (attachment.Tl() != null) {
+stream = attachment.Tl();
+}
+else if (attachment.TM().Length > 0) {
+try {
+stream = new ReadAheadStream(new FileContentStream(attachment.TM()));
+}
+catch (IOException) {
+throw new MailException(1301, "File \"" + attachment.TM() + "\" does not exist.");
+}
+
+// For file sources, the name (when empty), the content type and the size all come from the file on
+// disk.
+FileHandle file = new FileHandle(attachment.TM());
+attachment.sj(file.u());
+attachment.u((int)file.r());
+if (attachment.TT().Length == 0) attachment.L(file.u());
+}
+else {
+stream = new ByteArrayStream(attachment.TW());
+}
+
+Base64Encoder encoder = new Base64Encoder(null, new Object());
+encoder.b(1);
+encoder.sj(false);
+encoder.A(stream);
+encoder.t();
+String encoded = MailUtils.JT(encoder.r());
+requestJson.p();
+WriteString(requestJson, "@odata.type", "#microsoft.graph.fileAttachment");
+WriteString(requestJson, "name", attachment.TT());
+WriteString(requestJson, "contentType", attachment.Tx());
+WriteBool(requestJson, "isInline", attachment.A());
+if (encoded.Length > 0) {
+WriteString(requestJson, "contentBytes", encoded);
+}
+
+if (attachment.n().Length > 0) {
+WriteString(requestJson, "contentId", attachment.n());
+}
+
+// The size is written only when it is positive, and the modified time only when it is not empty.
+if (attachment.k() > 0) {
+WriteInt(requestJson, "size", attachment.k());
+}
+
+if (attachment.e().Length > 0) {
+WriteString(requestJson, "lastModifiedDateTime", attachment.e());
+}
+
+requestJson.q();
+}
+requestJson.z();
+}
+
+requestJson.q();
+return requestJson.r();
+}
+private String BuildMessageUpdateJson(String messageId) {
+MailMessage message = null;
+// The loop leaves message null when no cached message has the id. The method then returns an empty
+// string and no update JSON is built.
+for (int i = 0; i < messages.Count; i++) {
+message = (MailMessage)messages[i];
+if (message.au().Equals(messageId)) {
+break;
+}
+message = null;
+}
+
+if (message != null) {
+requestJson.v();
+requestJson.p();
+WriteChangedBool(requestJson, message, "hasAttachments", message.n());
+WriteChangedBool(requestJson, message, "isDeliveryReceiptRequested", message.u());
+WriteChangedBool(requestJson, message, "isDraft", message.d());
+WriteChangedBool(requestJson, message, "isRead", message.I());
+WriteChangedBool(requestJson, message, "isReadReceiptRequested", message.q());
+WriteChangedString(requestJson, message, "bodyPreview", message.e());
+WriteChangedString(requestJson, message, "conversationId", message.s());
+WriteChangedString(requestJson, message, "conversationIndex", message.ay());
+WriteChangedString(requestJson, message, "createdDateTime", message.aa());
+WriteChangedString(requestJson, message, "id", message.au());
+WriteChangedString(requestJson, message, "importance", message.ag());
+WriteChangedString(requestJson, message, "inferenceClassification", message.aW());
+WriteChangedRaw(requestJson, message, "internetMessageHeaders", message.ad(), 6);
+WriteChangedString(requestJson, message, "internetMessageId", message.aI());
+WriteChangedString(requestJson, message, "lastModifiedDateTime", message.aq());
+WriteChangedString(requestJson, message, "parentFolderId", message.aP());
+WriteChangedString(requestJson, message, "receivedDateTime", message.aM());
+WriteChangedString(requestJson, message, "sentDateTime", message.aK());
+WriteChangedString(requestJson, message, "subject", message.av());
+WriteChangedString(requestJson, message, "webLink", message.aR());
+if (message.O("categories")) {
+String[] categoryNames = MailUtils.w(message.X(), ",", true);
+requestJson.b("categories");
+requestJson.c();
+for (int j = 0; j < categoryNames.Length; j++) {
+requestJson.s(categoryNames[j], 2);
+}
+
+requestJson.z();
+}
+
+if (message.O("flagStatus")) {
+requestJson.b("flag");
+requestJson.p();
+WriteValue(requestJson, "flagStatus", message.an(), 2, false);
+requestJson.q();
+}
+
+// A change to either content or contentType sends both, so the body object is always complete.
+if (message.O("content") || message.O("contentType")) {
+requestJson.b("body");
+requestJson.p();
+WriteString(requestJson, "content", message.f());
+WriteString(requestJson, "contentType", message.v());
+requestJson.q();
+}
+
+WriteChangedAddressList(requestJson, message, "bccRecipients", message.M());
+WriteChangedAddressList(requestJson, message, "ccRecipients", message.O());
+WriteChangedAddresses(requestJson, message, "from", message.aT(), false);
+WriteChangedAddressList(requestJson, message, "replyTo", message.aC());
+WriteChangedAddresses(requestJson, message, "sender", message.af(), false);
+WriteChangedAddressList(requestJson, message, "toRecipients", message.aJ());
+message.y();
+requestJson.q();
+return requestJson.r();
+}
+else return "";
+}
+private void RemoveAttachment(String attachmentId) {
+for (int i = 0; i < attachments.Count; i++) {
+MailAttachment2 attachment = (MailAttachment2)attachments[i];
+if (attachment.c().Equals(attachmentId)) {
+attachments.RemoveAt(i);
+break;
+}
+}
+}
+private void RemoveCategory(String categoryId) {
+for (int i = 0; i < categories.Count; i++) {
+MailCategory category = (MailCategory)categories[i];
+if (category.u().Equals(categoryId)) {
+categories.RemoveAt(i);
+break;
+}
+}
+}
+private void RemoveFolder(String folderId) {
+for (int i = 0; i < folders.Count; i++) {
+MailFolder folder = (MailFolder)folders[i];
+if (folder.y().Equals(folderId)) {
+folders.RemoveAt(i);
+break;
+}
+}
+}
+private void RemoveMessage(String messageId) {
+for (int i = 0; i < messages.Count; i++) {
+MailMessage message = (MailMessage)messages[i];
+if (message.au().Equals(messageId)) {
+messages.RemoveAt(i);
+break;
+}
+}
+}
+/// <summary>
+/// Events are forwarded only when the owner implements IMailEngineHost. Otherwise they are dropped.
+/// </summary>
+public override void FireLog(int level, String message, String logType) {
+if (host != null) {
+host.FireLog(level, message, logType);
+}
+
+}
+public override void FireError(int code, String description) {
+if (host != null) {
+host.FireError(code, description);
+}
+}
+public override void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) {
+if (host != null) {
+host.FireTransfer(direction, bytesTransferred, percentDone, text);
+}
+}
+public void FireMessageList(String id, String messageSubject, String messageSender, String receivedDate, String sentDate, bool hasAttachments, String contentType, String content, String preview) {
+if (host != null) {
+host.FireMessageList(id, messageSubject, messageSender, receivedDate, sentDate, hasAttachments, contentType, content, preview);
+}
+}
+public void FireAttachmentList(String id, String name, String contentType, String contentLocation, byte[] contentBytes, String contentId, String lastModifiedDate, bool isInline, int size) {
+if (host != null) {
+host.FireAttachmentList(id, name, contentType, contentLocation, contentBytes, contentId, lastModifiedDate, isInline, size);
+}
+}
+public void FireCategoryList(String id, String displayName, String color) {
+if (host != null) {
+host.FireCategoryList(id, displayName, color);
+}
+}
+public void FireFolderList(String id, String displayName, String parentFolderId, int childFolderCount, int unreadItemCount, int totalItemCount) {
+if (host != null) {
+host.FireFolderList(id, displayName, parentFolderId, childFolderCount, unreadItemCount, totalItemCount);
+}
+}
+public override void FireSSLStatus(String message) {
+if (host != null) {
+host.FireSSLStatus(message);
+}
+}
+public override void FireSSLServerAuthentication(byte[] certEncoded, String certSubject, String certIssuer, String status, bool[] accept) {
+if (host != null) {
+host.FireSSLServerAuthentication(certEncoded, certSubject, certIssuer, status, accept);
+}
+}
+}
+}

@@ -1,0 +1,1366 @@
+using System;
+using System.IO;
+
+namespace GraphMail
+{
+	/// <summary>
+	/// Holds an offset, byte count, block index, total length and label; Clone copies all five into
+	/// a new instance.
+	/// </summary>
+	internal sealed class TransferState : ICloneable
+	{
+		private long startOffset;
+		private long byteCount;
+		private long blockIndex;
+		private long totalLength;
+		private TextBuffer label = new TextBuffer();
+
+		public TransferState(long startOffset, long byteCount, long blockIndex, long totalLength, string label)
+		{
+			this.startOffset = startOffset;
+			this.byteCount = byteCount;
+			this.blockIndex = blockIndex;
+			this.totalLength = totalLength;
+			this.label.v(label);
+		}
+
+		public TransferState()
+		{
+			startOffset = 0;
+			byteCount = 0;
+			blockIndex = 0;
+			totalLength = 0;
+			label.v("");
+		}
+
+		public long GetStartOffset()
+		{
+			return startOffset;
+		}
+		public long GetByteCount()
+		{
+			return byteCount;
+		}
+		public long GetBlockIndex()
+		{
+			return blockIndex;
+		}
+		public long GetTotalLength()
+		{
+			return totalLength;
+		}
+		public string GetLabel()
+		{
+			return label.s();
+		}
+
+		public void SetStartOffset(long value)
+		{
+			startOffset = value;
+		}
+		public void SetByteCount(long value)
+		{
+			byteCount = value;
+		}
+		public void SetBlockIndex(long value)
+		{
+			blockIndex = value;
+		}
+		public void SetTotalLength(long value)
+		{
+			totalLength = value;
+		}
+		public void SetLabel(string value)
+		{
+			label.v(value);
+		}
+
+
+		public object Clone()
+		{
+			return new TransferState(startOffset, byteCount, blockIndex, totalLength, label.s());
+		}
+	}
+
+	internal sealed class MailService : IAsyncEngine, IMailClient3, IMailClient2
+	{
+		private const int ProviderSmtp = 0;
+		private const int ProviderGmail = 1;
+		private const int ProviderGraph = 2;
+
+		private bool keepQueue;
+		private MailEngine mailEngine;
+		private GmailClient gmailClient;
+		private MailGraphClient graphClient;
+		private int currentAction;
+		private FirewallSettings sslOptions;
+		private ProxySettings firewallOptions;
+		private bool queueToMemory;
+		private MailerCore mailer;
+		private CertificateHandle sourceMessage;
+		private CertificateHandle targetMessage;
+		private CertificateHandle resultMessage;
+		private int timeout;
+		private MessageFields messageFields = new MessageFields();
+		private int serviceProvider = ProviderSmtp;
+		private IMailClient3 host = null;
+		private TextBuffer mimeBuffer = new TextBuffer();
+		private AttachmentStream outputStream = null;
+
+		public MailService(object parent, object settingsObj) : base(settingsObj)
+		{
+			if (parent is IMailClient3)
+			{
+				host = (IMailClient3)parent;
+			}
+
+			mailer = new MailerCore(parent, settingsObj);
+
+			sslOptions = new FirewallSettings();
+			firewallOptions = new ProxySettings();
+
+			ResetState();
+		}
+
+		public ItemList GetAttachments()
+		{
+			return mailer.d();
+		}
+
+
+		/// <summary>
+		/// Clears every property and drops the provider clients, so the next use creates fresh ones
+		/// with default settings.
+		/// </summary>
+		private void ResetState()
+		{
+			mailer.j(false);
+			mailer.A(false);
+			mailer.ou(true);
+			// Enables the BCC header by default on every reset.
+			mailer.KW("AddBCcHeader=True");
+			serviceProvider = ProviderSmtp;
+
+			messageFields.Reset();
+			timeout = 0;
+			queueToMemory = false;
+
+			mailEngine = null;
+			gmailClient = null;
+			graphClient = null;
+			outputStream = null;
+			keepQueue = false;
+
+			SetSubject("");
+			SetBody("");
+			SetFrom("");
+			SetReplyTo("");
+			SetPort(0);
+			SetHost("");
+			SetUserName("");
+			SetPassword("");
+			SetServer("");
+			SetCharset("");
+			SetAttachmentPath("");
+			SetAuthToken("");
+		}
+
+		public string GetSubject()
+		{
+			return ((IMailerBase)mailer).L();
+		}
+		public string GetBody()
+		{
+			return ((IMailerBase)mailer).v();
+		}
+		public string GetCharset()
+		{
+			return mailer.sR();
+		}
+		public string GetFrom()
+		{
+			return ((IMailerBase)mailer).t();
+		}
+		public int GetPort()
+		{
+			return mailer.sA();
+		}
+		public string GetUserName()
+		{
+			return mailer.L();
+		}
+		public string GetReplyTo()
+		{
+			return mailer.gJ();
+		}
+		public string GetAuthToken()
+		{
+			return mailer.si();
+		}
+		public string GetHost()
+		{
+			return ((IMailerBase)mailer).z();
+		}
+		public string GetServer()
+		{
+			return ((IMailerBase)mailer).q();
+		}
+		public string GetAttachmentPath()
+		{
+			return mailer.ss();
+		}
+
+		public void SetSubject(string value)
+		{
+			((IMailerBase)mailer).I(value);
+		}
+		public void SetBody(string value)
+		{
+			mailer.d(value);
+		}
+		public void SetFrom(string value)
+		{
+			mailer.t(value);
+		}
+		public void SetReplyTo(string value)
+		{
+			mailer.oQ(value);
+		}
+		public void SetPort(int value)
+		{
+			mailer.oF(value);
+		}
+		public void SetHost(string value)
+		{
+			mailer.I(value);
+		}
+		public void SetUserName(string value)
+		{
+			mailer.gT(value);
+		}
+		public void SetPassword(string value)
+		{
+			mailer.ob(value);
+		}
+		public void SetServer(string value)
+		{
+			mailer.oY(value);
+		}
+		public void SetCharset(string value)
+		{
+			((IMailerBase)mailer).oo(value);
+		}
+		public void SetAttachmentPath(string value)
+		{
+			mailer.p(value);
+		}
+		public void SetAuthToken(string value)
+		{
+			((IMailerBase)mailer).oj(value);
+		}
+
+		public FirewallSettings GetSslOptions()
+		{
+			return sslOptions;
+		}
+		public void SetSslOptions(FirewallSettings value)
+		{
+			sslOptions = value;
+		}
+
+		public bool IsIdle()
+		{
+			return currentAction == 0;
+		}
+
+		public ProxySettings GetFirewallOptions()
+		{
+			return firewallOptions;
+		}
+		public void SetFirewallOptions(ProxySettings value)
+		{
+			firewallOptions = value;
+		}
+
+		public int GetServiceProvider()
+		{
+			return serviceProvider;
+		}
+		public void SetServiceProvider(int value)
+		{
+			// Valid providers are 0 to 2, matching the three Provider constants.
+			if ((value < 0) || (value >= 3))
+			{
+				throw new MailException(202, "Invalid service provider.");
+			}
+
+			serviceProvider = value;
+		}
+
+		public CertificateHandle GetSourceMessage()
+		{
+			return sourceMessage;
+		}
+		public void SetSourceMessage(CertificateHandle value)
+		{
+			sourceMessage = value;
+		}
+
+		public CertificateHandle GetTargetMessage()
+		{
+			return targetMessage;
+		}
+		public void SetTargetMessage(CertificateHandle value)
+		{
+			targetMessage = value;
+		}
+
+		public CertificateHandle GetResultMessage()
+		{
+			return resultMessage;
+		}
+
+		public int GetTimeout()
+		{
+			return timeout;
+		}
+		public void SetTimeout(int value)
+		{
+			timeout = value;
+		}
+
+		public MessageFields GetMessageFields()
+		{
+			return messageFields;
+		}
+		public void SetMessageFields(MessageFields value)
+		{
+			messageFields = value;
+		}
+
+		/// <summary>
+		/// SMTP has no token state, so it gets an empty OAuthConfig and no client is created.
+		/// </summary>
+		public OAuthConfig GetServiceResult()
+		{
+			if ((serviceProvider != ProviderGmail) && (serviceProvider != ProviderGraph))
+			{
+				return new OAuthConfig();
+			}
+
+			InitializeService();
+
+			switch (serviceProvider)
+			{
+				case ProviderGmail:
+				{
+					return gmailClient.GetOAuthToken();
+				}
+				case ProviderGraph:
+				{
+					return graphClient.GetOAuthState();
+				}
+			}
+
+			return new OAuthConfig();
+		}
+
+		public void Reset()
+		{
+			ResetState();
+		}
+
+		/// <summary>
+		/// KeepQueue, OverrideFilename and ParseHTML are handled here; every other setting goes to
+		/// the current provider, created first if needed.
+		/// </summary>
+		protected internal override string KW(ConfigQuery settings)
+		{
+			string retval;
+			if (settings.s("KeepQueue"))
+			{
+				// With no value, the setting reads the current state; otherwise it stores the
+				// value and returns an empty string.
+				if (settings.u())
+				{
+					retval = keepQueue.ToString();
+				}
+				else
+				{
+					keepQueue = settings.X();
+					retval = "";
+				}
+			}
+			else if (settings.s("OverrideFilename"))
+			{
+				retval = mailer.KW(settings);
+			}
+			else if (settings.s("ParseHTML"))
+			{
+				if (settings.u()) retval = mailer.z().ToString();
+				else
+				{
+					mailer.ou(settings.X()); retval = "";
+				}
+			}
+			else
+			{
+				InitializeService();		// Initialize underlying service
+
+				switch (serviceProvider)
+				{
+					case ProviderSmtp:
+					{
+						retval = mailEngine.KW(settings);
+						break;
+					}
+					case ProviderGmail:
+					{
+						retval = gmailClient.GetOrSetSetting(settings);
+						break;
+					}
+					case ProviderGraph:
+					{
+						retval = graphClient.GetProperty(settings);
+						break;
+					}
+					default:
+					{
+						throw new MailException(202, "Invalid service provider.");
+					}
+				}
+			}
+
+			return retval;
+		}
+		/// <summary>
+		/// Only refreshes the access token of the two token providers; for SMTP it does nothing.
+		/// </summary>
+		public void ProcessQueue()
+		{
+			if ((serviceProvider != ProviderGmail) && (serviceProvider != ProviderGraph))
+			{
+				return;
+			}
+
+			ApplySettings();
+
+			switch (serviceProvider)
+			{
+				case ProviderGmail:
+				{
+					gmailClient.RefreshAccessToken();
+					break;
+				}
+				case ProviderGraph:
+				{
+					graphClient.RefreshAccessToken();
+					break;
+				}
+			}
+		}
+
+		public void Send()
+		{
+			DoAction(1);
+		}
+
+		public void SetLocalFile(string value)
+		{
+			mailer.L(value);
+		}
+
+		/// <summary>
+		/// Index must be below the current attachment count, or error 202 is thrown.
+		/// </summary>
+		public void SetAttachmentStream(int i, AttachmentStream o)
+		{
+			if (mailer.d().Count <= i)
+			{
+				throw new MailException(202, "Error: Bad Message Attachments size.");
+			}
+
+			((MailAttachment)(mailer.d()[i])).A(o);
+		}
+
+		/// <summary>
+		/// Sends every file the directory filter returns, in list order; an empty list returns
+		/// without sending, and the first failure stops the loop and leaves later files untouched.
+		/// </summary>
+		public void SendQueuedDirectory(string queuedir)
+		{
+			FileHandle d = new FileHandle(queuedir);
+			// The normalized path replaces the argument, so the error text and per-file paths use
+			// that form.
+			queuedir = d.YO();
+			if (!d.s())
+			{
+				string error = "Could not find QueueDir \"" + queuedir + "\".";
+
+				throw new MailException(202, error);
+			}
+
+			string[] list = d.j(new DirectoryFilter());
+			if ((list == null) || (list.Length == 0))
+			{
+				return;
+			}
+
+			try
+			{
+				for (int i = 0; i < list.Length; i++)
+				{
+					SendQueuedFile(queuedir, list[i]);
+				}
+			}
+			finally
+			{
+				q();
+			}
+		}
+
+		/// <summary>
+		/// Moves the queued file to a ".sending" name before reading it, so another pass over the
+		/// directory does not pick up the same message twice.
+		/// </summary>
+		private void SendQueuedFile(string queueDir, string filename)
+		{
+			KV();
+
+			FileHandle fmsg = null;
+			FileReaderStream fstr = null;
+
+			// Adds the separator only when missing, so "q" and "q/" give the same full path.
+			if (!queueDir.EndsWith(FileHandle.w(), StringComparison.Ordinal))
+			{
+				queueDir += FileHandle.w();
+			}
+
+			string path = queueDir + filename;
+			// Path without its extension; for "q/msg.queued" this gives "q/msg", from which the
+			// ".sending", ".sent" and ".failed" names are built.
+			string pathwoe = MailUtils.q(path, 0, path.LastIndexOf(".", StringComparison.Ordinal));
+
+			bool success = false;
+
+			try
+			{
+				fmsg = new FileHandle(path);
+
+				// If the rename fails, nothing has been read or sent and the file keeps its
+				// original name.
+				if (!fmsg.A(new FileHandle(pathwoe + ".sending")))
+				{
+					throw new MailException(306, "Could not create file \"" + pathwoe + ".sending\".");
+				}
+
+				// After the rename the old handle no longer names a file, so a new handle for the
+				// ".sending" file is opened.
+				fmsg = new FileHandle(pathwoe + ".sending");
+				fstr = new FileReaderStream(fmsg.YO(), "r");
+				BinaryBuffer readval = new BinaryBuffer();
+
+				byte[] buffer = new byte[65536];
+				int nb = 0;
+
+				while ((nb = fstr.r(buffer, 0, buffer.Length)) > 0)
+				{
+					readval.j(buffer, 0, nb);
+				}
+
+				mimeBuffer.v(MailUtils.JT(readval.j()));
+
+				ApplySettings();		// initialize underlying service
+
+				switch (serviceProvider)
+				{
+					case ProviderSmtp:
+					{
+						mailEngine.KW("MIMEMessage=" + mimeBuffer.s());
+						mailEngine.hj();
+						break;
+					}
+					case ProviderGmail:
+					{
+						gmailClient.KW("MIMEMessage=" + mimeBuffer.s());
+						gmailClient.SendMessage();
+						break;
+					}
+					case ProviderGraph:
+					{
+						graphClient.KW("MIMEMessage=" + mimeBuffer.s());
+						graphClient.SendMail(false);
+						break;
+					}
+				}
+
+				success = true;
+			}
+			catch (IOException)
+			{
+				throw new MailException(305, "Could not read file.");
+			}
+			finally
+			{
+				try
+				{
+					// Close errors are swallowed so the finally block still goes on to rename or
+					// delete the file.
+					if (fstr != null) fstr.d();
+				}
+				catch (IOException)
+				{
+				}
+				// Only a successful send either deletes the file or, with KeepQueue, renames it to
+				// ".sent"; any failure renames it to ".failed", so it is not retried on the next
+				// pass.
+				if (success)
+				{
+					if (keepQueue)
+					{
+						if (!fmsg.A(new FileHandle(pathwoe + ".sent"))) throw new MailException(306, "Could not create file \"" + pathwoe + ".sent\".");
+					}
+					else
+					{
+						if (!fmsg.f()) throw new MailException(304, "Could not delete file \"" + pathwoe + ".sending\".");
+					}
+				}
+				else
+				{
+					if (!fmsg.A(new FileHandle(pathwoe + ".failed"))) throw new MailException(306, "Could not create file \"" + pathwoe + ".failed\".");
+				}
+			}
+		}
+
+		/// <summary>
+		/// A message starting with "*" queues to memory and returns the encoded MIME text; any
+		/// other value is taken as a file location and the queued file path is returned.
+		/// </summary>
+		public string QueueMessage(string message)
+		{
+			queueToMemory = (message != null) && (message.StartsWith("*", StringComparison.Ordinal));
+
+			mimeBuffer.u();
+
+			FileHandle fil;
+			string tempfile;
+			int n;
+
+			if (queueToMemory)
+			{
+				StreamCollector mstr = new StreamCollector();
+
+				byte[] result;
+
+				try
+				{
+					// Swapping the stream under the lock closes any stream still open before the
+					// collector takes its place.
+					lock (hlh)
+					{
+						CloseOutputStream();
+						outputStream = mstr;
+					}
+					BuildMimeMessage();
+
+					outputStream.Ko(MailUtils.JI(mimeBuffer.s()));
+
+					result = mstr.G();
+				}
+				catch (IOException ex)
+				{
+					throw new MailException(304, ex.Message);
+				}
+				finally
+				{
+					// The output stream is closed on every path, so a failed build does not keep
+					// the file or collector open.
+					CloseOutputStream();
+				}
+
+				return MailUtils.bY(result, ((IEngineConfig)this).T.k());
+			}
+			else
+			{
+				fil = null;
+				fil = FileHandle.G(message);
+
+				tempfile = fil.YO();
+
+				try
+				{
+					OpenOutputFile(tempfile);
+
+					BuildMimeMessage();
+					outputStream.Ko(MailUtils.JI(mimeBuffer.s()));
+				}
+				catch (IOException ex)
+				{
+					throw new MailException(303, ex.Message);
+				}
+				finally
+				{
+					CloseOutputStream();
+				}
+
+				// Tries "name.queued", then "name_0.queued", "name_1.queued" and so on, until a
+				// rename succeeds or n reaches 10000.
+				string queuedPath = MailUtils.q(tempfile, 0, tempfile.LastIndexOf(".", StringComparison.Ordinal));
+				n = 0;
+				while (!fil.A(new FileHandle(queuedPath + ".queued")) && (n < 10000))
+				{
+					string pathwoe = MailUtils.q(tempfile, 0, tempfile.LastIndexOf(".", StringComparison.Ordinal));
+					queuedPath = pathwoe + "_" + (n++).ToString();
+				}
+
+				// This returns the path from fil, not the queued name chosen in the loop.
+				return fil.YO();
+			}
+		}
+
+		/// <summary>
+		/// Send passes 1; any other nonzero count claims the busy slot and returns at once, and 0
+		/// skips it and goes to base.KB.
+		/// </summary>
+		private void DoAction(int count)
+		{
+			if (count == 0)
+			{
+				base.KB();
+				return;
+			}
+
+			// The busy check and the claim of currentAction happen under the same lock, so a
+			// second concurrent call fails with 701 instead of running alongside.
+			lock (hlh)
+			{
+				if (currentAction != 0)
+				{
+					throw new MailException(701, "Busy performing current action.");
+				}
+				KV();
+				currentAction = count;
+			}
+
+			try
+			{
+				int count_ = count;
+				int userInt = count_;
+
+				if (userInt != 1)
+				{
+					return;
+				}
+
+				// The MIME text must be built before ApplySettings, because each provider receives
+				// it through a "MIMEMessage=" setting just before its send call.
+				BuildMimeMessage();
+				ApplySettings();		// Initialize underlying service
+
+				switch (serviceProvider)
+				{
+					case ProviderSmtp:
+					{
+						mailEngine.KW("MIMEMessage=" + mimeBuffer.s());
+						mailEngine.hj();
+						break;
+					}
+					case ProviderGmail:
+					{
+						gmailClient.KW("MIMEMessage=" + mimeBuffer.s());
+						gmailClient.SendMessage();
+						break;
+					}
+					case ProviderGraph:
+					{
+						graphClient.KW("MIMEMessage=" + mimeBuffer.s());
+						graphClient.SendMail(false);
+						break;
+					}
+				}
+			}
+			finally
+			{
+				// The slot is always released in finally, so a failed send does not leave the
+				// component reporting busy.
+				lock (hlh)
+				{
+					currentAction = 0;
+					KU();
+
+					q();
+				}
+			}
+		}
+
+		/// <summary>
+		///   performs lazy initialization of sub-objects
+		/// </summary>
+		private void InitializeService()
+		{
+			switch (serviceProvider)
+			{
+				case ProviderSmtp:
+				{
+					if (mailEngine == null)
+					{
+						SmtpEventForwarder forwarder = new SmtpEventForwarder(this);
+						mailEngine = new MailEngine(forwarder, hlh);
+					}
+
+					break;
+				}
+				case ProviderGmail:
+				{
+					if (gmailClient == null)
+					{
+						PopEventForwarder forwarder = new PopEventForwarder(this);
+						gmailClient = new GmailClient(forwarder, hlh);
+					}
+
+					break;
+				}
+				case ProviderGraph:
+				{
+					if (graphClient == null)
+					{
+						ImapEventForwarder forwarder = new ImapEventForwarder(this);
+						graphClient = new MailGraphClient(forwarder, hlh);
+					}
+
+					break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Pushes the current properties to the client on every send, so changes made after the
+		/// client was created still apply.
+		/// </summary>
+		private void ApplySettings()
+		{
+			InitializeService();
+
+			switch (serviceProvider)
+			{
+				case ProviderSmtp:
+				{
+					mailEngine.hs(targetMessage);
+					mailEngine.hk(sourceMessage);
+					mailEngine.hn(timeout);
+					// resultMessage is read back from the client here, so it is only current after
+					// a send or queue pass.
+					resultMessage = mailEngine.gv();
+					((IEngineCredentials)mailEngine).M(messageFields.GetFieldOne());
+					mailEngine.b(messageFields.GetFieldTwo());
+					mailEngine.bm(firewallOptions);
+					mailEngine.fL(sslOptions);
+
+					break;
+				}
+				case ProviderGmail:
+				{
+					gmailClient.hs(targetMessage);
+					gmailClient.hk(sourceMessage);
+					gmailClient.hn(timeout);
+					resultMessage = gmailClient.gv();
+					gmailClient.SetAccessToken(messageFields.GetFieldThree());
+					gmailClient.bm(firewallOptions);
+					gmailClient.fL(sslOptions);
+
+					break;
+				}
+				case ProviderGraph:
+				{
+					graphClient.hs(targetMessage);
+					graphClient.hk(sourceMessage);
+					graphClient.hn(timeout);
+					resultMessage = graphClient.gv();
+					graphClient.SetAccessToken(messageFields.GetFieldThree());
+					graphClient.bm(firewallOptions);
+					graphClient.fL(sslOptions);
+
+					break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Message text is the header block, a CRLF, then the body, which gives the blank line that
+		/// separates MIME headers from the body.
+		/// </summary>
+		private void BuildMimeMessage()
+		{
+			TextBuffer msg = new TextBuffer();
+
+			mimeBuffer.u();
+
+			// Both calls on mailer must run before the header and body are read.
+			mailer.X();
+			mailer.M();
+
+			msg.u(((IMailerBase)mailer).j());
+			msg.u("\r\n");
+			msg.M(mailer.sj());
+
+			mimeBuffer.p(msg.s(), msg.A());
+		}
+
+		private void OpenOutputFile(string tempfile)
+		{
+			lock (hlh)
+			{
+				try
+				{
+					CloseOutputStream();
+					outputStream = new StreamAdapter(new FileStreamSource(tempfile));
+				}
+				catch (IOException ex)
+				{
+					throw new MailException(303, ex.Message);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Close errors are ignored and the field is always nulled, so a second call does nothing.
+		/// </summary>
+		private void CloseOutputStream()
+		{
+			lock (hlh)
+			{
+				if (outputStream != null)
+				{
+					try
+					{
+						outputStream.Ko();
+					}
+					catch (IOException)
+					{
+					}
+					finally
+					{
+						outputStream = null;
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Events reach the host only when the parent passed in implements IMailClient3; otherwise
+		/// they are dropped.
+		/// </summary>
+		public void FireLog(int logLevel, string message, string logType)
+		{
+			if (host != null) host.FireLog(logLevel, message, logType);
+		}
+		public override void FireError(int errorCode, string errorDescription)
+		{
+			if (host != null) host.FireError(errorCode, errorDescription);
+		}
+		public void FireSSLStatus(string message)
+		{
+			if (host != null) host.FireSSLStatus(message);
+		}
+		public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept)
+		{
+			if (host != null) host.FireSSLServerAuthentication(certEncoded, certSubject, certIssuer, status, accept);
+		}
+	}
+
+	/// <summary>
+	/// Passes the SMTP engine's log and security events to the owning MailService; the identity
+	/// list event is ignored.
+	/// </summary>
+	internal sealed class SmtpEventForwarder : IMailClient4, IMailClient2
+	{
+		protected internal MailService owner; // parent class instance
+
+		internal static byte[] sharedBuffer;
+
+		public SmtpEventForwarder(MailService value)
+		{
+			owner = value;
+		}
+		public void FireLog(int logLevel, string message, string logType)
+		{
+			owner.FireLog(logLevel, message, logType);
+		}
+		public void FireError(int errorCode, string errorDescription)
+		{
+			owner.FireError(errorCode, errorDescription);
+		}
+		public void FireSSLStatus(string message)
+		{
+			owner.FireSSLStatus(message);
+		}
+		public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept)
+		{
+			owner.FireSSLServerAuthentication(certEncoded, certSubject, certIssuer, status, accept);
+		}
+
+		public void FireIdentityList(string identity)
+		{
+		}
+	}
+
+	/// <summary>
+	/// Passes the Gmail client's log and security events to the owner; transfer and message events
+	/// are ignored.
+	/// </summary>
+	internal sealed class PopEventForwarder : IMailComponentHost, IMailClient2
+	{
+		protected internal MailService owner; // parent class instance
+
+		public PopEventForwarder(MailService value)
+		{
+			owner = value;
+		}
+
+		public void FireLog(int logLevel, string message, string logType)
+		{
+			owner.FireLog(logLevel, message, logType);
+		}
+
+		public void FireError(int errorCode, string errorDescription)
+		{
+			owner.FireError(errorCode, errorDescription);
+		}
+
+		public void FireSSLStatus(string message)
+		{
+			owner.FireSSLStatus(message);
+		}
+
+		public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept)
+		{
+			owner.FireSSLServerAuthentication(certEncoded, certSubject, certIssuer, status, accept);
+		}
+
+		public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text)
+		{
+		}
+		public void FireMessageHeader(string senderIdentity, string header)
+		{
+		}
+		public void FireMessageInfo(string senderIdentity, string messageId, string ipAddress, string bodyFormat, string contentType, string messageParts, string encoding, string date, string from, string subject, string to, int size)
+		{
+		}
+		public void FireMessagePart(string senderIdentity, string messageId, string contentType, string name, int size, string category)
+		{
+		}
+	}
+
+	/// <summary>
+	/// Passes the Graph client's log and security events to the owner; list and transfer events are
+	/// ignored.
+	/// </summary>
+	internal sealed class ImapEventForwarder : IMailEngineHost, IMailClient2
+	{
+		protected internal MailService owner; // parent class instance
+
+		public ImapEventForwarder(MailService value)
+		{
+			owner = value;
+		}
+
+		public void FireLog(int logLevel, string message, string logType)
+		{
+			owner.FireLog(logLevel, message, logType);
+		}
+
+		public void FireError(int errorCode, string errorDescription)
+		{
+			owner.FireError(errorCode, errorDescription);
+		}
+
+		public void FireSSLStatus(string message)
+		{
+			owner.FireSSLStatus(message);
+		}
+
+		public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept)
+		{
+			owner.FireSSLServerAuthentication(certEncoded, certSubject, certIssuer, status, accept);
+		}
+
+		public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text)
+		{
+		}
+		public void FireMessageList(string mailbox, string id1, string id2, string subject, string messageType, bool isRead, string senderName, string senderEmail, string received)
+		{
+		}
+		public void FireAttachmentList(string mailbox, string messageId, string folderId, string attachmentId, byte[] content, string contentType, string createDate, bool isHidden, int size)
+		{
+		}
+		public void FireCategoryList(string mailbox, string categoryId, string label)
+		{
+		}
+		public void FireFolderList(string mailbox, string folderId, string displayName, int displayOrder, int totalItemCount, int unreadItemCount)
+		{
+		}
+	}
+
+	internal sealed class MessageFields : DataRecord
+	{
+		private string fieldOne = "";
+		private string fieldTwo = "";
+		private string fieldThree = "";
+
+		public void Reset()
+		{
+			fieldOne = "";
+			fieldTwo = "";
+			fieldThree = "";
+		}
+
+		public void SetFieldOne(string value)
+		{
+			fieldOne = value;
+		}
+		public void SetFieldTwo(string value)
+		{
+			fieldTwo = value;
+		}
+		public void SetFieldThree(string value)
+		{
+			fieldThree = value;
+		}
+
+		public string GetFieldOne()
+		{
+			return fieldOne;
+		}
+		public string GetFieldTwo()
+		{
+			return fieldTwo;
+		}
+		public string GetFieldThree()
+		{
+			return fieldThree;
+		}
+	}
+
+	internal sealed class LoginCredentials : DataRecord
+	{
+		private string userName;
+		private string password;
+
+		public void SetUserName(string value)
+		{
+			userName = value;
+		}
+		public void SetPassword(string value)
+		{
+			password = value;
+		}
+
+		public string GetUserName()
+		{
+			return userName;
+		}
+		public string GetPassword()
+		{
+			return password;
+		}
+	}
+
+	internal sealed class MessageSummary : DataRecord
+	{
+		private string subject;
+		private string from;
+		private string to;
+		private string cc;
+		private string charset;
+		private string replyTo;
+		private string messageId;
+		private string body;
+		private string date;
+		private string bcc;
+		private string htmlBody;
+		private int priority;
+		private ItemList attachments;
+		private ItemList headers;
+
+		public void SetSubject(string value)
+		{
+			subject = value;
+		}
+		public void SetFrom(string value)
+		{
+			from = value;
+		}
+		public void SetTo(string value)
+		{
+			to = value;
+		}
+		public void SetCc(string value)
+		{
+			cc = value;
+		}
+		public void SetHtmlBody(string value)
+		{
+			htmlBody = value;
+		}
+		public void SetPriority(int value)
+		{
+			priority = value;
+		}
+		public void SetReplyTo(string value)
+		{
+			replyTo = value;
+		}
+		public void SetCharset(string value)
+		{
+			charset = value;
+		}
+		public void SetBcc(string value)
+		{
+			bcc = value;
+		}
+		public void SetMessageId(string value)
+		{
+			messageId = value;
+		}
+		public void SetDate(string value)
+		{
+			date = value;
+		}
+		public void SetBody(string value)
+		{
+			body = value;
+		}
+		/// <summary>
+		/// Copies the items into a new list, so later changes to the caller's list do not show
+		/// here.
+		/// </summary>
+		public void SetAttachments(ItemList value)
+		{
+			attachments = new ItemList();
+			attachments.AddRange(value);
+		}
+		public void SetHeaders(ItemList value)
+		{
+			headers = new ItemList();
+			headers.AddRange(value);
+		}
+
+		public string GetSubject()
+		{
+			return subject;
+		}
+		public string GetFrom()
+		{
+			return from;
+		}
+		public string GetTo()
+		{
+			return to;
+		}
+		public string GetCc()
+		{
+			return cc;
+		}
+		public string GetHtmlBody()
+		{
+			return htmlBody;
+		}
+		public string GetReplyTo()
+		{
+			return replyTo;
+		}
+		public int GetPriority()
+		{
+			return priority;
+		}
+		public string GetCharset()
+		{
+			return charset;
+		}
+		public string GetBcc()
+		{
+			return bcc;
+		}
+		public string GetMessageId()
+		{
+			return messageId;
+		}
+		public string GetDate()
+		{
+			return date;
+		}
+		public string GetBody()
+		{
+			return body;
+		}
+		public ItemList GetAttachments()
+		{
+			return attachments;
+		}
+		public ItemList GetHeaders()
+		{
+			return headers;
+		}
+	}
+
+	internal sealed class AttachmentInfo : DataRecord
+	{
+		private string fileName;
+		private string contentType;
+		private string description;
+		private string encoding;
+		private int size;
+
+		private string contentId;
+
+		public void SetFileName(string value)
+		{
+			fileName = value;
+		}
+		public void SetContentType(string value)
+		{
+			contentType = value;
+		}
+		public void SetSize(int value)
+		{
+			size = value;
+		}
+		public void SetDescription(string value)
+		{
+			description = value;
+		}
+		public void SetEncoding(string value)
+		{
+			encoding = value;
+		}
+		public void SetContentId(string value)
+		{
+			contentId = value;
+		}
+
+		public string GetFileName()
+		{
+			return fileName;
+		}
+		public string GetContentType()
+		{
+			return contentType;
+		}
+		public string GetEncoding()
+		{
+			return encoding;
+		}
+		public string GetDescription()
+		{
+			return description;
+		}
+		public int GetSize()
+		{
+			return size;
+		}
+		public string GetContentId()
+		{
+			return contentId;
+		}
+	}
+}

@@ -1,0 +1,51 @@
+namespace GraphMail {
+	/// <summary>
+	/// Forwards only log, error and secure-connection events; transfer, header, info and part
+	/// events are accepted and ignored.
+	/// </summary>
+	internal sealed class MessageEventForwarder : MessageForwarderBase, IContactAddressing {
+
+		protected internal EventSource Sink;
+		public MessageEventForwarder(EventSource sink) {
+			Sink = sink;
+		}
+
+		public void FireLog(int logLevel, string message, string logType) {
+			Sink.FireLog(logLevel, message, logType);
+		}
+
+		public void FireError(int errorCode, string description) {
+			Sink.FireError(errorCode, description);
+		}
+
+		public void FireSSLStatus(string message) {
+			Sink.FireSSLStatus(message);
+		}
+
+		/// <summary>
+		/// The accept array is handed on as is, so whatever the sink writes into it is what the
+		/// caller sees.
+		/// </summary>
+		public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
+			Sink.FireSSLServerAuthentication(certEncoded, certSubject, certIssuer, status, accept);
+		}
+
+		/// <summary>
+		/// The empty handlers below keep message data from reaching the sink; adding a body here
+		/// starts forwarding it.
+		/// </summary>
+		public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) {
+		}
+
+		public void FireMessageHeader(string field, string value) {
+		}
+
+		public void FireMessageInfo(string id, string subject, string from, string to, string cc, string bcc, string receivedDate, string sentDate, string flags, string categories, string preview, int size) {
+		}
+
+		public void FireMessagePart(string partId, string contentType, string contentDisposition, string fileName, int size, string data) {
+		}
+
+	}
+
+}

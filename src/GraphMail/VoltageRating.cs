@@ -1,0 +1,15 @@
+namespace GraphMail
+{
+	/// <summary>
+	/// Sealed subtype, so callers can catch it as MailException.
+	/// </summary>
+	internal sealed class VoltageRating : MailException
+	{
+		/// <summary>
+		/// Passes code and message unchanged to the base constructor.
+		/// </summary>
+		public VoltageRating(int code, string message) : base(code, message)
+		{
+		}
+	}
+}
