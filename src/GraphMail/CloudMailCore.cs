@@ -68,11 +68,11 @@ namespace GraphMail {
       return this.requestUrl.v(value);
     }
 
-    protected internal int SetAccessKeyId(string value)  {
+    protected internal int SetErrorCodePath(string value)  {
       return this.errorCodePath.v(value);
     }
 
-    protected internal int SetSecretKey(string value)  {
+    protected internal int SetErrorMessagePath(string value)  {
       return this.errorMessagePath.v(value);
     }
 
@@ -89,6 +89,12 @@ namespace GraphMail {
       this.accessKeyId.b();
       return retVal;
     }
+
+    public new string u() { return GetAccessKeyId(); }
+    public int M(string value) { return ResetAccessKeyId(value); }
+    public string A() { return GetSecretKey(); }
+    public int b(string value) { return ResetSecretKey(value); }
+    public string k(string url, string data, string headers) { return SendSignedRequest(url, data, headers); }
 
     protected internal int AddSignatureParameters()  {
       int result = 0;

@@ -4,10 +4,10 @@ using System.Threading.Tasks;
 namespace GraphMail {
   internal sealed partial class GraphMailClient : Logger, IMailClient, IConfigurable {
     /// <summary>
-    /// Mark a message as read or un-read.
+    /// List the attachments of a message.
     /// </summary>
     /// <param name="messageid">Message ID</param>
-    public async Task MarkMessageRead(string messageid) {
+    public async Task ListAttachments(string messageid) {
       // Every public method checks its required ids before building a URL, so no request is built
       // from an empty id.
       if (StringHelper.DM(messageid)) throw new CloudMailException2(1301, "Error: The message id cannot be null.");
@@ -136,11 +136,11 @@ namespace GraphMail {
     }
 
     /// <summary>
-    /// Delete a message attachment.
+    /// Fetch a message attachment.
     /// </summary>
     /// <param name="messageid">Message ID</param>
     /// <param name="attachmentid">Attachment ID</param>
-    public async Task DeleteAttachment(string messageid,string attachmentid) {
+    public async Task FetchAttachment(string messageid,string attachmentid) {
       if( StringHelper.DM( messageid ) )
         throw new CloudMailException2( 1301 , "Error: The message id cannot be null." );
       if( StringHelper.DM( attachmentid ) )
@@ -152,11 +152,11 @@ namespace GraphMail {
     }
 
     /// <summary>
-    /// Download a message attachment.
+    /// Delete a message attachment.
     /// </summary>
     /// <param name="messageid">Message ID</param>
     /// <param name="attachmentid">Attachment ID</param>
-    public async Task DownloadAttachment(string messageid,string attachmentid) {
+    public async Task DeleteAttachment(string messageid,string attachmentid) {
       if( StringHelper.DM( messageid ) )
         throw new CloudMailException2( 1301 , "Error: The message id cannot be null." );
       if( StringHelper.DM( attachmentid ) )
@@ -168,9 +168,9 @@ namespace GraphMail {
     }
 
     /// <summary>
-    /// Reply to all recipients excluding the user.
+    /// List the categories of the mailbox.
     /// </summary>
-    public async Task ReplyAll() {
+    public async Task ListCategories() {
       BuildSimpleUrl( 17 );
 
       await CheckStatusAsync( 17 );
@@ -193,11 +193,11 @@ namespace GraphMail {
     }
 
     /// <summary>
-    /// Delete a category.
+    /// Get a category.
     /// </summary>
     /// <param name="categoryid">Category ID</param>
-    public async Task DeleteCategory(string categoryid) {
-      // This check and the one in GetCategory use the constructor without the 1301 code that the
+    public async Task GetCategory(string categoryid) {
+      // This check and the one in DeleteCategory use the constructor without the 1301 code that the
       // other checks pass.
       if( StringHelper.DM( categoryid ) )
         throw new CloudMailException2( "Error: The category id cannot be null." );
@@ -224,10 +224,10 @@ namespace GraphMail {
     }
 
     /// <summary>
-    /// Get a category.
+    /// Delete a category.
     /// </summary>
     /// <param name="categoryid">Category ID</param>
-    public async Task GetCategory(string categoryid) {
+    public async Task DeleteCategory(string categoryid) {
       if( StringHelper.DM( categoryid ) )
         throw new CloudMailException2( "Error: The category id cannot be null." );
 
@@ -236,7 +236,7 @@ namespace GraphMail {
       await HandleErrorAsync( 21 , categoryid );
     }
 
-    public async Task ListMessages(string folderid) {
+    public async Task ListFolders(string folderid) {
       // An empty folder id picks operation 22 and any other id picks 23, so an empty id is allowed
       // and is still passed to the URL builder.
       int operation = StringHelper.DM( folderid ) ? 22 : 23;
@@ -246,11 +246,11 @@ namespace GraphMail {
     }
 
     /// <summary>
-    /// Get message categories for a user.
+    /// List the changes in a folder, or in the folder tree when no id is given.
     /// </summary>
-    /// <param name="messageid">Message ID</param>
-    /// <param name="position">Position</param>
-    public async Task ListCategories(string messageid,int position) {
+    /// <param name="messageid">Folder ID</param>
+    /// <param name="position">Maximum page size</param>
+    public async Task ListChanges(string messageid,int position) {
       // An empty message id picks operation 24 and any other id picks 2, so an empty id is not
       // rejected here.
       int operation = StringHelper.DM( messageid ) ? 24 : 2;
@@ -289,10 +289,10 @@ namespace GraphMail {
     }
 
     /// <summary>
-    /// Get the hidden messages in a mail folder.
+    /// Delete a mail folder.
     /// </summary>
     /// <param name="folderid">Mail folder ID</param>
-    public async Task GetHiddenMessages(string folderid) {
+    public async Task DeleteFolder(string folderid) {
       if( StringHelper.DM( folderid ) )
         throw new CloudMailException2( 1301 , "Error: The folder id cannot be null." );
 
@@ -302,11 +302,11 @@ namespace GraphMail {
     }
 
     /// <summary>
-    /// Update a mail folder.
+    /// Copy a mail folder.
     /// </summary>
     /// <param name="folderid">Mail folder ID</param>
     /// <param name="destfolderid">The destination folder ID</param>
-    public async Task UpdateFolder(string folderid,string destfolderid) {
+    public async Task CopyFolder(string folderid,string destfolderid) {
       if( StringHelper.DM( folderid ) )
         throw new CloudMailException2( 1301 , "Error: The folder id cannot be null." );
 
@@ -323,11 +323,11 @@ namespace GraphMail {
     }
 
     /// <summary>
-    /// Rename a mail folder.
+    /// Move a mail folder.
     /// </summary>
     /// <param name="folderid">Mail folder ID</param>
-    /// <param name="name">New folder name</param>
-    public async Task RenameFolder(string folderid,string name) {
+    /// <param name="name">The destination folder ID</param>
+    public async Task MoveFolder(string folderid,string name) {
       if( StringHelper.DM( folderid ) )
         throw new CloudMailException2( 1301 , "Error: The folder id cannot be null." );
       if( StringHelper.DM( name ) )

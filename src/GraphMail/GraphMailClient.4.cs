@@ -226,7 +226,7 @@ namespace GraphMail {
             if (isDisposed){
               contentType += ",";
               secondaryHttp.e("/json/value");
-              string fileName = StringHelper.aF(secondaryHttp.X(), secondaryHttp.p().f, secondaryHttp.p().g);
+              string fileName = StringHelper.aF(secondaryHttp.X(), secondaryHttp.p().ibm, secondaryHttp.p().s);
               contentType = contentType + "\"attachments\":" + fileName;
             }
             contentType += "}";
@@ -538,7 +538,7 @@ namespace GraphMail {
           } else if (headerPayload.s() == 3){
             requestInfo = new MemoryContentStream(headerPayload.sP());
           } else {
-            requestInfo = (AttachmentStream2)(System.IO.Stream)new System.IO.BufferedStream((System.IO.Stream)(AttachmentStream2)new ByteContentStream(headerPayload.t()));
+            requestInfo = new ByteContentStream(headerPayload.t());
           }
         }
         catch (System.IO.IOException retryError) {

@@ -150,7 +150,7 @@ namespace GraphMail
           {
             try
             {
-              this.ContentStream = (ContentStream) (System.IO.Stream) new System.IO.BufferedStream((System.IO.Stream) new ByteContentStream(this.CurrentAttachment.t()));
+              this.ContentStream = new ByteContentStream(this.CurrentAttachment.t());
             }
             catch (System.IO.IOException ex)
             {
@@ -246,20 +246,6 @@ namespace GraphMail
         void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
         {
         }
-      }
-
-      private sealed partial class ExportStateMachine : IAsyncStateMachine
-      {
-        public int State;
-        public AsyncTaskMethodBuilder<string> Builder;
-        public string MessageId;
-        public GraphMailClient Owner;
-
-        private AttachmentLoader Loader;
-        private int Index;
-        private string[] Paths;
-        private int Count;
-        private TaskAwaiter PendingAwaiter;
       }
     }
 }

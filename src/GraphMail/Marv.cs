@@ -713,8 +713,8 @@ namespace GraphMail
 					queuedPath = pathwoe + "_" + (n++).ToString();
 				}
 
-				// This returns the path from fil, not the queued name chosen in the loop.
-				return fil.YO();
+				// Returns the queued name chosen in the loop.
+				return new FileHandle(queuedPath + ".queued").YO();
 			}
 		}
 

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 namespace GraphMail
 {
   // Base class for Amazon cloud providers.
-  internal class SignedHttpClient : Logger
+  internal partial class SignedHttpClient : Logger
   {
     protected internal bool SignCustomRequest;
     private TextBuffer accessKeyId = new TextBuffer(); /* AccessKeyId */

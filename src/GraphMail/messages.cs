@@ -7,7 +7,7 @@ namespace GraphMail {
     /// to "" rather than null. The content type is either set directly or derived from a file name
     /// by ResolveContentType.
     /// </summary>
-    internal sealed class FileAttachment:
+    internal class FileAttachment:
       CopyableBase {
 	/// <summary>
 	/// Passes "" for both strings and null for the source, so no path, extension or stream is set.

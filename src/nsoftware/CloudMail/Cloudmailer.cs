@@ -17,7 +17,7 @@ namespace nsoftware.CloudMail {
 
 		/// <summary>
 		/// Handlers receive an error code and description. An exception thrown by a handler is
-		/// caught in FireError and passed to the engine's ReportError, never back to OnError, so a
+		/// caught in FireError and reported to the engine (n), never back to OnError, so a
 		/// failing Error handler cannot re-enter itself.
 		/// </summary>
 		public delegate void OnErrorHandler(object sender, CloudmailerErrorEventArgs e);
@@ -28,7 +28,7 @@ namespace nsoftware.CloudMail {
 			// With no subscribers, no event args are built and nothing is reported.
 			if (OnError == null) return;
 			CloudmailerErrorEventArgs e = new CloudmailerErrorEventArgs();
-			e.Charset = m_cloudmailer.GetEventCharset();
+			e.Charset = ((GraphMail.IEngineConfig)m_cloudmailer).y();
 			e._ErrorCode = (int)errorCode;
 			e._Description = (string)description;
 			try {
@@ -44,7 +44,7 @@ namespace nsoftware.CloudMail {
 				// ReportEventError is not called here, which keeps a faulting Error handler from
 				// firing OnError again.
 				GraphMail.MailException ce = new GraphMail.MailException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-				m_cloudmailer.ReportError(ce);
+				m_cloudmailer.n(ce);
 			}
 		}
 
@@ -55,7 +55,7 @@ namespace nsoftware.CloudMail {
 		public void FireLog(int logLevel, string message, string logType) {
 			if (OnLog == null) return;
 			CloudmailerLogEventArgs e = new CloudmailerLogEventArgs();
-			e.Charset = m_cloudmailer.GetEventCharset();
+			e.Charset = ((GraphMail.IEngineConfig)m_cloudmailer).y();
 			e._LogLevel = (int)logLevel;
 			e._Message = (string)message;
 			e._LogType = (string)logType;
@@ -69,7 +69,7 @@ namespace nsoftware.CloudMail {
 				// The handler's failure is raised to OnError first and then to the engine. An
 				// exception from an OnError handler at this point is not caught here.
 				ReportEventError(ce);
-				m_cloudmailer.ReportError(ce);
+				m_cloudmailer.n(ce);
 			}
 		}
 
@@ -80,7 +80,7 @@ namespace nsoftware.CloudMail {
 		public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
 			if (OnSSLServerAuthentication == null) return;
 			CloudmailerSSLServerAuthenticationEventArgs e = new CloudmailerSSLServerAuthenticationEventArgs();
-			e.Charset = m_cloudmailer.GetEventCharset();
+			e.Charset = ((GraphMail.IEngineConfig)m_cloudmailer).y();
 			e._CertEncodedB = (byte[])certEncoded;
 			e._CertSubject = (string)certSubject;
 			e._CertIssuer = (string)certIssuer;
@@ -94,7 +94,7 @@ namespace nsoftware.CloudMail {
 			catch (Exception ex) {
 				GraphMail.MailException ce = new GraphMail.MailException(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
 				ReportEventError(ce);
-				m_cloudmailer.ReportError(ce);
+				m_cloudmailer.n(ce);
 			}
 			// The decision is copied back after the try/catch. If the handler throws partway,
 			// whatever it had set on e._Accept before failing is still returned to the caller.
@@ -108,7 +108,7 @@ namespace nsoftware.CloudMail {
 		public void FireSSLStatus(string message) {
 			if (OnSSLStatus == null) return;
 			CloudmailerSSLStatusEventArgs e = new CloudmailerSSLStatusEventArgs();
-			e.Charset = m_cloudmailer.GetEventCharset();
+			e.Charset = ((GraphMail.IEngineConfig)m_cloudmailer).y();
 			e._Message = (string)message;
 			try {
 				if ((invoker != null) && (invoker != SynchronizationContext.Current)) {
@@ -118,7 +118,7 @@ namespace nsoftware.CloudMail {
 			catch (Exception ex) {
 				GraphMail.MailException ce = new GraphMail.MailException(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
 				ReportEventError(ce);
-				m_cloudmailer.ReportError(ce);
+				m_cloudmailer.n(ce);
 			}
 		}
 
@@ -131,8 +131,8 @@ namespace nsoftware.CloudMail {
 		{
 			if (OnError == null) return;
 			CloudmailerErrorEventArgs e = new CloudmailerErrorEventArgs();
-			e._ErrorCode = ex.GetErrorCode();
-			e._Description = ex.GetDescription();
+			e._ErrorCode = ex.q();
+			e._Description = ex.v();
 			OnError(this, e);
 		}
 
@@ -189,7 +189,7 @@ namespace nsoftware.CloudMail {
 		/// </summary>
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			// syncObj is held for the whole wait, so other threads locking syncObj stay blocked
-			// until the posted handler completes. MessageWaiter.Wait is given syncObj and a 10 ms
+			// until the posted handler completes. MessageWaiter.X is given syncObj and a 10 ms
 			// interval on each pass.
 			lock (this.syncObj) {
 				var finished = false;
@@ -205,7 +205,7 @@ namespace nsoftware.CloudMail {
 				// finished is written by the context's thread and polled here. The loop depends on
 				// each Wait call returning so the flag is read again.
 				while (!finished) {
-					GraphMail.MessageWaiter.Wait(syncObj, 10);
+					GraphMail.MessageWaiter.X(syncObj, 10);
 				}
 			}
 		}
@@ -230,7 +230,7 @@ namespace nsoftware.CloudMail {
 		}
 
 		/// <summary>
-		/// Set once the runtime key has passed LicenseHelper.CheckRuntimeKey. A failed check throws
+		/// Set once the runtime key has passed LicenseHelper.d. A failed check throws
 		/// before this line, so the check is repeated on the next call.
 		/// </summary>
 		private bool rtk_pass = false;
@@ -250,8 +250,8 @@ namespace nsoftware.CloudMail {
 			try {
 				syncObj = new object();
 				m_cloudmailer = new GraphMail.MailService(this, syncObj);
-				((GraphMail.IEngineConfig)m_cloudmailer).SetProductName("CloudMail");
-				((GraphMail.IEngineConfig)m_cloudmailer).SetBuildNumber("8669");
+				((GraphMail.IEngineConfig)m_cloudmailer).H("CloudMail");
+				((GraphMail.IEngineConfig)m_cloudmailer).L("8669");
 				// Every engine setting starts as an empty string or zero. A MailException from any
 				// setter is swallowed, and the remaining setters after it are skipped.
 				m_cloudmailer.SetSubject("");
@@ -329,7 +329,7 @@ namespace nsoftware.CloudMail {
 					return rtk;
 				try {
 					int ticks = 0;
-					rtk = LicenseHelper.GetRuntimeKey(76, typeof(nsoftware.CloudMail.Cloudmailer), ref ticks);
+					rtk = LicenseHelper.s(76, typeof(nsoftware.CloudMail.Cloudmailer), ref ticks);
 				} catch (Exception) {}
 				return rtk ?? "";
 			}
@@ -349,7 +349,7 @@ namespace nsoftware.CloudMail {
 			{
 				// Throws if the key is rejected, which makes every public method that calls this
 				// fail before it touches the engine.
-				LicenseHelper.CheckRuntimeKey(76, typeof(nsoftware.CloudMail.Cloudmailer), rtk);
+				LicenseHelper.d(76, typeof(nsoftware.CloudMail.Cloudmailer), rtk);
 				rtk_pass = true;
 			}
 		}
@@ -397,7 +397,7 @@ namespace nsoftware.CloudMail {
 		[Browsable(false)]
 		[Description("Gets or sets an object that can be used to synchronize access to this component.")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-		public object SyncRoot { get { return m_cloudmailer.GetSyncRoot(); } set { m_cloudmailer.SetSyncRoot(value); } }
+		public object SyncRoot { get { return ((GraphMail.IEngineConfig)m_cloudmailer).M(); } set { m_cloudmailer.KY(value); } }
 
 		#endregion //NVT Interface
 
@@ -1046,18 +1046,18 @@ namespace nsoftware.CloudMail {
 			// These keys are answered before RTKCheck, so they work even when the runtime key has
 			// not been accepted. NodeID, BuildInfo, MajorVersion and LicenseInfo never reach the
 			// engine.
-			if (configurationString == "NodeID") return GraphMail.NodeIdProvider.GetNodeId();
+			if (configurationString == "NodeID") return GraphMail.NodeIdProvider.s();
 			else if (configurationString == "BuildInfo") return "22.0.8669";
 			else if (configurationString == "MajorVersion") return "22";
-			else if (configurationString == "LicenseInfo") return LicenseHelper.GetLicenseInfo(76, typeof(Cloudmailer), rtk, "");
+			else if (configurationString == "LicenseInfo") return LicenseHelper.H(76, typeof(Cloudmailer), rtk, "");
 			else if (configurationString != null && configurationString.TrimStart().StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=') > 0)
 			{
 				// Runs before the engine sees the setting, using the runtime key currently held.
-				LicenseHelper.EnableFips(this.rtk);
+				LicenseHelper.L(this.rtk);
 			}
 			RTKCheck();
 			try {
-				return m_cloudmailer.ApplyConfig(configurationString);
+				return m_cloudmailer.KW(configurationString);
 			}
 			catch (GraphMail.MailException ex__) {
 				throw new CloudMailCloudmailerException(ex__);

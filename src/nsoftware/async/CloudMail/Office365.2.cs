@@ -2,12 +2,12 @@ using System;
 using System.IO;
 using System.ComponentModel;
 using GraphMail;
+using nsoftware.CloudMail;
 using System.Threading;
 using System.Threading.Tasks;
 #pragma warning disable CS0067
 
 namespace nsoftware.@async.CloudMail {
-	using nsoftware.InSync.CloudMail;
 	public partial class Office365 : Component, IMailClient, IConfigurable {
 
 		/// <summary>
@@ -36,16 +36,16 @@ namespace nsoftware.@async.CloudMail {
 			// sit waiting behind another AddAttachment.
 			RTKCheck();
 			CloudMailException2 error = null;
+			// Each operation has its own guard, so two AddAttachment calls run one after the
+			// other, but an AddAttachment can overlap with a Delete or a FetchMessage. Once
+			// disposed is true, the wait is skipped and calls are no longer held back by the
+			// guard.
+			if(!disposed) await AddAttachmentGuard.WaitAsync(cancellationToken);
 			try {
-				// Each operation has its own guard, so two AddAttachment calls run one after the
-				// other, but an AddAttachment can overlap with a Delete or a FetchMessage. Once
-				// disposed is true, the wait is skipped and calls are no longer held back by the
-				// guard.
-				if(!disposed) await AddAttachmentGuard.WaitAsync(cancellationToken);
 				// The caller's token is handed over only after the guard is held, so a call still
 				// waiting does not replace the token of the call that is running.
 				this.obj.s(cancellationToken);
-				await this.obj.j(messageId, name, localFile);
+				await this.obj.UploadFile(messageId, name, localFile);
 			} catch (CloudMailException2 ex) {
 				error = ex;
 				// Runs before the wrap. If it throws, that exception reaches the caller in place
@@ -75,10 +75,10 @@ namespace nsoftware.@async.CloudMail {
 		public async Task AddItemAttachment(string messageId, string msgToAttachId, string itemJSON, CancellationToken cancellationToken){
 			RTKCheck();
 			CloudMailException2 error = null;
+			if(!disposed) await AddItemAttachmentGuard.WaitAsync(cancellationToken);
 			try {
-				if(!disposed) await AddItemAttachmentGuard.WaitAsync(cancellationToken);
 				this.obj.s(cancellationToken);
-				await this.obj.u(messageId, msgToAttachId, itemJSON);
+				await this.obj.UploadMessage(messageId, msgToAttachId, itemJSON);
 			} catch (CloudMailException2 ex) {
 				error = ex;
 				CheckCancelException(error);
@@ -102,10 +102,10 @@ namespace nsoftware.@async.CloudMail {
 		public async Task Authorize(CancellationToken cancellationToken){
 			RTKCheck();
 			CloudMailException2 error = null;
+			if(!disposed) await AuthorizeGuard.WaitAsync(cancellationToken);
 			try {
-				if(!disposed) await AuthorizeGuard.WaitAsync(cancellationToken);
 				this.obj.s(cancellationToken);
-				await this.obj.kL();
+				await this.obj.Authorize();
 			} catch (CloudMailException2 ex) {
 				error = ex;
 				CheckCancelException(error);
@@ -118,359 +118,59 @@ namespace nsoftware.@async.CloudMail {
 
 		public Task CreateFolder(string folderName, string parentFolderId) { return CreateFolder(folderName, parentFolderId, CancellationToken.None);}
 		
-		public async Task CreateFolder(string folderName, string parentFolderId, CancellationToken cancellationToken){
-			RTKCheck();
-			CloudMailException2 error = null;
-			try {
-				if(!disposed) await CreateFolderGuard.WaitAsync(cancellationToken);
-				this.obj.s(cancellationToken);
-				await this.obj.Vb(folderName, parentFolderId);
-			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
-			} finally {
-				this.obj.s(CancellationToken.None);
-				if(!disposed) CreateFolderGuard.Release();
-			}
-		}
-
 		public Task Delete(string id) { return Delete(id, CancellationToken.None);}
 		
-		public async Task Delete(string id, CancellationToken cancellationToken){
-			RTKCheck();
-			CloudMailException2 error = null;
-			try {
-				if(!disposed) await DeleteGuard.WaitAsync(cancellationToken);
-				this.obj.s(cancellationToken);
-				await this.obj.q(id);
-			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
-			} finally {
-				this.obj.s(CancellationToken.None);
-				if(!disposed) DeleteGuard.Release();
-			}
-		}
-
 		public Task DeleteAttachment(string id, string attachmentId) { return DeleteAttachment(id, attachmentId, CancellationToken.None);}
 		
-		public async Task DeleteAttachment(string id, string attachmentId, CancellationToken cancellationToken){
-			RTKCheck();
-			CloudMailException2 error = null;
-			try {
-				if(!disposed) await DeleteAttachmentGuard.WaitAsync(cancellationToken);
-				this.obj.s(cancellationToken);
-				await this.obj.Gb(id, attachmentId);
-			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
-			} finally {
-				this.obj.s(CancellationToken.None);
-				if(!disposed) DeleteAttachmentGuard.Release();
-			}
-		}
-
 		public Task DeleteCategory(string id) { return DeleteCategory(id, CancellationToken.None);}
 		
-		public async Task DeleteCategory(string id, CancellationToken cancellationToken){
-			RTKCheck();
-			CloudMailException2 error = null;
-			try {
-				if(!disposed) await DeleteCategoryGuard.WaitAsync(cancellationToken);
-				this.obj.s(cancellationToken);
-				await this.obj.e(id);
-			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
-			} finally {
-				this.obj.s(CancellationToken.None);
-				if(!disposed) DeleteCategoryGuard.Release();
-			}
-		}
-
 		public Task DeleteFolder(string id) { return DeleteFolder(id, CancellationToken.None);}
 		
-		public async Task DeleteFolder(string id, CancellationToken cancellationToken){
-			RTKCheck();
-			CloudMailException2 error = null;
-			try {
-				if(!disposed) await DeleteFolderGuard.WaitAsync(cancellationToken);
-				this.obj.s(cancellationToken);
-				await this.obj.c(id);
-			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
-			} finally {
-				this.obj.s(CancellationToken.None);
-				if(!disposed) DeleteFolderGuard.Release();
-			}
-		}
-
 		public Task FetchAttachment(string id, string attachmentId) { return FetchAttachment(id, attachmentId, CancellationToken.None);}
 		
-		public async Task FetchAttachment(string id, string attachmentId, CancellationToken cancellationToken){
-			RTKCheck();
-			CloudMailException2 error = null;
-			try {
-				if(!disposed) await FetchAttachmentGuard.WaitAsync(cancellationToken);
-				this.obj.s(cancellationToken);
-				await this.obj.kM(id, attachmentId);
-			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
-			} finally {
-				this.obj.s(CancellationToken.None);
-				if(!disposed) FetchAttachmentGuard.Release();
-			}
-		}
-
 		public Task FetchMessage(string id) { return FetchMessage(id, CancellationToken.None);}
 		
-		public async Task FetchMessage(string id, CancellationToken cancellationToken){
-			RTKCheck();
-			CloudMailException2 error = null;
-			try {
-				if(!disposed) await FetchMessageGuard.WaitAsync(cancellationToken);
-				this.obj.s(cancellationToken);
-				await this.obj.kN(id);
-			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
-			} finally {
-				this.obj.s(CancellationToken.None);
-				if(!disposed) FetchMessageGuard.Release();
-			}
-		}
-
 		public Task FetchMessageRaw(string id) { return FetchMessageRaw(id, CancellationToken.None);}
 		
-		public async Task FetchMessageRaw(string id, CancellationToken cancellationToken){
-			RTKCheck();
-			CloudMailException2 error = null;
-			try {
-				if(!disposed) await FetchMessageRawGuard.WaitAsync(cancellationToken);
-				this.obj.s(cancellationToken);
-				await this.obj.kO(id);
-			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
-			} finally {
-				this.obj.s(CancellationToken.None);
-				if(!disposed) FetchMessageRawGuard.Release();
-			}
-		}
-
 		public Task Forward(string id, string messageHTML, string toRecipients) { return Forward(id, messageHTML, toRecipients, CancellationToken.None);}
 		
-		public async Task Forward(string id, string messageHTML, string toRecipients, CancellationToken cancellationToken){
-			RTKCheck();
-			CloudMailException2 error = null;
-			try {
-				if(!disposed) await ForwardGuard.WaitAsync(cancellationToken);
-				this.obj.s(cancellationToken);
-				await this.obj.at(id, messageHTML, toRecipients);
-			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
-			} finally {
-				this.obj.s(CancellationToken.None);
-				if(!disposed) ForwardGuard.Release();
-			}
-		}
-
 		public Task GetCategory(string id) { return GetCategory(id, CancellationToken.None);}
 		
-		public async Task GetCategory(string id, CancellationToken cancellationToken){
-			RTKCheck();
-			CloudMailException2 error = null;
-			try {
-				if(!disposed) await GetCategoryGuard.WaitAsync(cancellationToken);
-				this.obj.s(cancellationToken);
-				await this.obj.f(id);
-			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
-			} finally {
-				this.obj.s(CancellationToken.None);
-				if(!disposed) GetCategoryGuard.Release();
-			}
-		}
-
 		public Task GetFolder(string id) { return GetFolder(id, CancellationToken.None);}
 		
-		public async Task GetFolder(string id, CancellationToken cancellationToken){
-			RTKCheck();
-			CloudMailException2 error = null;
-			try {
-				if(!disposed) await GetFolderGuard.WaitAsync(cancellationToken);
-				this.obj.s(cancellationToken);
-				await this.obj.kP(id);
-			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
-			} finally {
-				this.obj.s(CancellationToken.None);
-				if(!disposed) GetFolderGuard.Release();
-			}
-		}
-
 		/// <summary>
 		/// Interrupt has its own guard, so it does not queue behind the operation it may be meant
 		/// to stop. Only a second Interrupt waits for the first.
 		/// </summary>
 		public Task Interrupt() { return Interrupt(CancellationToken.None);}
 		
-		/// <summary>
-		/// The token given here covers only this Interrupt call. It is reset to None in finally
-		/// like every other operation.
-		/// </summary>
-		public async Task Interrupt(CancellationToken cancellationToken){
-			RTKCheck();
-			CloudMailException2 error = null;
-			try {
-				if(!disposed) await InterruptGuard.WaitAsync(cancellationToken);
-				this.obj.s(cancellationToken);
-				await this.obj.mc();
-			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
-			} finally {
-				this.obj.s(CancellationToken.None);
-				if(!disposed) InterruptGuard.Release();
-			}
-		}
-
 		public Task ListAttachments(string id) { return ListAttachments(id, CancellationToken.None);}
 		
-		public async Task ListAttachments(string id, CancellationToken cancellationToken){
-			RTKCheck();
-			CloudMailException2 error = null;
-			try {
-				if(!disposed) await ListAttachmentsGuard.WaitAsync(cancellationToken);
-				this.obj.s(cancellationToken);
-				await this.obj.kQ(id);
-			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
-			} finally {
-				this.obj.s(CancellationToken.None);
-				if(!disposed) ListAttachmentsGuard.Release();
-			}
-		}
-
 		public Task ListCategories() { return ListCategories(CancellationToken.None);}
 		
-		public async Task ListCategories(CancellationToken cancellationToken){
-			RTKCheck();
-			CloudMailException2 error = null;
-			try {
-				if(!disposed) await ListCategoriesGuard.WaitAsync(cancellationToken);
-				this.obj.s(cancellationToken);
-				await this.obj.kR();
-			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
-			} finally {
-				this.obj.s(CancellationToken.None);
-				if(!disposed) ListCategoriesGuard.Release();
-			}
-		}
-
 		/// <summary>
 		/// maxPageSize is passed on unchanged. No range check is made at this level, so zero or
 		/// negative values reach the call as given.
 		/// </summary>
 		public Task ListChanges(string id, int maxPageSize) { return ListChanges(id, maxPageSize, CancellationToken.None);}
 		
-		/// <summary>
-		/// Same pattern as AddAttachment. Concurrent ListChanges calls are serialized by
-		/// ListChangesGuard only.
-		/// </summary>
-		public async Task ListChanges(string id, int maxPageSize, CancellationToken cancellationToken){
-			RTKCheck();
-			CloudMailException2 error = null;
-			try {
-				if(!disposed) await ListChangesGuard.WaitAsync(cancellationToken);
-				this.obj.s(cancellationToken);
-				await this.obj.X(id, maxPageSize);
-			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
-			} finally {
-				this.obj.s(CancellationToken.None);
-				if(!disposed) ListChangesGuard.Release();
-			}
-		}
-
 		public Task ListFolders(string parentFolderId) { return ListFolders(parentFolderId, CancellationToken.None);}
 		
-		public async Task ListFolders(string parentFolderId, CancellationToken cancellationToken){
-			RTKCheck();
-			CloudMailException2 error = null;
-			try {
-				if(!disposed) await ListFoldersGuard.WaitAsync(cancellationToken);
-				this.obj.s(cancellationToken);
-				await this.obj.ks(parentFolderId);
-			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
-			} finally {
-				this.obj.s(CancellationToken.None);
-				if(!disposed) ListFoldersGuard.Release();
-			}
-		}
-
 		/// <summary>
 		/// A null or empty filter is passed through unchanged. Its handling is decided below this
 		/// layer.
 		/// </summary>
 		public Task ListMessages(string folderId, string filter) { return ListMessages(folderId, filter, CancellationToken.None);}
 		
-		/// <summary>
-		/// Same pattern as AddAttachment. Only ListMessages calls wait on ListMessagesGuard.
-		/// </summary>
-		public async Task ListMessages(string folderId, string filter, CancellationToken cancellationToken){
-			RTKCheck();
-			CloudMailException2 error = null;
-			try {
-				if(!disposed) await ListMessagesGuard.WaitAsync(cancellationToken);
-				this.obj.s(cancellationToken);
-				await this.obj.kS(folderId, filter);
-			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
-			} finally {
-				this.obj.s(CancellationToken.None);
-				if(!disposed) ListMessagesGuard.Release();
-			}
-		}
-
 		public Task MoveFolder(string id, string destFolderId) { return MoveFolder(id, destFolderId, CancellationToken.None);}
 		
 		public async Task MoveFolder(string id, string destFolderId, CancellationToken cancellationToken){
 			RTKCheck();
 			CloudMailException2 error = null;
+			if(!disposed) await MoveFolderGuard.WaitAsync(cancellationToken);
 			try {
-				if(!disposed) await MoveFolderGuard.WaitAsync(cancellationToken);
 				this.obj.s(cancellationToken);
-				await this.obj.YZ(id, destFolderId);
+				await this.obj.MoveFolder(id, destFolderId);
 			} catch (CloudMailException2 ex) {
 				error = ex;
 				CheckCancelException(error);
@@ -486,10 +186,10 @@ namespace nsoftware.@async.CloudMail {
 		public async Task MoveMessage(string id, string destinationId, CancellationToken cancellationToken){
 			RTKCheck();
 			CloudMailException2 error = null;
+			if(!disposed) await MoveMessageGuard.WaitAsync(cancellationToken);
 			try {
-				if(!disposed) await MoveMessageGuard.WaitAsync(cancellationToken);
 				this.obj.s(cancellationToken);
-				await this.obj.l(id, destinationId);
+				await this.obj.MoveMessage(id, destinationId);
 			} catch (CloudMailException2 ex) {
 				error = ex;
 				CheckCancelException(error);
@@ -505,10 +205,10 @@ namespace nsoftware.@async.CloudMail {
 		public async Task RenameFolder(string folderId, string newName, CancellationToken cancellationToken){
 			RTKCheck();
 			CloudMailException2 error = null;
+			if(!disposed) await RenameFolderGuard.WaitAsync(cancellationToken);
 			try {
-				if(!disposed) await RenameFolderGuard.WaitAsync(cancellationToken);
 				this.obj.s(cancellationToken);
-				await this.obj.dl(folderId, newName);
+				await this.obj.RenameFolder(folderId, newName);
 			} catch (CloudMailException2 ex) {
 				error = ex;
 				CheckCancelException(error);
@@ -524,10 +224,10 @@ namespace nsoftware.@async.CloudMail {
 		public async Task Reply(string id, string messageHTML, CancellationToken cancellationToken){
 			RTKCheck();
 			CloudMailException2 error = null;
+			if(!disposed) await ReplyGuard.WaitAsync(cancellationToken);
 			try {
-				if(!disposed) await ReplyGuard.WaitAsync(cancellationToken);
 				this.obj.s(cancellationToken);
-				await this.obj.au(id, messageHTML);
+				await this.obj.Reply(id, messageHTML);
 			} catch (CloudMailException2 ex) {
 				error = ex;
 				CheckCancelException(error);
@@ -543,10 +243,10 @@ namespace nsoftware.@async.CloudMail {
 		public async Task ReplyAll(string id, string messageHTML, CancellationToken cancellationToken){
 			RTKCheck();
 			CloudMailException2 error = null;
+			if(!disposed) await ReplyAllGuard.WaitAsync(cancellationToken);
 			try {
-				if(!disposed) await ReplyAllGuard.WaitAsync(cancellationToken);
 				this.obj.s(cancellationToken);
-				await this.obj.av(id, messageHTML);
+				await this.obj.ReplyAll(id, messageHTML);
 			} catch (CloudMailException2 ex) {
 				error = ex;
 				CheckCancelException(error);
@@ -566,10 +266,10 @@ namespace nsoftware.@async.CloudMail {
 		public async Task Reset(CancellationToken cancellationToken){
 			RTKCheck();
 			CloudMailException2 error = null;
+			if(!disposed) await ResetGuard.WaitAsync(cancellationToken);
 			try {
-				if(!disposed) await ResetGuard.WaitAsync(cancellationToken);
 				this.obj.s(cancellationToken);
-				await this.obj.mA();
+				this.obj.Reset();
 			} catch (CloudMailException2 ex) {
 				error = ex;
 				CheckCancelException(error);
@@ -585,10 +285,10 @@ namespace nsoftware.@async.CloudMail {
 		public async Task Search(string searchKey, CancellationToken cancellationToken){
 			RTKCheck();
 			CloudMailException2 error = null;
+			if(!disposed) await SearchGuard.WaitAsync(cancellationToken);
 			try {
-				if(!disposed) await SearchGuard.WaitAsync(cancellationToken);
 				this.obj.s(cancellationToken);
-				await this.obj.ed(searchKey);
+				await this.obj.Search(searchKey);
 			} catch (CloudMailException2 ex) {
 				error = ex;
 				CheckCancelException(error);
@@ -608,10 +308,10 @@ namespace nsoftware.@async.CloudMail {
 		public async Task SendCustomRequest(string HTTPMethod, string URL, string postData, CancellationToken cancellationToken){
 			RTKCheck();
 			CloudMailException2 error = null;
+			if(!disposed) await SendCustomRequestGuard.WaitAsync(cancellationToken);
 			try {
-				if(!disposed) await SendCustomRequestGuard.WaitAsync(cancellationToken);
 				this.obj.s(cancellationToken);
-				await this.obj.n(HTTPMethod, URL, postData);
+				await this.obj.SendCustomRequest(HTTPMethod, URL, postData);
 			} catch (CloudMailException2 ex) {
 				error = ex;
 				CheckCancelException(error);
@@ -627,10 +327,10 @@ namespace nsoftware.@async.CloudMail {
 		public async Task SendDraft(string id, CancellationToken cancellationToken){
 			RTKCheck();
 			CloudMailException2 error = null;
+			if(!disposed) await SendDraftGuard.WaitAsync(cancellationToken);
 			try {
-				if(!disposed) await SendDraftGuard.WaitAsync(cancellationToken);
 				this.obj.s(cancellationToken);
-				await this.obj.o(id);
+				await this.obj.SendDraft(id);
 			} catch (CloudMailException2 ex) {
 				error = ex;
 				CheckCancelException(error);
@@ -649,10 +349,10 @@ namespace nsoftware.@async.CloudMail {
 		public async Task SendMail(bool saveToSentItems, CancellationToken cancellationToken){
 			RTKCheck();
 			CloudMailException2 error = null;
+			if(!disposed) await SendMailGuard.WaitAsync(cancellationToken);
 			try {
-				if(!disposed) await SendMailGuard.WaitAsync(cancellationToken);
 				this.obj.s(cancellationToken);
-				await this.obj.hp(saveToSentItems);
+				await this.obj.SendMail(saveToSentItems);
 			} catch (CloudMailException2 ex) {
 				error = ex;
 				CheckCancelException(error);
@@ -669,72 +369,15 @@ namespace nsoftware.@async.CloudMail {
 		public Task SetAttachmentInStream(int index, Stream inputStream) { return SetAttachmentInStream(index, inputStream, CancellationToken.None);}
 		
 		/// <summary>
-		/// The same ordering rules apply, so two calls for different indexes still run one after
-		/// another, because they share SetAttachmentInStreamGuard.
-		/// </summary>
-		public async Task SetAttachmentInStream(int index, Stream inputStream, CancellationToken cancellationToken){
-			RTKCheck();
-			CloudMailException2 error = null;
-			try {
-				if(!disposed) await SetAttachmentInStreamGuard.WaitAsync(cancellationToken);
-				this.obj.s(cancellationToken);
-				await this.obj.o(index, inputStream);
-			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
-			} finally {
-				this.obj.s(CancellationToken.None);
-				if(!disposed) SetAttachmentInStreamGuard.Release();
-			}
-		}
-
-		/// <summary>
 		/// Only the id is passed. Anything else the update uses must already be set on the
 		/// component before this call.
 		/// </summary>
 		public Task Update(string id) { return Update(id, CancellationToken.None);}
 		
 		/// <summary>
-		/// Same pattern as AddAttachment, with UpdateGuard.
-		/// </summary>
-		public async Task Update(string id, CancellationToken cancellationToken){
-			RTKCheck();
-			CloudMailException2 error = null;
-			try {
-				if(!disposed) await UpdateGuard.WaitAsync(cancellationToken);
-				this.obj.s(cancellationToken);
-				await this.obj.p(id);
-			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
-			} finally {
-				this.obj.s(CancellationToken.None);
-				if(!disposed) UpdateGuard.Release();
-			}
-		}
-
-		/// <summary>
 		/// The color string is passed on unchanged, with no check of its format here.
 		/// </summary>
 		public Task UpdateCategory(string id, string color) { return UpdateCategory(id, color, CancellationToken.None);}
 		
-		public async Task UpdateCategory(string id, string color, CancellationToken cancellationToken){
-			RTKCheck();
-			CloudMailException2 error = null;
-			try {
-				if(!disposed) await UpdateCategoryGuard.WaitAsync(cancellationToken);
-				this.obj.s(cancellationToken);
-				await this.obj.g(id, color);
-			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
-			} finally {
-				this.obj.s(CancellationToken.None);
-				if(!disposed) UpdateCategoryGuard.Release();
-			}
-		}
 	}
 }

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Threading;
 using System.Threading.Tasks;
 using GraphMail;
+using nsoftware.CloudMail;
 namespace nsoftware.@async.CloudMail {
   public partial class Office365 : System.ComponentModel.Component, GraphMail.IMailClient, GraphMail.IConfigurable {
 
@@ -15,7 +16,7 @@ namespace nsoftware.@async.CloudMail {
     /// For calling a config command in the format 'ConfigurationString=CommandLine'.</param>
     /// <param name="cancellationToken">The cancellation token for cancelling the async operation.</param>
     /// <returns>The result of the operation.</returns>
-    public async Task<string> GetConfigAsync(string configurationString, CancellationToken cancellationToken) {
+    public async Task<string> Config(string configurationString, CancellationToken cancellationToken) {
       // Four names are answered locally and return before RTKCheck and before ConfigGuard is
       // taken, so they never wait behind another configuration call and never reach obj.
       switch (configurationString) {
@@ -45,7 +46,7 @@ namespace nsoftware.@async.CloudMail {
         // The token is set on obj just before the call and reset to CancellationToken.None in
         // finally, so a later operation never inherits a token from a finished or failed one.
         obj.s(cancellationToken);
-        string ret = await obj.g(configurationString);
+        string ret = await obj.Config(configurationString);
         return ret;
       }
       catch (GraphMail.CloudMailException2 ex) {
@@ -71,7 +72,7 @@ namespace nsoftware.@async.CloudMail {
   ///<remarks>
   /// CopyMessage can be used to copy a Message to a different folder in the mailbox. Supply the Message's Id to the <i>id</i> parameter and the destination folder's Id to the <i>destinationId</i> parameter.
   ///</remarks>
-  public async Task CopyMessageAsync(string id, string destinationId, CancellationToken cancellationToken) {
+  public async Task Copy(string id, string destinationId, CancellationToken cancellationToken) {
     RTKCheck();
     // Each operation type has its own guard, so a copy waits only for other copies and can run
     // beside a delete or a fetch. A cancelled wait throws before the try, so the guard is not
@@ -81,7 +82,7 @@ namespace nsoftware.@async.CloudMail {
       // The token and reset pattern here matches GetConfigAsync: set before the service call,
       // cleared in finally whether the copy succeeds, fails or is cancelled.
       obj.s(cancellationToken);
-      await obj.u(id, destinationId);
+      await obj.Copy(id, destinationId);
     }
     catch (GraphMail.CloudMailException2 ex) {
       CheckCancelException(ex);
@@ -101,14 +102,14 @@ namespace nsoftware.@async.CloudMail {
   /// <remarks>
   /// Use this method to copy a <see cref="Folder" /> to another location. When using this method, supply the id and destFolderID values in <i>id</i> and <i>destFolderID</i>, respectively.
   /// </remarks>
-  public async Task CopyFolderAsync(string id, string destFolderID, CancellationToken cancellationToken) {
+  public async Task CopyFolder(string id, string destFolderID, CancellationToken cancellationToken) {
     RTKCheck();
     // This uses CopyFolderGuard rather than CopyGuard, so a folder copy and a message copy do not
     // queue behind each other.
     if (!disposed) await CopyFolderGuard.WaitAsync(cancellationToken);
     try {
       obj.s(cancellationToken);
-      await obj.q(id, destFolderID);
+      await obj.CopyFolder(id, destFolderID);
     }
     catch (GraphMail.CloudMailException2 ex) {
       CheckCancelException(ex);
@@ -123,14 +124,14 @@ namespace nsoftware.@async.CloudMail {
   /// Method to create a new category in the Master Category List.
   /// </summary>
   /// <param name="cancellationToken">The cancellation token for cancelling the async operation.</param>
-  public async Task CreateCategoryAsync(string displayName, string color, CancellationToken cancellationToken) {
+  public async Task CreateCategory(string displayName, string color, CancellationToken cancellationToken) {
     RTKCheck();
     // CreateCategoryGuard makes category creations on this instance run one at a time, in the
     // order their waits complete.
     if (!disposed) await CreateCategoryGuard.WaitAsync(cancellationToken);
     try {
       obj.s(cancellationToken);
-      await obj.X(displayName, color);
+      await obj.CreateCategory(displayName, color);
     }
     catch (GraphMail.CloudMailException2 ex) {
       CheckCancelException(ex);
@@ -147,14 +148,14 @@ namespace nsoftware.@async.CloudMail {
   /// <param name="draftType">Type of draft message to create.</param>
   /// <param name="id">The id of the Message to create in Draft folder.</param>
   /// <param name="cancellationToken">The cancellation token for cancelling the async operation.</param>
-  public async Task CreateDraftMessageAsync(int draftType, string id, CancellationToken cancellationToken) {
+  public async Task CreateDraft(int draftType, string id, CancellationToken cancellationToken) {
     RTKCheck();
-    // draftType is passed through unchanged. Its range is checked, if at all, by obj.L and not
-    // here.
+    // draftType is passed through unchanged. Its range is checked, if at all, by obj.CreateDraft
+    // and not here.
     if (!disposed) await CreateDraftGuard.WaitAsync(cancellationToken);
     try {
       obj.s(cancellationToken);
-      await obj.L(draftType, id);
+      await obj.CreateDraft(draftType, id);
     }
     catch (GraphMail.CloudMailException2 ex) {
       CheckCancelException(ex);
@@ -174,14 +175,14 @@ namespace nsoftware.@async.CloudMail {
   /// <remarks>
   /// Creates a <see cref="Folder" /> with the a specific name into the parent folder with the specified id.
   /// </remarks>
-  public async Task CreateFolderAsync(string folderName, string parentFolderId, CancellationToken cancellationToken) {
+  public async Task CreateFolder(string folderName, string parentFolderId, CancellationToken cancellationToken) {
     RTKCheck();
     // CreateFolderGuard makes folder creations on this instance wait their turn, apart from all
     // other operation types.
     if (!disposed) await CreateFolderGuard.WaitAsync(cancellationToken);
     try {
       obj.s(cancellationToken);
-      await obj.t(folderName, parentFolderId);
+      await obj.CreateFolder(folderName, parentFolderId);
     }
     catch (GraphMail.CloudMailException2 ex) {
       CheckCancelException(ex);
@@ -197,14 +198,14 @@ namespace nsoftware.@async.CloudMail {
   /// </summary>
   /// <param name="id">The id of the Message.</param>
   /// <param name="cancellationToken">The cancellation token for cancelling the async operation.</param>
-  public async Task DeleteAsync(string id, CancellationToken cancellationToken) {
+  public async Task Delete(string id, CancellationToken cancellationToken) {
     RTKCheck();
     // DeleteGuard covers message deletes only. Attachment, category and folder deletes each have
     // their own guard below and may overlap with it.
     if (!disposed) await DeleteGuard.WaitAsync(cancellationToken);
     try {
       obj.s(cancellationToken);
-      await obj.BC(id);
+      await obj.Delete(id);
     }
     catch (GraphMail.CloudMailException2 ex) {
       CheckCancelException(ex);
@@ -224,12 +225,12 @@ namespace nsoftware.@async.CloudMail {
   /// <remarks>
   /// Supply the id of the Message with the file attachment in <i>id</i> and the attachmentId of the file attachment to delete in <i>attachmentId</i>.
   /// </remarks>
-  public async Task DeleteAttachmentAsync(string id, string attachmentId, CancellationToken cancellationToken) {
+  public async Task DeleteAttachment(string id, string attachmentId, CancellationToken cancellationToken) {
     RTKCheck();
     if (!disposed) await DeleteAttachmentGuard.WaitAsync(cancellationToken);
     try {
       obj.s(cancellationToken);
-      await obj.o(id, attachmentId);
+      await obj.DeleteAttachment(id, attachmentId);
     }
     catch (GraphMail.CloudMailException2 ex) {
       CheckCancelException(ex);
@@ -252,14 +253,14 @@ namespace nsoftware.@async.CloudMail {
   /// <para></para>
   /// Deleting a Category from the Master list of Categories removes the Category from every message where it was assigned.
   /// </remarks>
-  public async Task DeleteCategoryAsync(string id, CancellationToken cancellationToken) {
+  public async Task DeleteCategory(string id, CancellationToken cancellationToken) {
     RTKCheck();
     // Removing a category from the master list also removes it from every message that carried it,
-    // so a cancel that lands after obj.yb has started may not undo that.
+    // so a cancel that lands after obj.DeleteCategory has started may not undo that.
     if (!disposed) await DeleteCategoryGuard.WaitAsync(cancellationToken);
     try {
       obj.s(cancellationToken);
-      await obj.yb(id);
+      await obj.DeleteCategory(id);
     }
     catch (GraphMail.CloudMailException2 ex) {
       CheckCancelException(ex);
@@ -275,12 +276,12 @@ namespace nsoftware.@async.CloudMail {
   /// </summary>
   /// <param name="id">Id of the folder to delete.</param>
   /// <param name="cancellationToken">The cancellation token for cancelling the async operation.</param>
-  public async Task DeleteFolderAsync(string id, CancellationToken cancellationToken) {
+  public async Task DeleteFolder(string id, CancellationToken cancellationToken) {
     RTKCheck();
     if (!disposed) await DeleteFolderGuard.WaitAsync(cancellationToken);
     try {
       obj.s(cancellationToken);
-      await obj.yP(id);
+      await obj.DeleteFolder(id);
     }
     catch (GraphMail.CloudMailException2 ex) {
       CheckCancelException(ex);
@@ -302,7 +303,7 @@ namespace nsoftware.@async.CloudMail {
   /// <para></para>
   /// The Id parameter is the Id of the Message and the attachmentId parameter is the Id of the Attachment to retrieve.
   ///</remarks>
-  public async Task FetchAttachmentAsync(string id, string attachmentId, CancellationToken cancellationToken) {
+  public async Task FetchAttachment(string id, string attachmentId, CancellationToken cancellationToken) {
     RTKCheck();
     // The fetch result is not returned by this method. The await only completes the call, under
     // FetchAttachmentGuard, and surfaces its errors through the same wrapping as the other
@@ -310,7 +311,7 @@ namespace nsoftware.@async.CloudMail {
     if (!disposed) await FetchAttachmentGuard.WaitAsync(cancellationToken);
     try {
       obj.s(cancellationToken);
-      await obj.M(id, attachmentId);
+      await obj.FetchAttachment(id, attachmentId);
     }
     catch (GraphMail.CloudMailException2 ex) {
       CheckCancelException(ex);

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Security.Cryptography.X509Certificates;
 using GraphMail;
+using nsoftware.CloudMail;
 
 namespace nsoftware.@async.CloudMail {
 
@@ -27,19 +28,18 @@ namespace nsoftware.@async.CloudMail {
       // released.
       RTKCheck();
       {
-        // The try covers the wait as well as the call, so the finally block runs even when the
-        // wait itself is cancelled.
+        // The wait comes before the try, so a cancelled wait ends the call without reaching
+        // the Release in the finally block.
+        // Await the semaphore unless the component has been disposed.
+        if (!disposed) await FetchMessageGuard.WaitAsync(cancellationToken);
         try {
-          // Await the semaphore unless the component has been disposed.
-          if (!disposed) await FetchMessageGuard.WaitAsync(cancellationToken);
-
           // The token is bound to obj only after the guard is held, so the request started next
           // observes this caller's token and not one left by a waiting caller.
           obj.s(cancellationToken);
 
           // Awaited inside the try so that a failure raised asynchronously still reaches the catch
           // and the finally block.
-          await obj.yr(id);
+          await obj.FetchMessage(id);
 
           // Completes with no result; the fetched data is left on obj for the component to expose.
           return;
@@ -83,10 +83,9 @@ namespace nsoftware.@async.CloudMail {
       CloudMailException2 ex = null;
       RTKCheck();
       {
+        // Await the semaphore unless the component has been disposed.
+        if (!disposed) await FetchMessageRawGuard.WaitAsync(cancellationToken);
         try {
-          // Await the semaphore unless the component has been disposed.
-          if (!disposed) await FetchMessageRawGuard.WaitAsync(cancellationToken);
-
           // Bound after the FetchMessageRaw guard is held; the finally block resets it to
           // CancellationToken.None so a later call does not inherit a token that is already
           // cancelled.
@@ -94,7 +93,7 @@ namespace nsoftware.@async.CloudMail {
 
           // Takes the raw message form by ID; the result is left on obj, since the task carries no
           // value.
-          await obj.yX(id);
+          await obj.FetchMessageRaw(id);
 
           return;
         }
@@ -132,15 +131,14 @@ namespace nsoftware.@async.CloudMail {
       CloudMailException2 ex = null;
       RTKCheck();
       {
+        // Await the semaphore unless the component has been disposed.
+        if (!disposed) await ForwardGuard.WaitAsync(cancellationToken);
         try {
-          // Await the semaphore unless the component has been disposed.
-          if (!disposed) await ForwardGuard.WaitAsync(cancellationToken);
-
           // Bound before the send so the caller can cancel a forward that is still in progress.
           obj.s(cancellationToken);
 
           // toRecipients is passed through as given, one comma-separated string of addresses.
-          await obj.s(id, messageHTML, toRecipients);
+          await obj.Forward(id, messageHTML, toRecipients);
 
           return;
         }
@@ -174,15 +172,14 @@ namespace nsoftware.@async.CloudMail {
       CloudMailException2 ex = null;
       RTKCheck();
       {
+        // Await the semaphore unless the component has been disposed.
+        if (!disposed) await GetCategoryGuard.WaitAsync(cancellationToken);
         try {
-          // Await the semaphore unless the component has been disposed.
-          if (!disposed) await GetCategoryGuard.WaitAsync(cancellationToken);
-
           obj.s(cancellationToken);
 
           // The category details are left on obj; the returned task only signals completion or
           // failure.
-          await obj.yq(id);
+          await obj.GetCategory(id);
 
           return;
         }
@@ -217,13 +214,12 @@ namespace nsoftware.@async.CloudMail {
       CloudMailException2 ex = null;
       RTKCheck();
       {
+        // Await the semaphore unless the component has been disposed.
+        if (!disposed) await GetFolderGuard.WaitAsync(cancellationToken);
         try {
-          // Await the semaphore unless the component has been disposed.
-          if (!disposed) await GetFolderGuard.WaitAsync(cancellationToken);
-
           obj.s(cancellationToken);
 
-          await obj.yl(id);
+          await obj.GetFolder(id);
 
           return;
         }
@@ -257,16 +253,15 @@ namespace nsoftware.@async.CloudMail {
       CloudMailException2 ex = null;
       RTKCheck();
       {
+        // Await the semaphore unless the component has been disposed.
+        if (!disposed) await InterruptGuard.WaitAsync(cancellationToken);
         try {
-          // Await the semaphore unless the component has been disposed.
-          if (!disposed) await InterruptGuard.WaitAsync(cancellationToken);
-
           // The caller's token is bound even here, so the interrupt request itself can be
           // cancelled.
           obj.s(cancellationToken);
 
           // Takes no ID; it acts on whatever operation obj is currently running.
-          await obj.VP();
+          obj.KY();
 
           return;
         }
@@ -301,13 +296,12 @@ namespace nsoftware.@async.CloudMail {
       CloudMailException2 ex = null;
       RTKCheck();
       {
+        // Await the semaphore unless the component has been disposed.
+        if (!disposed) await ListAttachmentsGuard.WaitAsync(cancellationToken);
         try {
-          // Await the semaphore unless the component has been disposed.
-          if (!disposed) await ListAttachmentsGuard.WaitAsync(cancellationToken);
-
           obj.s(cancellationToken);
 
-          await obj.yc(id);
+          await obj.ListAttachments(id);
 
           return;
         }
@@ -341,13 +335,12 @@ namespace nsoftware.@async.CloudMail {
       CloudMailException2 ex = null;
       RTKCheck();
       {
+        // Await the semaphore unless the component has been disposed.
+        if (!disposed) await ListCategoriesGuard.WaitAsync(cancellationToken);
         try {
-          // Await the semaphore unless the component has been disposed.
-          if (!disposed) await ListCategoriesGuard.WaitAsync(cancellationToken);
-
           obj.s(cancellationToken);
 
-          await obj.kX();
+          await obj.ListCategories();
 
           return;
         }
@@ -383,15 +376,14 @@ namespace nsoftware.@async.CloudMail {
       CloudMailException2 ex = null;
       RTKCheck();
       {
+        // Await the semaphore unless the component has been disposed.
+        if (!disposed) await ListChangesGuard.WaitAsync(cancellationToken);
         try {
-          // Await the semaphore unless the component has been disposed.
-          if (!disposed) await ListChangesGuard.WaitAsync(cancellationToken);
-
           obj.s(cancellationToken);
 
           // Both the folder ID and the page size go to obj in one call; paging, if any, happens
           // inside it.
-          await obj.y(id, maxPageSize);
+          await obj.ListChanges(id, maxPageSize);
 
           return;
         }
@@ -425,13 +417,12 @@ namespace nsoftware.@async.CloudMail {
       CloudMailException2 ex = null;
       RTKCheck();
       {
+        // Await the semaphore unless the component has been disposed.
+        if (!disposed) await ListFoldersGuard.WaitAsync(cancellationToken);
         try {
-          // Await the semaphore unless the component has been disposed.
-          if (!disposed) await ListFoldersGuard.WaitAsync(cancellationToken);
-
           obj.s(cancellationToken);
 
-          await obj.ys(parentFolderId);
+          await obj.ListFolders(parentFolderId);
 
           return;
         }
@@ -468,14 +459,13 @@ namespace nsoftware.@async.CloudMail {
       CloudMailException2 ex = null;
       RTKCheck();
       {
+        // Await the semaphore unless the component has been disposed.
+        if (!disposed) await ListMessagesGuard.WaitAsync(cancellationToken);
         try {
-          // Await the semaphore unless the component has been disposed.
-          if (!disposed) await ListMessagesGuard.WaitAsync(cancellationToken);
-
           obj.s(cancellationToken);
 
           // A null or empty filter is not replaced here; it reaches obj exactly as given.
-          await obj.yo(folderId, filter);
+          await obj.ListMessages(folderId, filter);
 
           return;
         }

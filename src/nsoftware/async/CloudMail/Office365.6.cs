@@ -8,6 +8,7 @@ using System.Security.Permissions;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using nsoftware.CloudMail;
 
 // EZ-Async Headers
 using System.IO; // for Stream
@@ -33,23 +34,21 @@ namespace nsoftware.@async.CloudMail {
       ///   This method sets the contents of an attachment with data sent from the
       ///   <b>inputStream</b>.
       /// </remarks>
-      public async Task SetAttachmentInStreamAsync( int index, Stream inputStream ) {
+      public async Task SetAttachmentInStream( int index, Stream inputStream, CancellationToken cancellationToken ) {
         // Runs before any await, so a failing check throws before the guard is taken and before
         // the token is set.
         RTKCheck();
-        CancellationToken cancellationToken = CancellationToken.None;
+        // The guard makes calls to this method wait for one another. It is taken only while the
+        // component is not disposed, and the finally block releases it under the same check.
+        if (!disposed)
+          await SetAttachmentInStreamGuard.WaitAsync(cancellationToken);
         try {
-          // The guard makes calls to this method wait for one another. It is taken only while the
-          // component is not disposed, and the finally block releases it under the same check.
-          if (!disposed)
-            await SetAttachmentInStreamGuard.WaitAsync(cancellationToken);
-
           // The token is stored on the shared object rather than passed to the call, so it must be
           // set before the call and reset afterwards.
           obj.s(cancellationToken);
           // The cast succeeds only for streams of that type or derived from it. Any other stream
           // throws InvalidCastException, which the catch below does not wrap.
-          await obj.s(index, (GraphMail.AttachmentStream2)inputStream);
+          await obj.SetAttachmentInStream(index, (GraphMail.AttachmentStream2)inputStream);
         }
         catch (GraphMail.CloudMailException2 ex) {
           // Called before wrapping, so any exception it throws replaces the wrapped one.
@@ -73,18 +72,16 @@ namespace nsoftware.@async.CloudMail {
       /// <remarks>
       ///   This method updates the properties of an email message.
       /// </remarks>
-      public async Task UpdateMessageByIdAsync( string id ) {
-        // Same pattern as SetAttachmentInStreamAsync, with its own guard, so an update does not
+      public async Task Update( string id, CancellationToken cancellationToken ) {
+        // Same pattern as SetAttachmentInStream, with its own guard, so an update does not
         // wait on attachment or category calls.
         RTKCheck();
-        CancellationToken cancellationToken = CancellationToken.None;
+        if (!disposed)
+          await UpdateGuard.WaitAsync(cancellationToken);
         try {
-          if (!disposed)
-            await UpdateGuard.WaitAsync(cancellationToken);
-
           // The token must be in place before the call starts and is cleared in the finally block.
           obj.s(cancellationToken);
-          await obj.yK(id);
+          await obj.Update(id);
         }
         catch (GraphMail.CloudMailException2 ex) {
           // Called before wrapping, so any exception it throws replaces the wrapped one.
@@ -112,17 +109,15 @@ namespace nsoftware.@async.CloudMail {
       /// <remarks>
       ///  Updates an existing message category.
       /// </remarks>
-      public async Task UpdateMessageCategoryAsync( string id, string color ) {
+      public async Task UpdateCategory( string id, string color, CancellationToken cancellationToken ) {
         // Same pattern again, with a guard of its own for category updates.
         RTKCheck();
-        CancellationToken cancellationToken = CancellationToken.None;
+        if (!disposed)
+          await UpdateCategoryGuard.WaitAsync(cancellationToken);
         try {
-          if (!disposed)
-            await UpdateCategoryGuard.WaitAsync(cancellationToken);
-
           // The token must be in place before the call starts and is cleared in the finally block.
           obj.s(cancellationToken);
-          await obj.d(id, color);
+          await obj.UpdateCategory(id, color);
         }
         catch (GraphMail.CloudMailException2 ex) {
           // Called before wrapping, so any exception it throws replaces the wrapped one.

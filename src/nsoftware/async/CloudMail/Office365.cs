@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using GraphMail;
+using nsoftware.CloudMail;
 using ComponentModel = System.ComponentModel;
 
 namespace nsoftware.@async.CloudMail {
@@ -720,164 +721,25 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           return false;
         }
         /// <summary>
-        /// Adds an attachment to a message.
-        /// </summary>
-        public System.Threading.Tasks.Task AddAttachment(string messageId, string name, string localFile) { return AddAttachment(messageId, name, localFile, System.Threading.CancellationToken.None); }
-        /// <summary>
-        /// Adds an attachment to a message.
-        /// </summary>
-        [System.Runtime.CompilerServices.AsyncStateMachine(typeof(AddAttachmentStateMachine))]
-        public System.Threading.Tasks.Task AddAttachment(string messageId, string name, string localFile, System.Threading.CancellationToken cancellationToken) {
-          // Builds the async state machine by hand. Arguments are copied into fields before Start,
-          // because Start runs the body synchronously up to its first incomplete await.
-          AddAttachmentStateMachine stateMachine = new AddAttachmentStateMachine();
-          stateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();
-          stateMachine.Owner = this;
-          stateMachine.messageId = messageId;
-          stateMachine.name = name;
-          stateMachine.localFile = localFile;
-          stateMachine.cancellationToken = cancellationToken;
-          // -1 marks the machine as not yet started. Any other starting value would make the body
-          // resume at a later step.
-          stateMachine.State = -1;
-          stateMachine.Builder.Start<AddAttachmentStateMachine>(ref stateMachine);
-          // The returned task completes or faults when the body finishes. Exceptions reach the
-          // caller through the task, not through this call.
-          return stateMachine.Builder.Task; 
-        }
-        /// <summary>
-        /// Adds an attachment to a message.
-        /// </summary>
-        public System.Threading.Tasks.Task AddItemAttachment(string messageId, string msgToAttachId, string itemJSON) { return AddItemAttachment(messageId, msgToAttachId, itemJSON, System.Threading.CancellationToken.None); }
-        /// <summary>
-        /// Adds an attachment to a message.
-        /// </summary>
-        [System.Runtime.CompilerServices.AsyncStateMachine(typeof(AddItemAttachmentStateMachine))]
-        public System.Threading.Tasks.Task AddItemAttachment(string messageId, string msgToAttachId, string itemJSON, System.Threading.CancellationToken cancellationToken) {
-          // Same pattern as AddAttachment; here itemJSON is stored as given for the body to use.
-          AddItemAttachmentStateMachine stateMachine = new AddItemAttachmentStateMachine();
-          stateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();
-          stateMachine.Owner = this;
-          stateMachine.messageId = messageId;
-          stateMachine.msgToAttachId = msgToAttachId;
-          stateMachine.itemJSON = itemJSON;
-          stateMachine.cancellationToken = cancellationToken;
-          stateMachine.State = -1;
-          stateMachine.Builder.Start<AddItemAttachmentStateMachine>(ref stateMachine);
-          return stateMachine.Builder.Task; 
-        }
-        /// <summary>
-        /// An uncancellable shortcut to the token overload.
-        /// </summary>
-        public System.Threading.Tasks.Task Authorize() { return Authorize(System.Threading.CancellationToken.None); }
-        [System.Runtime.CompilerServices.AsyncStateMachine(typeof(AuthorizeStateMachine))]
-        public System.Threading.Tasks.Task Authorize(System.Threading.CancellationToken cancellationToken) {
-          // Only the owner and the token are stored; everything else the body needs is read from
-          // component state when it runs.
-          AuthorizeStateMachine stateMachine = new AuthorizeStateMachine();
-          stateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();
-          stateMachine.Owner = this;
-          stateMachine.cancellationToken = cancellationToken;
-          stateMachine.State = -1;
-          stateMachine.Builder.Start<AuthorizeStateMachine>(ref stateMachine);
-          return stateMachine.Builder.Task; 
-        }
-        /// <summary>
         /// The string result is delivered through the task once the body completes.
         /// </summary>
         public System.Threading.Tasks.Task<string> Config(string configurationString) { return Config(configurationString, System.Threading.CancellationToken.None); }
-        [System.Runtime.CompilerServices.AsyncStateMachine(typeof(ConfigStateMachine))]
-        public System.Threading.Tasks.Task<string> Config(string configurationString, System.Threading.CancellationToken cancellationToken) {
-          ConfigStateMachine stateMachine = new ConfigStateMachine();
-          // The generic builder is used because this method returns a string, unlike the other
-          // operations here.
-          stateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<string>.Create();
-          stateMachine.Owner = this;
-          stateMachine.configurationString = configurationString;
-          stateMachine.cancellationToken = cancellationToken;
-          stateMachine.State = -1;
-          stateMachine.Builder.Start<ConfigStateMachine>(ref stateMachine);
-          return stateMachine.Builder.Task; 
-        }
         /// <summary>
         /// Copies a Message.
         /// </summary>
         public System.Threading.Tasks.Task Copy(string id, string destinationId) { return Copy(id, destinationId, System.Threading.CancellationToken.None); }
         /// <summary>
-        /// Copies a Message.
-        /// </summary>
-        [System.Runtime.CompilerServices.AsyncStateMachine(typeof(CopyMessageState))]
-        public System.Threading.Tasks.Task Copy(string id, string destinationId, System.Threading.CancellationToken cancellationToken) {
-          // The machine's fields are lower case, but the setup order is the same: copy the
-          // arguments, set state to -1, then start.
-          CopyMessageState stateMachine = new CopyMessageState();
-          stateMachine.builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();
-          stateMachine.owner = this;
-          stateMachine.id = id;
-          stateMachine.destinationId = destinationId;
-          stateMachine.cancellationToken = cancellationToken;
-          stateMachine.state = -1;
-          stateMachine.builder.Start<CopyMessageState>(ref stateMachine);
-          return stateMachine.builder.Task; 
-        }
-        /// <summary>
         /// Copies a folder.
         /// </summary>
         public System.Threading.Tasks.Task CopyFolder(string id, string destFolderID) { return CopyFolder(id, destFolderID, System.Threading.CancellationToken.None); }
-        /// <summary>
-        /// Copies a folder.
-        /// </summary>
-        [System.Runtime.CompilerServices.AsyncStateMachine(typeof(CopyFolderState))]
-        public System.Threading.Tasks.Task CopyFolder(string id, string destFolderID, System.Threading.CancellationToken cancellationToken) {
-          // Fields are set before Start for the same reason as in AddAttachment.
-          CopyFolderState stateMachine = new CopyFolderState();
-          stateMachine.builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();
-          stateMachine.owner = this;
-          stateMachine.id = id;
-          stateMachine.destFolderID = destFolderID;
-          stateMachine.cancellationToken = cancellationToken;
-          stateMachine.state = -1;
-          stateMachine.builder.Start<CopyFolderState>(ref stateMachine);
-          return stateMachine.builder.Task; 
-        }
         /// <summary>
         /// Creates a new category with the provided properties.
         /// </summary>
         public System.Threading.Tasks.Task CreateCategory(string displayName, string color) { return CreateCategory(displayName, color, System.Threading.CancellationToken.None); }
         /// <summary>
-        /// Creates a new category with the provided properties.
-        /// </summary>
-        [System.Runtime.CompilerServices.AsyncStateMachine(typeof(CreateCategoryState))]
-        public System.Threading.Tasks.Task CreateCategory(string displayName, string color, System.Threading.CancellationToken cancellationToken) {
-          // displayName and color are stored as given, with no checks at this point.
-          CreateCategoryState stateMachine = new CreateCategoryState();
-          stateMachine.builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();
-          stateMachine.owner = this;
-          stateMachine.displayName = displayName;
-          stateMachine.color = color;
-          stateMachine.cancellationToken = cancellationToken;
-          stateMachine.state = -1;
-          stateMachine.builder.Start<CreateCategoryState>(ref stateMachine);
-          return stateMachine.builder.Task; 
-        }
-        /// <summary>
-        /// draftType is an int passed through unchanged. Any range rules are enforced inside the
-        /// state machine, if anywhere.
+        /// draftType is an int passed through unchanged. Any range rules are enforced by the
+        /// engine, if anywhere.
         /// </summary>
         public System.Threading.Tasks.Task CreateDraft(int draftType, string id) { return CreateDraft(draftType, id, System.Threading.CancellationToken.None); }
-        [System.Runtime.CompilerServices.AsyncStateMachine(typeof(CreateDraftState))]
-        public System.Threading.Tasks.Task CreateDraft(int draftType, string id, System.Threading.CancellationToken cancellationToken) {
-          // Same startup sequence as the other operations; the task returned below represents the
-          // whole draft creation.
-          CreateDraftState stateMachine = new CreateDraftState();
-          stateMachine.builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();
-          stateMachine.owner = this;
-          stateMachine.draftType = draftType;
-          stateMachine.id = id;
-          stateMachine.cancellationToken = cancellationToken;
-          stateMachine.state = -1;
-          stateMachine.builder.Start<CreateDraftState>(ref stateMachine);
-          return stateMachine.builder.Task; 
-        }
   }
 }

@@ -1,0 +1,26 @@
+namespace GraphMail
+{
+	/// <summary>
+	/// Receives the log lines of a protocol helper; subclasses pass them on.
+	/// </summary>
+	internal class LogTarget
+	{
+		protected object owner;
+
+		protected object lockObj;
+
+		public LogTarget(object owner, object lockObj)
+		{
+			this.owner = owner;
+			this.lockObj = lockObj;
+		}
+
+		public virtual void LogMessage(int code, string sender, string text)
+		{
+		}
+
+		public virtual void LogDirection(int direction, string data)
+		{
+		}
+	}
+}

@@ -1,0 +1,40 @@
+using System;
+
+namespace GraphMail
+{
+	/// <summary>
+	/// The engines' error: a numeric code (q) and a description (v). The one-argument forms carry
+	/// code -1.
+	/// </summary>
+	internal class MailException : Exception
+	{
+		private readonly int code;
+
+		public MailException(string message) : this(null, -1, message)
+		{
+		}
+
+		public MailException(Exception inner) : this(inner, -1, inner.Message)
+		{
+		}
+
+		public MailException(int code, string message) : this(null, code, message)
+		{
+		}
+
+		public MailException(Exception inner, int code, string message) : base(message, inner)
+		{
+			this.code = code;
+		}
+
+		public int q()
+		{
+			return code;
+		}
+
+		public string v()
+		{
+			return Message;
+		}
+	}
+}

@@ -1,0 +1,47 @@
+using System;
+
+namespace GraphMail
+{
+	/// <summary>
+	/// Firewall settings of a sync engine. FirewallType: 0 none, 1 tunnel (an HTTP proxy reached
+	/// with CONNECT), 2 SOCKS4, 3 SOCKS5. Port 0 means the usual port of the type (80 for a
+	/// tunnel, 1080 for SOCKS). AutoDetect uses the proxy configured for the system instead.
+	/// </summary>
+	internal sealed class FirewallSettings : ICloneable
+	{
+		public const int None = 0;
+		public const int Tunnel = 1;
+		public const int Socks4 = 2;
+		public const int Socks5 = 3;
+
+		private bool autoDetect = false;
+		private int firewallType = None;
+		private string host = "";
+		private string password = "";
+		private int port = 0;
+		private string user = "";
+
+		public bool d() { return autoDetect; }
+		public void r(bool value) { autoDetect = value; }
+
+		public int b() { return firewallType; }
+		public void G(int value) { firewallType = value; }
+
+		public string j() { return host; }
+		public void j(string value) { host = value ?? ""; }
+
+		public string u() { return password; }
+		public void A(string value) { password = value ?? ""; }
+
+		public int A() { return port; }
+		public void O(int value) { port = value; }
+
+		public string M() { return user; }
+		public void s(string value) { user = value ?? ""; }
+
+		public object Clone()
+		{
+			return MemberwiseClone();
+		}
+	}
+}

@@ -1,0 +1,108 @@
+using System;
+
+namespace GraphMail
+{
+	/// <summary>
+	/// Root of the engine classes (a class despite the name). It holds the product name and build
+	/// number the component sets after creating its engine, the charset used for text in event
+	/// arguments, and the object callers lock on (SyncRoot, field hlh).
+	/// </summary>
+	internal abstract class IEngineConfig
+	{
+		protected internal object hlh;
+		private string productName = "";
+		private string buildNumber = "";
+		private readonly CharsetInfo charset = new CharsetInfo("UTF-8");
+
+		protected IEngineConfig(object syncRoot)
+		{
+			this.hlh = syncRoot;
+		}
+
+		public void H(string productName)
+		{
+			this.productName = productName ?? "";
+		}
+
+		public void SetProductName(string productName) { H(productName); }
+
+		public void L(string buildNumber)
+		{
+			this.buildNumber = buildNumber ?? "";
+		}
+
+		public void SetBuildNumber(string buildNumber) { L(buildNumber); }
+
+		/// <summary>
+		/// The charset name given to event arguments and used to decode event text.
+		/// </summary>
+		public string y()
+		{
+			return T.k();
+		}
+
+		public string GetEventCharset() { return y(); }
+
+		public object M()
+		{
+			return hlh;
+		}
+
+		public object GetSyncRoot() { return M(); }
+
+		protected internal CharsetInfo T
+		{
+			get { return charset; }
+		}
+
+		/// <summary>
+		/// Key comparison hook; the base compares ordinally, ignoring case.
+		/// </summary>
+		public virtual int CompareKeys(string first, string second)
+		{
+			return string.Compare(first, second, StringComparison.OrdinalIgnoreCase);
+		}
+
+		/// <summary>
+		/// Compares the first length characters of both keys, ignoring case.
+		/// </summary>
+		public virtual int CompareKeysPrefix(string first, string second, int length)
+		{
+			return string.Compare(first, 0, second, 0, length, StringComparison.OrdinalIgnoreCase);
+		}
+
+		/// <summary>
+		/// Length of a string, 0 for null.
+		/// </summary>
+		protected internal static int v(string value)
+		{
+			return value == null ? 0 : value.Length;
+		}
+
+		/// <summary>
+		/// Compares two names ignoring case (header names); 0 means equal.
+		/// </summary>
+		protected internal static int YK(string first, string second)
+		{
+			return string.Compare(first, second, StringComparison.OrdinalIgnoreCase);
+		}
+
+		/// <summary>
+		/// The charset of an engine; k() gives its name.
+		/// </summary>
+		protected internal sealed class CharsetInfo
+		{
+			private readonly string name;
+
+			public CharsetInfo(string name)
+			{
+				this.name = name;
+			}
+
+			public string k()
+			{
+				return name;
+			}
+		}
+	}
+}

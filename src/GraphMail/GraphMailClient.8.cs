@@ -1,0 +1,751 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+
+namespace GraphMail
+{
+	/// <summary>
+	/// The operations of the engine: the launchers of the state machines, the operations written
+	/// as MailGraphClient does them, the parsers of the responses, and the event forwarders. The
+	/// request codes are those of BuildRequestUrl and LogEventAsync.
+	/// </summary>
+	internal sealed partial class GraphMailClient
+	{
+		/// <summary>
+		/// AttachmentFragmentSize, the chunk size of an upload session.
+		/// </summary>
+		private int attachmentFragmentSize
+		{
+			get { return attachmentChunkSize; }
+			set { attachmentChunkSize = value; }
+		}
+
+		private int cap
+		{
+			get { return attachmentChunkSize; }
+		}
+
+		private byte[] GetTransferredData()
+		{
+			return jP();
+		}
+
+		private Task CheckStatusAsync(int request)
+		{
+			return LogEventAsync(request, null, null);
+		}
+
+		private Task HandleErrorAsync(int request, object argument)
+		{
+			return LogEventAsync(request, argument, null);
+		}
+
+		/// <summary>
+		/// Uploads an attachment larger than AttachmentSimpleUploadLimit through an upload session.
+		/// </summary>
+		private Task SearchMessagesAsync(string messageId, Attachment attachment)
+		{
+			BuildUrlWithId(39, messageId);
+			return HandleErrorAsync(39, attachment);
+		}
+
+		private Task RefreshAccessAsync()
+		{
+			return ConfigureClientAsync();
+		}
+
+		private void ApplyAuthorization(string authorization)
+		{
+			rK(authorization);
+		}
+
+		private Task<string> BaseConfigAsync(RequestContext query)
+		{
+			return base.GetPropertyAsync(query);
+		}
+
+		private Task<string> yv(string messageId)
+		{
+			return SaveMessage(messageId);
+		}
+
+		/// <summary>
+		/// The message JSON built from the Message* properties and MessageAttachments.
+		/// </summary>
+		private Task<string> kn()
+		{
+			return sW(false, false);
+		}
+
+		private Task<string> ye(bool omitBody)
+		{
+			return sW(omitBody, false);
+		}
+
+		private Task<string> sW(bool omitBody, bool omitToRecipients)
+		{
+			ErrorStateMachine machine = new ErrorStateMachine();
+			machine.Builder = AsyncTaskMethodBuilder<string>.Create();
+			machine.Owner = this;
+			machine.HasRetried = omitBody;
+			machine.IsFinal = omitToRecipients;
+			machine.State = -1;
+			machine.Builder.Start(ref machine);
+			return machine.Builder.Task;
+		}
+
+		protected internal override Task<string> GetPropertyAsync(RequestContext query)
+		{
+			GetSettingStateMachine machine = new GetSettingStateMachine();
+			machine.Builder = AsyncTaskMethodBuilder<string>.Create();
+			machine.Owner = this;
+			machine.Reader = query;
+			machine.State = -1;
+			machine.Builder.Start(ref machine);
+			return machine.Builder.Task;
+		}
+
+		public Task Authorize()
+		{
+			RefreshTokenStateMachine machine = new RefreshTokenStateMachine();
+			machine.Builder = AsyncTaskMethodBuilder.Create();
+			machine.Owner = this;
+			machine.State = -1;
+			machine.Builder.Start(ref machine);
+			return machine.Builder.Task;
+		}
+
+		/// <summary>
+		/// Lists the messages of the mailbox (request 0) or of one folder (request 1).
+		/// </summary>
+		public Task ListMessages(string folderId, string filter)
+		{
+			ForwardStateMachine machine = new ForwardStateMachine();
+			machine.Builder = AsyncTaskMethodBuilder.Create();
+			machine.Owner = this;
+			machine.Recipient = folderId;
+			machine.Subject = filter;
+			machine.State = -1;
+			machine.Builder.Start(ref machine);
+			return machine.Builder.Task;
+		}
+
+		public Task FetchMessage(string messageId)
+		{
+			MarkReadStateMachine machine = new MarkReadStateMachine();
+			machine.Builder = AsyncTaskMethodBuilder.Create();
+			machine.Owner = this;
+			machine.MessageId = messageId;
+			machine.State = -1;
+			machine.Builder.Start(ref machine);
+			return machine.Builder.Task;
+		}
+
+		public Task FetchMessageRaw(string messageId)
+		{
+			CopyMessageStateMachine2 machine = new CopyMessageStateMachine2();
+			machine.Builder = AsyncTaskMethodBuilder.Create();
+			machine.Owner = this;
+			machine.MessageId = messageId;
+			machine.State = -1;
+			machine.Builder.Start(ref machine);
+			return machine.Builder.Task;
+		}
+
+		/// <summary>
+		/// Sends the changed fields of a fetched message (request 8, PATCH).
+		/// </summary>
+		public Task Update(string messageId)
+		{
+			CreateReplyStateMachine machine = new CreateReplyStateMachine();
+			machine.Builder = AsyncTaskMethodBuilder.Create();
+			machine.Owner = this;
+			machine.MessageId = messageId;
+			machine.State = -1;
+			machine.Builder.Start(ref machine);
+			return machine.Builder.Task;
+		}
+
+		public Task Delete(string messageId)
+		{
+			CopyMessageStateMachine machine = new CopyMessageStateMachine();
+			machine.Builder = AsyncTaskMethodBuilder.Create();
+			machine.Owner = this;
+			machine.MessageId = messageId;
+			machine.State = -1;
+			machine.Builder.Start(ref machine);
+			return machine.Builder.Task;
+		}
+
+		public Task Copy(string messageId, string destinationId)
+		{
+			CopyItemStateMachine machine = new CopyItemStateMachine();
+			machine.Builder = AsyncTaskMethodBuilder.Create();
+			machine.Owner = this;
+			machine.MessageId = messageId;
+			machine.DestMessageId = destinationId;
+			machine.State = -1;
+			machine.Builder.Start(ref machine);
+			return machine.Builder.Task;
+		}
+
+		public Task MoveMessage(string messageId, string destinationId)
+		{
+			ForwardMessageStateMachine machine = new ForwardMessageStateMachine();
+			machine.Builder = AsyncTaskMethodBuilder.Create();
+			machine.Owner = this;
+			machine.MessageId = messageId;
+			machine.DestMessageId = destinationId;
+			machine.State = -1;
+			machine.Builder.Start(ref machine);
+			return machine.Builder.Task;
+		}
+
+		public Task SendMail(bool saveToSentItems)
+		{
+			ListFoldersStateMachine machine = new ListFoldersStateMachine();
+			machine.Builder = AsyncTaskMethodBuilder.Create();
+			machine.Owner = this;
+			machine.Flag = saveToSentItems;
+			machine.State = -1;
+			machine.Builder.Start(ref machine);
+			return machine.Builder.Task;
+		}
+
+		public Task Forward(string messageId, string comment, string toRecipients)
+		{
+			CreateDraftStateMachine machine = new CreateDraftStateMachine();
+			machine.Builder = AsyncTaskMethodBuilder.Create();
+			machine.Owner = this;
+			machine.MessageId = messageId;
+			machine.Subject = comment;
+			machine.ToRecipients = toRecipients;
+			machine.State = -1;
+			machine.Builder.Start(ref machine);
+			return machine.Builder.Task;
+		}
+
+		public Task Reply(string messageId, string comment)
+		{
+			DeleteMessageStateMachine machine = new DeleteMessageStateMachine();
+			machine.Builder = AsyncTaskMethodBuilder.Create();
+			machine.Owner = this;
+			machine.MessageId = messageId;
+			machine.Comment = comment;
+			machine.State = -1;
+			machine.Builder.Start(ref machine);
+			return machine.Builder.Task;
+		}
+
+		public Task ReplyAll(string messageId, string comment)
+		{
+			MarkReadStateMachine2 machine = new MarkReadStateMachine2();
+			machine.Builder = AsyncTaskMethodBuilder.Create();
+			machine.Owner = this;
+			machine.MessageId = messageId;
+			machine.FolderId = comment;
+			machine.State = -1;
+			machine.Builder.Start(ref machine);
+			return machine.Builder.Task;
+		}
+
+		/// <summary>
+		/// Mode 0 makes a new blank draft and needs no message id. Modes 3, 1 and 2 make a forward,
+		/// a reply and a reply-all draft of the given message.
+		/// </summary>
+		public async Task CreateDraft(int mode, string messageId)
+		{
+			int request = 0;
+			if (mode == 0)
+			{
+				request = 3;
+			}
+			else
+			{
+				if (StringHelper.DM(messageId)) throw new CloudMailException2(1301, "Error: The message id cannot be null.");
+				if (mode == 3)
+				{
+					request = 4;
+				}
+				else if (mode == 1)
+				{
+					request = 5;
+				}
+				else if (mode == 2)
+				{
+					request = 6;
+				}
+			}
+			BuildUrlWithId(request, messageId);
+			await CheckStatusAsync(request);
+		}
+
+		public async Task SendDraft(string messageId)
+		{
+			if (StringHelper.DM(messageId)) throw new CloudMailException2(1301, "Error: The message id cannot be null.");
+			BuildUrlWithId(12, messageId);
+			await CheckStatusAsync(12);
+		}
+
+		public async Task RenameFolder(string folderId, string newName)
+		{
+			if (StringHelper.DM(folderId)) throw new CloudMailException2(1301, "Error: The folder id cannot be null.");
+			if (StringHelper.DM(newName)) throw new CloudMailException2(1301, "Error: The new folder name cannot be null.");
+			BuildUrlWithId(28, folderId);
+			await HandleErrorAsync(28, newName);
+		}
+
+		public async Task Search(string searchKey)
+		{
+			if (StringHelper.DM(searchKey)) throw new CloudMailException2(1301, "Error: The search key cannot be null.");
+			BuildRequestUrl(36, "", searchKey, clientId);
+			await CheckStatusAsync(36);
+		}
+
+		/// <summary>
+		/// A URL that does not start with "http" is taken as relative to the base URL and joined to
+		/// it with one slash.
+		/// </summary>
+		public async Task SendCustomRequest(string httpMethod, string url, string body)
+		{
+			if (StringHelper.DM(httpMethod)) throw new CloudMailException2(1301, "Error: http method cannot be null.");
+			if (StringHelper.DM(url)) throw new CloudMailException2(1301, "Error: url cannot be null.");
+			string requestUrl = url;
+			if (!url.StartsWith(ou.ToLower(System.Globalization.CultureInfo.InvariantCulture), StringComparison.Ordinal))
+			{
+				requestUrl = apiBaseUrl.Length > 0 ? apiBaseUrl : "https://graph.microsoft.com/v1.0";
+				requestUrl += url[0] == '/' ? url : "/" + url;
+			}
+			bH(requestUrl);
+			await LogEventAsync(37, httpMethod, body ?? "");
+		}
+
+		public async Task SetAttachmentInStream(int index, AttachmentStream2 stream)
+		{
+			if (!(selectedIds.Count > index)) throw new CloudMailException2(1301, "Error: Bad Message Attachments size.");
+			((MailAttachment2)selectedIds[index]).z(stream);
+		}
+
+		/// <summary>
+		/// Clears the request state and the cached lists and sets up the OAuth endpoints again.
+		/// Page sizes, BaseURL, UserId, the upload limits, Select and MIMEMessage are kept.
+		/// </summary>
+		public override void Reset()
+		{
+			autoRefresh = false;
+			hasNextPage = false;
+			responseFormat = "";
+			nextLink = "";
+			folderNextLink = "";
+			deltaLink = "";
+			refreshToken = "";
+			accessToken = "";
+			tenantId = "";
+			redirectUri = "";
+			userId = "";
+			signature = "";
+			displayName = "";
+			mailboxAddress = "";
+			folderId = "";
+			messageId = "";
+			attachmentId = "";
+			pendingEmail = "";
+			pendingSubject = "";
+			binaryContent = new BufferWriter();
+			selectedIds.Clear();
+			attachmentIds.Clear();
+			messageIds.Clear();
+			loadedFolders.Clear();
+			seenIds.Clear();
+			primaryHttp.v();
+			secondaryHttp.v();
+			queryNames.j();
+			queryValues.j();
+			oauthClient.s("https://login.microsoftonline.com/common/oauth2/v2.0/authorize", "https://login.microsoftonline.com/common/oauth2/v2.0/token", "offline_access mail.readwrite mail.send user.read");
+			base.y();
+		}
+
+		private AttachmentLoader yu(FolderInfo node)
+		{
+			AttachmentLoader message = new AttachmentLoader();
+			// The raw JSON is kept so item attachments can reuse the message body later.
+			message.Tq(StringHelper.aF(secondaryHttp.X(), node.ibm, node.s));
+			FolderInfo child = node.r();
+			while (child != null)
+			{
+				if (child.I() == 5)
+				{
+					child = child.v();
+					continue;
+				}
+				string key = child.p();
+				if (key.Equals("id")) message.iu(child.aW());
+				else if (key.Equals("createdDateTime")) message.iq(child.aW());
+				else if (key.Equals("lastModifiedDateTime")) message.TS(child.aW());
+				else if (key.Equals("changeKey")) message.@in(child.aW());
+				else if (key.Equals("categories"))
+				{
+					string categoryNames = "";
+					for (FolderInfo category = child.r(); category != null; category = category.v())
+					{
+						if (categoryNames.Length > 0) categoryNames += ",";
+						categoryNames += category.aW();
+					}
+					message.d(categoryNames);
+				}
+				else if (key.Equals("receivedDateTime")) message.TT(child.aW());
+				else if (key.Equals("sentDateTime")) message.TO(child.aW());
+				else if (key.Equals("hasAttachments")) message.f(bool.Parse(child.aW()));
+				else if (key.Equals("internetMessageId")) message.id(child.aW());
+				else if (key.Equals("subject")) message.Tf(child.aW());
+				else if (key.Equals("bodyPreview")) message.X(child.aW());
+				else if (key.Equals("importance")) message.ie(child.aW());
+				else if (key.Equals("parentFolderId")) message.Ti(child.aW());
+				else if (key.Equals("conversationId")) message.iO(child.aW());
+				else if (key.Equals("conversationIndex")) message.@if(child.aW());
+				else if (key.Equals("isDeliveryReceiptRequested"))
+				{
+					// A value that cannot be parsed becomes false here, as in the sync engine.
+					try
+					{
+						message.q(bool.Parse(child.aW()));
+					}
+					catch (Exception)
+					{
+						message.q(false);
+					}
+				}
+				else if (key.Equals("isReadReceiptRequested")) message.M(bool.Parse(child.aW()));
+				else if (key.Equals("isRead")) message.y(bool.Parse(child.aW()));
+				else if (key.Equals("isDraft")) message.n(bool.Parse(child.aW()));
+				else if (key.Equals("webLink")) message.Ta(child.aW());
+				else if (key.Equals("inferenceClassification")) message.ic(child.aW());
+				else if (key.Equals("body"))
+				{
+					for (FolderInfo part = child.r(); part != null; part = part.v())
+					{
+						if (part.p().Equals("content")) message.e(part.aW());
+						else if (part.p().Equals("contentType")) message.c(part.aW());
+					}
+				}
+				else if (key.Equals("sender")) message.Tk(FormatRecipient(child));
+				else if (key.Equals("from")) message.iM(FormatRecipient(child));
+				else if (key.Equals("toRecipients")) message.Th(FormatRecipients(child));
+				else if (key.Equals("ccRecipients")) message.ik(FormatRecipients(child));
+				else if (key.Equals("bccRecipients")) message.u(FormatRecipients(child));
+				else if (key.Equals("replyTo")) message.Tl(FormatRecipients(child));
+				else if (key.Equals("flag"))
+				{
+					for (FolderInfo flag = child.r(); flag != null; flag = flag.v())
+					{
+						if (flag.p().Equals("flagStatus")) message.iy(flag.aW());
+					}
+				}
+				else if (key.Equals("internetMessageHeaders"))
+				{
+					// Headers are joined as "name:value" lines separated by CRLF.
+					string headers = "";
+					for (FolderInfo header = child.r(); header != null; header = header.v())
+					{
+						for (FolderInfo field = header.r(); field != null; field = field.v())
+						{
+							if (field.p().Equals("name"))
+							{
+								if (headers.Length > 0) headers += "\r\n";
+								headers = headers + field.aW() + ":";
+							}
+							else if (field.p().Equals("value"))
+							{
+								headers += field.aW();
+							}
+						}
+					}
+					message.iX(headers);
+				}
+				child = child.v();
+			}
+			message.s();
+			return message;
+		}
+
+		private Attachment yJ(FolderInfo node)
+		{
+			Attachment attachment = new Attachment();
+			// The raw JSON is kept for the AttachmentJSON setting.
+			attachment.ss(StringHelper.aF(secondaryHttp.X(), node.ibm, node.s));
+			for (FolderInfo child = node.r(); child != null; child = child.v())
+			{
+				if (child.I() == 5) continue;
+				string key = child.p();
+				if (key.Equals("id")) attachment.d(child.aW());
+				else if (key.Equals("name")) attachment.L(child.aW());
+				else if (key.Equals("lastModifiedDateTime")) attachment.t(child.aW());
+				else if (key.Equals("isInline")) attachment.j(bool.Parse(child.aW()));
+				else if (key.Equals("size")) attachment.u(int.Parse(child.aW()));
+				else if (key.Equals("contentType")) attachment.X(child.aW());
+				else if (key.Equals("contentId")) attachment.b(child.aW());
+				else if (key.Equals("contentLocation")) attachment.M(child.aW());
+				else if (key.Equals("contentBytes")) attachment.q(Convert.FromBase64String(child.aW()));
+				else if (key.Equals("@odata.type")) attachment.A(child.aW());
+				else if (key.Equals("item")) attachment.sP(yu(child));
+			}
+			return attachment;
+		}
+
+		private GraphCategory yh(FolderInfo node)
+		{
+			GraphCategory category = new GraphCategory();
+			for (FolderInfo child = node.r(); child != null; child = child.v())
+			{
+				if (child.I() == 5) continue;
+				string key = child.p();
+				if (key.Equals("id")) category.u(child.aW());
+				else if (key.Equals("displayName")) category.j(child.aW());
+				else if (key.Equals("color")) category.s(child.aW());
+			}
+			return category;
+		}
+
+		private GraphFolder yg(FolderInfo node)
+		{
+			GraphFolder folder = new GraphFolder();
+			for (FolderInfo child = node.r(); child != null; child = child.v())
+			{
+				if (child.I() == 5) continue;
+				string key = child.p();
+				if (key.Equals("id")) folder.gZ(child.aW());
+				else if (key.Equals("displayName")) folder.gl(child.aW());
+				else if (key.Equals("parentFolderId")) folder.PU(child.aW());
+				else if (key.Equals("childFolderCount")) folder.gN(int.Parse(child.aW()));
+				else if (key.Equals("unreadItemCount")) folder.gJ(int.Parse(child.aW()));
+				else if (key.Equals("totalItemCount")) folder.gS(int.Parse(child.aW()));
+				else if (key.Equals("childFolders"))
+				{
+					string childNames = "";
+					for (FolderInfo childFolder = child.r(); childFolder != null; childFolder = childFolder.v())
+					{
+						for (FolderInfo property = childFolder.r(); property != null; property = property.v())
+						{
+							if (property.p().Equals("displayName"))
+							{
+								if (childNames.Length > 0) childNames += ",";
+								childNames += property.aW();
+								break;
+							}
+						}
+					}
+					folder.gQ(childNames);
+				}
+			}
+			return folder;
+		}
+
+		private void rr(string messageId)
+		{
+			for (int i = 0; i < seenIds.Count; i++)
+			{
+				if (((MailMessage)seenIds[i]).au().Equals(messageId))
+				{
+					seenIds.RemoveAt(i);
+					break;
+				}
+			}
+		}
+
+		private void rm(string categoryId)
+		{
+			for (int i = 0; i < messageIds.Count; i++)
+			{
+				if (((MailCategory)messageIds[i]).u().Equals(categoryId))
+				{
+					messageIds.RemoveAt(i);
+					break;
+				}
+			}
+		}
+
+		private void ry(string folderId)
+		{
+			for (int i = 0; i < loadedFolders.Count; i++)
+			{
+				if (((MailFolder)loadedFolders[i]).y().Equals(folderId))
+				{
+					loadedFolders.RemoveAt(i);
+					break;
+				}
+			}
+		}
+
+		private void yz(string attachmentId)
+		{
+			for (int i = 0; i < attachmentIds.Count; i++)
+			{
+				if (((MailAttachment2)attachmentIds[i]).c().Equals(attachmentId))
+				{
+					attachmentIds.RemoveAt(i);
+					break;
+				}
+			}
+		}
+
+		private Task o(ContactStore store, string name, string value)
+		{
+			return SubmitAsync(store, name, value);
+		}
+
+		private Task S(ContactStore store, string name, string value, int valueType, bool writeEmpty)
+		{
+			return ConditionalLookupAsync(store, name, value, valueType, writeEmpty);
+		}
+
+		private Task X(ContactStore store, string name, string value)
+		{
+			return GroupUpdateAsync(store, name, value);
+		}
+
+		private Task g(ContactStore store, string name, string value, bool writeEmpty, bool asArray)
+		{
+			return DeleteAndFlushAsync(store, name, value, writeEmpty, asArray);
+		}
+
+		private Task SaveDraftAsync(string value, bool asArray)
+		{
+			return WriteAddressListAsync(value, asArray);
+		}
+
+		private Task d(ContactStore store, string name, string value)
+		{
+			return SaveIfNotEmptyAsync(store, name, value);
+		}
+
+		private Task SendRequestAsync(ContactStore store, string name, bool value)
+		{
+			return SendFlagAsync(store, name, value);
+		}
+
+		private Task SendPagedRequestAsync(ContactStore store, string name, int value)
+		{
+			return SendCountAsync(store, name, value);
+		}
+
+		private Task o(ContactStore store, AttachmentLoader message, string name, bool value)
+		{
+			return ConditionalSendAsync(store, message, name, value);
+		}
+
+		/// <summary>
+		/// Only fields the message reports as changed go into the update; a cleared field is sent
+		/// empty.
+		/// </summary>
+		private async Task j(ContactStore store, AttachmentLoader message, string name, string value)
+		{
+			if (message.BN(name)) await S(store, name, value, 2, true);
+		}
+
+		private async Task u(ContactStore store, AttachmentLoader message, string name, string value, int valueType)
+		{
+			if (message.BN(name)) await S(store, name, value, valueType, true);
+		}
+
+		private async Task b(ContactStore store, AttachmentLoader message, string name, string value)
+		{
+			if (message.BN(name)) await g(store, name, value, true, true);
+		}
+
+		private async Task F(ContactStore store, AttachmentLoader message, string name, string value, bool asArray)
+		{
+			if (message.BN(name)) await g(store, name, value, true, asArray);
+		}
+
+		/// <summary>
+		/// Events go to the owner only when it is an IMailClient; otherwise they are dropped.
+		/// </summary>
+		public override void FireLog(int level, string message, string logType)
+		{
+			if (callbackHandler != null) callbackHandler.FireLog(level, message, logType);
+		}
+
+		public override void FireError(int code, string description)
+		{
+			if (callbackHandler != null) callbackHandler.FireError(code, description);
+		}
+
+		public override void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text)
+		{
+			if (callbackHandler != null) callbackHandler.FireTransfer(direction, bytesTransferred, percentDone, text);
+		}
+
+		public override void FireSSLStatus(string message)
+		{
+			if (callbackHandler != null) callbackHandler.FireSSLStatus(message);
+		}
+
+		public override void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept)
+		{
+			if (callbackHandler != null) callbackHandler.FireSSLServerAuthentication(certEncoded, certSubject, certIssuer, status, accept);
+		}
+
+		public void FireMessageList(string id, string subject, string sender, string receivedDateTime, string sentDateTime, bool hasAttachments, string contentType, string content, string preview)
+		{
+			if (callbackHandler != null) callbackHandler.FireMessageList(id, subject, sender, receivedDateTime, sentDateTime, hasAttachments, contentType, content, preview);
+		}
+
+		public void FireAttachmentList(string id, string name, string contentType, string contentLocation, byte[] contentBytes, string contentId, string lastModifiedDateTime, bool isInline, int size)
+		{
+			if (callbackHandler != null) callbackHandler.FireAttachmentList(id, name, contentType, contentLocation, contentBytes, contentId, lastModifiedDateTime, isInline, size);
+		}
+
+		public void FireCategoryList(string id, string displayName, string color)
+		{
+			if (callbackHandler != null) callbackHandler.FireCategoryList(id, displayName, color);
+		}
+
+		public void FireFolderList(string id, string displayName, string parentFolderId, int childFolderCount, int unreadItemCount, int totalItemCount)
+		{
+			if (callbackHandler != null) callbackHandler.FireFolderList(id, displayName, parentFolderId, childFolderCount, unreadItemCount, totalItemCount);
+		}
+
+		private sealed partial class GetSettingStateMachine
+		{
+			public int State;
+			public AsyncTaskMethodBuilder<string> Builder;
+			public GraphMailClient Owner;
+			public RequestContext Reader;
+			private TaskAwaiter<string> pendingAwaiter;
+			private string awaitedValue;
+			private string oauthResult;
+			private string logLevelResult;
+			private string fallbackResult;
+			private string attachmentJson;
+			private string requestPath;
+			private int nameIndex;
+			private int valueIndex;
+			private int childIndex;
+			private int childTextIndex;
+			private int itemIndex;
+			private int attachmentIndex;
+			private Attachment currentAttachment;
+		}
+
+		/// <summary>
+		/// Builds the message JSON: HasRetried leaves out the body, IsFinal the toRecipients.
+		/// </summary>
+		private sealed partial class ErrorStateMachine
+		{
+			public int State;
+			public AsyncTaskMethodBuilder<string> Builder;
+			public GraphMailClient Owner;
+			public bool HasRetried;
+			public bool IsFinal;
+			private TaskAwaiter PendingAwaiter;
+			private int AttachmentIndex;
+			private Attachment CurrentAttachment;
+			private AttachmentStream2 ContentStream;
+			private SessionContext Uploader;
+			private string ContentBase64;
+			private FallbackHandler FileReader;
+			private IOException IoError;
+		}
+	}
+}

@@ -1,0 +1,381 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Text;
+using GraphMail;
+
+namespace nsoftware.CloudMail {
+  /// <summary>
+  /// A file attached to an outgoing message. Its content comes from File, from InputStream or from
+  /// Data, in that order of preference.
+  /// </summary>
+  [TypeConverter(typeof(ExpandableObjectConverter))]
+  public class FileAttachment : ICloneable, IDisposable {
+    private MailAttachment obj = null;
+
+    public FileAttachment() {
+      obj = new MailAttachment();
+    }
+
+    public FileAttachment(string file) {
+      obj = new MailAttachment(file);
+    }
+
+    public FileAttachment(string name, string file) {
+      obj = new MailAttachment(name, file);
+    }
+
+    /// <summary>
+    /// The stream must be one of the library's attachment streams; any other stream throws
+    /// InvalidCastException.
+    /// </summary>
+    public FileAttachment(string name, Stream inputStream) {
+      obj = new MailAttachment(name, (AttachmentStream)inputStream);
+    }
+
+    public FileAttachment(string name, Stream inputStream, string encoding) {
+      obj = new MailAttachment(name, (AttachmentStream)inputStream, encoding);
+    }
+
+    internal FileAttachment(MailAttachment obj) {
+      this.obj = obj;
+    }
+
+    internal MailAttachment Unwrap() {
+      return obj;
+    }
+
+    public byte[] DataB {
+      get {
+        try {
+          return obj.n();
+        } catch (MailException ex) {
+          throw new CloudMailException(ex);
+        }
+      }
+      set {
+        try {
+          obj.d(value != null ? (byte[])value.Clone() : null);
+        } catch (MailException ex) {
+          throw new CloudMailException(ex);
+        }
+      }
+    }
+
+    /// <summary>
+    /// The content as text in the attachment's encoding.
+    /// </summary>
+    public string Data {
+      get {
+        try {
+          return TextConverter.A(obj.n(), obj.hR());
+        } catch (MailException ex) {
+          throw new CloudMailException(ex);
+        }
+      }
+      set {
+        try {
+          string charset = obj.hR();
+          Encoding encoding = (charset == null || charset.Length == 0) ? Encoding.UTF8 : Encoding.GetEncoding(charset);
+          obj.d(value == null ? null : encoding.GetBytes(value));
+        } catch (MailException ex) {
+          throw new CloudMailException(ex);
+        }
+      }
+    }
+
+    public void SetData(byte[] data, int offset, int length) {
+      try {
+        obj.c(data, offset, length);
+      } catch (MailException ex) {
+        throw new CloudMailException(ex);
+      }
+    }
+
+    [DefaultValue("")]
+    public string File {
+      get {
+        try {
+          return obj.y();
+        } catch (MailException ex) {
+          throw new CloudMailException(ex);
+        }
+      }
+      set {
+        try {
+          obj.H(value);
+        } catch (MailException ex) {
+          throw new CloudMailException(ex);
+        }
+      }
+    }
+
+    [Browsable(false)]
+    [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+    public Stream InputStream {
+      get {
+        try {
+          return (Stream)obj.u();
+        } catch (MailException ex) {
+          throw new CloudMailException(ex);
+        }
+      }
+      set {
+        try {
+          obj.A((AttachmentStream)value);
+        } catch (MailException ex) {
+          throw new CloudMailException(ex);
+        }
+      }
+    }
+
+    [DefaultValue("")]
+    public string Name {
+      get {
+        try {
+          return obj.q();
+        } catch (MailException ex) {
+          throw new CloudMailException(ex);
+        }
+      }
+      set {
+        try {
+          obj.Wg(value);
+        } catch (MailException ex) {
+          throw new CloudMailException(ex);
+        }
+      }
+    }
+
+    public void Dispose() {
+      if (obj != null && obj is IDisposable) {
+        ((IDisposable)(Object)obj).Dispose();
+      }
+      obj = null;
+    }
+
+    public Object Clone() {
+      return new FileAttachment((MailAttachment)obj.Clone());
+    }
+  }
+
+  /// <summary>
+  /// An image embedded in the HTML message. The HTML refers to it as "cid:" followed by Id; its
+  /// content comes from InputStream, File or ImageData, in that order of preference.
+  /// </summary>
+  [TypeConverter(typeof(ExpandableObjectConverter))]
+  public class HTMLImage : ICloneable {
+    private MailAttachment obj = null;
+
+    public HTMLImage() {
+      obj = new MailAttachment();
+    }
+
+    public HTMLImage(string id, string file) : this() {
+      obj.SetContentId(id);
+      obj.H(file);
+    }
+
+    internal HTMLImage(MailAttachment obj) {
+      this.obj = obj;
+    }
+
+    internal MailAttachment Unwrap() {
+      return obj;
+    }
+
+    /// <summary>
+    /// The content id the HTML refers to.
+    /// </summary>
+    [DefaultValue("")]
+    public string Id {
+      get { return obj.GetContentId(); }
+      set { obj.SetContentId(value); }
+    }
+
+    [DefaultValue("")]
+    public string File {
+      get { return obj.y(); }
+      set { obj.H(value); }
+    }
+
+    /// <summary>
+    /// The name of the image part; its MIME type follows from the name's extension.
+    /// </summary>
+    [DefaultValue("")]
+    public string Name {
+      get { return obj.q(); }
+      set { obj.Wg(value); }
+    }
+
+    public byte[] ImageData {
+      get { return obj.n(); }
+      set { obj.d(value != null ? (byte[])value.Clone() : null); }
+    }
+
+    /// <summary>
+    /// The stream must be one of the library's attachment streams; any other stream throws
+    /// InvalidCastException.
+    /// </summary>
+    [Browsable(false)]
+    [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+    public Stream InputStream {
+      get { return (Stream)obj.u(); }
+      set { obj.A((AttachmentStream)value); }
+    }
+
+    public Object Clone() {
+      return new HTMLImage((MailAttachment)obj.Clone());
+    }
+  }
+
+  /// <summary>
+  /// A recipient of the message.
+  /// </summary>
+  [TypeConverter(typeof(ExpandableObjectConverter))]
+  public class MessageRecipient : ICloneable {
+    private RecipientInfo obj = null;
+
+    public MessageRecipient() {
+      obj = new RecipientInfo();
+    }
+
+    internal MessageRecipient(RecipientInfo obj) {
+      this.obj = obj;
+    }
+
+    internal RecipientInfo Unwrap() {
+      return obj;
+    }
+
+    [DefaultValue("")]
+    public string Address {
+      get { return obj.GetEmailAddress(); }
+      set { obj.SetEmailAddress(value); }
+    }
+
+    [DefaultValue("")]
+    public string Name {
+      get { return obj.GetDisplayName(); }
+      set { obj.SetDisplayName(value); }
+    }
+
+    /// <summary>
+    /// "To", "Cc" or "Bcc".
+    /// </summary>
+    [DefaultValue("")]
+    public string RecipientType {
+      get { return obj.GetRecipientType(); }
+      set { obj.SetRecipientType(value); }
+    }
+
+    public Object Clone() {
+      return new MessageRecipient((RecipientInfo)obj.Clone());
+    }
+  }
+
+  /// <summary>
+  /// An identity (email address or domain) of the account, with the attributes the last request
+  /// returned for it.
+  /// </summary>
+  [TypeConverter(typeof(ExpandableObjectConverter))]
+  public class AmazonSESIdentity : ICloneable {
+    private IdentityRecord obj = null;
+
+    internal AmazonSESIdentity(IdentityRecord obj) {
+      this.obj = obj;
+    }
+
+    internal IdentityRecord Unwrap() {
+      return obj;
+    }
+
+    public string Identity {
+      get { return obj.GetIdentity(); }
+    }
+
+    public string VerificationStatus {
+      get { return obj.GetVerificationStatus(); }
+    }
+
+    public string VerificationToken {
+      get { return obj.GetVerificationToken(); }
+    }
+
+    public bool DkimEnabled {
+      get { return String.Equals(obj.GetDkimEnabled(), "true", StringComparison.OrdinalIgnoreCase); }
+    }
+
+    public string DkimVerificationStatus {
+      get { return obj.GetDkimVerificationStatus(); }
+    }
+
+    /// <summary>
+    /// The DKIM tokens, separated by commas.
+    /// </summary>
+    public string DkimTokens {
+      get { return obj.GetDkimTokens(); }
+    }
+
+    public string BounceTopic {
+      get { return obj.GetBounceTopic(); }
+    }
+
+    public string ComplaintTopic {
+      get { return obj.GetComplaintTopic(); }
+    }
+
+    public string DeliveryTopic {
+      get { return obj.GetDeliveryTopic(); }
+    }
+
+    public bool ForwardingEnabled {
+      get { return String.Equals(obj.GetForwardingEnabled(), "true", StringComparison.OrdinalIgnoreCase); }
+    }
+
+    public Object Clone() {
+      return new AmazonSESIdentity((IdentityRecord)obj.Clone());
+    }
+  }
+
+  /// <summary>
+  /// One sending statistics data point (a 15 minute interval). The values are kept as the service
+  /// wrote them.
+  /// </summary>
+  [TypeConverter(typeof(ExpandableObjectConverter))]
+  public class AmazonSESSendDataPoint : ICloneable {
+    private SendDataPoint obj = null;
+
+    internal AmazonSESSendDataPoint(SendDataPoint obj) {
+      this.obj = obj;
+    }
+
+    internal SendDataPoint Unwrap() {
+      return obj;
+    }
+
+    public string Timestamp {
+      get { return obj.GetTimestamp(); }
+    }
+
+    public string DeliveryAttempts {
+      get { return obj.GetDeliveryAttempts(); }
+    }
+
+    public string Bounces {
+      get { return obj.GetBounces(); }
+    }
+
+    public string Complaints {
+      get { return obj.GetComplaints(); }
+    }
+
+    public string Rejects {
+      get { return obj.GetRejects(); }
+    }
+
+    public Object Clone() {
+      return new AmazonSESSendDataPoint((SendDataPoint)obj.Clone());
+    }
+  }
+}
