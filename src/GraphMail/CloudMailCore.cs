@@ -115,6 +115,7 @@ namespace GraphMail {
       this.df(1);
       this.dQ("GET");
       base.s();
+      ClearHeaders();
       textReader.ss();
       textReader.L(true);
       xmlReader.u();
@@ -307,6 +308,7 @@ namespace GraphMail {
         payload.v(body);
         this.SendBody(body);
         this.SetRequestVerb(verb.s());
+        ClearQueryParams();
         ClearHeaders();
         HashSha256(payload, payloadHash);
         this.AddHeader("x-amz-content-sha256", payloadHash.s());

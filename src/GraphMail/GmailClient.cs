@@ -136,9 +136,9 @@ namespace GraphMail
 			this.parts.Clear();
 			MessageSummary message = ((MessageSummary)this.messages[this.messageIndex]);
 			if (message.GetAttachments() != null && message.GetAttachments().Count > 0)
-				this.parts = message.GetAttachments();
+				this.parts.AddRange(message.GetAttachments());
 			if (message.GetHeaders() != null && message.GetHeaders().Count > 0)
-				this.headers = message.GetHeaders();
+				this.headers.AddRange(message.GetHeaders());
 		}
 
 		public void SetCustomHeaders(string value)
@@ -648,6 +648,7 @@ namespace GraphMail
 					}
 					else
 					{
+						this.messages.Clear();
 						string format = GetFormatString();
 						query = "format=" + format;
 					}
@@ -952,6 +953,7 @@ namespace GraphMail
 						bH(MailUtils.Jw(postData));
 					this.dQ(httpMethod);
 					bW(2);
+					this.ParseResponse();
 					break;
 				}
 
@@ -1302,10 +1304,7 @@ namespace GraphMail
 			{
 				JsonNode partNode = partsNode.f(index);
 				AttachmentInfo part = ParsePart(partNode);
-				// Nested parts are inserted at their index within their own level, so subparts can
-				// land in front of earlier top-level entries instead of following them in document
-				// order.
-				this.parts.Insert(index, part);
+				this.parts.Add(part);
 				FireMessagePart(part.GetFileName(), part.GetContentType(), part.GetDescription(), part.GetEncoding(), part.GetSize(), part.GetContentId());
 				JsonNode subParts = partNode.j("parts");
 				if (subParts != null && subParts.f() > 0)

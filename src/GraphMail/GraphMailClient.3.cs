@@ -49,7 +49,7 @@ namespace GraphMail {
         if( selectedIds.Count == 0 )
           throw new CloudMailException2( 1301 , "Error: The local file and attachment is null." );
 
-        attachment = ( Attachment )selectedIds[ 0 ];
+        attachment = Attachment.From( selectedIds[ 0 ] );
         // A failure while reading this size is swallowed, leaving fileSize at zero so the next
         // sources are tried in order.
         if( attachment.L() != null ) {

@@ -129,7 +129,7 @@ namespace GraphMail
 
         private void PrepareAttachment()
         {
-          this.CurrentAttachment = (Attachment) this.Owner.selectedIds[this.AttachmentIndex];
+          this.CurrentAttachment = Attachment.From(this.Owner.selectedIds[this.AttachmentIndex]);
           this.ContentStream = null;
           // A missing content type falls back to the value of q(), and to "text/plain" when that
           // is empty too.

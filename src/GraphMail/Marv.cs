@@ -163,6 +163,7 @@ namespace GraphMail
 			SetCharset("");
 			SetAttachmentPath("");
 			SetAuthToken("");
+			mailer.d().Clear();
 		}
 
 		public string GetSubject()

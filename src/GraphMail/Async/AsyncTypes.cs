@@ -52,6 +52,8 @@ namespace GraphMail
 	/// </summary>
 	internal class AttachmentStream2 : AttachmentStream
 	{
+		internal static new AttachmentStream2 From(Stream s) { return s == null || s is AttachmentStream2 ? (AttachmentStream2)s : new AttachmentStream2 { y = s }; }
+
 		public Task<int> WQ(byte[] buffer) { return Task.FromResult(KC(buffer)); }
 
 		public Task<int> s(byte[] buffer, int offset, int length) { return Task.FromResult(Vo(buffer, offset, length)); }

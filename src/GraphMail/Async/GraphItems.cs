@@ -8,6 +8,35 @@ namespace GraphMail
 	/// </summary>
 	internal class Attachment : MailAttachment2
 	{
+		/// <summary>
+		/// An outgoing attachment of MessageAttachments under the async names: itself when it is
+		/// one, else a copy of the caller's record (the public attachment type makes the sync one).
+		/// </summary>
+		public static Attachment From(object item)
+		{
+			MailAttachment2 source = (MailAttachment2)item;
+			if (source is Attachment) return (Attachment)source;
+			MailAttachment2 copy = new Attachment();
+			copy.d(source.c());
+			copy.L(source.TT());
+			copy.X(source.Tx());
+			copy.M(source.G());
+			copy.q(source.TW());
+			copy.b(source.n());
+			copy.t(source.e());
+			copy.j(source.A());
+			copy.u(source.k());
+			copy.A(source.q());
+			copy.s(source.M());
+			copy.z(source.Tl());
+			copy.v(source.TM());
+			copy.y(source.I());
+			copy.n(source.TY());
+			copy.sP(source.TV());
+			copy.ss(source.TA());
+			return (Attachment)copy;
+		}
+
 		public string X() { return c(); }
 
 		public new string q() { return TT(); }
@@ -32,9 +61,9 @@ namespace GraphMail
 		public new string A() { return base.q(); }
 
 		/// <summary>
-		/// The stream set through the async component, which takes only AttachmentStream2.
+		/// The attachment's stream as an async stream.
 		/// </summary>
-		public AttachmentStream2 L() { return (AttachmentStream2)Tl(); }
+		public AttachmentStream2 L() { return AttachmentStream2.From(Tl()); }
 
 		/// <summary>
 		/// The local file the content is read from.

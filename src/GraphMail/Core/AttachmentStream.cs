@@ -12,6 +12,14 @@ namespace GraphMail
 		protected internal Stream y;
 
 		/// <summary>
+		/// A caller's Stream as an AttachmentStream: itself when it is one, else wrapped.
+		/// </summary>
+		internal static AttachmentStream From(Stream s)
+		{
+			return s == null || s is AttachmentStream ? (AttachmentStream)s : new AttachmentStream { y = s };
+		}
+
+		/// <summary>
 		/// Close.
 		/// </summary>
 		public void Ko()

@@ -69,8 +69,6 @@ namespace GraphMail
 			}
 		}
 
-		public void ReportError(MailException error) { n(error); }
-
 		/// <summary>
 		/// Interrupt: the running operation ends with the interrupt error. Callable from any thread
 		/// and from an event handler during the operation; without a running operation it does
@@ -90,8 +88,6 @@ namespace GraphMail
 		{
 			hlh = syncRoot;
 		}
-
-		public void SetSyncRoot(object syncRoot) { KY(syncRoot); }
 
 		/// <summary>
 		/// Timeout in seconds for one operation; 0 or a negative value means none.

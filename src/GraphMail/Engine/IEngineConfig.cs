@@ -24,14 +24,10 @@ namespace GraphMail
 			this.productName = productName ?? "";
 		}
 
-		public void SetProductName(string productName) { H(productName); }
-
 		public void L(string buildNumber)
 		{
 			this.buildNumber = buildNumber ?? "";
 		}
-
-		public void SetBuildNumber(string buildNumber) { L(buildNumber); }
 
 		/// <summary>
 		/// The charset name given to event arguments and used to decode event text.
@@ -41,14 +37,10 @@ namespace GraphMail
 			return T.k();
 		}
 
-		public string GetEventCharset() { return y(); }
-
 		public object M()
 		{
 			return hlh;
 		}
-
-		public object GetSyncRoot() { return M(); }
 
 		protected internal CharsetInfo T
 		{

@@ -180,10 +180,12 @@ namespace GraphMail
 	internal static class Base64Helper
 	{
 		/// <summary>
-		/// Despite the name, reads a file's bytes (the caller encodes them).
+		/// Despite the name, reads a file's bytes (the caller encodes them); no path gives no bytes.
 		/// </summary>
 		public static byte[] gv(string path)
 		{
+			if (string.IsNullOrEmpty(path))
+				return new byte[0];
 			try
 			{
 				return File.ReadAllBytes(path);

@@ -319,41 +319,33 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// ListIdentities: type 0 all, 1 email addresses, 2 domains. With an empty IdentityMarker
-		/// every page is read; otherwise one page from the marker, leaving the next marker.
+		/// ListIdentities: type 0 all, 1 email addresses, 2 domains. Reads one page, from the start
+		/// when IdentityMarker is empty, else from the marker, and leaves the next page's marker
+		/// ("" after the last page).
 		/// </summary>
 		public void TP(int type)
 		{
-			bool allPages = identityMarker.Length == 0;
-			ArrayList names = new ArrayList();
+			BeginAction("ListIdentities");
+			if (type == 1) signatureCalculator.AddParameter("IdentityType", "EmailAddress");
+			else if (type == 2) signatureCalculator.AddParameter("IdentityType", "Domain");
+			if (identityMarker.Length > 0) signatureCalculator.AddParameter("NextToken", identityMarker);
+			ExecuteGet();
+			string result = "/ListIdentitiesResponse/ListIdentitiesResult/";
 			identities.Clear();
-			do
+			for (int i = 1; textReader.sP(result + "Identities/member[" + i + "]"); i++)
 			{
-				BeginAction("ListIdentities");
-				if (type == 1) signatureCalculator.AddParameter("IdentityType", "EmailAddress");
-				else if (type == 2) signatureCalculator.AddParameter("IdentityType", "Domain");
-				if (identityMarker.Length > 0) signatureCalculator.AddParameter("NextToken", identityMarker);
-				ExecuteGet();
-				string result = "/ListIdentitiesResponse/ListIdentitiesResult/";
-				for (int i = 1; textReader.sP(result + "Identities/member[" + i + "]"); i++)
-				{
-					names.Add(ReadValue(result + "Identities/member[" + i + "]"));
-				}
-				identityMarker = ReadValue(result + "NextToken");
+				identities.Add(new IdentityRecord(ReadValue(result + "Identities/member[" + i + "]")));
 			}
-			while (allPages && identityMarker.Length > 0);
-			// Events fire after all pages are read, so a handler may use the engine; an error a
-			// handler reports (n) is raised by q() afterwards.
-			foreach (string name in names)
-			{
-				identities.Add(new IdentityRecord(name));
-			}
+			identityMarker = ReadValue(result + "NextToken");
+			// Events fire after the page is read, so a handler may use the engine; an error a
+			// handler reports (n) is raised by q() afterwards. Interrupt stops the events.
 			KV();
 			try
 			{
-				foreach (string name in names)
+				foreach (IdentityRecord identity in new ArrayList(identities))
 				{
-					FireIdentityList(name);
+					if (Interrupted) throw new MailException(153, "Interrupted.");
+					FireIdentityList(identity.GetIdentity());
 				}
 			}
 			finally

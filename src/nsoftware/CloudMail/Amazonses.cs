@@ -1507,10 +1507,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public void SetAttachmentInStream(int index, System.IO.Stream inputStream) {
     RTKCheck();
     try {
-      // The cast needs the caller's Stream to actually be an AttachmentStream. Any other Stream
-      // fails with InvalidCastException, which the MailException catch does not wrap. A null
-      // stream passes the cast as null.
-      obj.j(index, (AttachmentStream) inputStream);
+      obj.j(index, AttachmentStream.From(inputStream));
     }
     catch(MailException e) { throw new CloudMailAmazonsesException(e); }
     
@@ -1566,9 +1563,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public void SetMessageHTMLStream(System.IO.Stream messageStream) {
     RTKCheck();
     try {
-      // Same cast rule as SetAttachmentInStream: a plain Stream throws InvalidCastException before
-      // the engine is reached.
-      obj.To((AttachmentStream) messageStream);
+      obj.To(AttachmentStream.From(messageStream));
     }
     catch(MailException e) { throw new CloudMailAmazonsesException(e); }
     

@@ -1130,10 +1130,7 @@ namespace nsoftware.CloudMail {
 		public void SetAttachmentInStream(int index, System.IO.Stream inputStream) {
 			RTKCheck();
 			try {
-				// The stream is cast directly to GraphMail.AttachmentStream. A stream of any other
-				// type throws InvalidCastException, which is not wrapped in
-				// CloudMailCloudmailerException.
-				m_cloudmailer.SetAttachmentStream(index, (GraphMail.AttachmentStream)inputStream);
+				m_cloudmailer.SetAttachmentStream(index, GraphMail.AttachmentStream.From(inputStream));
 			}
 			catch (GraphMail.MailException ex__) {
 				throw new CloudMailCloudmailerException(ex__);

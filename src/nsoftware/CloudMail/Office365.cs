@@ -2035,9 +2035,7 @@ obj.hn(0);
 	{
 		RTKCheck();
 		try {
-			// The stream must be an AttachmentStream. Any other stream type throws
-			// InvalidCastException here, which is not wrapped by the catch below.
-			obj.SetOutgoingAttachmentStream(index, (AttachmentStream)inputStream);
+			obj.SetOutgoingAttachmentStream(index, AttachmentStream.From(inputStream));
 		} catch (MailException e) {
 			throw new CloudMailOffice365Exception(e);
 		}

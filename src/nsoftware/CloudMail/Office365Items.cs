@@ -87,14 +87,13 @@ namespace nsoftware.CloudMail {
     }
 
     /// <summary>
-    /// A stream to send as the attachment's content. It must be one of the library's attachment
-    /// streams; any other stream throws InvalidCastException.
+    /// A stream to send as the attachment's content.
     /// </summary>
     [Browsable(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     public Stream InputStream {
       get { return (Stream)obj.Tl(); }
-      set { obj.z((AttachmentStream)value); }
+      set { obj.z(AttachmentStream.From(value)); }
     }
 
     public Object Clone() {

@@ -25,16 +25,12 @@ namespace nsoftware.CloudMail {
       obj = new MailAttachment(name, file);
     }
 
-    /// <summary>
-    /// The stream must be one of the library's attachment streams; any other stream throws
-    /// InvalidCastException.
-    /// </summary>
     public FileAttachment(string name, Stream inputStream) {
-      obj = new MailAttachment(name, (AttachmentStream)inputStream);
+      obj = new MailAttachment(name, AttachmentStream.From(inputStream));
     }
 
     public FileAttachment(string name, Stream inputStream, string encoding) {
-      obj = new MailAttachment(name, (AttachmentStream)inputStream, encoding);
+      obj = new MailAttachment(name, AttachmentStream.From(inputStream), encoding);
     }
 
     internal FileAttachment(MailAttachment obj) {
@@ -122,7 +118,7 @@ namespace nsoftware.CloudMail {
       }
       set {
         try {
-          obj.A((AttachmentStream)value);
+          obj.A(AttachmentStream.From(value));
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }
@@ -213,15 +209,11 @@ namespace nsoftware.CloudMail {
       set { obj.d(value != null ? (byte[])value.Clone() : null); }
     }
 
-    /// <summary>
-    /// The stream must be one of the library's attachment streams; any other stream throws
-    /// InvalidCastException.
-    /// </summary>
     [Browsable(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     public Stream InputStream {
       get { return (Stream)obj.u(); }
-      set { obj.A((AttachmentStream)value); }
+      set { obj.A(AttachmentStream.From(value)); }
     }
 
     public Object Clone() {

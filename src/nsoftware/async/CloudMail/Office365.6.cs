@@ -46,9 +46,7 @@ namespace nsoftware.@async.CloudMail {
           // The token is stored on the shared object rather than passed to the call, so it must be
           // set before the call and reset afterwards.
           obj.s(cancellationToken);
-          // The cast succeeds only for streams of that type or derived from it. Any other stream
-          // throws InvalidCastException, which the catch below does not wrap.
-          await obj.SetAttachmentInStream(index, (GraphMail.AttachmentStream2)inputStream);
+          await obj.SetAttachmentInStream(index, GraphMail.AttachmentStream2.From(inputStream));
         }
         catch (GraphMail.CloudMailException2 ex) {
           // Called before wrapping, so any exception it throws replaces the wrapped one.
