@@ -520,23 +520,6 @@ namespace GraphMail
 				else if (key.Equals("childFolderCount")) folder.gN(int.Parse(child.aW()));
 				else if (key.Equals("unreadItemCount")) folder.gJ(int.Parse(child.aW()));
 				else if (key.Equals("totalItemCount")) folder.gS(int.Parse(child.aW()));
-				else if (key.Equals("childFolders"))
-				{
-					string childNames = "";
-					for (FolderInfo childFolder = child.r(); childFolder != null; childFolder = childFolder.v())
-					{
-						for (FolderInfo property = childFolder.r(); property != null; property = property.v())
-						{
-							if (property.p().Equals("displayName"))
-							{
-								if (childNames.Length > 0) childNames += ",";
-								childNames += property.aW();
-								break;
-							}
-						}
-					}
-					folder.gQ(childNames);
-				}
 			}
 			return folder;
 		}

@@ -16,12 +16,6 @@ namespace GraphMail
 	internal static class LicenseHelper
 	{
 		/// <summary>
-		/// Set by L when a component is given a UseFIPSCompliantAPI setting. The setting itself
-		/// still goes to the engine afterwards.
-		/// </summary>
-		internal static volatile bool FipsRequested;
-
-		/// <summary>
 		/// Derives a runtime key from the development license installed on this machine. None is
 		/// installed, so there is nothing to derive from and null is returned; state is left as it
 		/// came in. Callers treat null as "no key" (the RuntimeLicense getters then answer "").
@@ -72,12 +66,11 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// Called before a UseFIPSCompliantAPI setting reaches the engine. It records the request;
+		/// Called before a UseFIPSCompliantAPI setting reaches the engine. It does nothing itself;
 		/// the key is judged by d, which the same Config call runs next.
 		/// </summary>
 		internal static void L(string rtk)
 		{
-			FipsRequested = true;
 		}
 	}
 

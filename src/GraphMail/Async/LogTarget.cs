@@ -5,14 +5,8 @@ namespace GraphMail
 	/// </summary>
 	internal class LogTarget
 	{
-		protected object owner;
-
-		protected object lockObj;
-
 		public LogTarget(object owner, object lockObj)
 		{
-			this.owner = owner;
-			this.lockObj = lockObj;
 		}
 
 		public virtual void LogMessage(int code, string sender, string text)

@@ -12,7 +12,6 @@ namespace GraphMail
 		public const int None = 0;
 		public const int Tunnel = 1;
 		public const int Socks4 = 2;
-		public const int Socks5 = 3;
 
 		private bool autoDetect = false;
 		private int firewallType = None;

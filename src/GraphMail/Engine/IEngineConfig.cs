@@ -3,15 +3,13 @@ using System;
 namespace GraphMail
 {
 	/// <summary>
-	/// Root of the engine classes (a class despite the name). It holds the product name and build
-	/// number the component sets after creating its engine, the charset used for text in event
-	/// arguments, and the object callers lock on (SyncRoot, field hlh).
+	/// Root of the engine classes (a class despite the name). It holds the charset used for text
+	/// in event arguments and the object callers lock on (SyncRoot, field hlh). The product name
+	/// and build number the component sets after creating its engine (H, L) are not kept.
 	/// </summary>
 	internal abstract class IEngineConfig
 	{
 		protected internal object hlh;
-		private string productName = "";
-		private string buildNumber = "";
 		private readonly CharsetInfo charset = new CharsetInfo("UTF-8");
 
 		protected IEngineConfig(object syncRoot)
@@ -21,12 +19,10 @@ namespace GraphMail
 
 		public void H(string productName)
 		{
-			this.productName = productName ?? "";
 		}
 
 		public void L(string buildNumber)
 		{
-			this.buildNumber = buildNumber ?? "";
 		}
 
 		/// <summary>

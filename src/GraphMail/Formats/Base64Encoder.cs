@@ -14,10 +14,7 @@ namespace GraphMail
 		internal const int FormatBase64 = 1;
 		internal const int FormatBase64Url = 14;
 
-		protected object owner = null;
-		protected object context = null;
 		private int format = FormatBase64;
-		private bool optionT = false;
 		private bool wrapLines = true;
 		private byte[] input = null;
 		private AttachmentStream inputStream = null;
@@ -26,8 +23,6 @@ namespace GraphMail
 
 		public Base64Encoder(object owner, object context)
 		{
-			this.owner = owner;
-			this.context = context;
 		}
 
 		/// <summary>
@@ -36,7 +31,6 @@ namespace GraphMail
 		public void c()
 		{
 			this.format = FormatBase64;
-			this.optionT = false;
 			this.wrapLines = true;
 			this.input = null;
 			this.inputStream = null;
@@ -55,7 +49,6 @@ namespace GraphMail
 		/// </summary>
 		public void t(bool value)
 		{
-			this.optionT = value;
 		}
 
 		/// <summary>

@@ -288,7 +288,6 @@ namespace GraphMail
 		private int childFolderCount = 0;
 		private int unreadItemCount = 0;
 		private int totalItemCount = 0;
-		private string childFolderNames = "";
 
 		public MailFolder()
 		{
@@ -355,11 +354,10 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// Display names of the child folders the response expanded, comma-separated.
+		/// Display names of the child folders the response expanded, comma-separated; not kept.
 		/// </summary>
 		public void gQ(string value)
 		{
-			this.childFolderNames = value == null ? "" : value;
 		}
 	}
 
@@ -384,7 +382,6 @@ namespace GraphMail
 		private string conversationId = "";
 		private string conversationIndex = "";
 		private string createdDateTime = "";
-		private string changeKey = "";
 		private string flagStatus = "";
 		private string from = "";
 		private string messageId = "";
@@ -598,7 +595,7 @@ namespace GraphMail
 
 		public void @in(string value)
 		{
-			this.changeKey = Change("changeKey", value);
+			Change("changeKey", value);
 		}
 
 		public string an()

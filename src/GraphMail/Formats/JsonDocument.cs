@@ -33,15 +33,9 @@ namespace GraphMail
 		/// boolean or raw value is written as null.
 		/// </summary>
 		internal const int ValueString = 2;
-		internal const int ValueNumber = 3;
 		internal const int ValueBoolean = 4;
 		internal const int ValueNull = 5;
-		internal const int ValueRaw = 6;
 
-		protected object owner = null;
-		protected object context = null;
-		private bool buildTree = true;
-		private int parseMode = 0;
 		private StringBuilder input = new StringBuilder();
 		private string source = "";
 		private JsonNode root = null;
@@ -52,8 +46,6 @@ namespace GraphMail
 
 		public JsonDocument(object owner, object context)
 		{
-			this.owner = owner;
-			this.context = context;
 		}
 
 		/// <summary>
@@ -75,7 +67,6 @@ namespace GraphMail
 		/// </summary>
 		public void s(bool value)
 		{
-			this.buildTree = value;
 		}
 
 		/// <summary>
@@ -83,7 +74,6 @@ namespace GraphMail
 		/// </summary>
 		public void A(int value)
 		{
-			this.parseMode = value;
 		}
 
 		/// <summary>

@@ -22,16 +22,12 @@ namespace GraphMail
 	/// </summary>
 	internal class MimeBuilder
 	{
-		protected object owner = null;
-		protected object context = null;
 		private ItemList parts = new ItemList();
 		private string headers = "";
 		private byte[] body = new byte[0];
 
 		public MimeBuilder(object owner, object context)
 		{
-			this.owner = owner;
-			this.context = context;
 		}
 
 		/// <summary>

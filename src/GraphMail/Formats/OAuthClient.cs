@@ -18,7 +18,6 @@ namespace GraphMail
 		/// </summary>
 		private static readonly string[] SettingNames = new string[] { "ClientId", "ClientSecret", "AuthorizationCode", "AuthorizationScope", "GrantType", "RefreshToken", "AccessToken", "ReturnURL", "ServerAuthURL", "ServerTokenURL", "WebAuthURL", "ExpiresIn" };
 
-		protected object owner = null;
 		protected object context = null;
 		protected object host = null;
 		protected OAuthConfig config = new OAuthConfig();
@@ -26,7 +25,6 @@ namespace GraphMail
 
 		public OAuthClient(object owner, object context, object host)
 		{
-			this.owner = owner;
 			this.context = context;
 			this.host = host;
 		}

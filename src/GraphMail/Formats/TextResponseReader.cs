@@ -12,16 +12,11 @@ namespace GraphMail
 	/// </summary>
 	internal class TextResponseReader
 	{
-		protected object owner = null;
-		protected object context = null;
-		private bool buildTree = true;
 		private XmlDocument document = null;
 		private XmlNode current = null;
 
 		public TextResponseReader(object owner, object context)
 		{
-			this.owner = owner;
-			this.context = context;
 		}
 
 		/// <summary>
@@ -38,7 +33,6 @@ namespace GraphMail
 		/// </summary>
 		public void L(bool value)
 		{
-			this.buildTree = value;
 		}
 
 		/// <summary>

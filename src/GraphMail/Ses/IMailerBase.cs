@@ -27,7 +27,7 @@ namespace GraphMail
 		private string headerBlock = "";
 		protected internal byte[] bodyBytes = new byte[0];
 
-		public IMailerBase(object owner, object syncRoot) : base(syncRoot)
+		public IMailerBase(object syncRoot) : base(syncRoot)
 		{
 		}
 

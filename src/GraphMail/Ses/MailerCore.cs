@@ -19,12 +19,9 @@ namespace GraphMail
 		private AttachmentStream htmlStream = null;
 		private bool parseHtml = true;
 		private bool overrideFilename = true;
-		// Two options MailService resets to false; nothing reads them.
-		private bool optionJ = false;
-		private bool optionA = false;
 		private MK.MimeEntity body = null;
 
-		public MailerCore(object owner, object syncRoot) : base(owner, syncRoot)
+		public MailerCore(object owner, object syncRoot) : base(syncRoot)
 		{
 		}
 
@@ -98,13 +95,12 @@ namespace GraphMail
 			parseHtml = value;
 		}
 
+		// Two options MailService resets to false; they have no effect.
 		public void j(bool value)
 		{
-			optionJ = value;
 		}
 		public void A(bool value)
 		{
-			optionA = value;
 		}
 
 		protected internal override string KW(ConfigQuery settings)

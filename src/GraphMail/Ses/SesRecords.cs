@@ -5,7 +5,7 @@ namespace GraphMail
 	/// <summary>
 	/// The sending limits GetSendQuota reads, kept as the service wrote them.
 	/// </summary>
-	internal sealed class SendQuota : ICloneable
+	internal sealed class SendQuota
 	{
 		private string max24HourSend = "";
 		private string maxSendRate = "";
@@ -29,11 +29,6 @@ namespace GraphMail
 		public string GetSentLast24Hours()
 		{
 			return sentLast24Hours;
-		}
-
-		public object Clone()
-		{
-			return new SendQuota(max24HourSend, maxSendRate, sentLast24Hours);
 		}
 	}
 

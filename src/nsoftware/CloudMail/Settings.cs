@@ -384,10 +384,6 @@ namespace nsoftware.CloudMail {
       this.obj = obj;
     }
 
-    internal OAuthConfig Unwrap() {
-      return obj;
-    }
-
     public string ClientId {
       get { return obj.GetClientId(); }
       set { obj.SetClientId(value); }
@@ -475,10 +471,6 @@ namespace nsoftware.CloudMail {
 
     internal AmazonSESQuotaInfo(SendQuota obj) {
       this.obj = obj;
-    }
-
-    internal SendQuota Unwrap() {
-      return obj;
     }
 
     /// <summary>

@@ -81,8 +81,6 @@ namespace nsoftware.@async.CloudMail {
       try {
         syncObj = new object();
         obj = new GraphMailClient(this, syncObj);
-        ((IEngineConfig)obj).H("CloudMail");
-        ((IEngineConfig)obj).L("8669");
         // The starting values match the DefaultValue attributes of the receipt properties.
         obj.SetAutoRefresh(false);
         obj.SetHasNextPage(false);
