@@ -495,33 +495,42 @@ namespace GraphMail
 			// Must be set before the per-item fetches so that case 2/3/4 in ProcessRequest
 			// replaces entries in place rather than inserting at the front.
 			this.isRefreshingList = true;
-			BuildRequestUrl(kind, "", query, threadId);
-			ProcessRequest(kind);
-
-			// After the listing, each entry is fetched again one by one using its id, so a page of
-			// N results costs N+1 requests. This is skipped for responseType 4 and for thread
-			// listings, which already return full messages.
-			if (this.responseType != 4 && MailUtils.gJ(threadId))
+			try
 			{
-				for (int index = 0; index < this.messages.Count; index++)
+				BuildRequestUrl(kind, "", query, threadId);
+				ProcessRequest(kind);
+
+				// After the listing, each entry is fetched again one by one using its id, so a page of
+				// N results costs N+1 requests. This is skipped for responseType 4 and for thread
+				// listings, which already return full messages.
+				if (this.responseType != 4 && MailUtils.gJ(threadId))
 				{
-					this.currentListIndex = index;
-					MessageSummary message = ((MessageSummary)this.messages[index]);
-					kind = 3;
-					BuildRequestUrl(kind, message.GetSubject());
-					ProcessRequest(kind, message.GetSubject());
+					for (int index = 0; index < this.messages.Count; index++)
+					{
+						this.currentListIndex = index;
+						MessageSummary message = ((MessageSummary)this.messages[index]);
+						kind = 3;
+						BuildRequestUrl(kind, message.GetSubject());
+						ProcessRequest(kind, message.GetSubject());
+					}
+
+					this.currentListIndex = 0;
 				}
-
-				this.currentListIndex = 0;
 			}
-
-			this.isRefreshingList = false;
+			finally
+			{
+				this.isRefreshingList = false;
+				this.isThreadRequest = false;
+			}
 		}
 
 		public void GetMessage(string messageId)
 		{
 			if (MailUtils.gJ(messageId))
 				throw new MailException(1301, "Error: The message id cannot be null.");
+
+			if ((this.labels == null || this.labels.Count == 0) && this.resolveLabelNames)
+				this.LoadLabels();
 
 			BuildRequestUrl(2, messageId);
 			ProcessRequest(2, messageId);
@@ -543,6 +552,9 @@ namespace GraphMail
 		{
 			if (MailUtils.gJ(messageId))
 				throw new MailException(1301, "Error: The message id cannot be null.");
+
+			if ((this.labels == null || this.labels.Count == 0) && this.resolveLabelNames)
+				this.LoadLabels();
 
 			BuildRequestUrl(4, messageId);
 			ProcessRequest(4, messageId);
@@ -970,9 +982,8 @@ namespace GraphMail
 					string ids = (string)arg;
 					bH(MailUtils.Jw(BuildBatchDeleteJson(ids)));
 					bW(2);
-					// The whole semicolon-joined string is passed as one id, so a local entry is
-					// removed only when a single id was given.
-					RemoveMessageById((string)arg);
+					foreach (string id in MailUtils.w(ids, ";", true))
+						RemoveMessageById(id);
 					break;
 				}
 
@@ -1114,7 +1125,7 @@ namespace GraphMail
 							// attachment's bytes remain in the buffer.
 							BuildRequestUrl(5, this.currentMessageId, attachmentId);
 							ProcessRequest(5);
-							part.SetContentId(this.attachmentData);
+							part.SetContentId(this.decodeData ? MailUtils.JO(EncodeBase64(this.attachmentData)) : this.attachmentData);
 						}
 					}
 					else if (child.j("data") != null)

@@ -19,7 +19,7 @@ namespace GraphMail {
       case 0:
       case 1:
       case 36: {
-        if (!StringHelper.DM(pendingEmail)) BF("Prefer:" + pendingEmail);
+        BF(!StringHelper.DM(pendingEmail) ? "Prefer:" + pendingEmail : "");
         await bi(1);
         await RefreshAccessAsync();
         // When @odata.nextLink is absent, nextLink is cleared to an empty string so the caller can
@@ -44,8 +44,8 @@ namespace GraphMail {
       }
       case 2: {
         int retryCount = (int)result;
-        // A size of zero or less adds no Prefer header, which leaves the page size to the server.
-        if (retryCount > 0) BF("Prefer: odata.maxpagesize=" + retryCount.ToString());
+        // A size of zero or less sends no Prefer header, which leaves the page size to the server.
+        BF(retryCount > 0 ? "Prefer: odata.maxpagesize=" + retryCount.ToString() : "");
         await bm(1);
         await RefreshAccessAsync();
         bool isCancelled = await secondaryHttp.q("/json/@odata.nextLink");
@@ -90,7 +90,7 @@ namespace GraphMail {
         break;
       }
       case 7: {
-        if (!StringHelper.DM(pendingEmail)) BF("Prefer:" + pendingEmail);
+        BF(!StringHelper.DM(pendingEmail) ? "Prefer:" + pendingEmail : "");
         await bm(1);
         await RefreshAccessAsync();
         secondaryHttp.e("/json");
@@ -100,7 +100,7 @@ namespace GraphMail {
         break;
       }
       case 38: {
-        if (!StringHelper.DM(pendingEmail)) BF("Prefer:" + pendingEmail);
+        BF(!StringHelper.DM(pendingEmail) ? "Prefer:" + pendingEmail : "");
         await bm(1);
         binaryContent.b();
         binaryContent.Di(jP());
@@ -347,7 +347,7 @@ namespace GraphMail {
       }
       case 24: {
         int attempts = (int)result;
-        if (attempts > 0) BF("Prefer: odata.maxpagesize=" + attempts.ToString());
+        BF(attempts > 0 ? "Prefer: odata.maxpagesize=" + attempts.ToString() : "");
         await bm(1);
         await RefreshAccessAsync();
         bool hasMore = await secondaryHttp.q("/json/@odata.nextLink");

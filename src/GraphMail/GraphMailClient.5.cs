@@ -53,8 +53,8 @@ namespace GraphMail {
         if (pair.Length != 2)
           continue;
         string headerName = pair[0];
-        // Prefixing is ordinal and case-sensitive, so "X-Tag" still becomes "x-X-Tag".
-        if (!headerName.StartsWith("x-", StringComparison.Ordinal)) headerName = "x-" + headerName;
+        // Names that do not start with "x-", in any case, are given the prefix.
+        if (!headerName.StartsWith("x-", StringComparison.OrdinalIgnoreCase)) headerName = "x-" + headerName;
         await primaryHttp.Xu();
         await o(primaryHttp, "name", headerName);
         await o(primaryHttp, "value", pair[1]);

@@ -948,7 +948,7 @@ switch (request) {
 case 0:
 case 1:
 case 36:
-if (!MailUtils.gJ(preferHeader)) gU("Prefer:" + preferHeader);
+gU(!MailUtils.gJ(preferHeader) ? "Prefer:" + preferHeader : "");
 bu(1);
 ParseResponse();
 // With no nextLink the saved link is cleared, so the next call starts from page one.
@@ -971,7 +971,7 @@ case 2:
 int deltaPageSize = (int)arg1;
 // The page size is sent only when it is positive. Zero or a negative value leaves paging to the
 // service.
-if (deltaPageSize > 0) gU("Prefer: odata.maxpagesize=" + deltaPageSize.ToString());
+gU(deltaPageSize > 0 ? "Prefer: odata.maxpagesize=" + deltaPageSize.ToString() : "");
 bW(1);
 ParseResponse();
 if (responseJson.d("/json/@odata.nextLink")) {
@@ -1009,7 +1009,7 @@ responseJson.u("/json");
 messages.Insert(0, ParseMessage(responseJson.I()));
 break;
 case 7:
-if (!MailUtils.gJ(preferHeader)) gU("Prefer:" + preferHeader);
+gU(!MailUtils.gJ(preferHeader) ? "Prefer:" + preferHeader : "");
 bW(1);
 ParseResponse();
 responseJson.u("/json");
@@ -1020,7 +1020,7 @@ RemoveMessage(fetchedMessage.au());
 messages.Insert(0, fetchedMessage);
 break;
 case 38:
-if (!MailUtils.gJ(preferHeader)) gU("Prefer:" + preferHeader);
+gU(!MailUtils.gJ(preferHeader) ? "Prefer:" + preferHeader : "");
 bW(1);
 // The raw MIME response is collected in batchBuffer and also kept as text in mimeContent.
 batchBuffer.M();
@@ -1275,7 +1275,7 @@ FireFolderList(listedFolder.y(), listedFolder.n(), listedFolder.c(), listedFolde
 break;
 case 24:
 int folderDeltaPageSize = (int)arg1;
-if (folderDeltaPageSize > 0) gU("Prefer: odata.maxpagesize=" + folderDeltaPageSize.ToString());
+gU(folderDeltaPageSize > 0 ? "Prefer: odata.maxpagesize=" + folderDeltaPageSize.ToString() : "");
 bW(1);
 ParseResponse();
 if (responseJson.d("/json/@odata.nextLink")) {
@@ -1629,8 +1629,8 @@ i++;
 continue;
 }
 String headerName = pair[0];
-// Names are forced to start with "x-", so "Trace:1" is sent as "x-Trace" with the value "1".
-if (!headerName.StartsWith("x-", StringComparison.Ordinal)) headerName = "x-" + headerName;
+// Names are forced to start with "x-" (in any case), so "Trace:1" is sent as "x-Trace" with the value "1".
+if (!headerName.StartsWith("x-", StringComparison.OrdinalIgnoreCase)) headerName = "x-" + headerName;
 requestJson.p();
 WriteString(requestJson, "name", headerName);
 WriteString(requestJson, "value", pair[1]);

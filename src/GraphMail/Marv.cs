@@ -99,7 +99,6 @@ namespace GraphMail
 		private MailerCore mailer;
 		private CertificateHandle sourceMessage;
 		private CertificateHandle targetMessage;
-		private CertificateHandle resultMessage;
 		private int timeout;
 		private MessageFields messageFields = new MessageFields();
 		private int serviceProvider = ProviderSmtp;
@@ -316,9 +315,13 @@ namespace GraphMail
 			targetMessage = value;
 		}
 
+		/// <summary>
+		/// The certificate of the current provider's last connection, read from its engine when asked.
+		/// </summary>
 		public CertificateHandle GetResultMessage()
 		{
-			return resultMessage;
+			IStatusProvider engine = serviceProvider == ProviderGmail ? gmailClient : serviceProvider == ProviderGraph ? graphClient : mailEngine;
+			return engine?.gv();
 		}
 
 		public int GetTimeout()
@@ -542,19 +545,19 @@ namespace GraphMail
 			// ".sending", ".sent" and ".failed" names are built.
 			string pathwoe = MailUtils.q(path, 0, path.LastIndexOf(".", StringComparison.Ordinal));
 
+			fmsg = new FileHandle(path);
+
+			// If the rename fails, nothing has been read or sent and the file keeps its
+			// original name.
+			if (!fmsg.A(new FileHandle(pathwoe + ".sending")))
+			{
+				throw new MailException(306, "Could not create file \"" + pathwoe + ".sending\".");
+			}
+
 			bool success = false;
 
 			try
 			{
-				fmsg = new FileHandle(path);
-
-				// If the rename fails, nothing has been read or sent and the file keeps its
-				// original name.
-				if (!fmsg.A(new FileHandle(pathwoe + ".sending")))
-				{
-					throw new MailException(306, "Could not create file \"" + pathwoe + ".sending\".");
-				}
-
 				// After the rename the old handle no longer names a file, so a new handle for the
 				// ".sending" file is opened.
 				fmsg = new FileHandle(pathwoe + ".sending");
@@ -849,9 +852,6 @@ namespace GraphMail
 					mailEngine.hs(targetMessage);
 					mailEngine.hk(sourceMessage);
 					mailEngine.hn(timeout);
-					// resultMessage is read back from the client here, so it is only current after
-					// a send or queue pass.
-					resultMessage = mailEngine.gv();
 					((IEngineCredentials)mailEngine).M(messageFields.GetFieldOne());
 					mailEngine.b(messageFields.GetFieldTwo());
 					mailEngine.bm(firewallOptions);
@@ -864,7 +864,6 @@ namespace GraphMail
 					gmailClient.hs(targetMessage);
 					gmailClient.hk(sourceMessage);
 					gmailClient.hn(timeout);
-					resultMessage = gmailClient.gv();
 					gmailClient.SetAccessToken(messageFields.GetFieldThree());
 					gmailClient.bm(firewallOptions);
 					gmailClient.fL(sslOptions);
@@ -876,7 +875,6 @@ namespace GraphMail
 					graphClient.hs(targetMessage);
 					graphClient.hk(sourceMessage);
 					graphClient.hn(timeout);
-					resultMessage = graphClient.gv();
 					graphClient.SetAccessToken(messageFields.GetFieldThree());
 					graphClient.bm(firewallOptions);
 					graphClient.fL(sslOptions);

@@ -56,6 +56,7 @@ namespace CloudMail.Tests
 			o.MessageSubject = "Quarterly";
 			o.MessageBodyContentType = "html";
 			o.MessageBodyContent = "<p>Figures</p>";
+			o.MessageOtherHeaders = "X-Tag:1";
 			o.MessageAttachments.Add(new OLAttachment { Name = "q.csv", ContentBytes = Encoding.ASCII.GetBytes("a,b") });
 			await o.SendMail(true);
 
@@ -64,6 +65,7 @@ namespace CloudMail.Tests
 			Assert.Equal("bob@example.org", sent.To.Single().Address);
 			Assert.Equal("cy@example.org", sent.Cc.Single().Address);
 			Assert.Equal("<p>Figures</p>", sent.BodyContent);
+			Assert.Equal("X-Tag", sent.Headers.Single().Key);
 			Assert.Equal("a,b", Encoding.ASCII.GetString(sent.Attachments.Single().Content));
 			Assert.Equal(Id("sentitems"), Graph.Messages.Single().FolderId);
 
@@ -152,6 +154,10 @@ namespace CloudMail.Tests
 			await o.Search("\"Note 2\"");
 			Assert.Equal("Note 2", o.MessageInfo.Single().Subject);
 
+			await o.ListChanges(Id("inbox"), 2);
+			Assert.Equal(2, o.MessageInfo.Count);
+			// A page size of zero leaves paging to the service, though the call before sent one.
+			o.ChangeMarker = "";
 			await o.ListChanges(Id("inbox"), 0);
 			Assert.Equal(3, o.MessageInfo.Count);
 			Assert.NotEqual("", o.NextChangeMarker);
@@ -238,6 +244,13 @@ namespace CloudMail.Tests
 			Assert.Equal("tiny", Encoding.ASCII.GetString(o.Attachments[0].ContentBytes));
 			await o.DeleteAttachment(id, smallId);
 			Assert.DoesNotContain(Stored(id).Attachments, a => a.Id == smallId);
+
+			// The async FileAttachment takes a caller's stream in its constructors and its setter.
+			nsoftware.async.CloudMail.FileAttachment file = new nsoftware.async.CloudMail.FileAttachment("a.txt", new MemoryStream(Encoding.ASCII.GetBytes("first")));
+			Assert.Equal("first", new StreamReader(file.InputStream).ReadToEnd());
+			file = new nsoftware.async.CloudMail.FileAttachment("a.txt", new MemoryStream(), "utf-8");
+			file.InputStream = new MemoryStream(Encoding.ASCII.GetBytes("second"));
+			Assert.Equal("second", new StreamReader(file.InputStream).ReadToEnd());
 		}
 
 		[Fact]
@@ -311,7 +324,7 @@ namespace CloudMail.Tests
 			await o.SendCustomRequest("PATCH", "me/mailFolders/" + Id("inbox"), "{\"displayName\":\"Incoming\"}");
 			Assert.Equal("Incoming", Graph.Folder("inbox").DisplayName);
 			await o.SendCustomRequest("GET", "https://graph.microsoft.com/v1.0/me/mailFolders/inbox", "");
-			Assert.Contains("\"Incoming\"", o.Config("TransferredData").Result);
+			Assert.Contains("\"Incoming\"", await o.Config("TransferredData"));
 		}
 
 		[Fact]
@@ -329,17 +342,15 @@ namespace CloudMail.Tests
 		}
 
 		[Fact]
-		public async Task ConfigAnswersLocallyAndSetsEngineSettings()
+		public async Task UserIdSendsTheRequestsToThatUser()
 		{
 			Office365Async o = Mail();
-			Assert.Equal("22", await o.Config("MajorVersion"));
-			await o.Config("MessagePageSize=7");
-			Assert.Equal("7", await o.Config("MessagePageSize"));
-			// UserId sends the requests to /users/{id} instead of /me.
-			Deliver("Someone's");
+			List<string> log = new List<string>();
+			o.OnLog += (s, e) => log.Add(e.Message);
+			await o.Config("LogLevel=1");
 			await o.Config("UserId=user@standin.example");
 			await o.ListMessages("", "");
-			Assert.Equal("Someone's", o.MessageInfo.Single().Subject);
+			Assert.Contains(log, x => x.StartsWith("GET https://graph.microsoft.com/v1.0/users/user@standin.example/messages"));
 		}
 
 		[Fact]

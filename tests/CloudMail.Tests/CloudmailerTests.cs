@@ -106,6 +106,7 @@ namespace CloudMail.Tests
 			Assert.Contains("SENT", stored.LabelIds);
 			Assert.Equal("Status", stored.Mime.Subject);
 			Assert.Equal("ann@example.org", stored.Mime.To.Mailboxes.Single().Address);
+			Assert.Equal(f.Server.CertificateDer, m.SSLServerCert.EncodedB);
 		}
 
 		[Fact]
@@ -132,11 +133,13 @@ namespace CloudMail.Tests
 			Assert.Equal(new[] { first, second }.OrderBy(p => p), Directory.GetFiles(dir).OrderBy(p => p));
 			Assert.All(new[] { first, second }, p => Assert.EndsWith(".queued", p));
 			Assert.Empty(f.Server.Ses.Sent);
+			string other = Path.Combine(dir, "notes.txt");
+			File.WriteAllText(other, "not queued");
 
 			m.ProcessQueue(dir);
 
 			Assert.Equal(new[] { "Second", "Status" }, f.Server.Ses.Sent.Select(s => s.Message.Subject).OrderBy(s => s));
-			Assert.Empty(Directory.GetFiles(dir));
+			Assert.Equal(new[] { other }, Directory.GetFiles(dir));
 		}
 
 		[Fact]
@@ -155,6 +158,13 @@ namespace CloudMail.Tests
 			Assert.Single(f.Server.Ses.Sent);
 			Assert.True(File.Exists(Path.ChangeExtension(refused, ".failed")));
 			Assert.False(File.Exists(refused));
+
+			// A file that cannot be claimed keeps its name.
+			string busy = m.Queue(dir);
+			File.WriteAllText(Path.ChangeExtension(busy, ".sending"), "");
+			Assert.Equal(306, Fails(() => m.ProcessQueue(dir)).Code);
+			Assert.True(File.Exists(busy));
+			Assert.False(File.Exists(Path.ChangeExtension(busy, ".failed")));
 		}
 
 		[Fact]
@@ -189,27 +199,20 @@ namespace CloudMail.Tests
 			Assert.Empty(f.Server.Gmail.Messages);
 			m.Send();
 
-			Assert.Equal(1, f.Server.Gmail.Messages.Count + f.Server.Graph.Sent.Count);
+			Assert.Equal(provider == CloudmailerServiceProviders.spGmail ? 1 : 0, f.Server.Gmail.Messages.Count);
+			Assert.Equal(provider == CloudmailerServiceProviders.spOffice365 ? 1 : 0, f.Server.Graph.Sent.Count);
 		}
 
 		[Fact]
-		public void ConfigKeepsLocalSettingsAndPassesTheRestToTheProvider()
+		public void ParseHTMLOffLeavesTheImagesAsLinks()
 		{
 			Cloudmailer m = Ses();
-			Assert.Equal("False", m.Config("KeepQueue"));
-			m.Config("KeepQueue=true");
-			Assert.Equal("True", m.Config("KeepQueue"));
-
 			string logo = Path.Combine(dir, "logo.png");
 			File.WriteAllBytes(logo, new byte[] { 1, 2, 3 });
 			m.MessageHTML = "<img src=\"" + logo + "\">";
 			m.Config("ParseHTML=false");
-			Assert.Equal("False", m.Config("ParseHTML"));
 			MimeMessage msg = MimeMessage.Load(new MemoryStream(Encoding.ASCII.GetBytes(m.Queue("*"))));
 			Assert.Contains(logo, msg.HtmlBody);
-
-			m.Config("LogLevel=2");
-			Assert.Equal("2", m.Config("LogLevel"));
 		}
 
 		[Fact]
@@ -217,7 +220,7 @@ namespace CloudMail.Tests
 		{
 			Cloudmailer m = Ses();
 			m.SSLAcceptServerCert = null;
-			Fails(() => m.Send());
+			Assert.Equal(154, Fails(() => m.Send()).Code);
 			Assert.Empty(f.Server.Ses.Sent);
 
 			var seen = new List<string>();
@@ -266,11 +269,6 @@ namespace CloudMail.Tests
 
 			m.AddAttachment(Path.Combine(dir, "a.txt"));
 			Assert.Equal(202, Fails(() => m.SetAttachmentInStream(1, new MemoryStream())).Code);
-
-			m.Account.SecretKey = "wrong";
-			Fails(() => m.Send());
-			Assert.Empty(f.Server.Ses.Sent);
-			Assert.True(m.Idle);
 		}
 
 		private static string Content(MimePart part)

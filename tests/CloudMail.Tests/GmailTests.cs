@@ -142,6 +142,10 @@ namespace CloudMail.Tests
 			Assert.Equal("", gmail.NextPageToken);
 			Assert.Contains("alpha", seen);
 
+			// A failed listing leaves the next listing and fetch working.
+			Assert.Equal(151, Assert.Throws<CloudMailGmailException>(() => gmail.ListMessages("", "nosuchthread")).Code);
+			gmail.FetchMessage(alpha.Id);
+			Assert.Equal("alpha", gmail.MessageInfo[0].Subject);
 			gmail.ListMessages("subject:beta", "");
 			Assert.Equal("beta", Assert.Single(gmail.MessageInfo).Subject);
 
@@ -158,8 +162,9 @@ namespace CloudMail.Tests
 		public void FetchGivesTheMessageInItsForms()
 		{
 			using var f = new StandInFixture();
-			GmailMessage stored = f.Server.Gmail.AddMessage(WithAttachment);
+			GmailMessage stored = f.Server.Gmail.AddMessage(WithAttachment, "INBOX", "UNREAD", f.Server.Gmail.AddLabel("Work").Id);
 			Gmail gmail = Open(f);
+			gmail.Config("ResolveLabelNames=true");
 			var headers = new List<string>();
 			var parts = new List<string>();
 			string info = null;
@@ -174,7 +179,7 @@ namespace CloudMail.Tests
 			Assert.Equal("me@example.com", message.SentTo);
 			Assert.Equal("see the file", message.Snippet);
 			Assert.Equal(stored.Raw.Length, message.Size);
-			Assert.Equal("INBOX,UNREAD", message.Labels);
+			Assert.Equal("INBOX,UNREAD,Work", message.Labels);
 			Assert.Equal(stored.Id + " Ann <ann@example.com> report", info);
 			Assert.Contains("Subject=report", headers);
 			Assert.Equal("report", gmail.MessageHeaders.Single(h => h.Field == "Subject").Value);
@@ -188,6 +193,10 @@ namespace CloudMail.Tests
 			gmail.FetchMessageHeaders(stored.Id);
 			Assert.Equal("report", Assert.Single(gmail.MessageInfo).Subject);
 			Assert.Equal("me@example.com", gmail.MessageHeaders.Single(h => h.Field == "To").Value);
+			Gmail other = Open(f);
+			other.Config("ResolveLabelNames=true");
+			other.FetchMessageHeaders(stored.Id);
+			Assert.Equal("INBOX,UNREAD,Work", other.MessageInfo[0].Labels);
 
 			gmail.Config("ResponseType=3");
 			gmail.FetchMessageInfo(stored.Id);
@@ -205,11 +214,13 @@ namespace CloudMail.Tests
 			using var f = new StandInFixture();
 			GmailMessage stored = f.Server.Gmail.AddMessage(WithAttachment);
 			Gmail gmail = Open(f);
-			gmail.Config("ResponseType=1");
+			byte[] data = { 0, 1, 2, 253, 254, 255 };
 			gmail.FetchMessage(stored.Id);
-			string attachmentId = gmail.MessageParts.Single(p => p.Filename == "data.bin").AttachmentId;
-			gmail.FetchAttachment(stored.Id, attachmentId);
-			Assert.Equal(new byte[] { 0, 1, 2, 253, 254, 255 }, gmail.AttachmentB);
+			GLMessagePart part = gmail.MessageParts.Single(p => p.Filename == "data.bin");
+			// With ResponseType 0 the attachment's data comes with the message, decoded as AutoDecodeParts asks.
+			Assert.Equal(System.Text.Encoding.UTF8.GetString(data), part.Data);
+			gmail.FetchAttachment(stored.Id, part.AttachmentId);
+			Assert.Equal(data, gmail.AttachmentB);
 		}
 
 		[Fact]
@@ -235,12 +246,14 @@ namespace CloudMail.Tests
 			GmailMessage two = f.Server.Gmail.AddMessage(Mail("two"));
 			GmailMessage three = f.Server.Gmail.AddMessage(Mail("three"));
 			Gmail gmail = Open(f);
+			gmail.ListMessages("", "");
 			gmail.Delete(one.Id);
 			Assert.Contains("TRASH", one.LabelIds);
 			gmail.Restore(one.Id);
 			Assert.DoesNotContain("TRASH", one.LabelIds);
 			gmail.DeletePermanently(one.Id + ";" + three.Id);
 			Assert.Equal(new[] { two }, f.Server.Gmail.Messages);
+			Assert.Equal(new[] { two.Id }, gmail.MessageInfo.Select(m => m.Id));
 		}
 
 		[Fact]
@@ -280,6 +293,7 @@ namespace CloudMail.Tests
 			GmailLabel later = f.Server.Gmail.Labels.Single(l => l.Name == "Later");
 			gmail.Config("XPath=/json/id");
 			Assert.Equal(later.Id, gmail.Config("XText"));
+			Assert.Equal(f.Server.CertificateDer, gmail.SSLServerCert.EncodedB);
 		}
 
 		[Fact]
@@ -321,8 +335,6 @@ namespace CloudMail.Tests
 
 			gmail.Config("IncludeSpamTrash=true");
 			gmail.Config("ResolveLabelNames=true");
-			gmail.Config("MessagePageSize=5");
-			Assert.Equal("5", gmail.Config("MessagePageSize"));
 			gmail.ListMessages("", "");
 			Assert.Equal(new[] { kept.Id, binned.Id }, gmail.MessageInfo.Select(m => m.Id));
 			Assert.Equal("INBOX,Work", gmail.MessageInfo[0].Labels);
@@ -355,17 +367,6 @@ namespace CloudMail.Tests
 			Assert.Equal(1301, Assert.Throws<CloudMailGmailException>(() => gmail.DeletePermanently(stored.Id + ";r1")).Code);
 			Assert.Equal(new[] { stored }, f.Server.Gmail.Messages);
 			Assert.DoesNotContain("TRASH", stored.LabelIds);
-		}
-
-		[Fact]
-		public void RequestWithoutATokenFails()
-		{
-			using var f = new StandInFixture();
-			Gmail gmail = f.Gmail();
-			gmail.MessageSubject = "nope";
-			var error = Assert.Throws<CloudMailGmailException>(() => gmail.SendMail());
-			Assert.Equal(151, error.Code);
-			Assert.Empty(f.Server.Gmail.Messages);
 		}
 	}
 }

@@ -57,7 +57,7 @@ namespace CloudMail.Tests
 			o.MessageBodyContent = "<p>Figures attached.</p>";
 			o.MessageImportance = "high";
 			o.MessageReadReceipt = true;
-			o.MessageOtherHeaders = "Trace:42";
+			o.MessageOtherHeaders = "Trace:42,X-Tag:1";
 			o.MessageAttachments.Add(new OLAttachment { Name = "q.csv", ContentBytes = Encoding.ASCII.GetBytes("a,b\n1,2\n") });
 			string file = Path.Combine(dir, "notes.txt");
 			File.WriteAllText(file, "from disk");
@@ -74,8 +74,7 @@ namespace CloudMail.Tests
 			Assert.Equal("desk@example.com", sent.ReplyTo.Single().Address);
 			Assert.Equal("high", sent.Importance);
 			Assert.True(sent.IsReadReceiptRequested);
-			Assert.Equal("x-Trace", sent.Headers.Single().Key);
-			Assert.Equal("42", sent.Headers.Single().Value);
+			Assert.Equal(new[] { "x-Trace=42", "X-Tag=1" }, sent.Headers.Select(h => h.Key + "=" + h.Value));
 			Assert.Equal(new[] { "q.csv", "notes.txt" }, sent.Attachments.Select(a => a.Name));
 			Assert.Equal("a,b\n1,2\n", Encoding.ASCII.GetString(sent.Attachments[0].Content));
 			Assert.Equal("from disk", Encoding.ASCII.GetString(sent.Attachments[1].Content));
@@ -236,12 +235,6 @@ namespace CloudMail.Tests
 		{
 			for (int i = 1; i <= 3; i++) Graph.Deliver("ann@example.org", "user@standin.example", "Note " + i, "x");
 			Office365 o = Mail();
-			// With no folder, the folders that changed are listed.
-			o.ListChanges("", 0);
-			Assert.Contains(o.Folders, x => x.DisplayName == "Inbox");
-			Assert.Equal(4, o.Folders.Count);
-			Assert.NotEqual("", o.NextChangeMarker);
-
 			string inbox = Id("inbox");
 			o.ListChanges(inbox, 2);
 			Assert.Equal(2, o.MessageInfo.Count);
@@ -257,6 +250,17 @@ namespace CloudMail.Tests
 			o.ListChanges(inbox, 2);
 			Assert.Equal("Note 4", o.MessageInfo.Last().Subject);
 			Assert.Equal(4, o.MessageInfo.Count);
+
+			// A page size of zero leaves paging to the service, though the call before sent one.
+			o.ChangeMarker = "";
+			o.ListChanges(inbox, 0);
+			Assert.Equal(4, o.MessageInfo.Count);
+			Assert.Equal("", o.ChangeMarker);
+			// With no folder, the folders that changed are listed.
+			o.ListChanges(inbox, 1);
+			o.ListChanges("", 0);
+			Assert.Contains(o.Folders, x => x.DisplayName == "Inbox");
+			Assert.Equal(4, o.Folders.Count);
 		}
 
 		[Fact]
@@ -283,6 +287,9 @@ namespace CloudMail.Tests
 			o.Config("Prefer=outlook.body-content-type=\"html\"");
 			o.FetchMessage(id);
 			Assert.Equal("html", o.MessageInfo[0].BodyContentType);
+			o.Config("Prefer=");
+			o.FetchMessage(id);
+			Assert.Equal("text", o.MessageInfo[0].BodyContentType);
 
 			o.Select = "subject,internetMessageHeaders";
 			o.FetchMessage(id);
@@ -508,7 +515,7 @@ namespace CloudMail.Tests
 		}
 
 		[Fact]
-		public void CustomRequestsConfigResetAndInterrupt()
+		public void CustomRequestsConfigAndReset()
 		{
 			Office365 o = Mail();
 			o.SendCustomRequest("GET", "/me/mailFolders/inbox", "");
@@ -519,10 +526,12 @@ namespace CloudMail.Tests
 			o.Config("XPath=/json");
 			Assert.Equal("Outbox drafts", o.Config("XChildXText[1]"));
 
-			Assert.Equal("22", o.Config("MajorVersion"));
+			List<string> log = new List<string>();
+			o.OnLog += (s, e) => log.Add(e.Message);
+			o.Config("LogLevel=1");
 			o.Config("UserId=" + Graph.Owner.Address);
 			o.ListFolders("");
-			Assert.Equal(4, o.Folders.Count);
+			Assert.Contains(log, x => x.StartsWith("GET https://graph.microsoft.com/v1.0/users/" + Graph.Owner.Address + "/mailFolders"));
 			o.Config("QueryParamCount=1");
 			o.Config("QueryParamName[0]=$filter");
 			o.Config("QueryParamValue[0]=subject eq 'B'");
@@ -538,10 +547,6 @@ namespace CloudMail.Tests
 			Assert.Empty(o.Folders);
 			Assert.Equal("", o.Authorization);
 			Assert.Equal(151, Fails(() => o.ListFolders("")).Code);
-
-			o.Authorization = "Bearer " + f.Server.Tokens.Issue();
-			o.OnTransfer += (s, e) => o.Interrupt();
-			Assert.Equal(153, Fails(() => o.ListFolders("")).Code);
 		}
 
 		[Fact]

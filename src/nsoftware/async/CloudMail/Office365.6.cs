@@ -243,9 +243,7 @@ namespace nsoftware.@async.CloudMail {
       ///   File contents
       /// </param>
       public FileAttachment(string name, Stream inputStream) {
-        // The cast succeeds only for streams of that type. Other streams throw
-        // InvalidCastException.
-        obj = new GraphMail.AttachmentCore(name, (GraphMail.AttachmentStream2)inputStream);
+        obj = new GraphMail.AttachmentCore(name, GraphMail.AttachmentStream2.From(inputStream));
       }
 
 
@@ -262,7 +260,7 @@ namespace nsoftware.@async.CloudMail {
       ///   Encoding used for text attachments
       /// </param>
       public FileAttachment(string name, Stream inputStream, string encoding) {
-        obj = new GraphMail.AttachmentCore(name, (GraphMail.AttachmentStream2)inputStream, encoding);
+        obj = new GraphMail.AttachmentCore(name, GraphMail.AttachmentStream2.From(inputStream), encoding);
       }
 
 
@@ -397,9 +395,7 @@ namespace nsoftware.@async.CloudMail {
 
         set {
           try {
-            // The setter casts the value, so only streams of that type are accepted. Any other
-            // stream throws InvalidCastException.
-            obj.y((GraphMail.AttachmentStream2) value);
+            obj.y(GraphMail.AttachmentStream2.From(value));
           } catch (GraphMail.CloudMailException2 ex) {
             throw new CloudMailException(ex);
           }
