@@ -148,7 +148,7 @@ namespace GraphMail
 
 		public override string GetAccessToken()
 		{
-			return this.accessToken;
+			return base.GetAccessToken();
 		}
 
 		public bool IsDecodeData()
@@ -961,7 +961,7 @@ namespace GraphMail
 				{
 					string httpMethod = (string)arg;
 					string postData = (string)arg2;
-					if (postData.Length > 0)
+					if (!MailUtils.gJ(postData))
 						bH(MailUtils.Jw(postData));
 					this.dQ(httpMethod);
 					bW(2);
@@ -1289,6 +1289,7 @@ namespace GraphMail
 		{
 			JsonNode child = attachmentNode.r();
 			this.attachmentBuffer.M();
+			this.attachmentData = "";
 			while (child != null)
 			{
 				string name = child.d();

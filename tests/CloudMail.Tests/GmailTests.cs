@@ -294,6 +294,9 @@ namespace CloudMail.Tests
 			gmail.Config("XPath=/json/id");
 			Assert.Equal(later.Id, gmail.Config("XText"));
 			Assert.Equal(f.Server.CertificateDer, gmail.SSLServerCert.EncodedB);
+			gmail.SendCustomRequest("GET", Api + "profile", null);
+			gmail.Config("XPath=/json/emailAddress");
+			Assert.Equal(f.Server.Gmail.EmailAddress, gmail.Config("XText"));
 		}
 
 		[Fact]
@@ -308,11 +311,13 @@ namespace CloudMail.Tests
 			gmail.CountMessages();
 			string first = gmail.Config("OAuthAccessToken");
 			Assert.StartsWith("standin-", first);
+			Assert.Equal("Bearer " + first, gmail.Authorization);
 
 			gmail.Authorize();
 			string token = gmail.Config("OAuthAccessToken");
 			Assert.StartsWith("standin-", token);
 			Assert.NotEqual(first, token);
+			Assert.Equal("Bearer " + token, gmail.Authorization);
 			var sent = new List<string>();
 			gmail.Config("LogLevel=2");
 			gmail.OnLog += (s, e) => { if (e.LogType == "RequestHeaders") sent.Add(e.Message); };
