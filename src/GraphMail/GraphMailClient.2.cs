@@ -152,9 +152,9 @@ namespace GraphMail {
             }
             if (Reader.IsName("QueryParamName")) {
               nameIndex = Reader.GetIndex();
-              // Indices at or past the count give an empty string instead of throwing. There is no
-              // lower bound check here, so a negative index goes straight to GetItem or SetItem.
-              if (nameIndex >= Owner.queryNames.GetCount()) {
+              // Negative indices and those at or past the count give an empty string instead of
+              // throwing.
+              if (nameIndex < 0 || nameIndex >= Owner.queryNames.GetCount()) {
                 result = "";
                 break;
               }
@@ -170,7 +170,7 @@ namespace GraphMail {
               valueIndex = Reader.GetIndex();
               // Bounded by the value list's own count, which matches the name list only while both
               // are sized through QueryParamCount.
-              if (valueIndex >= Owner.queryValues.GetCount()) {
+              if (valueIndex < 0 || valueIndex >= Owner.queryValues.GetCount()) {
                 result = "";
                 break;
               }

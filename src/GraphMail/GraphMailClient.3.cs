@@ -50,13 +50,15 @@ namespace GraphMail {
           throw new CloudMailException2( 1301 , "Error: The local file and attachment is null." );
 
         attachment = Attachment.From( selectedIds[ 0 ] );
-        // A failure while reading this size is swallowed, leaving fileSize at zero so the next
-        // sources are tried in order.
+        Exception sizeError = null;
+        // A failure while reading this size is kept, leaving fileSize at zero so the next sources
+        // are tried in order; it is reported only if none of them gives a size.
         if( attachment.L() != null ) {
           try {
             fileSize = attachment.L().hU();
             attachment.s( 1 );
-          } catch( Exception ) {
+          } catch( Exception ex ) {
+            sizeError = ex;
           }
         }
         // Falls back to the file named by the attachment only when the first source gave no size,
@@ -78,6 +80,8 @@ namespace GraphMail {
           fileSize = attachment.sP().Length;
           attachment.s( 3 );
         }
+        if( ( fileSize == 0L ) && ( sizeError != null ) )
+          throw new CloudMailException2( sizeError );
       }
 
       // Only the path-argument branch can reach here with a handler that fails this check; the

@@ -179,7 +179,7 @@ namespace GraphMail {
           int offset;
           try {
             // Reads the stream to the end in 4096-byte blocks; a read of -1 marks the end, and an
-            // IOException stops the read and keeps whatever was buffered.
+            // IOException fails the upload rather than sending a part of the content.
             while ((offset = await lastPayload.L().WQ(buffer)) != -1){
               responseInfo.O(buffer, 0, offset);
             }
@@ -187,7 +187,8 @@ namespace GraphMail {
             // again.
             if (canRetry) lastPayload.L().hV();
           }
-          catch (System.IO.IOException) {
+          catch (System.IO.IOException readError) {
+            throw new CloudMailException2((Exception)readError);
           }
           name = StringHelper.r(responseInfo.k());
         }
@@ -581,13 +582,15 @@ namespace GraphMail {
           if (!(pageCount + cap < headerPayload.u())) break;
           bool isSuccess = await secondaryHttp.q("/json/nextExpectedRanges/[1]");
           if (isSuccess){
-            // The next offset comes from the server's reply rather than being counted locally; if
-            // the field is missing, pageCount stays the same and the same range is sent again.
-            pageCount = int.Parse(secondaryHttp.A());
+            // The next offset is the start of the server's first expected range ("4096-" or
+            // "4096-9999"); if the field is missing, pageCount stays the same and the same range is
+            // sent again.
+            pageCount = int.Parse(secondaryHttp.A().Split('-')[0]);
           }
         }
         try {
           if (canRetry && headerPayload.s() == 1) headerPayload.L().hV();
+          if (headerPayload.s() != 1) requestInfo.hV();
         }
         catch (System.IO.IOException) {
         }

@@ -11,7 +11,7 @@ namespace GraphMail
 		public override void LogMessage(int errc, string sender, string text)
 		{
 			// Each call rechecks the field, so messages after DetachLogger are silently dropped.
-			if (eventLogger_ != null) eventLogger_.Log(errc, "[Kerberos] " + sender, "Kerberos");
+			if (eventLogger_ != null) eventLogger_.Log(errc, "[Kerberos] " + sender + ": " + text, "Kerberos");
 		}
 
 		public override void LogDirection(int direction, string data)

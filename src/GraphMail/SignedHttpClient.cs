@@ -35,7 +35,7 @@ namespace GraphMail
     // Constructor.
     public SignedHttpClient(object sender, object arg) : base(sender, arg)
     {
-      if (settings != null)
+      if (sender is ClientSettings)
         settings = (ClientSettings)sender;
       Reader = new ResponseReader(null, this);
       Xml = new XmlNavigator(null, this);

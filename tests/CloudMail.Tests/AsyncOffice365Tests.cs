@@ -218,9 +218,11 @@ namespace CloudMail.Tests
 			o.OnAttachmentList += (s, e) => listed.Add(e.Name + "|" + e.Size);
 
 			await o.AddAttachment(id, "small.txt", small);
-			// Above AttachmentSimpleUploadLimit the file goes up in AttachmentFragmentSize chunks.
+			// Above AttachmentSimpleUploadLimit the file goes up in AttachmentFragmentSize chunks, each
+			// answered with the next range as Graph writes it ("4096-").
 			await o.Config("AttachmentSimpleUploadLimit=4096");
 			await o.Config("AttachmentFragmentSize=4096");
+			Graph.OpenRanges = true;
 			await o.AddAttachment(id, "large.bin", large);
 			Assert.Equal(new[] { "small.txt", "large.bin" }, Stored(id).Attachments.Select(a => a.Name));
 			Assert.Equal(big, Stored(id).Attachments[1].Content);
