@@ -221,6 +221,7 @@ subject = "";
 toRecipients = "";
 preferHeader = "";
 mimeContent = "";
+mimeMessage = "";
 // A new buffer is created rather than the old one being cleared, so bytes returned earlier by
 // GetBatchBytes are not reused.
 batchBuffer = new BinaryBuffer();
@@ -512,12 +513,13 @@ if (outgoingAttachments.Count == 0) throw new MailException(1301, "Error: The lo
 attachment = (MailAttachment2)outgoingAttachments[0];
 if (attachment.Tl() != null) {
 try {
-// If reading the stream size fails, the error is ignored and the size stays 0, so the file path
-// and then the bytes are tried next.
+// If reading the stream size fails, the size stays 0 and the file path and then the bytes are
+// tried next. With neither of them set, the error is reported.
 size = attachment.Tl().KT();
 attachment.s(1);
 }
-catch (Exception) {
+catch (Exception sizeError) {
+if (attachment.TM().Length == 0 && (attachment.TW() == null || attachment.TW().Length == 0)) throw new MailException(sizeError);
 }
 }
 if (size == 0 && attachment.TM().Length > 0) {
@@ -1093,8 +1095,8 @@ case 14:
 MailAttachment2 newAttachment = (MailAttachment2)arg1;
 String contentBytes = "";
 int sourceType = newAttachment.M();
-// Source kind 1 reads the stream to its end in 4096-byte blocks. An IOException ends the read
-// early, and the bytes read so far are still sent.
+// Source kind 1 reads the stream to its end in 4096-byte blocks. An IOException stops the request,
+// so a partly read stream is never sent.
 if (sourceType == 1) {
 BinaryBuffer streamBuffer = new BinaryBuffer();
 byte[] readBuffer = new byte[4096];
@@ -1108,7 +1110,8 @@ streamBuffer.c(readBuffer, 0, bytesRead);
 // open for the caller.
 if (closeStreamAfterTransfer) newAttachment.Tl().Ko();
 }
-catch (IOException) {
+catch (IOException readError) {
+throw new MailException(readError);
 }
 contentBytes = MailUtils.I(streamBuffer.j());
 }
@@ -1477,6 +1480,7 @@ catch (IOException openError) {
 throw new MailException(openError);
 }
 
+try {
 while (offset < uploadAttachment.k()) {
 int chunkRead = 0;
 // Each chunk is attachmentFragmentSize bytes except the last, which takes the remainder. With the
@@ -1521,6 +1525,11 @@ break;
 if (responseJson.d("/json/nextExpectedRanges/[1]")) {
 offset = int.Parse(responseJson.t());
 }
+}
+}
+finally {
+// The file opened above for a local path is closed here, also when a chunk fails.
+if (uploadAttachment.M() != 1 && uploadAttachment.M() != 3) uploadStream.Ko();
 }
 
 try {
@@ -2045,6 +2054,8 @@ encoder.b(1);
 encoder.sj(false);
 encoder.A(stream);
 encoder.t();
+// A file opened above is closed once it is read. A caller's stream is left as it is.
+if (attachment.Tl() == null && attachment.TM().Length > 0) stream.Ko();
 String encoded = MailUtils.JT(encoder.r());
 requestJson.p();
 WriteString(requestJson, "@odata.type", "#microsoft.graph.fileAttachment");

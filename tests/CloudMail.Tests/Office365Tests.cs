@@ -98,6 +98,14 @@ namespace CloudMail.Tests
 			Assert.Equal("Ready made", raw.Subject);
 			Assert.Equal("eve@example.org", raw.To.Single().Address);
 			Assert.Contains("Prepared elsewhere.", raw.BodyContent);
+
+			// After Reset the message built from the properties is sent, not the earlier MIME text.
+			o.Reset();
+			o.Authorization = "Bearer " + f.Server.Tokens.Issue();
+			o.MessageTo = "fay@example.org";
+			o.MessageSubject = "Built after reset";
+			o.SendMail(false);
+			Assert.Equal("Built after reset", Graph.Sent.Last().Subject);
 		}
 
 		[Fact]
