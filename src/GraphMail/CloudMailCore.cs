@@ -34,7 +34,7 @@ namespace GraphMail {
     ParamList queryValues = new ParamList();
 
     public IEngineCredentials(object owner, object context) : base(owner, context) {
-      if(ownerClient != null) ownerClient = (OwnerClient)owner;
+      if(owner is OwnerClient) ownerClient = (OwnerClient)owner;
       textReader = new TextResponseReader(null, this);
       xmlReader = new XmlResponseReader(null, this);
       this.signCustomRequests = true;

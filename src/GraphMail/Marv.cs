@@ -697,6 +697,8 @@ namespace GraphMail
 
 					BuildMimeMessage();
 					outputStream.Ko(MailUtils.JI(mimeBuffer.s()));
+					// Closed here, so a failed flush is reported instead of a partial file queued.
+					outputStream.Ko();
 				}
 				catch (IOException ex)
 				{
@@ -708,14 +710,16 @@ namespace GraphMail
 				}
 
 				// Tries "name.queued", then "name_0.queued", "name_1.queued" and so on, until a
-				// rename succeeds or n reaches 10000.
+				// rename succeeds or n reaches 10000; if none succeeds, error 306 is thrown.
 				string queuedPath = MailUtils.q(tempfile, 0, tempfile.LastIndexOf(".", StringComparison.Ordinal));
 				n = 0;
-				while (!fil.A(new FileHandle(queuedPath + ".queued")) && (n < 10000))
+				bool queued;
+				while (!(queued = fil.A(new FileHandle(queuedPath + ".queued"))) && (n < 10000))
 				{
 					string pathwoe = MailUtils.q(tempfile, 0, tempfile.LastIndexOf(".", StringComparison.Ordinal));
 					queuedPath = pathwoe + "_" + (n++).ToString();
 				}
+				if (!queued) throw new MailException(306, "Could not create file \"" + queuedPath + ".queued\".");
 
 				// Returns the queued name chosen in the loop.
 				return new FileHandle(queuedPath + ".queued").YO();
