@@ -20,7 +20,6 @@ namespace StandIn
 		public readonly List<GraphCategory> Categories = new List<GraphCategory>();
 		public readonly List<GraphMessage> Sent = new List<GraphMessage>(); // a copy of each message as it was sent
 		public GraphAddress Owner = new GraphAddress("Stand-In User", "user@standin.example");
-		public bool OpenRanges; // nextExpectedRanges as Graph writes them ("4096-"), not the bare start offset
 
 		readonly TokenStore tokens;
 		readonly List<Removal> removals = new List<Removal>();
@@ -340,7 +339,7 @@ namespace StandIn
 			u.Data.Write(r.Body, 0, r.Body.Length);
 			if (u.Data.Length < u.Size)
 			{
-				return Json(200, new JsonObject { ["expirationDateTime"] = Date(DateTimeOffset.UtcNow.AddHours(1)), ["nextExpectedRanges"] = new JsonArray((JsonNode)(u.Data.Length.ToString(CultureInfo.InvariantCulture) + (OpenRanges ? "-" : ""))) });
+				return Json(200, new JsonObject { ["expirationDateTime"] = Date(DateTimeOffset.UtcNow.AddHours(1)), ["nextExpectedRanges"] = new JsonArray((JsonNode)(u.Data.Length.ToString(CultureInfo.InvariantCulture) + "-")) });
 			}
 			uploads.Remove(id);
 			u.Attachment.Content = u.Data.ToArray();

@@ -424,7 +424,7 @@ namespace GraphMail
 			ProcessRequest(kind, draftId);
 		}
 
-		public void UpdateDraft(string draftId)
+		public void DeleteDraft(string draftId)
 		{
 			if (MailUtils.gJ(draftId))
 				throw new MailException(1301, "Error: The draft ID cannot be null.");

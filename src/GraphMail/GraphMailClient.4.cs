@@ -496,7 +496,7 @@ namespace GraphMail {
         string folderName = (string)content;
         if (folderName.Length > 0) bT(StringHelper.DT(folderName));
         // Here the first argument is used as the HTTP verb for a raw request, with an optional
-        // body; unlike the cases above, it is not reset afterwards.
+        // body; the send clears it, so later requests use their own verbs again.
         dC(recipient);
         await bm(2);
         await RefreshAccessAsync();

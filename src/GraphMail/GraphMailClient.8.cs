@@ -329,7 +329,7 @@ namespace GraphMail
 
 		/// <summary>
 		/// Clears the request state and the cached lists and sets up the OAuth endpoints again.
-		/// Page sizes, BaseURL, UserId, the upload limits, Select and MIMEMessage are kept.
+		/// Page sizes, BaseURL, UserId, the upload limits and Select are kept.
 		/// </summary>
 		public override void Reset()
 		{
@@ -352,6 +352,7 @@ namespace GraphMail
 			attachmentId = "";
 			pendingEmail = "";
 			pendingSubject = "";
+			pendingBody = "";
 			binaryContent = new BufferWriter();
 			selectedIds.Clear();
 			attachmentIds.Clear();

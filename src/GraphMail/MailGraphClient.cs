@@ -195,7 +195,7 @@ accessToken = value;
 base.SetAccessToken(value);
 }
 public override String GetAccessToken() {
-return accessToken;
+return base.GetAccessToken();
 }
 /// <summary>
 /// Reset clears request state and cached lists and sets up the OAuth endpoints again. Settings such
@@ -280,8 +280,9 @@ queryParamValues.j(query.d());
 }
 else if (query.s("QueryParamName")) {
 int nameIndex = query.s();
-// An index at or beyond the count reads and writes nothing and returns an empty string.
-if (!(nameIndex < queryParamNames.s())) return "";
+// A negative index, or one at or beyond the count, reads and writes nothing and returns an empty
+// string.
+if (nameIndex < 0 || !(nameIndex < queryParamNames.s())) return "";
 if (query.u()) {
 return queryParamNames.u(nameIndex);
 }
@@ -289,7 +290,7 @@ queryParamNames.n(nameIndex, query.M());
 }
 else if (query.s("QueryParamValue")) {
 int valueIndex = query.s();
-if (!(valueIndex < queryParamValues.s())) return "";
+if (valueIndex < 0 || !(valueIndex < queryParamValues.s())) return "";
 if (query.u()) {
 return queryParamValues.u(valueIndex);
 }
@@ -414,7 +415,7 @@ return "";
 }
 /// <summary>
 /// The true argument asks for a refreshed token even when one is already held. The result replaces
-/// the token in the base class, but not the local accessToken field.
+/// the token in the base class, which GetAccessToken reads, but not the local accessToken field.
 /// </summary>
 public void RefreshAccessToken() {
 oauthClient.k(true);
@@ -1523,7 +1524,7 @@ break;
 }
 
 if (responseJson.d("/json/nextExpectedRanges/[1]")) {
-offset = int.Parse(responseJson.t());
+offset = int.Parse(responseJson.t().Split('-')[0]);
 }
 }
 }

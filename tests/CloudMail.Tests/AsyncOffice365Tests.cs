@@ -222,7 +222,6 @@ namespace CloudMail.Tests
 			// answered with the next range as Graph writes it ("4096-").
 			await o.Config("AttachmentSimpleUploadLimit=4096");
 			await o.Config("AttachmentFragmentSize=4096");
-			Graph.OpenRanges = true;
 			await o.AddAttachment(id, "large.bin", large);
 			Assert.Equal(new[] { "small.txt", "large.bin" }, Stored(id).Attachments.Select(a => a.Name));
 			Assert.Equal(big, Stored(id).Attachments[1].Content);
@@ -361,12 +360,20 @@ namespace CloudMail.Tests
 			Deliver("Old");
 			Office365Async o = Mail();
 			o.MessageSubject = "Pending";
+			await o.Config("MIMEMessage=From: user@standin.example\r\nTo: eve@example.org\r\nSubject: Ready made\r\n\r\nPrepared elsewhere.\r\n");
 			await o.ListMessages("", "");
 			Assert.Single(o.MessageInfo);
 			await o.Reset();
 			Assert.Equal("", o.MessageSubject);
 			Assert.Equal("", o.Authorization);
 			Assert.Empty(o.MessageInfo);
+
+			// The message built after Reset is sent, not the earlier MIME text.
+			o.Authorization = "Bearer " + f.Server.Tokens.Issue();
+			o.MessageTo = "fay@example.org";
+			o.MessageSubject = "Built after reset";
+			await o.SendMail(false);
+			Assert.Equal("Built after reset", Graph.Sent.Last().Subject);
 		}
 
 		[Fact]

@@ -346,7 +346,8 @@ namespace CloudMail.Tests
 			Assert.Equal("small content", Encoding.ASCII.GetString(first.Content));
 			Assert.Equal(first.Id, o.Attachments[0].Id);
 
-			// Above the simple upload limit the content goes through an upload session, chunk by chunk.
+			// Above the simple upload limit the content goes through an upload session, chunk by chunk,
+			// each answered with the next range as Graph writes it ("400-").
 			byte[] data = Enumerable.Range(0, 1500).Select(i => (byte)(i * 7)).ToArray();
 			string large = Path.Combine(dir, "large.bin");
 			File.WriteAllBytes(large, data);
@@ -517,6 +518,7 @@ namespace CloudMail.Tests
 			lazy.Config("OAuthRefreshToken=refresh-2");
 			lazy.ListMessages("", "");
 			Assert.Single(lazy.MessageInfo);
+			Assert.Equal("Bearer " + lazy.Config("OAuthAccessToken"), lazy.Authorization);
 
 			Office365 none = f.Office365();
 			Assert.Equal(151, Fails(() => none.ListMessages("", "")).Code);

@@ -1123,7 +1123,7 @@ namespace nsoftware.CloudMail {
     public void DeleteDraft(string draftId) {
       RTKCheck();
     try {
-      obj.UpdateDraft(draftId);
+      obj.DeleteDraft(draftId);
       }
       catch (MailException e) {
         throw new CloudMailGmailException(e);
