@@ -183,8 +183,7 @@ namespace GraphMail {
             while ((offset = await lastPayload.L().WQ(buffer)) != -1){
               responseInfo.O(buffer, 0, offset);
             }
-            // Restores the source stream afterwards, so the same attachment object can be read
-            // again.
+            // The caller's stream is closed afterwards only when CloseStreamAfterTransfer is set.
             if (canRetry) lastPayload.L().hV();
           }
           catch (System.IO.IOException readError) {

@@ -78,6 +78,9 @@ namespace GraphMail
               // Takes the encoded content once step 20 has finished, so step 26 can test its
               // length.
               this.ContentBase64 = StringHelper.Df(this.Uploader.M());
+              // A file opened for this attachment is closed once it is encoded. A caller's stream is
+              // left as it is.
+              if (this.ContentStream is ByteContentStream) this.ContentStream.hV();
               return 21;
             case 25:
             case 26:
