@@ -318,7 +318,7 @@ namespace GraphMail
 
 		public override string GetResponseFormat()
 		{
-			return responseFormat;
+			return base.GetResponseFormat();
 		}
 
 		private void BuildSimpleUrl(int operation)

@@ -338,6 +338,7 @@ namespace CloudMail.Tests
 			await o.Authorize();
 			Assert.StartsWith("standin-refresh-", o.OAuth.RefreshToken);
 			Assert.StartsWith("standin-", await o.Config("OAuthAccessToken"));
+			Assert.Equal("Bearer " + await o.Config("OAuthAccessToken"), o.Authorization);
 			await o.ListFolders("");
 			Assert.Contains(o.Folders, x => x.DisplayName == "Inbox");
 		}

@@ -66,8 +66,8 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// Sends a new Authorization value from now on, without changing the Authorization
-		/// property a subclass keeps.
+		/// Sends a new Authorization value from now on, without changing the field a subclass
+		/// keeps for the value its caller set.
 		/// </summary>
 		public void rK(string value)
 		{
