@@ -2,28 +2,24 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
-using JsonTokenKind = System.Text.Json.JsonTokenType;
-using JsonCommentMode = System.Text.Json.JsonCommentHandling;
-using JsonReaderSettings = System.Text.Json.JsonReaderOptions;
-using JsonSyntaxException = System.Text.Json.JsonException;
-using Utf8TokenReader = System.Text.Json.Utf8JsonReader;
-using JsonTextEncoder = System.Text.Encodings.Web.JavaScriptEncoder;
-using JsonText = System.Text.Json.JsonEncodedText;
+using System.Text.Encodings.Web;
+using System.Text.Json;
 
 namespace GraphMail
 {
 	/// <summary>
 	/// A JSON reader and writer in one object; an instance is used as one or the other.
 	///
-	/// Reading: v(), j(text), d() parses the text into a tree of JsonNode items whose root is named
-	/// "json". A cursor is moved with XPath-like paths: "/json/value" is a member, "[n]" is the
-	/// n-th child (1-based, e.g. "/json/nextExpectedRanges/[1]") and "name[n]" is the n-th element
-	/// of the array member "name". A path without a leading "/" starts at the cursor, and ".."
-	/// is the parent. Names may contain "@" and ".".
+	/// Reading: Reset(), AddInput(text), ParseInput() parses the text into a tree of JsonNode
+	/// items whose root is named "json". A cursor is moved with XPath-like paths: "/json/value" is
+	/// a member, "[n]" is the n-th child (1-based, e.g. "/json/nextExpectedRanges/[1]") and
+	/// "name[n]" is the n-th element of the array member "name". A path without a leading "/"
+	/// starts at the cursor, and ".." is the parent. Names may contain "@" and ".".
 	///
-	/// Writing: p()/q() open and close an object, c()/z() an array, b(name) writes a member name
-	/// and u(name, value, type)/s(value, type) write values; separators are added automatically.
-	/// r() returns the text written so far.
+	/// Writing: StartObject()/EndObject() open and close an object, StartArray()/EndArray() an
+	/// array, WriteName(name) writes a member name and WriteMember(name, value, type)/
+	/// WriteValue(value, type) write values; separators are added automatically. GetOutput()
+	/// returns the text written so far.
 	/// </summary>
 	internal class JsonDocument
 	{
@@ -86,9 +82,9 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// Parses the text given to j() and puts the cursor on the root. Text that is empty or not
-		/// JSON leaves an empty document (no path exists), so a request with a non-JSON answer
-		/// fails only when its caller looks for a value.
+		/// Parses the text given to AddInput() and puts the cursor on the root. Text that is empty
+		/// or not JSON leaves an empty document (no path exists), so a request with a non-JSON
+		/// answer fails only when its caller looks for a value.
 		/// </summary>
 		public void d()
 		{
@@ -100,7 +96,7 @@ namespace GraphMail
 			{
 				this.root = Parse(this.source);
 			}
-			catch (JsonSyntaxException)
+			catch (JsonException)
 			{
 				this.root = null;
 			}
@@ -129,10 +125,10 @@ namespace GraphMail
 			if (bytes.Length == 0)
 				return null;
 
-			JsonReaderSettings options = new JsonReaderSettings();
+			JsonReaderOptions options = new JsonReaderOptions();
 			options.AllowTrailingCommas = true;
-			options.CommentHandling = JsonCommentMode.Skip;
-			Utf8TokenReader reader = new Utf8TokenReader(bytes, options);
+			options.CommentHandling = JsonCommentHandling.Skip;
+			Utf8JsonReader reader = new Utf8JsonReader(bytes, options);
 			// Byte offsets from the reader are turned into character offsets incrementally; they
 			// only ever grow.
 			int lastByte = 0;
@@ -142,14 +138,14 @@ namespace GraphMail
 			string pendingName = "";
 			while (reader.Read())
 			{
-				JsonTokenKind token = reader.TokenType;
-				if (token == JsonTokenKind.PropertyName)
+				JsonTokenType token = reader.TokenType;
+				if (token == JsonTokenType.PropertyName)
 				{
 					pendingName = reader.GetString();
 					continue;
 				}
 
-				if (token == JsonTokenKind.EndObject || token == JsonTokenKind.EndArray)
+				if (token == JsonTokenType.EndObject || token == JsonTokenType.EndArray)
 				{
 					JsonNode closed = stack[stack.Count - 1];
 					stack.RemoveAt(stack.Count - 1);
@@ -186,27 +182,27 @@ namespace GraphMail
 				pendingName = "";
 				switch (token)
 				{
-					case JsonTokenKind.StartObject:
+					case JsonTokenType.StartObject:
 						node.type = JsonNode.TypeObject;
 						stack.Add(node);
 						continue;
-					case JsonTokenKind.StartArray:
+					case JsonTokenType.StartArray:
 						node.type = JsonNode.TypeArray;
 						stack.Add(node);
 						continue;
-					case JsonTokenKind.String:
+					case JsonTokenType.String:
 						node.type = JsonNode.TypeString;
 						node.value = reader.GetString();
 						break;
-					case JsonTokenKind.Number:
+					case JsonTokenType.Number:
 						node.type = JsonNode.TypeNumber;
 						node.value = Encoding.UTF8.GetString(reader.ValueSpan);
 						break;
-					case JsonTokenKind.True:
+					case JsonTokenType.True:
 						node.type = JsonNode.TypeBoolean;
 						node.value = "true";
 						break;
-					case JsonTokenKind.False:
+					case JsonTokenType.False:
 						node.type = JsonNode.TypeBoolean;
 						node.value = "false";
 						break;
@@ -397,7 +393,7 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// XText: the cursor's value as text (see JsonNode.Wq()).
+		/// XText: the cursor's value as text (see JsonNode.GetText()).
 		/// </summary>
 		public string t()
 		{
@@ -484,7 +480,7 @@ namespace GraphMail
 		private void AppendString(string text)
 		{
 			this.output.Append('"');
-			this.output.Append(JsonText.Encode(text == null ? "" : text, JsonTextEncoder.UnsafeRelaxedJsonEscaping).ToString());
+			this.output.Append(JsonEncodedText.Encode(text == null ? "" : text, JavaScriptEncoder.UnsafeRelaxedJsonEscaping).ToString());
 			this.output.Append('"');
 		}
 

@@ -23,7 +23,7 @@ namespace GraphMail
 
 		/// <summary>
 		/// Start offset and exclusive end offset of the node's value within the parsed source text
-		/// (JsonDocument.O()).
+		/// (JsonDocument.GetSource()).
 		/// </summary>
 		internal int ibm;
 		internal int s;
