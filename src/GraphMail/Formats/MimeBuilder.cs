@@ -1,24 +1,15 @@
 using System;
 using System.IO;
 using System.Text;
-using MimeEntityBase = MimeKit.MimeEntity;
-using MimeLeafPart = MimeKit.MimePart;
-using MimeMultipart = MimeKit.Multipart;
-using MimePartContent = MimeKit.MimeContent;
-using MimeContentType = MimeKit.ContentType;
-using MimeContentDisposition = MimeKit.ContentDisposition;
-using MimeContentEncoding = MimeKit.ContentEncoding;
-using MimeFormatOptions = MimeKit.FormatOptions;
-using MimeNewLineFormat = MimeKit.NewLineFormat;
-using MimeHeaderId = MimeKit.HeaderId;
-using MimeTypeTable = MimeKit.MimeTypes;
+using MimeKit;
 
 namespace GraphMail
 {
 	/// <summary>
 	/// Builds a MIME entity from a list of MimePart items: one part is the entity itself, more
-	/// become a multipart/mixed entity. After Ja(), Ju() gives the entity's headers and JT() its
-	/// encoded body; the caller puts its own headers first and a blank line between the two.
+	/// become a multipart/mixed entity. After Encode(), GetHeaders() gives the entity's headers
+	/// and GetBody() its encoded body; the caller puts its own headers first and a blank line
+	/// between the two.
 	/// </summary>
 	internal class MimeBuilder
 	{
@@ -53,14 +44,14 @@ namespace GraphMail
 		/// </summary>
 		public void Ja()
 		{
-			MimeEntityBase entity;
+			MimeEntity entity;
 			if (this.parts.Count == 1)
 			{
 				entity = ((MimePart)this.parts[0]).ToEntity();
 			}
 			else
 			{
-				MimeMultipart multipart = new MimeMultipart("mixed");
+				Multipart multipart = new Multipart("mixed");
 				for (int i = 0; i < this.parts.Count; i++)
 				{
 					multipart.Add(((MimePart)this.parts[i]).ToEntity());
@@ -69,8 +60,8 @@ namespace GraphMail
 				entity = multipart;
 			}
 
-			MimeFormatOptions options = MimeFormatOptions.Default.Clone();
-			options.NewLineFormat = MimeNewLineFormat.Dos;
+			FormatOptions options = FormatOptions.Default.Clone();
+			options.NewLineFormat = NewLineFormat.Dos;
 			byte[] written;
 			using (MemoryStream stream = new MemoryStream())
 			{
@@ -122,13 +113,13 @@ namespace GraphMail
 	}
 
 	/// <summary>
-	/// One part for MimeBuilder: either data given with Px() or, for MimePart(filePath), a file
-	/// attachment read when the builder encodes it.
+	/// One part for MimeBuilder: either data given with SetData() or, for MimePart(filePath), a
+	/// file attachment read when the builder encodes it.
 	/// </summary>
 	internal class MimePart
 	{
 		/// <summary>
-		/// Transfer encodings for PB().
+		/// Transfer encodings for SetEncoding().
 		/// </summary>
 		internal const int Encoding7Bit = 0;
 		internal const int EncodingQuotedPrintable = 1;
@@ -195,7 +186,7 @@ namespace GraphMail
 			this.contentId = value == null ? "" : value;
 		}
 
-		internal virtual MimeEntityBase ToEntity()
+		internal virtual MimeEntity ToEntity()
 		{
 			byte[] partData = this.data;
 			string type = this.contentType;
@@ -209,7 +200,7 @@ namespace GraphMail
 				partData = File.ReadAllBytes(this.filePath);
 				fileName = Path.GetFileName(this.filePath);
 				if (type.Length == 0)
-					type = MimeTypeTable.GetMimeType(fileName);
+					type = MimeTypes.GetMimeType(fileName);
 				if (!this.encodingSet)
 					partEncoding = EncodingBase64;
 			}
@@ -217,42 +208,42 @@ namespace GraphMail
 			if (type.Length == 0)
 				type = "text/plain";
 
-			MimeContentType parsedType;
-			if (!MimeContentType.TryParse(type, out parsedType))
-				parsedType = new MimeContentType("application", "octet-stream");
+			ContentType parsedType;
+			if (!ContentType.TryParse(type, out parsedType))
+				parsedType = new ContentType("application", "octet-stream");
 			// The data of a text part is taken as UTF-8 unless the type names a charset.
 			if (parsedType.MediaType.Equals("text", StringComparison.OrdinalIgnoreCase) && string.IsNullOrEmpty(parsedType.Charset))
 				parsedType.Charset = "utf-8";
 
-			MimeLeafPart part = new MimeLeafPart(parsedType);
-			part.Content = new MimePartContent(new MemoryStream(partData), MimeContentEncoding.Default);
+			MimeKit.MimePart part = new MimeKit.MimePart(parsedType);
+			part.Content = new MimeContent(new MemoryStream(partData), ContentEncoding.Default);
 			switch (partEncoding)
 			{
 				case EncodingQuotedPrintable:
-					part.ContentTransferEncoding = MimeContentEncoding.QuotedPrintable;
+					part.ContentTransferEncoding = ContentEncoding.QuotedPrintable;
 					break;
 				case EncodingBase64:
-					part.ContentTransferEncoding = MimeContentEncoding.Base64;
+					part.ContentTransferEncoding = ContentEncoding.Base64;
 					break;
 				case Encoding8Bit:
-					part.ContentTransferEncoding = MimeContentEncoding.EightBit;
+					part.ContentTransferEncoding = ContentEncoding.EightBit;
 					break;
 				case EncodingBinary:
-					part.ContentTransferEncoding = MimeContentEncoding.Binary;
+					part.ContentTransferEncoding = ContentEncoding.Binary;
 					break;
 				default:
-					part.ContentTransferEncoding = MimeContentEncoding.SevenBit;
+					part.ContentTransferEncoding = ContentEncoding.SevenBit;
 					break;
 			}
 
 			if (fileName != null)
 			{
-				part.ContentDisposition = new MimeContentDisposition(MimeContentDisposition.Attachment);
+				part.ContentDisposition = new ContentDisposition(ContentDisposition.Attachment);
 				part.FileName = fileName;
 			}
 
 			if (this.contentId.Length > 0)
-				part.Headers[MimeHeaderId.ContentId] = this.contentId;
+				part.Headers[HeaderId.ContentId] = this.contentId;
 
 			return part;
 		}
