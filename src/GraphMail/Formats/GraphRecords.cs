@@ -5,7 +5,8 @@ namespace GraphMail
 {
 	/// <summary>
 	/// A Graph attachment: one listed by the service, or an outgoing one whose content comes from
-	/// a stream, a local file or bytes (the source kind M(): 1, 2 or 3). Strings default to "".
+	/// a stream, a local file or bytes (the source kind GetSourceKind(): 1, 2 or 3). Strings
+	/// default to "".
 	/// </summary>
 	internal class MailAttachment2 : CopyableBase
 	{
@@ -363,7 +364,8 @@ namespace GraphMail
 
 	/// <summary>
 	/// A Graph message. Each setter records the JSON name of its field, so an update sends only
-	/// the fields changed since the last y() (O(name) tells). Strings default to "".
+	/// the fields changed since the last ClearChanges() (IsChanged(name) tells). Strings default
+	/// to "".
 	/// </summary>
 	internal class MailMessage : CopyableBase
 	{
@@ -429,7 +431,7 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// Whether the field with this JSON name was set since the last y().
+		/// Whether the field with this JSON name was set since the last ClearChanges().
 		/// </summary>
 		public bool O(string field)
 		{
