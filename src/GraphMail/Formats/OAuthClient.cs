@@ -7,13 +7,13 @@ namespace GraphMail
 	/// <summary>
 	/// Gets OAuth 2.0 access tokens from the token endpoint for the engine that owns it (the third
 	/// constructor argument), whose transport, proxy and TLS settings carry the request. The
-	/// settings live in an OAuthConfig (r()) and can also be read and written as config settings
-	/// named "OAuth" + name, e.g. "OAuthClientId=...".
+	/// settings live in an OAuthConfig (GetConfig()) and can also be read and written as config
+	/// settings named "OAuth" + name, e.g. "OAuthClientId=...".
 	/// </summary>
 	internal partial class OAuthClient
 	{
 		/// <summary>
-		/// Setting names H(ConfigQuery) answers, without the "OAuth" prefix. WebAuthURL and
+		/// Setting names Config(ConfigQuery) answers, without the "OAuth" prefix. WebAuthURL and
 		/// ExpiresIn can only be read.
 		/// </summary>
 		private static readonly string[] SettingNames = new string[] { "ClientId", "ClientSecret", "AuthorizationCode", "AuthorizationScope", "GrantType", "RefreshToken", "AccessToken", "ReturnURL", "ServerAuthURL", "ServerTokenURL", "WebAuthURL", "ExpiresIn" };
