@@ -95,7 +95,7 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// Decodes the input into y().
+		/// Decodes the input into GetDecoded().
 		/// </summary>
 		public void j()
 		{
@@ -130,7 +130,7 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// Encodes the input into r().
+		/// Encodes the input into GetEncoded().
 		/// </summary>
 		public void t()
 		{
@@ -173,7 +173,7 @@ namespace GraphMail
 	internal static class Base64Helper
 	{
 		/// <summary>
-		/// Despite the name, reads a file's bytes (the caller encodes them); no path gives no bytes.
+		/// Reads a file's bytes (the caller encodes them); no path gives no bytes.
 		/// </summary>
 		public static byte[] gv(string path)
 		{
