@@ -5,9 +5,9 @@ using System.Xml;
 namespace GraphMail
 {
 	/// <summary>
-	/// Despite the name, the reader the Amazon engine feeds XML responses to. Paths start at the
-	/// document ("/ErrorResponse/Error/Code") or, without a leading "/", at the cursor. A step is
-	/// an element's local name (namespaces are ignored), "name[n]" is the n-th (1-based) child
+	/// The reader the Amazon engine feeds XML responses to. Paths start at the document
+	/// ("/ErrorResponse/Error/Code") or, without a leading "/", at the cursor. A step is an
+	/// element's local name (namespaces are ignored), "name[n]" is the n-th (1-based) child
 	/// element of that name, "[n]" the n-th child element, and ".." the parent.
 	/// </summary>
 	internal class TextResponseReader

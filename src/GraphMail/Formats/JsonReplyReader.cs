@@ -3,9 +3,8 @@ using System;
 namespace GraphMail
 {
 	/// <summary>
-	/// Despite the name, the reader the Amazon engine feeds JSON responses to. Paths are those of
-	/// JsonDocument: the root is "json" and "list[n]/field" takes the n-th (1-based) element of
-	/// the array "list".
+	/// The reader the Amazon engine feeds JSON responses to. Paths are those of JsonDocument: the
+	/// root is "json" and "list[n]/field" takes the n-th (1-based) element of the array "list".
 	/// </summary>
 	internal class XmlResponseReader : JsonDocument
 	{
