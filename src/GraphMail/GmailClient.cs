@@ -134,7 +134,7 @@ namespace GraphMail
 			this.messageIndex = index;
 			this.headers.Clear();
 			this.parts.Clear();
-			MessageSummary message = ((MessageSummary)this.messages[this.messageIndex]);
+			MessageSummary message = (MessageSummary)this.messages[this.messageIndex];
 			if (message.GetAttachments() != null && message.GetAttachments().Count > 0)
 				this.parts.AddRange(message.GetAttachments());
 			if (message.GetHeaders() != null && message.GetHeaders().Count > 0)
@@ -377,7 +377,7 @@ namespace GraphMail
 			if (MailUtils.gJ(searchKey))
 				throw new MailException(1301, "Error: The search key cannot be null.");
 
-			ListItems(7, searchKey, (string)null);
+			ListItems(7, searchKey, null);
 		}
 
 		public override void TrashMessage(string messageId)
@@ -508,7 +508,7 @@ namespace GraphMail
 					for (int index = 0; index < this.messages.Count; index++)
 					{
 						this.currentListIndex = index;
-						MessageSummary message = ((MessageSummary)this.messages[index]);
+						MessageSummary message = (MessageSummary)this.messages[index];
 						kind = 3;
 						BuildRequestUrl(kind, message.GetSubject());
 						ProcessRequest(kind, message.GetSubject());
@@ -661,8 +661,7 @@ namespace GraphMail
 					else
 					{
 						this.messages.Clear();
-						string format = GetFormatString();
-						query = "format=" + format;
+						query = "format=" + GetFormatString();
 					}
 
 					url = url + "?" + query;
@@ -678,8 +677,7 @@ namespace GraphMail
 					else
 						url = url + "/me/messages/" + id;
 
-					string format = GetFormatString();
-					string query = "format=" + format;
+					string query = "format=" + GetFormatString();
 					url = url + "?" + query;
 					break;
 				}
@@ -854,7 +852,7 @@ namespace GraphMail
 					// Unless responseType is 4, an error with code 151 from the request ends this
 					// case quietly, leaving the list and events as they were. With type 4 every
 					// error is rethrown.
-					if (!(this.responseType == 4))
+					if (this.responseType != 4)
 					{
 						try
 						{
@@ -994,14 +992,13 @@ namespace GraphMail
 				{
 					this.requestJson.v();
 					this.requestJson.p();
-					this.requestJson.u("id", (string)arg, 2);
+					this.requestJson.u("id", (string)arg, JsonDocument.ValueString);
 					this.requestJson.q();
 					bH(MailUtils.Jw(this.requestJson.r()));
 					bW(2);
 					this.ParseResponse();
 					this.json.u("/json");
-					MessageSummary sent = ParseMessage(this.json.I());
-					this.sentMessageId = sent.GetSubject();
+					this.sentMessageId = ParseMessage(this.json.I()).GetSubject();
 					break;
 				}
 
@@ -1019,8 +1016,7 @@ namespace GraphMail
 					bW(2);
 					this.ParseResponse();
 					this.json.u("/json");
-					MessageSummary sent = ParseMessage(this.json.I());
-					this.sentMessageId = sent.GetSubject();
+					this.sentMessageId = ParseMessage(this.json.I()).GetSubject();
 					break;
 				}
 
@@ -1042,8 +1038,7 @@ namespace GraphMail
 					this.json.u("/json/labels");
 					for (JsonNode node = this.json.I().r(); node != null; node = node.y())
 					{
-						LoginCredentials label = ParseLabel(node);
-						this.labels.Add(label);
+						this.labels.Add(ParseLabel(node));
 					}
 
 					break;
@@ -1051,15 +1046,14 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// Despite the name, mode 14 on the shared encoder is what the callers here use to turn the
-		/// API's base64 fields into bytes. The encoder is reset on each call, so the result must be
-		/// read before the next call.
+		/// Turns one of the API's base64url fields into bytes. The encoder is reset on each call, so
+		/// the result must be read before the next call.
 		/// </summary>
 		internal byte[] EncodeBase64(string data)
 		{
 			this.base64.c();
 			this.base64.t(false);
-			this.base64.b(14);
+			this.base64.b(Base64Encoder.FormatBase64Url);
 			this.base64.u(MailUtils.Jw(data));
 			this.base64.j();
 			return this.base64.y();
@@ -1109,8 +1103,7 @@ namespace GraphMail
 				}
 				else if (name.Equals("body"))
 				{
-					int size = ParseInt(child.j("size").Wq());
-					part.SetSize(size);
+					part.SetSize(ParseInt(child.j("size").Wq()));
 					if (child.j("attachmentId") != null)
 					{
 						string attachmentId = child.j("attachmentId").Wq();
@@ -1133,8 +1126,7 @@ namespace GraphMail
 						string data = child.j("data").Wq();
 						if (this.decodeData)
 						{
-							string decoded = MailUtils.JO(EncodeBase64(data));
-							part.SetContentId(decoded);
+							part.SetContentId(MailUtils.JO(EncodeBase64(data)));
 						}
 						else
 						{
@@ -1197,7 +1189,7 @@ namespace GraphMail
 					// swapped for its display name from the loaded labels, and an id with no match
 					// is kept as it is.
 					ItemList labelNodes = child.M();
-					System.Text.StringBuilder labelText = new System.Text.StringBuilder();
+					StringBuilder labelText = new StringBuilder();
 					for (int index = 0; index < child.f(); index++)
 					{
 						if (this.resolveLabelNames)
@@ -1219,7 +1211,7 @@ namespace GraphMail
 							labelText.Append(((JsonNode)labelNodes[index]).Wq());
 						}
 
-						if (!(index == child.f() - 1)) labelText.Append(",");
+						if (index != child.f() - 1) labelText.Append(",");
 					}
 
 					message.SetReplyTo(labelText.ToString());
@@ -1338,8 +1330,7 @@ namespace GraphMail
 				string data = payload.j("data").Wq();
 				if (this.decodeData)
 				{
-					string decoded = MailUtils.JO(EncodeBase64(data));
-					part.SetContentId(decoded);
+					part.SetContentId(MailUtils.JO(EncodeBase64(data)));
 				}
 				else
 				{
@@ -1365,7 +1356,7 @@ namespace GraphMail
 			}
 			else
 			{
-				System.Text.StringBuilder headerText = new System.Text.StringBuilder();
+				StringBuilder headerText = new StringBuilder();
 				if (!MailUtils.gJ(this.subject))
 				{
 					headerText.Append("Subject: ").Append(this.subject).Append("\n");
@@ -1408,8 +1399,7 @@ namespace GraphMail
 						if (pair.Length != 2)
 							continue;
 
-						string headerName = pair[0];
-						headerText.Append(headerName).Append(": ").Append(pair[1]).Append("\n");
+						headerText.Append(pair[0]).Append(": ").Append(pair[1]).Append("\n");
 					}
 				}
 
@@ -1424,7 +1414,7 @@ namespace GraphMail
 					((MimePart)this.mimeBuilder.JE()[0]).PV("text/plain");
 				}
 
-				((MimePart)this.mimeBuilder.JE()[0]).PB(1);
+				((MimePart)this.mimeBuilder.JE()[0]).PB(MimePart.EncodingQuotedPrintable);
 				((MimePart)this.mimeBuilder.JE()[0]).Px(MailUtils.Jw(this.body));
 				// Attachments are file paths separated by semicolons. When a part exposes a
 				// content id, it is wrapped in angle brackets.
@@ -1463,7 +1453,7 @@ namespace GraphMail
 
 		private string BuildBatchDeleteJson(string messageIds)
 		{
-			System.Text.StringBuilder builder = new System.Text.StringBuilder();
+			StringBuilder builder = new StringBuilder();
 			builder.Append("{\n\"");
 			builder.Append("ids");
 			builder.Append("\": [\n");
@@ -1486,7 +1476,7 @@ namespace GraphMail
 
 		private string BuildModifyLabelsJson(string labelNames, bool add)
 		{
-			System.Text.StringBuilder builder = new System.Text.StringBuilder();
+			StringBuilder builder = new StringBuilder();
 			builder.Append("{\n\"");
 			if (add)
 				builder.Append("addLabelIds");
@@ -1523,7 +1513,7 @@ namespace GraphMail
 
 		private void AddJsonField(JsonDocument document, string name, string value)
 		{
-			AddJsonField(document, name, value, 2);
+			AddJsonField(document, name, value, JsonDocument.ValueString);
 		}
 
 		private void AddJsonField(JsonDocument document, string name, string value, int valueType)
@@ -1538,7 +1528,7 @@ namespace GraphMail
 		{
 			for (int index = 0; index < this.messages.Count; index++)
 			{
-				MessageSummary message = ((MessageSummary)this.messages[index]);
+				MessageSummary message = (MessageSummary)this.messages[index];
 				if (message.GetSubject().Equals(messageId))
 				{
 					this.messages.Remove(message);
@@ -1571,11 +1561,11 @@ namespace GraphMail
 			}
 		}
 
-		public void FireMessageInfo(string id, string threadId, string historyId, string internalDate, string snippet, string sizeEstimate, string labels, string to, string from, string subject, string cc, int bccCount)
+		public void FireMessageInfo(string id, string threadId, string historyId, string internalDate, string subject, string labels, string from, string sentTo, string cc, string bcc, string snippet, int size)
 		{
 			if (this.events != null)
 			{
-				this.events.FireMessageInfo(id, threadId, historyId, internalDate, snippet, sizeEstimate, labels, to, from, subject, cc, bccCount);
+				this.events.FireMessageInfo(id, threadId, historyId, internalDate, subject, labels, from, sentTo, cc, bcc, snippet, size);
 			}
 		}
 
@@ -1587,11 +1577,11 @@ namespace GraphMail
 			}
 		}
 
-		public void FireMessagePart(string partId, string fileName, string contentType, string contentEncoding, int size, string attachmentId)
+		public void FireMessagePart(string id, string attachmentId, string filename, string contentType, int size, string data)
 		{
 			if (this.events != null)
 			{
-				this.events.FireMessagePart(partId, fileName, contentType, contentEncoding, size, attachmentId);
+				this.events.FireMessagePart(id, attachmentId, filename, contentType, size, data);
 			}
 		}
 
