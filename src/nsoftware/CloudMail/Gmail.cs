@@ -15,9 +15,9 @@ namespace nsoftware.CloudMail {
     private static object GetHttpContextBase() {
       return null;
     }
-    public Gmail():this((IContainer)null,(string)null) {
+    public Gmail():this(null,null) {
     }
-    public Gmail(String rtk) : this((IContainer)null,rtk) {
+    public Gmail(String rtk) : this(null,rtk) {
     }
     public Gmail(IContainer container) : this(container, null) {
     }
@@ -32,7 +32,7 @@ namespace nsoftware.CloudMail {
       try { 
         syncObj = new object();
         obj = new GmailClient(this, syncObj);
-        ((IEngineConfig)obj).H("CloudMail");
+        obj.H("CloudMail");
         ((IEngineConfig)obj).L("8669");
         // Matches the [DefaultValue(true)] on AutoDecodeParts and the sslpAutomatic default on
         // SSLProvider, which is set as 0 on the next line. Designer serialisation skips properties
@@ -402,7 +402,7 @@ namespace nsoftware.CloudMail {
     public object SyncRoot {
       // SyncRoot is delegated to the engine. syncObj, created in the constructor, stays the lock
       // used by InvokeEvent even after SyncRoot is replaced.
-      get { return ((IEngineConfig)obj).M(); }
+      get { return obj.M(); }
       set { obj.KY(value); }
     }
 
