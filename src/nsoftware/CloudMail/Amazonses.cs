@@ -94,7 +94,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
     try {
       syncObj = new Object();
       obj = new MailEngine(this, syncObj);
-      ((IEngineConfig) obj).H("CloudMail");
+      obj.H("CloudMail");
       ((IEngineConfig) obj).L("8669");
       ((IEngineCredentials) obj).M("");
       // These calls seed the defaults the designer attributes declare: empty strings for the
@@ -254,8 +254,8 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
       }catch (Exception ex) {
         // Unlike the other Fire methods, this one does not call ReportEventError, so a throwing
         // Error handler is not fed back into OnError. That avoids an endless error-on-error loop.
-        MailException yicex = new MailException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-        obj.n(yicex);
+        MailException ce = new MailException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
+        obj.n(ce);
       }
     }
   }
@@ -283,9 +283,9 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
             InvokeEvent(this.OnIdentityList, e);
         } else this.OnIdentityList(this, e);
       }catch (Exception ex) {
-        MailException yicex = new MailException(ex, -1, "An unhandled error occurred in the IdentityList event handler: " + ex.Message);
-        ReportEventError(yicex);
-        obj.n(yicex);
+        MailException ce = new MailException(ex, -1, "An unhandled error occurred in the IdentityList event handler: " + ex.Message);
+        ReportEventError(ce);
+        obj.n(ce);
       }
     }
   }
@@ -315,9 +315,9 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
             InvokeEvent(this.OnLog, e);
         } else this.OnLog(this, e);
       }catch (Exception ex) {
-        MailException yicex = new MailException(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);
-        ReportEventError(yicex);
-        obj.n(yicex);
+        MailException ce = new MailException(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);
+        ReportEventError(ce);
+        obj.n(ce);
       }
     }
   }
@@ -351,9 +351,9 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
             InvokeEvent(this.OnSSLServerAuthentication, e);
         } else this.OnSSLServerAuthentication(this, e);
       }catch (Exception ex) {
-        MailException yicex = new MailException(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
-        ReportEventError(yicex);
-        obj.n(yicex);
+        MailException ce = new MailException(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
+        ReportEventError(ce);
+        obj.n(ce);
       }
       // Copied back after the handler, and also after a handler exception, so the value left in
       // accept[0] is whatever e._Accept held at that point.
@@ -384,9 +384,9 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
             InvokeEvent(this.OnSSLStatus, e);
         } else this.OnSSLStatus(this, e);
       }catch (Exception ex) {
-        MailException yicex = new MailException(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
-        ReportEventError(yicex);
-        obj.n(yicex);
+        MailException ce = new MailException(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
+        ReportEventError(ce);
+        obj.n(ce);
       }
     }
   }
@@ -598,10 +598,10 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public Firewall Firewall {
     get {
       try {
-        FirewallSettings ifc = obj.gK();
+        FirewallSettings settings = obj.gK();
         // A null engine value maps to a null Firewall, and ShouldSerializeFirewall then leaves it
         // out of designer code. Setting null passes null through to the engine.
-        return (ifc != null)? new Firewall(ifc): null;
+        return (settings != null)? new Firewall(settings): null;
       } catch (MailException e) { throw new CloudMailAmazonsesException(e); }
     }
     set {
@@ -698,7 +698,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   [Category("AmazonSES")]
   [Description("The current status of the component.")]
   [DefaultValue(true)]
-  public bool Idle { get { try {return ((IStatusProvider) obj).z();} catch(MailException e) { throw new CloudMailAmazonsesException(e); }}}
+  public bool Idle { get { try {return obj.z();} catch(MailException e) { throw new CloudMailAmazonsesException(e); }}}
 
   /// <summary>
   ///   This property includes the embedded images in the HTML message.
@@ -887,10 +887,10 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public Proxy Proxy {
     get {
       try {
-        ProxySettings ipy = obj.su();
+        ProxySettings settings = obj.su();
         // Same null mapping as Firewall. A new wrapper is built on every read, so compare the
         // settings themselves rather than the references.
-        return (ipy != null)? new Proxy(ipy): null;
+        return (settings != null)? new Proxy(settings): null;
       } catch (MailException e) { throw new CloudMailAmazonsesException(e); }
     }
     set {
@@ -918,10 +918,10 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public AmazonSESQuotaInfo QuotaInfo {
     get {
       try {
-        SendQuota ijw = obj.hu();
+        SendQuota quota = obj.hu();
         // Stays null until the engine holds quota data, and GetSendQuota fills it in. It is never
         // serialized.
-        return (ijw != null)? new AmazonSESQuotaInfo(ijw): null;
+        return (quota != null)? new AmazonSESQuotaInfo(quota): null;
       } catch (MailException e) { throw new CloudMailAmazonsesException(e); }
     }
   }
@@ -1073,9 +1073,9 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public Certificate SSLAcceptServerCert {
     get {
       try {
-        CertificateHandle isfp = obj.JH();
+        CertificateHandle cert = obj.JH();
         // Null means no pinned certificate. Assigning null passes null to the engine.
-        return (isfp != null)? new Certificate(isfp): null;
+        return (cert != null)? new Certificate(cert): null;
       } catch (MailException e) { throw new CloudMailAmazonsesException(e); }
     }
     set {
@@ -1107,8 +1107,8 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public Certificate SSLCert {
     get {
       try {
-        CertificateHandle isfp = obj.gM();
-        return (isfp != null)? new Certificate(isfp): null;
+        CertificateHandle cert = obj.gM();
+        return (cert != null)? new Certificate(cert): null;
       } catch (MailException e) { throw new CloudMailAmazonsesException(e); }
     }
     set {
@@ -1176,10 +1176,10 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public Certificate SSLServerCert {
     get {
       try {
-        CertificateHandle isfp = obj.gv();
+        CertificateHandle cert = obj.gv();
         // Read-only and null until a connection has been made. ShouldSerializeSSLServerCert keeps
         // it out of designer code.
-        return (isfp != null)? new Certificate(isfp): null;
+        return (cert != null)? new Certificate(cert): null;
       } catch (MailException e) { throw new CloudMailAmazonsesException(e); }
     }
   }
