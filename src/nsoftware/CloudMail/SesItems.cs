@@ -111,7 +111,7 @@ namespace nsoftware.CloudMail {
     public Stream InputStream {
       get {
         try {
-          return (Stream)obj.u();
+          return obj.u();
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }
@@ -212,7 +212,7 @@ namespace nsoftware.CloudMail {
     [Browsable(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     public Stream InputStream {
-      get { return (Stream)obj.u(); }
+      get { return obj.u(); }
       set { obj.A(AttachmentStream.From(value)); }
     }
 
