@@ -63,9 +63,9 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   private static readonly object licenseManagerLock = new object();
   private static object httpCtx = null;
   /// <summary>
-  /// httpCtx is always null in the shown code and GetHttpContextBase always returns null, so this
-  /// returns null and the constructor always takes the final else branch when rtk is null. The
-  /// catch turns any failure into null.
+  /// httpCtx is always null and GetHttpContextBase always returns null, so this returns null and
+  /// the constructor always takes the final else branch when rtk is null. The catch turns any
+  /// failure into null.
   /// </summary>
   private static object GetHttpContext() {
     try {
