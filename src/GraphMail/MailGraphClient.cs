@@ -199,7 +199,7 @@ return base.GetAccessToken();
 }
 /// <summary>
 /// Reset clears request state and cached lists and sets up the OAuth endpoints again. Settings such
-/// as page sizes, BaseURL, UserId, the upload limits and the current folder id are kept.
+/// as page sizes, BaseURL, UserId, the upload limits and the Select list are kept.
 /// </summary>
 public override void Reset() {
 deliveryReceiptRequested = false;
@@ -223,7 +223,7 @@ preferHeader = "";
 mimeContent = "";
 mimeMessage = "";
 // A new buffer is created rather than the old one being cleared, so bytes returned earlier by
-// GetBatchBytes are not reused.
+// GetRawMessageBytes are not reused.
 batchBuffer = new BinaryBuffer();
 outgoingAttachments.Clear();
 attachments.Clear();
@@ -1025,7 +1025,7 @@ break;
 case 38:
 gU(!MailUtils.gJ(preferHeader) ? "Prefer:" + preferHeader : "");
 bW(1);
-// The raw MIME response is collected in batchBuffer and also kept as text in mimeContent.
+// The raw MIME response is collected in rawMessageBuffer and also kept as text in mimeContent.
 batchBuffer.M();
 batchBuffer.c(sn());
 mimeContent = batchBuffer.r();
