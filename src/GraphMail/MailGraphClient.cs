@@ -240,12 +240,12 @@ base.y();
 protected internal override String GetProperty(ConfigQuery query) {
 if (query.s("AddressFormat")) {
 if (query.u()) {
-return addressFormat.ToString() ?? "";
+return addressFormat.ToString();
 }
 addressFormat = query.d();
 }
 else if (query.s("CloseStreamAfterTransfer")) {
-if (query.u()) return closeStreamAfterTransfer.ToString() ?? "";
+if (query.u()) return closeStreamAfterTransfer.ToString();
 closeStreamAfterTransfer = query.X();
 }
 else if (query.s("TransferredData") && query.u()) {
@@ -253,13 +253,13 @@ return MailUtils.JO(sn());
 }
 else if (query.s("FolderPageSize")) {
 if (query.u()) {
-return folderPageSize.ToString() ?? "";
+return folderPageSize.ToString();
 }
 folderPageSize = query.d();
 }
 else if (query.s("MessagePageSize")) {
 if (query.u()) {
-return messagePageSize.ToString() ?? "";
+return messagePageSize.ToString();
 }
 messagePageSize = query.d();
 }
@@ -271,7 +271,7 @@ preferHeader = query.M();
 }
 else if (query.s("QueryParamCount")) {
 if (query.u()) {
-return queryParamNames.s().ToString() ?? "";
+return queryParamNames.s().ToString();
 }
 // Both lists are resized to the same count, so a name and a value at the same index always form
 // one pair.
@@ -310,13 +310,13 @@ userId = query.M();
 }
 else if (query.s("AttachmentSimpleUploadLimit")) {
 if (query.u()) {
-return attachmentSimpleUploadLimit.ToString() ?? "";
+return attachmentSimpleUploadLimit.ToString();
 }
 attachmentSimpleUploadLimit = query.d();
 }
 else if (query.s("AttachmentFragmentSize")) {
 if (query.u()) {
-return attachmentFragmentSize.ToString() ?? "";
+return attachmentFragmentSize.ToString();
 }
 attachmentFragmentSize = query.d();
 }
@@ -336,7 +336,7 @@ else if (query.s("XText") && query.u()) {
 return responseJson.t();
 }
 else if (query.s("XChildCount") && query.u()) {
-return responseJson.L().ToString() ?? "";
+return responseJson.L().ToString();
 }
 else if (query.s("XChildName") && query.u()) {
 int childIndex = query.s();
@@ -380,11 +380,11 @@ oauthClient.H(query);
 return base.GetProperty(query);
 }
 else if (query.s("IncludeNestedItemAttachments")) {
-if (query.u()) return includeNestedItemAttachments.ToString() ?? "";
+if (query.u()) return includeNestedItemAttachments.ToString();
 includeNestedItemAttachments = query.X();
 }
 else if (query.s("ListItemAttachments")) {
-if (query.u()) return listItemAttachments.ToString() ?? "";
+if (query.u()) return listItemAttachments.ToString();
 listItemAttachments = query.X();
 }
 else if ((query.s("ItemAttachmentFrom") || query.s("ItemAttachmentCc") || query.s("ItemAttachmentSentDate") || query.s("ItemAttachmentSubject") || query.s("ItemAttachmentTo")) && query.u()) {
@@ -469,19 +469,19 @@ ExecuteRequest(40, mimeMessage);
 }
 else {
 BuildRequestUrl(32);
-ExecuteRequest(32, (Object)saveToSentItems);
+ExecuteRequest(32, saveToSentItems);
 }
 }
 public void ForwardMessage(String messageId, String comment, String recipients) {
 if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
 if (MailUtils.gJ(recipients)) throw new MailException(1301, "Error: The toRecipients cannot be null.");
 BuildRequestUrl(33, messageId);
-ExecuteRequest(33, (Object)comment, (Object)recipients);
+ExecuteRequest(33, comment, recipients);
 }
 public void ReplyToMessage(String messageId, String comment) {
 if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
 BuildRequestUrl(34, messageId);
-ExecuteRequest(34, (Object)comment, (Object)comment);
+ExecuteRequest(34, comment, comment);
 }
 public void ReplyAllToMessage(String messageId, String comment) {
 if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
@@ -598,7 +598,7 @@ public void CreateCategory(String displayName, String color) {
 if (MailUtils.gJ(displayName)) throw new MailException(1301, "Error: The display name cannot be null.");
 if (MailUtils.gJ(color)) throw new MailException(1301, "Error: The color cannot be null.");
 BuildRequestUrl(18);
-ExecuteRequest(18, (Object)displayName, (Object)color);
+ExecuteRequest(18, displayName, color);
 }
 public void GetCategory(String categoryId) {
 if (MailUtils.gJ(categoryId)) throw new MailException("Error: The category id cannot be null.");
@@ -626,7 +626,7 @@ public void ListDeltaChanges(String folderId, int maxPageSize) {
 // An empty folder id runs a folder delta. Otherwise the messages in that folder are tracked.
 int request = MailUtils.gJ(folderId) ? 24 : 2;
 BuildRequestUrl(request, folderId, currentFolderId);
-ExecuteRequest(request, (Object)maxPageSize);
+ExecuteRequest(request, maxPageSize);
 }
 public void CreateFolder(String folderName, String parentFolderId) {
 if (MailUtils.gJ(folderName)) throw new MailException(1301, "Error: The folder name cannot be null.");
@@ -673,7 +673,7 @@ requestUrl = (baseUrl.Length > 0) ? baseUrl : DefaultBaseUrl;
 requestUrl += (url[0] == '/') ? url : "/" + url;
 }
 bC(requestUrl);
-ExecuteRequest(37, (Object)httpMethod, (Object)body);
+ExecuteRequest(37, httpMethod, body);
 }
 public void CreateDraftMessage(int mode, String messageId) {
 int request = 0;
@@ -1174,7 +1174,7 @@ requestJson.u("contentId", newAttachment.n(), 2);
 
 if (newAttachment.A()) {
 // isInline is written only when it is true, so the service default applies otherwise.
-requestJson.u("isInline", newAttachment.A().ToString() ?? "", 4);
+requestJson.u("isInline", newAttachment.A().ToString(), 4);
 }
 
 requestJson.q();
@@ -1364,7 +1364,7 @@ requestJson.v();
 requestJson.p();
 requestJson.u("message", messageJson, 6);
 // The boolean is written as raw text (type 4), not as a quoted string.
-requestJson.u("saveToSentItems", "" + arg1 ?? "", 4);
+requestJson.u("saveToSentItems", "" + arg1, 4);
 requestJson.q();
 bH(MailUtils.Jw(requestJson.r()));
 bW(2);
@@ -1437,14 +1437,14 @@ requestJson.b("AttachmentItem");
 requestJson.p();
 requestJson.u("attachmentType", "file", 2);
 requestJson.u("name", uploadAttachment.TT(), 2);
-requestJson.u("size", uploadAttachment.k().ToString() ?? "", 3);
+requestJson.u("size", uploadAttachment.k().ToString(), 3);
 requestJson.u("contentType", uploadAttachment.Tx(), 2);
 if (uploadAttachment.n().Length > 0) {
 requestJson.u("contentId", uploadAttachment.n(), 2);
 }
 
 if (uploadAttachment.A()) {
-requestJson.u("isInline", uploadAttachment.A().ToString() ?? "", 4);
+requestJson.u("isInline", uploadAttachment.A().ToString(), 4);
 }
 
 requestJson.q();
@@ -1657,10 +1657,10 @@ responseJson.j(MailUtils.JO(sn()));
 responseJson.d();
 }
 private void WriteBool(JsonDocument json, String name, bool value) {
-json.u(name, value.ToString() ?? "", 4);
+json.u(name, value.ToString(), 4);
 }
 private void WriteInt(JsonDocument json, String name, int value) {
-json.u(name, value.ToString() ?? "", 3);
+json.u(name, value.ToString(), 3);
 }
 private void WriteString(JsonDocument json, String name, String value) {
 WriteValue(json, name, value, 2, false);
@@ -1691,7 +1691,7 @@ private void WriteChangedBool(JsonDocument json, MailMessage message, String nam
 // Only properties that the message reports as changed go into the PATCH body. Unchanged fields are
 // never sent.
 if (message.O(name)) {
-WriteValue(json, name, value.ToString() ?? "", 4, true);
+WriteValue(json, name, value.ToString(), 4, true);
 }
 }
 private void WriteChangedString(JsonDocument json, MailMessage message, String name, String value) {
