@@ -187,7 +187,7 @@ return oauthClient.r();
 }
 public void SetOutgoingAttachmentStream(int index, AttachmentStream stream) {
 // The index must be below the number of outgoing attachments. Otherwise error 1301 is thrown.
-if (!(outgoingAttachments.Count > index)) throw new MailException(1301, "Error: Bad Message Attachments size.");
+if (outgoingAttachments.Count <= index) throw new MailException(1301, "Error: Bad Message Attachments size.");
 ((MailAttachment2)outgoingAttachments[index]).z(stream);
 }
 public override void SetAccessToken(String value) {
@@ -282,7 +282,7 @@ else if (query.s("QueryParamName")) {
 int nameIndex = query.s();
 // A negative index, or one at or beyond the count, reads and writes nothing and returns an empty
 // string.
-if (nameIndex < 0 || !(nameIndex < queryParamNames.s())) return "";
+if (nameIndex < 0 || nameIndex >= queryParamNames.s()) return "";
 if (query.u()) {
 return queryParamNames.u(nameIndex);
 }
@@ -290,7 +290,7 @@ queryParamNames.n(nameIndex, query.M());
 }
 else if (query.s("QueryParamValue")) {
 int valueIndex = query.s();
-if (valueIndex < 0 || !(valueIndex < queryParamValues.s())) return "";
+if (valueIndex < 0 || valueIndex >= queryParamValues.s()) return "";
 if (query.u()) {
 return queryParamValues.u(valueIndex);
 }
@@ -340,12 +340,12 @@ return responseJson.L().ToString();
 }
 else if (query.s("XChildName") && query.u()) {
 int childIndex = query.s();
-if (childIndex < 0 || !(childIndex < responseJson.L())) return "";
+if (childIndex < 0 || childIndex >= responseJson.L()) return "";
 return ((JsonNode)responseJson.j()[childIndex]).d();
 }
 else if (query.s("XChildXText") && query.u()) {
 int childTextIndex = query.s();
-if (childTextIndex < 0 || !(childTextIndex < responseJson.L())) return "";
+if (childTextIndex < 0 || childTextIndex >= responseJson.L()) return "";
 return ((JsonNode)responseJson.j()[childTextIndex]).Wq();
 }
 else if (query.s("XElement") && query.u()) {
@@ -389,7 +389,7 @@ listItemAttachments = query.X();
 }
 else if ((query.s("ItemAttachmentFrom") || query.s("ItemAttachmentCc") || query.s("ItemAttachmentSentDate") || query.s("ItemAttachmentSubject") || query.s("ItemAttachmentTo")) && query.u()) {
 int itemIndex = query.s();
-if (itemIndex < 0 || !(itemIndex < attachments.Count)) return "";
+if (itemIndex < 0 || itemIndex >= attachments.Count) return "";
 MailAttachment2 itemAttachment = (MailAttachment2)attachments[itemIndex];
 // The ItemAttachment properties only apply to item attachments. Any other type throws instead of
 // returning an empty string.
@@ -404,7 +404,7 @@ if (query.s("ItemAttachmentTo")) return itemAttachment.TV().aJ();
 }
 else if (query.s("AttachmentJSON") && query.u()) {
 int jsonIndex = query.s();
-if (jsonIndex < 0 || !(jsonIndex < attachments.Count)) return "";
+if (jsonIndex < 0 || jsonIndex >= attachments.Count) return "";
 return ((MailAttachment2)attachments[jsonIndex]).TA();
 }
 else {
@@ -1103,7 +1103,7 @@ BinaryBuffer streamBuffer = new BinaryBuffer();
 byte[] readBuffer = new byte[4096];
 int bytesRead = 0;
 try {
-while (!((bytesRead = newAttachment.Tl().KC(readBuffer)) == -1)) {
+while ((bytesRead = newAttachment.Tl().KC(readBuffer)) != -1) {
 streamBuffer.c(readBuffer, 0, bytesRead);
 }
 
@@ -1519,7 +1519,7 @@ gU("");
 ParseResponse();
 // This stops after the chunk that reached the end of the data, so no request with zero length or a
 // negative range is ever sent.
-if (!((offset + attachmentFragmentSize) < uploadAttachment.k())) {
+if (offset + attachmentFragmentSize >= uploadAttachment.k()) {
 break;
 }
 
@@ -1634,7 +1634,7 @@ int i = 0;
 while (i < entries.Length) {
 String[] pair = MailUtils.w(entries[i], ":", true);
 // Entries that are not exactly "name:value" are skipped without an error.
-if (!(pair.Length == 2)) {
+if (pair.Length != 2) {
 i++;
 continue;
 }
