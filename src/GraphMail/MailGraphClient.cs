@@ -1054,7 +1054,7 @@ break;
 case 10:
 requestJson.v();
 requestJson.p();
-requestJson.u("destinationId", (String)arg1, 2);
+requestJson.u("destinationId", (String)arg1, JsonDocument.ValueString);
 requestJson.q();
 bH(MailUtils.Jw(requestJson.r()));
 bW(2);
@@ -1065,7 +1065,7 @@ break;
 case 11:
 requestJson.v();
 requestJson.p();
-requestJson.u("destinationId", (String)arg1, 2);
+requestJson.u("destinationId", (String)arg1, JsonDocument.ValueString);
 requestJson.q();
 bH(MailUtils.Jw(requestJson.r()));
 bW(2);
@@ -1135,8 +1135,8 @@ else {
 // before, and that request inserts at index 0. Changing that order would attach the wrong message.
 MailMessage sourceMessage = (MailMessage)messages[0];
 requestJson.p();
-requestJson.u("@odata.type", newAttachment.q(), 2);
-requestJson.u("name", sourceMessage.av(), 2);
+requestJson.u("@odata.type", newAttachment.q(), JsonDocument.ValueString);
+requestJson.u("name", sourceMessage.av(), JsonDocument.ValueString);
 requestJson.b("item");
 String itemJson = "{\"@odata.type\":\"microsoft.graph.message\",";
 // The item body is the source message's raw JSON, from its "id" key to its last closing brace,
@@ -1164,17 +1164,17 @@ requestJson.q();
 }
 else {
 requestJson.p();
-requestJson.u("@odata.type", "#microsoft.graph.fileAttachment", 2);
-requestJson.u("name", newAttachment.TT(), 2);
-requestJson.u("contentBytes", contentBytes, 2);
-requestJson.u("contentType", newAttachment.Tx(), 2);
+requestJson.u("@odata.type", "#microsoft.graph.fileAttachment", JsonDocument.ValueString);
+requestJson.u("name", newAttachment.TT(), JsonDocument.ValueString);
+requestJson.u("contentBytes", contentBytes, JsonDocument.ValueString);
+requestJson.u("contentType", newAttachment.Tx(), JsonDocument.ValueString);
 if (newAttachment.n().Length > 0) {
-requestJson.u("contentId", newAttachment.n(), 2);
+requestJson.u("contentId", newAttachment.n(), JsonDocument.ValueString);
 }
 
 if (newAttachment.A()) {
 // isInline is written only when it is true, so the service default applies otherwise.
-requestJson.u("isInline", newAttachment.A().ToString(), 4);
+requestJson.u("isInline", newAttachment.A().ToString(), JsonDocument.ValueBoolean);
 }
 
 requestJson.q();
@@ -1216,8 +1216,8 @@ break;
 case 18:
 requestJson.v();
 requestJson.p();
-requestJson.u("displayName", (String)arg1, 2);
-requestJson.u("color", (String)arg2, 2);
+requestJson.u("displayName", (String)arg1, JsonDocument.ValueString);
+requestJson.u("color", (String)arg2, JsonDocument.ValueString);
 requestJson.q();
 bH(MailUtils.Jw(requestJson.r()));
 bW(2);
@@ -1238,7 +1238,7 @@ break;
 case 20:
 requestJson.v();
 requestJson.p();
-requestJson.u("color", (String)arg1, 2);
+requestJson.u("color", (String)arg1, JsonDocument.ValueString);
 requestJson.q();
 bH(MailUtils.Jw(requestJson.r()));
 try {
@@ -1303,7 +1303,7 @@ case 25:
 case 26:
 requestJson.v();
 requestJson.p();
-requestJson.u("displayName", (String)arg1, 2);
+requestJson.u("displayName", (String)arg1, JsonDocument.ValueString);
 requestJson.q();
 bH(MailUtils.Jw(requestJson.r()));
 bW(2);
@@ -1322,7 +1322,7 @@ break;
 case 28:
 requestJson.v();
 requestJson.p();
-requestJson.u("displayName", (String)arg1, 2);
+requestJson.u("displayName", (String)arg1, JsonDocument.ValueString);
 requestJson.q();
 bH(MailUtils.Jw(requestJson.r()));
 try {
@@ -1342,7 +1342,7 @@ break;
 case 30:
 requestJson.v();
 requestJson.p();
-requestJson.u("destinationId", (String)arg1, 2);
+requestJson.u("destinationId", (String)arg1, JsonDocument.ValueString);
 requestJson.q();
 bH(MailUtils.Jw(requestJson.r()));
 bW(2);
@@ -1350,7 +1350,7 @@ break;
 case 31:
 requestJson.v();
 requestJson.p();
-requestJson.u("destinationId", (String)arg1, 2);
+requestJson.u("destinationId", (String)arg1, JsonDocument.ValueString);
 requestJson.q();
 bH(MailUtils.Jw(requestJson.r()));
 bW(2);
@@ -1363,8 +1363,8 @@ String messageJson = BuildMessageJson();
 requestJson.v();
 requestJson.p();
 requestJson.u("message", messageJson, 6);
-// The boolean is written as raw text (type 4), not as a quoted string.
-requestJson.u("saveToSentItems", "" + arg1, 4);
+// The boolean is written as raw text (ValueBoolean), not as a quoted string.
+requestJson.u("saveToSentItems", "" + arg1, JsonDocument.ValueBoolean);
 requestJson.q();
 bH(MailUtils.Jw(requestJson.r()));
 bW(2);
@@ -1414,7 +1414,7 @@ replyMessageJson = BuildMessageJson(true);
 }
 requestJson.v();
 requestJson.p();
-requestJson.u("comment", replyComment, 2);
+requestJson.u("comment", replyComment, JsonDocument.ValueString);
 if (replyMessageJson.Length > 0) requestJson.u("message", replyMessageJson, 6);
 requestJson.q();
 bH(MailUtils.Jw(requestJson.r()));
@@ -1435,16 +1435,16 @@ requestJson.v();
 requestJson.p();
 requestJson.b("AttachmentItem");
 requestJson.p();
-requestJson.u("attachmentType", "file", 2);
-requestJson.u("name", uploadAttachment.TT(), 2);
+requestJson.u("attachmentType", "file", JsonDocument.ValueString);
+requestJson.u("name", uploadAttachment.TT(), JsonDocument.ValueString);
 requestJson.u("size", uploadAttachment.k().ToString(), 3);
-requestJson.u("contentType", uploadAttachment.Tx(), 2);
+requestJson.u("contentType", uploadAttachment.Tx(), JsonDocument.ValueString);
 if (uploadAttachment.n().Length > 0) {
-requestJson.u("contentId", uploadAttachment.n(), 2);
+requestJson.u("contentId", uploadAttachment.n(), JsonDocument.ValueString);
 }
 
 if (uploadAttachment.A()) {
-requestJson.u("isInline", uploadAttachment.A().ToString(), 4);
+requestJson.u("isInline", uploadAttachment.A().ToString(), JsonDocument.ValueBoolean);
 }
 
 requestJson.q();
@@ -1566,7 +1566,7 @@ String name = "";
 String address = "";
 JsonNode child = node.r().r();
 while (child != null) {
-if (child.G() == 5) {
+if (child.G() == JsonNode.TypeNull) {
 child = child.y();
 continue;
 }
@@ -1587,7 +1587,7 @@ private String ParseRecipients(JsonNode node) {
 String result = "";
 JsonNode child = node.r();
 while (child != null) {
-if (child.G() == 5) {
+if (child.G() == JsonNode.TypeNull) {
 child = child.y();
 continue;
 }
@@ -1657,13 +1657,13 @@ responseJson.j(MailUtils.JO(sn()));
 responseJson.d();
 }
 private void WriteBool(JsonDocument json, String name, bool value) {
-json.u(name, value.ToString(), 4);
+json.u(name, value.ToString(), JsonDocument.ValueBoolean);
 }
 private void WriteInt(JsonDocument json, String name, int value) {
 json.u(name, value.ToString(), 3);
 }
 private void WriteString(JsonDocument json, String name, String value) {
-WriteValue(json, name, value, 2, false);
+WriteValue(json, name, value, JsonDocument.ValueString, false);
 }
 private void WriteValue(JsonDocument json, String name, String value, int valueType, bool writeEmpty) {
 // Empty values are left out unless writeEmpty is set. The Changed variants set it, so a property
@@ -1691,12 +1691,12 @@ private void WriteChangedBool(JsonDocument json, MailMessage message, String nam
 // Only properties that the message reports as changed go into the PATCH body. Unchanged fields are
 // never sent.
 if (message.O(name)) {
-WriteValue(json, name, value.ToString(), 4, true);
+WriteValue(json, name, value.ToString(), JsonDocument.ValueBoolean, true);
 }
 }
 private void WriteChangedString(JsonDocument json, MailMessage message, String name, String value) {
 if (message.O(name)) {
-WriteValue(json, name, value, 2, true);
+WriteValue(json, name, value, JsonDocument.ValueString, true);
 }
 }
 private void WriteChangedRaw(JsonDocument json, MailMessage message, String name, String value, int valueType) {
@@ -1721,7 +1721,7 @@ MailAttachment2 attachment = new MailAttachment2();
 attachment.ss(MailUtils.q(responseJson.O(), node.ibm, node.s));
 JsonNode child = node.r();
 while (child != null) {
-if (child.G() == 5) {
+if (child.G() == JsonNode.TypeNull) {
 child = child.y();
 continue;
 }
@@ -1768,7 +1768,7 @@ private MailCategory ParseCategory(JsonNode node) {
 MailCategory category = new MailCategory();
 JsonNode child = node.r();
 while (child != null) {
-if (child.G() == 5) {
+if (child.G() == JsonNode.TypeNull) {
 child = child.y();
 continue;
 }
@@ -1790,7 +1790,7 @@ private MailFolder ParseFolder(JsonNode node) {
 MailFolder folder = new MailFolder();
 JsonNode child = node.r();
 while (child != null) {
-if (child.G() == 5) {
+if (child.G() == JsonNode.TypeNull) {
 child = child.y();
 continue;
 }
@@ -1840,7 +1840,7 @@ MailMessage message = new MailMessage();
 message.Tq(MailUtils.q(responseJson.O(), node.ibm, node.s));
 JsonNode child = node.r();
 while (child != null) {
-if (child.G() == 5) {
+if (child.G() == JsonNode.TypeNull) {
 child = child.y();
 continue;
 }
@@ -2051,7 +2051,7 @@ stream = new ByteArrayStream(attachment.TW());
 }
 
 Base64Encoder encoder = new Base64Encoder(null, new Object());
-encoder.b(1);
+encoder.b(Base64Encoder.FormatBase64);
 encoder.sj(false);
 encoder.A(stream);
 encoder.t();
@@ -2128,7 +2128,7 @@ String[] categoryNames = MailUtils.w(message.X(), ",", true);
 requestJson.b("categories");
 requestJson.c();
 for (int j = 0; j < categoryNames.Length; j++) {
-requestJson.s(categoryNames[j], 2);
+requestJson.s(categoryNames[j], JsonDocument.ValueString);
 }
 
 requestJson.z();
@@ -2137,7 +2137,7 @@ requestJson.z();
 if (message.O("flagStatus")) {
 requestJson.b("flag");
 requestJson.p();
-WriteValue(requestJson, "flagStatus", message.an(), 2, false);
+WriteValue(requestJson, "flagStatus", message.an(), JsonDocument.ValueString, false);
 requestJson.q();
 }
 
