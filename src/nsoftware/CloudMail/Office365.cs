@@ -51,9 +51,9 @@ namespace nsoftware.CloudMail {
 			} catch (Exception ex) {
 				// A handler exception is wrapped with code -1 and first reported through the Error
 				// event. It is then passed to the engine and not rethrown here.
-				MailException yce = new MailException(ex, -1, "An unhandled error occurred in the AttachmentList event handler: " + ex.Message);
-				ReportEventError(yce);
-				obj.n(yce);
+				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the AttachmentList event handler: " + ex.Message);
+				ReportEventError(ce);
+				obj.n(ce);
 			}
 		}
 
@@ -73,9 +73,9 @@ namespace nsoftware.CloudMail {
 					InvokeEvent(hcc, e);
 				} else { hcc(this, e); }
 			} catch (Exception ex) {
-				MailException yce = new MailException(ex, -1, "An unhandled error occurred in the CategoryList event handler: " + ex.Message);
-				ReportEventError(yce);
-				obj.n(yce);
+				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the CategoryList event handler: " + ex.Message);
+				ReportEventError(ce);
+				obj.n(ce);
 			}
 		}
 
@@ -94,10 +94,10 @@ namespace nsoftware.CloudMail {
 					InvokeEvent(hcd, e);
 				} else { hcd(this, e); }
 			} catch (Exception ex) {
-				MailException yce = new MailException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
+				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
 				// Unlike the other Fire methods, this one does not call ReportEventError. Doing so
 				// would raise Error again from inside a failing Error handler.
-				obj.n(yce);
+				obj.n(ce);
 			}
 		}
 
@@ -120,9 +120,9 @@ namespace nsoftware.CloudMail {
 					InvokeEvent(hce, e);
 				} else { hce(this, e); }
 			} catch (Exception ex) {
-				MailException yce = new MailException(ex, -1, "An unhandled error occurred in the FolderList event handler: " + ex.Message);
-				ReportEventError(yce);
-				obj.n(yce);
+				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the FolderList event handler: " + ex.Message);
+				ReportEventError(ce);
+				obj.n(ce);
 			}
 		}
 
@@ -142,9 +142,9 @@ namespace nsoftware.CloudMail {
 					InvokeEvent(hcf, e);
 				} else { hcf(this, e); }
 			} catch (Exception ex) {
-				MailException yce = new MailException(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);
-				ReportEventError(yce);
-				obj.n(yce);
+				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);
+				ReportEventError(ce);
+				obj.n(ce);
 			}
 		}
 
@@ -170,9 +170,9 @@ namespace nsoftware.CloudMail {
 					InvokeEvent(hcg, e);
 				} else { hcg(this, e); }
 			} catch (Exception ex) {
-				MailException yce = new MailException(ex, -1, "An unhandled error occurred in the MessageList event handler: " + ex.Message);
-				ReportEventError(yce);
-				obj.n(yce);
+				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the MessageList event handler: " + ex.Message);
+				ReportEventError(ce);
+				obj.n(ce);
 			}
 		}
 
@@ -199,9 +199,9 @@ namespace nsoftware.CloudMail {
 					InvokeEvent(hch, e);
 				} else { hch(this, e); }
 			} catch (Exception ex) {
-				MailException yce = new MailException(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
-				ReportEventError(yce);
-				obj.n(yce);
+				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
+				ReportEventError(ce);
+				obj.n(ce);
 			}
 			// The flag is copied back even after a handler exception, so the result is whatever
 			// the handler had set before it failed.
@@ -222,9 +222,9 @@ namespace nsoftware.CloudMail {
 					InvokeEvent(hci, e);
 				} else { hci(this, e); }
 			} catch (Exception ex) {
-				MailException yce = new MailException(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
-				ReportEventError(yce);
-				obj.n(yce);
+				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
+				ReportEventError(ce);
+				obj.n(ce);
 			}
 		}
 
@@ -245,9 +245,9 @@ namespace nsoftware.CloudMail {
 					InvokeEvent(hcj, e);
 				} else { hcj(this, e); }
 			} catch (Exception ex) {
-				MailException yce = new MailException(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);
-				ReportEventError(yce);
-				obj.n(yce);
+				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);
+				ReportEventError(ce);
+				obj.n(ce);
 			}
 		}
 
@@ -685,7 +685,7 @@ obj.hn(0);
             bool finished = false;
             // Post queues the call and returns at once. The finally sets the flag even when the
             // handler throws, so the wait loop below always ends once the posted call has run.
-            invoker.Post(delegate (object obj) {
+            invoker.Post(delegate (object state) {
                 try
                 {
                     onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });

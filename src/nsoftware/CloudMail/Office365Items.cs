@@ -92,7 +92,7 @@ namespace nsoftware.CloudMail {
     [Browsable(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     public Stream InputStream {
-      get { return (Stream)obj.Tl(); }
+      get { return obj.Tl(); }
       set { obj.z(AttachmentStream.From(value)); }
     }
 
