@@ -187,7 +187,7 @@ return oauthClient.r();
 }
 public void SetOutgoingAttachmentStream(int index, AttachmentStream stream) {
 // The index must be below the number of outgoing attachments. Otherwise error 1301 is thrown.
-if (!(outgoingAttachments.Count > index)) throw new MailException(1301, "Error: Bad Message Attachments size.");
+if (outgoingAttachments.Count <= index) throw new MailException(1301, "Error: Bad Message Attachments size.");
 ((MailAttachment2)outgoingAttachments[index]).z(stream);
 }
 public override void SetAccessToken(String value) {
@@ -199,7 +199,7 @@ return base.GetAccessToken();
 }
 /// <summary>
 /// Reset clears request state and cached lists and sets up the OAuth endpoints again. Settings such
-/// as page sizes, BaseURL, UserId, the upload limits and the current folder id are kept.
+/// as page sizes, BaseURL, UserId, the upload limits and the Select list are kept.
 /// </summary>
 public override void Reset() {
 deliveryReceiptRequested = false;
@@ -223,7 +223,7 @@ preferHeader = "";
 mimeContent = "";
 mimeMessage = "";
 // A new buffer is created rather than the old one being cleared, so bytes returned earlier by
-// GetBatchBytes are not reused.
+// GetRawMessageBytes are not reused.
 batchBuffer = new BinaryBuffer();
 outgoingAttachments.Clear();
 attachments.Clear();
@@ -240,12 +240,12 @@ base.y();
 protected internal override String GetProperty(ConfigQuery query) {
 if (query.s("AddressFormat")) {
 if (query.u()) {
-return addressFormat.ToString() ?? "";
+return addressFormat.ToString();
 }
 addressFormat = query.d();
 }
 else if (query.s("CloseStreamAfterTransfer")) {
-if (query.u()) return closeStreamAfterTransfer.ToString() ?? "";
+if (query.u()) return closeStreamAfterTransfer.ToString();
 closeStreamAfterTransfer = query.X();
 }
 else if (query.s("TransferredData") && query.u()) {
@@ -253,13 +253,13 @@ return MailUtils.JO(sn());
 }
 else if (query.s("FolderPageSize")) {
 if (query.u()) {
-return folderPageSize.ToString() ?? "";
+return folderPageSize.ToString();
 }
 folderPageSize = query.d();
 }
 else if (query.s("MessagePageSize")) {
 if (query.u()) {
-return messagePageSize.ToString() ?? "";
+return messagePageSize.ToString();
 }
 messagePageSize = query.d();
 }
@@ -271,7 +271,7 @@ preferHeader = query.M();
 }
 else if (query.s("QueryParamCount")) {
 if (query.u()) {
-return queryParamNames.s().ToString() ?? "";
+return queryParamNames.s().ToString();
 }
 // Both lists are resized to the same count, so a name and a value at the same index always form
 // one pair.
@@ -282,7 +282,7 @@ else if (query.s("QueryParamName")) {
 int nameIndex = query.s();
 // A negative index, or one at or beyond the count, reads and writes nothing and returns an empty
 // string.
-if (nameIndex < 0 || !(nameIndex < queryParamNames.s())) return "";
+if (nameIndex < 0 || nameIndex >= queryParamNames.s()) return "";
 if (query.u()) {
 return queryParamNames.u(nameIndex);
 }
@@ -290,7 +290,7 @@ queryParamNames.n(nameIndex, query.M());
 }
 else if (query.s("QueryParamValue")) {
 int valueIndex = query.s();
-if (valueIndex < 0 || !(valueIndex < queryParamValues.s())) return "";
+if (valueIndex < 0 || valueIndex >= queryParamValues.s()) return "";
 if (query.u()) {
 return queryParamValues.u(valueIndex);
 }
@@ -310,13 +310,13 @@ userId = query.M();
 }
 else if (query.s("AttachmentSimpleUploadLimit")) {
 if (query.u()) {
-return attachmentSimpleUploadLimit.ToString() ?? "";
+return attachmentSimpleUploadLimit.ToString();
 }
 attachmentSimpleUploadLimit = query.d();
 }
 else if (query.s("AttachmentFragmentSize")) {
 if (query.u()) {
-return attachmentFragmentSize.ToString() ?? "";
+return attachmentFragmentSize.ToString();
 }
 attachmentFragmentSize = query.d();
 }
@@ -336,16 +336,16 @@ else if (query.s("XText") && query.u()) {
 return responseJson.t();
 }
 else if (query.s("XChildCount") && query.u()) {
-return responseJson.L().ToString() ?? "";
+return responseJson.L().ToString();
 }
 else if (query.s("XChildName") && query.u()) {
 int childIndex = query.s();
-if (childIndex < 0 || !(childIndex < responseJson.L())) return "";
+if (childIndex < 0 || childIndex >= responseJson.L()) return "";
 return ((JsonNode)responseJson.j()[childIndex]).d();
 }
 else if (query.s("XChildXText") && query.u()) {
 int childTextIndex = query.s();
-if (childTextIndex < 0 || !(childTextIndex < responseJson.L())) return "";
+if (childTextIndex < 0 || childTextIndex >= responseJson.L()) return "";
 return ((JsonNode)responseJson.j()[childTextIndex]).Wq();
 }
 else if (query.s("XElement") && query.u()) {
@@ -380,16 +380,16 @@ oauthClient.H(query);
 return base.GetProperty(query);
 }
 else if (query.s("IncludeNestedItemAttachments")) {
-if (query.u()) return includeNestedItemAttachments.ToString() ?? "";
+if (query.u()) return includeNestedItemAttachments.ToString();
 includeNestedItemAttachments = query.X();
 }
 else if (query.s("ListItemAttachments")) {
-if (query.u()) return listItemAttachments.ToString() ?? "";
+if (query.u()) return listItemAttachments.ToString();
 listItemAttachments = query.X();
 }
 else if ((query.s("ItemAttachmentFrom") || query.s("ItemAttachmentCc") || query.s("ItemAttachmentSentDate") || query.s("ItemAttachmentSubject") || query.s("ItemAttachmentTo")) && query.u()) {
 int itemIndex = query.s();
-if (itemIndex < 0 || !(itemIndex < attachments.Count)) return "";
+if (itemIndex < 0 || itemIndex >= attachments.Count) return "";
 MailAttachment2 itemAttachment = (MailAttachment2)attachments[itemIndex];
 // The ItemAttachment properties only apply to item attachments. Any other type throws instead of
 // returning an empty string.
@@ -404,7 +404,7 @@ if (query.s("ItemAttachmentTo")) return itemAttachment.TV().aJ();
 }
 else if (query.s("AttachmentJSON") && query.u()) {
 int jsonIndex = query.s();
-if (jsonIndex < 0 || !(jsonIndex < attachments.Count)) return "";
+if (jsonIndex < 0 || jsonIndex >= attachments.Count) return "";
 return ((MailAttachment2)attachments[jsonIndex]).TA();
 }
 else {
@@ -469,19 +469,19 @@ ExecuteRequest(40, mimeMessage);
 }
 else {
 BuildRequestUrl(32);
-ExecuteRequest(32, (Object)saveToSentItems);
+ExecuteRequest(32, saveToSentItems);
 }
 }
 public void ForwardMessage(String messageId, String comment, String recipients) {
 if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
 if (MailUtils.gJ(recipients)) throw new MailException(1301, "Error: The toRecipients cannot be null.");
 BuildRequestUrl(33, messageId);
-ExecuteRequest(33, (Object)comment, (Object)recipients);
+ExecuteRequest(33, comment, recipients);
 }
 public void ReplyToMessage(String messageId, String comment) {
 if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
 BuildRequestUrl(34, messageId);
-ExecuteRequest(34, (Object)comment, (Object)comment);
+ExecuteRequest(34, comment, comment);
 }
 public void ReplyAllToMessage(String messageId, String comment) {
 if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
@@ -598,7 +598,7 @@ public void CreateCategory(String displayName, String color) {
 if (MailUtils.gJ(displayName)) throw new MailException(1301, "Error: The display name cannot be null.");
 if (MailUtils.gJ(color)) throw new MailException(1301, "Error: The color cannot be null.");
 BuildRequestUrl(18);
-ExecuteRequest(18, (Object)displayName, (Object)color);
+ExecuteRequest(18, displayName, color);
 }
 public void GetCategory(String categoryId) {
 if (MailUtils.gJ(categoryId)) throw new MailException("Error: The category id cannot be null.");
@@ -626,7 +626,7 @@ public void ListDeltaChanges(String folderId, int maxPageSize) {
 // An empty folder id runs a folder delta. Otherwise the messages in that folder are tracked.
 int request = MailUtils.gJ(folderId) ? 24 : 2;
 BuildRequestUrl(request, folderId, currentFolderId);
-ExecuteRequest(request, (Object)maxPageSize);
+ExecuteRequest(request, maxPageSize);
 }
 public void CreateFolder(String folderName, String parentFolderId) {
 if (MailUtils.gJ(folderName)) throw new MailException(1301, "Error: The folder name cannot be null.");
@@ -673,7 +673,7 @@ requestUrl = (baseUrl.Length > 0) ? baseUrl : DefaultBaseUrl;
 requestUrl += (url[0] == '/') ? url : "/" + url;
 }
 bC(requestUrl);
-ExecuteRequest(37, (Object)httpMethod, (Object)body);
+ExecuteRequest(37, httpMethod, body);
 }
 public void CreateDraftMessage(int mode, String messageId) {
 int request = 0;
@@ -1025,7 +1025,7 @@ break;
 case 38:
 gU(!MailUtils.gJ(preferHeader) ? "Prefer:" + preferHeader : "");
 bW(1);
-// The raw MIME response is collected in batchBuffer and also kept as text in mimeContent.
+// The raw MIME response is collected in rawMessageBuffer and also kept as text in mimeContent.
 batchBuffer.M();
 batchBuffer.c(sn());
 mimeContent = batchBuffer.r();
@@ -1054,7 +1054,7 @@ break;
 case 10:
 requestJson.v();
 requestJson.p();
-requestJson.u("destinationId", (String)arg1, 2);
+requestJson.u("destinationId", (String)arg1, JsonDocument.ValueString);
 requestJson.q();
 bH(MailUtils.Jw(requestJson.r()));
 bW(2);
@@ -1065,7 +1065,7 @@ break;
 case 11:
 requestJson.v();
 requestJson.p();
-requestJson.u("destinationId", (String)arg1, 2);
+requestJson.u("destinationId", (String)arg1, JsonDocument.ValueString);
 requestJson.q();
 bH(MailUtils.Jw(requestJson.r()));
 bW(2);
@@ -1103,7 +1103,7 @@ BinaryBuffer streamBuffer = new BinaryBuffer();
 byte[] readBuffer = new byte[4096];
 int bytesRead = 0;
 try {
-while (!((bytesRead = newAttachment.Tl().KC(readBuffer)) == -1)) {
+while ((bytesRead = newAttachment.Tl().KC(readBuffer)) != -1) {
 streamBuffer.c(readBuffer, 0, bytesRead);
 }
 
@@ -1135,8 +1135,8 @@ else {
 // before, and that request inserts at index 0. Changing that order would attach the wrong message.
 MailMessage sourceMessage = (MailMessage)messages[0];
 requestJson.p();
-requestJson.u("@odata.type", newAttachment.q(), 2);
-requestJson.u("name", sourceMessage.av(), 2);
+requestJson.u("@odata.type", newAttachment.q(), JsonDocument.ValueString);
+requestJson.u("name", sourceMessage.av(), JsonDocument.ValueString);
 requestJson.b("item");
 String itemJson = "{\"@odata.type\":\"microsoft.graph.message\",";
 // The item body is the source message's raw JSON, from its "id" key to its last closing brace,
@@ -1164,17 +1164,17 @@ requestJson.q();
 }
 else {
 requestJson.p();
-requestJson.u("@odata.type", "#microsoft.graph.fileAttachment", 2);
-requestJson.u("name", newAttachment.TT(), 2);
-requestJson.u("contentBytes", contentBytes, 2);
-requestJson.u("contentType", newAttachment.Tx(), 2);
+requestJson.u("@odata.type", "#microsoft.graph.fileAttachment", JsonDocument.ValueString);
+requestJson.u("name", newAttachment.TT(), JsonDocument.ValueString);
+requestJson.u("contentBytes", contentBytes, JsonDocument.ValueString);
+requestJson.u("contentType", newAttachment.Tx(), JsonDocument.ValueString);
 if (newAttachment.n().Length > 0) {
-requestJson.u("contentId", newAttachment.n(), 2);
+requestJson.u("contentId", newAttachment.n(), JsonDocument.ValueString);
 }
 
 if (newAttachment.A()) {
 // isInline is written only when it is true, so the service default applies otherwise.
-requestJson.u("isInline", newAttachment.A().ToString() ?? "", 4);
+requestJson.u("isInline", newAttachment.A().ToString(), JsonDocument.ValueBoolean);
 }
 
 requestJson.q();
@@ -1216,8 +1216,8 @@ break;
 case 18:
 requestJson.v();
 requestJson.p();
-requestJson.u("displayName", (String)arg1, 2);
-requestJson.u("color", (String)arg2, 2);
+requestJson.u("displayName", (String)arg1, JsonDocument.ValueString);
+requestJson.u("color", (String)arg2, JsonDocument.ValueString);
 requestJson.q();
 bH(MailUtils.Jw(requestJson.r()));
 bW(2);
@@ -1238,7 +1238,7 @@ break;
 case 20:
 requestJson.v();
 requestJson.p();
-requestJson.u("color", (String)arg1, 2);
+requestJson.u("color", (String)arg1, JsonDocument.ValueString);
 requestJson.q();
 bH(MailUtils.Jw(requestJson.r()));
 try {
@@ -1303,7 +1303,7 @@ case 25:
 case 26:
 requestJson.v();
 requestJson.p();
-requestJson.u("displayName", (String)arg1, 2);
+requestJson.u("displayName", (String)arg1, JsonDocument.ValueString);
 requestJson.q();
 bH(MailUtils.Jw(requestJson.r()));
 bW(2);
@@ -1322,7 +1322,7 @@ break;
 case 28:
 requestJson.v();
 requestJson.p();
-requestJson.u("displayName", (String)arg1, 2);
+requestJson.u("displayName", (String)arg1, JsonDocument.ValueString);
 requestJson.q();
 bH(MailUtils.Jw(requestJson.r()));
 try {
@@ -1342,7 +1342,7 @@ break;
 case 30:
 requestJson.v();
 requestJson.p();
-requestJson.u("destinationId", (String)arg1, 2);
+requestJson.u("destinationId", (String)arg1, JsonDocument.ValueString);
 requestJson.q();
 bH(MailUtils.Jw(requestJson.r()));
 bW(2);
@@ -1350,7 +1350,7 @@ break;
 case 31:
 requestJson.v();
 requestJson.p();
-requestJson.u("destinationId", (String)arg1, 2);
+requestJson.u("destinationId", (String)arg1, JsonDocument.ValueString);
 requestJson.q();
 bH(MailUtils.Jw(requestJson.r()));
 bW(2);
@@ -1363,8 +1363,8 @@ String messageJson = BuildMessageJson();
 requestJson.v();
 requestJson.p();
 requestJson.u("message", messageJson, 6);
-// The boolean is written as raw text (type 4), not as a quoted string.
-requestJson.u("saveToSentItems", "" + arg1 ?? "", 4);
+// The boolean is written as raw text (ValueBoolean), not as a quoted string.
+requestJson.u("saveToSentItems", "" + arg1, JsonDocument.ValueBoolean);
 requestJson.q();
 bH(MailUtils.Jw(requestJson.r()));
 bW(2);
@@ -1414,7 +1414,7 @@ replyMessageJson = BuildMessageJson(true);
 }
 requestJson.v();
 requestJson.p();
-requestJson.u("comment", replyComment, 2);
+requestJson.u("comment", replyComment, JsonDocument.ValueString);
 if (replyMessageJson.Length > 0) requestJson.u("message", replyMessageJson, 6);
 requestJson.q();
 bH(MailUtils.Jw(requestJson.r()));
@@ -1435,16 +1435,16 @@ requestJson.v();
 requestJson.p();
 requestJson.b("AttachmentItem");
 requestJson.p();
-requestJson.u("attachmentType", "file", 2);
-requestJson.u("name", uploadAttachment.TT(), 2);
-requestJson.u("size", uploadAttachment.k().ToString() ?? "", 3);
-requestJson.u("contentType", uploadAttachment.Tx(), 2);
+requestJson.u("attachmentType", "file", JsonDocument.ValueString);
+requestJson.u("name", uploadAttachment.TT(), JsonDocument.ValueString);
+requestJson.u("size", uploadAttachment.k().ToString(), 3);
+requestJson.u("contentType", uploadAttachment.Tx(), JsonDocument.ValueString);
 if (uploadAttachment.n().Length > 0) {
-requestJson.u("contentId", uploadAttachment.n(), 2);
+requestJson.u("contentId", uploadAttachment.n(), JsonDocument.ValueString);
 }
 
 if (uploadAttachment.A()) {
-requestJson.u("isInline", uploadAttachment.A().ToString() ?? "", 4);
+requestJson.u("isInline", uploadAttachment.A().ToString(), JsonDocument.ValueBoolean);
 }
 
 requestJson.q();
@@ -1519,7 +1519,7 @@ gU("");
 ParseResponse();
 // This stops after the chunk that reached the end of the data, so no request with zero length or a
 // negative range is ever sent.
-if (!((offset + attachmentFragmentSize) < uploadAttachment.k())) {
+if (offset + attachmentFragmentSize >= uploadAttachment.k()) {
 break;
 }
 
@@ -1566,7 +1566,7 @@ String name = "";
 String address = "";
 JsonNode child = node.r().r();
 while (child != null) {
-if (child.G() == 5) {
+if (child.G() == JsonNode.TypeNull) {
 child = child.y();
 continue;
 }
@@ -1587,7 +1587,7 @@ private String ParseRecipients(JsonNode node) {
 String result = "";
 JsonNode child = node.r();
 while (child != null) {
-if (child.G() == 5) {
+if (child.G() == JsonNode.TypeNull) {
 child = child.y();
 continue;
 }
@@ -1634,7 +1634,7 @@ int i = 0;
 while (i < entries.Length) {
 String[] pair = MailUtils.w(entries[i], ":", true);
 // Entries that are not exactly "name:value" are skipped without an error.
-if (!(pair.Length == 2)) {
+if (pair.Length != 2) {
 i++;
 continue;
 }
@@ -1657,13 +1657,13 @@ responseJson.j(MailUtils.JO(sn()));
 responseJson.d();
 }
 private void WriteBool(JsonDocument json, String name, bool value) {
-json.u(name, value.ToString() ?? "", 4);
+json.u(name, value.ToString(), JsonDocument.ValueBoolean);
 }
 private void WriteInt(JsonDocument json, String name, int value) {
-json.u(name, value.ToString() ?? "", 3);
+json.u(name, value.ToString(), 3);
 }
 private void WriteString(JsonDocument json, String name, String value) {
-WriteValue(json, name, value, 2, false);
+WriteValue(json, name, value, JsonDocument.ValueString, false);
 }
 private void WriteValue(JsonDocument json, String name, String value, int valueType, bool writeEmpty) {
 // Empty values are left out unless writeEmpty is set. The Changed variants set it, so a property
@@ -1691,12 +1691,12 @@ private void WriteChangedBool(JsonDocument json, MailMessage message, String nam
 // Only properties that the message reports as changed go into the PATCH body. Unchanged fields are
 // never sent.
 if (message.O(name)) {
-WriteValue(json, name, value.ToString() ?? "", 4, true);
+WriteValue(json, name, value.ToString(), JsonDocument.ValueBoolean, true);
 }
 }
 private void WriteChangedString(JsonDocument json, MailMessage message, String name, String value) {
 if (message.O(name)) {
-WriteValue(json, name, value, 2, true);
+WriteValue(json, name, value, JsonDocument.ValueString, true);
 }
 }
 private void WriteChangedRaw(JsonDocument json, MailMessage message, String name, String value, int valueType) {
@@ -1721,7 +1721,7 @@ MailAttachment2 attachment = new MailAttachment2();
 attachment.ss(MailUtils.q(responseJson.O(), node.ibm, node.s));
 JsonNode child = node.r();
 while (child != null) {
-if (child.G() == 5) {
+if (child.G() == JsonNode.TypeNull) {
 child = child.y();
 continue;
 }
@@ -1768,7 +1768,7 @@ private MailCategory ParseCategory(JsonNode node) {
 MailCategory category = new MailCategory();
 JsonNode child = node.r();
 while (child != null) {
-if (child.G() == 5) {
+if (child.G() == JsonNode.TypeNull) {
 child = child.y();
 continue;
 }
@@ -1790,7 +1790,7 @@ private MailFolder ParseFolder(JsonNode node) {
 MailFolder folder = new MailFolder();
 JsonNode child = node.r();
 while (child != null) {
-if (child.G() == 5) {
+if (child.G() == JsonNode.TypeNull) {
 child = child.y();
 continue;
 }
@@ -1840,7 +1840,7 @@ MailMessage message = new MailMessage();
 message.Tq(MailUtils.q(responseJson.O(), node.ibm, node.s));
 JsonNode child = node.r();
 while (child != null) {
-if (child.G() == 5) {
+if (child.G() == JsonNode.TypeNull) {
 child = child.y();
 continue;
 }
@@ -2051,7 +2051,7 @@ stream = new ByteArrayStream(attachment.TW());
 }
 
 Base64Encoder encoder = new Base64Encoder(null, new Object());
-encoder.b(1);
+encoder.b(Base64Encoder.FormatBase64);
 encoder.sj(false);
 encoder.A(stream);
 encoder.t();
@@ -2128,7 +2128,7 @@ String[] categoryNames = MailUtils.w(message.X(), ",", true);
 requestJson.b("categories");
 requestJson.c();
 for (int j = 0; j < categoryNames.Length; j++) {
-requestJson.s(categoryNames[j], 2);
+requestJson.s(categoryNames[j], JsonDocument.ValueString);
 }
 
 requestJson.z();
@@ -2137,7 +2137,7 @@ requestJson.z();
 if (message.O("flagStatus")) {
 requestJson.b("flag");
 requestJson.p();
-WriteValue(requestJson, "flagStatus", message.an(), 2, false);
+WriteValue(requestJson, "flagStatus", message.an(), JsonDocument.ValueString, false);
 requestJson.q();
 }
 
