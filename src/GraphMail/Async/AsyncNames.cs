@@ -83,11 +83,11 @@ namespace GraphMail
 	/// </summary>
 	internal static class StringHelper
 	{
-		public static bool DM(string value) { return MailUtils.gJ(value); }
+		public static bool DM(string value) { return IsNullOrEmpty(value); }
 
 		public static bool IsNullOrEmpty(string value) { return MailUtils.gJ(value); }
 
-		public static string Gk(string value, int start) { return MailUtils.bg(value, start); }
+		public static string Gk(string value, int start) { return SubstringFrom(value, start); }
 
 		public static string SubstringFrom(string value, int start) { return MailUtils.bg(value, start); }
 
@@ -97,7 +97,7 @@ namespace GraphMail
 
 		public static string[] Gs(string value, string separator) { return MailUtils.bd(value, separator); }
 
-		public static string DD(byte[] data) { return MailUtils.JO(data); }
+		public static string DD(byte[] data) { return BytesToString(data); }
 
 		public static string BytesToString(byte[] data) { return MailUtils.JO(data); }
 
@@ -135,7 +135,7 @@ namespace GraphMail
 	{
 		static TextCodec()
 		{
-			// Lets k encode to the legacy code-page charsets a component's Charset may name.
+			// Lets Encode encode to the legacy code-page charsets a component's Charset may name.
 			Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 		}
 
