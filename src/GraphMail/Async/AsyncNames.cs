@@ -1,4 +1,4 @@
-// The async-side files (GraphMailClient, SignedHttpClient, messages.cs and the async Office365)
+// The async-side files (GraphMailClient, SignedHttpClient, MailRecords.cs and the async Office365)
 // name the shared runtime differently from the sync side. Where a type is never named with its
 // namespace, the async name is an alias of the sync type, and the async member names are the
 // extension methods below.

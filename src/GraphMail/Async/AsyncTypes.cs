@@ -48,7 +48,7 @@ namespace GraphMail
 	}
 
 	/// <summary>
-	/// The async engines' stream: read with WQ/s, size hU, close hV.
+	/// The async engines' stream; its reads return tasks.
 	/// </summary>
 	internal class AttachmentStream2 : AttachmentStream
 	{
@@ -83,7 +83,7 @@ namespace GraphMail
 	}
 
 	/// <summary>
-	/// The item of the async FileAttachmentList: the attachment record of messages.cs under the
+	/// The item of the async FileAttachmentList: the attachment record of MailRecords.cs under the
 	/// async names.
 	/// </summary>
 	internal sealed class AttachmentCore : FileAttachment

@@ -14,7 +14,7 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// Resets the document (the sync v()).
+		/// Resets the document.
 		/// </summary>
 		public new Task z() { v(); return Task.CompletedTask; }
 
