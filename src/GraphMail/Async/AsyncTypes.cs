@@ -83,8 +83,7 @@ namespace GraphMail
 	}
 
 	/// <summary>
-	/// The item of the async FileAttachmentList: the attachment record of MailRecords.cs under the
-	/// async names.
+	/// The item of the async FileAttachmentList: the attachment record of MailRecords.cs.
 	/// </summary>
 	internal sealed class AttachmentCore : FileAttachment
 	{
@@ -180,7 +179,7 @@ namespace GraphMail
 	}
 
 	/// <summary>
-	/// A configuration request under the async names (the readable ones and SignedHttpClient's).
+	/// A configuration request of the async engines.
 	/// </summary>
 	internal sealed class RequestContext : ConfigQuery
 	{
@@ -224,7 +223,7 @@ namespace GraphMail
 	}
 
 	/// <summary>
-	/// The Base64 encoder under the async names.
+	/// The Base64 encoder, with the steps the async engines await.
 	/// </summary>
 	internal sealed class SessionContext : Base64Encoder
 	{
@@ -271,7 +270,7 @@ namespace GraphMail
 	}
 
 	/// <summary>
-	/// The JSON reader of the Amazon replies under the async names.
+	/// The JSON reader of the Amazon replies.
 	/// </summary>
 	internal sealed class XmlNavigator : XmlResponseReader
 	{
@@ -293,7 +292,7 @@ namespace GraphMail
 	}
 
 	/// <summary>
-	/// The Amazon query signer under the async names; the work is SignatureCalculator's.
+	/// The Amazon query signer; the work is SignatureCalculator's.
 	/// </summary>
 	internal sealed class QuerySigner
 	{

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 namespace GraphMail
 {
 	/// <summary>
-	/// The JSON reader and writer of the async engine: JsonDocument under the async names. The
+	/// The JSON reader and writer of the async engine: JsonDocument. The
 	/// parts finish at once; they return tasks because the engine awaits them.
 	/// </summary>
 	internal sealed class ContactStore : JsonDocument
@@ -76,7 +76,7 @@ namespace GraphMail
 		public new Task s(string value, int valueType) { base.s(value, valueType); return Task.CompletedTask; }
 
 		/// <summary>
-		/// Replaces everything written with the given JSON text (the sync M(json)).
+		/// Replaces everything written with the given JSON text.
 		/// </summary>
 		public new Task X(string json) { base.M(json); return Task.CompletedTask; }
 

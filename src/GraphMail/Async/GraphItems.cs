@@ -3,8 +3,8 @@ using System;
 namespace GraphMail
 {
 	/// <summary>
-	/// A Graph attachment as the async engine reads it: the sync record under the async names.
-	/// Setters keep the sync names; q(), A() and M() mean other fields here than in the base.
+	/// A Graph attachment as the async engine reads it: the sync record, with its stream as an
+	/// async stream.
 	/// </summary>
 	internal class Attachment : MailAttachment2
 	{
@@ -93,8 +93,7 @@ namespace GraphMail
 	}
 
 	/// <summary>
-	/// A Graph message as the async engine reads it: the sync record under the async names.
-	/// Setters keep the sync names; several getters mean other fields here than in the base.
+	/// A Graph message as the async engine reads it: the sync record.
 	/// </summary>
 	internal class AttachmentLoader : MailMessage
 	{
@@ -197,7 +196,7 @@ namespace GraphMail
 	}
 
 	/// <summary>
-	/// A mail category under the async names.
+	/// A mail category.
 	/// </summary>
 	internal class GraphCategory : MailCategory
 	{
@@ -209,7 +208,7 @@ namespace GraphMail
 	}
 
 	/// <summary>
-	/// A mail folder under the async names; y() and n() are counts here, not the id and the name.
+	/// A mail folder.
 	/// </summary>
 	internal class GraphFolder : MailFolder
 	{

@@ -16,7 +16,7 @@ namespace GraphMail
 
 	/// <summary>
 	/// The SSL settings the async components read: SSLAcceptServerCert, SSLCert, SSLServerCert and
-	/// SSLProvider. The engine's own jP() and sz() mean other things, hence the interface.
+	/// SSLProvider. The engine has members of these short names that mean other things, hence the interface.
 	/// </summary>
 	internal interface ISslConfig
 	{
@@ -37,9 +37,8 @@ namespace GraphMail
 	}
 
 	/// <summary>
-	/// The HTTP base of the async engines: the sync engine (IStatusProvider) under the async
-	/// names. Requests run on the sync transport in a worker thread, so the tasks complete when
-	/// the request has. A token handed over with s(CancellationToken) interrupts the request that
+	/// The HTTP base of the async engines: the sync engine (IStatusProvider). Requests run on the sync transport in a worker thread, so the tasks complete when
+	/// the request has. A token handed over with SetCancellationToken interrupts the request that
 	/// is running when it is cancelled.
 	/// </summary>
 	internal class Logger : IStatusProvider, ICharsetProvider, ISslConfig
@@ -229,7 +228,7 @@ namespace GraphMail
 		protected internal static int T(string first, string second) { return YK(first, second); }
 
 		/// <summary>
-		/// Sends with a verb code: 1 GET, 2 POST (or the dC verb), 5 PUT, 6 DELETE.
+		/// Sends with a verb code: 1 GET, 2 POST (or the verb set in its place), 5 PUT, 6 DELETE.
 		/// </summary>
 		protected internal Task bm(int verb) { return Run(() => bW(verb)); }
 
