@@ -35,7 +35,6 @@ namespace nsoftware.@async.CloudMail {
 			// Runs before the guard is awaited, so it runs even for a call that would otherwise
 			// sit waiting behind another AddAttachment.
 			RTKCheck();
-			CloudMailException2 error = null;
 			// Each operation has its own guard, so two AddAttachment calls run one after the
 			// other, but an AddAttachment can overlap with a Delete or a FetchMessage. Once
 			// disposed is true, the wait is skipped and calls are no longer held back by the
@@ -47,13 +46,12 @@ namespace nsoftware.@async.CloudMail {
 				this.obj.s(cancellationToken);
 				await this.obj.UploadFile(messageId, name, localFile);
 			} catch (CloudMailException2 ex) {
-				error = ex;
 				// Runs before the wrap. If it throws, that exception reaches the caller in place
 				// of the CloudMailOffice365Exception below.
-				CheckCancelException(error);
+				CheckCancelException(ex);
 				// The original exception is passed into the new one, so its details travel with
 				// what the caller catches.
-				throw new CloudMailOffice365Exception(error);
+				throw new CloudMailOffice365Exception(ex);
 			} finally {
 				// Reset to CancellationToken.None on every exit path, success or failure, so the
 				// next caller does not inherit this caller's token.
@@ -74,15 +72,13 @@ namespace nsoftware.@async.CloudMail {
 		/// </summary>
 		public async Task AddItemAttachment(string messageId, string msgToAttachId, string itemJSON, CancellationToken cancellationToken){
 			RTKCheck();
-			CloudMailException2 error = null;
 			if(!disposed) await AddItemAttachmentGuard.WaitAsync(cancellationToken);
 			try {
 				this.obj.s(cancellationToken);
 				await this.obj.UploadMessage(messageId, msgToAttachId, itemJSON);
 			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
+				CheckCancelException(ex);
+				throw new CloudMailOffice365Exception(ex);
 			} finally {
 				this.obj.s(CancellationToken.None);
 				if(!disposed) AddItemAttachmentGuard.Release();
@@ -101,15 +97,13 @@ namespace nsoftware.@async.CloudMail {
 		/// </summary>
 		public async Task Authorize(CancellationToken cancellationToken){
 			RTKCheck();
-			CloudMailException2 error = null;
 			if(!disposed) await AuthorizeGuard.WaitAsync(cancellationToken);
 			try {
 				this.obj.s(cancellationToken);
 				await this.obj.Authorize();
 			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
+				CheckCancelException(ex);
+				throw new CloudMailOffice365Exception(ex);
 			} finally {
 				this.obj.s(CancellationToken.None);
 				if(!disposed) AuthorizeGuard.Release();
@@ -166,15 +160,13 @@ namespace nsoftware.@async.CloudMail {
 		
 		public async Task MoveFolder(string id, string destFolderId, CancellationToken cancellationToken){
 			RTKCheck();
-			CloudMailException2 error = null;
 			if(!disposed) await MoveFolderGuard.WaitAsync(cancellationToken);
 			try {
 				this.obj.s(cancellationToken);
 				await this.obj.MoveFolder(id, destFolderId);
 			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
+				CheckCancelException(ex);
+				throw new CloudMailOffice365Exception(ex);
 			} finally {
 				this.obj.s(CancellationToken.None);
 				if(!disposed) MoveFolderGuard.Release();
@@ -185,15 +177,13 @@ namespace nsoftware.@async.CloudMail {
 		
 		public async Task MoveMessage(string id, string destinationId, CancellationToken cancellationToken){
 			RTKCheck();
-			CloudMailException2 error = null;
 			if(!disposed) await MoveMessageGuard.WaitAsync(cancellationToken);
 			try {
 				this.obj.s(cancellationToken);
 				await this.obj.MoveMessage(id, destinationId);
 			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
+				CheckCancelException(ex);
+				throw new CloudMailOffice365Exception(ex);
 			} finally {
 				this.obj.s(CancellationToken.None);
 				if(!disposed) MoveMessageGuard.Release();
@@ -204,15 +194,13 @@ namespace nsoftware.@async.CloudMail {
 		
 		public async Task RenameFolder(string folderId, string newName, CancellationToken cancellationToken){
 			RTKCheck();
-			CloudMailException2 error = null;
 			if(!disposed) await RenameFolderGuard.WaitAsync(cancellationToken);
 			try {
 				this.obj.s(cancellationToken);
 				await this.obj.RenameFolder(folderId, newName);
 			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
+				CheckCancelException(ex);
+				throw new CloudMailOffice365Exception(ex);
 			} finally {
 				this.obj.s(CancellationToken.None);
 				if(!disposed) RenameFolderGuard.Release();
@@ -223,15 +211,13 @@ namespace nsoftware.@async.CloudMail {
 		
 		public async Task Reply(string id, string messageHTML, CancellationToken cancellationToken){
 			RTKCheck();
-			CloudMailException2 error = null;
 			if(!disposed) await ReplyGuard.WaitAsync(cancellationToken);
 			try {
 				this.obj.s(cancellationToken);
 				await this.obj.Reply(id, messageHTML);
 			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
+				CheckCancelException(ex);
+				throw new CloudMailOffice365Exception(ex);
 			} finally {
 				this.obj.s(CancellationToken.None);
 				if(!disposed) ReplyGuard.Release();
@@ -242,15 +228,13 @@ namespace nsoftware.@async.CloudMail {
 		
 		public async Task ReplyAll(string id, string messageHTML, CancellationToken cancellationToken){
 			RTKCheck();
-			CloudMailException2 error = null;
 			if(!disposed) await ReplyAllGuard.WaitAsync(cancellationToken);
 			try {
 				this.obj.s(cancellationToken);
 				await this.obj.ReplyAll(id, messageHTML);
 			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
+				CheckCancelException(ex);
+				throw new CloudMailOffice365Exception(ex);
 			} finally {
 				this.obj.s(CancellationToken.None);
 				if(!disposed) ReplyAllGuard.Release();
@@ -265,15 +249,13 @@ namespace nsoftware.@async.CloudMail {
 		
 		public async Task Reset(CancellationToken cancellationToken){
 			RTKCheck();
-			CloudMailException2 error = null;
 			if(!disposed) await ResetGuard.WaitAsync(cancellationToken);
 			try {
 				this.obj.s(cancellationToken);
 				this.obj.Reset();
 			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
+				CheckCancelException(ex);
+				throw new CloudMailOffice365Exception(ex);
 			} finally {
 				this.obj.s(CancellationToken.None);
 				if(!disposed) ResetGuard.Release();
@@ -284,15 +266,13 @@ namespace nsoftware.@async.CloudMail {
 		
 		public async Task Search(string searchKey, CancellationToken cancellationToken){
 			RTKCheck();
-			CloudMailException2 error = null;
 			if(!disposed) await SearchGuard.WaitAsync(cancellationToken);
 			try {
 				this.obj.s(cancellationToken);
 				await this.obj.Search(searchKey);
 			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
+				CheckCancelException(ex);
+				throw new CloudMailOffice365Exception(ex);
 			} finally {
 				this.obj.s(CancellationToken.None);
 				if(!disposed) SearchGuard.Release();
@@ -307,15 +287,13 @@ namespace nsoftware.@async.CloudMail {
 		
 		public async Task SendCustomRequest(string HTTPMethod, string URL, string postData, CancellationToken cancellationToken){
 			RTKCheck();
-			CloudMailException2 error = null;
 			if(!disposed) await SendCustomRequestGuard.WaitAsync(cancellationToken);
 			try {
 				this.obj.s(cancellationToken);
 				await this.obj.SendCustomRequest(HTTPMethod, URL, postData);
 			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
+				CheckCancelException(ex);
+				throw new CloudMailOffice365Exception(ex);
 			} finally {
 				this.obj.s(CancellationToken.None);
 				if(!disposed) SendCustomRequestGuard.Release();
@@ -326,15 +304,13 @@ namespace nsoftware.@async.CloudMail {
 		
 		public async Task SendDraft(string id, CancellationToken cancellationToken){
 			RTKCheck();
-			CloudMailException2 error = null;
 			if(!disposed) await SendDraftGuard.WaitAsync(cancellationToken);
 			try {
 				this.obj.s(cancellationToken);
 				await this.obj.SendDraft(id);
 			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
+				CheckCancelException(ex);
+				throw new CloudMailOffice365Exception(ex);
 			} finally {
 				this.obj.s(CancellationToken.None);
 				if(!disposed) SendDraftGuard.Release();
@@ -348,15 +324,13 @@ namespace nsoftware.@async.CloudMail {
 		
 		public async Task SendMail(bool saveToSentItems, CancellationToken cancellationToken){
 			RTKCheck();
-			CloudMailException2 error = null;
 			if(!disposed) await SendMailGuard.WaitAsync(cancellationToken);
 			try {
 				this.obj.s(cancellationToken);
 				await this.obj.SendMail(saveToSentItems);
 			} catch (CloudMailException2 ex) {
-				error = ex;
-				CheckCancelException(error);
-				throw new CloudMailOffice365Exception(error);
+				CheckCancelException(ex);
+				throw new CloudMailOffice365Exception(ex);
 			} finally {
 				this.obj.s(CancellationToken.None);
 				if(!disposed) SendMailGuard.Release();

@@ -20,10 +20,9 @@ namespace nsoftware.@async.CloudMail {
     /// <param name="cancellationToken">Token used to cancel the operation.</param>
     /// <returns>A task representing the asynchronous operation.</returns>
     public async Task FetchMessage(string id, CancellationToken cancellationToken) {
-      // Holds the caught service failure so it can be checked for cancellation and then wrapped.
-      // Only exceptions of this type are translated; any other exception, including one from the
-      // semaphore wait, passes through unwrapped.
-      CloudMailException2 ex = null;
+      // A caught service failure is checked for cancellation and then wrapped. Only
+      // CloudMailException2 is translated; any other exception, including one from the semaphore
+      // wait, passes through unwrapped.
       // Runs before the semaphore is touched, so if it throws, no guard is taken and none is
       // released.
       RTKCheck();
@@ -44,10 +43,7 @@ namespace nsoftware.@async.CloudMail {
           // Completes with no result; the fetched data is left on obj for the component to expose.
           return;
         }
-        catch (CloudMailException2 e) {
-          // Kept in ex before the cancellation check so the same instance is both inspected and
-          // wrapped.
-          ex = e;
+        catch (CloudMailException2 ex) {
           // Runs before the wrap, so any exception it throws replaces the
           // CloudMailOffice365Exception below.
           CheckCancelException(ex);
@@ -78,9 +74,8 @@ namespace nsoftware.@async.CloudMail {
     /// <param name="cancellationToken">Token used to cancel the operation.</param>
     /// <returns>A task representing the asynchronous operation.</returns>
     public async Task FetchMessageRaw(string id, CancellationToken cancellationToken) {
-      // Same pattern as FetchMessage: the service failure is captured here, checked for
-      // cancellation, then wrapped.
-      CloudMailException2 ex = null;
+      // Same pattern as FetchMessage: the service failure is caught, checked for cancellation,
+      // then wrapped.
       RTKCheck();
       {
         // Await the semaphore unless the component has been disposed.
@@ -97,8 +92,7 @@ namespace nsoftware.@async.CloudMail {
 
           return;
         }
-        catch (CloudMailException2 e) {
-          ex = e;
+        catch (CloudMailException2 ex) {
           CheckCancelException(ex);
           // Wrapped only after CheckCancelException has had the chance to throw instead.
           throw new CloudMailOffice365Exception(ex);
@@ -128,7 +122,6 @@ namespace nsoftware.@async.CloudMail {
     public async Task Forward(string id, string messageHTML, string toRecipients, CancellationToken cancellationToken) {
       // Forward sends a message, so a failure here may come after the service has already acted;
       // the wrap keeps the original exception for inspection.
-      CloudMailException2 ex = null;
       RTKCheck();
       {
         // Await the semaphore unless the component has been disposed.
@@ -142,8 +135,7 @@ namespace nsoftware.@async.CloudMail {
 
           return;
         }
-        catch (CloudMailException2 e) {
-          ex = e;
+        catch (CloudMailException2 ex) {
           CheckCancelException(ex);
           throw new CloudMailOffice365Exception(ex);
         }
@@ -169,7 +161,6 @@ namespace nsoftware.@async.CloudMail {
     /// <returns>A task representing the asynchronous operation.</returns>
     public async Task GetCategory(string id, CancellationToken cancellationToken) {
       // GetCategory follows the same guard, bind, call and unbind order as the other operations.
-      CloudMailException2 ex = null;
       RTKCheck();
       {
         // Await the semaphore unless the component has been disposed.
@@ -183,8 +174,7 @@ namespace nsoftware.@async.CloudMail {
 
           return;
         }
-        catch (CloudMailException2 e) {
-          ex = e;
+        catch (CloudMailException2 ex) {
           CheckCancelException(ex);
           throw new CloudMailOffice365Exception(ex);
         }
@@ -211,7 +201,6 @@ namespace nsoftware.@async.CloudMail {
     public async Task GetFolder(string id, CancellationToken cancellationToken) {
       // GetFolder uses its own guard, so it is serialized only against other GetFolder calls, not
       // against the other operations.
-      CloudMailException2 ex = null;
       RTKCheck();
       {
         // Await the semaphore unless the component has been disposed.
@@ -223,8 +212,7 @@ namespace nsoftware.@async.CloudMail {
 
           return;
         }
-        catch (CloudMailException2 e) {
-          ex = e;
+        catch (CloudMailException2 ex) {
           CheckCancelException(ex);
           throw new CloudMailOffice365Exception(ex);
         }
@@ -250,7 +238,6 @@ namespace nsoftware.@async.CloudMail {
     public async Task Interrupt(CancellationToken cancellationToken) {
       // Interrupt waits on its own InterruptGuard, separate from the guards of the operations it
       // would interrupt, so it is not queued behind them.
-      CloudMailException2 ex = null;
       RTKCheck();
       {
         // Await the semaphore unless the component has been disposed.
@@ -265,8 +252,7 @@ namespace nsoftware.@async.CloudMail {
 
           return;
         }
-        catch (CloudMailException2 e) {
-          ex = e;
+        catch (CloudMailException2 ex) {
           CheckCancelException(ex);
           throw new CloudMailOffice365Exception(ex);
         }
@@ -293,7 +279,6 @@ namespace nsoftware.@async.CloudMail {
     public async Task ListAttachments(string id, CancellationToken cancellationToken) {
       // ListAttachments reports failures through the same wrapped exception type as the fetch
       // operations.
-      CloudMailException2 ex = null;
       RTKCheck();
       {
         // Await the semaphore unless the component has been disposed.
@@ -305,8 +290,7 @@ namespace nsoftware.@async.CloudMail {
 
           return;
         }
-        catch (CloudMailException2 e) {
-          ex = e;
+        catch (CloudMailException2 ex) {
           CheckCancelException(ex);
           throw new CloudMailOffice365Exception(ex);
         }
@@ -332,7 +316,6 @@ namespace nsoftware.@async.CloudMail {
     public async Task ListCategories(CancellationToken cancellationToken) {
       // ListCategories takes no arguments beyond the token, but still waits its turn on
       // ListCategoriesGuard.
-      CloudMailException2 ex = null;
       RTKCheck();
       {
         // Await the semaphore unless the component has been disposed.
@@ -344,8 +327,7 @@ namespace nsoftware.@async.CloudMail {
 
           return;
         }
-        catch (CloudMailException2 e) {
-          ex = e;
+        catch (CloudMailException2 ex) {
           CheckCancelException(ex);
           throw new CloudMailOffice365Exception(ex);
         }
@@ -373,7 +355,6 @@ namespace nsoftware.@async.CloudMail {
     public async Task ListChanges(string id, int maxPageSize, CancellationToken cancellationToken) {
       // maxPageSize is passed straight through with no range check at this level, so a zero or
       // negative value reaches obj unchanged.
-      CloudMailException2 ex = null;
       RTKCheck();
       {
         // Await the semaphore unless the component has been disposed.
@@ -387,8 +368,7 @@ namespace nsoftware.@async.CloudMail {
 
           return;
         }
-        catch (CloudMailException2 e) {
-          ex = e;
+        catch (CloudMailException2 ex) {
           CheckCancelException(ex);
           throw new CloudMailOffice365Exception(ex);
         }
@@ -414,7 +394,6 @@ namespace nsoftware.@async.CloudMail {
     /// <returns>A task representing the asynchronous operation.</returns>
     public async Task ListFolders(string parentFolderId, CancellationToken cancellationToken) {
       // parentFolderId is passed through unchecked, so a null or empty ID reaches obj unchanged.
-      CloudMailException2 ex = null;
       RTKCheck();
       {
         // Await the semaphore unless the component has been disposed.
@@ -426,8 +405,7 @@ namespace nsoftware.@async.CloudMail {
 
           return;
         }
-        catch (CloudMailException2 e) {
-          ex = e;
+        catch (CloudMailException2 ex) {
           CheckCancelException(ex);
           throw new CloudMailOffice365Exception(ex);
         }
@@ -456,7 +434,6 @@ namespace nsoftware.@async.CloudMail {
     public async Task ListMessages(string folderId, string filter, CancellationToken cancellationToken) {
       // The filter string is passed through unchanged; it must already be a valid service filter
       // expression, as in the parameter example.
-      CloudMailException2 ex = null;
       RTKCheck();
       {
         // Await the semaphore unless the component has been disposed.
@@ -469,8 +446,7 @@ namespace nsoftware.@async.CloudMail {
 
           return;
         }
-        catch (CloudMailException2 e) {
-          ex = e;
+        catch (CloudMailException2 ex) {
           CheckCancelException(ex);
           throw new CloudMailOffice365Exception(ex);
         }
