@@ -46,8 +46,7 @@ namespace nsoftware.@async.CloudMail {
         // The token is set on obj just before the call and reset to CancellationToken.None in
         // finally, so a later operation never inherits a token from a finished or failed one.
         obj.s(cancellationToken);
-        string ret = await obj.Config(configurationString);
-        return ret;
+        return await obj.Config(configurationString);
       }
       catch (GraphMail.CloudMailException2 ex) {
         // CheckCancelException runs first so a cancellation can leave as its own exception; any
@@ -79,7 +78,7 @@ namespace nsoftware.@async.CloudMail {
     // released for a wait that never succeeded.
     if (!disposed) await CopyGuard.WaitAsync(cancellationToken);
     try {
-      // The token and reset pattern here matches GetConfigAsync: set before the service call,
+      // The token and reset pattern here matches Config: set before the service call,
       // cleared in finally whether the copy succeeds, fails or is cancelled.
       obj.s(cancellationToken);
       await obj.Copy(id, destinationId);
