@@ -200,7 +200,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             try {
               // Null clears the setting. Otherwise the core object inside the wrapper is stored,
               // not a copy, so later changes made through the same wrapper reach the component.
-              obj.gD(value == null ? null : ((FirewallCore) value.Unwrap()));
+              obj.gD(value == null ? null : value.Unwrap());
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -584,7 +584,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             try {
               // As with Firewall, the wrapped core object is stored directly, and null clears the
               // setting.
-              obj.bj(value == null ? null : ((ProxyCore) value.Unwrap()));
+              obj.bj(value == null ? null : value.Unwrap());
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -633,7 +633,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           set {
             try {
               // Null removes the accepted-certificate override.
-              obj.Jf(value == null ? null : ((CertificateCore) value.Unwrap()));
+              obj.Jf(value == null ? null : value.Unwrap());
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -662,7 +662,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           set {
             try {
               // Null removes the client certificate.
-              obj.JL(value == null ? null : ((CertificateCore) value.Unwrap()));
+              obj.JL(value == null ? null : value.Unwrap());
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
