@@ -84,7 +84,7 @@ namespace nsoftware.@async.CloudMail {
         // The starting values match the DefaultValue attributes of the receipt properties.
         obj.SetAutoRefresh(false);
         obj.SetHasNextPage(false);
-        obj.JY(0);
+        obj.JY((int)Office365SSLProviders.sslpAutomatic);
       } catch (CloudMailException2) { }
 
       if (rtk != null) {

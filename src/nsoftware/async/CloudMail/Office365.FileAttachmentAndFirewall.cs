@@ -10,11 +10,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using nsoftware.CloudMail;
 
-// EZ-Async Headers
 using System.IO; // for Stream
-using System.Threading; // for CancellationToken
 
-//end EZ-Async Headers
 #endregion
 
 namespace nsoftware.@async.CloudMail {
@@ -183,7 +180,7 @@ namespace nsoftware.@async.CloudMail {
         return new GraphMail.LicenseBlob(null);
       }
     }
-    #region Nested Classes
+    #region Attachment and Firewall Types
 
     /// <summary>
     ///   File attachment information
@@ -385,9 +382,8 @@ namespace nsoftware.@async.CloudMail {
       public Stream InputStream {
         get {
           try {
-            // The cast back to Stream succeeds because the stored value derives from the type used
-            // by the setter.
-            return (Stream) obj.u();
+            // Returns the stream wrapper the setter stored, which is itself a Stream.
+            return obj.u();
           } catch (GraphMail.CloudMailException2 ex) {
             throw new CloudMailException(ex);
           }
