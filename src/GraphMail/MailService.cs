@@ -343,7 +343,7 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// SMTP has no token state, so it gets an empty OAuthConfig and no client is created.
+		/// Amazon SES has no token state, so it gets an empty OAuthConfig and no client is created.
 		/// </summary>
 		public OAuthConfig GetServiceResult()
 		{
@@ -438,7 +438,7 @@ namespace GraphMail
 			return retval;
 		}
 		/// <summary>
-		/// Only refreshes the access token of the two token providers; for SMTP it does nothing.
+		/// Only refreshes the access token of the two token providers; for Amazon SES it does nothing.
 		/// </summary>
 		public void ProcessQueue()
 		{
@@ -477,14 +477,14 @@ namespace GraphMail
 		/// <summary>
 		/// Index must be below the current attachment count, or error 202 is thrown.
 		/// </summary>
-		public void SetAttachmentStream(int i, AttachmentStream o)
+		public void SetAttachmentStream(int index, AttachmentStream inputStream)
 		{
-			if (mailer.d().Count <= i)
+			if (mailer.d().Count <= index)
 			{
 				throw new MailException(202, "Error: Bad Message Attachments size.");
 			}
 
-			((MailAttachment)(mailer.d()[i])).A(o);
+			((MailAttachment)(mailer.d()[index])).A(inputStream);
 		}
 
 		/// <summary>
@@ -493,18 +493,18 @@ namespace GraphMail
 		/// </summary>
 		public void SendQueuedDirectory(string queuedir)
 		{
-			FileHandle d = new FileHandle(queuedir);
+			FileHandle queueFolder = new FileHandle(queuedir);
 			// The normalized path replaces the argument, so the error text and per-file paths use
 			// that form.
-			queuedir = d.YO();
-			if (!d.s())
+			queuedir = queueFolder.YO();
+			if (!queueFolder.s())
 			{
 				string error = "Could not find QueueDir \"" + queuedir + "\".";
 
 				throw new MailException(202, error);
 			}
 
-			string[] list = d.j(new DirectoryFilter());
+			string[] list = queueFolder.j(new DirectoryFilter());
 			if ((list == null) || (list.Length == 0))
 			{
 				return;
@@ -531,8 +531,8 @@ namespace GraphMail
 		{
 			KV();
 
-			FileHandle fmsg = null;
-			FileReaderStream fstr = null;
+			FileHandle messageFile = null;
+			FileReaderStream input = null;
 
 			// Adds the separator only when missing, so "q" and "q/" give the same full path.
 			if (!queueDir.EndsWith(FileHandle.w(), StringComparison.Ordinal))
@@ -543,15 +543,15 @@ namespace GraphMail
 			string path = queueDir + filename;
 			// Path without its extension; for "q/msg.queued" this gives "q/msg", from which the
 			// ".sending", ".sent" and ".failed" names are built.
-			string pathwoe = MailUtils.q(path, 0, path.LastIndexOf(".", StringComparison.Ordinal));
+			string basePath = MailUtils.q(path, 0, path.LastIndexOf(".", StringComparison.Ordinal));
 
-			fmsg = new FileHandle(path);
+			messageFile = new FileHandle(path);
 
 			// If the rename fails, nothing has been read or sent and the file keeps its
 			// original name.
-			if (!fmsg.A(new FileHandle(pathwoe + ".sending")))
+			if (!messageFile.A(new FileHandle(basePath + ".sending")))
 			{
-				throw new MailException(306, "Could not create file \"" + pathwoe + ".sending\".");
+				throw new MailException(306, "Could not create file \"" + basePath + ".sending\".");
 			}
 
 			bool success = false;
@@ -560,19 +560,19 @@ namespace GraphMail
 			{
 				// After the rename the old handle no longer names a file, so a new handle for the
 				// ".sending" file is opened.
-				fmsg = new FileHandle(pathwoe + ".sending");
-				fstr = new FileReaderStream(fmsg.YO(), "r");
-				BinaryBuffer readval = new BinaryBuffer();
+				messageFile = new FileHandle(basePath + ".sending");
+				input = new FileReaderStream(messageFile.YO(), "r");
+				BinaryBuffer content = new BinaryBuffer();
 
 				byte[] buffer = new byte[65536];
-				int nb = 0;
+				int count = 0;
 
-				while ((nb = fstr.r(buffer, 0, buffer.Length)) > 0)
+				while ((count = input.r(buffer, 0, buffer.Length)) > 0)
 				{
-					readval.j(buffer, 0, nb);
+					content.j(buffer, 0, count);
 				}
 
-				mimeBuffer.v(MailUtils.JT(readval.j()));
+				mimeBuffer.v(MailUtils.JT(content.j()));
 
 				ApplySettings();		// initialize underlying service
 
@@ -610,7 +610,7 @@ namespace GraphMail
 				{
 					// Close errors are swallowed so the finally block still goes on to rename or
 					// delete the file.
-					if (fstr != null) fstr.d();
+					if (input != null) input.d();
 				}
 				catch (IOException)
 				{
@@ -622,16 +622,16 @@ namespace GraphMail
 				{
 					if (keepQueue)
 					{
-						if (!fmsg.A(new FileHandle(pathwoe + ".sent"))) throw new MailException(306, "Could not create file \"" + pathwoe + ".sent\".");
+						if (!messageFile.A(new FileHandle(basePath + ".sent"))) throw new MailException(306, "Could not create file \"" + basePath + ".sent\".");
 					}
 					else
 					{
-						if (!fmsg.f()) throw new MailException(304, "Could not delete file \"" + pathwoe + ".sending\".");
+						if (!messageFile.f()) throw new MailException(304, "Could not delete file \"" + basePath + ".sending\".");
 					}
 				}
 				else
 				{
-					if (!fmsg.A(new FileHandle(pathwoe + ".failed"))) throw new MailException(306, "Could not create file \"" + pathwoe + ".failed\".");
+					if (!messageFile.A(new FileHandle(basePath + ".failed"))) throw new MailException(306, "Could not create file \"" + basePath + ".failed\".");
 				}
 			}
 		}
@@ -646,13 +646,13 @@ namespace GraphMail
 
 			mimeBuffer.u();
 
-			FileHandle fil;
+			FileHandle queueFile;
 			string tempfile;
 			int n;
 
 			if (queueToMemory)
 			{
-				StreamCollector mstr = new StreamCollector();
+				StreamCollector collector = new StreamCollector();
 
 				byte[] result;
 
@@ -663,13 +663,13 @@ namespace GraphMail
 					lock (hlh)
 					{
 						CloseOutputStream();
-						outputStream = mstr;
+						outputStream = collector;
 					}
 					BuildMimeMessage();
 
 					outputStream.Ko(MailUtils.JI(mimeBuffer.s()));
 
-					result = mstr.G();
+					result = collector.G();
 				}
 				catch (IOException ex)
 				{
@@ -686,10 +686,9 @@ namespace GraphMail
 			}
 			else
 			{
-				fil = null;
-				fil = FileHandle.G(message);
+				queueFile = FileHandle.G(message);
 
-				tempfile = fil.YO();
+				tempfile = queueFile.YO();
 
 				try
 				{
@@ -714,10 +713,10 @@ namespace GraphMail
 				string queuedPath = MailUtils.q(tempfile, 0, tempfile.LastIndexOf(".", StringComparison.Ordinal));
 				n = 0;
 				bool queued;
-				while (!(queued = fil.A(new FileHandle(queuedPath + ".queued"))) && (n < 10000))
+				while (!(queued = queueFile.A(new FileHandle(queuedPath + ".queued"))) && (n < 10000))
 				{
-					string pathwoe = MailUtils.q(tempfile, 0, tempfile.LastIndexOf(".", StringComparison.Ordinal));
-					queuedPath = pathwoe + "_" + (n++).ToString();
+					string basePath = MailUtils.q(tempfile, 0, tempfile.LastIndexOf(".", StringComparison.Ordinal));
+					queuedPath = basePath + "_" + (n++).ToString();
 				}
 				if (!queued) throw new MailException(306, "Could not create file \"" + queuedPath + ".queued\".");
 
@@ -727,12 +726,12 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// Send passes 1; any other nonzero count claims the busy slot and returns at once, and 0
+		/// Send passes 1; any other nonzero action claims the busy slot and returns at once, and 0
 		/// skips it and goes to base.KB.
 		/// </summary>
-		private void DoAction(int count)
+		private void DoAction(int action)
 		{
-			if (count == 0)
+			if (action == 0)
 			{
 				base.KB();
 				return;
@@ -747,15 +746,12 @@ namespace GraphMail
 					throw new MailException(701, "Busy performing current action.");
 				}
 				KV();
-				currentAction = count;
+				currentAction = action;
 			}
 
 			try
 			{
-				int count_ = count;
-				int userInt = count_;
-
-				if (userInt != 1)
+				if (action != 1)
 				{
 					return;
 				}
@@ -972,7 +968,7 @@ namespace GraphMail
 	}
 
 	/// <summary>
-	/// Passes the SMTP engine's log and security events to the owning MailService; the identity
+	/// Passes the Amazon SES engine's log and security events to the owning MailService; the identity
 	/// list event is ignored.
 	/// </summary>
 	internal sealed class SmtpEventForwarder : IMailClient4, IMailClient2
