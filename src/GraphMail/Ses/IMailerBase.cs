@@ -8,7 +8,7 @@ namespace GraphMail
 	/// <summary>
 	/// The header half of the message composer: addresses, subject, importance, receipts and other
 	/// headers. ComposeMessage puts them on a body and splits the encoded message into the header
-	/// block j() and the body bytes.
+	/// block GetHeaderBlock() and the body bytes.
 	/// </summary>
 	internal class IMailerBase : IAsyncEngine
 	{
@@ -82,7 +82,7 @@ namespace GraphMail
 		/// <summary>
 		/// SendTo.
 		/// </summary>
-		public new string q()
+		public string q()
 		{
 			return sendTo;
 		}
@@ -206,7 +206,7 @@ namespace GraphMail
 
 		/// <summary>
 		/// Puts the headers on the body, encodes the message in 7 bit and splits it at the blank
-		/// line into j() and bodyBytes.
+		/// line into GetHeaderBlock() and bodyBytes.
 		/// </summary>
 		protected internal void ComposeMessage(MK.MimeEntity body)
 		{

@@ -63,7 +63,7 @@ namespace GraphMail
 		{
 			return composer.v();
 		}
-		public new void k(string value)
+		public void k(string value)
 		{
 			composer.d(value);
 		}
@@ -109,7 +109,7 @@ namespace GraphMail
 		}
 
 		// MessageText
-		public new string u()
+		public string u()
 		{
 			return composer.gJ();
 		}
@@ -119,11 +119,11 @@ namespace GraphMail
 		}
 
 		// OtherHeaders (mail headers; the HTTP ones of the base stay apart)
-		public new string gY()
+		public string gY()
 		{
 			return composer.GetOtherHeaders();
 		}
-		public new void gU(string value)
+		public void gU(string value)
 		{
 			composer.ob(value);
 		}
@@ -139,7 +139,7 @@ namespace GraphMail
 		}
 
 		// ReplyTo
-		public new string w()
+		public string w()
 		{
 			return ((IMailerBase)composer).z();
 		}
@@ -159,7 +159,7 @@ namespace GraphMail
 		}
 
 		// Subject
-		public new string y()
+		public string y()
 		{
 			return composer.ss();
 		}
@@ -173,7 +173,7 @@ namespace GraphMail
 		{
 			return identityMarker;
 		}
-		public new void M(string value)
+		public void M(string value)
 		{
 			identityMarker = (value == null) ? "" : value;
 		}
@@ -214,21 +214,21 @@ namespace GraphMail
 		/// <summary>
 		/// SetAttachmentInStream.
 		/// </summary>
-		public void j(int i, AttachmentStream s)
+		public void j(int index, AttachmentStream inputStream)
 		{
-			if (hr().Count <= i)
+			if (hr().Count <= index)
 			{
 				throw new MailException(202, "Error: Bad Message Attachments size.");
 			}
-			((MailAttachment)hr()[i]).A(s);
+			((MailAttachment)hr()[index]).A(inputStream);
 		}
 
 		/// <summary>
 		/// SetMessageHTMLStream.
 		/// </summary>
-		public void To(AttachmentStream s)
+		public void To(AttachmentStream messageStream)
 		{
-			composer.SetHtmlStream(s);
+			composer.SetHtmlStream(messageStream);
 		}
 
 		#endregion
@@ -497,7 +497,7 @@ namespace GraphMail
 		/// <summary>
 		/// GetXValue: a value of the last XML response, "" when the path is not there.
 		/// </summary>
-		public new string v(string xpath)
+		public string v(string xpath)
 		{
 			string value = GetResponseText(xpath);
 			return (value == null) ? "" : value;

@@ -7,8 +7,9 @@ using MK = MimeKit;
 namespace GraphMail
 {
 	/// <summary>
-	/// The message composer: text and HTML bodies, attachments and embedded images. X() builds the
-	/// body, M() puts the headers on it; then j() and sj() give the header block and the body.
+	/// The message composer: text and HTML bodies, attachments and embedded images. BuildBody() builds
+	/// the body, AddHeaders() puts the headers on it; then GetHeaderBlock() and GetBodyBytes() give the
+	/// header block and the body.
 	/// </summary>
 	internal sealed class MailerCore : IMailerBase
 	{
@@ -45,11 +46,11 @@ namespace GraphMail
 		/// <summary>
 		/// MessageHTML.
 		/// </summary>
-		public new string L()
+		public string L()
 		{
 			return messageHtml;
 		}
-		public new void I(string value)
+		public void I(string value)
 		{
 			messageHtml = value;
 		}
@@ -77,7 +78,7 @@ namespace GraphMail
 		/// <summary>
 		/// AddAttachment.
 		/// </summary>
-		public new void L(string file)
+		public void L(string file)
 		{
 			attachments.Add(new MailAttachment(file));
 		}
@@ -86,7 +87,7 @@ namespace GraphMail
 		/// ParseHTML: when on, local files the HTML names in src attributes are embedded and
 		/// referred to by content id.
 		/// </summary>
-		public new bool z()
+		public bool z()
 		{
 			return parseHtml;
 		}
@@ -149,9 +150,9 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// Puts the headers on the body X() built.
+		/// Puts the headers on the body BuildBody() built.
 		/// </summary>
-		public new void M()
+		public void M()
 		{
 			ComposeMessage(body);
 		}

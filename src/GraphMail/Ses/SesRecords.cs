@@ -190,7 +190,7 @@ namespace GraphMail
 	}
 
 	/// <summary>
-	/// The owner type IEngineCredentials may be given; nothing is called through it.
+	/// The owner type AmazonClient may be given; nothing is called through it.
 	/// </summary>
 	internal interface OwnerClient
 	{
