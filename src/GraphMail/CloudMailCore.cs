@@ -77,17 +77,15 @@ namespace GraphMail {
     }
 
     public int ResetSecretKey(string value) {
-      int retVal = 0;
       this.secretKey.v(value);
       this.secretKey.b();
-      return retVal;
+      return 0;
     }
 
     public int ResetAccessKeyId(string value) {
-      int retVal = 0;
       this.accessKeyId.v(value);
       this.accessKeyId.b();
-      return retVal;
+      return 0;
     }
 
     public new string u() { return GetAccessKeyId(); }
@@ -97,7 +95,6 @@ namespace GraphMail {
     public string k(string url, string data, string headers) { return SendSignedRequest(url, data, headers); }
 
     protected internal int AddSignatureParameters()  {
-      int result = 0;
       signatureCalculator.ResetParameters();
       this.signatureCalculator.AddParameter("AWSAccessKeyId", this.accessKeyId.s());
       this.signatureCalculator.AddParameter("Version", this.apiVersion.s());
@@ -105,7 +102,7 @@ namespace GraphMail {
       this.signatureCalculator.AddParameter("SignatureMethod", "HmacSHA1");
       this.signatureCalculator.AddTimestampParam();
       this.signatureCalculator.SetCanonicalString(this.GetSecretKey());
-      return result;
+      return 0;
     }
 
     protected internal int ResetRequestState() {
@@ -192,7 +189,6 @@ namespace GraphMail {
     }
 
     protected internal int SendRequest(string method, bool reset, bool sign, string url) {
-      int result = 0;
       isJsonResponse = false;
       if(reset) {
         ResetRequestState();
@@ -273,7 +269,7 @@ namespace GraphMail {
       else if(IsXmlResponse()) {
         textReader.X(MailUtils.JO(sn()));
       }
-      return result;
+      return 0;
     }
 
     protected internal int SendBody(string body)  {
@@ -300,7 +296,7 @@ namespace GraphMail {
           verb.v("POST");}
         else
         {
-          verb.JH(httpMethod);;}
+          verb.JH(httpMethod);}
         if(region.A() == 0) {
           this.SetRegion("us-east-1");}
         bC(url);
@@ -314,7 +310,7 @@ namespace GraphMail {
         this.AddHeader("x-amz-content-sha256", payloadHash.s());
         this.SignV4(payloadHash.s());
         if(!this.DispatchByMethod(verb, url)) {
-          this.f(url);;}
+          this.f(url);}
         } else
       {
         TextBuffer target = new TextBuffer();
@@ -430,7 +426,6 @@ namespace GraphMail {
     }
 
     protected internal int ParseHeaders(string text, ParamList names, ParamList values)  {
-      int result = 0;
       ParamList lines = new ParamList();
       TextBuffer name = new TextBuffer();
       TextBuffer value = new TextBuffer();
@@ -450,7 +445,7 @@ namespace GraphMail {
         names.c(name.s());
         values.c(value.s());
       }
-      return result;
+      return 0;
     }
 
     public static void SplitIntoList(string text, string separator, ParamList list) {
@@ -510,7 +505,7 @@ namespace GraphMail {
       }
       else if(query.s("TransferredHeaders")) {
         if(query.u()) {
-          return sz();;}
+          return sz();}
       }
       else if(query.s("SignCustomRequest")) {
         if(query.u()) {
@@ -520,7 +515,7 @@ namespace GraphMail {
       }
       else if(query.s("APIVersion")) {
         if(query.u()) {
-          return apiVersion.s();;}
+          return apiVersion.s();}
         apiVersion.v( query.b() );
         return "";
       }
@@ -559,19 +554,19 @@ namespace GraphMail {
       }
       else if(query.s("SignatureVersion")) {
         if(query.u()) {
-          return this.signatureVersion.s();;}
+          return this.signatureVersion.s();}
         this.signatureVersion.v(query.M());
         return "";
       }
       else if(query.s("Region")) {
         if(query.u()) {
-          return GetRegion();;}
+          return GetRegion();}
         this.SetRegion(query.b());
         return "";
       }
       else if(query.s("NameOnlyQueryParams")) {
         if(query.u()) {
-          return this.nameOnlyQueryParams.s();;}
+          return this.nameOnlyQueryParams.s();}
         this.nameOnlyQueryParams.v( query.b() );
         return "";
       }
@@ -931,7 +926,7 @@ namespace GraphMail {
       }
       output.u();
       if (encoding == 0) {
-        output.s(hash);;}
+        output.s(hash);}
       else if (encoding == 1) {
         TextBuffer raw = new TextBuffer();
         raw.s(hash);
@@ -975,10 +970,9 @@ namespace GraphMail {
     }
 
     public int AddParameter(string name, string value) {
-      int result = 0;
       this.paramNames.c(name);
       this.paramValues.c(value);
-      return result;
+      return 0;
     }
 
     public int ResetParameters() {
@@ -1038,7 +1032,6 @@ namespace GraphMail {
     }
 
     int BuildCanonicalQuery(TextBuffer output)  {
-      int result = 0;
       output.u();
       TextBuffer firstName = new TextBuffer();
       TextBuffer secondName = new TextBuffer();
@@ -1074,11 +1067,10 @@ namespace GraphMail {
         output.u("=");
         output.z(paramValues.u(index), safeChars);
       }
-      return result;
+      return 0;
     }
 
     public int SignQuery(string url, TextBuffer output, string method)  {
-      int result = 0;
       TextBuffer canonicalQuery = new TextBuffer();
       TextBuffer signature = new TextBuffer();
       TextBuffer encodedSignature = new TextBuffer();
@@ -1090,11 +1082,10 @@ namespace GraphMail {
       encodedSignature.Jg(signature.s());
       output.u("&Signature=");
       output.u(encodedSignature.s());
-      return result;
+      return 0;
     }
 
     public int BuildQueryString(TextBuffer output)  {
-      int result = 0;
       output.u();
       for (int index = 0; index < paramNames.s(); index ++) {
         if (output.A() > 0) {
@@ -1108,16 +1099,15 @@ namespace GraphMail {
         output.I('=');
         output.Jg(value.s());
       }
-      return result;
+      return 0;
     }
 
     public int AddTimestampParam() {
-      int result = 0;
       TextBuffer timestamp = new TextBuffer();
       GetIso8601Timestamp(timestamp);
       this.paramNames.c("Timestamp");
       this.paramValues.c(timestamp.s());
-      return result;
+      return 0;
     }
 
     public static int GetTimestamps(TextBuffer dateHeader, TextBuffer amzDate) {
