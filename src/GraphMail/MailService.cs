@@ -171,7 +171,7 @@ namespace GraphMail
 		}
 		public string GetBody()
 		{
-			return ((IMailerBase)mailer).v();
+			return mailer.v();
 		}
 		public string GetCharset()
 		{
@@ -179,7 +179,7 @@ namespace GraphMail
 		}
 		public string GetFrom()
 		{
-			return ((IMailerBase)mailer).t();
+			return mailer.t();
 		}
 		public int GetPort()
 		{
@@ -203,7 +203,7 @@ namespace GraphMail
 		}
 		public string GetServer()
 		{
-			return ((IMailerBase)mailer).q();
+			return mailer.q();
 		}
 		public string GetAttachmentPath()
 		{
@@ -248,7 +248,7 @@ namespace GraphMail
 		}
 		public void SetCharset(string value)
 		{
-			((IMailerBase)mailer).oo(value);
+			mailer.oo(value);
 		}
 		public void SetAttachmentPath(string value)
 		{
@@ -256,7 +256,7 @@ namespace GraphMail
 		}
 		public void SetAuthToken(string value)
 		{
-			((IMailerBase)mailer).oj(value);
+			mailer.oj(value);
 		}
 
 		public FirewallSettings GetSslOptions()
