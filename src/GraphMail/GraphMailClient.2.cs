@@ -211,10 +211,10 @@ namespace GraphMail {
             }
             if (Reader.IsName("AttachmentFragmentSize")) {
               if (Reader.IsGet()) {
-                result = Owner.attachmentFragmentSize.ToString();
+                result = Owner.attachmentChunkSize.ToString();
                 break;
               }
-              Owner.attachmentFragmentSize = Reader.GetInt();
+              Owner.attachmentChunkSize = Reader.GetInt();
               result = "";
               break;
             }

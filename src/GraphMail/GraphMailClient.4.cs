@@ -502,109 +502,108 @@ namespace GraphMail {
         break;
       }
       case 39: {
-        int pageCount = 0;
-        Attachment headerPayload = (Attachment)result;
+        int offset = 0;
+        Attachment attachment = (Attachment)result;
         await primaryHttp.z();
         await primaryHttp.Xu();
         await primaryHttp.L("AttachmentItem");
         await primaryHttp.Xu();
         await primaryHttp.G("attachmentType", "file", 2);
-        await primaryHttp.G("name", headerPayload.q(), 2);
-        await primaryHttp.G("size", headerPayload.u().ToString(), 3);
-        await primaryHttp.G("contentType", headerPayload.ss(), 2);
-        if (headerPayload.b().Length > 0){
-          await primaryHttp.G("contentId", headerPayload.b(), 2);
+        await primaryHttp.G("name", attachment.q(), 2);
+        await primaryHttp.G("size", attachment.u().ToString(), 3);
+        await primaryHttp.G("contentType", attachment.ss(), 2);
+        if (attachment.b().Length > 0){
+          await primaryHttp.G("contentId", attachment.b(), 2);
         }
-        if (headerPayload.j()){
-          await primaryHttp.G("isInline", headerPayload.j().ToString(), 4);
+        if (attachment.j()){
+          await primaryHttp.G("isInline", attachment.j().ToString(), 4);
         }
         await primaryHttp.XV();
         await primaryHttp.XV();
         bT(StringHelper.DT(primaryHttp.u()));
         await bm(2);
         await RefreshAccessAsync();
-        bool isRetry = await secondaryHttp.q("/json/uploadUrl");
-        if (isRetry){
+        bool hasUploadUrl = await secondaryHttp.q("/json/uploadUrl");
+        if (hasUploadUrl){
           bH(secondaryHttp.A());
         } else {
           // A missing uploadUrl stops the upload before any bytes are read from the source.
           throw new CloudMailException2(1301, "Create upload session failed.");
         }
-        byte[] headerBytes = new byte[cap];
-        AttachmentStream2 requestInfo = null;
+        byte[] buffer = new byte[attachmentChunkSize];
+        AttachmentStream2 source = null;
         try {
-          if (headerPayload.s() == 1){
-            requestInfo = headerPayload.L();
-          } else if (headerPayload.s() == 3){
-            requestInfo = new MemoryContentStream(headerPayload.sP());
+          if (attachment.s() == 1){
+            source = attachment.L();
+          } else if (attachment.s() == 3){
+            source = new MemoryContentStream(attachment.sP());
           } else {
-            requestInfo = new ByteContentStream(headerPayload.t());
+            source = new ByteContentStream(attachment.t());
           }
         }
-        catch (System.IO.IOException retryError) {
-          throw new CloudMailException2((Exception)retryError);
+        catch (System.IO.IOException ioError) {
+          throw new CloudMailException2((Exception)ioError);
         }
-        while (pageCount < headerPayload.u()){
-          int statusCode = 0;
-          int headerCount;
-          // The last chunk is cut to what remains: with size 10000 and cap 4096 the chunks are
+        while (offset < attachment.u()){
+          int bytesRead = 0;
+          int length;
+          // The last chunk is cut to what remains: with size 10000 and a fragment size of 4096 the chunks are
           // 4096, 4096 and 1808 bytes.
-          if (pageCount + cap >= headerPayload.u()) headerCount = headerPayload.u() - pageCount; else headerCount = cap;
+          if (offset + attachmentChunkSize >= attachment.u()) length = attachment.u() - offset; else length = attachmentChunkSize;
           // The range end is inclusive, so the first 4096-byte chunk is sent as "bytes
           // 0-4095/10000".
-          string reasonPhrase = "Content-Range:bytes " + pageCount.ToString() + "-" + (pageCount + headerCount - 1).ToString() + "/" + headerPayload.u().ToString();
+          string contentRange = "Content-Range:bytes " + offset.ToString() + "-" + (offset + length - 1).ToString() + "/" + attachment.u().ToString();
           try {
-            int timeout = await requestInfo.s(headerBytes, 0, headerCount);
-            statusCode = timeout;
+            bytesRead = await source.s(buffer, 0, length);
           }
-          catch (System.IO.IOException networkError) {
-            throw new CloudMailException2((Exception)networkError);
+          catch (System.IO.IOException readError) {
+            throw new CloudMailException2((Exception)readError);
           }
-          q(headerBytes, 0, statusCode);
+          q(buffer, 0, bytesRead);
           // The header value is saved here and put back in the finally block, so the chunk PUT
           // goes out without it while later requests still carry it.
-          string locationHeader = ((Logger)this).u();
+          string savedHeader = u();
           try {
             d("");
-            BF(reasonPhrase);
+            BF(contentRange);
             bz("application/octet-stream");
             await bm(5);
           }
           finally {
-            d(locationHeader);
+            d(savedHeader);
             bz("application/json");
             BF("");
           }
           await RefreshAccessAsync();
           // Stops after the chunk that reaches the total size, so nextExpectedRanges is only read
           // while data remains.
-          if (!(pageCount + cap < headerPayload.u())) break;
-          bool isSuccess = await secondaryHttp.q("/json/nextExpectedRanges/[1]");
-          if (isSuccess){
+          if (!(offset + attachmentChunkSize < attachment.u())) break;
+          bool hasNextRange = await secondaryHttp.q("/json/nextExpectedRanges/[1]");
+          if (hasNextRange){
             // The next offset is the start of the server's first expected range ("4096-" or
-            // "4096-9999"); if the field is missing, pageCount stays the same and the same range is
+            // "4096-9999"); if the field is missing, offset stays the same and the same range is
             // sent again.
-            pageCount = int.Parse(secondaryHttp.A().Split('-')[0]);
+            offset = int.Parse(secondaryHttp.A().Split('-')[0]);
           }
         }
         try {
-          if (canRetry && headerPayload.s() == 1) headerPayload.L().hV();
-          if (headerPayload.s() != 1) requestInfo.hV();
+          if (canRetry && attachment.s() == 1) attachment.L().hV();
+          if (attachment.s() != 1) source.hV();
         }
         catch (System.IO.IOException) {
         }
         // The new attachment id is read from the Location response header of the last chunk, not
         // from a JSON body.
-        string[] errorLines = StringHelper.Gs(js(), "\r\n");
-        for (int delay = 0; delay < errorLines.Length; delay++){
-          string errorMessage = errorLines[delay];
-          if (errorMessage.StartsWith("Location:", StringComparison.Ordinal)){
-            string errorCode = StringHelper.Gk(errorMessage, errorMessage.IndexOf(":", StringComparison.Ordinal) + 1);
+        string[] headerLines = StringHelper.Gs(js(), "\r\n");
+        for (int i = 0; i < headerLines.Length; i++){
+          string line = headerLines[i];
+          if (line.StartsWith("Location:", StringComparison.Ordinal)){
+            string location = StringHelper.Gk(line, line.IndexOf(":", StringComparison.Ordinal) + 1);
             // Takes the text after "Attachments('" (13 characters) and drops the last two
             // characters, the closing quote and bracket, leaving the bare id.
-            errorCode = StringHelper.aF(errorCode, errorCode.IndexOf("Attachments('", StringComparison.Ordinal) + 13, errorCode.Length - 2);
-            headerPayload.d(errorCode);
-            attachmentIds.Insert(0, headerPayload);
+            location = StringHelper.aF(location, location.IndexOf("Attachments('", StringComparison.Ordinal) + 13, location.Length - 2);
+            attachment.d(location);
+            attachmentIds.Insert(0, attachment);
             break;
           }
         }

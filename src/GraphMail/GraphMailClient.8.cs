@@ -12,20 +12,6 @@ namespace GraphMail
 	/// </summary>
 	internal sealed partial class GraphMailClient
 	{
-		/// <summary>
-		/// AttachmentFragmentSize, the chunk size of an upload session.
-		/// </summary>
-		private int attachmentFragmentSize
-		{
-			get { return attachmentChunkSize; }
-			set { attachmentChunkSize = value; }
-		}
-
-		private int cap
-		{
-			get { return attachmentChunkSize; }
-		}
-
 		private byte[] GetTransferredData()
 		{
 			return jP();
