@@ -30,7 +30,7 @@ namespace GraphMail {
       FallbackHandler fileHandler = null;
       long fileSize = 0L;
       // A non-empty path or data argument wins over any selected attachment; only an empty string
-      // falls through to selectedIds. A null argument throws here rather than reaching the else
+      // falls through to outgoingAttachments. A null argument throws here rather than reaching the else
       // branch.
       if( pathorfiledata.Length > 0 ) {
         attachment = new Attachment();
@@ -97,7 +97,7 @@ namespace GraphMail {
       attachment.u( ( int )fileSize );
       attachment.sj( attachment.t() );
 
-      // Content larger than maxChunkSize takes the chunked path; anything up to and including it
+      // Content larger than attachmentSimpleUploadLimit takes the chunked path; anything up to and including it
       // is sent as one request.
       if( fileSize > maxChunkSize )
         await SearchMessagesAsync( messageid , attachment );
@@ -118,7 +118,7 @@ namespace GraphMail {
         throw new CloudMailException2( 1301 , "Error: The message id cannot be null." );
 
       // A related message id is optional. When it is given, it is checked first, and operation 13
-      // runs on it as well when isDisposed is set after that check.
+      // runs on it as well when includeNestedItemAttachments is set after that check.
       if( !StringHelper.DM( messageid2 ) ) {
         BuildUrlWithId( 7 , messageid2 );
         await CheckStatusAsync( 7 );

@@ -65,7 +65,7 @@ namespace GraphMail
               // both the content type and the content are non-empty. Otherwise it jumps to "from".
               return !this.HasRetried && this.Owner.redirectUri.Length > 0 && this.Owner.tenantId.Length > 0 ? 6 : 11;
             case 11:
-              // When IsFinal is set, toRecipients is skipped.
+              // When OmitToRecipients is set, toRecipients is skipped.
               return this.IsFinal ? 13 : 12;
             case 16:
               // The attachments array is written only when something is selected. Otherwise step

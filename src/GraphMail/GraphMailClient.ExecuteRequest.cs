@@ -7,22 +7,21 @@ namespace GraphMail {
   /// Dispatches on an operation code after the request has been sent, parsing the JSON response
   /// into the cached lists; a code that matches no case does nothing.
   /// </summary>
-  internal async Task LogEventAsync(int page, object result, object content){
+  internal async Task LogEventAsync(int request, object arg1, object arg2){
     // Renews the token first when the client reports it can and the response format is empty, so
     // the requests below carry the fresh value from oauthClient.A().
     if (oauthClient.L() && oauthClient.j() && StringHelper.DM(responseFormat)){
       await oauthClient.e(false);
       rK(oauthClient.A());
     }
-    int pageSize = page;
-    switch (pageSize){
+    switch (request){
       case 0:
       case 1:
       case 36: {
         BF(!StringHelper.DM(pendingEmail) ? "Prefer:" + pendingEmail : "");
         await bi(1);
         await RefreshAccessAsync();
-        // When @odata.nextLink is absent, nextLink is cleared to an empty string so the caller can
+        // When @odata.nextLink is absent, messagesNextLink is cleared to an empty string so the caller can
         // tell the last page has been reached.
         bool isDone = await secondaryHttp.q("/json/@odata.nextLink");
         if (isDone){
@@ -37,25 +36,25 @@ namespace GraphMail {
           seenIds.Add(itemInfo);
           pageInfo = pageInfo.v();
           // The event fires once for each item, in response order, after the item has been added
-          // to seenIds.
+          // to messages.
           FireMessageList(itemInfo.Gi(), itemInfo.Gf(), itemInfo.Gd(), itemInfo.Gc(), itemInfo.GA(), itemInfo.G(), itemInfo.d(), itemInfo.q(), itemInfo.A());
         }
         break;
       }
       case 2: {
-        int retryCount = (int)result;
+        int maxPageSize = (int)arg1;
         // A size of zero or less sends no Prefer header, which leaves the page size to the server.
-        BF(retryCount > 0 ? "Prefer: odata.maxpagesize=" + retryCount.ToString() : "");
+        BF(maxPageSize > 0 ? "Prefer: odata.maxpagesize=" + maxPageSize.ToString() : "");
         await bm(1);
         await RefreshAccessAsync();
-        bool isCancelled = await secondaryHttp.q("/json/@odata.nextLink");
-        if (isCancelled){
+        bool hasNextLink = await secondaryHttp.q("/json/@odata.nextLink");
+        if (hasNextLink){
           deltaLink = secondaryHttp.A();
         } else {
           deltaLink = "";
         }
         // Within one response the next link is stored in deltaLink and the delta link in
-        // refreshToken; both are cleared when they are absent.
+        // deltaNextLink; both are cleared when they are absent.
         bool isReady = await secondaryHttp.q("/json/@odata.deltaLink");
         if (isReady){
           refreshToken = secondaryHttp.A();
@@ -76,7 +75,7 @@ namespace GraphMail {
         await bm(2);
         await RefreshAccessAsync();
         secondaryHttp.e("/json");
-        // Single-item results go to index 0, so the newest item is always seenIds[0].
+        // Single-item results go to index 0, so the newest item is always messages[0].
         seenIds.Insert(0, yu(secondaryHttp.p()));
         break;
       }
@@ -108,8 +107,8 @@ namespace GraphMail {
         break;
       }
       case 8: {
-        string cursor = await yv((string)result);
-        bT(StringHelper.DT(cursor));
+        string messageJson = await yv((string)arg1);
+        bT(StringHelper.DT(messageJson));
         try {
           // The PATCH verb is reset in finally, so a failed update cannot leave later requests
           // sending PATCH.
@@ -137,7 +136,7 @@ namespace GraphMail {
       case 11: {
         await primaryHttp.z();
         await primaryHttp.Xu();
-        await primaryHttp.G("destinationId", (string)result, 2);
+        await primaryHttp.G("destinationId", (string)arg1, 2);
         await primaryHttp.XV();
         bT(StringHelper.DT(primaryHttp.u()));
         await bm(2);
@@ -155,7 +154,7 @@ namespace GraphMail {
       case 13: {
         await bm(1);
         await RefreshAccessAsync();
-        // The list is emptied first, so attachmentIds holds only the latest listing.
+        // The list is emptied first, so attachments holds only the latest listing.
         attachmentIds.Clear();
         secondaryHttp.e("/json/value");
         var parentFolder = secondaryHttp.p().r();
@@ -168,7 +167,7 @@ namespace GraphMail {
         break;
       }
       case 14: {
-        Attachment lastPayload = (Attachment)result;
+        Attachment lastPayload = (Attachment)arg1;
         string name = "";
         int total = lastPayload.s();
         // Source kind 1 is a stream, 3 is held content and anything else is a byte array, and each
@@ -205,7 +204,7 @@ namespace GraphMail {
             await primaryHttp.X(lastPayload.v());
           }
           else {
-            // Builds the item attachment from the message at the front of seenIds, so a message
+            // Builds the item attachment from the message at the front of messages, so a message
             // must have been fetched or created before this call.
             AttachmentLoader sourceItem = (AttachmentLoader)seenIds[0];
             await primaryHttp.Xu();
@@ -284,8 +283,8 @@ namespace GraphMail {
       case 18: {
         await primaryHttp.z();
         await primaryHttp.Xu();
-        await primaryHttp.G("displayName", (string)result, 2);
-        await primaryHttp.G("color", (string)content, 2);
+        await primaryHttp.G("displayName", (string)arg1, 2);
+        await primaryHttp.G("color", (string)arg2, 2);
         await primaryHttp.XV();
         bT(StringHelper.DT(primaryHttp.u()));
         await bm(2);
@@ -308,7 +307,7 @@ namespace GraphMail {
       case 20: {
         await primaryHttp.z();
         await primaryHttp.Xu();
-        await primaryHttp.G("color", (string)result, 2);
+        await primaryHttp.G("color", (string)arg1, 2);
         await primaryHttp.XV();
         bT(StringHelper.DT(primaryHttp.u()));
         try {
@@ -346,8 +345,8 @@ namespace GraphMail {
         break;
       }
       case 24: {
-        int attempts = (int)result;
-        BF(attempts > 0 ? "Prefer: odata.maxpagesize=" + attempts.ToString() : "");
+        int maxPageSize = (int)arg1;
+        BF(maxPageSize > 0 ? "Prefer: odata.maxpagesize=" + maxPageSize.ToString() : "");
         await bm(1);
         await RefreshAccessAsync();
         bool hasMore = await secondaryHttp.q("/json/@odata.nextLink");
@@ -374,7 +373,7 @@ namespace GraphMail {
       case 26: {
         await primaryHttp.z();
         await primaryHttp.Xu();
-        await primaryHttp.G("displayName", (string)result, 2);
+        await primaryHttp.G("displayName", (string)arg1, 2);
         await primaryHttp.XV();
         bT(StringHelper.DT(primaryHttp.u()));
         await bm(2);
@@ -395,7 +394,7 @@ namespace GraphMail {
       case 28: {
         await primaryHttp.z();
         await primaryHttp.Xu();
-        await primaryHttp.G("displayName", (string)result, 2);
+        await primaryHttp.G("displayName", (string)arg1, 2);
         await primaryHttp.XV();
         bT(StringHelper.DT(primaryHttp.u()));
         try {
@@ -416,7 +415,7 @@ namespace GraphMail {
       case 31: {
         await primaryHttp.z();
         await primaryHttp.Xu();
-        await primaryHttp.G("destinationId", (string)result, 2);
+        await primaryHttp.G("destinationId", (string)arg1, 2);
         await primaryHttp.XV();
         bT(StringHelper.DT(primaryHttp.u()));
         await bm(2);
@@ -428,19 +427,19 @@ namespace GraphMail {
         await primaryHttp.Xu();
         await primaryHttp.G("message", downloadUrl, 6);
         // A null flag is sent as an empty value.
-        await primaryHttp.G("saveToSentItems", result?.ToString() ?? "", 4);
+        await primaryHttp.G("saveToSentItems", arg1?.ToString() ?? "", 4);
         await primaryHttp.XV();
         bT(StringHelper.DT(primaryHttp.u()));
         await bm(2);
         break;
       }
       case 40: {
-        string mimeType = (string)result;
+        string mimeText = (string)arg1;
         try {
           // Sending a MIME message needs a text/plain body; the finally block restores the JSON
           // content type even when the request fails.
           bz("text/plain");
-          bT(StringHelper.j(StringHelper.De(mimeType)));
+          bT(StringHelper.j(StringHelper.De(mimeText)));
           await bm(2);
         }
         finally {
@@ -449,20 +448,20 @@ namespace GraphMail {
         break;
       }
       case 33: {
-        string localPath = (string)result;
-        string remotePath = "";
-        // An empty comment falls back to tenantId, and only then is a full message body built and
+        string comment = (string)arg1;
+        string messageJson = "";
+        // An empty comment falls back to bodyContent, and only then is a full message body built and
         // sent along with it.
-        if (localPath.Length == 0){
-          if (tenantId.Length > 0) localPath = tenantId;
-          remotePath = await sW(true, true);
+        if (comment.Length == 0){
+          if (tenantId.Length > 0) comment = tenantId;
+          messageJson = await sW(true, true);
         }
         await primaryHttp.z();
         await primaryHttp.Xu();
-        await o(primaryHttp, "comment", localPath);
-        await X(primaryHttp, "toRecipients", (string)content);
-        if (remotePath.Length > 0){
-          await primaryHttp.G("message", remotePath, 6);
+        await o(primaryHttp, "comment", comment);
+        await X(primaryHttp, "toRecipients", (string)arg2);
+        if (messageJson.Length > 0){
+          await primaryHttp.G("message", messageJson, 6);
         }
         await primaryHttp.XV();
         bT(StringHelper.DT(primaryHttp.u()));
@@ -471,19 +470,19 @@ namespace GraphMail {
       }
       case 34:
       case 35: {
-        string messageId = (string)result;
-        string subject = "";
-        // Same fallback as above: an empty comment takes tenantId, and the message body is
+        string comment = (string)arg1;
+        string messageJson = "";
+        // Same fallback as above: an empty comment takes bodyContent, and the message body is
         // included only when one is built.
-        if (messageId.Length == 0){
-          if (tenantId.Length > 0) messageId = tenantId;
-          subject = await ye(true);
+        if (comment.Length == 0){
+          if (tenantId.Length > 0) comment = tenantId;
+          messageJson = await ye(true);
         }
         await primaryHttp.z();
         await primaryHttp.Xu();
-        await primaryHttp.G("comment", messageId, 2);
-        if (subject.Length > 0){
-          await primaryHttp.G("message", subject, 6);
+        await primaryHttp.G("comment", comment, 2);
+        if (messageJson.Length > 0){
+          await primaryHttp.G("message", messageJson, 6);
         }
         await primaryHttp.XV();
         bT(StringHelper.DT(primaryHttp.u()));
@@ -491,19 +490,19 @@ namespace GraphMail {
         break;
       }
       case 37: {
-        string recipient = (string)result;
-        string folderName = (string)content;
-        if (folderName.Length > 0) bT(StringHelper.DT(folderName));
+        string httpMethod = (string)arg1;
+        string body = (string)arg2;
+        if (body.Length > 0) bT(StringHelper.DT(body));
         // Here the first argument is used as the HTTP verb for a raw request, with an optional
         // body; the send clears it, so later requests use their own verbs again.
-        dC(recipient);
+        dC(httpMethod);
         await bm(2);
         await RefreshAccessAsync();
         break;
       }
       case 39: {
         int offset = 0;
-        Attachment attachment = (Attachment)result;
+        Attachment attachment = (Attachment)arg1;
         await primaryHttp.z();
         await primaryHttp.Xu();
         await primaryHttp.L("AttachmentItem");

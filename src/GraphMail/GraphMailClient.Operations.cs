@@ -8,7 +8,7 @@ namespace GraphMail
 	/// <summary>
 	/// The operations of the engine: the launchers of the state machines, the operations written
 	/// as MailGraphClient does them, the parsers of the responses, and the event forwarders. The
-	/// request codes are those of BuildRequestUrl and LogEventAsync.
+	/// request codes are those of BuildRequestUrl and ExecuteRequestAsync.
 	/// </summary>
 	internal sealed partial class GraphMailClient
 	{
@@ -699,7 +699,7 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// Builds the message JSON: HasRetried leaves out the body, IsFinal the toRecipients.
+		/// Builds the message JSON: OmitBody leaves out the body, OmitToRecipients the toRecipients.
 		/// </summary>
 		private sealed partial class ErrorStateMachine
 		{

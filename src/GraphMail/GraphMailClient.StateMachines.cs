@@ -52,7 +52,7 @@ namespace GraphMail {
             pendingAwaiter = default(TaskAwaiter<string>);
             State = -1;
             awaiter.GetResult();
-            // The same Reader is passed again, so the base handler sees the original name and
+            // The same Query is passed again, so the base handler sees the original name and
             // value, not the OAuth reply.
             awaiter = Owner.BaseConfigAsync(Reader).GetAwaiter();
             if (!awaiter.IsCompleted) {
@@ -143,7 +143,7 @@ namespace GraphMail {
                 result = Owner.queryNames.GetCount().ToString();
                 break;
               }
-              // GetInt is called twice on the same Reader; both lists receive whatever each call
+              // GetInt is called twice on the same Query; both lists receive whatever each call
               // returns.
               Owner.queryNames.SetCount(Reader.GetInt());
               Owner.queryValues.SetCount(Reader.GetInt());
@@ -227,7 +227,7 @@ namespace GraphMail {
               result = "";
               break;
             }
-            // The X names move through the parsed response held by secondaryHttp: XPath sets the
+            // The X names move through the parsed response held by responseJson: XPath sets the
             // current position and the read-only names below report on it.
             if (Reader.IsName("XPath")) {
               if (Reader.IsGet()) {
@@ -382,7 +382,7 @@ namespace GraphMail {
             // name.
             if ((Reader.IsName("ItemAttachmentFrom") || Reader.IsName("ItemAttachmentCc") || Reader.IsName("ItemAttachmentSentDate") || Reader.IsName("ItemAttachmentSubject") || Reader.IsName("ItemAttachmentTo")) && Reader.IsGet()) {
               itemIndex = Reader.GetIndex();
-              // Bounds are checked against attachmentIds, the list the entries are read from.
+              // Bounds are checked against attachments, the list the entries are read from.
               if (itemIndex < 0 || itemIndex >= Owner.attachmentIds.Count) {
                 result = "";
                 break;
@@ -504,8 +504,8 @@ namespace GraphMail {
       }
     }
     /// <summary>
-    /// Builds and sends a request whose kind depends on whether a recipient was given: 0 when
-    /// Recipient is null or empty, 1 otherwise.
+    /// Builds and sends a request whose kind depends on whether a folder id was given: 0 when
+    /// FolderId is null or empty, 1 otherwise.
     /// </summary>
     private sealed class ForwardStateMachine : IAsyncStateMachine {
       public int State;
@@ -521,8 +521,8 @@ namespace GraphMail {
           TaskAwaiter awaiter;
           if (state != 0) {
             optionKind = StringHelper.IsNullOrEmpty(Recipient) ? 0 : 1;
-            // The URL is built before the await because CheckStatusAsync is given the same kind;
-            // both steps must use the same optionKind.
+            // The URL is built before the await because ExecuteRequestAsync is given the same kind;
+            // both steps must use the same request kind.
             Owner.BuildRequestUrl(optionKind, Recipient, Owner.clientId, Subject);
             awaiter = Owner.CheckStatusAsync(optionKind).GetAwaiter();
             if (!awaiter.IsCompleted) {
@@ -643,7 +643,7 @@ namespace GraphMail {
       }
     }
     /// <summary>
-    /// Request kind 8: the id goes into the URL and is also passed to HandleErrorAsync.
+    /// Request kind 8: the id goes into the URL and is also passed to ExecuteRequestAsync.
     /// </summary>
     private sealed class CreateReplyStateMachine : IAsyncStateMachine {
       public int State;
@@ -732,7 +732,7 @@ namespace GraphMail {
     }
     /// <summary>
     /// Needs both ids. The source id goes into the URL and the destination id is passed to
-    /// HandleErrorAsync, so the two must not be swapped.
+    /// ExecuteRequestAsync, so the two must not be swapped.
     /// </summary>
     private sealed class CopyItemStateMachine : IAsyncStateMachine {
       public int State;
@@ -825,7 +825,7 @@ namespace GraphMail {
     }
     /// <summary>
     /// If a MIME body is stored through the MIMEMessage setting, kind 40 is sent with that body;
-    /// otherwise kind 32 is sent with Flag. States 0 and 1 resume these two branches and finish the
+    /// otherwise kind 32 is sent with SaveToSentItems. States 0 and 1 resume these two branches and finish the
     /// same way.
     /// </summary>
     private sealed class ListFoldersStateMachine : IAsyncStateMachine {
@@ -883,7 +883,7 @@ namespace GraphMail {
       }
     }
     /// <summary>
-    /// A draft needs both a message id and recipients; both are checked first and raise 1301 before
+    /// A forward needs both a message id and recipients; both are checked first and raise 1301 before
     /// the kind 33 URL is built.
     /// </summary>
     private sealed class CreateDraftStateMachine : IAsyncStateMachine {
@@ -902,7 +902,7 @@ namespace GraphMail {
             if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
             if (StringHelper.IsNullOrEmpty(ToRecipients)) throw new GraphMail.CloudMailException2(1301, "Error: The toRecipients cannot be null.");
             Owner.BuildUrlWithId(33, MessageId);
-            // Subject is not checked, so a null or empty subject is passed on as given.
+            // Comment is not checked, so a null or empty comment is passed on as given.
             awaiter = Owner.LogEventAsync(33, Subject, ToRecipients).GetAwaiter();
             if (!awaiter.IsCompleted) {
               State = 0;
@@ -978,8 +978,8 @@ namespace GraphMail {
       }
     }
     /// <summary>
-    /// Request kind 35. The message id goes into the URL and FolderId is passed to
-    /// HandleErrorAsync; only the message id is checked, so an empty FolderId is passed on as
+    /// Request kind 35. The message id goes into the URL and Comment is passed to
+    /// ExecuteRequestAsync; only the message id is checked, so an empty Comment is passed on as
     /// given.
     /// </summary>
     private sealed class MarkReadStateMachine2 : IAsyncStateMachine {

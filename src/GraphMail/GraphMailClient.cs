@@ -338,8 +338,8 @@ namespace GraphMail
 
 		private void BuildRequestUrl(int operation, string resourceId, string arg, string extraArg)
 		{
-			// When apiBaseUrl is empty, requests go to the Graph v1.0 root; a non-empty apiBaseUrl
-			// replaces that root entirely, and "/users/{targetUser}" or "/me" is appended either
+			// When baseUrl is empty, requests go to the Graph v1.0 root; a non-empty baseUrl
+			// replaces that root entirely, and "/users/{userId}" or "/me" is appended either
 			// way.
 			string url = apiBaseUrl.Length > 0 ? apiBaseUrl : "https://graph.microsoft.com/v1.0";
 			if (targetUser.Length > 0)
@@ -359,7 +359,7 @@ namespace GraphMail
 					// A saved next link is dropped when no ids have been seen yet (a fresh
 					// listing) or, for a folder listing, when the link does not contain the
 					// requested folder id, so a page link from another folder is never followed.
-					// preserveLink keeps the link regardless.
+					// keepMessagesNextLink keeps the link regardless.
 					bool staleMessageLink = !StringHelper.DM(nextLink) && (seenIds.Count == 0 || (operation == 1 && !nextLink.Contains(resourceId)));
 					if (staleMessageLink && !preserveLink)
 					{
@@ -380,9 +380,9 @@ namespace GraphMail
 							query += "&$filter=" + d(extraArg, true);
 						}
 						url += "?" + query;
-						// Starting from the first page resets seenIds, so the next call with a
-						// non-empty nextLink and seenIds still empty would discard that link.
-						// Whoever records results must fill seenIds for paging to continue.
+						// Starting from the first page resets messages, so the next call with a
+						// non-empty messagesNextLink and messages still empty would discard that link.
+						// Whoever records results must fill messages for paging to continue.
 						seenIds.Clear();
 					}
 					else
@@ -427,7 +427,7 @@ namespace GraphMail
 				}
 				case 2:
 					// Unlike the message listings, a delta link is discarded without regard to
-					// preserveLink, whenever seenIds is empty or the link lacks the folder id.
+					// keepMessagesNextLink, whenever messages is empty or the link lacks the folder id.
 					if (!StringHelper.DM(deltaLink) && (seenIds.Count == 0 || !deltaLink.Contains(resourceId)))
 					{
 						deltaLink = "";
@@ -500,7 +500,7 @@ namespace GraphMail
 					url += "/messages/" + resourceId + "/attachments";
 					if (expandItemAttachments)
 					{
-						// With expandItemAttachments on, the query already holds "?", so $select
+						// With listItemAttachments on, the query already holds "?", so $select
 						// must be joined with "&"; the check below picks the separator.
 						url += "?$expand=microsoft.graph.itemattachment/item";
 					}
@@ -528,7 +528,7 @@ namespace GraphMail
 					url += "/outlook/masterCategories/" + resourceId;
 					break;
 				case 22:
-					// Folder paging restarts whenever loadedFolders is empty; the first-page
+					// Folder paging restarts whenever folders is empty; the first-page
 					// branch clears that list, so callers must fill it before asking for the next
 					// page.
 					if (!StringHelper.DM(folderNextLink) && loadedFolders.Count == 0)
@@ -606,7 +606,7 @@ namespace GraphMail
 			}
 
 			// Extra query pairs are added after every operation, including onto a reused next or
-			// delta link. Names go in unencoded and values encoded; queryNames and queryValues are
+			// delta link. Names go in unencoded and values encoded; queryParamNames and queryParamValues are
 			// read by the same index, so they must stay the same length.
 			for (int index = 0; index < queryNames.s(); index++)
 			{

@@ -3,15 +3,15 @@ namespace GraphMail
     internal sealed class KerberosLogSink : LogTarget
     {
 		private Logger eventLogger_ = null;
-		 public KerberosLogSink(object obj, object lockobj, Logger eventlogger) : base(obj, lockobj)
+		public KerberosLogSink(object owner, object lockObj, Logger logger) : base(owner, lockObj)
 		{
-			eventLogger_ = eventlogger;
+			eventLogger_ = logger;
 		}
 
-		public override void LogMessage(int errc, string sender, string text)
+		public override void LogMessage(int code, string sender, string text)
 		{
 			// Each call rechecks the field, so messages after DetachLogger are silently dropped.
-			if (eventLogger_ != null) eventLogger_.Log(errc, "[Kerberos] " + sender + ": " + text, "Kerberos");
+			if (eventLogger_ != null) eventLogger_.Log(code, "[Kerberos] " + sender + ": " + text, "Kerberos");
 		}
 
 		public override void LogDirection(int direction, string data)
