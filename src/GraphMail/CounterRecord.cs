@@ -17,13 +17,13 @@ namespace GraphMail
 		/// Values are kept in argument order with no check that end follows start or that any
 		/// counter is non-negative.
 		/// </summary>
-		public CounterRecord(long dataBlockSize, long indexBlockSize, long blobBlockSize, long lobBlockSize, string file)
+		public CounterRecord(long startValue, long endValue, long offsetValue, long lengthValue, string labelValue)
 		{
-			start = dataBlockSize;
-			end = indexBlockSize;
-			offset = blobBlockSize;
-			length = lobBlockSize;
-			label.b(file);
+			start = startValue;
+			end = endValue;
+			offset = offsetValue;
+			length = lengthValue;
+			label.b(labelValue);
 		}
 
 		public CounterRecord()

@@ -3,9 +3,9 @@ namespace GraphMail
 {
 	internal sealed class QueuedFileFilter : FileFilterBase
 	{
-		public bool IsQueued(FallbackHandler A, System.String B) {
-			// Ordinal match: "x.QUEUED" or "x.queued.tmp" are not queued; null B throws.
-			return B.EndsWith(".queued", System.StringComparison.Ordinal);
+		public bool IsQueued(FallbackHandler dir, string name) {
+			// Ordinal match: "x.QUEUED" or "x.queued.tmp" are not queued; a null name throws.
+			return name.EndsWith(".queued", StringComparison.Ordinal);
 		}
 	}
 }

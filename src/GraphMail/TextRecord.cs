@@ -12,11 +12,11 @@ namespace GraphMail
 		#endregion
 
 		#region constructors
-		public TextRecord(string name, string buffer_name, string table_name)
+		public TextRecord(string codeValue, string titleValue, string noteValue)
 		{
-			title.b(buffer_name);
-			code.b(name);
-			note.b(table_name);
+			title.b(titleValue);
+			code.b(codeValue);
+			note.b(noteValue);
 		}
 
 		public TextRecord()

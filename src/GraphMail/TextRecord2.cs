@@ -32,17 +32,17 @@ namespace GraphMail
         {
             return ServiceName;
         }
-        public void SetPrincipal(string value_)
+        public void SetPrincipal(string value)
         {
-            Principal = value_;
+            Principal = value;
         }
-        public void SetRealm(string value_)
+        public void SetRealm(string value)
         {
-            Realm = value_;
+            Realm = value;
         }
-        public void SetServiceName(string value_)
+        public void SetServiceName(string value)
         {
-            ServiceName = value_;
+            ServiceName = value;
         }
         /// <summary>
         /// A shallow copy is enough here because the only fields are strings, which are immutable,

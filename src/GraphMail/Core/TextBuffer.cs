@@ -233,8 +233,8 @@ namespace GraphMail
 	/// </summary>
 	internal partial class ylR : TextBuffer
 	{
-		public new string b() => s();
-		public int b(string value) => v(value);
+		public new string b() => base.s();
+		public int b(string value) => base.v(value);
 		public void k() => u();
 	}
 }
