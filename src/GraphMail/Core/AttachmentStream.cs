@@ -4,8 +4,8 @@ using System.IO;
 namespace GraphMail
 {
 	/// <summary>
-	/// A Stream over the inner stream y, with the Java-style calls the engines use (read gives -1
-	/// at the end). The subclasses only choose y.
+	/// A Stream over the inner stream, with the Java-style calls the engines use (read gives -1
+	/// at the end). The subclasses only choose the inner stream.
 	/// </summary>
 	internal class AttachmentStream : Stream
 	{
@@ -128,7 +128,7 @@ namespace GraphMail
 	}
 
 	/// <summary>
-	/// Collects what is written in memory; G returns it, also after closing.
+	/// Collects what is written in memory; ToArray returns it, also after closing.
 	/// </summary>
 	internal class StreamCollector : AttachmentStream
 	{

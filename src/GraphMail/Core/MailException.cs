@@ -3,8 +3,8 @@ using System;
 namespace GraphMail
 {
 	/// <summary>
-	/// The engines' error: a numeric code (q) and a description (v). The one-argument forms carry
-	/// code -1.
+	/// The engines' error: a numeric code (GetCode) and a description (GetDescription). The
+	/// one-argument forms carry code -1.
 	/// </summary>
 	internal class MailException : Exception
 	{

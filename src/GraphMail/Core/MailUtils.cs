@@ -12,7 +12,7 @@ namespace GraphMail
 	{
 		static MailUtils()
 		{
-			// Lets bY decode the legacy code-page charsets a component's Charset may name.
+			// Lets DecodeText decode the legacy code-page charsets a component's Charset may name.
 			Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 		}
 
@@ -101,7 +101,7 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// MIME text to bytes: raw, like JN, so a queued message is written back byte for byte.
+		/// MIME text to bytes: raw, like ToRawBytes, so a queued message is written back byte for byte.
 		/// </summary>
 		public static byte[] JI(string value)
 		{
@@ -109,7 +109,7 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// Encoder output or queued MIME bytes to text: raw, like JP.
+		/// Encoder output or queued MIME bytes to text: raw, like ToRawText.
 		/// </summary>
 		public static string JT(byte[] data)
 		{

@@ -5,12 +5,12 @@ namespace GraphMail
 {
 	/// <summary>
 	/// Engine base for configuration, operation state, Interrupt, Timeout and errors reported from
-	/// event handlers (a class despite the name).
+	/// event handlers.
 	///
-	/// An operation runs from KV() to KU(). KV() starts it: it clears the interrupt flag and any
-	/// handler error, marks the engine busy and starts the Timeout clock. KY() (Interrupt) and an
-	/// error reported with n() cancel the running operation's token. q() raises the error a
-	/// handler reported, if any.
+	/// An operation runs from BeginOperation() to EndOperation(). BeginOperation() starts it: it
+	/// clears the interrupt flag and any handler error, marks the engine busy and starts the
+	/// Timeout clock. Interrupt() and an error reported with ReportHandlerError() cancel the
+	/// running operation's token. ThrowHandlerError() raises the error a handler reported, if any.
 	/// </summary>
 	internal abstract class IAsyncEngine : IEngineConfig
 	{
@@ -153,7 +153,7 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// Raises, once, the error an event handler reported with n() during the operation.
+		/// Raises, once, the error an event handler reported with ReportHandlerError() during the operation.
 		/// </summary>
 		protected internal void q()
 		{

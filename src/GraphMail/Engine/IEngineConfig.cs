@@ -3,9 +3,9 @@ using System;
 namespace GraphMail
 {
 	/// <summary>
-	/// Root of the engine classes (a class despite the name). It holds the charset used for text
-	/// in event arguments and the object callers lock on (SyncRoot, field hlh). The product name
-	/// and build number the component sets after creating its engine (H, L) are not kept.
+	/// Root of the engine classes. It holds the charset used for text in event arguments and the
+	/// object callers lock on (SyncRoot). The product name and build number the component sets
+	/// after creating its engine are not kept.
 	/// </summary>
 	internal abstract class IEngineConfig
 	{
@@ -76,7 +76,7 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// The charset of an engine; k() gives its name.
+		/// The charset of an engine; GetName() gives its name.
 		/// </summary>
 		protected internal sealed class CharsetInfo
 		{

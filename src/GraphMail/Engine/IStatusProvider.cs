@@ -14,25 +14,27 @@ using System.Threading.Tasks;
 namespace GraphMail
 {
 	/// <summary>
-	/// The synchronous HTTP engine (a class despite the name). A subclass sets the URL (bC), the
-	/// content type (be), extra header lines (gU), a body (bH or k) and sends with a verb code
-	/// (bW/bu) or a verb method (k, L, f, xJ, s with a URL). The response is then in st() (status
-	/// line), sz() (header lines) and sn() (body).
+	/// The synchronous HTTP engine. A subclass sets the URL (SetUrl), the content type
+	/// (SetContentType), extra header lines (SetOtherHeaders), a body (SetRequestData) and sends
+	/// with a verb code (Send) or a verb method (HttpGet, HttpPost, HttpPut, HttpDelete, HttpHead
+	/// with a URL). The response is then in GetStatusLine(), GetResponseHeaders() (header lines)
+	/// and GetResponseBody().
 	///
-	/// Per request the engine sends the Authorization value (SetAccessToken/d), Content-Type when
-	/// a body is set, the OtherHeaders lines and what WriteHeaders writes; a later line replaces an
-	/// earlier one of the same name. The body is used by one request only. Content type,
-	/// OtherHeaders and Authorization stay for the next requests.
+	/// Per request the engine sends the Authorization value (SetAccessToken/SetAuthorization),
+	/// Content-Type when a body is set, the OtherHeaders lines and what WriteHeaders writes; a later
+	/// line replaces an earlier one of the same name. The body is used by one request only. Content
+	/// type, OtherHeaders and Authorization stay for the next requests.
 	///
 	/// Errors (MailException codes):
-	///   151 the server answered with a status outside 200-299; the response is kept in st/sz/sn
+	///   151 the server answered with a status outside 200-299; the response is kept as above
 	///   152 Timeout: the request did not finish within Timeout seconds
 	///   153 Interrupt was called while the request ran
 	///   154 the server certificate was refused (SSLAcceptServerCert did not match, the chain check
 	///       failed and the SSLServerAuthentication event did not accept it)
 	///   155 the connection failed (name lookup, connect, proxy or firewall, TLS, broken transfer)
 	///   156 the URL or the verb code cannot be used
-	/// An error reported from an event handler (n) ends the request with that error instead.
+	/// An error reported from an event handler (ReportHandlerError) ends the request with that
+	/// error instead.
 	///
 	/// Events: FireLog (LogLevel 1 request and status lines, 2 headers, 3 bodies), FireTransfer
 	/// (direction 0 sending, 1 receiving; bytes so far, percent, the chunk), FireSSLStatus and
@@ -89,10 +91,10 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// Clears the HTTP state: URL, Authorization, OtherHeaders, the dQ verb, the byte offset,
-		/// the body and the last response. Content type and the connection settings stay.
+		/// Clears the HTTP state: URL, Authorization, OtherHeaders, the verb override, the byte
+		/// offset, the body and the last response. Content type and the connection settings stay.
 		/// </summary>
-		public new void y()
+		public void y()
 		{
 			url = "";
 			authorization = "";
@@ -247,7 +249,7 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// TransferredRequest is on: the next requests are kept in imo and imp.
+		/// TransferredRequest is on: the next requests are kept in lastRequestHead and lastRequestBody.
 		/// </summary>
 		protected internal bool sA()
 		{
@@ -302,7 +304,7 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// The verb the next bW(2) sends instead of POST (PATCH, or a custom request's verb). That
+		/// The verb the next Send(2) sends instead of POST (PATCH, or a custom request's verb). That
 		/// send uses it up; "" clears it without sending.
 		/// </summary>
 		protected internal void dQ(string verb)
@@ -363,7 +365,8 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// Sends the request to the URL set with bC: 1 GET, 2 POST (or the dQ verb), 5 PUT, 6 DELETE.
+		/// Sends the request to the URL set with SetUrl: 1 GET, 2 POST (or the verb override), 5 PUT,
+		/// 6 DELETE.
 		/// </summary>
 		protected internal void bW(int verb)
 		{
@@ -396,7 +399,7 @@ namespace GraphMail
 			Perform("GET");
 		}
 
-		public new void L(string url)
+		public void L(string url)
 		{
 			bC(url);
 			Perform("POST");
