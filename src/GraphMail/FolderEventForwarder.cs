@@ -37,16 +37,16 @@ namespace GraphMail {
 		public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) {
 		}
 
-		public void FireMessageList(string id, string subject, string from, string to, string date, bool hasAttachments, string flags, string categories, string preview) {
+		public void FireMessageList(string id, string subject, string messageSender, string receivedDateTime, string sentDateTime, bool hasAttachments, string bodyContentType, string bodyContent, string bodyPreview) {
 		}
 
-		public void FireAttachmentList(string id, string name, string contentType, string contentId, byte[] content, string lastModified, string contentLocation, bool isInline, int size) {
+		public void FireAttachmentList(string id, string name, string contentType, string contentLocation, byte[] contentBytes, string contentId, string lastModifiedDateTime, bool isInline, int size) {
 		}
 
-		public void FireCategoryList(string id, string name, string color) {
+		public void FireCategoryList(string id, string displayName, string color) {
 		}
 
-		public void FireFolderList(string id, string name, string parentId, int childCount, int itemCount, int unreadCount) {
+		public void FireFolderList(string id, string displayName, string parentFolderId, int childFolderCount, int unreadItemCount, int totalItemCount) {
 		}
 
 	}

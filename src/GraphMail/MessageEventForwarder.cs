@@ -40,10 +40,10 @@ namespace GraphMail {
 		public void FireMessageHeader(string field, string value) {
 		}
 
-		public void FireMessageInfo(string id, string subject, string from, string to, string cc, string bcc, string receivedDate, string sentDate, string flags, string categories, string preview, int size) {
+		public void FireMessageInfo(string id, string threadId, string historyId, string internalDate, string subject, string labels, string from, string sentTo, string cc, string bcc, string snippet, int size) {
 		}
 
-		public void FireMessagePart(string partId, string contentType, string contentDisposition, string fileName, int size, string data) {
+		public void FireMessagePart(string id, string attachmentId, string filename, string contentType, int size, string data) {
 		}
 
 	}
