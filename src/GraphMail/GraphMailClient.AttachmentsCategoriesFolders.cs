@@ -10,7 +10,7 @@ namespace GraphMail {
     public async Task ListAttachments(string messageid) {
       // Every public method checks its required ids before building a URL, so no request is built
       // from an empty id.
-      if (StringHelper.DM(messageid)) throw new CloudMailException2(1301, "Error: The message id cannot be null.");
+      if (StringHelper.IsNullOrEmpty(messageid)) throw new CloudMailException2(1301, "Error: The message id cannot be null.");
       BuildUrlWithFilter(13, messageid, clientId);
 
       await CheckStatusAsync(13);
@@ -23,7 +23,7 @@ namespace GraphMail {
     /// <param name="name">Attachment name</param>
     /// <param name="pathorfiledata">File path or data</param>
     public async Task UploadFile(string messageid,string name,string pathorfiledata) {
-      if( StringHelper.DM( messageid ) )
+      if( StringHelper.IsNullOrEmpty( messageid ) )
         throw new CloudMailException2( 1301 , "Error: The message id cannot be null." );
 
       Attachment attachment = null;
@@ -39,7 +39,7 @@ namespace GraphMail {
         attachment.v( pathorfiledata );
 
         fileHandler = new FallbackHandler( pathorfiledata );
-        fileSize = fileHandler.M();
+        fileSize = fileHandler.r();
         // The values passed to s mark which source supplied the size: 1 for the attachment's own
         // source, 2 for a file and 3 for in-memory data.
         attachment.s( 2 );
@@ -53,9 +53,9 @@ namespace GraphMail {
         Exception sizeError = null;
         // A failure while reading this size is kept, leaving fileSize at zero so the next sources
         // are tried in order; it is reported only if none of them gives a size.
-        if( attachment.L() != null ) {
+        if( attachment.GetStream() != null ) {
           try {
-            fileSize = attachment.L().hU();
+            fileSize = attachment.GetStream().KT();
             attachment.s( 1 );
           } catch( Exception ex ) {
             sizeError = ex;
@@ -63,21 +63,21 @@ namespace GraphMail {
         }
         // Falls back to the file named by the attachment only when the first source gave no size,
         // including when reading it threw and fileSize stayed zero.
-        if( ( fileSize == 0L ) && ( attachment.t().Length > 0 ) ) {
-          fileHandler = new FallbackHandler( attachment.t() );
+        if( ( fileSize == 0L ) && ( attachment.TM().Length > 0 ) ) {
+          fileHandler = new FallbackHandler( attachment.TM() );
           // A file that fails this check is dropped instead of rejected, so the in-memory data
           // below can still supply the content.
-          if( !fileHandler.A() )
+          if( !fileHandler.s() )
             fileHandler = null;
           else {
-            fileSize = fileHandler.M();
+            fileSize = fileHandler.r();
             attachment.s( 2 );
           }
         }
         // In-memory data is the last resort, used only when neither the attachment's own source
         // nor a readable file gave a non-zero size.
-        if( ( fileSize == 0L ) && ( attachment.sP() != null ) && ( attachment.sP().Length != 0 ) ) {
-          fileSize = attachment.sP().Length;
+        if( ( fileSize == 0L ) && ( attachment.TW() != null ) && ( attachment.TW().Length != 0 ) ) {
+          fileSize = attachment.TW().Length;
           attachment.s( 3 );
         }
         if( ( fileSize == 0L ) && ( sizeError != null ) )
@@ -86,7 +86,7 @@ namespace GraphMail {
 
       // Only the path-argument branch can reach here with a handler that fails this check; the
       // fallback branch already cleared it.
-      if( ( fileHandler != null ) && !fileHandler.A() )
+      if( ( fileHandler != null ) && !fileHandler.s() )
         throw new CloudMailException2( 1301 , "Error: The input file does not exist." );
       // 157286400 bytes is 150 * 1024 * 1024, the 150M named in the message. The check runs before
       // the cast below, so a size that passed always fits in an int.
@@ -95,7 +95,7 @@ namespace GraphMail {
 
       // Safe from overflow only because the 150M limit was enforced just above.
       attachment.u( ( int )fileSize );
-      attachment.sj( attachment.t() );
+      attachment.sj( attachment.TM() );
 
       // Content larger than attachmentSimpleUploadLimit takes the chunked path; anything up to and including it
       // is sent as one request.
@@ -114,12 +114,12 @@ namespace GraphMail {
     /// <param name="messageid2">Related message ID</param>
     /// <param name="name">Message name</param>
     public async Task UploadMessage(string messageid,string messageid2,string name) {
-      if( StringHelper.DM( messageid ) )
+      if( StringHelper.IsNullOrEmpty( messageid ) )
         throw new CloudMailException2( 1301 , "Error: The message id cannot be null." );
 
       // A related message id is optional. When it is given, it is checked first, and operation 13
       // runs on it as well when includeNestedItemAttachments is set after that check.
-      if( !StringHelper.DM( messageid2 ) ) {
+      if( !StringHelper.IsNullOrEmpty( messageid2 ) ) {
         BuildUrlWithId( 7 , messageid2 );
         await CheckStatusAsync( 7 );
 
@@ -145,9 +145,9 @@ namespace GraphMail {
     /// <param name="messageid">Message ID</param>
     /// <param name="attachmentid">Attachment ID</param>
     public async Task FetchAttachment(string messageid,string attachmentid) {
-      if( StringHelper.DM( messageid ) )
+      if( StringHelper.IsNullOrEmpty( messageid ) )
         throw new CloudMailException2( 1301 , "Error: The message id cannot be null." );
-      if( StringHelper.DM( attachmentid ) )
+      if( StringHelper.IsNullOrEmpty( attachmentid ) )
         throw new CloudMailException2( 1301 , "Error: The attachment id cannot be null." );
 
       BuildUrlWithFilter( 15 , messageid , attachmentid );
@@ -161,9 +161,9 @@ namespace GraphMail {
     /// <param name="messageid">Message ID</param>
     /// <param name="attachmentid">Attachment ID</param>
     public async Task DeleteAttachment(string messageid,string attachmentid) {
-      if( StringHelper.DM( messageid ) )
+      if( StringHelper.IsNullOrEmpty( messageid ) )
         throw new CloudMailException2( 1301 , "Error: The message id cannot be null." );
-      if( StringHelper.DM( attachmentid ) )
+      if( StringHelper.IsNullOrEmpty( attachmentid ) )
         throw new CloudMailException2( 1301 , "Error: The attachment id cannot be null." );
 
       BuildUrlWithFilter( 16 , messageid , attachmentid );
@@ -186,9 +186,9 @@ namespace GraphMail {
     /// <param name="displayname">Display name</param>
     /// <param name="color">Color of category</param>
     public async Task CreateCategory(string displayname,string color) {
-      if( StringHelper.DM( displayname ) )
+      if( StringHelper.IsNullOrEmpty( displayname ) )
         throw new CloudMailException2( 1301 , "Error: The display name cannot be null." );
-      if( StringHelper.DM( color ) )
+      if( StringHelper.IsNullOrEmpty( color ) )
         throw new CloudMailException2( 1301 , "Error: The color cannot be null." );
 
       BuildSimpleUrl( 18 );
@@ -203,7 +203,7 @@ namespace GraphMail {
     public async Task GetCategory(string categoryid) {
       // This check and the one in DeleteCategory use the constructor without the 1301 code that the
       // other checks pass.
-      if( StringHelper.DM( categoryid ) )
+      if( StringHelper.IsNullOrEmpty( categoryid ) )
         throw new CloudMailException2( "Error: The category id cannot be null." );
 
       BuildUrlWithId( 19 , categoryid );
@@ -217,9 +217,9 @@ namespace GraphMail {
     /// <param name="categoryid">Category ID</param>
     /// <param name="color">Color of category</param>
     public async Task UpdateCategory(string categoryid,string color) {
-      if( StringHelper.DM( categoryid ) )
+      if( StringHelper.IsNullOrEmpty( categoryid ) )
         throw new CloudMailException2( 1301 , "Error: The category id cannot be null." );
-      if( StringHelper.DM( color ) )
+      if( StringHelper.IsNullOrEmpty( color ) )
         throw new CloudMailException2( 1301 , "Error: The color cannot be null." );
 
       BuildUrlWithId( 20 , categoryid );
@@ -232,7 +232,7 @@ namespace GraphMail {
     /// </summary>
     /// <param name="categoryid">Category ID</param>
     public async Task DeleteCategory(string categoryid) {
-      if( StringHelper.DM( categoryid ) )
+      if( StringHelper.IsNullOrEmpty( categoryid ) )
         throw new CloudMailException2( "Error: The category id cannot be null." );
 
       BuildUrlWithId( 21 , categoryid );
@@ -243,7 +243,7 @@ namespace GraphMail {
     public async Task ListFolders(string folderid) {
       // An empty folder id picks operation 22 and any other id picks 23, so an empty id is allowed
       // and is still passed to the URL builder.
-      int operation = StringHelper.DM( folderid ) ? 22 : 23;
+      int operation = StringHelper.IsNullOrEmpty( folderid ) ? 22 : 23;
       BuildUrlWithId( operation , folderid );
 
       await CheckStatusAsync( operation );
@@ -257,7 +257,7 @@ namespace GraphMail {
     public async Task ListChanges(string messageid,int position) {
       // An empty message id picks operation 24 and any other id picks 2, so an empty id is not
       // rejected here.
-      int operation = StringHelper.DM( messageid ) ? 24 : 2;
+      int operation = StringHelper.IsNullOrEmpty( messageid ) ? 24 : 2;
       BuildUrlWithFilter( operation , messageid , clientId );
       await HandleErrorAsync( operation , position );
     }
@@ -268,12 +268,12 @@ namespace GraphMail {
     /// <param name="foldername">Folder name</param>
     /// <param name="parentfolderid">Folder ID of parent folder.</param>
     public async Task CreateFolder(string foldername,string parentfolderid) {
-      if( StringHelper.DM( foldername ) )
+      if( StringHelper.IsNullOrEmpty( foldername ) )
         throw new CloudMailException2( 1301 , "Error: The folder name cannot be null." );
 
       // Without a parent folder id the folder is created through operation 25; with one it is
       // created under that parent through 26.
-      int operation = StringHelper.DM( parentfolderid ) ? 25 : 26;
+      int operation = StringHelper.IsNullOrEmpty( parentfolderid ) ? 25 : 26;
       BuildUrlWithId( operation , parentfolderid );
 
       await HandleErrorAsync( operation , foldername );
@@ -284,7 +284,7 @@ namespace GraphMail {
     /// </summary>
     /// <param name="folderid">Mail folder ID</param>
     public async Task GetFolder(string folderid) {
-      if( StringHelper.DM( folderid ) )
+      if( StringHelper.IsNullOrEmpty( folderid ) )
         throw new CloudMailException2( 1301 , "Error: The folder id cannot be null." );
 
       BuildUrlWithId( 27 , folderid );
@@ -297,7 +297,7 @@ namespace GraphMail {
     /// </summary>
     /// <param name="folderid">Mail folder ID</param>
     public async Task DeleteFolder(string folderid) {
-      if( StringHelper.DM( folderid ) )
+      if( StringHelper.IsNullOrEmpty( folderid ) )
         throw new CloudMailException2( 1301 , "Error: The folder id cannot be null." );
 
       BuildUrlWithId( 29 , folderid );
@@ -311,13 +311,13 @@ namespace GraphMail {
     /// <param name="folderid">Mail folder ID</param>
     /// <param name="destfolderid">The destination folder ID</param>
     public async Task CopyFolder(string folderid,string destfolderid) {
-      if( StringHelper.DM( folderid ) )
+      if( StringHelper.IsNullOrEmpty( folderid ) )
         throw new CloudMailException2( 1301 , "Error: The folder id cannot be null." );
 
       // An empty destination is replaced with the root folder name rather than rejected, and a log
       // entry records the substitution.
-      if( StringHelper.DM( destfolderid ) ) {
-        dH( "Dest Folder ID is null, use 'msgfolderroot' instead." );
+      if( StringHelper.IsNullOrEmpty( destfolderid ) ) {
+        dC( "Dest Folder ID is null, use 'msgfolderroot' instead." );
         destfolderid = "msgfolderroot";
       }
 
@@ -332,9 +332,9 @@ namespace GraphMail {
     /// <param name="folderid">Mail folder ID</param>
     /// <param name="name">The destination folder ID</param>
     public async Task MoveFolder(string folderid,string name) {
-      if( StringHelper.DM( folderid ) )
+      if( StringHelper.IsNullOrEmpty( folderid ) )
         throw new CloudMailException2( 1301 , "Error: The folder id cannot be null." );
-      if( StringHelper.DM( name ) )
+      if( StringHelper.IsNullOrEmpty( name ) )
         throw new CloudMailException2( 1301 , "Error: The name cannot be null." );
 
       BuildUrlWithId( 31 , folderid );

@@ -44,7 +44,7 @@ namespace GraphMail
               }
               awaiter.GetResult();
             }
-            result = this.Owner.primaryHttp.u();
+            result = this.Owner.primaryHttp.r();
           }
           catch (Exception ex)
           {
@@ -77,10 +77,10 @@ namespace GraphMail
             case 20:
               // Takes the encoded content once step 20 has finished, so step 26 can test its
               // length.
-              this.ContentBase64 = StringHelper.Df(this.Uploader.M());
+              this.ContentBase64 = StringHelper.MimeString(this.Uploader.r());
               // A file opened for this attachment is closed once it is encoded. A caller's stream is
               // left as it is.
-              if (this.ContentStream is ByteContentStream) this.ContentStream.hV();
+              if (this.ContentStream is ByteContentStream) this.ContentStream.Ko();
               return 21;
             case 25:
             case 26:
@@ -112,11 +112,11 @@ namespace GraphMail
         {
           if (completed < 26 && this.ContentBase64.Length > 0)
             return 26;
-          if (completed < 27 && this.CurrentAttachment.b().Length > 0)
+          if (completed < 27 && this.CurrentAttachment.n().Length > 0)
             return 27;
-          if (completed < 28 && this.CurrentAttachment.u() > 0)
+          if (completed < 28 && this.CurrentAttachment.k() > 0)
             return 28;
-          if (completed < 29 && this.CurrentAttachment.y().Length > 0)
+          if (completed < 29 && this.CurrentAttachment.e().Length > 0)
             return 29;
           return 30;
         }
@@ -136,47 +136,47 @@ namespace GraphMail
           this.ContentStream = null;
           // A missing content type falls back to the value of q(), and to "text/plain" when that
           // is empty too.
-          if (this.CurrentAttachment.ss().Length == 0)
+          if (this.CurrentAttachment.Tx().Length == 0)
           {
-            if (this.CurrentAttachment.q().Length > 0)
-              this.CurrentAttachment.sj(this.CurrentAttachment.q());
+            if (this.CurrentAttachment.TT().Length > 0)
+              this.CurrentAttachment.sj(this.CurrentAttachment.TT());
             else
               this.CurrentAttachment.X("text/plain");
           }
           // Content comes from the attachment's own stream first, then from the file path, then
           // from the in-memory data.
-          if (this.CurrentAttachment.L() != null)
+          if (this.CurrentAttachment.GetStream() != null)
           {
-            this.ContentStream = this.CurrentAttachment.L();
+            this.ContentStream = this.CurrentAttachment.GetStream();
           }
-          else if (this.CurrentAttachment.t().Length > 0)
+          else if (this.CurrentAttachment.TM().Length > 0)
           {
             try
             {
-              this.ContentStream = new ByteContentStream(this.CurrentAttachment.t());
+              this.ContentStream = new ByteContentStream(this.CurrentAttachment.TM());
             }
             catch (System.IO.IOException ex)
             {
               this.IoError = ex;
-              throw new GraphException(1301, "File \"" + this.CurrentAttachment.t() + "\" does not exist.");
+              throw new GraphException(1301, "File \"" + this.CurrentAttachment.TM() + "\" does not exist.");
             }
-            this.FileReader = new FallbackHandler(this.CurrentAttachment.t());
+            this.FileReader = new FallbackHandler(this.CurrentAttachment.TM());
             // For file content, values read from the file overwrite those on the attachment. The
             // name from the file is used only when none was given.
             this.CurrentAttachment.sj(this.FileReader.u());
-            this.CurrentAttachment.u((int) this.FileReader.M());
-            if (this.CurrentAttachment.q().Length == 0)
+            this.CurrentAttachment.u((int) this.FileReader.r());
+            if (this.CurrentAttachment.TT().Length == 0)
               this.CurrentAttachment.L(this.FileReader.u());
             this.FileReader = null;
           }
           else
           {
-            this.ContentStream = new MemoryContentStream(this.CurrentAttachment.sP());
+            this.ContentStream = new MemoryContentStream(this.CurrentAttachment.TW());
           }
           // A new uploader is made for each attachment, so encoding starts fresh for every item.
           this.Uploader = new SessionContext(null, new object());
-          this.Uploader.s(1);
-          this.Uploader.Wr(false);
+          this.Uploader.b(1);
+          this.Uploader.sj(false);
         }
 
         private Task StartStep(int step)
@@ -184,11 +184,11 @@ namespace GraphMail
           switch (step)
           {
             case 0:
-              return this.Owner.primaryHttp.z();
+              return this.Owner.primaryHttp.ResetAsync();
             case 1:
             case 7:
             case 21:
-              return this.Owner.primaryHttp.Xu();
+              return this.Owner.primaryHttp.OpenObjectAsync();
             case 2:
               return this.Owner.o(this.Owner.primaryHttp, "subject", this.Owner.messageId);
             case 3:
@@ -198,7 +198,7 @@ namespace GraphMail
             case 5:
               return this.Owner.SendRequestAsync(this.Owner.primaryHttp, "isReadReceiptRequested", this.Owner.hasNextPage);
             case 6:
-              return this.Owner.primaryHttp.L("body");
+              return this.Owner.primaryHttp.WriteNameAsync("body");
             case 8:
               return this.Owner.o(this.Owner.primaryHttp, "content", this.Owner.tenantId);
             case 9:
@@ -216,33 +216,33 @@ namespace GraphMail
             case 16:
               return this.Owner.d(this.Owner.primaryHttp, "internetMessageHeaders", this.Owner.mailboxAddress);
             case 17:
-              return this.Owner.primaryHttp.L("attachments");
+              return this.Owner.primaryHttp.WriteNameAsync("attachments");
             case 18:
-              return this.Owner.primaryHttp.XO();
+              return this.Owner.primaryHttp.OpenArrayAsync();
             case 19:
-              return this.Uploader.O(this.ContentStream);
+              return this.Uploader.SetInputStreamAsync(this.ContentStream);
             case 20:
-              return this.Uploader.I();
+              return this.Uploader.EncodeAsync();
             case 22:
               return this.Owner.o(this.Owner.primaryHttp, "@odata.type", "#microsoft.graph.fileAttachment");
             case 23:
-              return this.Owner.o(this.Owner.primaryHttp, "name", this.CurrentAttachment.q());
+              return this.Owner.o(this.Owner.primaryHttp, "name", this.CurrentAttachment.TT());
             case 24:
-              return this.Owner.o(this.Owner.primaryHttp, "contentType", this.CurrentAttachment.ss());
+              return this.Owner.o(this.Owner.primaryHttp, "contentType", this.CurrentAttachment.Tx());
             case 25:
-              return this.Owner.SendRequestAsync(this.Owner.primaryHttp, "isInline", this.CurrentAttachment.j());
+              return this.Owner.SendRequestAsync(this.Owner.primaryHttp, "isInline", this.CurrentAttachment.A());
             case 26:
               return this.Owner.o(this.Owner.primaryHttp, "contentBytes", this.ContentBase64);
             case 27:
-              return this.Owner.o(this.Owner.primaryHttp, "contentId", this.CurrentAttachment.b());
+              return this.Owner.o(this.Owner.primaryHttp, "contentId", this.CurrentAttachment.n());
             case 28:
-              return this.Owner.SendPagedRequestAsync(this.Owner.primaryHttp, "size", this.CurrentAttachment.u());
+              return this.Owner.SendPagedRequestAsync(this.Owner.primaryHttp, "size", this.CurrentAttachment.k());
             case 29:
-              return this.Owner.o(this.Owner.primaryHttp, "lastModifiedDateTime", this.CurrentAttachment.y());
+              return this.Owner.o(this.Owner.primaryHttp, "lastModifiedDateTime", this.CurrentAttachment.e());
             case 31:
-              return this.Owner.primaryHttp.XH();
+              return this.Owner.primaryHttp.CloseArrayAsync();
             default:
-              return this.Owner.primaryHttp.XV();
+              return this.Owner.primaryHttp.CloseObjectAsync();
           }
         }
 

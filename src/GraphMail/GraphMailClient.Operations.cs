@@ -14,7 +14,7 @@ namespace GraphMail
 	{
 		private byte[] GetTransferredData()
 		{
-			return jP();
+			return sn();
 		}
 
 		private Task CheckStatusAsync(int request)
@@ -43,7 +43,7 @@ namespace GraphMail
 
 		private void ApplyAuthorization(string authorization)
 		{
-			rK(authorization);
+			d(authorization);
 		}
 
 		private Task<string> BaseConfigAsync(RequestContext query)
@@ -249,7 +249,7 @@ namespace GraphMail
 			}
 			else
 			{
-				if (StringHelper.DM(messageId)) throw new CloudMailException2(1301, "Error: The message id cannot be null.");
+				if (StringHelper.IsNullOrEmpty(messageId)) throw new CloudMailException2(1301, "Error: The message id cannot be null.");
 				if (mode == 3)
 				{
 					request = 4;
@@ -269,22 +269,22 @@ namespace GraphMail
 
 		public async Task SendDraft(string messageId)
 		{
-			if (StringHelper.DM(messageId)) throw new CloudMailException2(1301, "Error: The message id cannot be null.");
+			if (StringHelper.IsNullOrEmpty(messageId)) throw new CloudMailException2(1301, "Error: The message id cannot be null.");
 			BuildUrlWithId(12, messageId);
 			await CheckStatusAsync(12);
 		}
 
 		public async Task RenameFolder(string folderId, string newName)
 		{
-			if (StringHelper.DM(folderId)) throw new CloudMailException2(1301, "Error: The folder id cannot be null.");
-			if (StringHelper.DM(newName)) throw new CloudMailException2(1301, "Error: The new folder name cannot be null.");
+			if (StringHelper.IsNullOrEmpty(folderId)) throw new CloudMailException2(1301, "Error: The folder id cannot be null.");
+			if (StringHelper.IsNullOrEmpty(newName)) throw new CloudMailException2(1301, "Error: The new folder name cannot be null.");
 			BuildUrlWithId(28, folderId);
 			await HandleErrorAsync(28, newName);
 		}
 
 		public async Task Search(string searchKey)
 		{
-			if (StringHelper.DM(searchKey)) throw new CloudMailException2(1301, "Error: The search key cannot be null.");
+			if (StringHelper.IsNullOrEmpty(searchKey)) throw new CloudMailException2(1301, "Error: The search key cannot be null.");
 			BuildRequestUrl(36, "", searchKey, clientId);
 			await CheckStatusAsync(36);
 		}
@@ -295,15 +295,15 @@ namespace GraphMail
 		/// </summary>
 		public async Task SendCustomRequest(string httpMethod, string url, string body)
 		{
-			if (StringHelper.DM(httpMethod)) throw new CloudMailException2(1301, "Error: http method cannot be null.");
-			if (StringHelper.DM(url)) throw new CloudMailException2(1301, "Error: url cannot be null.");
+			if (StringHelper.IsNullOrEmpty(httpMethod)) throw new CloudMailException2(1301, "Error: http method cannot be null.");
+			if (StringHelper.IsNullOrEmpty(url)) throw new CloudMailException2(1301, "Error: url cannot be null.");
 			string requestUrl = url;
 			if (!url.StartsWith(ou.ToLower(System.Globalization.CultureInfo.InvariantCulture), StringComparison.Ordinal))
 			{
 				requestUrl = apiBaseUrl.Length > 0 ? apiBaseUrl : "https://graph.microsoft.com/v1.0";
 				requestUrl += url[0] == '/' ? url : "/" + url;
 			}
-			bH(requestUrl);
+			bC(requestUrl);
 			await LogEventAsync(37, httpMethod, body ?? "");
 		}
 
@@ -349,7 +349,7 @@ namespace GraphMail
 			secondaryHttp.v();
 			queryNames.j();
 			queryValues.j();
-			oauthClient.s("https://login.microsoftonline.com/common/oauth2/v2.0/authorize", "https://login.microsoftonline.com/common/oauth2/v2.0/token", "offline_access mail.readwrite mail.send user.read");
+			oauthClient.k("https://login.microsoftonline.com/common/oauth2/v2.0/authorize", "https://login.microsoftonline.com/common/oauth2/v2.0/token", "offline_access mail.readwrite mail.send user.read");
 			base.y();
 		}
 
@@ -357,63 +357,63 @@ namespace GraphMail
 		{
 			AttachmentLoader message = new AttachmentLoader();
 			// The raw JSON is kept so item attachments can reuse the message body later.
-			message.Tq(StringHelper.aF(secondaryHttp.X(), node.ibm, node.s));
+			message.Tq(StringHelper.SubstringBetween(secondaryHttp.O(), node.ibm, node.s));
 			FolderInfo child = node.r();
 			while (child != null)
 			{
-				if (child.I() == 5)
+				if (child.G() == 5)
 				{
-					child = child.v();
+					child = child.y();
 					continue;
 				}
-				string key = child.p();
-				if (key.Equals("id")) message.iu(child.aW());
-				else if (key.Equals("createdDateTime")) message.iq(child.aW());
-				else if (key.Equals("lastModifiedDateTime")) message.TS(child.aW());
-				else if (key.Equals("changeKey")) message.@in(child.aW());
+				string key = child.d();
+				if (key.Equals("id")) message.iu(child.Wq());
+				else if (key.Equals("createdDateTime")) message.iq(child.Wq());
+				else if (key.Equals("lastModifiedDateTime")) message.TS(child.Wq());
+				else if (key.Equals("changeKey")) message.@in(child.Wq());
 				else if (key.Equals("categories"))
 				{
 					string categoryNames = "";
-					for (FolderInfo category = child.r(); category != null; category = category.v())
+					for (FolderInfo category = child.r(); category != null; category = category.y())
 					{
 						if (categoryNames.Length > 0) categoryNames += ",";
-						categoryNames += category.aW();
+						categoryNames += category.Wq();
 					}
 					message.d(categoryNames);
 				}
-				else if (key.Equals("receivedDateTime")) message.TT(child.aW());
-				else if (key.Equals("sentDateTime")) message.TO(child.aW());
-				else if (key.Equals("hasAttachments")) message.f(bool.Parse(child.aW()));
-				else if (key.Equals("internetMessageId")) message.id(child.aW());
-				else if (key.Equals("subject")) message.Tf(child.aW());
-				else if (key.Equals("bodyPreview")) message.X(child.aW());
-				else if (key.Equals("importance")) message.ie(child.aW());
-				else if (key.Equals("parentFolderId")) message.Ti(child.aW());
-				else if (key.Equals("conversationId")) message.iO(child.aW());
-				else if (key.Equals("conversationIndex")) message.@if(child.aW());
+				else if (key.Equals("receivedDateTime")) message.TT(child.Wq());
+				else if (key.Equals("sentDateTime")) message.TO(child.Wq());
+				else if (key.Equals("hasAttachments")) message.f(bool.Parse(child.Wq()));
+				else if (key.Equals("internetMessageId")) message.id(child.Wq());
+				else if (key.Equals("subject")) message.Tf(child.Wq());
+				else if (key.Equals("bodyPreview")) message.X(child.Wq());
+				else if (key.Equals("importance")) message.ie(child.Wq());
+				else if (key.Equals("parentFolderId")) message.Ti(child.Wq());
+				else if (key.Equals("conversationId")) message.iO(child.Wq());
+				else if (key.Equals("conversationIndex")) message.@if(child.Wq());
 				else if (key.Equals("isDeliveryReceiptRequested"))
 				{
 					// A value that cannot be parsed becomes false here, as in the sync engine.
 					try
 					{
-						message.q(bool.Parse(child.aW()));
+						message.q(bool.Parse(child.Wq()));
 					}
 					catch (Exception)
 					{
 						message.q(false);
 					}
 				}
-				else if (key.Equals("isReadReceiptRequested")) message.M(bool.Parse(child.aW()));
-				else if (key.Equals("isRead")) message.y(bool.Parse(child.aW()));
-				else if (key.Equals("isDraft")) message.n(bool.Parse(child.aW()));
-				else if (key.Equals("webLink")) message.Ta(child.aW());
-				else if (key.Equals("inferenceClassification")) message.ic(child.aW());
+				else if (key.Equals("isReadReceiptRequested")) message.M(bool.Parse(child.Wq()));
+				else if (key.Equals("isRead")) message.y(bool.Parse(child.Wq()));
+				else if (key.Equals("isDraft")) message.n(bool.Parse(child.Wq()));
+				else if (key.Equals("webLink")) message.Ta(child.Wq());
+				else if (key.Equals("inferenceClassification")) message.ic(child.Wq());
 				else if (key.Equals("body"))
 				{
-					for (FolderInfo part = child.r(); part != null; part = part.v())
+					for (FolderInfo part = child.r(); part != null; part = part.y())
 					{
-						if (part.p().Equals("content")) message.e(part.aW());
-						else if (part.p().Equals("contentType")) message.c(part.aW());
+						if (part.d().Equals("content")) message.e(part.Wq());
+						else if (part.d().Equals("contentType")) message.c(part.Wq());
 					}
 				}
 				else if (key.Equals("sender")) message.Tk(FormatRecipient(child));
@@ -424,35 +424,35 @@ namespace GraphMail
 				else if (key.Equals("replyTo")) message.Tl(FormatRecipients(child));
 				else if (key.Equals("flag"))
 				{
-					for (FolderInfo flag = child.r(); flag != null; flag = flag.v())
+					for (FolderInfo flag = child.r(); flag != null; flag = flag.y())
 					{
-						if (flag.p().Equals("flagStatus")) message.iy(flag.aW());
+						if (flag.d().Equals("flagStatus")) message.iy(flag.Wq());
 					}
 				}
 				else if (key.Equals("internetMessageHeaders"))
 				{
 					// Headers are joined as "name:value" lines separated by CRLF.
 					string headers = "";
-					for (FolderInfo header = child.r(); header != null; header = header.v())
+					for (FolderInfo header = child.r(); header != null; header = header.y())
 					{
-						for (FolderInfo field = header.r(); field != null; field = field.v())
+						for (FolderInfo field = header.r(); field != null; field = field.y())
 						{
-							if (field.p().Equals("name"))
+							if (field.d().Equals("name"))
 							{
 								if (headers.Length > 0) headers += "\r\n";
-								headers = headers + field.aW() + ":";
+								headers = headers + field.Wq() + ":";
 							}
-							else if (field.p().Equals("value"))
+							else if (field.d().Equals("value"))
 							{
-								headers += field.aW();
+								headers += field.Wq();
 							}
 						}
 					}
 					message.iX(headers);
 				}
-				child = child.v();
+				child = child.y();
 			}
-			message.s();
+			message.y();
 			return message;
 		}
 
@@ -460,21 +460,21 @@ namespace GraphMail
 		{
 			Attachment attachment = new Attachment();
 			// The raw JSON is kept for the AttachmentJSON setting.
-			attachment.ss(StringHelper.aF(secondaryHttp.X(), node.ibm, node.s));
-			for (FolderInfo child = node.r(); child != null; child = child.v())
+			attachment.ss(StringHelper.SubstringBetween(secondaryHttp.O(), node.ibm, node.s));
+			for (FolderInfo child = node.r(); child != null; child = child.y())
 			{
-				if (child.I() == 5) continue;
-				string key = child.p();
-				if (key.Equals("id")) attachment.d(child.aW());
-				else if (key.Equals("name")) attachment.L(child.aW());
-				else if (key.Equals("lastModifiedDateTime")) attachment.t(child.aW());
-				else if (key.Equals("isInline")) attachment.j(bool.Parse(child.aW()));
-				else if (key.Equals("size")) attachment.u(int.Parse(child.aW()));
-				else if (key.Equals("contentType")) attachment.X(child.aW());
-				else if (key.Equals("contentId")) attachment.b(child.aW());
-				else if (key.Equals("contentLocation")) attachment.M(child.aW());
-				else if (key.Equals("contentBytes")) attachment.q(Convert.FromBase64String(child.aW()));
-				else if (key.Equals("@odata.type")) attachment.A(child.aW());
+				if (child.G() == 5) continue;
+				string key = child.d();
+				if (key.Equals("id")) attachment.d(child.Wq());
+				else if (key.Equals("name")) attachment.L(child.Wq());
+				else if (key.Equals("lastModifiedDateTime")) attachment.t(child.Wq());
+				else if (key.Equals("isInline")) attachment.j(bool.Parse(child.Wq()));
+				else if (key.Equals("size")) attachment.u(int.Parse(child.Wq()));
+				else if (key.Equals("contentType")) attachment.X(child.Wq());
+				else if (key.Equals("contentId")) attachment.b(child.Wq());
+				else if (key.Equals("contentLocation")) attachment.M(child.Wq());
+				else if (key.Equals("contentBytes")) attachment.q(Convert.FromBase64String(child.Wq()));
+				else if (key.Equals("@odata.type")) attachment.A(child.Wq());
 				else if (key.Equals("item")) attachment.sP(yu(child));
 			}
 			return attachment;
@@ -483,13 +483,13 @@ namespace GraphMail
 		private GraphCategory yh(FolderInfo node)
 		{
 			GraphCategory category = new GraphCategory();
-			for (FolderInfo child = node.r(); child != null; child = child.v())
+			for (FolderInfo child = node.r(); child != null; child = child.y())
 			{
-				if (child.I() == 5) continue;
-				string key = child.p();
-				if (key.Equals("id")) category.u(child.aW());
-				else if (key.Equals("displayName")) category.j(child.aW());
-				else if (key.Equals("color")) category.s(child.aW());
+				if (child.G() == 5) continue;
+				string key = child.d();
+				if (key.Equals("id")) category.u(child.Wq());
+				else if (key.Equals("displayName")) category.j(child.Wq());
+				else if (key.Equals("color")) category.s(child.Wq());
 			}
 			return category;
 		}
@@ -497,16 +497,16 @@ namespace GraphMail
 		private GraphFolder yg(FolderInfo node)
 		{
 			GraphFolder folder = new GraphFolder();
-			for (FolderInfo child = node.r(); child != null; child = child.v())
+			for (FolderInfo child = node.r(); child != null; child = child.y())
 			{
-				if (child.I() == 5) continue;
-				string key = child.p();
-				if (key.Equals("id")) folder.gZ(child.aW());
-				else if (key.Equals("displayName")) folder.gl(child.aW());
-				else if (key.Equals("parentFolderId")) folder.PU(child.aW());
-				else if (key.Equals("childFolderCount")) folder.gN(int.Parse(child.aW()));
-				else if (key.Equals("unreadItemCount")) folder.gJ(int.Parse(child.aW()));
-				else if (key.Equals("totalItemCount")) folder.gS(int.Parse(child.aW()));
+				if (child.G() == 5) continue;
+				string key = child.d();
+				if (key.Equals("id")) folder.gZ(child.Wq());
+				else if (key.Equals("displayName")) folder.gl(child.Wq());
+				else if (key.Equals("parentFolderId")) folder.PU(child.Wq());
+				else if (key.Equals("childFolderCount")) folder.gN(int.Parse(child.Wq()));
+				else if (key.Equals("unreadItemCount")) folder.gJ(int.Parse(child.Wq()));
+				else if (key.Equals("totalItemCount")) folder.gS(int.Parse(child.Wq()));
 			}
 			return folder;
 		}
@@ -610,22 +610,22 @@ namespace GraphMail
 		/// </summary>
 		private async Task j(ContactStore store, AttachmentLoader message, string name, string value)
 		{
-			if (message.BN(name)) await S(store, name, value, 2, true);
+			if (message.O(name)) await S(store, name, value, 2, true);
 		}
 
 		private async Task u(ContactStore store, AttachmentLoader message, string name, string value, int valueType)
 		{
-			if (message.BN(name)) await S(store, name, value, valueType, true);
+			if (message.O(name)) await S(store, name, value, valueType, true);
 		}
 
 		private async Task b(ContactStore store, AttachmentLoader message, string name, string value)
 		{
-			if (message.BN(name)) await g(store, name, value, true, true);
+			if (message.O(name)) await g(store, name, value, true, true);
 		}
 
 		private async Task F(ContactStore store, AttachmentLoader message, string name, string value, bool asArray)
 		{
-			if (message.BN(name)) await g(store, name, value, true, asArray);
+			if (message.O(name)) await g(store, name, value, true, asArray);
 		}
 
 		/// <summary>

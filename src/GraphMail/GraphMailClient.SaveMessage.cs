@@ -14,7 +14,7 @@ namespace GraphMail
 			for (; index < seenIds.Count; index++)
 			{
 				loader = (AttachmentLoader)seenIds[index];
-				if (loader.Gi().Equals(messageId))
+				if (loader.au().Equals(messageId))
 				{
 					break;
 				}
@@ -26,74 +26,74 @@ namespace GraphMail
 			{
 				return "";
 			}
-			await primaryHttp.z();
-			await primaryHttp.Xu();
-			await o(primaryHttp, loader, "hasAttachments", loader.G());
-			await o(primaryHttp, loader, "isDeliveryReceiptRequested", loader.n());
-			await o(primaryHttp, loader, "isDraft", loader.k());
-			await o(primaryHttp, loader, "isRead", loader.u());
-			await o(primaryHttp, loader, "isReadReceiptRequested", loader.e());
-			await j(primaryHttp, loader, "bodyPreview", loader.A());
-			await j(primaryHttp, loader, "conversationId", loader.b());
-			await j(primaryHttp, loader, "conversationIndex", loader.z());
-			await j(primaryHttp, loader, "createdDateTime", loader.Gs());
-			await j(primaryHttp, loader, "id", loader.Gi());
-			await j(primaryHttp, loader, "importance", loader.GV());
-			await j(primaryHttp, loader, "inferenceClassification", loader.Gk());
-			await u(primaryHttp, loader, "internetMessageHeaders", loader.Gu(), 6);
-			await j(primaryHttp, loader, "internetMessageId", loader.Go());
-			await j(primaryHttp, loader, "lastModifiedDateTime", loader.Ge());
-			await j(primaryHttp, loader, "parentFolderId", loader.GJ());
-			await j(primaryHttp, loader, "receivedDateTime", loader.Gc());
-			await j(primaryHttp, loader, "sentDateTime", loader.GA());
-			await j(primaryHttp, loader, "subject", loader.Gf());
-			await j(primaryHttp, loader, "webLink", loader.GR());
+			await primaryHttp.ResetAsync();
+			await primaryHttp.OpenObjectAsync();
+			await o(primaryHttp, loader, "hasAttachments", loader.n());
+			await o(primaryHttp, loader, "isDeliveryReceiptRequested", loader.u());
+			await o(primaryHttp, loader, "isDraft", loader.d());
+			await o(primaryHttp, loader, "isRead", loader.I());
+			await o(primaryHttp, loader, "isReadReceiptRequested", loader.q());
+			await j(primaryHttp, loader, "bodyPreview", loader.e());
+			await j(primaryHttp, loader, "conversationId", loader.s());
+			await j(primaryHttp, loader, "conversationIndex", loader.ay());
+			await j(primaryHttp, loader, "createdDateTime", loader.aa());
+			await j(primaryHttp, loader, "id", loader.au());
+			await j(primaryHttp, loader, "importance", loader.ag());
+			await j(primaryHttp, loader, "inferenceClassification", loader.aW());
+			await u(primaryHttp, loader, "internetMessageHeaders", loader.ad(), 6);
+			await j(primaryHttp, loader, "internetMessageId", loader.aI());
+			await j(primaryHttp, loader, "lastModifiedDateTime", loader.aq());
+			await j(primaryHttp, loader, "parentFolderId", loader.aP());
+			await j(primaryHttp, loader, "receivedDateTime", loader.aM());
+			await j(primaryHttp, loader, "sentDateTime", loader.aK());
+			await j(primaryHttp, loader, "subject", loader.av());
+			await j(primaryHttp, loader, "webLink", loader.aR());
 			// Optional groups are written only when the entry has the field, so absent data
 			// produces no empty array or object.
-			if (loader.BN("categories"))
+			if (loader.O("categories"))
 			{
 				// The stored categories are one comma-separated string, split here into separate
 				// array elements.
-				string[] categories = StringHelper.v(loader.f(), ",", true);
-				await primaryHttp.L("categories");
-				await primaryHttp.XO();
+				string[] categories = StringHelper.SplitList(loader.X(), ",", true);
+				await primaryHttp.WriteNameAsync("categories");
+				await primaryHttp.OpenArrayAsync();
 				int i = 0;
 				while (i < categories.Length)
 				{
-					await primaryHttp.s(categories[i], 2);
+					await primaryHttp.WriteValueAsync(categories[i], 2);
 					i++;
 				}
-				await primaryHttp.XH();
+				await primaryHttp.CloseArrayAsync();
 				categories = null;
 			}
-			if (loader.BN("flagStatus"))
+			if (loader.O("flagStatus"))
 			{
-				await primaryHttp.L("flag");
-				await primaryHttp.Xu();
-				await S(primaryHttp, "flagStatus", loader.GG(), 2, false);
-				await primaryHttp.XV();
+				await primaryHttp.WriteNameAsync("flag");
+				await primaryHttp.OpenObjectAsync();
+				await S(primaryHttp, "flagStatus", loader.an(), 2, false);
+				await primaryHttp.CloseObjectAsync();
 			}
 			// The body object is emitted if either part is present; the other part is still
 			// written.
-			if (loader.BN("content") || loader.BN("contentType"))
+			if (loader.O("content") || loader.O("contentType"))
 			{
-				await primaryHttp.L("body");
-				await primaryHttp.Xu();
-				await o(primaryHttp, "content", loader.q());
-				await o(primaryHttp, "contentType", loader.d());
-				await primaryHttp.XV();
+				await primaryHttp.WriteNameAsync("body");
+				await primaryHttp.OpenObjectAsync();
+				await o(primaryHttp, "content", loader.f());
+				await o(primaryHttp, "contentType", loader.v());
+				await primaryHttp.CloseObjectAsync();
 			}
-			await b(primaryHttp, loader, "bccRecipients", loader.c());
-			await b(primaryHttp, loader, "ccRecipients", loader.p());
-			await F(primaryHttp, loader, "from", loader.Gn(), false);
-			await b(primaryHttp, loader, "replyTo", loader.Gq());
-			await F(primaryHttp, loader, "sender", loader.Gd(), false);
-			await b(primaryHttp, loader, "toRecipients", loader.Gh());
+			await b(primaryHttp, loader, "bccRecipients", loader.M());
+			await b(primaryHttp, loader, "ccRecipients", loader.O());
+			await F(primaryHttp, loader, "from", loader.aT(), false);
+			await b(primaryHttp, loader, "replyTo", loader.aC());
+			await F(primaryHttp, loader, "sender", loader.af(), false);
+			await b(primaryHttp, loader, "toRecipients", loader.aJ());
 			// Called only after every field has been read from the entry.
-			loader.s();
-			await primaryHttp.XV();
+			loader.y();
+			await primaryHttp.CloseObjectAsync();
 			// The text is taken only after the outer object is closed.
-			return primaryHttp.u();
+			return primaryHttp.r();
 		}
 
 	}

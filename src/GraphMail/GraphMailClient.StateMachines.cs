@@ -84,205 +84,205 @@ namespace GraphMail {
           // so adding a local name that the OAuth client also claims only works if it is tested
           // above that check.
           default:
-            if (Reader.IsName("AddressFormat")) {
-              if (Reader.IsGet()) {
+            if (Reader.s("AddressFormat")) {
+              if (Reader.u()) {
                 result = Owner.nameFormat.ToString();
                 break;
               }
               // A write returns an empty string as its result; only reads return a value.
-              Owner.nameFormat = Reader.GetInt();
+              Owner.nameFormat = Reader.d();
               result = "";
               break;
             }
-            if (Reader.IsName("CloseStreamAfterTransfer")) {
-              if (Reader.IsGet()) {
+            if (Reader.s("CloseStreamAfterTransfer")) {
+              if (Reader.u()) {
                 result = Owner.canRetry.ToString();
                 break;
               }
-              Owner.canRetry = Reader.GetBool();
+              Owner.canRetry = Reader.X();
               result = "";
               break;
             }
             // TransferredData is read-only; a write with this name is not matched here and falls
             // through to the later handlers.
-            if (Reader.IsName("TransferredData") && Reader.IsGet()) {
+            if (Reader.s("TransferredData") && Reader.u()) {
               result = StringHelper.BytesToString(Owner.GetTransferredData());
               break;
             }
-            if (Reader.IsName("FolderPageSize")) {
-              if (Reader.IsGet()) {
+            if (Reader.s("FolderPageSize")) {
+              if (Reader.u()) {
                 result = Owner.folderPageSize.ToString();
                 break;
               }
-              Owner.folderPageSize = Reader.GetInt();
+              Owner.folderPageSize = Reader.d();
               result = "";
               break;
             }
-            if (Reader.IsName("MessagePageSize")) {
-              if (Reader.IsGet()) {
+            if (Reader.s("MessagePageSize")) {
+              if (Reader.u()) {
                 result = Owner.messagePageSize.ToString();
                 break;
               }
-              Owner.messagePageSize = Reader.GetInt();
+              Owner.messagePageSize = Reader.d();
               result = "";
               break;
             }
-            if (Reader.IsName("Prefer")) {
-              if (Reader.IsGet()) {
+            if (Reader.s("Prefer")) {
+              if (Reader.u()) {
                 result = Owner.pendingEmail;
                 break;
               }
-              Owner.pendingEmail = Reader.GetString();
+              Owner.pendingEmail = Reader.M();
               result = "";
               break;
             }
             // A write resizes both the name and value lists from one request, so they keep the
             // same count; a read reports only the name list's count.
-            if (Reader.IsName("QueryParamCount")) {
-              if (Reader.IsGet()) {
-                result = Owner.queryNames.GetCount().ToString();
+            if (Reader.s("QueryParamCount")) {
+              if (Reader.u()) {
+                result = Owner.queryNames.s().ToString();
                 break;
               }
               // GetInt is called twice on the same Query; both lists receive whatever each call
               // returns.
-              Owner.queryNames.SetCount(Reader.GetInt());
-              Owner.queryValues.SetCount(Reader.GetInt());
+              Owner.queryNames.j(Reader.d());
+              Owner.queryValues.j(Reader.d());
               result = "";
               break;
             }
-            if (Reader.IsName("QueryParamName")) {
-              nameIndex = Reader.GetIndex();
+            if (Reader.s("QueryParamName")) {
+              nameIndex = Reader.s();
               // Negative indices and those at or past the count give an empty string instead of
               // throwing.
-              if (nameIndex < 0 || nameIndex >= Owner.queryNames.GetCount()) {
+              if (nameIndex < 0 || nameIndex >= Owner.queryNames.s()) {
                 result = "";
                 break;
               }
-              if (Reader.IsGet()) {
-                result = Owner.queryNames.GetItem(nameIndex);
+              if (Reader.u()) {
+                result = Owner.queryNames.u(nameIndex);
                 break;
               }
-              Owner.queryNames.SetItem(nameIndex, Reader.GetString());
+              Owner.queryNames.n(nameIndex, Reader.M());
               result = "";
               break;
             }
-            if (Reader.IsName("QueryParamValue")) {
-              valueIndex = Reader.GetIndex();
+            if (Reader.s("QueryParamValue")) {
+              valueIndex = Reader.s();
               // Bounded by the value list's own count, which matches the name list only while both
               // are sized through QueryParamCount.
-              if (valueIndex < 0 || valueIndex >= Owner.queryValues.GetCount()) {
+              if (valueIndex < 0 || valueIndex >= Owner.queryValues.s()) {
                 result = "";
                 break;
               }
-              if (Reader.IsGet()) {
-                result = Owner.queryValues.GetItem(valueIndex);
+              if (Reader.u()) {
+                result = Owner.queryValues.u(valueIndex);
                 break;
               }
-              Owner.queryValues.SetItem(valueIndex, Reader.GetString());
+              Owner.queryValues.n(valueIndex, Reader.M());
               result = "";
               break;
             }
-            if (Reader.IsName("BaseURL")) {
-              if (Reader.IsGet()) {
+            if (Reader.s("BaseURL")) {
+              if (Reader.u()) {
                 result = Owner.apiBaseUrl;
                 break;
               }
-              Owner.apiBaseUrl = Reader.GetString();
+              Owner.apiBaseUrl = Reader.M();
               result = "";
               break;
             }
-            if (Reader.IsName("UserId")) {
-              if (Reader.IsGet()) {
+            if (Reader.s("UserId")) {
+              if (Reader.u()) {
                 result = Owner.targetUser;
                 break;
               }
-              Owner.targetUser = Reader.GetString();
+              Owner.targetUser = Reader.M();
               result = "";
               break;
             }
-            if (Reader.IsName("AttachmentSimpleUploadLimit")) {
-              if (Reader.IsGet()) {
+            if (Reader.s("AttachmentSimpleUploadLimit")) {
+              if (Reader.u()) {
                 result = Owner.maxChunkSize.ToString();
                 break;
               }
-              Owner.maxChunkSize = Reader.GetInt();
+              Owner.maxChunkSize = Reader.d();
               result = "";
               break;
             }
-            if (Reader.IsName("AttachmentFragmentSize")) {
-              if (Reader.IsGet()) {
+            if (Reader.s("AttachmentFragmentSize")) {
+              if (Reader.u()) {
                 result = Owner.attachmentChunkSize.ToString();
                 break;
               }
-              Owner.attachmentChunkSize = Reader.GetInt();
+              Owner.attachmentChunkSize = Reader.d();
               result = "";
               break;
             }
-            if (Reader.IsName("MIMEMessage")) {
-              if (Reader.IsGet()) {
+            if (Reader.s("MIMEMessage")) {
+              if (Reader.u()) {
                 result = Owner.pendingBody;
                 break;
               }
-              Owner.pendingBody = Reader.GetString();
+              Owner.pendingBody = Reader.M();
               result = "";
               break;
             }
             // The X names move through the parsed response held by responseJson: XPath sets the
             // current position and the read-only names below report on it.
-            if (Reader.IsName("XPath")) {
-              if (Reader.IsGet()) {
-                result = Owner.secondaryHttp.GetXPath();
+            if (Reader.s("XPath")) {
+              if (Reader.u()) {
+                result = Owner.secondaryHttp.w();
                 break;
               }
-              Owner.secondaryHttp.SetXPath(Reader.GetString());
+              Owner.secondaryHttp.MoveTo(Reader.M());
               result = "";
               break;
             }
-            if (Reader.IsName("XText") && Reader.IsGet()) {
-              result = Owner.secondaryHttp.GetXText();
+            if (Reader.s("XText") && Reader.u()) {
+              result = Owner.secondaryHttp.t();
               break;
             }
-            if (Reader.IsName("XChildCount") && Reader.IsGet()) {
-              result = Owner.secondaryHttp.GetChildCount().ToString();
+            if (Reader.s("XChildCount") && Reader.u()) {
+              result = Owner.secondaryHttp.L().ToString();
               break;
             }
-            if (Reader.IsName("XChildName") && Reader.IsGet()) {
-              childIndex = Reader.GetIndex();
+            if (Reader.s("XChildName") && Reader.u()) {
+              childIndex = Reader.s();
               // Out-of-range child indices, negative or at or past the count, return an empty
               // string instead of throwing.
-              if (childIndex < 0 || childIndex >= Owner.secondaryHttp.GetChildCount()) {
+              if (childIndex < 0 || childIndex >= Owner.secondaryHttp.L()) {
                 result = "";
                 break;
               }
               // Every child is cast to FolderInfo; a child of any other type makes the cast throw,
               // and the exception goes to the task.
-              result = ((FolderInfo)Owner.secondaryHttp.GetChildren()[childIndex]).GetName();
+              result = ((FolderInfo)Owner.secondaryHttp.j()[childIndex]).d();
               break;
             }
-            if (Reader.IsName("XChildXText") && Reader.IsGet()) {
-              childTextIndex = Reader.GetIndex();
-              if (childTextIndex < 0 || childTextIndex >= Owner.secondaryHttp.GetChildCount()) {
+            if (Reader.s("XChildXText") && Reader.u()) {
+              childTextIndex = Reader.s();
+              if (childTextIndex < 0 || childTextIndex >= Owner.secondaryHttp.L()) {
                 result = "";
                 break;
               }
-              result = ((FolderInfo)Owner.secondaryHttp.GetChildren()[childTextIndex]).GetInnerText();
+              result = ((FolderInfo)Owner.secondaryHttp.j()[childTextIndex]).Wq();
               break;
             }
-            if (Reader.IsName("XElement") && Reader.IsGet()) {
-              result = Owner.secondaryHttp.GetXElement();
+            if (Reader.s("XElement") && Reader.u()) {
+              result = Owner.secondaryHttp.H();
               break;
             }
-            if (Reader.IsName("XParent") && Reader.IsGet()) {
-              result = Owner.secondaryHttp.GetXParent();
+            if (Reader.s("XParent") && Reader.u()) {
+              result = Owner.secondaryHttp.s();
               break;
             }
-            if (Reader.IsName("XSubTree") && Reader.IsGet()) {
-              result = Owner.secondaryHttp.GetXSubTree();
+            if (Reader.s("XSubTree") && Reader.u()) {
+              result = Owner.secondaryHttp.n();
               break;
             }
             // Settings the OAuth client recognises are passed to it whole and its reply is
             // returned unchanged.
-            if (Owner.oauthClient.CanHandle(Reader)) {
+            if (Owner.oauthClient.M(Reader)) {
               awaiter = Owner.oauthClient.ConfigAsync(Reader).GetAwaiter();
               if (!awaiter.IsCompleted) {
                 State = 0;
@@ -299,16 +299,16 @@ namespace GraphMail {
             // prefix is cut, an index is appended in brackets, and a write adds "=value". For
             // example a write of OAuthScope at index 2 with value x becomes "Scope[2]=x"; a read
             // with no index is just "Scope".
-            if (Owner.oauthClient.IsPrefixedSetting(Reader)) {
-              requestPath = Reader.GetName();
+            if (Owner.oauthClient.e(Reader)) {
+              requestPath = Reader.A();
               // The cut uses the length of "OAuth", 5 characters, and does not check that the name
               // really starts with that text.
               requestPath = StringHelper.SubstringFrom(requestPath, "OAuth".Length);
-              if (!StringHelper.IsNullOrEmpty(Reader.GetIndexText())) {
-                requestPath = requestPath + "[" + Reader.GetIndexText() + "]";
+              if (!StringHelper.IsNullOrEmpty(Reader.j())) {
+                requestPath = requestPath + "[" + Reader.j() + "]";
               }
-              if (!Reader.IsGet()) {
-                requestPath = requestPath + "=" + Reader.GetValueText();
+              if (!Reader.u()) {
+                requestPath = requestPath + "=" + Reader.b();
               }
               awaiter = Owner.oauthClient.ConfigAsync(new RequestContext(requestPath)).GetAwaiter();
               if (!awaiter.IsCompleted) {
@@ -325,8 +325,8 @@ namespace GraphMail {
             // A LogLevel read is answered by the base configuration only. A write goes first to
             // the OAuth client and then to the base configuration, so both share the level; the
             // base reply is the one returned.
-            if (Reader.IsName("LogLevel")) {
-              if (Reader.IsGet()) {
+            if (Reader.s("LogLevel")) {
+              if (Reader.u()) {
                 awaiter = Owner.BaseConfigAsync(Reader).GetAwaiter();
                 if (!awaiter.IsCompleted) {
                   State = 2;
@@ -360,28 +360,28 @@ namespace GraphMail {
               result = fallbackResult;
               break;
             }
-            if (Reader.IsName("IncludeNestedItemAttachments")) {
-              if (Reader.IsGet()) {
+            if (Reader.s("IncludeNestedItemAttachments")) {
+              if (Reader.u()) {
                 result = Owner.isDisposed.ToString();
                 break;
               }
-              Owner.isDisposed = Reader.GetBool();
+              Owner.isDisposed = Reader.X();
               result = "";
               break;
             }
-            if (Reader.IsName("ListItemAttachments")) {
-              if (Reader.IsGet()) {
+            if (Reader.s("ListItemAttachments")) {
+              if (Reader.u()) {
                 result = Owner.expandItemAttachments.ToString();
                 break;
               }
-              Owner.expandItemAttachments = Reader.GetBool();
+              Owner.expandItemAttachments = Reader.X();
               result = "";
               break;
             }
             // These five reads share the index check and the type check, then pick a field by
             // name.
-            if ((Reader.IsName("ItemAttachmentFrom") || Reader.IsName("ItemAttachmentCc") || Reader.IsName("ItemAttachmentSentDate") || Reader.IsName("ItemAttachmentSubject") || Reader.IsName("ItemAttachmentTo")) && Reader.IsGet()) {
-              itemIndex = Reader.GetIndex();
+            if ((Reader.s("ItemAttachmentFrom") || Reader.s("ItemAttachmentCc") || Reader.s("ItemAttachmentSentDate") || Reader.s("ItemAttachmentSubject") || Reader.s("ItemAttachmentTo")) && Reader.u()) {
+              itemIndex = Reader.s();
               // Bounds are checked against attachments, the list the entries are read from.
               if (itemIndex < 0 || itemIndex >= Owner.attachmentIds.Count) {
                 result = "";
@@ -391,27 +391,27 @@ namespace GraphMail {
               // Only item attachments carry an embedded message. Any other OData type throws, so
               // asking for these fields on a file attachment fails instead of returning an empty
               // string.
-              if (!currentAttachment.GetODataType().Equals("#microsoft.graph.itemAttachment")) throw new GraphMail.CloudMailException2("Error: attachemnt type is " + currentAttachment.GetODataType());
+              if (!currentAttachment.q().Equals("#microsoft.graph.itemAttachment")) throw new GraphMail.CloudMailException2("Error: attachemnt type is " + currentAttachment.q());
               // An item attachment with no item gives an empty string for every field.
               if (currentAttachment.GetItem() != null) {
-                if (Reader.IsName("ItemAttachmentFrom")) {
-                  result = currentAttachment.GetItem().GetFrom();
+                if (Reader.s("ItemAttachmentFrom")) {
+                  result = currentAttachment.GetItem().aT();
                   break;
                 }
-                if (Reader.IsName("ItemAttachmentCc")) {
-                  result = currentAttachment.GetItem().GetCc();
+                if (Reader.s("ItemAttachmentCc")) {
+                  result = currentAttachment.GetItem().O();
                   break;
                 }
-                if (Reader.IsName("ItemAttachmentSentDate")) {
-                  result = currentAttachment.GetItem().GetSentDate();
+                if (Reader.s("ItemAttachmentSentDate")) {
+                  result = currentAttachment.GetItem().aK();
                   break;
                 }
-                if (Reader.IsName("ItemAttachmentSubject")) {
-                  result = currentAttachment.GetItem().GetSubject();
+                if (Reader.s("ItemAttachmentSubject")) {
+                  result = currentAttachment.GetItem().av();
                   break;
                 }
-                if (Reader.IsName("ItemAttachmentTo")) {
-                  result = currentAttachment.GetItem().GetTo();
+                if (Reader.s("ItemAttachmentTo")) {
+                  result = currentAttachment.GetItem().aJ();
                   break;
                 }
               }
@@ -420,13 +420,13 @@ namespace GraphMail {
               result = "";
               break;
             }
-            if (Reader.IsName("AttachmentJSON") && Reader.IsGet()) {
-              attachmentIndex = Reader.GetIndex();
+            if (Reader.s("AttachmentJSON") && Reader.u()) {
+              attachmentIndex = Reader.s();
               if (attachmentIndex < 0 || attachmentIndex >= Owner.attachmentIds.Count) {
                 result = "";
                 break;
               }
-              result = ((Attachment)Owner.attachmentIds[attachmentIndex]).GetJson();
+              result = ((Attachment)Owner.attachmentIds[attachmentIndex]).TA();
               break;
             }
             // Any name not matched above is passed to the base configuration; its reply becomes
@@ -489,7 +489,7 @@ namespace GraphMail {
             State = -1;
           }
           awaiter.GetResult();
-          Owner.ApplyAuthorization(Owner.oauthClient.GetAuthorization());
+          Owner.ApplyAuthorization(Owner.oauthClient.d());
         }
         catch (Exception ex)
         {

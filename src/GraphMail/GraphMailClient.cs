@@ -98,11 +98,11 @@ namespace GraphMail
 			{
 				callbackHandler = (IMailClient)owner;
 			}
-			bz("application/json");
+			be("application/json");
 			primaryHttp = new ContactStore(null, context);
 			secondaryHttp = new ContactStore(null, context);
 			oauthClient = new OAuthClient(null, context, this);
-			oauthClient.s("https://login.microsoftonline.com/common/oauth2/v2.0/authorize", "https://login.microsoftonline.com/common/oauth2/v2.0/token", "offline_access mail.readwrite mail.send user.read");
+			oauthClient.k("https://login.microsoftonline.com/common/oauth2/v2.0/authorize", "https://login.microsoftonline.com/common/oauth2/v2.0/token", "offline_access mail.readwrite mail.send user.read");
 		}
 
 		public void SetClientId(string value)
@@ -302,23 +302,23 @@ namespace GraphMail
 
 		public byte[] GetBinaryContent()
 		{
-			return binaryContent.k();
+			return binaryContent.j();
 		}
 
 		public OAuthCore GetAuthResult()
 		{
-			return oauthClient.O();
+			return oauthClient.r();
 		}
 
-		public override void SetResponseFormat(string format)
+		public override void SetAuthorization(string format)
 		{
 			responseFormat = format;
-			base.SetResponseFormat(format);
+			base.SetAuthorization(format);
 		}
 
-		public override string GetResponseFormat()
+		public override string GetAuthorization()
 		{
-			return base.GetResponseFormat();
+			return base.GetAuthorization();
 		}
 
 		private void BuildSimpleUrl(int operation)
@@ -360,24 +360,24 @@ namespace GraphMail
 					// listing) or, for a folder listing, when the link does not contain the
 					// requested folder id, so a page link from another folder is never followed.
 					// keepMessagesNextLink keeps the link regardless.
-					bool staleMessageLink = !StringHelper.DM(nextLink) && (seenIds.Count == 0 || (operation == 1 && !nextLink.Contains(resourceId)));
+					bool staleMessageLink = !StringHelper.IsNullOrEmpty(nextLink) && (seenIds.Count == 0 || (operation == 1 && !nextLink.Contains(resourceId)));
 					if (staleMessageLink && !preserveLink)
 					{
 						nextLink = "";
 					}
-					if (StringHelper.DM(nextLink))
+					if (StringHelper.IsNullOrEmpty(nextLink))
 					{
 						// Operation 0 lists the whole mailbox, operation 1 lists one folder; both
 						// start at the first page with $top set to messagePageSize.
 						url += operation == 0 ? "/messages" : "/mailFolders/" + resourceId + "/messages";
 						string query = "$top=" + messagePageSize.ToString();
-						if (!StringHelper.DM(arg))
+						if (!StringHelper.IsNullOrEmpty(arg))
 						{
-							query += "&$select=" + d(arg, true);
+							query += "&$select=" + TC(arg, true);
 						}
-						if (!StringHelper.DM(extraArg))
+						if (!StringHelper.IsNullOrEmpty(extraArg))
 						{
-							query += "&$filter=" + d(extraArg, true);
+							query += "&$filter=" + TC(extraArg, true);
 						}
 						url += "?" + query;
 						// Starting from the first page resets messages, so the next call with a
@@ -397,24 +397,24 @@ namespace GraphMail
 				{
 					// A search link is reused only if it still contains the encoded search text;
 					// searching for different text starts over from page one.
-					bool staleSearchLink = !StringHelper.DM(nextLink) && (seenIds.Count == 0 || !nextLink.Contains(d(arg, true)));
+					bool staleSearchLink = !StringHelper.IsNullOrEmpty(nextLink) && (seenIds.Count == 0 || !nextLink.Contains(TC(arg, true)));
 					if (staleSearchLink && !preserveLink)
 					{
 						nextLink = "";
 					}
-					if (StringHelper.DM(nextLink))
+					if (StringHelper.IsNullOrEmpty(nextLink))
 					{
 						url += "/messages";
 						string query = "$top=" + messagePageSize.ToString();
-						if (!StringHelper.DM(arg))
+						if (!StringHelper.IsNullOrEmpty(arg))
 						{
 							// $search goes in arg and $select in extraArg here, the reverse of
 							// operations 0 and 1, where arg is $select and extraArg is $filter.
-							query += "&$search=" + d(arg, true);
+							query += "&$search=" + TC(arg, true);
 						}
-						if (!StringHelper.DM(extraArg))
+						if (!StringHelper.IsNullOrEmpty(extraArg))
 						{
-							query += "&$select=" + d(extraArg, true);
+							query += "&$select=" + TC(extraArg, true);
 						}
 						url += "?" + query;
 						seenIds.Clear();
@@ -428,16 +428,16 @@ namespace GraphMail
 				case 2:
 					// Unlike the message listings, a delta link is discarded without regard to
 					// keepMessagesNextLink, whenever messages is empty or the link lacks the folder id.
-					if (!StringHelper.DM(deltaLink) && (seenIds.Count == 0 || !deltaLink.Contains(resourceId)))
+					if (!StringHelper.IsNullOrEmpty(deltaLink) && (seenIds.Count == 0 || !deltaLink.Contains(resourceId)))
 					{
 						deltaLink = "";
 					}
-					if (StringHelper.DM(deltaLink))
+					if (StringHelper.IsNullOrEmpty(deltaLink))
 					{
 						url += "/mailFolders/" + resourceId + "/messages/delta?$top=" + messagePageSize.ToString();
-						if (!StringHelper.DM(arg))
+						if (!StringHelper.IsNullOrEmpty(arg))
 						{
-							url += "&$select=" + d(arg, true);
+							url += "&$select=" + TC(arg, true);
 						}
 						seenIds.Clear();
 					}
@@ -462,9 +462,9 @@ namespace GraphMail
 					break;
 				case 7:
 					url += "/messages/" + resourceId;
-					if (!StringHelper.DM(arg))
+					if (!StringHelper.IsNullOrEmpty(arg))
 					{
-						url += "?$select=" + d(arg, true);
+						url += "?$select=" + TC(arg, true);
 					}
 					break;
 				case 8:
@@ -504,9 +504,9 @@ namespace GraphMail
 						// must be joined with "&"; the check below picks the separator.
 						url += "?$expand=microsoft.graph.itemattachment/item";
 					}
-					if (!StringHelper.DM(arg))
+					if (!StringHelper.IsNullOrEmpty(arg))
 					{
-						url += (url.Contains("?") ? "&" : "?") + "$select=" + d(arg, true);
+						url += (url.Contains("?") ? "&" : "?") + "$select=" + TC(arg, true);
 					}
 					break;
 				case 14:
@@ -531,11 +531,11 @@ namespace GraphMail
 					// Folder paging restarts whenever folders is empty; the first-page
 					// branch clears that list, so callers must fill it before asking for the next
 					// page.
-					if (!StringHelper.DM(folderNextLink) && loadedFolders.Count == 0)
+					if (!StringHelper.IsNullOrEmpty(folderNextLink) && loadedFolders.Count == 0)
 					{
 						folderNextLink = "";
 					}
-					if (StringHelper.DM(folderNextLink))
+					if (StringHelper.IsNullOrEmpty(folderNextLink))
 					{
 						url += "/mailFolders?$expand=childFolders&$top=" + folderPageSize.ToString();
 						loadedFolders.Clear();
@@ -551,16 +551,16 @@ namespace GraphMail
 				case 24:
 					// Folder delta shares deltaLink with message delta (operation 2), so switching
 					// between the two invalidates or misuses the other's link.
-					if (!StringHelper.DM(deltaLink) && loadedFolders.Count == 0)
+					if (!StringHelper.IsNullOrEmpty(deltaLink) && loadedFolders.Count == 0)
 					{
 						deltaLink = "";
 					}
-					if (StringHelper.DM(deltaLink))
+					if (StringHelper.IsNullOrEmpty(deltaLink))
 					{
 						url += "/mailFolders/delta";
-						if (!StringHelper.DM(arg))
+						if (!StringHelper.IsNullOrEmpty(arg))
 						{
-							url += "?$select=" + d(arg, true);
+							url += "?$select=" + TC(arg, true);
 						}
 						loadedFolders.Clear();
 					}
@@ -572,11 +572,11 @@ namespace GraphMail
 				case 23:
 					// A child-folder page link is kept only if it contains the parent folder id,
 					// so listings of different parents do not mix pages.
-					if (!StringHelper.DM(folderNextLink) && (loadedFolders.Count == 0 || !folderNextLink.Contains(resourceId)))
+					if (!StringHelper.IsNullOrEmpty(folderNextLink) && (loadedFolders.Count == 0 || !folderNextLink.Contains(resourceId)))
 					{
 						folderNextLink = "";
 					}
-					if (StringHelper.DM(folderNextLink))
+					if (StringHelper.IsNullOrEmpty(folderNextLink))
 					{
 						url += "/mailFolders/" + resourceId + "/childFolders?$expand=childFolders&$top=" + folderPageSize.ToString();
 						loadedFolders.Clear();
@@ -611,9 +611,9 @@ namespace GraphMail
 			for (int index = 0; index < queryNames.s(); index++)
 			{
 				url += url.Contains("?") ? "&" : "?";
-				url += queryNames.f(index) + "=" + d(queryValues.f(index), true);
+				url += queryNames.u(index) + "=" + TC(queryValues.u(index), true);
 			}
-			bH(url);
+			bC(url);
 		}
 
 		private string FormatRecipient(FolderInfo recipient)
@@ -628,18 +628,18 @@ namespace GraphMail
 			while (child != null)
 			{
 				// Children whose I() is 5 are skipped both here and in FormatRecipients.
-				if (child.I() != 5)
+				if (child.G() != 5)
 				{
-					if (child.p().Equals("name"))
+					if (child.d().Equals("name"))
 					{
-						name = child.aW();
+						name = child.Wq();
 					}
-					else if (child.p().Equals("address"))
+					else if (child.d().Equals("address"))
 					{
-						address = child.aW();
+						address = child.Wq();
 					}
 				}
-				child = child.v();
+				child = child.y();
 			}
 			if (nameFormat == 0 && name.Length > 0)
 			{
@@ -654,7 +654,7 @@ namespace GraphMail
 			FolderInfo entry = recipients.r();
 			while (entry != null)
 			{
-				if (entry.I() != 5)
+				if (entry.G() != 5)
 				{
 					// Entries are joined with a bare comma and no space; an empty list gives "".
 					// An entry that formats as "" still adds a comma.
@@ -664,7 +664,7 @@ namespace GraphMail
 					}
 					result += FormatRecipient(entry);
 				}
-				entry = entry.v();
+				entry = entry.y();
 			}
 			return result;
 		}

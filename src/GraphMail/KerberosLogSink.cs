@@ -11,13 +11,13 @@ namespace GraphMail
 		public override void LogMessage(int code, string sender, string text)
 		{
 			// Each call rechecks the field, so messages after DetachLogger are silently dropped.
-			if (eventLogger_ != null) eventLogger_.Log(code, "[Kerberos] " + sender + ": " + text, "Kerberos");
+			if (eventLogger_ != null) eventLogger_.FireLog(code, "[Kerberos] " + sender + ": " + text, "Kerberos");
 		}
 
 		public override void LogDirection(int direction, string data)
 		{
 			// Direction notes are always logged at level 3, whatever the direction value.
-			if (eventLogger_ != null) eventLogger_.Log(3, "[Kerberos] Direction: " + direction + ", Description: " + data, "Kerberos");
+			if (eventLogger_ != null) eventLogger_.FireLog(3, "[Kerberos] Direction: " + direction + ", Description: " + data, "Kerberos");
 		}
 
 		public void DetachLogger() 

@@ -16,8 +16,8 @@ namespace GraphMail
     protected internal TextBuffer requestMethod = new TextBuffer(); /* HTTP Method */
     protected internal TextBuffer signatureVersion = new TextBuffer(); /* Signature Version */
     private TextBuffer nameOnlyQueryParams = new TextBuffer(); /* Name Only Query Params */
-    protected internal ResponseReader Reader;
-    protected internal XmlNavigator Xml;
+    protected internal ResponseReader XmlReply;
+    protected internal XmlNavigator JsonReply;
     protected internal QuerySigner Query = new QuerySigner(); /* Amazon helper */
     private ClientSettings settings = null;
     private TextBuffer serviceName = new TextBuffer(); /* ServiceName */
@@ -37,8 +37,8 @@ namespace GraphMail
     {
       if (sender is ClientSettings)
         settings = (ClientSettings)sender;
-      Reader = new ResponseReader(null, this);
-      Xml = new XmlNavigator(null, this);
+      XmlReply = new ResponseReader(null, this);
+      JsonReply = new XmlNavigator(null, this);
       SignCustomRequest = true;
     }
 
@@ -86,7 +86,7 @@ namespace GraphMail
     {
       int ret_code = 0;
       secretKey.b(sValue);
-      secretKey.L();
+      secretKey.b();
       return ret_code;
     }
 
@@ -94,35 +94,35 @@ namespace GraphMail
     {
       int ret_code = 0;
       accessKeyId.b(sValue);
-      accessKeyId.L();
+      accessKeyId.b();
       return ret_code;
     }
 
     protected internal int BuildSignatureParams()
     {
       int ret_code = 0;
-      Query.M();
-      Query.s("AWSAccessKeyId", accessKeyId.b());
-      Query.s("Version", version.b());
-      Query.s("SignatureVersion", "2");
-      Query.s("SignatureMethod", "HmacSHA1");
-      Query.k();
-      Query.M(GetSecretKey());
+      Query.ResetParameters();
+      Query.AddParameter("AWSAccessKeyId", accessKeyId.b());
+      Query.AddParameter("Version", version.b());
+      Query.AddParameter("SignatureVersion", "2");
+      Query.AddParameter("SignatureMethod", "HmacSHA1");
+      Query.AddTimestampParam();
+      Query.SetCanonicalString(GetSecretKey());
       return ret_code;
     }
 
     protected internal int Run()
     {
-      bz("");
-      this.dQ(0);
-      Aq(64000);
-      this.dp(1);
-      this.dC("GET");
+      be("");
+      this.dY(0);
+      GX(64000);
+      this.df(1);
+      this.dQ("GET");
       base.s();
-      Reader.sW();
-      Reader.TK(true);
-      Xml.u();
-      Xml.q(true);
+      XmlReply.ss();
+      XmlReply.L(true);
+      JsonReply.u();
+      JsonReply.A(true);
       return 0;
     }
 
@@ -143,18 +143,18 @@ namespace GraphMail
         true,true,true,true,true,true,true,true,
         true,true,true,false,false,false,true,false
       };
-      val.d(chars, ucs, "");
+      val.O(chars, ucs, "");
     }
 
     protected internal void AppendParam(string name, string val, TextBuffer ss)
     {
-      if (((ICharsetProvider)this).A(val) == 0) return;
-      if (ss.s() > 0)
-        ss.s("&");
-      if (((ICharsetProvider)this).A(name) > 0)
+      if (((ICharsetProvider)this).LengthOf(val) == 0) return;
+      if (ss.A() > 0)
+        ss.u("&");
+      if (((ICharsetProvider)this).LengthOf(name) > 0)
       {
-        ss.s(name);
-        ss.X('=');
+        ss.u(name);
+        ss.I('=');
         AppendUrlEncoded(val, ss);
       }
     }
@@ -162,7 +162,7 @@ namespace GraphMail
     protected internal void AppendTimestamp(TextBuffer dt)
     {
       TextBuffer utc = new TextBuffer();
-      QuerySigner.b(utc);
+      QuerySigner.GetIso8601Timestamp(utc);
       AppendParam("Timestamp", utc.b(), dt);
     }
 
@@ -171,22 +171,22 @@ namespace GraphMail
       dest.k();
       if (isJsonContent)
       {
-        if (Xml.il(path))
+        if (JsonReply.sP(path))
         {
-          Xml.ik(path);
-          dest.b(Xml.sb());
-          if (dest.t("null"))
+          JsonReply.ss(path);
+          dest.b(JsonReply.af());
+          if (dest.JJ("null"))
             dest.k();
-          if (dest.L("\"") && dest.v("\""))
-            dest.I(1, dest.s() - 1);
+          if (dest.Ju("\"") && dest.JT("\""))
+            dest.X(1, dest.A() - 1);
         }
       }
       else 
       {
-        if (Reader.TJ(path))
+        if (XmlReply.sP(path))
         {
-          Reader.Te(path);
-          dest.b(Reader.sC());
+          XmlReply.sj(path);
+          dest.b(XmlReply.su());
         }
       }
     }
@@ -196,10 +196,10 @@ namespace GraphMail
       TextBuffer _path = new TextBuffer();
       index++;
       _path.b(path);
-      _path.s("[");
-      _path.u(index);
-      _path.s("]/");
-      _path.s(apath);
+      _path.u("[");
+      _path.H(index);
+      _path.u("]/");
+      _path.u(apath);
       AppendValue(_path.b(), dest);
     }
 
@@ -224,112 +224,112 @@ namespace GraphMail
       {
         Run();
       }
-      Xml.u();
-      Xml.q(true);
-      Reader.sW();
-      Reader.TK(true);
+      JsonReply.u();
+      JsonReply.A(true);
+      XmlReply.ss();
+      XmlReply.L(true);
       try
       {
-        if (!(url is object && ((ICharsetProvider)this).A(url) > 0))
+        if (!(url is object && ((ICharsetProvider)this).LengthOf(url) > 0))
           url = endpoint.b();
 
         TextBuffer _url = new TextBuffer();
-        _url.s(url);
+        _url.u(url);
         if (ssUseExtended)
         {
-          _url.s("?");
-          Query.s(endpoint.b(), _url, method);
+          _url.u("?");
+          Query.SignQuery(endpoint.b(), _url, method);
         }
 
         TextBuffer _method = new TextBuffer();
 
         _method.b(method);
-        if (_method.t("GET"))
+        if (_method.JJ("GET"))
         {
-          await k(_url.b());
+          await HttpGetAsync(_url.b());
         }
-        else if (_method.t("POST"))
+        else if (_method.JJ("POST"))
         {
-          await L(_url.b());
+          await HttpPostAsync(_url.b());
         }
-        else if (_method.t("PUT"))
+        else if (_method.JJ("PUT"))
         {
-          await f(_url.b());
+          await HttpPutAsync(_url.b());
         }
-        else if (_method.t("MOVE"))
+        else if (_method.JJ("MOVE"))
         {
-          await f(_url.b());
+          await HttpPutAsync(_url.b());
         }
-        else if (_method.t("DELETE"))
+        else if (_method.JJ("DELETE"))
         {
-          await BC(_url.b());
+          await HttpDeleteAsync(_url.b());
         }
-        else if (_method.t("HEAD"))
+        else if (_method.JJ("HEAD"))
         {
-          await s(_url.b());
+          await HttpHeadAsync(_url.b());
         }
       }
       catch(CloudMailException2 e)
       {
         TextBuffer r = new TextBuffer();
         TextBuffer str = new TextBuffer();
-        _b = jP();
+        _b = sn();
         r.M(_b);
-        if (r.s() > 0)
+        if (r.A() > 0)
         {
           isJsonContent = IsJsonResponse();
           if (isJsonContent)
           {
-            await Xml.@if(r.b());
+            await JsonReply.ParseAsync(r.b());
 
             TextBuffer tmp = new TextBuffer();
             AppendValue(errorCodeKey.b(), tmp);
-            if (tmp.s() > 0)
+            if (tmp.A() > 0)
             {
               str.b(tmp.b());
-              str.X(':');
+              str.I(':');
             }
             tmp.k();
             AppendValue(errorMessageKey.b(), tmp);
-            str.s(tmp.b());
+            str.u(tmp.b());
           }
           else if (IsXmlResponse())
           {
-            await Reader.p(r.b());
+            await XmlReply.ParseAsync(r.b());
 
-            if (Reader.TJ(errorCodeKey.b()))
+            if (XmlReply.sP(errorCodeKey.b()))
             {
-              Reader.Te(errorCodeKey.b());
-              str.b(Reader.sC());
-              str.X(':');
+              XmlReply.sj(errorCodeKey.b());
+              str.b(XmlReply.su());
+              str.I(':');
             }
-            if (Reader.TJ(errorMessageKey.b()))
+            if (XmlReply.sP(errorMessageKey.b()))
             {
-              Reader.Te(errorMessageKey.b());
-              str.s(Reader.sC());
+              XmlReply.sj(errorMessageKey.b());
+              str.u(XmlReply.su());
             }
           }
         }
-        if (str.s() == 0) throw e;
+        if (str.A() == 0) throw e;
         throw new CloudMailException2(601, str.b());
       }
       // Parse data
-      _b = jP();
+      _b = sn();
       isJsonContent = IsJsonResponse();
       if (isJsonContent)
       {
-        await Xml.@if(StringHelper.DD(_b));
+        await JsonReply.ParseAsync(StringHelper.BytesToString(_b));
       }
       else if (IsXmlResponse())
       {
-        await Reader.p(StringHelper.DD(_b));
+        await XmlReply.ParseAsync(StringHelper.BytesToString(_b));
       }
       return ret_code;
     }
 
     protected internal int SetRequestBody(string val)
     {
-      bT(StringHelper.DP(val));
+      bH(StringHelper.Latin1Bytes(val));
       return 0;
     }
 
@@ -341,8 +341,8 @@ namespace GraphMail
 
     public virtual async Task<string> PrepareRequestAsync(string url, string requestData, string localFile)
     {
-      if (localFile is object) BF(localFile);
-      if (requestData is object && ((ICharsetProvider)this).A(requestData) > 0)
+      if (localFile is object) gU(localFile);
+      if (requestData is object && ((ICharsetProvider)this).LengthOf(requestData) > 0)
       {
         if (!SignCustomRequest)
           throw new CloudMailException2(601, "This component only supports GETs. You cannot use this method to PUT custom requests containing RequestData.");
@@ -350,15 +350,15 @@ namespace GraphMail
         TextBuffer mthd = new TextBuffer();
         TextBuffer rqh = new TextBuffer();
         TextBuffer hsh = new TextBuffer();
-        if (requestMethod.s() == 0)
+        if (requestMethod.A() == 0)
           mthd.b("POST");
         else
-          mthd.ss(requestMethod);
-        if (region.s() == 0)
+          mthd.JH(requestMethod);
+        if (region.A() == 0)
           SetRegion("us-east-1");
 
-        bH(url);
-        SetResourcePath(sK());
+        bC(url);
+        SetResourcePath(sW());
         rqh.b(requestData);
         SetRequestBody(requestData);
         SetVerb(mthd.b());
@@ -369,24 +369,24 @@ namespace GraphMail
 
         bool b = await RouteVerbAsync(mthd, url);
         if (!b)
-          await f(url);
+          await HttpPutAsync(url);
       }
       else
       {
         TextBuffer elf = new TextBuffer();
         elf.b(url);
-        if (elf.n("Signature=") == -1 && SignCustomRequest)
+        if (elf.JM("Signature=") == -1 && SignCustomRequest)
         {
-          if (signatureVersion.t("4"))
+          if (signatureVersion.JJ("4"))
             return await SendV4Async(url);
           return await SendV2Async(url);
         }
 
-        bool xsra_flag = requestMethod.s() == 0;
+        bool xsra_flag = requestMethod.A() == 0;
         if (xsra_flag || !await RouteVerbAsync(requestMethod, url))
-          await k(url);
+          await HttpGetAsync(url);
       }
-      return StringHelper.DD(jP());
+      return StringHelper.BytesToString(sn());
     }
 
     private async Task<string> SendV2Async(string url)
@@ -404,35 +404,35 @@ namespace GraphMail
       _sps.b(url);
       _sphs.b(url);
 
-      index = _sps.n("?");
+      index = _sps.JM("?");
       if (index > -1)
       {
-        _sphs.y(index + 1);
-        _sps.I(0, index);
+        _sphs.Ja(index + 1);
+        _sps.X(0, index);
       }
 
       splits = new Tokenizer();
       SetEndpoint(_sps.b());
-      splits.s(_sphs.b(), "&");
-      while (splits.d())
+      splits.I(_sphs.b(), "&");
+      while (splits.v())
       {
         Tokenizer nv;
 
         nv = new Tokenizer();
-        nv.s(splits.I(), "=");
+        nv.I(splits.q(), "=");
 
-        string n = nv.n();
-        string v = nv.n();
+        string n = nv.A();
+        string v = nv.A();
 
-        if (((ICharsetProvider)this).A(n) == 0 || ((ICharsetProvider)this).A(v) == 0)
+        if (((ICharsetProvider)this).LengthOf(n) == 0 || ((ICharsetProvider)this).LengthOf(v) == 0)
           continue;
 
-        Query.s(n, v);
+        Query.AddParameter(n, v);
       }
 
       await GetAsync();
 
-      return StringHelper.DD(jP());
+      return StringHelper.BytesToString(sn());
     }
 
     private async Task<string> SendV4Async(string url)
@@ -458,29 +458,29 @@ namespace GraphMail
       _sps.b(url);
 
       // Parse query string first
-      index = _sps.n("?");
-      if (index > -1 && index + 1 < _sps.s())
+      index = _sps.JM("?");
+      if (index > -1 && index + 1 < _sps.A())
       {
-        _spsQuery.b(_sps.sC(index + 1));
-        _sps.I(0, index);
+        _spsQuery.b(_sps.JL(index + 1));
+        _sps.X(0, index);
       }
 
-      if (_spsQuery.s() > 0)
+      if (_spsQuery.A() > 0)
         ParseQueryParams(_spsQuery.b());
 
       // Parse host and path
-      index = _sps.n("://");
+      index = _sps.JM("://");
       if (index > 0)
       {
         int offset = index+3;
 
-        _ppPath.b(_sps.sC(offset));
-        index = _ppPath.n("/");
-        if (index > 0 && index + 1 < _ppPath.s())
+        _ppPath.b(_sps.JL(offset));
+        index = _ppPath.JM("/");
+        if (index > 0 && index + 1 < _ppPath.A())
         {
-          _ppPath.y(index + 1);
+          _ppPath.Ja(index + 1);
           SetResourcePath(_ppPath.b());
-          _sps.I(0, offset + index + 1);
+          _sps.X(0, offset + index + 1);
         }
       }
 
@@ -492,19 +492,19 @@ namespace GraphMail
       reqpath = new TextBuffer();
 
       ClearHeaders();
-      postactualpath.s("x-amz-");
-      postactualpath.s(GetServiceName());
-      postactualpath.s("-version");
+      postactualpath.u("x-amz-");
+      postactualpath.u(GetServiceName());
+      postactualpath.u("-version");
 
       AddHeader(postactualpath.b(), GetVersion());
       ComputeSha256(payactualpath, payqueryparam);
       AddHeader("x-amz-content-sha256", payqueryparam.b());
 
-      reqpath.b(BZ());
+      reqpath.b(gY());
 
-      BF("");
+      gU("");
 
-      if (reqpath.s() > 0)
+      if (reqpath.A() > 0)
       {
         QueryParameterList keys;
         QueryParameterList vals;
@@ -514,56 +514,56 @@ namespace GraphMail
         ParseHeaders(reqpath.b(), keys, vals);
 
         for (int i = 0; i < keys.s(); i++)
-          AddHeader(keys.f(i), vals.f(i));
+          AddHeader(keys.u(i), vals.u(i));
       }
 
       SignWithHeaders(payqueryparam.b());
 
       await RunQueryAsync();
-      return StringHelper.DD(jP());
+      return StringHelper.BytesToString(sn());
     }
 
     public async Task<string> ReadValueAsync(string key)
     {
-      Reader.TK(true);
-      await Reader.p(StringHelper.DD(jP()));
-      if (Reader.TJ(key))
+      XmlReply.L(true);
+      await XmlReply.ParseAsync(StringHelper.BytesToString(sn()));
+      if (XmlReply.sP(key))
       {
-        Reader.Te(key);
-        return Reader.sC();
+        XmlReply.sj(key);
+        return XmlReply.su();
       }
       return null;
     }
 
     public async Task<bool> RouteVerbAsync(TextBuffer m, string url)
     {
-      if (m.t("DELETE"))
+      if (m.JJ("DELETE"))
       {
-        await BC(url);
+        await HttpDeleteAsync(url);
         return true;
       }
 
-      if (m.t("GET"))
+      if (m.JJ("GET"))
       {
-        await k(url);
+        await HttpGetAsync(url);
         return true;
       }
 
-      if (m.t("HEAD"))
+      if (m.JJ("HEAD"))
       {
-        await s(url);
+        await HttpHeadAsync(url);
         return true;
       }
 
-      if (m.t("POST"))
+      if (m.JJ("POST"))
       {
-        await L(url);
+        await HttpPostAsync(url);
         return true;
       }
 
-      if (m.t("PUT"))
+      if (m.JJ("PUT"))
       {
-        await f(url);
+        await HttpPutAsync(url);
         return true;
       }
       return false;
@@ -571,103 +571,103 @@ namespace GraphMail
 
     protected internal override async Task<string> GetPropertyAsync(RequestContext cfg)
     {
-      if (cfg.M("TransferredData"))
+      if (cfg.s("TransferredData"))
       {
-        if (cfg.d())
-          return StringHelper.DD(jP());
+        if (cfg.u())
+          return StringHelper.BytesToString(sn());
         else
           return "";
       }
 
-      if (cfg.M("TransferredHeaders"))
+      if (cfg.s("TransferredHeaders"))
       {
-        if (cfg.d())
-          return js();
+        if (cfg.u())
+          return sz();
       }
-      else if (cfg.M("SignCustomRequest"))
+      else if (cfg.s("SignCustomRequest"))
       {
-        if (cfg.d())
+        if (cfg.u())
           return SignCustomRequest ? "True" : "False";
-        SignCustomRequest = cfg.A();
+        SignCustomRequest = cfg.X();
         return "";
       }
-      else if (cfg.M("APIVersion"))
+      else if (cfg.s("APIVersion"))
       {
-        if (cfg.d())
+        if (cfg.u())
           return version.b();
-        version.b(cfg.e());
+        version.b(cfg.M());
         return "";
       }
-      else if (cfg.M("SentHeaders"))
+      else if (cfg.s("SentHeaders"))
       {
-        if (!sh())
+        if (!sA())
           throw new CloudMailException2(601, "You must set TransferredRequest to On first.");
 
-        if (cfg.d())
-          return StringHelper.Dh(dac);
+        if (cfg.u())
+          return StringHelper.Latin1String(TransferredRequestHeaders);
         return "";
       }
-      else if (cfg.M("HTTPMethod"))
+      else if (cfg.s("HTTPMethod"))
       {
-        if (cfg.d())
+        if (cfg.u())
           return requestMethod.b();
-        requestMethod.b(cfg.e());
+        requestMethod.b(cfg.M());
         return "";
       }
-      else if (cfg.M("FullRequest"))
+      else if (cfg.s("FullRequest"))
       {
-        if (!sh())
+        if (!sA())
           throw new CloudMailException2(601, "You must set TransferredRequest to On first.");
 
-        if (cfg.d())
-          return String.Concat(StringHelper.Dh(dac), StringHelper.Dh(dad.k()));
+        if (cfg.u())
+          return String.Concat(StringHelper.Latin1String(TransferredRequestHeaders), StringHelper.Latin1String(TransferredRequestBody.j()));
         return "";
       }
-      else if (cfg.M("FullResponse"))
+      else if (cfg.s("FullResponse"))
       {
-        if (cfg.d())
-          return sq() + "\r\n" + js() + "\r\n" + StringHelper.DD(jP());
+        if (cfg.u())
+          return st() + "\r\n" + sz() + "\r\n" + StringHelper.BytesToString(sn());
         return "";
       }
-      else if (cfg.M("URL"))
+      else if (cfg.s("URL"))
       {
-        if (cfg.d())
+        if (cfg.u())
           return GetEndpoint();
-        SetEndpoint(cfg.e());
+        SetEndpoint(cfg.M());
         return "";
       }
-      else if (cfg.M("SignatureVersion"))
+      else if (cfg.s("SignatureVersion"))
       {
-        if (cfg.d())
+        if (cfg.u())
           return signatureVersion.b();
-        signatureVersion.b(cfg.X());
+        signatureVersion.b(cfg.M());
         return "";
       }
-      else if (cfg.M("Region"))
+      else if (cfg.s("Region"))
       {
-        if (cfg.d())
+        if (cfg.u())
           return GetRegionName();
-        SetRegion(cfg.e());
+        SetRegion(cfg.M());
         return "";
       }
-      else if (cfg.M("NameOnlyQueryParams"))
+      else if (cfg.s("NameOnlyQueryParams"))
       {
-        if (cfg.d())
+        if (cfg.u())
           return nameOnlyQueryParams.b();
-        nameOnlyQueryParams.b(cfg.e());
+        nameOnlyQueryParams.b(cfg.M());
         return "";
       }
-      else if (cfg.M("XPath"))
+      else if (cfg.s("XPath"))
       {
-        if (cfg.d())
-          return Xml.sA();
-        Xml.ik(cfg.X());
+        if (cfg.u())
+          return JsonReply.aP();
+        JsonReply.ss(cfg.M());
         return "";
       }
-      else if (cfg.M("XText"))
+      else if (cfg.s("XText"))
       {
-        if (cfg.d())
-          return Xml.sb();
+        if (cfg.u())
+          return JsonReply.af();
       }
 
       string val = await base.GetPropertyAsync(cfg);
@@ -682,20 +682,20 @@ namespace GraphMail
     protected internal void ParseQueryParams(string query)
     {
       Tokenizer nvs = new Tokenizer();
-      nvs.s(query, "&");
-      while (nvs.d())
+      nvs.I(query, "&");
+      while (nvs.v())
       {
         Tokenizer nv = new Tokenizer();
-        nv.s(nvs.I(), "=");
+        nv.I(nvs.q(), "=");
 
-        string n = nv.n();
-        string v = nv.n();
+        string n = nv.A();
+        string v = nv.A();
 
-        if (((ICharsetProvider)this).A(n) == 0)
+        if (((ICharsetProvider)this).LengthOf(n) == 0)
           continue;
 
-        queryNames.G(n);
-        queryValues.G(v);
+        queryNames.c(n);
+        queryValues.c(v);
       }
     }
 
@@ -710,18 +710,18 @@ namespace GraphMail
 
       for (int i = 0; i < nvs.s(); i++)
       {
-        n.b(nvs.f(i));
-        v.b(nvs.f(i));
-        int index = n.z(':');
+        n.b(nvs.u(i));
+        v.b(nvs.u(i));
+        int index = n.JP(':');
         if (index != -1)
         {
-          n.I(0, index);
-          v.y(index+1);
-          n.f();
-          v.f();
+          n.X(0, index);
+          v.Ja(index+1);
+          n.M();
+          v.M();
         }
-        keys.G(n.b());
-        vals.G(v.b());
+        keys.c(n.b());
+        vals.c(v.b());
       }
       return ret_code;
     }
@@ -730,11 +730,11 @@ namespace GraphMail
     {
       nvs.j();
 
-      string[] pairsArr = StringHelper.Gs(query, delims);
+      string[] pairsArr = StringHelper.Split(query, delims);
       for (int i = 0; i < pairsArr.Length; i++)
       {
         if (pairsArr[i].Length <= 0) continue;
-        nvs.G(pairsArr[i]);
+        nvs.c(pairsArr[i]);
       }
     }
 
@@ -756,14 +756,14 @@ namespace GraphMail
     public void SetServiceName(string name)
     {
       serviceName.b(name);
-      serviceName.p();
+      serviceName.X();
       BuildEndpointHost();
     }
 
     public void SetServiceNameOnly(string name)
     {
       serviceName.b(name);
-      serviceName.p();
+      serviceName.X();
     }
 
     public void SetRegion(string regionName)
@@ -792,21 +792,21 @@ namespace GraphMail
       TextBuffer url = new TextBuffer();
       QueryParameterList nameOnly = new QueryParameterList();
 
-      url.s(GetEndpoint());
-      url.s(GetResourcePath());
+      url.u(GetEndpoint());
+      url.u(GetResourcePath());
       SplitInto(nameOnlyQueryParams.b(), ",", nameOnly);
       if (queryNames.s() > 0)
       {
-        url.s("?");
+        url.u("?");
         for (int i = 0; i < queryNames.s(); i++)
         {
           if (i > 0)
-            url.s("&");
-          url.s(queryNames.f(i));
-          if (nameOnly.b(queryNames.f(i)) == -1)
+            url.u("&");
+          url.u(queryNames.u(i));
+          if (nameOnly.y(queryNames.u(i)) == -1)
           {
-            url.X('=');
-            url.s(queryValues.f(i));
+            url.I('=');
+            url.u(queryValues.u(i));
           }
         }
       }
@@ -818,7 +818,7 @@ namespace GraphMail
     {
       for (int i = 0; i < headerNames.s(); i++)
       {
-        if (T(headerNames.f(i), name) == 0) return true;
+        if (YK(headerNames.u(i), name) == 0) return true;
       }
       return false;
     }
@@ -827,24 +827,24 @@ namespace GraphMail
     {
       TextBuffer contentType = new TextBuffer();
       AppendHeaderValue("Content-Type", contentType);
-      return contentType.sj("/json");
+      return contentType.JD("/json");
     }
 
     private bool IsXmlResponse()
     {
       TextBuffer contentType = new TextBuffer();
       AppendHeaderValue("Content-Type", contentType);
-      return contentType.sj("/xml");
+      return contentType.JD("/xml");
     }
 
     protected internal virtual void BuildEndpointHost()
     {
       TextBuffer epud = new TextBuffer();
-      epud.s("");
-      epud.s(serviceName.b());
-      epud.s(".");
-      epud.s(region.b());
-      epud.s(".amazonaws.com/");
+      epud.u("");
+      epud.u(serviceName.b());
+      epud.u(".");
+      epud.u(region.b());
+      epud.u(".amazonaws.com/");
       SetEndpoint(epud.b());
     }
 
@@ -853,13 +853,13 @@ namespace GraphMail
       TextBuffer _epu = new TextBuffer();
 
       _epu.b(GetEndpoint());
-      int index = _epu.n("://");
+      int index = _epu.JM("://");
       if (index > 0)
-        _epu.y(index+3);
-      index = _epu.n("/");
+        _epu.Ja(index+3);
+      index = _epu.JM("/");
       if (index > 0)
-        _epu.I(0, index);
-      vb.s(_epu.b());
+        _epu.X(0, index);
+      vb.u(_epu.b());
     }
 
     private void AppendCanonicalQuery(TextBuffer sigm)
@@ -873,25 +873,25 @@ namespace GraphMail
       {
         for (int j = i+1; j < queryNames.s(); j++)
         {
-          nameX.b(queryNames.f(i));
-          valueY.b(queryValues.f(i));
+          nameX.b(queryNames.u(i));
+          valueY.b(queryValues.u(i));
 
-          nameY.b(queryNames.f(j));
-          valueX.b(queryValues.f(j));
+          nameY.b(queryNames.u(j));
+          valueX.b(queryValues.u(j));
 
-          if (QuerySigner.u(nameX.b(), nameY.b()) > 0) // Swap name and values
+          if (QuerySigner.CompareOrdinal(nameX.b(), nameY.b()) > 0) // Swap name and values
           {
-            queryNames.k(i, nameY.b());
-            queryNames.k(j, nameX.b());
+            queryNames.n(i, nameY.b());
+            queryNames.n(j, nameX.b());
 
-            queryValues.k(i, valueX.b());
-            queryValues.k(j, valueY.b());
+            queryValues.n(i, valueX.b());
+            queryValues.n(j, valueY.b());
           }
         }
       }
 
       AppendHeaderPairs(sigm);
-      sigm.s("\n");
+      sigm.u("\n");
     }
 
     protected internal void AppendHeaderPairs(TextBuffer query)
@@ -899,10 +899,10 @@ namespace GraphMail
       for (int i = 0; i < queryNames.s(); i++)
       {
         if (i > 0)
-          query.s("&");
-        query.s(queryNames.f(i));
-        query.s("=");
-        query.s(queryValues.f(i));
+          query.u("&");
+        query.u(queryNames.u(i));
+        query.u("=");
+        query.u(queryValues.u(i));
       }
     }
 
@@ -917,19 +917,19 @@ namespace GraphMail
       {
         for (int j = i+1; j < n.s(); j++)
         {
-          nameX.b(n.f(i));
-          valueY.b(v.f(i));
+          nameX.b(n.u(i));
+          valueY.b(v.u(i));
 
-          nameY.b(n.f(j));
-          valueX.b(v.f(j));
+          nameY.b(n.u(j));
+          valueX.b(v.u(j));
 
-          if (QuerySigner.u(nameX.b(), nameY.b()) > 0) // Swap name and values
+          if (QuerySigner.CompareOrdinal(nameX.b(), nameY.b()) > 0) // Swap name and values
           {
-            n.k(i, nameY.b());
-            n.k(j, nameX.b());
+            n.n(i, nameY.b());
+            n.n(j, nameX.b());
 
-            v.k(i, valueX.b());
-            v.k(j, valueY.b());
+            v.n(i, valueX.b());
+            v.n(j, valueY.b());
           }
         }
       }
@@ -940,8 +940,8 @@ namespace GraphMail
       for (int i = 0; i < signedHeaders.s(); i++)
       {
         if (i > 0)
-          signedHeadersStr.s(";");
-        signedHeadersStr.s(signedHeaders.f(i));
+          signedHeadersStr.u(";");
+        signedHeadersStr.u(signedHeaders.u(i));
       }
     }
 
@@ -949,10 +949,10 @@ namespace GraphMail
     {
       for (int i = 0; i < canHeaders.s(); i++)
       {
-        canReqStr.s(canHeaders.f(i));
-        canReqStr.s(":");
-        canReqStr.s(canHeaderVals.f(i));
-        canReqStr.s("\n");
+        canReqStr.u(canHeaders.u(i));
+        canReqStr.u(":");
+        canReqStr.u(canHeaderVals.u(i));
+        canReqStr.u("\n");
       }
     }
 
@@ -970,8 +970,8 @@ namespace GraphMail
 
     protected internal void AddHeader(string name, string val)
     {
-      headerNames.G(name);
-      headerValues.G(val);
+      headerNames.c(name);
+      headerValues.c(val);
     }
 
     protected internal void AppendHeaderValue(string name, TextBuffer val)
@@ -980,19 +980,19 @@ namespace GraphMail
       TextBuffer _h = new TextBuffer();
 
       _k.b(name);
-      _k.s(": ");
+      _k.u(": ");
 
-      _h.b(js());
+      _h.b(sz());
 
-      int c = _h.n(_k.b());
+      int c = _h.JM(_k.b());
       if (c >= 0)
       {
-        c += _k.s();
+        c += _k.A();
 
-        int e = _h.w("\r\n", c);
+        int e = _h.O("\r\n", c);
         if (e > c)
         {
-          _h.I(c, e);
+          _h.X(c, e);
           val.b(_h.b());
         }
       }
@@ -1012,13 +1012,13 @@ namespace GraphMail
       TextBuffer host = new TextBuffer();
       TextBuffer signedHeadersStr = new TextBuffer();
 
-      QuerySigner.j(datestr, utcstr);
+      QuerySigner.GetTimestamps(datestr, utcstr);
       this.AddHeader("Date", datestr.b());
       this.AddHeader("x-amz-date", utcstr.b());
 
       emulaheader.b("x-amz-");
-      emulaheader.s(serviceName.b());
-      emulaheader.s("-version");
+      emulaheader.u(serviceName.b());
+      emulaheader.u("-version");
       if (!HasHeader(emulaheader.b()))
         this.AddHeader(emulaheader.b(), this.GetVersion());
 
@@ -1029,15 +1029,15 @@ namespace GraphMail
       tk = new TextBuffer();
       for (int i = 0; i < headerNames.s(); i++)
       {
-        tk.b(headerNames.f(i));
-        tk.p(); // Lower case
-        kNames.G(tk.b());
-        kVals.G(headerValues.f(i));
+        tk.b(headerNames.u(i));
+        tk.X(); // Lower case
+        kNames.c(tk.b());
+        kVals.c(headerValues.u(i));
       }
 
       AppendHostName(host);
-      kNames.G("host");
-      kVals.G(host.b());
+      kNames.c("host");
+      kVals.c(host.b());
 
       SortPairs(kNames, kVals);
       JoinHeaderNames(signedHeadersStr, kNames);
@@ -1048,23 +1048,23 @@ namespace GraphMail
       canReqStr = new TextBuffer();
       _absPath = new TextBuffer();
 
-      canReqStr.s(GetVerb());
-      canReqStr.s("\n");
+      canReqStr.u(GetVerb());
+      canReqStr.u("\n");
       _absPath.b(GetResourcePath());
-      if (_absPath.s() == 0 || !_absPath.L("/"))
-        _absPath.u("/%s", GetResourcePath());
+      if (_absPath.A() == 0 || !_absPath.Ju("/"))
+        _absPath.j("/%s", GetResourcePath());
       if (esc)
       {
         _absPath.f("%2F", "/");
       }
-      canReqStr.s(_absPath.b());
-      canReqStr.s("\n");
+      canReqStr.u(_absPath.b());
+      canReqStr.u("\n");
       AppendCanonicalQuery(canReqStr);
       AppendCanonicalHeaders(canReqStr, kNames, kVals);
-      canReqStr.s("\n");
-      canReqStr.s(signedHeadersStr.b());
-      canReqStr.s("\n");
-      canReqStr.s(payload);
+      canReqStr.u("\n");
+      canReqStr.u(signedHeadersStr.b());
+      canReqStr.u("\n");
+      canReqStr.u(payload);
 
       TextBuffer stringToSign;
       TextBuffer scope1;
@@ -1072,28 +1072,28 @@ namespace GraphMail
 
       stringToSign = new TextBuffer();
 
-      stringToSign.s("AWS4-HMAC-SHA256\n");
-      stringToSign.s(utcstr.b());
-      stringToSign.s("\n");
+      stringToSign.u("AWS4-HMAC-SHA256\n");
+      stringToSign.u(utcstr.b());
+      stringToSign.u("\n");
 
       scope1 = new TextBuffer();
       scope = new TextBuffer();
 
       scope1.b(utcstr.b());
-      scope1.I(0, 8);
+      scope1.X(0, 8);
       scope.b(scope1.b());
-      scope.s("/");
-      scope.s(region.b());
-      scope.s("/");
-      scope.s(serviceName.b());
-      scope.s("/aws4_request");
+      scope.u("/");
+      scope.u(region.b());
+      scope.u("/");
+      scope.u(serviceName.b());
+      scope.u("/aws4_request");
 
-      stringToSign.s(scope.b());
-      stringToSign.s("\n");
+      stringToSign.u(scope.b());
+      stringToSign.u("\n");
 
       TextBuffer hex_digest = new TextBuffer();
       ComputeSha256(canReqStr, hex_digest);
-      stringToSign.s(hex_digest.b());
+      stringToSign.u(hex_digest.b());
 
       TextBuffer signedKey;
       TextBuffer temp;
@@ -1101,19 +1101,19 @@ namespace GraphMail
       signedKey = new TextBuffer();
       temp = new TextBuffer();
 
-      signedKey.s("AWS4");
-      signedKey.s(GetSecretKey());
+      signedKey.u("AWS4");
+      signedKey.u(GetSecretKey());
       ComputeHmac(signedKey, scope1.b(), temp);
-      signedKey.v(temp.b(), temp.s());
+      signedKey.p(temp.b(), temp.A());
 
       ComputeHmac(signedKey, region.b(), temp);
-      signedKey.v(temp.b(), temp.s());
+      signedKey.p(temp.b(), temp.A());
 
       ComputeHmac(signedKey, serviceName.b(), temp);
-      signedKey.v(temp.b(), temp.s());
+      signedKey.p(temp.b(), temp.A());
 
       ComputeHmac(signedKey, "aws4_request", temp);
-      signedKey.v(temp.b(), temp.s());
+      signedKey.p(temp.b(), temp.A());
 
       ComputeHmac(signedKey, stringToSign.b(), temp);
 
@@ -1122,13 +1122,13 @@ namespace GraphMail
       EncodeBase64(temp, _sv);
 
       authHeader.b("AWS4-HMAC-SHA256 Credential=");
-      authHeader.s(GetAccessKeyId());
-      authHeader.s("/");
-      authHeader.s(scope.b());
-      authHeader.s(",SignedHeaders=");
-      authHeader.s(signedHeadersStr.b());
-      authHeader.s(",Signature=");
-      authHeader.s(_sv.b());
+      authHeader.u(GetAccessKeyId());
+      authHeader.u("/");
+      authHeader.u(scope.b());
+      authHeader.u(",SignedHeaders=");
+      authHeader.u(signedHeadersStr.b());
+      authHeader.u(",Signature=");
+      authHeader.u(_sv.b());
 
       this.AddHeader("Authorization", authHeader.b());
     }
@@ -1141,11 +1141,11 @@ namespace GraphMail
       hmac = new TextBuffer();
       hmacMsg = new TextBuffer();
 
-      hmac.v(k.b(), k.s());
+      hmac.p(k.b(), k.A());
       hmacMsg.b(msg);
 
       dest.k();
-      Query.M(hmac, hmacMsg, "SHA256", dest, false);
+      Query.ComputeHmacCore(hmac, hmacMsg, "SHA256", dest, false);
     }
 
     protected internal void ComputeSha256(TextBuffer payload, TextBuffer dest)
@@ -1155,11 +1155,11 @@ namespace GraphMail
 
     protected internal void ComputeHash(TextBuffer payload, string hash, int uppercase, TextBuffer dest)
     {
-      byte[] _b = StringHelper.DP(payload.b());
+      byte[] _b = StringHelper.Latin1Bytes(payload.b());
       byte[] _hashed = new byte[0];
       try
       {
-        _hashed = HmacProvider.C(hash, _b);
+        _hashed = HmacProvider.v(hash, _b);
       }
       catch (Exception)
       {
@@ -1175,23 +1175,23 @@ namespace GraphMail
         EncodeBase64(hex, dest);
       }
       else if (uppercase == 2)
-        dest.JM(_hashed, _hashed.Length);
+        dest.M(_hashed, _hashed.Length);
     }
 
     protected internal void EncodeBase64(TextBuffer src, TextBuffer dest)
     {
-      byte[] bytes = StringHelper.DP(src.b());
-      byte[] hexBytes = SessionContext.VP(bytes, false);
-      dest.s(StringHelper.Gc(hexBytes, "US-ASCII"));
+      byte[] bytes = StringHelper.Latin1Bytes(src.b());
+      byte[] hexBytes = SessionContext.b(bytes, false);
+      dest.u(StringHelper.Decode(hexBytes, "US-ASCII"));
     }
 
     protected internal override void WriteHeaders(HeaderWriter s)
     {
       for (int i = 0; i < headerNames.s(); i++)
       {
-        s.DY(headerNames.f(i));
+        s.DY(headerNames.u(i));
         s.DY(": ");
-        s.DY(headerValues.f(i));
+        s.DY(headerValues.u(i));
         s.DY("\r\n");
       }
     }

@@ -20,62 +20,6 @@ namespace GraphMail
 {
 	internal static class AsyncNames
 	{
-		// QueryParameterList (ParamList)
-
-		public static void G(this ParamList list, string value) { list.c(value); }
-
-		public static string f(this ParamList list, int index) { return list.u(index); }
-
-		public static void k(this ParamList list, int index, string value) { list.n(index, value); }
-
-		public static int b(this ParamList list, string value) { return list.y(value); }
-
-		public static int GetCount(this ParamList list) { return list.s(); }
-
-		public static string GetItem(this ParamList list, int index) { return list.u(index); }
-
-		public static void SetItem(this ParamList list, int index, string value) { list.n(index, value); }
-
-		public static void SetCount(this ParamList list, int count) { list.j(count); }
-
-		// BufferWriter (BinaryBuffer)
-
-		public static void b(this BinaryBuffer buffer) { buffer.M(); }
-
-		public static void Di(this BinaryBuffer buffer, byte[] bytes) { buffer.c(bytes); }
-
-		public static void O(this BinaryBuffer buffer, byte[] bytes, int offset, int length) { buffer.c(bytes, offset, length); }
-
-		public static byte[] k(this BinaryBuffer buffer) { return buffer.j(); }
-
-		public static string p(this BinaryBuffer buffer) { return buffer.r(); }
-
-		// Tokenizer (KeyValueSplitter)
-
-		public static void s(this KeyValueSplitter splitter, string text, string separator) { splitter.I(text, separator); }
-
-		public static bool d(this KeyValueSplitter splitter) { return splitter.v(); }
-
-		public static string I(this KeyValueSplitter splitter) { return splitter.q(); }
-
-		public static string n(this KeyValueSplitter splitter) { return splitter.A(); }
-
-		// FolderInfo (JsonNode)
-
-		public static FolderInfo v(this JsonNode node) { return node.y(); }
-
-		/// <summary>
-		/// The value type; 5 is null.
-		/// </summary>
-		public static int I(this JsonNode node) { return node.G(); }
-
-		public static string p(this JsonNode node) { return node.d(); }
-
-		public static string aW(this JsonNode node) { return node.Wq(); }
-
-		public static string GetName(this JsonNode node) { return node.d(); }
-
-		public static string GetInnerText(this JsonNode node) { return node.Wq(); }
 	}
 
 	/// <summary>
@@ -83,44 +27,39 @@ namespace GraphMail
 	/// </summary>
 	internal static class StringHelper
 	{
-		public static bool DM(string value) { return IsNullOrEmpty(value); }
 
 		public static bool IsNullOrEmpty(string value) { return MailUtils.gJ(value); }
 
-		public static string Gk(string value, int start) { return SubstringFrom(value, start); }
-
 		public static string SubstringFrom(string value, int start) { return MailUtils.bg(value, start); }
 
-		public static string aF(string value, int start, int end) { return MailUtils.q(value, start, end); }
+		public static string SubstringBetween(string value, int start, int end) { return MailUtils.q(value, start, end); }
 
-		public static string[] v(string value, string separator, bool trim) { return MailUtils.w(value, separator, trim); }
+		public static string[] SplitList(string value, string separator, bool trim) { return MailUtils.w(value, separator, trim); }
 
-		public static string[] Gs(string value, string separator) { return MailUtils.bd(value, separator); }
-
-		public static string DD(byte[] data) { return BytesToString(data); }
+		public static string[] Split(string value, string separator) { return MailUtils.bd(value, separator); }
 
 		public static string BytesToString(byte[] data) { return MailUtils.JO(data); }
 
-		public static byte[] DT(string value) { return MailUtils.Jw(value); }
+		public static byte[] Utf8Bytes(string value) { return MailUtils.Jw(value); }
 
-		public static byte[] DP(string value) { return MailUtils.JN(value); }
+		public static byte[] Latin1Bytes(string value) { return MailUtils.JN(value); }
 
-		public static string Dh(byte[] data) { return MailUtils.JP(data); }
+		public static string Latin1String(byte[] data) { return MailUtils.JP(data); }
 
-		public static byte[] De(string value) { return MailUtils.JI(value); }
+		public static byte[] MimeBytes(string value) { return MailUtils.JI(value); }
 
-		public static byte[] j(byte[] data) { return MailUtils.O(data); }
+		public static byte[] Base64Bytes(byte[] data) { return MailUtils.O(data); }
 
-		public static string r(byte[] data) { return MailUtils.I(data); }
+		public static string Base64String(byte[] data) { return MailUtils.I(data); }
 
-		public static string Df(byte[] data) { return MailUtils.JT(data); }
+		public static string MimeString(byte[] data) { return MailUtils.JT(data); }
 
-		public static string Gc(byte[] data, string charset) { return MailUtils.bY(data, charset); }
+		public static string Decode(byte[] data, string charset) { return MailUtils.bY(data, charset); }
 
 		/// <summary>
 		/// A copy of length bytes of data from offset.
 		/// </summary>
-		public static byte[] d(byte[] data, int offset, int length)
+		public static byte[] CopyRange(byte[] data, int offset, int length)
 		{
 			byte[] copy = new byte[length];
 			Array.Copy(data, offset, copy, 0, length);
@@ -139,12 +78,12 @@ namespace GraphMail
 			Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 		}
 
-		public static string O(byte[] data, string charset)
+		public static string Decode(byte[] data, string charset)
 		{
 			return TextConverter.A(data, string.IsNullOrEmpty(charset) ? "UTF-8" : charset);
 		}
 
-		public static byte[] k(string value, string charset)
+		public static byte[] Encode(string value, string charset)
 		{
 			if (value == null) return new byte[0];
 			return Encoding.GetEncoding(string.IsNullOrEmpty(charset) ? "UTF-8" : charset).GetBytes(value);
@@ -156,13 +95,13 @@ namespace GraphMail
 		/// <summary>
 		/// Waits on the held lock for at most ms milliseconds.
 		/// </summary>
-		public static void N(object lockObj, int ms) { MessageWaiter.X(lockObj, ms); }
+		public static void Wait(object lockObj, int ms) { MessageWaiter.X(lockObj, ms); }
 
-		public static void h(Hashtable table, object key, object value) { table[key] = value; }
+		public static void Put(Hashtable table, object key, object value) { table[key] = value; }
 
-		public static object R(Hashtable table, object key) { return table[key]; }
+		public static object Get(Hashtable table, object key) { return table[key]; }
 
-		public static int a(Hashtable table) { return table.Count; }
+		public static int Count(Hashtable table) { return table.Count; }
 	}
 
 	internal static class jA
@@ -170,7 +109,7 @@ namespace GraphMail
 		/// <summary>
 		/// The bytes of a file.
 		/// </summary>
-		public static byte[] kb(string path) { return Base64Helper.gv(path); }
+		public static byte[] ReadAllBytes(string path) { return Base64Helper.gv(path); }
 	}
 
 	internal static class MachineIdentity

@@ -26,10 +26,6 @@ namespace GraphMail
 		{
 		}
 
-		public int M() { return q(); }
-
-		public string k() { return v(); }
-
 		internal static CloudMailException2 From(MailException error)
 		{
 			return error as CloudMailException2 ?? new CloudMailException2(error, error.q(), error.v());
@@ -54,13 +50,9 @@ namespace GraphMail
 	{
 		internal static new AttachmentStream2 From(Stream s) { return s == null || s is AttachmentStream2 ? (AttachmentStream2)s : new AttachmentStream2 { y = s }; }
 
-		public Task<int> WQ(byte[] buffer) { return Task.FromResult(KC(buffer)); }
+		public Task<int> ReadAsync(byte[] buffer) { return Task.FromResult(KC(buffer)); }
 
-		public Task<int> s(byte[] buffer, int offset, int length) { return Task.FromResult(Vo(buffer, offset, length)); }
-
-		public long hU() { return KT(); }
-
-		public void hV() { Ko(); }
+		public Task<int> ReadAsync(byte[] buffer, int offset, int length) { return Task.FromResult(Vo(buffer, offset, length)); }
 	}
 
 	internal sealed class MemoryContentStream : AttachmentStream2
@@ -107,29 +99,6 @@ namespace GraphMail
 		{
 			SetCharset(encoding);
 		}
-
-		public byte[] n() { return GetRawBytes(); }
-
-		public void d(byte[] data) { SetRawData(data); }
-
-		public void c(byte[] data, int offset, int length) { LoadRawData(data, offset, length); }
-
-		public string y() { return GetFilePath(); }
-
-		public void H(string file) { SetFilePath(file); }
-
-		public AttachmentStream2 u() { return GetSource(); }
-
-		public void y(AttachmentStream2 source) { SetSource(source); }
-
-		/// <summary>
-		/// The name shown for the attachment.
-		/// </summary>
-		public string q() { return GetFileExtension(); }
-
-		public void Wg(string name) { SetFileExtension(name); }
-
-		public string hR() { return GetCharset(); }
 	}
 
 	/// <summary>
@@ -151,29 +120,29 @@ namespace GraphMail
 
 		internal FirewallSettings Unwrap() { return settings; }
 
-		public bool d() { return settings.d(); }
+		public bool GetAutoDetect() { return settings.d(); }
 
-		public void r(bool value) { settings.r(value); }
+		public void SetAutoDetect(bool value) { settings.r(value); }
 
-		public int b() { return settings.b(); }
+		public int GetFirewallType() { return settings.b(); }
 
-		public void G(int value) { settings.G(value); }
+		public void SetFirewallType(int value) { settings.G(value); }
 
-		public string j() { return settings.j(); }
+		public string GetHost() { return settings.j(); }
 
-		public void j(string value) { settings.j(value); }
+		public void SetHost(string value) { settings.j(value); }
 
-		public string u() { return settings.u(); }
+		public string GetPassword() { return settings.u(); }
 
-		public void A(string value) { settings.A(value); }
+		public void SetPassword(string value) { settings.A(value); }
 
-		public int A() { return settings.A(); }
+		public int GetPort() { return settings.A(); }
 
-		public void O(int value) { settings.O(value); }
+		public void SetPort(int value) { settings.O(value); }
 
-		public string M() { return settings.M(); }
+		public string GetUser() { return settings.M(); }
 
-		public void s(string value) { settings.s(value); }
+		public void SetUser(string value) { settings.s(value); }
 
 		public object Clone() { return new FirewallCore((FirewallSettings)settings.Clone()); }
 	}
@@ -186,40 +155,6 @@ namespace GraphMail
 		public RequestContext(string text) : base(text)
 		{
 		}
-
-		public bool IsName(string name) { return s(name); }
-
-		public bool IsGet() { return u(); }
-
-		public int GetInt() { return base.d(); }
-
-		public bool GetBool() { return base.X(); }
-
-		public string GetString() { return base.M(); }
-
-		public int GetIndex() { return s(); }
-
-		public string GetName() { return base.A(); }
-
-		public string GetIndexText() { return j(); }
-
-		public string GetValueText() { return b(); }
-
-		public bool M(string name) { return s(name); }
-
-		/// <summary>
-		/// True for a read.
-		/// </summary>
-		public new bool d() { return u(); }
-
-		/// <summary>
-		/// The value as a bool.
-		/// </summary>
-		public new bool A() { return base.X(); }
-
-		public new string X() { return base.M(); }
-
-		public string e() { return base.M(); }
 	}
 
 	/// <summary>
@@ -231,23 +166,12 @@ namespace GraphMail
 		{
 		}
 
-		public void s(int format) { b(format); }
-
-		public void Wr(bool value) { sj(value); }
-
-		public Task O(AttachmentStream2 stream) { A(stream); return Task.CompletedTask; }
+		public Task SetInputStreamAsync(AttachmentStream2 stream) { A(stream); return Task.CompletedTask; }
 
 		/// <summary>
 		/// Encodes the input.
 		/// </summary>
-		public Task I() { t(); return Task.CompletedTask; }
-
-		public byte[] M() { return r(); }
-
-		/// <summary>
-		/// Lower-case hex of data.
-		/// </summary>
-		public static byte[] VP(byte[] data, bool upper) { return b(data, upper); }
+		public Task EncodeAsync() { t(); return Task.CompletedTask; }
 	}
 
 	internal sealed class ResponseReader : TextResponseReader
@@ -256,17 +180,7 @@ namespace GraphMail
 		{
 		}
 
-		public void sW() { ss(); }
-
-		public void TK(bool value) { L(value); }
-
-		public Task p(string text) { X(text); return Task.CompletedTask; }
-
-		public bool TJ(string path) { return sP(path); }
-
-		public void Te(string path) { sj(path); }
-
-		public string sC() { return su(); }
+		public Task ParseAsync(string text) { X(text); return Task.CompletedTask; }
 	}
 
 	/// <summary>
@@ -278,17 +192,7 @@ namespace GraphMail
 		{
 		}
 
-		public void q(bool value) { A(value); }
-
-		public Task @if(string text) { sW(text); return Task.CompletedTask; }
-
-		public bool il(string path) { return sP(path); }
-
-		public void ik(string path) { ss(path); }
-
-		public string sb() { return af(); }
-
-		public string sA() { return aP(); }
+		public Task ParseAsync(string text) { sW(text); return Task.CompletedTask; }
 	}
 
 	/// <summary>
@@ -298,44 +202,31 @@ namespace GraphMail
 	{
 		private readonly SignatureCalculator calculator = new SignatureCalculator();
 
-		public int M() { return calculator.ResetParameters(); }
+		public int ResetParameters() { return calculator.ResetParameters(); }
 
-		public int s(string name, string value) { return calculator.AddParameter(name, value); }
+		public int AddParameter(string name, string value) { return calculator.AddParameter(name, value); }
 
-		public int k() { return calculator.AddTimestampParam(); }
+		public int AddTimestampParam() { return calculator.AddTimestampParam(); }
 
-		public int M(string key) { return calculator.SetCanonicalString(key); }
+		public int SetCanonicalString(string key) { return calculator.SetCanonicalString(key); }
 
-		public int s(string url, ylR output, string method) { return calculator.SignQuery(url, output, method); }
+		public int SignQuery(string url, ylR output, string method) { return calculator.SignQuery(url, output, method); }
 
-		public int M(ylR key, ylR data, string algorithm, ylR output, bool encode) { return calculator.ComputeHmacCore(key, data, algorithm, output, encode); }
+		public int ComputeHmacCore(ylR key, ylR data, string algorithm, ylR output, bool encode) { return calculator.ComputeHmacCore(key, data, algorithm, output, encode); }
 
-		public static int b(ylR output) { return SignatureCalculator.GetIso8601Timestamp(output); }
+		public static int GetIso8601Timestamp(ylR output) { return SignatureCalculator.GetIso8601Timestamp(output); }
 
-		public static int j(ylR dateHeader, ylR amzDate) { return SignatureCalculator.GetTimestamps(dateHeader, amzDate); }
+		public static int GetTimestamps(ylR dateHeader, ylR amzDate) { return SignatureCalculator.GetTimestamps(dateHeader, amzDate); }
 
-		public static int u(string first, string second) { return SignatureCalculator.CompareOrdinal(first, second); }
+		public static int CompareOrdinal(string first, string second) { return SignatureCalculator.CompareOrdinal(first, second); }
 	}
 
 	internal partial class FileHandle
 	{
-		/// <summary>
-		/// Exists (the sync s()).
-		/// </summary>
-		public bool A() { return s(); }
-
-		/// <summary>
-		/// Length (the sync r()).
-		/// </summary>
-		public long M() { return r(); }
 	}
 
 	internal static partial class HmacProvider
 	{
-		/// <summary>
-		/// A message digest (the sync v()).
-		/// </summary>
-		public static byte[] C(string algorithm, byte[] data) { return v(algorithm, data); }
 	}
 
 	/// <summary>
@@ -343,71 +234,10 @@ namespace GraphMail
 	/// </summary>
 	internal partial class ylR
 	{
-		public void s(string value) { u(value); }
-
-		public void X(char value) { I(value); }
-
-		public void u(int value) { H(value); }
-
-		/// <summary>
-		/// Sets the text to fmt with each "%s" replaced by arg.
-		/// </summary>
-		public void u(string fmt, string arg) { j(fmt, arg); }
-
-		public void d(string value, bool[] safe, string extra) { O(value, safe, extra); }
-
-		/// <summary>
-		/// Keeps only the chars from start up to (not including) end.
-		/// </summary>
-		public void I(int start, int end) { X(start, end); }
-
-		public void y(int index) { Ja(index); }
-
-		public string sC(int index) { return JL(index); }
-
-		public int n(string value) { return JM(value); }
-
-		public int w(string value, int from) { return O(value, from); }
-
-		public int z(char value) { return JP(value); }
-
-		public bool t(string value) { return JJ(value); }
-
-		public bool L(string value) { return Ju(value); }
-
-		public bool sj(string value) { return JD(value); }
-
-		/// <summary>
-		/// Lower case.
-		/// </summary>
-		public void p() { X(); }
-
-		public void f() { M(); }
-
-		public void L() { base.b(); }
-
-		public void ss(TextBuffer other) { JH(other); }
-
-		public int v(string value, int length) { return p(value, length); }
-
-		/// <summary>
-		/// Sets the text to the first length bytes of data in hex.
-		/// </summary>
-		public void JM(byte[] data, int length) { M(data, length); }
 	}
 
 	internal partial class OAuthClient
 	{
-		/// <summary>
-		/// Resets the settings and sets the default endpoints and scope (the sync k).
-		/// </summary>
-		public void s(string authUrl, string tokenUrl, string scope) { k(authUrl, tokenUrl, scope); }
-
-		public OAuthCore O() { return r(); }
-
-		public bool CanHandle(RequestContext query) { return M(query); }
-
-		public bool IsPrefixedSetting(RequestContext query) { return e(query); }
 
 		public Task<string> ConfigAsync(RequestContext query)
 		{
@@ -420,12 +250,6 @@ namespace GraphMail
 				return Task.FromException<string>(CloudMailException2.From(error));
 			}
 		}
-
-		public bool L() { return H(); }
-
-		public bool j() { return y(); }
-
-		public Task e(bool force) { return RefreshAsync(force); }
 
 		/// <summary>
 		/// Gets a token from the token endpoint; true asks for a new one even when one is held.
@@ -444,9 +268,5 @@ namespace GraphMail
 				}
 			});
 		}
-
-		public string A() { return d(); }
-
-		public string GetAuthorization() { return d(); }
 	}
 }

@@ -37,59 +37,12 @@ namespace GraphMail
 			return (Attachment)copy;
 		}
 
-		public string X() { return c(); }
-
-		public new string q() { return TT(); }
-
-		public string ss() { return Tx(); }
-
-		public new string M() { return G(); }
-
-		public byte[] sP() { return TW(); }
-
-		public string b() { return n(); }
-
-		public string y() { return e(); }
-
-		public bool j() { return base.A(); }
-
-		public int u() { return k(); }
-
-		/// <summary>
-		/// The @odata.type.
-		/// </summary>
-		public new string A() { return base.q(); }
-
 		/// <summary>
 		/// The attachment's stream as an async stream.
 		/// </summary>
-		public AttachmentStream2 L() { return AttachmentStream2.From(Tl()); }
-
-		/// <summary>
-		/// The local file the content is read from.
-		/// </summary>
-		public string t() { return TM(); }
-
-		/// <summary>
-		/// Where the content comes from: 1 the stream, 2 the file, 3 the data.
-		/// </summary>
-		public int s() { return base.M(); }
-
-		/// <summary>
-		/// The id of the message an item attachment is built from.
-		/// </summary>
-		public string d() { return I(); }
-
-		/// <summary>
-		/// The JSON an item attachment is built from.
-		/// </summary>
-		public string v() { return TY(); }
-
-		public string GetODataType() { return base.q(); }
+		public AttachmentStream2 GetStream() { return AttachmentStream2.From(Tl()); }
 
 		public AttachmentLoader GetItem() { return (AttachmentLoader)TV(); }
-
-		public string GetJson() { return TA(); }
 	}
 
 	/// <summary>
@@ -97,102 +50,6 @@ namespace GraphMail
 	/// </summary>
 	internal class AttachmentLoader : MailMessage
 	{
-		public string Gi() { return au(); }
-
-		public string Gf() { return av(); }
-
-		public string Gd() { return af(); }
-
-		public string Gc() { return aM(); }
-
-		public string GA() { return aK(); }
-
-		public string Gs() { return aa(); }
-
-		public string Ge() { return aq(); }
-
-		public string A() { return base.e(); }
-
-		/// <summary>
-		/// The body content.
-		/// </summary>
-		public new string q() { return base.f(); }
-
-		/// <summary>
-		/// The body content type.
-		/// </summary>
-		public new string d() { return v(); }
-
-		public string b() { return base.s(); }
-
-		public string z() { return ay(); }
-
-		public string GV() { return ag(); }
-
-		public string Gk() { return aW(); }
-
-		public string Gu() { return ad(); }
-
-		public string Go() { return aI(); }
-
-		public string GJ() { return aP(); }
-
-		public string GR() { return aR(); }
-
-		/// <summary>
-		/// The categories, comma-separated.
-		/// </summary>
-		public new string f() { return X(); }
-
-		public string GG() { return an(); }
-
-		public bool G() { return base.n(); }
-
-		/// <summary>
-		/// isDeliveryReceiptRequested.
-		/// </summary>
-		public new bool n() { return base.u(); }
-
-		public bool k() { return base.d(); }
-
-		/// <summary>
-		/// isRead.
-		/// </summary>
-		public new bool u() { return I(); }
-
-		/// <summary>
-		/// isReadReceiptRequested.
-		/// </summary>
-		public new bool e() { return base.q(); }
-
-		public string c() { return M(); }
-
-		public string p() { return O(); }
-
-		public string Gn() { return aT(); }
-
-		public string Gq() { return aC(); }
-
-		public string Gh() { return aJ(); }
-
-		public string Gp() { return ae(); }
-
-		public bool BN(string field) { return O(field); }
-
-		/// <summary>
-		/// Clears the change list (the sync y()).
-		/// </summary>
-		public new void s() { y(); }
-
-		public string GetFrom() { return aT(); }
-
-		public string GetCc() { return O(); }
-
-		public string GetSentDate() { return aK(); }
-
-		public string GetSubject() { return av(); }
-
-		public string GetTo() { return aJ(); }
 	}
 
 	/// <summary>
@@ -200,11 +57,6 @@ namespace GraphMail
 	/// </summary>
 	internal class GraphCategory : MailCategory
 	{
-		public string k() { return u(); }
-
-		public string A() { return j(); }
-
-		public string M() { return s(); }
 	}
 
 	/// <summary>
@@ -212,16 +64,5 @@ namespace GraphMail
 	/// </summary>
 	internal class GraphFolder : MailFolder
 	{
-		public string q() { return base.y(); }
-
-		public string I() { return base.n(); }
-
-		public string e() { return c(); }
-
-		public new int y() { return k(); }
-
-		public int u() { return f(); }
-
-		public new int n() { return O(); }
 	}
 }

@@ -9,9 +9,9 @@ namespace GraphMail
 	/// </summary>
 	internal interface ICharsetProvider
 	{
-		string v();
+		string GetCharset();
 
-		int A(string value);
+		int LengthOf(string value);
 	}
 
 	/// <summary>
@@ -20,13 +20,13 @@ namespace GraphMail
 	/// </summary>
 	internal interface ISslConfig
 	{
-		CertificateCore sL();
+		CertificateCore GetSslAcceptServerCert();
 
-		CertificateCore sz();
+		CertificateCore GetSslCert();
 
-		CertificateCore ju();
+		CertificateCore GetSslServerCert();
 
-		int jP();
+		int GetSslProvider();
 	}
 
 	/// <summary>
@@ -54,30 +54,21 @@ namespace GraphMail
 		/// <summary>
 		/// Authorization: the whole header value ("Bearer ...").
 		/// </summary>
-		public virtual void SetResponseFormat(string value)
+		public virtual void SetAuthorization(string value)
 		{
 			d(value);
 		}
 
-		public virtual string GetResponseFormat()
+		public virtual string GetAuthorization()
 		{
 			return u();
-		}
-
-		/// <summary>
-		/// Sends a new Authorization value from now on, without changing the field a subclass
-		/// keeps for the value its caller set.
-		/// </summary>
-		public void rK(string value)
-		{
-			d(value);
 		}
 
 		/// <summary>
 		/// Takes the caller's token for the operation that follows; CancellationToken.None ends
 		/// it.
 		/// </summary>
-		public void s(CancellationToken token)
+		public void SetCancellationToken(CancellationToken token)
 		{
 			cancellationRegistration.Dispose();
 			cancellation = token;
@@ -87,24 +78,6 @@ namespace GraphMail
 		internal CancellationToken GetCancellationToken()
 		{
 			return cancellation;
-		}
-
-		/// <summary>
-		/// Takes an exception thrown by an event handler (the sync n()).
-		/// </summary>
-		public void G(CloudMailException2 error)
-		{
-			n(error);
-		}
-
-		public object J()
-		{
-			return M();
-		}
-
-		public void R(object syncRoot)
-		{
-			KY(syncRoot);
 		}
 
 		public Task<string> Config(string configurationString)
@@ -125,124 +98,52 @@ namespace GraphMail
 			return Task.CompletedTask;
 		}
 
-		public void Log(int level, string message, string logType)
-		{
-			FireLog(level, message, logType);
-		}
-
 		/// <summary>
 		/// Firewall: a view of the engine's settings, so changes made through it reach the engine.
 		/// </summary>
-		public FirewallCore jF()
+		public FirewallCore GetFirewall()
 		{
 			FirewallSettings settings = gK();
 			return settings == null ? null : new FirewallCore(settings);
 		}
 
-		public void gD(FirewallCore value)
+		public void SetFirewall(FirewallCore value)
 		{
 			fL(value == null ? null : value.Unwrap());
 		}
 
-		public ProxyCore sC()
-		{
-			return su();
-		}
+		CertificateCore ISslConfig.GetSslAcceptServerCert() { return JH(); }
 
-		public void bj(ProxyCore value)
-		{
-			bm(value);
-		}
+		CertificateCore ISslConfig.GetSslCert() { return gM(); }
 
-		public void Jf(CertificateCore value)
-		{
-			hk(value);
-		}
+		CertificateCore ISslConfig.GetSslServerCert() { return gv(); }
 
-		public void JL(CertificateCore value)
-		{
-			hs(value);
-		}
+		int ISslConfig.GetSslProvider() { return gg(); }
 
-		public void JY(int value)
-		{
-			hn(value);
-		}
+		string ICharsetProvider.GetCharset() { return ((IEngineConfig)this).y(); }
 
-		CertificateCore ISslConfig.sL() { return JH(); }
+		int ICharsetProvider.LengthOf(string value) { return v(value); }
 
-		CertificateCore ISslConfig.sz() { return gM(); }
+		protected internal byte[] TransferredRequestHeaders { get { return imo; } }
 
-		CertificateCore ISslConfig.ju() { return gv(); }
-
-		int ISslConfig.jP() { return gg(); }
-
-		string ICharsetProvider.v() { return ((IEngineConfig)this).y(); }
-
-		int ICharsetProvider.A(string value) { return v(value); }
-
-		/// <summary>
-		/// URL-encodes a value (the sync TC).
-		/// </summary>
-		protected internal string d(string value, bool queryPart) { return TC(value, queryPart); }
-
-		protected internal void bH(string url) { bC(url); }
-
-		protected internal void bz(string contentType) { be(contentType); }
-
-		protected internal void BF(string headers) { gU(headers); }
-
-		protected internal string BZ() { return gY(); }
-
-		protected internal void bT(byte[] body) { base.bH(body); }
-
-		protected internal void q(byte[] buffer, int offset, int length) { k(buffer, offset, length); }
-
-		/// <summary>
-		/// The verb bm(2) sends instead of POST (the sync dQ(verb)); dH writes a warning.
-		/// </summary>
-		protected internal new void dC(string verb) { dQ(verb); }
-
-		protected internal void dH(string message) { base.dC(message); }
-
-		protected internal void dQ(int value) { dY(value); }
-
-		protected internal void Aq(int value) { GX(value); }
-
-		protected internal void dp(int value) { df(value); }
-
-		protected internal byte[] jP() { return sn(); }
-
-		protected internal string js() { return sz(); }
-
-		protected internal string sq() { return st(); }
-
-		protected internal bool sh() { return sA(); }
-
-		protected internal string sK() { return sW(); }
-
-		protected internal byte[] dac { get { return imo; } }
-
-		protected internal BufferWriter dad { get { return imp; } }
-
-		protected internal static int T(string first, string second) { return YK(first, second); }
+		protected internal BufferWriter TransferredRequestBody { get { return imp; } }
 
 		/// <summary>
 		/// Sends with a verb code: 1 GET, 2 POST (or the verb set in its place), 5 PUT, 6 DELETE.
 		/// </summary>
-		protected internal Task bm(int verb) { return Run(() => bW(verb)); }
+		protected internal Task HttpSendAsync(int verb) { return Run(() => bW(verb)); }
 
-		protected internal Task bi(int verb) { return Run(() => bu(verb)); }
+		protected internal Task HttpSendCodeAsync(int verb) { return Run(() => bu(verb)); }
 
-		public new Task k(string url) { return Run(() => base.k(url)); }
+		public new Task HttpGetAsync(string url) { return Run(() => base.k(url)); }
 
-		public new Task L(string url) { return Run(() => base.L(url)); }
+		public new Task HttpPostAsync(string url) { return Run(() => base.L(url)); }
 
-		public new Task f(string url) { return Run(() => base.f(url)); }
+		public new Task HttpPutAsync(string url) { return Run(() => base.f(url)); }
 
-		public Task BC(string url) { return Run(() => xJ(url)); }
+		public Task HttpDeleteAsync(string url) { return Run(() => xJ(url)); }
 
-		public new Task s(string url) { return Run(() => base.s(url)); }
+		public new Task HttpHeadAsync(string url) { return Run(() => base.s(url)); }
 
 		/// <summary>
 		/// A request not yet started when the token is cancelled is not sent. The sync engine's

@@ -8,9 +8,6 @@ namespace GraphMail
 		/// </summary>
 		internal class TextBuffer : ylR
 		{
-			public new int s() { return A(); }
-
-			public new bool v(string value) { return JT(value); }
 		}
 	}
 }

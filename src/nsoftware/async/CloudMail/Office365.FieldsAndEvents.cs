@@ -84,7 +84,7 @@ namespace nsoftware.@async.CloudMail {
         // The starting values match the DefaultValue attributes of the receipt properties.
         obj.SetAutoRefresh(false);
         obj.SetHasNextPage(false);
-        obj.JY((int)Office365SSLProviders.sslpAutomatic);
+        obj.hn((int)Office365SSLProviders.sslpAutomatic);
       } catch (CloudMailException2) { }
 
       if (rtk != null) {
@@ -147,7 +147,7 @@ namespace nsoftware.@async.CloudMail {
     /// </summary>
     private void CheckCancelException(CloudMailException2 ex) {
       CancellationToken token = obj.GetCancellationToken();
-      if (token.IsCancellationRequested) throw new OperationCanceledException(ex.k(), ex, token);
+      if (token.IsCancellationRequested) throw new OperationCanceledException(ex.v(), ex, token);
     }
 
     protected override void Dispose(bool disposing) {
@@ -169,7 +169,7 @@ namespace nsoftware.@async.CloudMail {
     public void FireAttachmentList(string id, string name, string contentType, string contentLocation, byte[] contentBytes, string contentId, string lastModifiedDateTime, bool isInline, int size) {
       if (onAttachmentList != null) {
         Office365AttachmentListEventArgs e = new Office365AttachmentListEventArgs();
-        e.Charset = ((ICharsetProvider)obj).v();
+        e.Charset = ((ICharsetProvider)obj).GetCharset();
         e._Id = id;
         e._Name = name;
         e._ContentType = contentType;
@@ -187,7 +187,7 @@ namespace nsoftware.@async.CloudMail {
     public void FireCategoryList(string id, string displayName, string color) {
       if (onCategoryList != null) {
         Office365CategoryListEventArgs e = new Office365CategoryListEventArgs();
-        e.Charset = ((ICharsetProvider)obj).v();
+        e.Charset = ((ICharsetProvider)obj).GetCharset();
         e._Id = id;
         e._DisplayName = displayName;
         e._Color = color;
@@ -199,7 +199,7 @@ namespace nsoftware.@async.CloudMail {
     public void FireError(int errorCode, string description) {
       if (onError != null) {
         Office365ErrorEventArgs e = new Office365ErrorEventArgs();
-        e.Charset = ((ICharsetProvider)obj).v();
+        e.Charset = ((ICharsetProvider)obj).GetCharset();
         e._ErrorCode = errorCode;
         e._Description = description;
         RaiseEvent(onError, e, delegate { onError(this, e); }, "Error");
@@ -210,7 +210,7 @@ namespace nsoftware.@async.CloudMail {
     public void FireFolderList(string id, string displayName, string parentFolderId, int childFolderCount, int unreadItemCount, int totalItemCount) {
       if (onFolderList != null) {
         Office365FolderListEventArgs e = new Office365FolderListEventArgs();
-        e.Charset = ((ICharsetProvider)obj).v();
+        e.Charset = ((ICharsetProvider)obj).GetCharset();
         e._Id = id;
         e._DisplayName = displayName;
         e._ParentFolderId = parentFolderId;
@@ -225,7 +225,7 @@ namespace nsoftware.@async.CloudMail {
     public void FireLog(int logLevel, string message, string logType) {
       if (onLog != null) {
         Office365LogEventArgs e = new Office365LogEventArgs();
-        e.Charset = ((ICharsetProvider)obj).v();
+        e.Charset = ((ICharsetProvider)obj).GetCharset();
         e._LogLevel = logLevel;
         e._Message = message;
         e._LogType = logType;
@@ -237,7 +237,7 @@ namespace nsoftware.@async.CloudMail {
     public void FireMessageList(string id, string subject, string messageSender, string receivedDateTime, string sentDateTime, bool hasAttachments, string bodyContentType, string bodyContent, string bodyPreview) {
       if (onMessageList != null) {
         Office365MessageListEventArgs e = new Office365MessageListEventArgs();
-        e.Charset = ((ICharsetProvider)obj).v();
+        e.Charset = ((ICharsetProvider)obj).GetCharset();
         e._Id = id;
         e._Subject = subject;
         e._MessageSender = messageSender;
@@ -255,7 +255,7 @@ namespace nsoftware.@async.CloudMail {
     public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
       if (onSSLServerAuthentication != null) {
         Office365SSLServerAuthenticationEventArgs e = new Office365SSLServerAuthenticationEventArgs();
-        e.Charset = ((ICharsetProvider)obj).v();
+        e.Charset = ((ICharsetProvider)obj).GetCharset();
         e._CertEncodedB = certEncoded;
         e._CertSubject = certSubject;
         e._CertIssuer = certIssuer;
@@ -271,7 +271,7 @@ namespace nsoftware.@async.CloudMail {
     public void FireSSLStatus(string message) {
       if (onSSLStatus != null) {
         Office365SSLStatusEventArgs e = new Office365SSLStatusEventArgs();
-        e.Charset = ((ICharsetProvider)obj).v();
+        e.Charset = ((ICharsetProvider)obj).GetCharset();
         e._Message = message;
         RaiseEvent(onSSLStatus, e, delegate { onSSLStatus(this, e); }, "SSLStatus");
       }
@@ -294,7 +294,7 @@ namespace nsoftware.@async.CloudMail {
       catch (Exception ex) {
         CloudMailException2 ce = new CloudMailException2(ex, -1, "An unhandled error occurred in the " + eventName + " event handler: " + ex.Message);
         if (eventName != "Error") ReportEventError(ce);
-        obj.G(ce);
+        obj.n(ce);
       }
     }
 

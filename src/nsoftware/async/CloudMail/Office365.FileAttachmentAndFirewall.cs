@@ -42,7 +42,7 @@ namespace nsoftware.@async.CloudMail {
         try {
           // The token is stored on the shared object rather than passed to the call, so it must be
           // set before the call and reset afterwards.
-          obj.s(cancellationToken);
+          obj.SetCancellationToken(cancellationToken);
           await obj.SetAttachmentInStream(index, GraphMail.AttachmentStream2.From(inputStream));
         }
         catch (GraphMail.CloudMailException2 ex) {
@@ -53,7 +53,7 @@ namespace nsoftware.@async.CloudMail {
         finally {
           // Resets the stored token even when the call fails. This keeps a finished call's token
           // from being seen by the next call on the shared object.
-          obj.s(CancellationToken.None);
+          obj.SetCancellationToken(CancellationToken.None);
           if (!disposed)
             SetAttachmentInStreamGuard.Release();
         }
@@ -75,7 +75,7 @@ namespace nsoftware.@async.CloudMail {
           await UpdateGuard.WaitAsync(cancellationToken);
         try {
           // The token must be in place before the call starts and is cleared in the finally block.
-          obj.s(cancellationToken);
+          obj.SetCancellationToken(cancellationToken);
           await obj.Update(id);
         }
         catch (GraphMail.CloudMailException2 ex) {
@@ -85,7 +85,7 @@ namespace nsoftware.@async.CloudMail {
         }
         finally {
           // Always reset, so a later call does not run with this call's token.
-          obj.s(CancellationToken.None);
+          obj.SetCancellationToken(CancellationToken.None);
           if (!disposed)
             UpdateGuard.Release();
         }
@@ -111,7 +111,7 @@ namespace nsoftware.@async.CloudMail {
           await UpdateCategoryGuard.WaitAsync(cancellationToken);
         try {
           // The token must be in place before the call starts and is cleared in the finally block.
-          obj.s(cancellationToken);
+          obj.SetCancellationToken(cancellationToken);
           await obj.UpdateCategory(id, color);
         }
         catch (GraphMail.CloudMailException2 ex) {
@@ -121,7 +121,7 @@ namespace nsoftware.@async.CloudMail {
         }
         finally {
           // Always reset, so a later call does not run with this call's token.
-          obj.s(CancellationToken.None);
+          obj.SetCancellationToken(CancellationToken.None);
           if (!disposed)
             UpdateCategoryGuard.Release();
         }
@@ -283,7 +283,7 @@ namespace nsoftware.@async.CloudMail {
           try {
             // Returns whatever the underlying object gives. The setter copies its input, but the
             // getter does not copy on the way out.
-            return obj.n();
+            return obj.GetRawBytes();
           } catch (GraphMail.CloudMailException2 ex) {
             throw new CloudMailException(ex);
           }
@@ -293,7 +293,7 @@ namespace nsoftware.@async.CloudMail {
           try {
             // The array is cloned, so later changes to the caller's array do not alter the
             // attachment. Null is passed through unchanged.
-            obj.d(value != null? (byte[])value.Clone() : null);
+            obj.SetRawData(value != null? (byte[])value.Clone() : null);
           } catch (GraphMail.CloudMailException2 ex) {
             throw new CloudMailException(ex);
           }
@@ -307,7 +307,7 @@ namespace nsoftware.@async.CloudMail {
           try {
             // Decodes the stored bytes with the encoding held on the object, so Data and DataB
             // show the same content.
-            return GraphMail.TextCodec.O(obj.n(), obj.hR());
+            return GraphMail.TextCodec.Decode(obj.GetRawBytes(), obj.GetCharset());
           } catch (GraphMail.CloudMailException2 ex) {
             throw new CloudMailException(ex);
           }
@@ -317,7 +317,7 @@ namespace nsoftware.@async.CloudMail {
           try {
             // Encodes with the same stored encoding, so the text round-trips through the Data
             // getter.
-            obj.d(GraphMail.TextCodec.k(value, obj.hR()));
+            obj.SetRawData(GraphMail.TextCodec.Encode(value, obj.GetCharset()));
           } catch (GraphMail.CloudMailException2 ex) {
             throw new CloudMailException(ex);
           }
@@ -343,7 +343,7 @@ namespace nsoftware.@async.CloudMail {
       public void SetData(byte[] data, int offset, int length) {
         try {
           // Range checks on offset and length are left to the underlying object.
-          obj.c(data, offset, length);
+          obj.LoadRawData(data, offset, length);
         } catch (GraphMail.CloudMailException2 ex) {
           throw new CloudMailException(ex);
         }
@@ -356,7 +356,7 @@ namespace nsoftware.@async.CloudMail {
       public string File {
         get {
           try {
-            return obj.y();
+            return obj.GetFilePath();
           } catch (GraphMail.CloudMailException2 ex) {
             throw new CloudMailException(ex);
           }
@@ -364,7 +364,7 @@ namespace nsoftware.@async.CloudMail {
 
         set {
           try {
-            obj.H(value);
+            obj.SetFilePath(value);
           } catch (GraphMail.CloudMailException2 ex) {
             throw new CloudMailException(ex);
           }
@@ -383,7 +383,7 @@ namespace nsoftware.@async.CloudMail {
         get {
           try {
             // Returns the stream wrapper the setter stored, which is itself a Stream.
-            return obj.u();
+            return obj.GetSource();
           } catch (GraphMail.CloudMailException2 ex) {
             throw new CloudMailException(ex);
           }
@@ -391,7 +391,7 @@ namespace nsoftware.@async.CloudMail {
 
         set {
           try {
-            obj.y(GraphMail.AttachmentStream2.From(value));
+            obj.SetSource(GraphMail.AttachmentStream2.From(value));
           } catch (GraphMail.CloudMailException2 ex) {
             throw new CloudMailException(ex);
           }
@@ -405,7 +405,7 @@ namespace nsoftware.@async.CloudMail {
       public string Name {
         get {
           try {
-            return obj.q();
+            return obj.GetFileExtension();
           } catch (GraphMail.CloudMailException2 ex) {
             throw new CloudMailException(ex);
           }
@@ -413,7 +413,7 @@ namespace nsoftware.@async.CloudMail {
 
         set {
           try {
-            obj.Wg(value);
+            obj.SetFileExtension(value);
           } catch (GraphMail.CloudMailException2 ex) {
             throw new CloudMailException(ex);
           }
@@ -821,7 +821,7 @@ namespace nsoftware.@async.CloudMail {
       public bool AutoDetect {
         get {
           try {
-            return obj.d();
+            return obj.GetAutoDetect();
           } catch (GraphMail.CloudMailException2 ex) {
             throw new CloudMailException(ex);
           }
@@ -829,7 +829,7 @@ namespace nsoftware.@async.CloudMail {
 
         set {
           try {
-            obj.r(value);
+            obj.SetAutoDetect(value);
           } catch (GraphMail.CloudMailException2 ex) {
             throw new CloudMailException(ex);
           }
@@ -845,7 +845,7 @@ namespace nsoftware.@async.CloudMail {
           try {
             // The stored integer is cast straight to the enum. The cast does not check that the
             // value is a defined member.
-            return (FirewallTypes)obj.b();
+            return (FirewallTypes)obj.GetFirewallType();
           } catch (GraphMail.CloudMailException2 ex) {
             throw new CloudMailException(ex);
           }
@@ -854,7 +854,7 @@ namespace nsoftware.@async.CloudMail {
         set {
           try {
             // The enum is stored as its integer value.
-            obj.G((int)value);
+            obj.SetFirewallType((int)value);
           } catch (GraphMail.CloudMailException2 ex) {
             throw new CloudMailException(ex);
           }
@@ -868,7 +868,7 @@ namespace nsoftware.@async.CloudMail {
       public string Host {
         get {
           try {
-            return obj.j();
+            return obj.GetHost();
           } catch (GraphMail.CloudMailException2 ex) {
             throw new CloudMailException(ex);
           }
@@ -876,7 +876,7 @@ namespace nsoftware.@async.CloudMail {
 
         set {
           try {
-            obj.j(value);
+            obj.SetHost(value);
           } catch (GraphMail.CloudMailException2 ex) {
             throw new CloudMailException(ex);
           }
@@ -890,7 +890,7 @@ namespace nsoftware.@async.CloudMail {
       public string Password {
         get {
           try {
-            return obj.u();
+            return obj.GetPassword();
           } catch (GraphMail.CloudMailException2 ex) {
             throw new CloudMailException(ex);
           }
@@ -898,7 +898,7 @@ namespace nsoftware.@async.CloudMail {
 
         set {
           try {
-            obj.A(value);
+            obj.SetPassword(value);
           } catch (GraphMail.CloudMailException2 ex) {
             throw new CloudMailException(ex);
           }
@@ -912,7 +912,7 @@ namespace nsoftware.@async.CloudMail {
       public int Port {
         get {
           try {
-            return obj.A();
+            return obj.GetPort();
           } catch (GraphMail.CloudMailException2 ex) {
             throw new CloudMailException(ex);
           }
@@ -920,7 +920,7 @@ namespace nsoftware.@async.CloudMail {
 
         set {
           try {
-            obj.O(value);
+            obj.SetPort(value);
           } catch (GraphMail.CloudMailException2 ex) {
             throw new CloudMailException(ex);
           }
@@ -934,7 +934,7 @@ namespace nsoftware.@async.CloudMail {
       public string User {
         get {
           try {
-            return obj.M();
+            return obj.GetUser();
           } catch (GraphMail.CloudMailException2 ex) {
             throw new CloudMailException(ex);
           }
@@ -942,7 +942,7 @@ namespace nsoftware.@async.CloudMail {
 
         set {
           try {
-            obj.s(value);
+            obj.SetUser(value);
           } catch (GraphMail.CloudMailException2 ex) {
             throw new CloudMailException(ex);
           }

@@ -43,7 +43,7 @@ namespace nsoftware.@async.CloudMail {
 			try {
 				// The caller's token is handed over only after the guard is held, so a call still
 				// waiting does not replace the token of the call that is running.
-				this.obj.s(cancellationToken);
+				this.obj.SetCancellationToken(cancellationToken);
 				await this.obj.UploadFile(messageId, name, localFile);
 			} catch (CloudMailException2 ex) {
 				// Runs before the wrap. If it throws, that exception reaches the caller in place
@@ -55,7 +55,7 @@ namespace nsoftware.@async.CloudMail {
 			} finally {
 				// Reset to CancellationToken.None on every exit path, success or failure, so the
 				// next caller does not inherit this caller's token.
-				this.obj.s(CancellationToken.None);
+				this.obj.SetCancellationToken(CancellationToken.None);
 				// Released after the token reset, so the next waiter starts only once the previous
 				// token has been cleared.
 				if(!disposed) AddAttachmentGuard.Release();
@@ -74,13 +74,13 @@ namespace nsoftware.@async.CloudMail {
 			RTKCheck();
 			if(!disposed) await AddItemAttachmentGuard.WaitAsync(cancellationToken);
 			try {
-				this.obj.s(cancellationToken);
+				this.obj.SetCancellationToken(cancellationToken);
 				await this.obj.UploadMessage(messageId, msgToAttachId, itemJSON);
 			} catch (CloudMailException2 ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);
 			} finally {
-				this.obj.s(CancellationToken.None);
+				this.obj.SetCancellationToken(CancellationToken.None);
 				if(!disposed) AddItemAttachmentGuard.Release();
 			}
 		}
@@ -99,13 +99,13 @@ namespace nsoftware.@async.CloudMail {
 			RTKCheck();
 			if(!disposed) await AuthorizeGuard.WaitAsync(cancellationToken);
 			try {
-				this.obj.s(cancellationToken);
+				this.obj.SetCancellationToken(cancellationToken);
 				await this.obj.Authorize();
 			} catch (CloudMailException2 ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);
 			} finally {
-				this.obj.s(CancellationToken.None);
+				this.obj.SetCancellationToken(CancellationToken.None);
 				if(!disposed) AuthorizeGuard.Release();
 			}
 		}
@@ -162,13 +162,13 @@ namespace nsoftware.@async.CloudMail {
 			RTKCheck();
 			if(!disposed) await MoveFolderGuard.WaitAsync(cancellationToken);
 			try {
-				this.obj.s(cancellationToken);
+				this.obj.SetCancellationToken(cancellationToken);
 				await this.obj.MoveFolder(id, destFolderId);
 			} catch (CloudMailException2 ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);
 			} finally {
-				this.obj.s(CancellationToken.None);
+				this.obj.SetCancellationToken(CancellationToken.None);
 				if(!disposed) MoveFolderGuard.Release();
 			}
 		}
@@ -179,13 +179,13 @@ namespace nsoftware.@async.CloudMail {
 			RTKCheck();
 			if(!disposed) await MoveMessageGuard.WaitAsync(cancellationToken);
 			try {
-				this.obj.s(cancellationToken);
+				this.obj.SetCancellationToken(cancellationToken);
 				await this.obj.MoveMessage(id, destinationId);
 			} catch (CloudMailException2 ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);
 			} finally {
-				this.obj.s(CancellationToken.None);
+				this.obj.SetCancellationToken(CancellationToken.None);
 				if(!disposed) MoveMessageGuard.Release();
 			}
 		}
@@ -196,13 +196,13 @@ namespace nsoftware.@async.CloudMail {
 			RTKCheck();
 			if(!disposed) await RenameFolderGuard.WaitAsync(cancellationToken);
 			try {
-				this.obj.s(cancellationToken);
+				this.obj.SetCancellationToken(cancellationToken);
 				await this.obj.RenameFolder(folderId, newName);
 			} catch (CloudMailException2 ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);
 			} finally {
-				this.obj.s(CancellationToken.None);
+				this.obj.SetCancellationToken(CancellationToken.None);
 				if(!disposed) RenameFolderGuard.Release();
 			}
 		}
@@ -213,13 +213,13 @@ namespace nsoftware.@async.CloudMail {
 			RTKCheck();
 			if(!disposed) await ReplyGuard.WaitAsync(cancellationToken);
 			try {
-				this.obj.s(cancellationToken);
+				this.obj.SetCancellationToken(cancellationToken);
 				await this.obj.Reply(id, messageHTML);
 			} catch (CloudMailException2 ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);
 			} finally {
-				this.obj.s(CancellationToken.None);
+				this.obj.SetCancellationToken(CancellationToken.None);
 				if(!disposed) ReplyGuard.Release();
 			}
 		}
@@ -230,13 +230,13 @@ namespace nsoftware.@async.CloudMail {
 			RTKCheck();
 			if(!disposed) await ReplyAllGuard.WaitAsync(cancellationToken);
 			try {
-				this.obj.s(cancellationToken);
+				this.obj.SetCancellationToken(cancellationToken);
 				await this.obj.ReplyAll(id, messageHTML);
 			} catch (CloudMailException2 ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);
 			} finally {
-				this.obj.s(CancellationToken.None);
+				this.obj.SetCancellationToken(CancellationToken.None);
 				if(!disposed) ReplyAllGuard.Release();
 			}
 		}
@@ -251,13 +251,13 @@ namespace nsoftware.@async.CloudMail {
 			RTKCheck();
 			if(!disposed) await ResetGuard.WaitAsync(cancellationToken);
 			try {
-				this.obj.s(cancellationToken);
+				this.obj.SetCancellationToken(cancellationToken);
 				this.obj.Reset();
 			} catch (CloudMailException2 ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);
 			} finally {
-				this.obj.s(CancellationToken.None);
+				this.obj.SetCancellationToken(CancellationToken.None);
 				if(!disposed) ResetGuard.Release();
 			}
 		}
@@ -268,13 +268,13 @@ namespace nsoftware.@async.CloudMail {
 			RTKCheck();
 			if(!disposed) await SearchGuard.WaitAsync(cancellationToken);
 			try {
-				this.obj.s(cancellationToken);
+				this.obj.SetCancellationToken(cancellationToken);
 				await this.obj.Search(searchKey);
 			} catch (CloudMailException2 ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);
 			} finally {
-				this.obj.s(CancellationToken.None);
+				this.obj.SetCancellationToken(CancellationToken.None);
 				if(!disposed) SearchGuard.Release();
 			}
 		}
@@ -289,13 +289,13 @@ namespace nsoftware.@async.CloudMail {
 			RTKCheck();
 			if(!disposed) await SendCustomRequestGuard.WaitAsync(cancellationToken);
 			try {
-				this.obj.s(cancellationToken);
+				this.obj.SetCancellationToken(cancellationToken);
 				await this.obj.SendCustomRequest(HTTPMethod, URL, postData);
 			} catch (CloudMailException2 ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);
 			} finally {
-				this.obj.s(CancellationToken.None);
+				this.obj.SetCancellationToken(CancellationToken.None);
 				if(!disposed) SendCustomRequestGuard.Release();
 			}
 		}
@@ -306,13 +306,13 @@ namespace nsoftware.@async.CloudMail {
 			RTKCheck();
 			if(!disposed) await SendDraftGuard.WaitAsync(cancellationToken);
 			try {
-				this.obj.s(cancellationToken);
+				this.obj.SetCancellationToken(cancellationToken);
 				await this.obj.SendDraft(id);
 			} catch (CloudMailException2 ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);
 			} finally {
-				this.obj.s(CancellationToken.None);
+				this.obj.SetCancellationToken(CancellationToken.None);
 				if(!disposed) SendDraftGuard.Release();
 			}
 		}
@@ -326,13 +326,13 @@ namespace nsoftware.@async.CloudMail {
 			RTKCheck();
 			if(!disposed) await SendMailGuard.WaitAsync(cancellationToken);
 			try {
-				this.obj.s(cancellationToken);
+				this.obj.SetCancellationToken(cancellationToken);
 				await this.obj.SendMail(saveToSentItems);
 			} catch (CloudMailException2 ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);
 			} finally {
-				this.obj.s(CancellationToken.None);
+				this.obj.SetCancellationToken(CancellationToken.None);
 				if(!disposed) SendMailGuard.Release();
 			}
 		}

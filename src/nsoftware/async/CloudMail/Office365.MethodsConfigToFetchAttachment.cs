@@ -45,7 +45,7 @@ namespace nsoftware.@async.CloudMail {
       try {
         // The token is set on obj just before the call and reset to CancellationToken.None in
         // finally, so a later operation never inherits a token from a finished or failed one.
-        obj.s(cancellationToken);
+        obj.SetCancellationToken(cancellationToken);
         return await obj.Config(configurationString);
       }
       catch (GraphMail.CloudMailException2 ex) {
@@ -58,7 +58,7 @@ namespace nsoftware.@async.CloudMail {
       finally {
         // The reset comes before the Release, so the next caller let through by ConfigGuard cannot
         // have its token replaced by this one's cleanup.
-        obj.s(System.Threading.CancellationToken.None);
+        obj.SetCancellationToken(System.Threading.CancellationToken.None);
         if (!disposed) ConfigGuard.Release();
       }
     }
@@ -80,7 +80,7 @@ namespace nsoftware.@async.CloudMail {
     try {
       // The token and reset pattern here matches Config: set before the service call,
       // cleared in finally whether the copy succeeds, fails or is cancelled.
-      obj.s(cancellationToken);
+      obj.SetCancellationToken(cancellationToken);
       await obj.Copy(id, destinationId);
     }
     catch (GraphMail.CloudMailException2 ex) {
@@ -88,7 +88,7 @@ namespace nsoftware.@async.CloudMail {
       throw new CloudMailOffice365Exception(ex);
     }
     finally {
-      obj.s(System.Threading.CancellationToken.None);
+      obj.SetCancellationToken(System.Threading.CancellationToken.None);
       if (!disposed) CopyGuard.Release();
     }
   }
@@ -107,7 +107,7 @@ namespace nsoftware.@async.CloudMail {
     // queue behind each other.
     if (!disposed) await CopyFolderGuard.WaitAsync(cancellationToken);
     try {
-      obj.s(cancellationToken);
+      obj.SetCancellationToken(cancellationToken);
       await obj.CopyFolder(id, destFolderID);
     }
     catch (GraphMail.CloudMailException2 ex) {
@@ -115,7 +115,7 @@ namespace nsoftware.@async.CloudMail {
       throw new CloudMailOffice365Exception(ex);
     }
     finally {
-      obj.s(System.Threading.CancellationToken.None);
+      obj.SetCancellationToken(System.Threading.CancellationToken.None);
       if (!disposed) CopyFolderGuard.Release();
     }
   }
@@ -129,7 +129,7 @@ namespace nsoftware.@async.CloudMail {
     // order their waits complete.
     if (!disposed) await CreateCategoryGuard.WaitAsync(cancellationToken);
     try {
-      obj.s(cancellationToken);
+      obj.SetCancellationToken(cancellationToken);
       await obj.CreateCategory(displayName, color);
     }
     catch (GraphMail.CloudMailException2 ex) {
@@ -137,7 +137,7 @@ namespace nsoftware.@async.CloudMail {
       throw new CloudMailOffice365Exception(ex);
     }
     finally {
-      obj.s(System.Threading.CancellationToken.None);
+      obj.SetCancellationToken(System.Threading.CancellationToken.None);
       if (!disposed) CreateCategoryGuard.Release();
     }
   }
@@ -153,7 +153,7 @@ namespace nsoftware.@async.CloudMail {
     // and not here.
     if (!disposed) await CreateDraftGuard.WaitAsync(cancellationToken);
     try {
-      obj.s(cancellationToken);
+      obj.SetCancellationToken(cancellationToken);
       await obj.CreateDraft(draftType, id);
     }
     catch (GraphMail.CloudMailException2 ex) {
@@ -161,7 +161,7 @@ namespace nsoftware.@async.CloudMail {
       throw new CloudMailOffice365Exception(ex);
     }
     finally {
-      obj.s(System.Threading.CancellationToken.None);
+      obj.SetCancellationToken(System.Threading.CancellationToken.None);
       if (!disposed) CreateDraftGuard.Release();
     }
   }
@@ -180,7 +180,7 @@ namespace nsoftware.@async.CloudMail {
     // other operation types.
     if (!disposed) await CreateFolderGuard.WaitAsync(cancellationToken);
     try {
-      obj.s(cancellationToken);
+      obj.SetCancellationToken(cancellationToken);
       await obj.CreateFolder(folderName, parentFolderId);
     }
     catch (GraphMail.CloudMailException2 ex) {
@@ -188,7 +188,7 @@ namespace nsoftware.@async.CloudMail {
       throw new CloudMailOffice365Exception(ex);
     }
     finally {
-      obj.s(System.Threading.CancellationToken.None);
+      obj.SetCancellationToken(System.Threading.CancellationToken.None);
       if (!disposed) CreateFolderGuard.Release();
     }
   }
@@ -203,7 +203,7 @@ namespace nsoftware.@async.CloudMail {
     // their own guard below and may overlap with it.
     if (!disposed) await DeleteGuard.WaitAsync(cancellationToken);
     try {
-      obj.s(cancellationToken);
+      obj.SetCancellationToken(cancellationToken);
       await obj.Delete(id);
     }
     catch (GraphMail.CloudMailException2 ex) {
@@ -211,7 +211,7 @@ namespace nsoftware.@async.CloudMail {
       throw new CloudMailOffice365Exception(ex);
     }
     finally {
-      obj.s(System.Threading.CancellationToken.None);
+      obj.SetCancellationToken(System.Threading.CancellationToken.None);
       if (!disposed) DeleteGuard.Release();
     }
   }
@@ -228,7 +228,7 @@ namespace nsoftware.@async.CloudMail {
     RTKCheck();
     if (!disposed) await DeleteAttachmentGuard.WaitAsync(cancellationToken);
     try {
-      obj.s(cancellationToken);
+      obj.SetCancellationToken(cancellationToken);
       await obj.DeleteAttachment(id, attachmentId);
     }
     catch (GraphMail.CloudMailException2 ex) {
@@ -236,7 +236,7 @@ namespace nsoftware.@async.CloudMail {
       throw new CloudMailOffice365Exception(ex);
     }
     finally {
-      obj.s(System.Threading.CancellationToken.None);
+      obj.SetCancellationToken(System.Threading.CancellationToken.None);
       if (!disposed) DeleteAttachmentGuard.Release();
     }
   }
@@ -258,7 +258,7 @@ namespace nsoftware.@async.CloudMail {
     // so a cancel that lands after obj.DeleteCategory has started may not undo that.
     if (!disposed) await DeleteCategoryGuard.WaitAsync(cancellationToken);
     try {
-      obj.s(cancellationToken);
+      obj.SetCancellationToken(cancellationToken);
       await obj.DeleteCategory(id);
     }
     catch (GraphMail.CloudMailException2 ex) {
@@ -266,7 +266,7 @@ namespace nsoftware.@async.CloudMail {
       throw new CloudMailOffice365Exception(ex);
     }
     finally {
-      obj.s(System.Threading.CancellationToken.None);
+      obj.SetCancellationToken(System.Threading.CancellationToken.None);
       if (!disposed) DeleteCategoryGuard.Release();
     }
   }
@@ -279,7 +279,7 @@ namespace nsoftware.@async.CloudMail {
     RTKCheck();
     if (!disposed) await DeleteFolderGuard.WaitAsync(cancellationToken);
     try {
-      obj.s(cancellationToken);
+      obj.SetCancellationToken(cancellationToken);
       await obj.DeleteFolder(id);
     }
     catch (GraphMail.CloudMailException2 ex) {
@@ -287,7 +287,7 @@ namespace nsoftware.@async.CloudMail {
       throw new CloudMailOffice365Exception(ex);
     }
     finally {
-      obj.s(System.Threading.CancellationToken.None);
+      obj.SetCancellationToken(System.Threading.CancellationToken.None);
       if (!disposed) DeleteFolderGuard.Release();
     }
   }
@@ -309,7 +309,7 @@ namespace nsoftware.@async.CloudMail {
     // operations.
     if (!disposed) await FetchAttachmentGuard.WaitAsync(cancellationToken);
     try {
-      obj.s(cancellationToken);
+      obj.SetCancellationToken(cancellationToken);
       await obj.FetchAttachment(id, attachmentId);
     }
     catch (GraphMail.CloudMailException2 ex) {
@@ -317,7 +317,7 @@ namespace nsoftware.@async.CloudMail {
       throw new CloudMailOffice365Exception(ex);
     }
     finally {
-      obj.s(System.Threading.CancellationToken.None);
+      obj.SetCancellationToken(System.Threading.CancellationToken.None);
       if (!disposed) FetchAttachmentGuard.Release();
     }
   }

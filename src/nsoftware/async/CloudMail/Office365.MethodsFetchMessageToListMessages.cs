@@ -34,7 +34,7 @@ namespace nsoftware.@async.CloudMail {
         try {
           // The token is bound to obj only after the guard is held, so the request started next
           // observes this caller's token and not one left by a waiting caller.
-          obj.s(cancellationToken);
+          obj.SetCancellationToken(cancellationToken);
 
           // Awaited inside the try so that a failure raised asynchronously still reaches the catch
           // and the finally block.
@@ -53,7 +53,7 @@ namespace nsoftware.@async.CloudMail {
         }
         finally {
           // Unbind the CancellationToken once the operation is over.
-          obj.s(CancellationToken.None);
+          obj.SetCancellationToken(CancellationToken.None);
 
           // Release the semaphore unless the component has been disposed.
           if (!disposed) FetchMessageGuard.Release();
@@ -84,7 +84,7 @@ namespace nsoftware.@async.CloudMail {
           // Bound after the FetchMessageRaw guard is held; the finally block resets it to
           // CancellationToken.None so a later call does not inherit a token that is already
           // cancelled.
-          obj.s(cancellationToken);
+          obj.SetCancellationToken(cancellationToken);
 
           // Takes the raw message form by ID; the result is left on obj, since the task carries no
           // value.
@@ -99,7 +99,7 @@ namespace nsoftware.@async.CloudMail {
         }
         finally {
           // Unbind the CancellationToken once the operation is over.
-          obj.s(CancellationToken.None);
+          obj.SetCancellationToken(CancellationToken.None);
 
           // Release the semaphore unless the component has been disposed.
           if (!disposed) FetchMessageRawGuard.Release();
@@ -128,7 +128,7 @@ namespace nsoftware.@async.CloudMail {
         if (!disposed) await ForwardGuard.WaitAsync(cancellationToken);
         try {
           // Bound before the send so the caller can cancel a forward that is still in progress.
-          obj.s(cancellationToken);
+          obj.SetCancellationToken(cancellationToken);
 
           // toRecipients is passed through as given, one comma-separated string of addresses.
           await obj.Forward(id, messageHTML, toRecipients);
@@ -141,7 +141,7 @@ namespace nsoftware.@async.CloudMail {
         }
         finally {
           // Unbind the CancellationToken once the operation is over.
-          obj.s(CancellationToken.None);
+          obj.SetCancellationToken(CancellationToken.None);
 
           // Release the semaphore unless the component has been disposed.
           if (!disposed) ForwardGuard.Release();
@@ -166,7 +166,7 @@ namespace nsoftware.@async.CloudMail {
         // Await the semaphore unless the component has been disposed.
         if (!disposed) await GetCategoryGuard.WaitAsync(cancellationToken);
         try {
-          obj.s(cancellationToken);
+          obj.SetCancellationToken(cancellationToken);
 
           // The category details are left on obj; the returned task only signals completion or
           // failure.
@@ -180,7 +180,7 @@ namespace nsoftware.@async.CloudMail {
         }
         finally {
           // Unbind the CancellationToken once the operation is over.
-          obj.s(CancellationToken.None);
+          obj.SetCancellationToken(CancellationToken.None);
 
           // Release the semaphore unless the component has been disposed.
           if (!disposed) GetCategoryGuard.Release();
@@ -206,7 +206,7 @@ namespace nsoftware.@async.CloudMail {
         // Await the semaphore unless the component has been disposed.
         if (!disposed) await GetFolderGuard.WaitAsync(cancellationToken);
         try {
-          obj.s(cancellationToken);
+          obj.SetCancellationToken(cancellationToken);
 
           await obj.GetFolder(id);
 
@@ -218,7 +218,7 @@ namespace nsoftware.@async.CloudMail {
         }
         finally {
           // Unbind the CancellationToken once the operation is over.
-          obj.s(CancellationToken.None);
+          obj.SetCancellationToken(CancellationToken.None);
 
           // Release the semaphore unless the component has been disposed.
           if (!disposed) GetFolderGuard.Release();
@@ -245,7 +245,7 @@ namespace nsoftware.@async.CloudMail {
         try {
           // The caller's token is bound even here, so the interrupt request itself can be
           // cancelled.
-          obj.s(cancellationToken);
+          obj.SetCancellationToken(cancellationToken);
 
           // Takes no ID; it acts on whatever operation obj is currently running.
           obj.KY();
@@ -258,7 +258,7 @@ namespace nsoftware.@async.CloudMail {
         }
         finally {
           // Unbind the CancellationToken once the operation is over.
-          obj.s(CancellationToken.None);
+          obj.SetCancellationToken(CancellationToken.None);
 
           // Release the semaphore unless the component has been disposed.
           if (!disposed) InterruptGuard.Release();
@@ -284,7 +284,7 @@ namespace nsoftware.@async.CloudMail {
         // Await the semaphore unless the component has been disposed.
         if (!disposed) await ListAttachmentsGuard.WaitAsync(cancellationToken);
         try {
-          obj.s(cancellationToken);
+          obj.SetCancellationToken(cancellationToken);
 
           await obj.ListAttachments(id);
 
@@ -296,7 +296,7 @@ namespace nsoftware.@async.CloudMail {
         }
         finally {
           // Unbind the CancellationToken once the operation is over.
-          obj.s(CancellationToken.None);
+          obj.SetCancellationToken(CancellationToken.None);
 
           // Release the semaphore unless the component has been disposed.
           if (!disposed) ListAttachmentsGuard.Release();
@@ -321,7 +321,7 @@ namespace nsoftware.@async.CloudMail {
         // Await the semaphore unless the component has been disposed.
         if (!disposed) await ListCategoriesGuard.WaitAsync(cancellationToken);
         try {
-          obj.s(cancellationToken);
+          obj.SetCancellationToken(cancellationToken);
 
           await obj.ListCategories();
 
@@ -333,7 +333,7 @@ namespace nsoftware.@async.CloudMail {
         }
         finally {
           // Unbind the CancellationToken once the operation is over.
-          obj.s(CancellationToken.None);
+          obj.SetCancellationToken(CancellationToken.None);
 
           // Release the semaphore unless the component has been disposed.
           if (!disposed) ListCategoriesGuard.Release();
@@ -360,7 +360,7 @@ namespace nsoftware.@async.CloudMail {
         // Await the semaphore unless the component has been disposed.
         if (!disposed) await ListChangesGuard.WaitAsync(cancellationToken);
         try {
-          obj.s(cancellationToken);
+          obj.SetCancellationToken(cancellationToken);
 
           // Both the folder ID and the page size go to obj in one call; paging, if any, happens
           // inside it.
@@ -374,7 +374,7 @@ namespace nsoftware.@async.CloudMail {
         }
         finally {
           // Unbind the CancellationToken once the operation is over.
-          obj.s(CancellationToken.None);
+          obj.SetCancellationToken(CancellationToken.None);
 
           // Release the semaphore unless the component has been disposed.
           if (!disposed) ListChangesGuard.Release();
@@ -399,7 +399,7 @@ namespace nsoftware.@async.CloudMail {
         // Await the semaphore unless the component has been disposed.
         if (!disposed) await ListFoldersGuard.WaitAsync(cancellationToken);
         try {
-          obj.s(cancellationToken);
+          obj.SetCancellationToken(cancellationToken);
 
           await obj.ListFolders(parentFolderId);
 
@@ -411,7 +411,7 @@ namespace nsoftware.@async.CloudMail {
         }
         finally {
           // Unbind the CancellationToken once the operation is over.
-          obj.s(CancellationToken.None);
+          obj.SetCancellationToken(CancellationToken.None);
 
           // Release the semaphore unless the component has been disposed.
           if (!disposed) ListFoldersGuard.Release();
@@ -439,7 +439,7 @@ namespace nsoftware.@async.CloudMail {
         // Await the semaphore unless the component has been disposed.
         if (!disposed) await ListMessagesGuard.WaitAsync(cancellationToken);
         try {
-          obj.s(cancellationToken);
+          obj.SetCancellationToken(cancellationToken);
 
           // A null or empty filter is not replaced here; it reaches obj exactly as given.
           await obj.ListMessages(folderId, filter);
@@ -452,7 +452,7 @@ namespace nsoftware.@async.CloudMail {
         }
         finally {
           // Unbind the CancellationToken once the operation is over.
-          obj.s(CancellationToken.None);
+          obj.SetCancellationToken(CancellationToken.None);
 
           // Release the semaphore unless the component has been disposed.
           if (!disposed) ListMessagesGuard.Release();

@@ -14,7 +14,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             Office365TransferEventArgs e = new Office365TransferEventArgs();
             // Records the charset from the core object so the handler can decode the raw text
             // bytes the same way the Message property does.
-            e.Charset = ((ICharsetProvider)obj).v();
+            e.Charset = ((ICharsetProvider)obj).GetCharset();
             e._Direction = direction;
             e._BytesTransferred = bytesTransferred;
             e._PercentDone = percentDone;
@@ -36,7 +36,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             catch (Exception ex) {
               CloudMailException2 ce = new CloudMailException2(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);
               ReportEventError(ce);
-              obj.G(ce);
+              obj.n(ce);
             }
           }
         }
@@ -51,8 +51,8 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             Office365ErrorEventArgs e = new Office365ErrorEventArgs();
             // Error code and description come from the wrapped exception, so for handler failures
             // the code is -1.
-            e._ErrorCode = ce.M();
-            e._Description = ce.k();
+            e._ErrorCode = ce.q();
+            e._Description = ce.v();
 
             onError(this, e);
           }
@@ -97,7 +97,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             }, null);
             // Polls in 10 ms slices until the posted delegate has finished. If the context never
             // runs posted work, this thread stays here.
-            while(!finished) { ThreadWaiter.N(syncObj, 10); }
+            while(!finished) { ThreadWaiter.Wait(syncObj, 10); }
           }
         }
 
@@ -109,10 +109,10 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           get {
 		  	// Reads and writes go straight to the core object; this wrapper keeps no copy of its
 		  	// own.
-		  	return obj.J();
+		  	return obj.M();
 		  }
           set {
-		  	obj.R(value);
+		  	obj.KY(value);
 		  }
 		}
 
@@ -140,12 +140,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
         public string Authorization {
           get {
             try {
-              return obj.GetResponseFormat();
+              return obj.GetAuthorization();
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
-              obj.SetResponseFormat(value);
+              obj.SetAuthorization(value);
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -191,7 +191,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             try {
               // The core may hold no firewall settings; in that case the property returns null
               // rather than an empty wrapper.
-              FirewallCore r = obj.jF();
+              FirewallCore r = obj.GetFirewall();
               return r == null ? null : new Firewall(r);
             }
             catch(CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
@@ -200,7 +200,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             try {
               // Null clears the setting. Otherwise the core object inside the wrapper is stored,
               // not a copy, so later changes made through the same wrapper reach the component.
-              obj.gD(value == null ? null : value.Unwrap());
+              obj.SetFirewall(value == null ? null : value.Unwrap());
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -288,7 +288,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             try {
               // Decodes the same bytes with the core's current charset. Changing the charset
               // changes what this property returns without any new download.
-              return TextCodec.O(obj.GetBinaryContent(), ((ICharsetProvider)obj).v());
+              return TextCodec.Decode(obj.GetBinaryContent(), ((ICharsetProvider)obj).GetCharset());
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -575,7 +575,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           get {
             try {
               // Null is passed through just as for Firewall.
-              ProxyCore r = obj.sC();
+              ProxyCore r = obj.su();
               return r == null ? null : new Proxy(r);
             }
             catch(CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
@@ -584,7 +584,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             try {
               // As with Firewall, the wrapped core object is stored directly, and null clears the
               // setting.
-              obj.bj(value == null ? null : value.Unwrap());
+              obj.bm(value == null ? null : value.Unwrap());
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -625,7 +625,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
               // The ISslConfig cast requires the core object to implement that interface;
               // otherwise InvalidCastException is thrown, which the catch below does not turn into
               // a component exception.
-              CertificateCore r = ((ISslConfig)obj).sL();
+              CertificateCore r = ((ISslConfig)obj).GetSslAcceptServerCert();
               return r == null ? null : new Certificate(r);
             }
             catch(CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
@@ -633,7 +633,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           set {
             try {
               // Null removes the accepted-certificate override.
-              obj.Jf(value == null ? null : value.Unwrap());
+              obj.hk(value == null ? null : value.Unwrap());
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -654,7 +654,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
         public Certificate SSLCert {
           get {
             try {
-              CertificateCore r = ((ISslConfig)obj).sz();
+              CertificateCore r = ((ISslConfig)obj).GetSslCert();
               return r == null ? null : new Certificate(r);
             }
             catch(CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
@@ -662,7 +662,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           set {
             try {
               // Null removes the client certificate.
-              obj.JL(value == null ? null : value.Unwrap());
+              obj.hs(value == null ? null : value.Unwrap());
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -684,13 +684,13 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             try {
               // The core stores the provider as an int. A value with no matching enum member comes
               // back as an unnamed enum value, not as an error.
-              return (Office365SSLProviders)((ISslConfig)obj).jP();
+              return (Office365SSLProviders)((ISslConfig)obj).GetSslProvider();
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
               // The enum's underlying int is passed through unchecked.
-              obj.JY((int) value);
+              obj.hn((int) value);
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -704,7 +704,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             try {
               // The certificate from the last connection. It is null until a connection has been
               // made.
-              CertificateCore r = ((ISslConfig)obj).ju();
+              CertificateCore r = ((ISslConfig)obj).GetSslServerCert();
               return r == null ? null : new Certificate(r);
             }
             catch(CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
