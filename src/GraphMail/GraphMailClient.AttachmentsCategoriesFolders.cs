@@ -11,9 +11,9 @@ namespace GraphMail {
       // Every public method checks its required ids before building a URL, so no request is built
       // from an empty id.
       if (StringHelper.IsNullOrEmpty(messageid)) throw new CloudMailException2(1301, "Error: The message id cannot be null.");
-      BuildUrlWithFilter(13, messageid, clientId);
+      BuildRequestUrl(13, messageid, select);
 
-      await CheckStatusAsync(13);
+      await ExecuteRequestAsync(13);
     }
 
     /// <summary>
@@ -22,7 +22,7 @@ namespace GraphMail {
     /// <param name="messageid">Message ID</param>
     /// <param name="name">Attachment name</param>
     /// <param name="pathorfiledata">File path or data</param>
-    public async Task UploadFile(string messageid,string name,string pathorfiledata) {
+    public async Task AddAttachment(string messageid,string name,string pathorfiledata) {
       if( StringHelper.IsNullOrEmpty( messageid ) )
         throw new CloudMailException2( 1301 , "Error: The message id cannot be null." );
 
@@ -46,10 +46,10 @@ namespace GraphMail {
       } else {
         // With no path or data, the first selected item is the attachment to send, and it must
         // exist.
-        if( selectedIds.Count == 0 )
+        if( outgoingAttachments.Count == 0 )
           throw new CloudMailException2( 1301 , "Error: The local file and attachment is null." );
 
-        attachment = Attachment.From( selectedIds[ 0 ] );
+        attachment = Attachment.From( outgoingAttachments[ 0 ] );
         Exception sizeError = null;
         // A failure while reading this size is kept, leaving fileSize at zero so the next sources
         // are tried in order; it is reported only if none of them gives a size.
@@ -99,11 +99,11 @@ namespace GraphMail {
 
       // Content larger than attachmentSimpleUploadLimit takes the chunked path; anything up to and including it
       // is sent as one request.
-      if( fileSize > maxChunkSize )
-        await SearchMessagesAsync( messageid , attachment );
+      if( fileSize > attachmentSimpleUploadLimit )
+        await UploadLargeAttachmentAsync( messageid , attachment );
       else {
-        BuildUrlWithId( 14 , messageid );
-        await HandleErrorAsync( 14 , attachment );
+        BuildRequestUrl( 14 , messageid );
+        await ExecuteRequestAsync( 14 , attachment );
       }
     }
 
@@ -113,21 +113,21 @@ namespace GraphMail {
     /// <param name="messageid">Message ID</param>
     /// <param name="messageid2">Related message ID</param>
     /// <param name="name">Message name</param>
-    public async Task UploadMessage(string messageid,string messageid2,string name) {
+    public async Task AddItemAttachment(string messageid,string messageid2,string name) {
       if( StringHelper.IsNullOrEmpty( messageid ) )
         throw new CloudMailException2( 1301 , "Error: The message id cannot be null." );
 
       // A related message id is optional. When it is given, it is checked first, and operation 13
       // runs on it as well when includeNestedItemAttachments is set after that check.
       if( !StringHelper.IsNullOrEmpty( messageid2 ) ) {
-        BuildUrlWithId( 7 , messageid2 );
-        await CheckStatusAsync( 7 );
+        BuildRequestUrl( 7 , messageid2 );
+        await ExecuteRequestAsync( 7 );
 
         // This depends on state set by the awaited call above, so the two calls must stay in this
         // order.
-        if( isDisposed ) {
-          BuildUrlWithFilter( 13 , messageid2 , clientId );
-          await CheckStatusAsync( 13 );
+        if( includeNestedItemAttachments ) {
+          BuildRequestUrl( 13 , messageid2 , select );
+          await ExecuteRequestAsync( 13 );
         }
       }
 
@@ -135,8 +135,8 @@ namespace GraphMail {
       attachment.A( "#microsoft.graph.itemAttachment" );
       attachment.y( messageid2 );
       attachment.n( name );
-      BuildUrlWithId( 14 , messageid );
-      await HandleErrorAsync( 14 , attachment );
+      BuildRequestUrl( 14 , messageid );
+      await ExecuteRequestAsync( 14 , attachment );
     }
 
     /// <summary>
@@ -150,9 +150,9 @@ namespace GraphMail {
       if( StringHelper.IsNullOrEmpty( attachmentid ) )
         throw new CloudMailException2( 1301 , "Error: The attachment id cannot be null." );
 
-      BuildUrlWithFilter( 15 , messageid , attachmentid );
+      BuildRequestUrl( 15 , messageid , attachmentid );
 
-      await CheckStatusAsync( 15 );
+      await ExecuteRequestAsync( 15 );
     }
 
     /// <summary>
@@ -166,18 +166,18 @@ namespace GraphMail {
       if( StringHelper.IsNullOrEmpty( attachmentid ) )
         throw new CloudMailException2( 1301 , "Error: The attachment id cannot be null." );
 
-      BuildUrlWithFilter( 16 , messageid , attachmentid );
+      BuildRequestUrl( 16 , messageid , attachmentid );
 
-      await HandleErrorAsync( 16 , attachmentid );
+      await ExecuteRequestAsync( 16 , attachmentid );
     }
 
     /// <summary>
     /// List the categories of the mailbox.
     /// </summary>
     public async Task ListCategories() {
-      BuildSimpleUrl( 17 );
+      BuildRequestUrl( 17 );
 
-      await CheckStatusAsync( 17 );
+      await ExecuteRequestAsync( 17 );
     }
 
     /// <summary>
@@ -191,9 +191,9 @@ namespace GraphMail {
       if( StringHelper.IsNullOrEmpty( color ) )
         throw new CloudMailException2( 1301 , "Error: The color cannot be null." );
 
-      BuildSimpleUrl( 18 );
+      BuildRequestUrl( 18 );
 
-      await LogEventAsync( 18 , displayname , color );
+      await ExecuteRequestAsync( 18 , displayname , color );
     }
 
     /// <summary>
@@ -206,9 +206,9 @@ namespace GraphMail {
       if( StringHelper.IsNullOrEmpty( categoryid ) )
         throw new CloudMailException2( "Error: The category id cannot be null." );
 
-      BuildUrlWithId( 19 , categoryid );
+      BuildRequestUrl( 19 , categoryid );
 
-      await CheckStatusAsync( 19 );
+      await ExecuteRequestAsync( 19 );
     }
 
     /// <summary>
@@ -222,9 +222,9 @@ namespace GraphMail {
       if( StringHelper.IsNullOrEmpty( color ) )
         throw new CloudMailException2( 1301 , "Error: The color cannot be null." );
 
-      BuildUrlWithId( 20 , categoryid );
+      BuildRequestUrl( 20 , categoryid );
 
-      await HandleErrorAsync( 20 , color );
+      await ExecuteRequestAsync( 20 , color );
     }
 
     /// <summary>
@@ -235,18 +235,18 @@ namespace GraphMail {
       if( StringHelper.IsNullOrEmpty( categoryid ) )
         throw new CloudMailException2( "Error: The category id cannot be null." );
 
-      BuildUrlWithId( 21 , categoryid );
+      BuildRequestUrl( 21 , categoryid );
 
-      await HandleErrorAsync( 21 , categoryid );
+      await ExecuteRequestAsync( 21 , categoryid );
     }
 
     public async Task ListFolders(string folderid) {
       // An empty folder id picks operation 22 and any other id picks 23, so an empty id is allowed
       // and is still passed to the URL builder.
       int operation = StringHelper.IsNullOrEmpty( folderid ) ? 22 : 23;
-      BuildUrlWithId( operation , folderid );
+      BuildRequestUrl( operation , folderid );
 
-      await CheckStatusAsync( operation );
+      await ExecuteRequestAsync( operation );
     }
 
     /// <summary>
@@ -258,8 +258,8 @@ namespace GraphMail {
       // An empty message id picks operation 24 and any other id picks 2, so an empty id is not
       // rejected here.
       int operation = StringHelper.IsNullOrEmpty( messageid ) ? 24 : 2;
-      BuildUrlWithFilter( operation , messageid , clientId );
-      await HandleErrorAsync( operation , position );
+      BuildRequestUrl( operation , messageid , select );
+      await ExecuteRequestAsync( operation , position );
     }
 
     /// <summary>
@@ -274,9 +274,9 @@ namespace GraphMail {
       // Without a parent folder id the folder is created through operation 25; with one it is
       // created under that parent through 26.
       int operation = StringHelper.IsNullOrEmpty( parentfolderid ) ? 25 : 26;
-      BuildUrlWithId( operation , parentfolderid );
+      BuildRequestUrl( operation , parentfolderid );
 
-      await HandleErrorAsync( operation , foldername );
+      await ExecuteRequestAsync( operation , foldername );
     }
 
     /// <summary>
@@ -287,9 +287,9 @@ namespace GraphMail {
       if( StringHelper.IsNullOrEmpty( folderid ) )
         throw new CloudMailException2( 1301 , "Error: The folder id cannot be null." );
 
-      BuildUrlWithId( 27 , folderid );
+      BuildRequestUrl( 27 , folderid );
 
-      await CheckStatusAsync( 27 );
+      await ExecuteRequestAsync( 27 );
     }
 
     /// <summary>
@@ -300,9 +300,9 @@ namespace GraphMail {
       if( StringHelper.IsNullOrEmpty( folderid ) )
         throw new CloudMailException2( 1301 , "Error: The folder id cannot be null." );
 
-      BuildUrlWithId( 29 , folderid );
+      BuildRequestUrl( 29 , folderid );
 
-      await HandleErrorAsync( 29 , folderid );
+      await ExecuteRequestAsync( 29 , folderid );
     }
 
     /// <summary>
@@ -321,9 +321,9 @@ namespace GraphMail {
         destfolderid = "msgfolderroot";
       }
 
-      BuildUrlWithId( 30 , folderid );
+      BuildRequestUrl( 30 , folderid );
 
-      await HandleErrorAsync( 30 , destfolderid );
+      await ExecuteRequestAsync( 30 , destfolderid );
     }
 
     /// <summary>
@@ -337,9 +337,9 @@ namespace GraphMail {
       if( StringHelper.IsNullOrEmpty( name ) )
         throw new CloudMailException2( 1301 , "Error: The name cannot be null." );
 
-      BuildUrlWithId( 31 , folderid );
+      BuildRequestUrl( 31 , folderid );
 
-      await HandleErrorAsync( 31 , name );
+      await ExecuteRequestAsync( 31 , name );
     }
   }
 }

@@ -44,7 +44,7 @@ namespace GraphMail
               }
               awaiter.GetResult();
             }
-            result = this.Owner.primaryHttp.r();
+            result = this.Owner.requestJson.r();
           }
           catch (Exception ex)
           {
@@ -63,14 +63,14 @@ namespace GraphMail
             case 5:
               // The body object (steps 6 to 10) is written only on the first pass, and only when
               // both the content type and the content are non-empty. Otherwise it jumps to "from".
-              return !this.HasRetried && this.Owner.redirectUri.Length > 0 && this.Owner.tenantId.Length > 0 ? 6 : 11;
+              return !this.OmitBody && this.Owner.bodyContentType.Length > 0 && this.Owner.bodyContent.Length > 0 ? 6 : 11;
             case 11:
               // When OmitToRecipients is set, toRecipients is skipped.
-              return this.IsFinal ? 13 : 12;
+              return this.OmitToRecipients ? 13 : 12;
             case 16:
               // The attachments array is written only when something is selected. Otherwise step
               // 32 closes the outer object and the sequence ends.
-              return this.Owner.selectedIds.Count > 0 ? 17 : 32;
+              return this.Owner.outgoingAttachments.Count > 0 ? 17 : 32;
             case 18:
               this.AttachmentIndex = 0;
               return this.NextAttachment();
@@ -124,7 +124,7 @@ namespace GraphMail
         private int NextAttachment()
         {
           // After the last item, step 31 closes the attachments array.
-          if (this.AttachmentIndex >= this.Owner.selectedIds.Count)
+          if (this.AttachmentIndex >= this.Owner.outgoingAttachments.Count)
             return 31;
           this.PrepareAttachment();
           return 19;
@@ -132,7 +132,7 @@ namespace GraphMail
 
         private void PrepareAttachment()
         {
-          this.CurrentAttachment = Attachment.From(this.Owner.selectedIds[this.AttachmentIndex]);
+          this.CurrentAttachment = Attachment.From(this.Owner.outgoingAttachments[this.AttachmentIndex]);
           this.ContentStream = null;
           // A missing content type falls back to the value of q(), and to "text/plain" when that
           // is empty too.
@@ -184,65 +184,65 @@ namespace GraphMail
           switch (step)
           {
             case 0:
-              return this.Owner.primaryHttp.ResetAsync();
+              return this.Owner.requestJson.ResetAsync();
             case 1:
             case 7:
             case 21:
-              return this.Owner.primaryHttp.OpenObjectAsync();
+              return this.Owner.requestJson.OpenObjectAsync();
             case 2:
-              return this.Owner.o(this.Owner.primaryHttp, "subject", this.Owner.messageId);
+              return this.Owner.WriteStringAsync(this.Owner.requestJson, "subject", this.Owner.subject);
             case 3:
-              return this.Owner.o(this.Owner.primaryHttp, "importance", this.Owner.displayName);
+              return this.Owner.WriteStringAsync(this.Owner.requestJson, "importance", this.Owner.importance);
             case 4:
-              return this.Owner.SendRequestAsync(this.Owner.primaryHttp, "isDeliveryReceiptRequested", this.Owner.autoRefresh);
+              return this.Owner.WriteBoolAsync(this.Owner.requestJson, "isDeliveryReceiptRequested", this.Owner.deliveryReceiptRequested);
             case 5:
-              return this.Owner.SendRequestAsync(this.Owner.primaryHttp, "isReadReceiptRequested", this.Owner.hasNextPage);
+              return this.Owner.WriteBoolAsync(this.Owner.requestJson, "isReadReceiptRequested", this.Owner.readReceiptRequested);
             case 6:
-              return this.Owner.primaryHttp.WriteNameAsync("body");
+              return this.Owner.requestJson.WriteNameAsync("body");
             case 8:
-              return this.Owner.o(this.Owner.primaryHttp, "content", this.Owner.tenantId);
+              return this.Owner.WriteStringAsync(this.Owner.requestJson, "content", this.Owner.bodyContent);
             case 9:
-              return this.Owner.o(this.Owner.primaryHttp, "contentType", this.Owner.redirectUri);
+              return this.Owner.WriteStringAsync(this.Owner.requestJson, "contentType", this.Owner.bodyContentType);
             case 11:
-              return this.Owner.g(this.Owner.primaryHttp, "from", this.Owner.signature, false, false);
+              return this.Owner.WriteAddressPropertyAsync(this.Owner.requestJson, "from", this.Owner.fromAddress, false, false);
             case 12:
-              return this.Owner.X(this.Owner.primaryHttp, "toRecipients", this.Owner.attachmentId);
+              return this.Owner.WriteAddressListAsync(this.Owner.requestJson, "toRecipients", this.Owner.toRecipients);
             case 13:
-              return this.Owner.X(this.Owner.primaryHttp, "ccRecipients", this.Owner.userId);
+              return this.Owner.WriteAddressListAsync(this.Owner.requestJson, "ccRecipients", this.Owner.ccRecipients);
             case 14:
-              return this.Owner.X(this.Owner.primaryHttp, "bccRecipients", this.Owner.accessToken);
+              return this.Owner.WriteAddressListAsync(this.Owner.requestJson, "bccRecipients", this.Owner.bccRecipients);
             case 15:
-              return this.Owner.X(this.Owner.primaryHttp, "replyTo", this.Owner.folderId);
+              return this.Owner.WriteAddressListAsync(this.Owner.requestJson, "replyTo", this.Owner.replyToRecipients);
             case 16:
-              return this.Owner.d(this.Owner.primaryHttp, "internetMessageHeaders", this.Owner.mailboxAddress);
+              return this.Owner.WriteHeaderPropertyAsync(this.Owner.requestJson, "internetMessageHeaders", this.Owner.internetMessageHeaders);
             case 17:
-              return this.Owner.primaryHttp.WriteNameAsync("attachments");
+              return this.Owner.requestJson.WriteNameAsync("attachments");
             case 18:
-              return this.Owner.primaryHttp.OpenArrayAsync();
+              return this.Owner.requestJson.OpenArrayAsync();
             case 19:
               return this.Uploader.SetInputStreamAsync(this.ContentStream);
             case 20:
               return this.Uploader.EncodeAsync();
             case 22:
-              return this.Owner.o(this.Owner.primaryHttp, "@odata.type", "#microsoft.graph.fileAttachment");
+              return this.Owner.WriteStringAsync(this.Owner.requestJson, "@odata.type", "#microsoft.graph.fileAttachment");
             case 23:
-              return this.Owner.o(this.Owner.primaryHttp, "name", this.CurrentAttachment.TT());
+              return this.Owner.WriteStringAsync(this.Owner.requestJson, "name", this.CurrentAttachment.TT());
             case 24:
-              return this.Owner.o(this.Owner.primaryHttp, "contentType", this.CurrentAttachment.Tx());
+              return this.Owner.WriteStringAsync(this.Owner.requestJson, "contentType", this.CurrentAttachment.Tx());
             case 25:
-              return this.Owner.SendRequestAsync(this.Owner.primaryHttp, "isInline", this.CurrentAttachment.A());
+              return this.Owner.WriteBoolAsync(this.Owner.requestJson, "isInline", this.CurrentAttachment.A());
             case 26:
-              return this.Owner.o(this.Owner.primaryHttp, "contentBytes", this.ContentBase64);
+              return this.Owner.WriteStringAsync(this.Owner.requestJson, "contentBytes", this.ContentBase64);
             case 27:
-              return this.Owner.o(this.Owner.primaryHttp, "contentId", this.CurrentAttachment.n());
+              return this.Owner.WriteStringAsync(this.Owner.requestJson, "contentId", this.CurrentAttachment.n());
             case 28:
-              return this.Owner.SendPagedRequestAsync(this.Owner.primaryHttp, "size", this.CurrentAttachment.k());
+              return this.Owner.WriteIntAsync(this.Owner.requestJson, "size", this.CurrentAttachment.k());
             case 29:
-              return this.Owner.o(this.Owner.primaryHttp, "lastModifiedDateTime", this.CurrentAttachment.e());
+              return this.Owner.WriteStringAsync(this.Owner.requestJson, "lastModifiedDateTime", this.CurrentAttachment.e());
             case 31:
-              return this.Owner.primaryHttp.CloseArrayAsync();
+              return this.Owner.requestJson.CloseArrayAsync();
             default:
-              return this.Owner.primaryHttp.CloseObjectAsync();
+              return this.Owner.requestJson.CloseObjectAsync();
           }
         }
 

@@ -7,10 +7,10 @@ namespace GraphMail {
   /// Dispatches on an operation code after the request has been sent, parsing the JSON response
   /// into the cached lists; a code that matches no case does nothing.
   /// </summary>
-  internal async Task LogEventAsync(int request, object arg1, object arg2){
+  internal async Task ExecuteRequestAsync(int request, object arg1, object arg2){
     // Renews the token first when the client reports it can and the response format is empty, so
     // the requests below carry the fresh value from oauthClient.A().
-    if (oauthClient.H() && oauthClient.y() && StringHelper.IsNullOrEmpty(responseFormat)){
+    if (oauthClient.H() && oauthClient.y() && StringHelper.IsNullOrEmpty(authorization)){
       await oauthClient.RefreshAsync(false);
       d(oauthClient.d());
     }
@@ -18,22 +18,22 @@ namespace GraphMail {
       case 0:
       case 1:
       case 36: {
-        gU(!StringHelper.IsNullOrEmpty(pendingEmail) ? "Prefer:" + pendingEmail : "");
+        gU(!StringHelper.IsNullOrEmpty(preferHeader) ? "Prefer:" + preferHeader : "");
         await HttpSendCodeAsync(1);
-        await RefreshAccessAsync();
+        await ParseResponseAsync();
         // When @odata.nextLink is absent, messagesNextLink is cleared to an empty string so the caller can
         // tell the last page has been reached.
-        bool isDone = await secondaryHttp.TryMoveToAsync("/json/@odata.nextLink");
+        bool isDone = await responseJson.TryMoveToAsync("/json/@odata.nextLink");
         if (isDone){
-          nextLink = secondaryHttp.t();
+          messagesNextLink = responseJson.t();
         } else {
-          nextLink = "";
+          messagesNextLink = "";
         }
-        secondaryHttp.MoveTo("/json/value");
-        var pageInfo = secondaryHttp.I().r();
+        responseJson.MoveTo("/json/value");
+        var pageInfo = responseJson.I().r();
         while (pageInfo != null){
-          var itemInfo = yu(pageInfo);
-          seenIds.Add(itemInfo);
+          var itemInfo = ParseMessage(pageInfo);
+          messages.Add(itemInfo);
           pageInfo = pageInfo.y();
           // The event fires once for each item, in response order, after the item has been added
           // to messages.
@@ -46,68 +46,68 @@ namespace GraphMail {
         // A size of zero or less sends no Prefer header, which leaves the page size to the server.
         gU(maxPageSize > 0 ? "Prefer: odata.maxpagesize=" + maxPageSize.ToString() : "");
         await HttpSendAsync(1);
-        await RefreshAccessAsync();
-        bool hasNextLink = await secondaryHttp.TryMoveToAsync("/json/@odata.nextLink");
+        await ParseResponseAsync();
+        bool hasNextLink = await responseJson.TryMoveToAsync("/json/@odata.nextLink");
         if (hasNextLink){
-          deltaLink = secondaryHttp.t();
+          deltaLink = responseJson.t();
         } else {
           deltaLink = "";
         }
         // Within one response the next link is stored in deltaLink and the delta link in
         // deltaNextLink; both are cleared when they are absent.
-        bool isReady = await secondaryHttp.TryMoveToAsync("/json/@odata.deltaLink");
+        bool isReady = await responseJson.TryMoveToAsync("/json/@odata.deltaLink");
         if (isReady){
-          refreshToken = secondaryHttp.t();
+          deltaNextLink = responseJson.t();
         } else {
-          refreshToken = "";
+          deltaNextLink = "";
         }
-        secondaryHttp.MoveTo("/json/value");
-        var folderInfo = secondaryHttp.I().r();
+        responseJson.MoveTo("/json/value");
+        var folderInfo = responseJson.I().r();
         while (folderInfo != null){
-          seenIds.Add(yu(folderInfo));
+          messages.Add(ParseMessage(folderInfo));
           folderInfo = folderInfo.y();
         }
         break;
       }
       case 3: {
-        string nextToken = await kn();
+        string nextToken = await BuildMessageJsonAsync();
         bH(StringHelper.Utf8Bytes(nextToken));
         await HttpSendAsync(2);
-        await RefreshAccessAsync();
-        secondaryHttp.MoveTo("/json");
+        await ParseResponseAsync();
+        responseJson.MoveTo("/json");
         // Single-item results go to index 0, so the newest item is always messages[0].
-        seenIds.Insert(0, yu(secondaryHttp.I()));
+        messages.Insert(0, ParseMessage(responseJson.I()));
         break;
       }
       case 4:
       case 5:
       case 6: {
         await HttpSendAsync(2);
-        await RefreshAccessAsync();
-        secondaryHttp.MoveTo("/json");
-        seenIds.Insert(0, yu(secondaryHttp.I()));
+        await ParseResponseAsync();
+        responseJson.MoveTo("/json");
+        messages.Insert(0, ParseMessage(responseJson.I()));
         break;
       }
       case 7: {
-        gU(!StringHelper.IsNullOrEmpty(pendingEmail) ? "Prefer:" + pendingEmail : "");
+        gU(!StringHelper.IsNullOrEmpty(preferHeader) ? "Prefer:" + preferHeader : "");
         await HttpSendAsync(1);
-        await RefreshAccessAsync();
-        secondaryHttp.MoveTo("/json");
-        var currentItem = yu(secondaryHttp.I());
-        rr(currentItem.au());
-        seenIds.Insert(0, currentItem);
+        await ParseResponseAsync();
+        responseJson.MoveTo("/json");
+        var currentItem = ParseMessage(responseJson.I());
+        RemoveMessage(currentItem.au());
+        messages.Insert(0, currentItem);
         break;
       }
       case 38: {
-        gU(!StringHelper.IsNullOrEmpty(pendingEmail) ? "Prefer:" + pendingEmail : "");
+        gU(!StringHelper.IsNullOrEmpty(preferHeader) ? "Prefer:" + preferHeader : "");
         await HttpSendAsync(1);
-        binaryContent.M();
-        binaryContent.c(sn());
-        pendingSubject = binaryContent.r();
+        messageContent.M();
+        messageContent.c(sn());
+        mimeContent = messageContent.r();
         break;
       }
       case 8: {
-        string messageJson = await yv((string)arg1);
+        string messageJson = await SaveMessage((string)arg1);
         bH(StringHelper.Utf8Bytes(messageJson));
         try {
           // The PATCH verb is reset in finally, so a failed update cannot leave later requests
@@ -118,11 +118,11 @@ namespace GraphMail {
         finally {
           dQ("");
         }
-        await RefreshAccessAsync();
-        secondaryHttp.MoveTo("/json");
-        var previousItem = yu(secondaryHttp.I());
-        rr(previousItem.au());
-        seenIds.Insert(0, previousItem);
+        await ParseResponseAsync();
+        responseJson.MoveTo("/json");
+        var previousItem = ParseMessage(responseJson.I());
+        RemoveMessage(previousItem.au());
+        messages.Insert(0, previousItem);
         break;
       }
       case 9:
@@ -134,33 +134,33 @@ namespace GraphMail {
       }
       case 10:
       case 11: {
-        await primaryHttp.ResetAsync();
-        await primaryHttp.OpenObjectAsync();
-        await primaryHttp.WriteMemberAsync("destinationId", (string)arg1, 2);
-        await primaryHttp.CloseObjectAsync();
-        bH(StringHelper.Utf8Bytes(primaryHttp.r()));
+        await requestJson.ResetAsync();
+        await requestJson.OpenObjectAsync();
+        await requestJson.WriteMemberAsync("destinationId", (string)arg1, 2);
+        await requestJson.CloseObjectAsync();
+        bH(StringHelper.Utf8Bytes(requestJson.r()));
         await HttpSendAsync(2);
-        await RefreshAccessAsync();
-        secondaryHttp.MoveTo("/json");
-        seenIds.Insert(0, yu(secondaryHttp.I()));
+        await ParseResponseAsync();
+        responseJson.MoveTo("/json");
+        messages.Insert(0, ParseMessage(responseJson.I()));
         break;
       }
       case 12: {
-        await primaryHttp.ResetAsync();
-        bH(StringHelper.Utf8Bytes(primaryHttp.r()));
+        await requestJson.ResetAsync();
+        bH(StringHelper.Utf8Bytes(requestJson.r()));
         await HttpSendAsync(2);
         break;
       }
       case 13: {
         await HttpSendAsync(1);
-        await RefreshAccessAsync();
+        await ParseResponseAsync();
         // The list is emptied first, so attachments holds only the latest listing.
-        attachmentIds.Clear();
-        secondaryHttp.MoveTo("/json/value");
-        var parentFolder = secondaryHttp.I().r();
+        attachments.Clear();
+        responseJson.MoveTo("/json/value");
+        var parentFolder = responseJson.I().r();
         while (parentFolder != null){
-          var firstPayload = yJ(parentFolder);
-          attachmentIds.Add(firstPayload);
+          var firstPayload = ParseAttachment(parentFolder);
+          attachments.Add(firstPayload);
           parentFolder = parentFolder.y();
           FireAttachmentList(firstPayload.c(), firstPayload.TT(), firstPayload.Tx(), firstPayload.G(), firstPayload.TW(), firstPayload.n(), firstPayload.e(), firstPayload.A(), firstPayload.k());
         }
@@ -183,7 +183,7 @@ namespace GraphMail {
               responseInfo.c(buffer, 0, offset);
             }
             // The caller's stream is closed afterwards only when CloseStreamAfterTransfer is set.
-            if (canRetry) lastPayload.GetStream().Ko();
+            if (closeStreamAfterTransfer) lastPayload.GetStream().Ko();
           }
           catch (System.IO.IOException readError) {
             throw new CloudMailException2((Exception)readError);
@@ -196,21 +196,21 @@ namespace GraphMail {
         else {
           name = StringHelper.Base64String(GraphMail.jA.ReadAllBytes(lastPayload.TM()));
         }
-        await primaryHttp.ResetAsync();
+        await requestJson.ResetAsync();
         if (lastPayload.q().Equals("#microsoft.graph.itemAttachment")){
           // An item attachment whose first field is empty but second field is not is sent as that
           // raw value unchanged, and no body is built.
           if (StringHelper.IsNullOrEmpty(lastPayload.I()) && !StringHelper.IsNullOrEmpty(lastPayload.TY())){
-            await primaryHttp.ReplaceOutputAsync(lastPayload.TY());
+            await requestJson.ReplaceOutputAsync(lastPayload.TY());
           }
           else {
             // Builds the item attachment from the message at the front of messages, so a message
             // must have been fetched or created before this call.
-            AttachmentLoader sourceItem = (AttachmentLoader)seenIds[0];
-            await primaryHttp.OpenObjectAsync();
-            await primaryHttp.WriteMemberAsync("@odata.type", lastPayload.q(), 2);
-            await primaryHttp.WriteMemberAsync("name", sourceItem.av(), 2);
-            await primaryHttp.WriteNameAsync("item");
+            AttachmentLoader sourceItem = (AttachmentLoader)messages[0];
+            await requestJson.OpenObjectAsync();
+            await requestJson.WriteMemberAsync("@odata.type", lastPayload.q(), 2);
+            await requestJson.WriteMemberAsync("name", sourceItem.av(), 2);
+            await requestJson.WriteNameAsync("item");
             string contentType = "{\"@odata.type\":\"microsoft.graph.message\",";
             // Copies the cached message JSON from its "id" key up to, but not including, the final
             // closing brace, so more fields can be added before the object is closed.
@@ -222,94 +222,94 @@ namespace GraphMail {
             }
             // When the flag is set, the raw JSON array at /json/value from the previous response
             // is copied in as the embedded message's attachments.
-            if (isDisposed){
+            if (includeNestedItemAttachments){
               contentType += ",";
-              secondaryHttp.MoveTo("/json/value");
-              string fileName = StringHelper.SubstringBetween(secondaryHttp.O(), secondaryHttp.I().ibm, secondaryHttp.I().s);
+              responseJson.MoveTo("/json/value");
+              string fileName = StringHelper.SubstringBetween(responseJson.O(), responseJson.I().ibm, responseJson.I().s);
               contentType = contentType + "\"attachments\":" + fileName;
             }
             contentType += "}";
-            await primaryHttp.WriteValueAsync(contentType, 6);
-            await primaryHttp.CloseObjectAsync();
+            await requestJson.WriteValueAsync(contentType, 6);
+            await requestJson.CloseObjectAsync();
           }
         }
         else {
-          await primaryHttp.OpenObjectAsync();
-          await primaryHttp.WriteMemberAsync("@odata.type", "#microsoft.graph.fileAttachment", 2);
-          await primaryHttp.WriteMemberAsync("name", lastPayload.TT(), 2);
-          await primaryHttp.WriteMemberAsync("contentBytes", name, 2);
-          await primaryHttp.WriteMemberAsync("contentType", lastPayload.Tx(), 2);
+          await requestJson.OpenObjectAsync();
+          await requestJson.WriteMemberAsync("@odata.type", "#microsoft.graph.fileAttachment", 2);
+          await requestJson.WriteMemberAsync("name", lastPayload.TT(), 2);
+          await requestJson.WriteMemberAsync("contentBytes", name, 2);
+          await requestJson.WriteMemberAsync("contentType", lastPayload.Tx(), 2);
           if (lastPayload.n().Length > 0){
-            await primaryHttp.WriteMemberAsync("contentId", lastPayload.n(), 2);
+            await requestJson.WriteMemberAsync("contentId", lastPayload.n(), 2);
           }
           if (lastPayload.A()){
-            await primaryHttp.WriteMemberAsync("isInline", lastPayload.A().ToString(), 4);
+            await requestJson.WriteMemberAsync("isInline", lastPayload.A().ToString(), 4);
           }
-          await primaryHttp.CloseObjectAsync();
+          await requestJson.CloseObjectAsync();
         }
-        bH(StringHelper.Utf8Bytes(primaryHttp.r()));
+        bH(StringHelper.Utf8Bytes(requestJson.r()));
         await HttpSendAsync(2);
-        await RefreshAccessAsync();
-        secondaryHttp.MoveTo("/json");
-        lastPayload = yJ(secondaryHttp.I());
-        yz(lastPayload.c());
-        attachmentIds.Insert(0, lastPayload);
+        await ParseResponseAsync();
+        responseJson.MoveTo("/json");
+        lastPayload = ParseAttachment(responseJson.I());
+        RemoveAttachment(lastPayload.c());
+        attachments.Insert(0, lastPayload);
         break;
       }
       case 15: {
         await HttpSendAsync(1);
-        await RefreshAccessAsync();
-        secondaryHttp.MoveTo("/json");
-        var payload = yJ(secondaryHttp.I());
-        yz(payload.c());
-        attachmentIds.Insert(0, payload);
+        await ParseResponseAsync();
+        responseJson.MoveTo("/json");
+        var payload = ParseAttachment(responseJson.I());
+        RemoveAttachment(payload.c());
+        attachments.Insert(0, payload);
         break;
       }
       case 17: {
         await HttpSendAsync(1);
-        await RefreshAccessAsync();
+        await ParseResponseAsync();
         // The category list is replaced, not appended to, on each listing.
-        messageIds.Clear();
-        secondaryHttp.MoveTo("/json/value");
-        var targetFolder = secondaryHttp.I().r();
+        categories.Clear();
+        responseJson.MoveTo("/json/value");
+        var targetFolder = responseJson.I().r();
         while (targetFolder != null){
-          var readStream = yh(targetFolder);
-          messageIds.Add(readStream);
+          var readStream = ParseCategory(targetFolder);
+          categories.Add(readStream);
           targetFolder = targetFolder.y();
           FireCategoryList(readStream.u(), readStream.j(), readStream.s());
         }
         break;
       }
       case 18: {
-        await primaryHttp.ResetAsync();
-        await primaryHttp.OpenObjectAsync();
-        await primaryHttp.WriteMemberAsync("displayName", (string)arg1, 2);
-        await primaryHttp.WriteMemberAsync("color", (string)arg2, 2);
-        await primaryHttp.CloseObjectAsync();
-        bH(StringHelper.Utf8Bytes(primaryHttp.r()));
+        await requestJson.ResetAsync();
+        await requestJson.OpenObjectAsync();
+        await requestJson.WriteMemberAsync("displayName", (string)arg1, 2);
+        await requestJson.WriteMemberAsync("color", (string)arg2, 2);
+        await requestJson.CloseObjectAsync();
+        bH(StringHelper.Utf8Bytes(requestJson.r()));
         await HttpSendAsync(2);
-        await RefreshAccessAsync();
-        secondaryHttp.MoveTo("/json");
-        var writeStream = yh(secondaryHttp.I());
-        rm(writeStream.u());
-        messageIds.Insert(0, writeStream);
+        await ParseResponseAsync();
+        responseJson.MoveTo("/json");
+        var writeStream = ParseCategory(responseJson.I());
+        RemoveCategory(writeStream.u());
+        categories.Insert(0, writeStream);
         break;
       }
       case 19: {
         await HttpSendAsync(1);
-        await RefreshAccessAsync();
-        secondaryHttp.MoveTo("/json");
-        var tempStream = yh(secondaryHttp.I());
-        rm(tempStream.u());
-        messageIds.Insert(0, tempStream);
+        await ParseResponseAsync();
+        responseJson.MoveTo("/json");
+        var tempStream = ParseCategory(responseJson.I());
+        RemoveCategory(tempStream.u());
+        categories.Insert(0, tempStream);
         break;
       }
       case 20: {
-        await primaryHttp.ResetAsync();
-        await primaryHttp.OpenObjectAsync();
-        await primaryHttp.WriteMemberAsync("color", (string)arg1, 2);
-        await primaryHttp.CloseObjectAsync();
-        bH(StringHelper.Utf8Bytes(primaryHttp.r()));
+        await requestJson.ResetAsync();
+        await requestJson.OpenObjectAsync();
+        await requestJson.WriteMemberAsync("color", (string)arg1, 2);
+        await requestJson.CloseObjectAsync();
+        bH(StringHelper.Utf8Bytes(requestJson.r()));
         try {
           dQ("PATCH");
           await HttpSendAsync(2);
@@ -317,28 +317,28 @@ namespace GraphMail {
         finally {
           dQ("");
         }
-        await RefreshAccessAsync();
-        secondaryHttp.MoveTo("/json");
-        var outputStream = yh(secondaryHttp.I());
-        rm(outputStream.u());
-        messageIds.Insert(0, outputStream);
+        await ParseResponseAsync();
+        responseJson.MoveTo("/json");
+        var outputStream = ParseCategory(responseJson.I());
+        RemoveCategory(outputStream.u());
+        categories.Insert(0, outputStream);
         break;
       }
       case 22:
       case 23: {
         await HttpSendAsync(1);
-        await RefreshAccessAsync();
-        bool isComplete = await secondaryHttp.TryMoveToAsync("/json/@odata.nextLink");
+        await ParseResponseAsync();
+        bool isComplete = await responseJson.TryMoveToAsync("/json/@odata.nextLink");
         if (isComplete){
-          folderNextLink = secondaryHttp.t();
+          foldersNextLink = responseJson.t();
         } else {
-          folderNextLink = "";
+          foldersNextLink = "";
         }
-        secondaryHttp.MoveTo("/json/value");
-        var folder = secondaryHttp.I().r();
+        responseJson.MoveTo("/json/value");
+        var folder = responseJson.I().r();
         while (folder != null){
-          var attachmentInfo = yg(folder);
-          loadedFolders.Add(attachmentInfo);
+          var attachmentInfo = ParseFolder(folder);
+          folders.Add(attachmentInfo);
           folder = folder.y();
           FireFolderList(attachmentInfo.y(), attachmentInfo.n(), attachmentInfo.c(), attachmentInfo.k(), attachmentInfo.f(), attachmentInfo.O());
         }
@@ -348,55 +348,55 @@ namespace GraphMail {
         int maxPageSize = (int)arg1;
         gU(maxPageSize > 0 ? "Prefer: odata.maxpagesize=" + maxPageSize.ToString() : "");
         await HttpSendAsync(1);
-        await RefreshAccessAsync();
-        bool hasMore = await secondaryHttp.TryMoveToAsync("/json/@odata.nextLink");
+        await ParseResponseAsync();
+        bool hasMore = await responseJson.TryMoveToAsync("/json/@odata.nextLink");
         if (hasMore){
-          deltaLink = secondaryHttp.t();
+          deltaLink = responseJson.t();
         } else {
           deltaLink = "";
         }
-        bool isEncrypted = await secondaryHttp.TryMoveToAsync("/json/@odata.deltaLink");
+        bool isEncrypted = await responseJson.TryMoveToAsync("/json/@odata.deltaLink");
         if (isEncrypted){
-          refreshToken = secondaryHttp.t();
+          deltaNextLink = responseJson.t();
         } else {
-          refreshToken = "";
+          deltaNextLink = "";
         }
-        secondaryHttp.MoveTo("/json/value");
-        var selectedFolder = secondaryHttp.I().r();
+        responseJson.MoveTo("/json/value");
+        var selectedFolder = responseJson.I().r();
         while (selectedFolder != null){
-          loadedFolders.Add(yg(selectedFolder));
+          folders.Add(ParseFolder(selectedFolder));
           selectedFolder = selectedFolder.y();
         }
         break;
       }
       case 25:
       case 26: {
-        await primaryHttp.ResetAsync();
-        await primaryHttp.OpenObjectAsync();
-        await primaryHttp.WriteMemberAsync("displayName", (string)arg1, 2);
-        await primaryHttp.CloseObjectAsync();
-        bH(StringHelper.Utf8Bytes(primaryHttp.r()));
+        await requestJson.ResetAsync();
+        await requestJson.OpenObjectAsync();
+        await requestJson.WriteMemberAsync("displayName", (string)arg1, 2);
+        await requestJson.CloseObjectAsync();
+        bH(StringHelper.Utf8Bytes(requestJson.r()));
         await HttpSendAsync(2);
-        await RefreshAccessAsync();
-        secondaryHttp.MoveTo("/json");
-        loadedFolders.Insert(0, yg(secondaryHttp.I()));
+        await ParseResponseAsync();
+        responseJson.MoveTo("/json");
+        folders.Insert(0, ParseFolder(responseJson.I()));
         break;
       }
       case 27: {
         await HttpSendAsync(1);
-        await RefreshAccessAsync();
-        secondaryHttp.MoveTo("/json");
-        var attachment = yg(secondaryHttp.I());
-        ry(attachment.y());
-        loadedFolders.Insert(0, attachment);
+        await ParseResponseAsync();
+        responseJson.MoveTo("/json");
+        var attachment = ParseFolder(responseJson.I());
+        RemoveFolder(attachment.y());
+        folders.Insert(0, attachment);
         break;
       }
       case 28: {
-        await primaryHttp.ResetAsync();
-        await primaryHttp.OpenObjectAsync();
-        await primaryHttp.WriteMemberAsync("displayName", (string)arg1, 2);
-        await primaryHttp.CloseObjectAsync();
-        bH(StringHelper.Utf8Bytes(primaryHttp.r()));
+        await requestJson.ResetAsync();
+        await requestJson.OpenObjectAsync();
+        await requestJson.WriteMemberAsync("displayName", (string)arg1, 2);
+        await requestJson.CloseObjectAsync();
+        bH(StringHelper.Utf8Bytes(requestJson.r()));
         try {
           dQ("PATCH");
           await HttpSendAsync(2);
@@ -404,32 +404,32 @@ namespace GraphMail {
         finally {
           dQ("");
         }
-        await RefreshAccessAsync();
-        secondaryHttp.MoveTo("/json");
-        var lastAttachment = yg(secondaryHttp.I());
-        ry(lastAttachment.y());
-        loadedFolders.Insert(0, lastAttachment);
+        await ParseResponseAsync();
+        responseJson.MoveTo("/json");
+        var lastAttachment = ParseFolder(responseJson.I());
+        RemoveFolder(lastAttachment.y());
+        folders.Insert(0, lastAttachment);
         break;
       }
       case 30:
       case 31: {
-        await primaryHttp.ResetAsync();
-        await primaryHttp.OpenObjectAsync();
-        await primaryHttp.WriteMemberAsync("destinationId", (string)arg1, 2);
-        await primaryHttp.CloseObjectAsync();
-        bH(StringHelper.Utf8Bytes(primaryHttp.r()));
+        await requestJson.ResetAsync();
+        await requestJson.OpenObjectAsync();
+        await requestJson.WriteMemberAsync("destinationId", (string)arg1, 2);
+        await requestJson.CloseObjectAsync();
+        bH(StringHelper.Utf8Bytes(requestJson.r()));
         await HttpSendAsync(2);
         break;
       }
       case 32: {
-        string downloadUrl = await kn();
-        await primaryHttp.ResetAsync();
-        await primaryHttp.OpenObjectAsync();
-        await primaryHttp.WriteMemberAsync("message", downloadUrl, 6);
+        string downloadUrl = await BuildMessageJsonAsync();
+        await requestJson.ResetAsync();
+        await requestJson.OpenObjectAsync();
+        await requestJson.WriteMemberAsync("message", downloadUrl, 6);
         // A null flag is sent as an empty value.
-        await primaryHttp.WriteMemberAsync("saveToSentItems", arg1?.ToString() ?? "", 4);
-        await primaryHttp.CloseObjectAsync();
-        bH(StringHelper.Utf8Bytes(primaryHttp.r()));
+        await requestJson.WriteMemberAsync("saveToSentItems", arg1?.ToString() ?? "", 4);
+        await requestJson.CloseObjectAsync();
+        bH(StringHelper.Utf8Bytes(requestJson.r()));
         await HttpSendAsync(2);
         break;
       }
@@ -453,18 +453,18 @@ namespace GraphMail {
         // An empty comment falls back to bodyContent, and only then is a full message body built and
         // sent along with it.
         if (comment.Length == 0){
-          if (tenantId.Length > 0) comment = tenantId;
-          messageJson = await sW(true, true);
+          if (bodyContent.Length > 0) comment = bodyContent;
+          messageJson = await BuildMessageJsonAsync(true, true);
         }
-        await primaryHttp.ResetAsync();
-        await primaryHttp.OpenObjectAsync();
-        await o(primaryHttp, "comment", comment);
-        await X(primaryHttp, "toRecipients", (string)arg2);
+        await requestJson.ResetAsync();
+        await requestJson.OpenObjectAsync();
+        await WriteStringAsync(requestJson, "comment", comment);
+        await WriteAddressListAsync(requestJson, "toRecipients", (string)arg2);
         if (messageJson.Length > 0){
-          await primaryHttp.WriteMemberAsync("message", messageJson, 6);
+          await requestJson.WriteMemberAsync("message", messageJson, 6);
         }
-        await primaryHttp.CloseObjectAsync();
-        bH(StringHelper.Utf8Bytes(primaryHttp.r()));
+        await requestJson.CloseObjectAsync();
+        bH(StringHelper.Utf8Bytes(requestJson.r()));
         await HttpSendAsync(2);
         break;
       }
@@ -475,17 +475,17 @@ namespace GraphMail {
         // Same fallback as above: an empty comment takes bodyContent, and the message body is
         // included only when one is built.
         if (comment.Length == 0){
-          if (tenantId.Length > 0) comment = tenantId;
-          messageJson = await ye(true);
+          if (bodyContent.Length > 0) comment = bodyContent;
+          messageJson = await BuildMessageJsonAsync(true);
         }
-        await primaryHttp.ResetAsync();
-        await primaryHttp.OpenObjectAsync();
-        await primaryHttp.WriteMemberAsync("comment", comment, 2);
+        await requestJson.ResetAsync();
+        await requestJson.OpenObjectAsync();
+        await requestJson.WriteMemberAsync("comment", comment, 2);
         if (messageJson.Length > 0){
-          await primaryHttp.WriteMemberAsync("message", messageJson, 6);
+          await requestJson.WriteMemberAsync("message", messageJson, 6);
         }
-        await primaryHttp.CloseObjectAsync();
-        bH(StringHelper.Utf8Bytes(primaryHttp.r()));
+        await requestJson.CloseObjectAsync();
+        bH(StringHelper.Utf8Bytes(requestJson.r()));
         await HttpSendAsync(2);
         break;
       }
@@ -497,39 +497,39 @@ namespace GraphMail {
         // body; the send clears it, so later requests use their own verbs again.
         dQ(httpMethod);
         await HttpSendAsync(2);
-        await RefreshAccessAsync();
+        await ParseResponseAsync();
         break;
       }
       case 39: {
         int offset = 0;
         Attachment attachment = (Attachment)arg1;
-        await primaryHttp.ResetAsync();
-        await primaryHttp.OpenObjectAsync();
-        await primaryHttp.WriteNameAsync("AttachmentItem");
-        await primaryHttp.OpenObjectAsync();
-        await primaryHttp.WriteMemberAsync("attachmentType", "file", 2);
-        await primaryHttp.WriteMemberAsync("name", attachment.TT(), 2);
-        await primaryHttp.WriteMemberAsync("size", attachment.k().ToString(), 3);
-        await primaryHttp.WriteMemberAsync("contentType", attachment.Tx(), 2);
+        await requestJson.ResetAsync();
+        await requestJson.OpenObjectAsync();
+        await requestJson.WriteNameAsync("AttachmentItem");
+        await requestJson.OpenObjectAsync();
+        await requestJson.WriteMemberAsync("attachmentType", "file", 2);
+        await requestJson.WriteMemberAsync("name", attachment.TT(), 2);
+        await requestJson.WriteMemberAsync("size", attachment.k().ToString(), 3);
+        await requestJson.WriteMemberAsync("contentType", attachment.Tx(), 2);
         if (attachment.n().Length > 0){
-          await primaryHttp.WriteMemberAsync("contentId", attachment.n(), 2);
+          await requestJson.WriteMemberAsync("contentId", attachment.n(), 2);
         }
         if (attachment.A()){
-          await primaryHttp.WriteMemberAsync("isInline", attachment.A().ToString(), 4);
+          await requestJson.WriteMemberAsync("isInline", attachment.A().ToString(), 4);
         }
-        await primaryHttp.CloseObjectAsync();
-        await primaryHttp.CloseObjectAsync();
-        bH(StringHelper.Utf8Bytes(primaryHttp.r()));
+        await requestJson.CloseObjectAsync();
+        await requestJson.CloseObjectAsync();
+        bH(StringHelper.Utf8Bytes(requestJson.r()));
         await HttpSendAsync(2);
-        await RefreshAccessAsync();
-        bool hasUploadUrl = await secondaryHttp.TryMoveToAsync("/json/uploadUrl");
+        await ParseResponseAsync();
+        bool hasUploadUrl = await responseJson.TryMoveToAsync("/json/uploadUrl");
         if (hasUploadUrl){
-          bC(secondaryHttp.t());
+          bC(responseJson.t());
         } else {
           // A missing uploadUrl stops the upload before any bytes are read from the source.
           throw new CloudMailException2(1301, "Create upload session failed.");
         }
-        byte[] buffer = new byte[attachmentChunkSize];
+        byte[] buffer = new byte[attachmentFragmentSize];
         AttachmentStream2 source = null;
         try {
           if (attachment.M() == 1){
@@ -548,7 +548,7 @@ namespace GraphMail {
           int length;
           // The last chunk is cut to what remains: with size 10000 and a fragment size of 4096 the chunks are
           // 4096, 4096 and 1808 bytes.
-          if (offset + attachmentChunkSize >= attachment.k()) length = attachment.k() - offset; else length = attachmentChunkSize;
+          if (offset + attachmentFragmentSize >= attachment.k()) length = attachment.k() - offset; else length = attachmentFragmentSize;
           // The range end is inclusive, so the first 4096-byte chunk is sent as "bytes
           // 0-4095/10000".
           string contentRange = "Content-Range:bytes " + offset.ToString() + "-" + (offset + length - 1).ToString() + "/" + attachment.k().ToString();
@@ -573,20 +573,20 @@ namespace GraphMail {
             be("application/json");
             gU("");
           }
-          await RefreshAccessAsync();
+          await ParseResponseAsync();
           // Stops after the chunk that reaches the total size, so nextExpectedRanges is only read
           // while data remains.
-          if (!(offset + attachmentChunkSize < attachment.k())) break;
-          bool hasNextRange = await secondaryHttp.TryMoveToAsync("/json/nextExpectedRanges/[1]");
+          if (!(offset + attachmentFragmentSize < attachment.k())) break;
+          bool hasNextRange = await responseJson.TryMoveToAsync("/json/nextExpectedRanges/[1]");
           if (hasNextRange){
             // The next offset is the start of the server's first expected range ("4096-" or
             // "4096-9999"); if the field is missing, offset stays the same and the same range is
             // sent again.
-            offset = int.Parse(secondaryHttp.t().Split('-')[0]);
+            offset = int.Parse(responseJson.t().Split('-')[0]);
           }
         }
         try {
-          if (canRetry && attachment.M() == 1) attachment.GetStream().Ko();
+          if (closeStreamAfterTransfer && attachment.M() == 1) attachment.GetStream().Ko();
           if (attachment.M() != 1) source.Ko();
         }
         catch (System.IO.IOException) {
@@ -602,7 +602,7 @@ namespace GraphMail {
             // characters, the closing quote and bracket, leaving the bare id.
             location = StringHelper.SubstringBetween(location, location.IndexOf("Attachments('", StringComparison.Ordinal) + 13, location.Length - 2);
             attachment.d(location);
-            attachmentIds.Insert(0, attachment);
+            attachments.Insert(0, attachment);
             break;
           }
         }

@@ -12,70 +12,51 @@ namespace GraphMail
 	/// </summary>
 	internal sealed partial class GraphMailClient
 	{
-		private byte[] GetTransferredData()
+
+		private Task ExecuteRequestAsync(int request)
 		{
-			return sn();
+			return ExecuteRequestAsync(request, null, null);
 		}
 
-		private Task CheckStatusAsync(int request)
+		private Task ExecuteRequestAsync(int request, object argument)
 		{
-			return LogEventAsync(request, null, null);
-		}
-
-		private Task HandleErrorAsync(int request, object argument)
-		{
-			return LogEventAsync(request, argument, null);
+			return ExecuteRequestAsync(request, argument, null);
 		}
 
 		/// <summary>
 		/// Uploads an attachment larger than AttachmentSimpleUploadLimit through an upload session.
 		/// </summary>
-		private Task SearchMessagesAsync(string messageId, Attachment attachment)
+		private Task UploadLargeAttachmentAsync(string messageId, Attachment attachment)
 		{
-			BuildUrlWithId(39, messageId);
-			return HandleErrorAsync(39, attachment);
+			BuildRequestUrl(39, messageId);
+			return ExecuteRequestAsync(39, attachment);
 		}
 
-		private Task RefreshAccessAsync()
-		{
-			return ConfigureClientAsync();
-		}
-
-		private void ApplyAuthorization(string authorization)
-		{
-			d(authorization);
-		}
-
-		private Task<string> BaseConfigAsync(RequestContext query)
+		private Task<string> BaseGetPropertyAsync(RequestContext query)
 		{
 			return base.GetPropertyAsync(query);
-		}
-
-		private Task<string> yv(string messageId)
-		{
-			return SaveMessage(messageId);
 		}
 
 		/// <summary>
 		/// The message JSON built from the Message* properties and MessageAttachments.
 		/// </summary>
-		private Task<string> kn()
+		private Task<string> BuildMessageJsonAsync()
 		{
-			return sW(false, false);
+			return BuildMessageJsonAsync(false, false);
 		}
 
-		private Task<string> ye(bool omitBody)
+		private Task<string> BuildMessageJsonAsync(bool omitBody)
 		{
-			return sW(omitBody, false);
+			return BuildMessageJsonAsync(omitBody, false);
 		}
 
-		private Task<string> sW(bool omitBody, bool omitToRecipients)
+		private Task<string> BuildMessageJsonAsync(bool omitBody, bool omitToRecipients)
 		{
 			ErrorStateMachine machine = new ErrorStateMachine();
 			machine.Builder = AsyncTaskMethodBuilder<string>.Create();
 			machine.Owner = this;
-			machine.HasRetried = omitBody;
-			machine.IsFinal = omitToRecipients;
+			machine.OmitBody = omitBody;
+			machine.OmitToRecipients = omitToRecipients;
 			machine.State = -1;
 			machine.Builder.Start(ref machine);
 			return machine.Builder.Task;
@@ -86,7 +67,7 @@ namespace GraphMail
 			GetSettingStateMachine machine = new GetSettingStateMachine();
 			machine.Builder = AsyncTaskMethodBuilder<string>.Create();
 			machine.Owner = this;
-			machine.Reader = query;
+			machine.Query = query;
 			machine.State = -1;
 			machine.Builder.Start(ref machine);
 			return machine.Builder.Task;
@@ -110,8 +91,8 @@ namespace GraphMail
 			ForwardStateMachine machine = new ForwardStateMachine();
 			machine.Builder = AsyncTaskMethodBuilder.Create();
 			machine.Owner = this;
-			machine.Recipient = folderId;
-			machine.Subject = filter;
+			machine.FolderId = folderId;
+			machine.Filter = filter;
 			machine.State = -1;
 			machine.Builder.Start(ref machine);
 			return machine.Builder.Task;
@@ -170,7 +151,7 @@ namespace GraphMail
 			machine.Builder = AsyncTaskMethodBuilder.Create();
 			machine.Owner = this;
 			machine.MessageId = messageId;
-			machine.DestMessageId = destinationId;
+			machine.DestinationId = destinationId;
 			machine.State = -1;
 			machine.Builder.Start(ref machine);
 			return machine.Builder.Task;
@@ -182,7 +163,7 @@ namespace GraphMail
 			machine.Builder = AsyncTaskMethodBuilder.Create();
 			machine.Owner = this;
 			machine.MessageId = messageId;
-			machine.DestMessageId = destinationId;
+			machine.DestinationId = destinationId;
 			machine.State = -1;
 			machine.Builder.Start(ref machine);
 			return machine.Builder.Task;
@@ -193,7 +174,7 @@ namespace GraphMail
 			ListFoldersStateMachine machine = new ListFoldersStateMachine();
 			machine.Builder = AsyncTaskMethodBuilder.Create();
 			machine.Owner = this;
-			machine.Flag = saveToSentItems;
+			machine.SaveToSentItems = saveToSentItems;
 			machine.State = -1;
 			machine.Builder.Start(ref machine);
 			return machine.Builder.Task;
@@ -205,7 +186,7 @@ namespace GraphMail
 			machine.Builder = AsyncTaskMethodBuilder.Create();
 			machine.Owner = this;
 			machine.MessageId = messageId;
-			machine.Subject = comment;
+			machine.Comment = comment;
 			machine.ToRecipients = toRecipients;
 			machine.State = -1;
 			machine.Builder.Start(ref machine);
@@ -230,7 +211,7 @@ namespace GraphMail
 			machine.Builder = AsyncTaskMethodBuilder.Create();
 			machine.Owner = this;
 			machine.MessageId = messageId;
-			machine.FolderId = comment;
+			machine.Comment = comment;
 			machine.State = -1;
 			machine.Builder.Start(ref machine);
 			return machine.Builder.Task;
@@ -263,30 +244,30 @@ namespace GraphMail
 					request = 6;
 				}
 			}
-			BuildUrlWithId(request, messageId);
-			await CheckStatusAsync(request);
+			BuildRequestUrl(request, messageId);
+			await ExecuteRequestAsync(request);
 		}
 
 		public async Task SendDraft(string messageId)
 		{
 			if (StringHelper.IsNullOrEmpty(messageId)) throw new CloudMailException2(1301, "Error: The message id cannot be null.");
-			BuildUrlWithId(12, messageId);
-			await CheckStatusAsync(12);
+			BuildRequestUrl(12, messageId);
+			await ExecuteRequestAsync(12);
 		}
 
 		public async Task RenameFolder(string folderId, string newName)
 		{
 			if (StringHelper.IsNullOrEmpty(folderId)) throw new CloudMailException2(1301, "Error: The folder id cannot be null.");
 			if (StringHelper.IsNullOrEmpty(newName)) throw new CloudMailException2(1301, "Error: The new folder name cannot be null.");
-			BuildUrlWithId(28, folderId);
-			await HandleErrorAsync(28, newName);
+			BuildRequestUrl(28, folderId);
+			await ExecuteRequestAsync(28, newName);
 		}
 
 		public async Task Search(string searchKey)
 		{
 			if (StringHelper.IsNullOrEmpty(searchKey)) throw new CloudMailException2(1301, "Error: The search key cannot be null.");
-			BuildRequestUrl(36, "", searchKey, clientId);
-			await CheckStatusAsync(36);
+			BuildRequestUrl(36, "", searchKey, select);
+			await ExecuteRequestAsync(36);
 		}
 
 		/// <summary>
@@ -300,17 +281,17 @@ namespace GraphMail
 			string requestUrl = url;
 			if (!url.StartsWith(ou.ToLower(System.Globalization.CultureInfo.InvariantCulture), StringComparison.Ordinal))
 			{
-				requestUrl = apiBaseUrl.Length > 0 ? apiBaseUrl : "https://graph.microsoft.com/v1.0";
+				requestUrl = baseUrl.Length > 0 ? baseUrl : "https://graph.microsoft.com/v1.0";
 				requestUrl += url[0] == '/' ? url : "/" + url;
 			}
 			bC(requestUrl);
-			await LogEventAsync(37, httpMethod, body ?? "");
+			await ExecuteRequestAsync(37, httpMethod, body ?? "");
 		}
 
 		public async Task SetAttachmentInStream(int index, AttachmentStream2 stream)
 		{
-			if (!(selectedIds.Count > index)) throw new CloudMailException2(1301, "Error: Bad Message Attachments size.");
-			((MailAttachment2)selectedIds[index]).z(stream);
+			if (!(outgoingAttachments.Count > index)) throw new CloudMailException2(1301, "Error: Bad Message Attachments size.");
+			((MailAttachment2)outgoingAttachments[index]).z(stream);
 		}
 
 		/// <summary>
@@ -319,45 +300,45 @@ namespace GraphMail
 		/// </summary>
 		public override void Reset()
 		{
-			autoRefresh = false;
-			hasNextPage = false;
-			responseFormat = "";
-			nextLink = "";
-			folderNextLink = "";
+			deliveryReceiptRequested = false;
+			readReceiptRequested = false;
+			authorization = "";
+			messagesNextLink = "";
+			foldersNextLink = "";
 			deltaLink = "";
-			refreshToken = "";
-			accessToken = "";
-			tenantId = "";
-			redirectUri = "";
-			userId = "";
-			signature = "";
-			displayName = "";
-			mailboxAddress = "";
-			folderId = "";
-			messageId = "";
-			attachmentId = "";
-			pendingEmail = "";
-			pendingSubject = "";
-			pendingBody = "";
-			binaryContent = new BufferWriter();
-			selectedIds.Clear();
-			attachmentIds.Clear();
-			messageIds.Clear();
-			loadedFolders.Clear();
-			seenIds.Clear();
-			primaryHttp.v();
-			secondaryHttp.v();
-			queryNames.j();
-			queryValues.j();
+			deltaNextLink = "";
+			bccRecipients = "";
+			bodyContent = "";
+			bodyContentType = "";
+			ccRecipients = "";
+			fromAddress = "";
+			importance = "";
+			internetMessageHeaders = "";
+			replyToRecipients = "";
+			subject = "";
+			toRecipients = "";
+			preferHeader = "";
+			mimeContent = "";
+			mimeMessage = "";
+			messageContent = new BufferWriter();
+			outgoingAttachments.Clear();
+			attachments.Clear();
+			categories.Clear();
+			folders.Clear();
+			messages.Clear();
+			requestJson.v();
+			responseJson.v();
+			queryParamNames.j();
+			queryParamValues.j();
 			oauthClient.k("https://login.microsoftonline.com/common/oauth2/v2.0/authorize", "https://login.microsoftonline.com/common/oauth2/v2.0/token", "offline_access mail.readwrite mail.send user.read");
 			base.y();
 		}
 
-		private AttachmentLoader yu(FolderInfo node)
+		private AttachmentLoader ParseMessage(FolderInfo node)
 		{
 			AttachmentLoader message = new AttachmentLoader();
 			// The raw JSON is kept so item attachments can reuse the message body later.
-			message.Tq(StringHelper.SubstringBetween(secondaryHttp.O(), node.ibm, node.s));
+			message.Tq(StringHelper.SubstringBetween(responseJson.O(), node.ibm, node.s));
 			FolderInfo child = node.r();
 			while (child != null)
 			{
@@ -456,11 +437,11 @@ namespace GraphMail
 			return message;
 		}
 
-		private Attachment yJ(FolderInfo node)
+		private Attachment ParseAttachment(FolderInfo node)
 		{
 			Attachment attachment = new Attachment();
 			// The raw JSON is kept for the AttachmentJSON setting.
-			attachment.ss(StringHelper.SubstringBetween(secondaryHttp.O(), node.ibm, node.s));
+			attachment.ss(StringHelper.SubstringBetween(responseJson.O(), node.ibm, node.s));
 			for (FolderInfo child = node.r(); child != null; child = child.y())
 			{
 				if (child.G() == 5) continue;
@@ -475,12 +456,12 @@ namespace GraphMail
 				else if (key.Equals("contentLocation")) attachment.M(child.Wq());
 				else if (key.Equals("contentBytes")) attachment.q(Convert.FromBase64String(child.Wq()));
 				else if (key.Equals("@odata.type")) attachment.A(child.Wq());
-				else if (key.Equals("item")) attachment.sP(yu(child));
+				else if (key.Equals("item")) attachment.sP(ParseMessage(child));
 			}
 			return attachment;
 		}
 
-		private GraphCategory yh(FolderInfo node)
+		private GraphCategory ParseCategory(FolderInfo node)
 		{
 			GraphCategory category = new GraphCategory();
 			for (FolderInfo child = node.r(); child != null; child = child.y())
@@ -494,7 +475,7 @@ namespace GraphMail
 			return category;
 		}
 
-		private GraphFolder yg(FolderInfo node)
+		private GraphFolder ParseFolder(FolderInfo node)
 		{
 			GraphFolder folder = new GraphFolder();
 			for (FolderInfo child = node.r(); child != null; child = child.y())
@@ -511,121 +492,76 @@ namespace GraphMail
 			return folder;
 		}
 
-		private void rr(string messageId)
+		private void RemoveMessage(string messageId)
 		{
-			for (int i = 0; i < seenIds.Count; i++)
+			for (int i = 0; i < messages.Count; i++)
 			{
-				if (((MailMessage)seenIds[i]).au().Equals(messageId))
+				if (((MailMessage)messages[i]).au().Equals(messageId))
 				{
-					seenIds.RemoveAt(i);
+					messages.RemoveAt(i);
 					break;
 				}
 			}
 		}
 
-		private void rm(string categoryId)
+		private void RemoveCategory(string categoryId)
 		{
-			for (int i = 0; i < messageIds.Count; i++)
+			for (int i = 0; i < categories.Count; i++)
 			{
-				if (((MailCategory)messageIds[i]).u().Equals(categoryId))
+				if (((MailCategory)categories[i]).u().Equals(categoryId))
 				{
-					messageIds.RemoveAt(i);
+					categories.RemoveAt(i);
 					break;
 				}
 			}
 		}
 
-		private void ry(string folderId)
+		private void RemoveFolder(string folderId)
 		{
-			for (int i = 0; i < loadedFolders.Count; i++)
+			for (int i = 0; i < folders.Count; i++)
 			{
-				if (((MailFolder)loadedFolders[i]).y().Equals(folderId))
+				if (((MailFolder)folders[i]).y().Equals(folderId))
 				{
-					loadedFolders.RemoveAt(i);
+					folders.RemoveAt(i);
 					break;
 				}
 			}
 		}
 
-		private void yz(string attachmentId)
+		private void RemoveAttachment(string attachmentId)
 		{
-			for (int i = 0; i < attachmentIds.Count; i++)
+			for (int i = 0; i < attachments.Count; i++)
 			{
-				if (((MailAttachment2)attachmentIds[i]).c().Equals(attachmentId))
+				if (((MailAttachment2)attachments[i]).c().Equals(attachmentId))
 				{
-					attachmentIds.RemoveAt(i);
+					attachments.RemoveAt(i);
 					break;
 				}
 			}
-		}
-
-		private Task o(ContactStore store, string name, string value)
-		{
-			return SubmitAsync(store, name, value);
-		}
-
-		private Task S(ContactStore store, string name, string value, int valueType, bool writeEmpty)
-		{
-			return ConditionalLookupAsync(store, name, value, valueType, writeEmpty);
-		}
-
-		private Task X(ContactStore store, string name, string value)
-		{
-			return GroupUpdateAsync(store, name, value);
-		}
-
-		private Task g(ContactStore store, string name, string value, bool writeEmpty, bool asArray)
-		{
-			return DeleteAndFlushAsync(store, name, value, writeEmpty, asArray);
-		}
-
-		private Task SaveDraftAsync(string value, bool asArray)
-		{
-			return WriteAddressListAsync(value, asArray);
-		}
-
-		private Task d(ContactStore store, string name, string value)
-		{
-			return SaveIfNotEmptyAsync(store, name, value);
-		}
-
-		private Task SendRequestAsync(ContactStore store, string name, bool value)
-		{
-			return SendFlagAsync(store, name, value);
-		}
-
-		private Task SendPagedRequestAsync(ContactStore store, string name, int value)
-		{
-			return SendCountAsync(store, name, value);
-		}
-
-		private Task o(ContactStore store, AttachmentLoader message, string name, bool value)
-		{
-			return ConditionalSendAsync(store, message, name, value);
 		}
 
 		/// <summary>
 		/// Only fields the message reports as changed go into the update; a cleared field is sent
 		/// empty.
 		/// </summary>
-		private async Task j(ContactStore store, AttachmentLoader message, string name, string value)
+		private async Task WriteChangedStringAsync(ContactStore store, AttachmentLoader message, string name, string value)
 		{
-			if (message.O(name)) await S(store, name, value, 2, true);
+			if (message.O(name)) await WriteValueAsync(store, name, value, 2, true);
 		}
 
-		private async Task u(ContactStore store, AttachmentLoader message, string name, string value, int valueType)
+		private async Task WriteChangedRawAsync(ContactStore store, AttachmentLoader message, string name, string value, int valueType)
 		{
-			if (message.O(name)) await S(store, name, value, valueType, true);
+			if (message.O(name)) await WriteValueAsync(store, name, value, valueType, true);
 		}
 
-		private async Task b(ContactStore store, AttachmentLoader message, string name, string value)
+		private async Task WriteChangedAddressListAsync(ContactStore store, AttachmentLoader message, string name, string value)
 		{
-			if (message.O(name)) await g(store, name, value, true, true);
+			if (message.O(name)) await WriteAddressPropertyAsync(store, name, value, true, true);
 		}
 
-		private async Task F(ContactStore store, AttachmentLoader message, string name, string value, bool asArray)
+		private async Task WriteChangedAddressesAsync(ContactStore store, AttachmentLoader message, string name, string value, bool asArray)
 		{
-			if (message.O(name)) await g(store, name, value, true, asArray);
+			if (message.O(name)) await WriteAddressPropertyAsync(store, name, value, true, asArray);
 		}
 
 		/// <summary>
@@ -633,47 +569,47 @@ namespace GraphMail
 		/// </summary>
 		public override void FireLog(int level, string message, string logType)
 		{
-			if (callbackHandler != null) callbackHandler.FireLog(level, message, logType);
+			if (host != null) host.FireLog(level, message, logType);
 		}
 
 		public override void FireError(int code, string description)
 		{
-			if (callbackHandler != null) callbackHandler.FireError(code, description);
+			if (host != null) host.FireError(code, description);
 		}
 
 		public override void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text)
 		{
-			if (callbackHandler != null) callbackHandler.FireTransfer(direction, bytesTransferred, percentDone, text);
+			if (host != null) host.FireTransfer(direction, bytesTransferred, percentDone, text);
 		}
 
 		public override void FireSSLStatus(string message)
 		{
-			if (callbackHandler != null) callbackHandler.FireSSLStatus(message);
+			if (host != null) host.FireSSLStatus(message);
 		}
 
 		public override void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept)
 		{
-			if (callbackHandler != null) callbackHandler.FireSSLServerAuthentication(certEncoded, certSubject, certIssuer, status, accept);
+			if (host != null) host.FireSSLServerAuthentication(certEncoded, certSubject, certIssuer, status, accept);
 		}
 
 		public void FireMessageList(string id, string subject, string sender, string receivedDateTime, string sentDateTime, bool hasAttachments, string contentType, string content, string preview)
 		{
-			if (callbackHandler != null) callbackHandler.FireMessageList(id, subject, sender, receivedDateTime, sentDateTime, hasAttachments, contentType, content, preview);
+			if (host != null) host.FireMessageList(id, subject, sender, receivedDateTime, sentDateTime, hasAttachments, contentType, content, preview);
 		}
 
 		public void FireAttachmentList(string id, string name, string contentType, string contentLocation, byte[] contentBytes, string contentId, string lastModifiedDateTime, bool isInline, int size)
 		{
-			if (callbackHandler != null) callbackHandler.FireAttachmentList(id, name, contentType, contentLocation, contentBytes, contentId, lastModifiedDateTime, isInline, size);
+			if (host != null) host.FireAttachmentList(id, name, contentType, contentLocation, contentBytes, contentId, lastModifiedDateTime, isInline, size);
 		}
 
 		public void FireCategoryList(string id, string displayName, string color)
 		{
-			if (callbackHandler != null) callbackHandler.FireCategoryList(id, displayName, color);
+			if (host != null) host.FireCategoryList(id, displayName, color);
 		}
 
 		public void FireFolderList(string id, string displayName, string parentFolderId, int childFolderCount, int unreadItemCount, int totalItemCount)
 		{
-			if (callbackHandler != null) callbackHandler.FireFolderList(id, displayName, parentFolderId, childFolderCount, unreadItemCount, totalItemCount);
+			if (host != null) host.FireFolderList(id, displayName, parentFolderId, childFolderCount, unreadItemCount, totalItemCount);
 		}
 
 		private sealed partial class GetSettingStateMachine
@@ -681,7 +617,7 @@ namespace GraphMail
 			public int State;
 			public AsyncTaskMethodBuilder<string> Builder;
 			public GraphMailClient Owner;
-			public RequestContext Reader;
+			public RequestContext Query;
 			private TaskAwaiter<string> pendingAwaiter;
 			private string awaitedValue;
 			private string oauthResult;
@@ -706,8 +642,8 @@ namespace GraphMail
 			public int State;
 			public AsyncTaskMethodBuilder<string> Builder;
 			public GraphMailClient Owner;
-			public bool HasRetried;
-			public bool IsFinal;
+			public bool OmitBody;
+			public bool OmitToRecipients;
 			private TaskAwaiter PendingAwaiter;
 			private int AttachmentIndex;
 			private Attachment CurrentAttachment;

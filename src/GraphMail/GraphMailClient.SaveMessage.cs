@@ -11,9 +11,9 @@ namespace GraphMail
 		{
 			AttachmentLoader loader = null;
 			int index = 0;
-			for (; index < seenIds.Count; index++)
+			for (; index < messages.Count; index++)
 			{
-				loader = (AttachmentLoader)seenIds[index];
+				loader = (AttachmentLoader)messages[index];
 				if (loader.au().Equals(messageId))
 				{
 					break;
@@ -26,28 +26,28 @@ namespace GraphMail
 			{
 				return "";
 			}
-			await primaryHttp.ResetAsync();
-			await primaryHttp.OpenObjectAsync();
-			await o(primaryHttp, loader, "hasAttachments", loader.n());
-			await o(primaryHttp, loader, "isDeliveryReceiptRequested", loader.u());
-			await o(primaryHttp, loader, "isDraft", loader.d());
-			await o(primaryHttp, loader, "isRead", loader.I());
-			await o(primaryHttp, loader, "isReadReceiptRequested", loader.q());
-			await j(primaryHttp, loader, "bodyPreview", loader.e());
-			await j(primaryHttp, loader, "conversationId", loader.s());
-			await j(primaryHttp, loader, "conversationIndex", loader.ay());
-			await j(primaryHttp, loader, "createdDateTime", loader.aa());
-			await j(primaryHttp, loader, "id", loader.au());
-			await j(primaryHttp, loader, "importance", loader.ag());
-			await j(primaryHttp, loader, "inferenceClassification", loader.aW());
-			await u(primaryHttp, loader, "internetMessageHeaders", loader.ad(), 6);
-			await j(primaryHttp, loader, "internetMessageId", loader.aI());
-			await j(primaryHttp, loader, "lastModifiedDateTime", loader.aq());
-			await j(primaryHttp, loader, "parentFolderId", loader.aP());
-			await j(primaryHttp, loader, "receivedDateTime", loader.aM());
-			await j(primaryHttp, loader, "sentDateTime", loader.aK());
-			await j(primaryHttp, loader, "subject", loader.av());
-			await j(primaryHttp, loader, "webLink", loader.aR());
+			await requestJson.ResetAsync();
+			await requestJson.OpenObjectAsync();
+			await WriteChangedBoolAsync(requestJson, loader, "hasAttachments", loader.n());
+			await WriteChangedBoolAsync(requestJson, loader, "isDeliveryReceiptRequested", loader.u());
+			await WriteChangedBoolAsync(requestJson, loader, "isDraft", loader.d());
+			await WriteChangedBoolAsync(requestJson, loader, "isRead", loader.I());
+			await WriteChangedBoolAsync(requestJson, loader, "isReadReceiptRequested", loader.q());
+			await WriteChangedStringAsync(requestJson, loader, "bodyPreview", loader.e());
+			await WriteChangedStringAsync(requestJson, loader, "conversationId", loader.s());
+			await WriteChangedStringAsync(requestJson, loader, "conversationIndex", loader.ay());
+			await WriteChangedStringAsync(requestJson, loader, "createdDateTime", loader.aa());
+			await WriteChangedStringAsync(requestJson, loader, "id", loader.au());
+			await WriteChangedStringAsync(requestJson, loader, "importance", loader.ag());
+			await WriteChangedStringAsync(requestJson, loader, "inferenceClassification", loader.aW());
+			await WriteChangedRawAsync(requestJson, loader, "internetMessageHeaders", loader.ad(), 6);
+			await WriteChangedStringAsync(requestJson, loader, "internetMessageId", loader.aI());
+			await WriteChangedStringAsync(requestJson, loader, "lastModifiedDateTime", loader.aq());
+			await WriteChangedStringAsync(requestJson, loader, "parentFolderId", loader.aP());
+			await WriteChangedStringAsync(requestJson, loader, "receivedDateTime", loader.aM());
+			await WriteChangedStringAsync(requestJson, loader, "sentDateTime", loader.aK());
+			await WriteChangedStringAsync(requestJson, loader, "subject", loader.av());
+			await WriteChangedStringAsync(requestJson, loader, "webLink", loader.aR());
 			// Optional groups are written only when the entry has the field, so absent data
 			// produces no empty array or object.
 			if (loader.O("categories"))
@@ -55,45 +55,45 @@ namespace GraphMail
 				// The stored categories are one comma-separated string, split here into separate
 				// array elements.
 				string[] categories = StringHelper.SplitList(loader.X(), ",", true);
-				await primaryHttp.WriteNameAsync("categories");
-				await primaryHttp.OpenArrayAsync();
+				await requestJson.WriteNameAsync("categories");
+				await requestJson.OpenArrayAsync();
 				int i = 0;
 				while (i < categories.Length)
 				{
-					await primaryHttp.WriteValueAsync(categories[i], 2);
+					await requestJson.WriteValueAsync(categories[i], 2);
 					i++;
 				}
-				await primaryHttp.CloseArrayAsync();
+				await requestJson.CloseArrayAsync();
 				categories = null;
 			}
 			if (loader.O("flagStatus"))
 			{
-				await primaryHttp.WriteNameAsync("flag");
-				await primaryHttp.OpenObjectAsync();
-				await S(primaryHttp, "flagStatus", loader.an(), 2, false);
-				await primaryHttp.CloseObjectAsync();
+				await requestJson.WriteNameAsync("flag");
+				await requestJson.OpenObjectAsync();
+				await WriteValueAsync(requestJson, "flagStatus", loader.an(), 2, false);
+				await requestJson.CloseObjectAsync();
 			}
 			// The body object is emitted if either part is present; the other part is still
 			// written.
 			if (loader.O("content") || loader.O("contentType"))
 			{
-				await primaryHttp.WriteNameAsync("body");
-				await primaryHttp.OpenObjectAsync();
-				await o(primaryHttp, "content", loader.f());
-				await o(primaryHttp, "contentType", loader.v());
-				await primaryHttp.CloseObjectAsync();
+				await requestJson.WriteNameAsync("body");
+				await requestJson.OpenObjectAsync();
+				await WriteStringAsync(requestJson, "content", loader.f());
+				await WriteStringAsync(requestJson, "contentType", loader.v());
+				await requestJson.CloseObjectAsync();
 			}
-			await b(primaryHttp, loader, "bccRecipients", loader.M());
-			await b(primaryHttp, loader, "ccRecipients", loader.O());
-			await F(primaryHttp, loader, "from", loader.aT(), false);
-			await b(primaryHttp, loader, "replyTo", loader.aC());
-			await F(primaryHttp, loader, "sender", loader.af(), false);
-			await b(primaryHttp, loader, "toRecipients", loader.aJ());
+			await WriteChangedAddressListAsync(requestJson, loader, "bccRecipients", loader.M());
+			await WriteChangedAddressListAsync(requestJson, loader, "ccRecipients", loader.O());
+			await WriteChangedAddressesAsync(requestJson, loader, "from", loader.aT(), false);
+			await WriteChangedAddressListAsync(requestJson, loader, "replyTo", loader.aC());
+			await WriteChangedAddressesAsync(requestJson, loader, "sender", loader.af(), false);
+			await WriteChangedAddressListAsync(requestJson, loader, "toRecipients", loader.aJ());
 			// Called only after every field has been read from the entry.
 			loader.y();
-			await primaryHttp.CloseObjectAsync();
+			await requestJson.CloseObjectAsync();
 			// The text is taken only after the outer object is closed.
-			return primaryHttp.r();
+			return requestJson.r();
 		}
 
 	}

@@ -54,7 +54,7 @@ namespace GraphMail {
             awaiter.GetResult();
             // The same Query is passed again, so the base handler sees the original name and
             // value, not the OAuth reply.
-            awaiter = Owner.BaseConfigAsync(Reader).GetAwaiter();
+            awaiter = Owner.BaseGetPropertyAsync(Query).GetAwaiter();
             if (!awaiter.IsCompleted) {
               State = 4;
               pendingAwaiter = awaiter;
@@ -84,206 +84,206 @@ namespace GraphMail {
           // so adding a local name that the OAuth client also claims only works if it is tested
           // above that check.
           default:
-            if (Reader.s("AddressFormat")) {
-              if (Reader.u()) {
-                result = Owner.nameFormat.ToString();
+            if (Query.s("AddressFormat")) {
+              if (Query.u()) {
+                result = Owner.addressFormat.ToString();
                 break;
               }
               // A write returns an empty string as its result; only reads return a value.
-              Owner.nameFormat = Reader.d();
+              Owner.addressFormat = Query.d();
               result = "";
               break;
             }
-            if (Reader.s("CloseStreamAfterTransfer")) {
-              if (Reader.u()) {
-                result = Owner.canRetry.ToString();
+            if (Query.s("CloseStreamAfterTransfer")) {
+              if (Query.u()) {
+                result = Owner.closeStreamAfterTransfer.ToString();
                 break;
               }
-              Owner.canRetry = Reader.X();
+              Owner.closeStreamAfterTransfer = Query.X();
               result = "";
               break;
             }
             // TransferredData is read-only; a write with this name is not matched here and falls
             // through to the later handlers.
-            if (Reader.s("TransferredData") && Reader.u()) {
-              result = StringHelper.BytesToString(Owner.GetTransferredData());
+            if (Query.s("TransferredData") && Query.u()) {
+              result = StringHelper.BytesToString(Owner.sn());
               break;
             }
-            if (Reader.s("FolderPageSize")) {
-              if (Reader.u()) {
+            if (Query.s("FolderPageSize")) {
+              if (Query.u()) {
                 result = Owner.folderPageSize.ToString();
                 break;
               }
-              Owner.folderPageSize = Reader.d();
+              Owner.folderPageSize = Query.d();
               result = "";
               break;
             }
-            if (Reader.s("MessagePageSize")) {
-              if (Reader.u()) {
+            if (Query.s("MessagePageSize")) {
+              if (Query.u()) {
                 result = Owner.messagePageSize.ToString();
                 break;
               }
-              Owner.messagePageSize = Reader.d();
+              Owner.messagePageSize = Query.d();
               result = "";
               break;
             }
-            if (Reader.s("Prefer")) {
-              if (Reader.u()) {
-                result = Owner.pendingEmail;
+            if (Query.s("Prefer")) {
+              if (Query.u()) {
+                result = Owner.preferHeader;
                 break;
               }
-              Owner.pendingEmail = Reader.M();
+              Owner.preferHeader = Query.M();
               result = "";
               break;
             }
             // A write resizes both the name and value lists from one request, so they keep the
             // same count; a read reports only the name list's count.
-            if (Reader.s("QueryParamCount")) {
-              if (Reader.u()) {
-                result = Owner.queryNames.s().ToString();
+            if (Query.s("QueryParamCount")) {
+              if (Query.u()) {
+                result = Owner.queryParamNames.s().ToString();
                 break;
               }
               // GetInt is called twice on the same Query; both lists receive whatever each call
               // returns.
-              Owner.queryNames.j(Reader.d());
-              Owner.queryValues.j(Reader.d());
+              Owner.queryParamNames.j(Query.d());
+              Owner.queryParamValues.j(Query.d());
               result = "";
               break;
             }
-            if (Reader.s("QueryParamName")) {
-              nameIndex = Reader.s();
+            if (Query.s("QueryParamName")) {
+              nameIndex = Query.s();
               // Negative indices and those at or past the count give an empty string instead of
               // throwing.
-              if (nameIndex < 0 || nameIndex >= Owner.queryNames.s()) {
+              if (nameIndex < 0 || nameIndex >= Owner.queryParamNames.s()) {
                 result = "";
                 break;
               }
-              if (Reader.u()) {
-                result = Owner.queryNames.u(nameIndex);
+              if (Query.u()) {
+                result = Owner.queryParamNames.u(nameIndex);
                 break;
               }
-              Owner.queryNames.n(nameIndex, Reader.M());
+              Owner.queryParamNames.n(nameIndex, Query.M());
               result = "";
               break;
             }
-            if (Reader.s("QueryParamValue")) {
-              valueIndex = Reader.s();
+            if (Query.s("QueryParamValue")) {
+              valueIndex = Query.s();
               // Bounded by the value list's own count, which matches the name list only while both
               // are sized through QueryParamCount.
-              if (valueIndex < 0 || valueIndex >= Owner.queryValues.s()) {
+              if (valueIndex < 0 || valueIndex >= Owner.queryParamValues.s()) {
                 result = "";
                 break;
               }
-              if (Reader.u()) {
-                result = Owner.queryValues.u(valueIndex);
+              if (Query.u()) {
+                result = Owner.queryParamValues.u(valueIndex);
                 break;
               }
-              Owner.queryValues.n(valueIndex, Reader.M());
+              Owner.queryParamValues.n(valueIndex, Query.M());
               result = "";
               break;
             }
-            if (Reader.s("BaseURL")) {
-              if (Reader.u()) {
-                result = Owner.apiBaseUrl;
+            if (Query.s("BaseURL")) {
+              if (Query.u()) {
+                result = Owner.baseUrl;
                 break;
               }
-              Owner.apiBaseUrl = Reader.M();
+              Owner.baseUrl = Query.M();
               result = "";
               break;
             }
-            if (Reader.s("UserId")) {
-              if (Reader.u()) {
-                result = Owner.targetUser;
+            if (Query.s("UserId")) {
+              if (Query.u()) {
+                result = Owner.userId;
                 break;
               }
-              Owner.targetUser = Reader.M();
+              Owner.userId = Query.M();
               result = "";
               break;
             }
-            if (Reader.s("AttachmentSimpleUploadLimit")) {
-              if (Reader.u()) {
-                result = Owner.maxChunkSize.ToString();
+            if (Query.s("AttachmentSimpleUploadLimit")) {
+              if (Query.u()) {
+                result = Owner.attachmentSimpleUploadLimit.ToString();
                 break;
               }
-              Owner.maxChunkSize = Reader.d();
+              Owner.attachmentSimpleUploadLimit = Query.d();
               result = "";
               break;
             }
-            if (Reader.s("AttachmentFragmentSize")) {
-              if (Reader.u()) {
-                result = Owner.attachmentChunkSize.ToString();
+            if (Query.s("AttachmentFragmentSize")) {
+              if (Query.u()) {
+                result = Owner.attachmentFragmentSize.ToString();
                 break;
               }
-              Owner.attachmentChunkSize = Reader.d();
+              Owner.attachmentFragmentSize = Query.d();
               result = "";
               break;
             }
-            if (Reader.s("MIMEMessage")) {
-              if (Reader.u()) {
-                result = Owner.pendingBody;
+            if (Query.s("MIMEMessage")) {
+              if (Query.u()) {
+                result = Owner.mimeMessage;
                 break;
               }
-              Owner.pendingBody = Reader.M();
+              Owner.mimeMessage = Query.M();
               result = "";
               break;
             }
             // The X names move through the parsed response held by responseJson: XPath sets the
             // current position and the read-only names below report on it.
-            if (Reader.s("XPath")) {
-              if (Reader.u()) {
-                result = Owner.secondaryHttp.w();
+            if (Query.s("XPath")) {
+              if (Query.u()) {
+                result = Owner.responseJson.w();
                 break;
               }
-              Owner.secondaryHttp.MoveTo(Reader.M());
+              Owner.responseJson.MoveTo(Query.M());
               result = "";
               break;
             }
-            if (Reader.s("XText") && Reader.u()) {
-              result = Owner.secondaryHttp.t();
+            if (Query.s("XText") && Query.u()) {
+              result = Owner.responseJson.t();
               break;
             }
-            if (Reader.s("XChildCount") && Reader.u()) {
-              result = Owner.secondaryHttp.L().ToString();
+            if (Query.s("XChildCount") && Query.u()) {
+              result = Owner.responseJson.L().ToString();
               break;
             }
-            if (Reader.s("XChildName") && Reader.u()) {
-              childIndex = Reader.s();
+            if (Query.s("XChildName") && Query.u()) {
+              childIndex = Query.s();
               // Out-of-range child indices, negative or at or past the count, return an empty
               // string instead of throwing.
-              if (childIndex < 0 || childIndex >= Owner.secondaryHttp.L()) {
+              if (childIndex < 0 || childIndex >= Owner.responseJson.L()) {
                 result = "";
                 break;
               }
               // Every child is cast to FolderInfo; a child of any other type makes the cast throw,
               // and the exception goes to the task.
-              result = ((FolderInfo)Owner.secondaryHttp.j()[childIndex]).d();
+              result = ((FolderInfo)Owner.responseJson.j()[childIndex]).d();
               break;
             }
-            if (Reader.s("XChildXText") && Reader.u()) {
-              childTextIndex = Reader.s();
-              if (childTextIndex < 0 || childTextIndex >= Owner.secondaryHttp.L()) {
+            if (Query.s("XChildXText") && Query.u()) {
+              childTextIndex = Query.s();
+              if (childTextIndex < 0 || childTextIndex >= Owner.responseJson.L()) {
                 result = "";
                 break;
               }
-              result = ((FolderInfo)Owner.secondaryHttp.j()[childTextIndex]).Wq();
+              result = ((FolderInfo)Owner.responseJson.j()[childTextIndex]).Wq();
               break;
             }
-            if (Reader.s("XElement") && Reader.u()) {
-              result = Owner.secondaryHttp.H();
+            if (Query.s("XElement") && Query.u()) {
+              result = Owner.responseJson.H();
               break;
             }
-            if (Reader.s("XParent") && Reader.u()) {
-              result = Owner.secondaryHttp.s();
+            if (Query.s("XParent") && Query.u()) {
+              result = Owner.responseJson.s();
               break;
             }
-            if (Reader.s("XSubTree") && Reader.u()) {
-              result = Owner.secondaryHttp.n();
+            if (Query.s("XSubTree") && Query.u()) {
+              result = Owner.responseJson.n();
               break;
             }
             // Settings the OAuth client recognises are passed to it whole and its reply is
             // returned unchanged.
-            if (Owner.oauthClient.M(Reader)) {
-              awaiter = Owner.oauthClient.ConfigAsync(Reader).GetAwaiter();
+            if (Owner.oauthClient.M(Query)) {
+              awaiter = Owner.oauthClient.ConfigAsync(Query).GetAwaiter();
               if (!awaiter.IsCompleted) {
                 State = 0;
                 pendingAwaiter = awaiter;
@@ -299,16 +299,16 @@ namespace GraphMail {
             // prefix is cut, an index is appended in brackets, and a write adds "=value". For
             // example a write of OAuthScope at index 2 with value x becomes "Scope[2]=x"; a read
             // with no index is just "Scope".
-            if (Owner.oauthClient.e(Reader)) {
-              requestPath = Reader.A();
+            if (Owner.oauthClient.e(Query)) {
+              requestPath = Query.A();
               // The cut uses the length of "OAuth", 5 characters, and does not check that the name
               // really starts with that text.
               requestPath = StringHelper.SubstringFrom(requestPath, "OAuth".Length);
-              if (!StringHelper.IsNullOrEmpty(Reader.j())) {
-                requestPath = requestPath + "[" + Reader.j() + "]";
+              if (!StringHelper.IsNullOrEmpty(Query.j())) {
+                requestPath = requestPath + "[" + Query.j() + "]";
               }
-              if (!Reader.u()) {
-                requestPath = requestPath + "=" + Reader.b();
+              if (!Query.u()) {
+                requestPath = requestPath + "=" + Query.b();
               }
               awaiter = Owner.oauthClient.ConfigAsync(new RequestContext(requestPath)).GetAwaiter();
               if (!awaiter.IsCompleted) {
@@ -325,9 +325,9 @@ namespace GraphMail {
             // A LogLevel read is answered by the base configuration only. A write goes first to
             // the OAuth client and then to the base configuration, so both share the level; the
             // base reply is the one returned.
-            if (Reader.s("LogLevel")) {
-              if (Reader.u()) {
-                awaiter = Owner.BaseConfigAsync(Reader).GetAwaiter();
+            if (Query.s("LogLevel")) {
+              if (Query.u()) {
+                awaiter = Owner.BaseGetPropertyAsync(Query).GetAwaiter();
                 if (!awaiter.IsCompleted) {
                   State = 2;
                   pendingAwaiter = awaiter;
@@ -339,7 +339,7 @@ namespace GraphMail {
                 result = logLevelResult;
                 break;
               }
-              awaiter = Owner.oauthClient.ConfigAsync(Reader).GetAwaiter();
+              awaiter = Owner.oauthClient.ConfigAsync(Query).GetAwaiter();
               if (!awaiter.IsCompleted) {
                 State = 3;
                 pendingAwaiter = awaiter;
@@ -348,7 +348,7 @@ namespace GraphMail {
                 return ;
               }
               awaiter.GetResult();
-              awaiter = Owner.BaseConfigAsync(Reader).GetAwaiter();
+              awaiter = Owner.BaseGetPropertyAsync(Query).GetAwaiter();
               if (!awaiter.IsCompleted) {
                 State = 4;
                 pendingAwaiter = awaiter;
@@ -360,57 +360,57 @@ namespace GraphMail {
               result = fallbackResult;
               break;
             }
-            if (Reader.s("IncludeNestedItemAttachments")) {
-              if (Reader.u()) {
-                result = Owner.isDisposed.ToString();
+            if (Query.s("IncludeNestedItemAttachments")) {
+              if (Query.u()) {
+                result = Owner.includeNestedItemAttachments.ToString();
                 break;
               }
-              Owner.isDisposed = Reader.X();
+              Owner.includeNestedItemAttachments = Query.X();
               result = "";
               break;
             }
-            if (Reader.s("ListItemAttachments")) {
-              if (Reader.u()) {
-                result = Owner.expandItemAttachments.ToString();
+            if (Query.s("ListItemAttachments")) {
+              if (Query.u()) {
+                result = Owner.listItemAttachments.ToString();
                 break;
               }
-              Owner.expandItemAttachments = Reader.X();
+              Owner.listItemAttachments = Query.X();
               result = "";
               break;
             }
             // These five reads share the index check and the type check, then pick a field by
             // name.
-            if ((Reader.s("ItemAttachmentFrom") || Reader.s("ItemAttachmentCc") || Reader.s("ItemAttachmentSentDate") || Reader.s("ItemAttachmentSubject") || Reader.s("ItemAttachmentTo")) && Reader.u()) {
-              itemIndex = Reader.s();
+            if ((Query.s("ItemAttachmentFrom") || Query.s("ItemAttachmentCc") || Query.s("ItemAttachmentSentDate") || Query.s("ItemAttachmentSubject") || Query.s("ItemAttachmentTo")) && Query.u()) {
+              itemIndex = Query.s();
               // Bounds are checked against attachments, the list the entries are read from.
-              if (itemIndex < 0 || itemIndex >= Owner.attachmentIds.Count) {
+              if (itemIndex < 0 || itemIndex >= Owner.attachments.Count) {
                 result = "";
                 break;
               }
-              currentAttachment = (Attachment)Owner.attachmentIds[itemIndex];
+              currentAttachment = (Attachment)Owner.attachments[itemIndex];
               // Only item attachments carry an embedded message. Any other OData type throws, so
               // asking for these fields on a file attachment fails instead of returning an empty
               // string.
               if (!currentAttachment.q().Equals("#microsoft.graph.itemAttachment")) throw new GraphMail.CloudMailException2("Error: attachemnt type is " + currentAttachment.q());
               // An item attachment with no item gives an empty string for every field.
               if (currentAttachment.GetItem() != null) {
-                if (Reader.s("ItemAttachmentFrom")) {
+                if (Query.s("ItemAttachmentFrom")) {
                   result = currentAttachment.GetItem().aT();
                   break;
                 }
-                if (Reader.s("ItemAttachmentCc")) {
+                if (Query.s("ItemAttachmentCc")) {
                   result = currentAttachment.GetItem().O();
                   break;
                 }
-                if (Reader.s("ItemAttachmentSentDate")) {
+                if (Query.s("ItemAttachmentSentDate")) {
                   result = currentAttachment.GetItem().aK();
                   break;
                 }
-                if (Reader.s("ItemAttachmentSubject")) {
+                if (Query.s("ItemAttachmentSubject")) {
                   result = currentAttachment.GetItem().av();
                   break;
                 }
-                if (Reader.s("ItemAttachmentTo")) {
+                if (Query.s("ItemAttachmentTo")) {
                   result = currentAttachment.GetItem().aJ();
                   break;
                 }
@@ -420,18 +420,18 @@ namespace GraphMail {
               result = "";
               break;
             }
-            if (Reader.s("AttachmentJSON") && Reader.u()) {
-              attachmentIndex = Reader.s();
-              if (attachmentIndex < 0 || attachmentIndex >= Owner.attachmentIds.Count) {
+            if (Query.s("AttachmentJSON") && Query.u()) {
+              attachmentIndex = Query.s();
+              if (attachmentIndex < 0 || attachmentIndex >= Owner.attachments.Count) {
                 result = "";
                 break;
               }
-              result = ((Attachment)Owner.attachmentIds[attachmentIndex]).TA();
+              result = ((Attachment)Owner.attachments[attachmentIndex]).TA();
               break;
             }
             // Any name not matched above is passed to the base configuration; its reply becomes
             // the result, so unknown names are answered there.
-            awaiter = Owner.BaseConfigAsync(Reader).GetAwaiter();
+            awaiter = Owner.BaseGetPropertyAsync(Query).GetAwaiter();
             if (!awaiter.IsCompleted) {
               State = 5;
               pendingAwaiter = awaiter;
@@ -489,7 +489,7 @@ namespace GraphMail {
             State = -1;
           }
           awaiter.GetResult();
-          Owner.ApplyAuthorization(Owner.oauthClient.d());
+          Owner.d(Owner.oauthClient.d());
         }
         catch (Exception ex)
         {
@@ -510,21 +510,21 @@ namespace GraphMail {
     private sealed class ForwardStateMachine : IAsyncStateMachine {
       public int State;
       public AsyncTaskMethodBuilder Builder;
-      public string Recipient;
-      public string Subject;
+      public string FolderId;
+      public string Filter;
       public GraphMailClient Owner;
-      private int optionKind;
+      private int request;
       private TaskAwaiter pendingAwaiter;
       void IAsyncStateMachine.MoveNext() {
         int state = State;
         try {
           TaskAwaiter awaiter;
           if (state != 0) {
-            optionKind = StringHelper.IsNullOrEmpty(Recipient) ? 0 : 1;
+            request = StringHelper.IsNullOrEmpty(FolderId) ? 0 : 1;
             // The URL is built before the await because ExecuteRequestAsync is given the same kind;
             // both steps must use the same request kind.
-            Owner.BuildRequestUrl(optionKind, Recipient, Owner.clientId, Subject);
-            awaiter = Owner.CheckStatusAsync(optionKind).GetAwaiter();
+            Owner.BuildRequestUrl(request, FolderId, Owner.select, Filter);
+            awaiter = Owner.ExecuteRequestAsync(request).GetAwaiter();
             if (!awaiter.IsCompleted) {
               State = 0;
               pendingAwaiter = awaiter;
@@ -569,8 +569,8 @@ namespace GraphMail {
             // Error 1301 is raised before any request is built, so a missing id never reaches the
             // network.
             if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
-            Owner.BuildUrlWithFilter(7, MessageId, Owner.clientId);
-            awaiter = Owner.CheckStatusAsync(7).GetAwaiter();
+            Owner.BuildRequestUrl(7, MessageId, Owner.select);
+            awaiter = Owner.ExecuteRequestAsync(7).GetAwaiter();
             if (!awaiter.IsCompleted) {
               State = 0;
               pendingAwaiter = awaiter;
@@ -613,8 +613,8 @@ namespace GraphMail {
           TaskAwaiter awaiter;
           if (state != 0) {
             if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
-            Owner.BuildUrlWithId(38, MessageId);
-            awaiter = Owner.CheckStatusAsync(38).GetAwaiter();
+            Owner.BuildRequestUrl(38, MessageId);
+            awaiter = Owner.ExecuteRequestAsync(38).GetAwaiter();
             if (!awaiter.IsCompleted) {
               State = 0;
               pendingAwaiter = awaiter;
@@ -657,8 +657,8 @@ namespace GraphMail {
           TaskAwaiter awaiter;
           if (state != 0) {
             if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
-            Owner.BuildUrlWithId(8, MessageId);
-            awaiter = Owner.HandleErrorAsync(8, MessageId).GetAwaiter();
+            Owner.BuildRequestUrl(8, MessageId);
+            awaiter = Owner.ExecuteRequestAsync(8, MessageId).GetAwaiter();
             if (!awaiter.IsCompleted) {
               State = 0;
               pendingAwaiter = awaiter;
@@ -701,8 +701,8 @@ namespace GraphMail {
           TaskAwaiter awaiter;
           if (state != 0) {
             if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
-            Owner.BuildUrlWithId(9, MessageId);
-            awaiter = Owner.HandleErrorAsync(9, MessageId).GetAwaiter();
+            Owner.BuildRequestUrl(9, MessageId);
+            awaiter = Owner.ExecuteRequestAsync(9, MessageId).GetAwaiter();
             if (!awaiter.IsCompleted) {
               State = 0;
               pendingAwaiter = awaiter;
@@ -738,7 +738,7 @@ namespace GraphMail {
       public int State;
       public AsyncTaskMethodBuilder Builder;
       public string MessageId;
-      public string DestMessageId;
+      public string DestinationId;
       public GraphMailClient Owner;
       private TaskAwaiter pendingAwaiter;
       void IAsyncStateMachine.MoveNext() {
@@ -747,9 +747,9 @@ namespace GraphMail {
           TaskAwaiter awaiter;
           if (state != 0) {
             if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
-            if (StringHelper.IsNullOrEmpty(DestMessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The dest message id cannot be null.");
-            Owner.BuildUrlWithId(10, MessageId);
-            awaiter = Owner.HandleErrorAsync(10, DestMessageId).GetAwaiter();
+            if (StringHelper.IsNullOrEmpty(DestinationId)) throw new GraphMail.CloudMailException2(1301, "Error: The dest message id cannot be null.");
+            Owner.BuildRequestUrl(10, MessageId);
+            awaiter = Owner.ExecuteRequestAsync(10, DestinationId).GetAwaiter();
             if (!awaiter.IsCompleted) {
               State = 0;
               pendingAwaiter = awaiter;
@@ -784,7 +784,7 @@ namespace GraphMail {
       public int State;
       public AsyncTaskMethodBuilder Builder;
       public string MessageId;
-      public string DestMessageId;
+      public string DestinationId;
       public GraphMailClient Owner;
       private TaskAwaiter pendingAwaiter;
       void IAsyncStateMachine.MoveNext() {
@@ -793,9 +793,9 @@ namespace GraphMail {
           TaskAwaiter awaiter;
           if (state != 0) {
             if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
-            if (StringHelper.IsNullOrEmpty(DestMessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The dest message id cannot be null.");
-            Owner.BuildUrlWithId(11, MessageId);
-            awaiter = Owner.HandleErrorAsync(11, DestMessageId).GetAwaiter();
+            if (StringHelper.IsNullOrEmpty(DestinationId)) throw new GraphMail.CloudMailException2(1301, "Error: The dest message id cannot be null.");
+            Owner.BuildRequestUrl(11, MessageId);
+            awaiter = Owner.ExecuteRequestAsync(11, DestinationId).GetAwaiter();
             if (!awaiter.IsCompleted) {
               State = 0;
               pendingAwaiter = awaiter;
@@ -831,7 +831,7 @@ namespace GraphMail {
     private sealed class ListFoldersStateMachine : IAsyncStateMachine {
       public int State;
       public AsyncTaskMethodBuilder Builder;
-      public bool Flag;
+      public bool SaveToSentItems;
       public GraphMailClient Owner;
       private TaskAwaiter pendingAwaiter;
       void IAsyncStateMachine.MoveNext() {
@@ -845,9 +845,9 @@ namespace GraphMail {
             State = -1;
             awaiter.GetResult();
           }
-          else if (Owner.pendingBody.Length > 0) {
-            Owner.BuildSimpleUrl(40);
-            awaiter = Owner.HandleErrorAsync(40, Owner.pendingBody).GetAwaiter();
+          else if (Owner.mimeMessage.Length > 0) {
+            Owner.BuildRequestUrl(40);
+            awaiter = Owner.ExecuteRequestAsync(40, Owner.mimeMessage).GetAwaiter();
             if (!awaiter.IsCompleted) {
               State = 0;
               pendingAwaiter = awaiter;
@@ -858,8 +858,8 @@ namespace GraphMail {
             awaiter.GetResult();
           }
           else {
-            Owner.BuildSimpleUrl(32);
-            awaiter = Owner.HandleErrorAsync(32, Flag).GetAwaiter();
+            Owner.BuildRequestUrl(32);
+            awaiter = Owner.ExecuteRequestAsync(32, SaveToSentItems).GetAwaiter();
             if (!awaiter.IsCompleted) {
               State = 1;
               pendingAwaiter = awaiter;
@@ -890,7 +890,7 @@ namespace GraphMail {
       public int State;
       public AsyncTaskMethodBuilder Builder;
       public string MessageId;
-      public string Subject;
+      public string Comment;
       public string ToRecipients;
       public GraphMailClient Owner;
       private TaskAwaiter pendingAwaiter;
@@ -901,9 +901,9 @@ namespace GraphMail {
           if (state != 0) {
             if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
             if (StringHelper.IsNullOrEmpty(ToRecipients)) throw new GraphMail.CloudMailException2(1301, "Error: The toRecipients cannot be null.");
-            Owner.BuildUrlWithId(33, MessageId);
+            Owner.BuildRequestUrl(33, MessageId);
             // Comment is not checked, so a null or empty comment is passed on as given.
-            awaiter = Owner.LogEventAsync(33, Subject, ToRecipients).GetAwaiter();
+            awaiter = Owner.ExecuteRequestAsync(33, Comment, ToRecipients).GetAwaiter();
             if (!awaiter.IsCompleted) {
               State = 0;
               pendingAwaiter = awaiter;
@@ -948,8 +948,8 @@ namespace GraphMail {
           TaskAwaiter awaiter;
           if (state != 0) {
             if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
-            Owner.BuildUrlWithId(34, MessageId);
-            awaiter = Owner.LogEventAsync(34, Comment, Comment).GetAwaiter();
+            Owner.BuildRequestUrl(34, MessageId);
+            awaiter = Owner.ExecuteRequestAsync(34, Comment, Comment).GetAwaiter();
             if (!awaiter.IsCompleted) {
               State = 0;
               pendingAwaiter = awaiter;
@@ -986,7 +986,7 @@ namespace GraphMail {
       public int State;
       public AsyncTaskMethodBuilder Builder;
       public string MessageId;
-      public string FolderId;
+      public string Comment;
       public GraphMailClient Owner;
       private TaskAwaiter pendingAwaiter;
       void IAsyncStateMachine.MoveNext() {
@@ -995,8 +995,8 @@ namespace GraphMail {
           TaskAwaiter awaiter;
           if (state != 0) {
             if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
-            Owner.BuildUrlWithId(35, MessageId);
-            awaiter = Owner.HandleErrorAsync(35, FolderId).GetAwaiter();
+            Owner.BuildRequestUrl(35, MessageId);
+            awaiter = Owner.ExecuteRequestAsync(35, Comment).GetAwaiter();
             if (!awaiter.IsCompleted) {
               State = 0;
               pendingAwaiter = awaiter;

@@ -4,120 +4,120 @@ namespace GraphMail
 {
 	internal sealed partial class GraphMailClient : Logger, IMailClient, IConfigurable
 	{
-		private bool canRetry = true;
+		private bool closeStreamAfterTransfer = true;
 
-		private bool autoRefresh = false;
+		private bool deliveryReceiptRequested = false;
 
-		private bool hasNextPage = false;
+		private bool readReceiptRequested = false;
 
-		private bool isDisposed = false;
+		private bool includeNestedItemAttachments = false;
 
-		private bool expandItemAttachments = true;
+		private bool listItemAttachments = true;
 
-		private int nameFormat = 0;
+		private int addressFormat = 0;
 
 		private int folderPageSize = 100;
 
 		private int messagePageSize = 100;
 
-		private int maxChunkSize = 2097152;
+		private int attachmentSimpleUploadLimit = 2097152;
 
-		private int attachmentChunkSize = 2097152;
+		private int attachmentFragmentSize = 2097152;
 
-		private string responseFormat = "";
+		private string authorization = "";
 
-		private string apiBaseUrl = "";
+		private string baseUrl = "";
 
-		private string nextLink = "";
+		private string messagesNextLink = "";
 
-		private string folderNextLink = "";
+		private string foldersNextLink = "";
 
 		private string deltaLink = "";
 
-		private string refreshToken = "";
+		private string deltaNextLink = "";
 
-		private string clientId = "";
+		private string select = "";
 
-		private string accessToken = "";
+		private string bccRecipients = "";
 
-		private string tenantId = "";
+		private string bodyContent = "";
 
-		private string redirectUri = "";
+		private string bodyContentType = "";
+
+		private string ccRecipients = "";
+
+		private string fromAddress = "";
+
+		private string importance = "";
+
+		private string internetMessageHeaders = "";
+
+		private string replyToRecipients = "";
+
+		private string subject = "";
+
+		private string toRecipients = "";
+
+		private string preferHeader = "";
+
+		private string mimeContent = "";
 
 		private string userId = "";
 
-		private string signature = "";
+		private string mimeMessage = "";
 
-		private string displayName = "";
+		private ObjectList outgoingAttachments = new ObjectList();
 
-		private string mailboxAddress = "";
+		private ObjectList attachments = new ObjectList();
 
-		private string folderId = "";
+		private ObjectList categories = new ObjectList();
 
-		private string messageId = "";
+		private ObjectList folders = new ObjectList();
 
-		private string attachmentId = "";
+		private ObjectList messages = new ObjectList();
 
-		private string pendingEmail = "";
+		private QueryParameterList queryParamNames = new QueryParameterList();
 
-		private string pendingSubject = "";
+		private QueryParameterList queryParamValues = new QueryParameterList();
 
-		private string targetUser = "";
+		private BufferWriter messageContent = new BufferWriter();
 
-		private string pendingBody = "";
+		private bool keepMessagesNextLink = false;
 
-		private ObjectList selectedIds = new ObjectList();
+		private ContactStore requestJson = null;
 
-		private ObjectList attachmentIds = new ObjectList();
-
-		private ObjectList messageIds = new ObjectList();
-
-		private ObjectList loadedFolders = new ObjectList();
-
-		private ObjectList seenIds = new ObjectList();
-
-		private QueryParameterList queryNames = new QueryParameterList();
-
-		private QueryParameterList queryValues = new QueryParameterList();
-
-		private BufferWriter binaryContent = new BufferWriter();
-
-		private bool preserveLink = false;
-
-		private ContactStore primaryHttp = null;
-
-		private ContactStore secondaryHttp = null;
+		private ContactStore responseJson = null;
 
 		private OAuthClient oauthClient = null;
 
-		private IMailClient callbackHandler = null;
+		private IMailClient host = null;
 
 		public GraphMailClient(object owner, object context) : base(owner, context)
 		{
 			if (owner is IMailClient)
 			{
-				callbackHandler = (IMailClient)owner;
+				host = (IMailClient)owner;
 			}
 			be("application/json");
-			primaryHttp = new ContactStore(null, context);
-			secondaryHttp = new ContactStore(null, context);
+			requestJson = new ContactStore(null, context);
+			responseJson = new ContactStore(null, context);
 			oauthClient = new OAuthClient(null, context, this);
 			oauthClient.k("https://login.microsoftonline.com/common/oauth2/v2.0/authorize", "https://login.microsoftonline.com/common/oauth2/v2.0/token", "offline_access mail.readwrite mail.send user.read");
 		}
 
-		public void SetClientId(string value)
+		public void SetSelect(string value)
 		{
-			clientId = value;
+			select = value;
 		}
 
-		public void SetNextLink(string value)
+		public void SetMessagesNextLink(string value)
 		{
-			nextLink = value;
+			messagesNextLink = value;
 		}
 
-		public void SetFolderNextLink(string value)
+		public void SetFoldersNextLink(string value)
 		{
-			folderNextLink = value;
+			foldersNextLink = value;
 		}
 
 		public void SetDeltaLink(string value)
@@ -125,94 +125,94 @@ namespace GraphMail
 			deltaLink = value;
 		}
 
-		public void SetRefreshToken(string value)
+		public void SetDeltaNextLink(string value)
 		{
-			refreshToken = value;
+			deltaNextLink = value;
 		}
 
-		public void SetHasNextPage(bool value)
+		public void SetReadReceiptRequested(bool value)
 		{
-			hasNextPage = value;
+			readReceiptRequested = value;
 		}
 
-		public void SetAutoRefresh(bool value)
+		public void SetDeliveryReceiptRequested(bool value)
 		{
-			autoRefresh = value;
+			deliveryReceiptRequested = value;
 		}
 
-		public void SetAccessToken(string value)
+		public void SetBccRecipients(string value)
 		{
-			accessToken = value;
+			bccRecipients = value;
 		}
 
-		public void SetTenantId(string value)
+		public void SetBodyContent(string value)
 		{
-			tenantId = value;
+			bodyContent = value;
 		}
 
-		public void SetRedirectUri(string value)
+		public void SetBodyContentType(string value)
 		{
-			redirectUri = value;
+			bodyContentType = value;
 		}
 
-		public void SetUserId(string value)
+		public void SetCcRecipients(string value)
 		{
-			userId = value;
+			ccRecipients = value;
 		}
 
-		public void SetSignature(string value)
+		public void SetFromAddress(string value)
 		{
-			signature = value;
+			fromAddress = value;
 		}
 
-		public void SetDisplayName(string value)
+		public void SetImportance(string value)
 		{
-			displayName = value;
+			importance = value;
 		}
 
-		public void SetMailboxAddress(string value)
+		public void SetInternetMessageHeaders(string value)
 		{
-			mailboxAddress = value;
+			internetMessageHeaders = value;
 		}
 
-		public void SetFolderId(string value)
+		public void SetReplyToRecipients(string value)
 		{
-			folderId = value;
+			replyToRecipients = value;
 		}
 
-		public void SetMessageId(string value)
+		public void SetSubject(string value)
 		{
-			messageId = value;
+			subject = value;
 		}
 
-		public void SetAttachmentId(string value)
+		public void SetToRecipients(string value)
 		{
-			attachmentId = value;
+			toRecipients = value;
 		}
 
-		public string GetClientId()
+		public string GetSelect()
 		{
-			return clientId;
+			return select;
 		}
 
-		public bool GetHasNextPage()
+		public bool IsReadReceiptRequested()
 		{
-			return hasNextPage;
+			return readReceiptRequested;
 		}
 
-		public bool IsAutoRefresh()
+		public bool IsDeliveryReceiptRequested()
 		{
-			return autoRefresh;
+			return deliveryReceiptRequested;
 		}
 
-		public string GetNextLink()
+		public string GetMessagesNextLink()
 		{
-			return nextLink;
+			return messagesNextLink;
 		}
 
-		public string GetFolderNextLink()
+		public string GetFoldersNextLink()
 		{
-			return folderNextLink;
+			return foldersNextLink;
 		}
 
 		public string GetDeltaLink()
@@ -220,99 +220,99 @@ namespace GraphMail
 			return deltaLink;
 		}
 
-		public string GetAccessToken()
+		public string GetBccRecipients()
 		{
-			return accessToken;
+			return bccRecipients;
 		}
 
-		public string GetTenantId()
+		public string GetBodyContent()
 		{
-			return tenantId;
+			return bodyContent;
 		}
 
-		public string GetRedirectUri()
+		public string GetBodyContentType()
 		{
-			return redirectUri;
+			return bodyContentType;
 		}
 
-		public string GetUserId()
+		public string GetCcRecipients()
 		{
-			return userId;
+			return ccRecipients;
 		}
 
-		public string GetSignature()
+		public string GetFromAddress()
 		{
-			return signature;
+			return fromAddress;
 		}
 
-		public string GetDisplayName()
+		public string GetImportance()
 		{
-			return displayName;
+			return importance;
 		}
 
-		public string GetMailboxAddress()
+		public string GetInternetMessageHeaders()
 		{
-			return mailboxAddress;
+			return internetMessageHeaders;
 		}
 
-		public string GetFolderId()
+		public string GetReplyToRecipients()
 		{
-			return folderId;
+			return replyToRecipients;
 		}
 
-		public string GetMessageId()
+		public string GetSubject()
 		{
-			return messageId;
+			return subject;
 		}
 
-		public string GetAttachmentId()
+		public string GetToRecipients()
 		{
-			return attachmentId;
+			return toRecipients;
 		}
 
-		public string GetRefreshToken()
+		public string GetDeltaNextLink()
 		{
-			return refreshToken;
+			return deltaNextLink;
 		}
 
-		public ObjectList GetSelectedIds()
+		public ObjectList GetOutgoingAttachments()
 		{
-			return selectedIds;
+			return outgoingAttachments;
 		}
 
-		public ObjectList GetAttachmentIds()
+		public ObjectList GetAttachments()
 		{
-			return attachmentIds;
+			return attachments;
 		}
 
-		public ObjectList GetMessageIds()
+		public ObjectList GetCategories()
 		{
-			return messageIds;
+			return categories;
 		}
 
-		public ObjectList GetLoadedFolders()
+		public ObjectList GetFolders()
 		{
-			return loadedFolders;
+			return folders;
 		}
 
-		public ObjectList GetSeenIds()
+		public ObjectList GetMessages()
 		{
-			return seenIds;
+			return messages;
 		}
 
-		public byte[] GetBinaryContent()
+		public byte[] GetMessageContent()
 		{
-			return binaryContent.j();
+			return messageContent.j();
 		}
 
-		public OAuthCore GetAuthResult()
+		public OAuthCore GetOAuthState()
 		{
 			return oauthClient.r();
 		}
 
 		public override void SetAuthorization(string format)
 		{
-			responseFormat = format;
+			authorization = format;
 			base.SetAuthorization(format);
 		}
 
@@ -321,17 +321,17 @@ namespace GraphMail
 			return base.GetAuthorization();
 		}
 
-		private void BuildSimpleUrl(int operation)
+		private void BuildRequestUrl(int operation)
 		{
 			BuildRequestUrl(operation, "", "", "");
 		}
 
-		private void BuildUrlWithId(int operation, string resourceId)
+		private void BuildRequestUrl(int operation, string resourceId)
 		{
 			BuildRequestUrl(operation, resourceId, "", "");
 		}
 
-		private void BuildUrlWithFilter(int operation, string resourceId, string arg)
+		private void BuildRequestUrl(int operation, string resourceId, string arg)
 		{
 			BuildRequestUrl(operation, resourceId, arg, "");
 		}
@@ -341,10 +341,10 @@ namespace GraphMail
 			// When baseUrl is empty, requests go to the Graph v1.0 root; a non-empty baseUrl
 			// replaces that root entirely, and "/users/{userId}" or "/me" is appended either
 			// way.
-			string url = apiBaseUrl.Length > 0 ? apiBaseUrl : "https://graph.microsoft.com/v1.0";
-			if (targetUser.Length > 0)
+			string url = baseUrl.Length > 0 ? baseUrl : "https://graph.microsoft.com/v1.0";
+			if (userId.Length > 0)
 			{
-				url += "/users/" + targetUser;
+				url += "/users/" + userId;
 			}
 			else
 			{
@@ -360,12 +360,12 @@ namespace GraphMail
 					// listing) or, for a folder listing, when the link does not contain the
 					// requested folder id, so a page link from another folder is never followed.
 					// keepMessagesNextLink keeps the link regardless.
-					bool staleMessageLink = !StringHelper.IsNullOrEmpty(nextLink) && (seenIds.Count == 0 || (operation == 1 && !nextLink.Contains(resourceId)));
-					if (staleMessageLink && !preserveLink)
+					bool staleMessageLink = !StringHelper.IsNullOrEmpty(messagesNextLink) && (messages.Count == 0 || (operation == 1 && !messagesNextLink.Contains(resourceId)));
+					if (staleMessageLink && !keepMessagesNextLink)
 					{
-						nextLink = "";
+						messagesNextLink = "";
 					}
-					if (StringHelper.IsNullOrEmpty(nextLink))
+					if (StringHelper.IsNullOrEmpty(messagesNextLink))
 					{
 						// Operation 0 lists the whole mailbox, operation 1 lists one folder; both
 						// start at the first page with $top set to messagePageSize.
@@ -383,13 +383,13 @@ namespace GraphMail
 						// Starting from the first page resets messages, so the next call with a
 						// non-empty messagesNextLink and messages still empty would discard that link.
 						// Whoever records results must fill messages for paging to continue.
-						seenIds.Clear();
+						messages.Clear();
 					}
 					else
 					{
 						// A next link is already a complete address with the user segment and
 						// query, so it replaces url instead of being appended to it.
-						url = nextLink;
+						url = messagesNextLink;
 					}
 					break;
 				}
@@ -397,12 +397,12 @@ namespace GraphMail
 				{
 					// A search link is reused only if it still contains the encoded search text;
 					// searching for different text starts over from page one.
-					bool staleSearchLink = !StringHelper.IsNullOrEmpty(nextLink) && (seenIds.Count == 0 || !nextLink.Contains(TC(arg, true)));
-					if (staleSearchLink && !preserveLink)
+					bool staleSearchLink = !StringHelper.IsNullOrEmpty(messagesNextLink) && (messages.Count == 0 || !messagesNextLink.Contains(TC(arg, true)));
+					if (staleSearchLink && !keepMessagesNextLink)
 					{
-						nextLink = "";
+						messagesNextLink = "";
 					}
-					if (StringHelper.IsNullOrEmpty(nextLink))
+					if (StringHelper.IsNullOrEmpty(messagesNextLink))
 					{
 						url += "/messages";
 						string query = "$top=" + messagePageSize.ToString();
@@ -417,18 +417,18 @@ namespace GraphMail
 							query += "&$select=" + TC(extraArg, true);
 						}
 						url += "?" + query;
-						seenIds.Clear();
+						messages.Clear();
 					}
 					else
 					{
-						url = nextLink;
+						url = messagesNextLink;
 					}
 					break;
 				}
 				case 2:
 					// Unlike the message listings, a delta link is discarded without regard to
 					// keepMessagesNextLink, whenever messages is empty or the link lacks the folder id.
-					if (!StringHelper.IsNullOrEmpty(deltaLink) && (seenIds.Count == 0 || !deltaLink.Contains(resourceId)))
+					if (!StringHelper.IsNullOrEmpty(deltaLink) && (messages.Count == 0 || !deltaLink.Contains(resourceId)))
 					{
 						deltaLink = "";
 					}
@@ -439,7 +439,7 @@ namespace GraphMail
 						{
 							url += "&$select=" + TC(arg, true);
 						}
-						seenIds.Clear();
+						messages.Clear();
 					}
 					else
 					{
@@ -498,7 +498,7 @@ namespace GraphMail
 					break;
 				case 13:
 					url += "/messages/" + resourceId + "/attachments";
-					if (expandItemAttachments)
+					if (listItemAttachments)
 					{
 						// With listItemAttachments on, the query already holds "?", so $select
 						// must be joined with "&"; the check below picks the separator.
@@ -531,18 +531,18 @@ namespace GraphMail
 					// Folder paging restarts whenever folders is empty; the first-page
 					// branch clears that list, so callers must fill it before asking for the next
 					// page.
-					if (!StringHelper.IsNullOrEmpty(folderNextLink) && loadedFolders.Count == 0)
+					if (!StringHelper.IsNullOrEmpty(foldersNextLink) && folders.Count == 0)
 					{
-						folderNextLink = "";
+						foldersNextLink = "";
 					}
-					if (StringHelper.IsNullOrEmpty(folderNextLink))
+					if (StringHelper.IsNullOrEmpty(foldersNextLink))
 					{
 						url += "/mailFolders?$expand=childFolders&$top=" + folderPageSize.ToString();
-						loadedFolders.Clear();
+						folders.Clear();
 					}
 					else
 					{
-						url = folderNextLink;
+						url = foldersNextLink;
 					}
 					break;
 				case 25:
@@ -551,7 +551,7 @@ namespace GraphMail
 				case 24:
 					// Folder delta shares deltaLink with message delta (operation 2), so switching
 					// between the two invalidates or misuses the other's link.
-					if (!StringHelper.IsNullOrEmpty(deltaLink) && loadedFolders.Count == 0)
+					if (!StringHelper.IsNullOrEmpty(deltaLink) && folders.Count == 0)
 					{
 						deltaLink = "";
 					}
@@ -562,7 +562,7 @@ namespace GraphMail
 						{
 							url += "?$select=" + TC(arg, true);
 						}
-						loadedFolders.Clear();
+						folders.Clear();
 					}
 					else
 					{
@@ -572,18 +572,18 @@ namespace GraphMail
 				case 23:
 					// A child-folder page link is kept only if it contains the parent folder id,
 					// so listings of different parents do not mix pages.
-					if (!StringHelper.IsNullOrEmpty(folderNextLink) && (loadedFolders.Count == 0 || !folderNextLink.Contains(resourceId)))
+					if (!StringHelper.IsNullOrEmpty(foldersNextLink) && (folders.Count == 0 || !foldersNextLink.Contains(resourceId)))
 					{
-						folderNextLink = "";
+						foldersNextLink = "";
 					}
-					if (StringHelper.IsNullOrEmpty(folderNextLink))
+					if (StringHelper.IsNullOrEmpty(foldersNextLink))
 					{
 						url += "/mailFolders/" + resourceId + "/childFolders?$expand=childFolders&$top=" + folderPageSize.ToString();
-						loadedFolders.Clear();
+						folders.Clear();
 					}
 					else
 					{
-						url = folderNextLink;
+						url = foldersNextLink;
 					}
 					break;
 				case 26:
@@ -608,10 +608,10 @@ namespace GraphMail
 			// Extra query pairs are added after every operation, including onto a reused next or
 			// delta link. Names go in unencoded and values encoded; queryParamNames and queryParamValues are
 			// read by the same index, so they must stay the same length.
-			for (int index = 0; index < queryNames.s(); index++)
+			for (int index = 0; index < queryParamNames.s(); index++)
 			{
 				url += url.Contains("?") ? "&" : "?";
-				url += queryNames.u(index) + "=" + TC(queryValues.u(index), true);
+				url += queryParamNames.u(index) + "=" + TC(queryParamValues.u(index), true);
 			}
 			bC(url);
 		}
@@ -641,7 +641,7 @@ namespace GraphMail
 				}
 				child = child.y();
 			}
-			if (nameFormat == 0 && name.Length > 0)
+			if (addressFormat == 0 && name.Length > 0)
 			{
 				return "\"" + name + "\" " + address;
 			}

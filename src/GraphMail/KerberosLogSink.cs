@@ -2,27 +2,27 @@ namespace GraphMail
 {
     internal sealed class KerberosLogSink : LogTarget
     {
-		private Logger eventLogger_ = null;
+		private Logger eventLogger = null;
 		public KerberosLogSink(object owner, object lockObj, Logger logger) : base(owner, lockObj)
 		{
-			eventLogger_ = logger;
+			eventLogger = logger;
 		}
 
 		public override void LogMessage(int code, string sender, string text)
 		{
 			// Each call rechecks the field, so messages after DetachLogger are silently dropped.
-			if (eventLogger_ != null) eventLogger_.FireLog(code, "[Kerberos] " + sender + ": " + text, "Kerberos");
+			if (eventLogger != null) eventLogger.FireLog(code, "[Kerberos] " + sender + ": " + text, "Kerberos");
 		}
 
 		public override void LogDirection(int direction, string data)
 		{
 			// Direction notes are always logged at level 3, whatever the direction value.
-			if (eventLogger_ != null) eventLogger_.FireLog(3, "[Kerberos] Direction: " + direction + ", Description: " + data, "Kerberos");
+			if (eventLogger != null) eventLogger.FireLog(3, "[Kerberos] Direction: " + direction + ", Description: " + data, "Kerberos");
 		}
 
 		public void DetachLogger() 
 		{
-			eventLogger_ = null;
+			eventLogger = null;
 		}
 
 	}

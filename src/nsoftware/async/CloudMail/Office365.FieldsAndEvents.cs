@@ -82,8 +82,8 @@ namespace nsoftware.@async.CloudMail {
         syncObj = new object();
         obj = new GraphMailClient(this, syncObj);
         // The starting values match the DefaultValue attributes of the receipt properties.
-        obj.SetAutoRefresh(false);
-        obj.SetHasNextPage(false);
+        obj.SetDeliveryReceiptRequested(false);
+        obj.SetReadReceiptRequested(false);
         obj.hn((int)Office365SSLProviders.sslpAutomatic);
       } catch (CloudMailException2) { }
 

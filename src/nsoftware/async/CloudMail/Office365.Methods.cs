@@ -44,7 +44,7 @@ namespace nsoftware.@async.CloudMail {
 				// The caller's token is handed over only after the guard is held, so a call still
 				// waiting does not replace the token of the call that is running.
 				this.obj.SetCancellationToken(cancellationToken);
-				await this.obj.UploadFile(messageId, name, localFile);
+				await this.obj.AddAttachment(messageId, name, localFile);
 			} catch (CloudMailException2 ex) {
 				// Runs before the wrap. If it throws, that exception reaches the caller in place
 				// of the CloudMailOffice365Exception below.
@@ -75,7 +75,7 @@ namespace nsoftware.@async.CloudMail {
 			if(!disposed) await AddItemAttachmentGuard.WaitAsync(cancellationToken);
 			try {
 				this.obj.SetCancellationToken(cancellationToken);
-				await this.obj.UploadMessage(messageId, msgToAttachId, itemJSON);
+				await this.obj.AddItemAttachment(messageId, msgToAttachId, itemJSON);
 			} catch (CloudMailException2 ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);

@@ -128,7 +128,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             try {
               // Each read builds a new list wrapper over the core's current IDs. Keep the result
               // rather than re-reading the property inside a loop.
-              return new OLAttachmentList(obj.GetAttachmentIds(), false);
+              return new OLAttachmentList(obj.GetAttachments(), false);
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -158,7 +158,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           get {
             try {
               // Like the other list properties, this builds a fresh wrapper on every read.
-              return new OLCategoryList(obj.GetMessageIds(), false);
+              return new OLCategoryList(obj.GetCategories(), false);
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -223,7 +223,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             try {
               // The list reflects folders the core has loaded so far. It is empty until a listing
               // call has filled it.
-              return new OLFolderList(obj.GetLoadedFolders(), false);
+              return new OLFolderList(obj.GetFolders(), false);
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -237,12 +237,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             try {
               // Holds the position for the next folder page. Passing it back on a later call
               // resumes paging from there.
-              return obj.GetFolderNextLink();
+              return obj.GetFoldersNextLink();
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
-              obj.SetFolderNextLink(value);
+              obj.SetFoldersNextLink(value);
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -256,12 +256,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             try {
               // Holds the position for the next message page, kept separately from the folder
               // marker.
-              return obj.GetNextLink();
+              return obj.GetMessagesNextLink();
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
-              obj.SetNextLink(value);
+              obj.SetMessagesNextLink(value);
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -274,7 +274,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           get {
             try {
               // Returns the undecoded bytes, for content that may not survive decoding into text.
-              return obj.GetBinaryContent();
+              return obj.GetMessageContent();
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -288,7 +288,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             try {
               // Decodes the same bytes with the core's current charset. Changing the charset
               // changes what this property returns without any new download.
-              return TextCodec.Decode(obj.GetBinaryContent(), ((ICharsetProvider)obj).GetCharset());
+              return TextCodec.Decode(obj.GetMessageContent(), ((ICharsetProvider)obj).GetCharset());
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -302,7 +302,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             try {
               // Holds the attachments to send with a message. It is a separate list from
               // Attachments, which holds what the server listed.
-              return new OLAttachmentList(obj.GetSelectedIds(), false);
+              return new OLAttachmentList(obj.GetOutgoingAttachments(), false);
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -314,12 +314,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
         public string MessageBcc {
           get {
             try {
-              return obj.GetAccessToken();
+              return obj.GetBccRecipients();
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
-              obj.SetAccessToken(value);
+              obj.SetBccRecipients(value);
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -331,12 +331,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
         public string MessageBodyContent {
           get {
             try {
-              return obj.GetTenantId();
+              return obj.GetBodyContent();
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
-              obj.SetTenantId(value);
+              obj.SetBodyContent(value);
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -348,12 +348,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
         public string MessageBodyContentType {
           get {
             try {
-              return obj.GetRedirectUri();
+              return obj.GetBodyContentType();
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
-              obj.SetRedirectUri(value);
+              obj.SetBodyContentType(value);
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -365,12 +365,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
         public string MessageCc {
           get {
             try {
-              return obj.GetUserId();
+              return obj.GetCcRecipients();
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
-              obj.SetUserId(value);
+              obj.SetCcRecipients(value);
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -382,12 +382,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
         public bool MessageDeliveryReceipt {
           get {
             try {
-              return obj.IsAutoRefresh();
+              return obj.IsDeliveryReceiptRequested();
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
-              obj.SetAutoRefresh(value);
+              obj.SetDeliveryReceiptRequested(value);
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -399,12 +399,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
         public string MessageFrom {
           get {
             try {
-              return obj.GetSignature();
+              return obj.GetFromAddress();
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
-              obj.SetSignature(value);
+              obj.SetFromAddress(value);
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -416,12 +416,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
         public string MessageImportance {
           get {
             try {
-              return obj.GetDisplayName();
+              return obj.GetImportance();
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
-              obj.SetDisplayName(value);
+              obj.SetImportance(value);
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -435,7 +435,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             try {
               // This list is filled by retrieval calls and is rebuilt as a new wrapper on each
               // read.
-              return new OLMessageInfoList(obj.GetSeenIds(), false);
+              return new OLMessageInfoList(obj.GetMessages(), false);
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -447,12 +447,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
         public string MessageOtherHeaders {
           get {
             try {
-              return obj.GetMailboxAddress();
+              return obj.GetInternetMessageHeaders();
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
-              obj.SetMailboxAddress(value);
+              obj.SetInternetMessageHeaders(value);
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -464,12 +464,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
         public bool MessageReadReceipt {
           get {
             try {
-              return obj.GetHasNextPage();
+              return obj.IsReadReceiptRequested();
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
-              obj.SetHasNextPage(value);
+              obj.SetReadReceiptRequested(value);
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -481,12 +481,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
         public string MessageReplyTo {
           get {
             try {
-              return obj.GetFolderId();
+              return obj.GetReplyToRecipients();
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
-              obj.SetFolderId(value);
+              obj.SetReplyToRecipients(value);
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -498,12 +498,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
         public string MessageSubject {
           get {
             try {
-              return obj.GetMessageId();
+              return obj.GetSubject();
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
-              obj.SetMessageId(value);
+              obj.SetSubject(value);
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -515,12 +515,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
         public string MessageTo {
           get {
             try {
-              return obj.GetAttachmentId();
+              return obj.GetToRecipients();
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
-              obj.SetAttachmentId(value);
+              obj.SetToRecipients(value);
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -532,12 +532,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
         public string NextChangeMarker {
           get {
             try {
-              return obj.GetRefreshToken();
+              return obj.GetDeltaNextLink();
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
-              obj.SetRefreshToken(value);
+              obj.SetDeltaNextLink(value);
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -551,7 +551,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             try {
               // Read-only here. The core's OAuth object is wrapped on each read, and null means no
               // settings are present.
-              OAuthCore r = obj.GetAuthResult();
+              OAuthCore r = obj.GetOAuthState();
               return r == null ? null : new OAuthSettings(r);
             }
             catch(CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
@@ -605,12 +605,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
         public string Select {
           get {
             try {
-              return obj.GetClientId();
+              return obj.GetSelect();
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
-              obj.SetClientId(value);
+              obj.SetSelect(value);
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
