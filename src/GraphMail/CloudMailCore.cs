@@ -45,46 +45,46 @@ namespace GraphMail {
     }
 
     protected internal string GetRequestUrl() {
-      return this.requestUrl.s();
+      return this.requestUrl.GetText();
     }
 
     protected internal string GetApiVersion() {
-      return this.apiVersion.s();
+      return this.apiVersion.GetText();
     }
 
     public string GetAccessKeyId() {
-      return this.accessKeyId.s();
+      return this.accessKeyId.GetText();
     }
 
     public string GetSecretKey() {
-      return this.secretKey.s();
+      return this.secretKey.GetText();
     }
 
     protected internal int SetApiVersion(string value)  {
-      return this.apiVersion.v(value);
+      return this.apiVersion.SetText(value);
     }
 
     protected internal int SetRequestUrl(string value)  {
-      return this.requestUrl.v(value);
+      return this.requestUrl.SetText(value);
     }
 
     protected internal int SetErrorCodePath(string value)  {
-      return this.errorCodePath.v(value);
+      return this.errorCodePath.SetText(value);
     }
 
     protected internal int SetErrorMessagePath(string value)  {
-      return this.errorMessagePath.v(value);
+      return this.errorMessagePath.SetText(value);
     }
 
     public int ResetSecretKey(string value) {
-      this.secretKey.v(value);
-      this.secretKey.b();
+      this.secretKey.SetText(value);
+      this.secretKey.TrimToSize();
       return 0;
     }
 
     public int ResetAccessKeyId(string value) {
-      this.accessKeyId.v(value);
-      this.accessKeyId.b();
+      this.accessKeyId.SetText(value);
+      this.accessKeyId.TrimToSize();
       return 0;
     }
 
@@ -96,8 +96,8 @@ namespace GraphMail {
 
     protected internal int AddSignatureParameters()  {
       signatureCalculator.ResetParameters();
-      this.signatureCalculator.AddParameter("AWSAccessKeyId", this.accessKeyId.s());
-      this.signatureCalculator.AddParameter("Version", this.apiVersion.s());
+      this.signatureCalculator.AddParameter("AWSAccessKeyId", this.accessKeyId.GetText());
+      this.signatureCalculator.AddParameter("Version", this.apiVersion.GetText());
       this.signatureCalculator.AddParameter("SignatureVersion", "2");
       this.signatureCalculator.AddParameter("SignatureMethod", "HmacSHA1");
       this.signatureCalculator.AddTimestampParam();
@@ -106,12 +106,12 @@ namespace GraphMail {
     }
 
     protected internal int ResetRequestState() {
-      this.be("");
-      this.dY(0);
-      this.GX(64000);
-      this.df(1);
-      this.dQ("GET");
-      base.s();
+      this.SetContentType("");
+      this.SetStartByte(0);
+      this.SetChunkSize(64000);
+      this.SetRedirectMode(1);
+      this.SetVerbOverride("GET");
+      base.ClearRequestAndResponse();
       ClearHeaders();
       textReader.ss();
       textReader.L(true);
@@ -129,15 +129,15 @@ namespace GraphMail {
         false, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, 
         true, true, true, true, true, true, true, true, true, true, false, false, false, true, false
       };
-      output.O(value, safeChars, "");
+      output.AppendPercentEncoded(value, safeChars, "");
     }
 
     protected internal void AppendQueryParam(string name, string value, TextBuffer query)  {
-      if(v(value) == 0) return;
-      if(query.A() > 0) query.u("&");
-      if(v(name) > 0) {
-        query.u(name);
-        query.I('=');
+      if(LengthOf(value) == 0) return;
+      if(query.GetLength() > 0) query.Append("&");
+      if(LengthOf(name) > 0) {
+        query.Append(name);
+        query.AppendChar('=');
         this.UrlEncodeValue(value, query);
       }
     }
@@ -145,26 +145,26 @@ namespace GraphMail {
     protected internal void AddTimestamp(TextBuffer query)  {
       TextBuffer timestamp = new TextBuffer();
       SignatureCalculator.GetIso8601Timestamp(timestamp);
-      this.AppendQueryParam("Timestamp", timestamp.s(), query);
+      this.AppendQueryParam("Timestamp", timestamp.GetText(), query);
     }
 
     protected internal void ReadResponseValue(string path, TextBuffer value)  {
-      value.u();
+      value.Clear();
       if(isJsonResponse) {
         if(xmlReader.sP(path)) {
           xmlReader.ss(path);
-          value.v(xmlReader.af());
-          if(value.JJ("null")) {
-            value.u();
+          value.SetText(xmlReader.af());
+          if(value.EqualsText("null")) {
+            value.Clear();
           }
-          if(value.Ju("\"") && value.JT("\"")) {
-            value.X(1, value.A() - 1);
+          if(value.StartsWith("\"") && value.EndsWith("\"")) {
+            value.KeepRange(1, value.GetLength() - 1);
           }
         }
       } else {
         if(textReader.sP(path)) {
           textReader.sj(path);
-          value.v(textReader.su());
+          value.SetText(textReader.su());
         }
       }
     }
@@ -172,12 +172,12 @@ namespace GraphMail {
     protected internal void ReadListItem(string listPath, int index, string field, TextBuffer value)  {
       TextBuffer itemPath = new TextBuffer();
       index++;
-      itemPath.v(listPath);
-      itemPath.u("[");
-      itemPath.H(index);
-      itemPath.u("]/");
-      itemPath.u(field);
-      ReadResponseValue(itemPath.s(), value);
+      itemPath.SetText(listPath);
+      itemPath.Append("[");
+      itemPath.AppendInt(index);
+      itemPath.Append("]/");
+      itemPath.Append(field);
+      ReadResponseValue(itemPath.GetText(), value);
     }
 
     protected internal int ExecuteGet() {
@@ -201,79 +201,79 @@ namespace GraphMail {
 
       try {
       TextBuffer target = new TextBuffer();
-      target.u((url == null || v(url) <= 0) ? requestUrl.s() : (url));
+      target.Append((url == null || LengthOf(url) <= 0) ? requestUrl.GetText() : (url));
       if(sign) {
-        target.u("?");
-        signatureCalculator.SignQuery(requestUrl.s(), target, method);
+        target.Append("?");
+        signatureCalculator.SignQuery(requestUrl.GetText(), target, method);
       }
       TextBuffer verb = new TextBuffer();
-      verb.v(method);
-      if(verb.JJ("GET")) {
-        k(target.s() );
+      verb.SetText(method);
+      if(verb.EqualsText("GET")) {
+        HttpGet(target.GetText() );
         }
-      else if(verb.JJ("POST")) {
-        L(target.s());
+      else if(verb.EqualsText("POST")) {
+        HttpPost(target.GetText());
         }
-      else if(verb.JJ("PUT")) {
-        f(target.s());
+      else if(verb.EqualsText("PUT")) {
+        HttpPut(target.GetText());
         }
-      else if(verb.JJ("MOVE")) {
-        f(target.s());
+      else if(verb.EqualsText("MOVE")) {
+        HttpPut(target.GetText());
         }
-      else if(verb.JJ("DELETE")) {
-        xJ(target.s());
+      else if(verb.EqualsText("DELETE")) {
+        HttpDelete(target.GetText());
         }
-      else if(verb.JJ("HEAD")) {
-        s(target.s());
+      else if(verb.EqualsText("HEAD")) {
+        HttpHead(target.GetText());
         }
       }
       catch(MailException ex) {
         TextBuffer response = new TextBuffer();
         TextBuffer errorText = new TextBuffer();
-        response.s(sn());
-        if(response.A() != 0) {
+        response.SetRawBytes(GetResponseBody());
+        if(response.GetLength() != 0) {
           isJsonResponse = this.IsJsonResponse();
           if(isJsonResponse) {
-            xmlReader.sW(response.s());
+            xmlReader.sW(response.GetText());
             TextBuffer part = new TextBuffer();
-            this.ReadResponseValue(errorCodePath.s(), part);
-            if(part.A() > 0) {
-              errorText.v(part.s());
-              errorText.I(':');
+            this.ReadResponseValue(errorCodePath.GetText(), part);
+            if(part.GetLength() > 0) {
+              errorText.SetText(part.GetText());
+              errorText.AppendChar(':');
             }
-            part.u();
-            ReadResponseValue(errorMessagePath.s(), part);
-            errorText.u(part.s());
+            part.Clear();
+            ReadResponseValue(errorMessagePath.GetText(), part);
+            errorText.Append(part.GetText());
           }
           else if(IsXmlResponse()) {
-            textReader.X(response.s());
-            if(textReader.sP(errorCodePath.s())) {
-              textReader.sj(errorCodePath.s());
-              errorText.v(textReader.su());
-              errorText.I(':');
+            textReader.X(response.GetText());
+            if(textReader.sP(errorCodePath.GetText())) {
+              textReader.sj(errorCodePath.GetText());
+              errorText.SetText(textReader.su());
+              errorText.AppendChar(':');
             }
-            if(textReader.sP(errorMessagePath.s())) {
-              textReader.sj(errorMessagePath.s());
-              errorText.u(textReader.su());
+            if(textReader.sP(errorMessagePath.GetText())) {
+              textReader.sj(errorMessagePath.GetText());
+              errorText.Append(textReader.su());
             }
           }
         }
-        if(errorText.A() == 0) {
+        if(errorText.GetLength() == 0) {
           throw ex;}
-        throw new MailException(601, errorText.s());
+        throw new MailException(601, errorText.GetText());
       }
       isJsonResponse = this.IsJsonResponse();
       if(isJsonResponse) {
-        xmlReader.sW(MailUtils.JO(sn()));
+        xmlReader.sW(MailUtils.DecodeUtf8(GetResponseBody()));
       }
       else if(IsXmlResponse()) {
-        textReader.X(MailUtils.JO(sn()));
+        textReader.X(MailUtils.DecodeUtf8(GetResponseBody()));
       }
       return 0;
     }
 
     protected internal int SendBody(string body)  {
-      bH(MailUtils.JN(body));
+      SetRequestData(MailUtils.ToRawBytes(body));
       return 0;
     }
 
@@ -284,73 +284,73 @@ namespace GraphMail {
 
     public virtual string SendSignedRequest(string url, string body, string headers) {
       if(headers != null) {
-        this.gU(headers);
+        this.SetOtherHeaders(headers);
       }
-      if(body != null && v(body) > 0) {
+      if(body != null && LengthOf(body) > 0) {
         if(!signCustomRequests) {
           throw new MailException(601, "This component only supports GETs. You cannot use this method to PUT custom requests containing RequestData.");}
         TextBuffer verb = new TextBuffer();
         TextBuffer payload = new TextBuffer();
         TextBuffer payloadHash = new TextBuffer();
-        if(httpMethod.A() == 0) {
-          verb.v("POST");}
+        if(httpMethod.GetLength() == 0) {
+          verb.SetText("POST");}
         else
         {
-          verb.JH(httpMethod);}
-        if(region.A() == 0) {
+          verb.CopyFrom(httpMethod);}
+        if(region.GetLength() == 0) {
           this.SetRegion("us-east-1");}
-        bC(url);
-        SetResourcePath(sW());
-        payload.v(body);
+        SetUrl(url);
+        SetResourcePath(GetUrlPath());
+        payload.SetText(body);
         this.SendBody(body);
-        this.SetRequestVerb(verb.s());
+        this.SetRequestVerb(verb.GetText());
         ClearQueryParams();
         ClearHeaders();
         HashSha256(payload, payloadHash);
-        this.AddHeader("x-amz-content-sha256", payloadHash.s());
-        this.SignV4(payloadHash.s());
+        this.AddHeader("x-amz-content-sha256", payloadHash.GetText());
+        this.SignV4(payloadHash.GetText());
         if(!this.DispatchByMethod(verb, url)) {
-          this.f(url);}
+          this.HttpPut(url);}
         } else
       {
         TextBuffer target = new TextBuffer();
-        target.v(url);
-        if(target.JM("Signature=") == -1 && signCustomRequests)
+        target.SetText(url);
+        if(target.IndexOf("Signature=") == -1 && signCustomRequests)
 {
-          if(signatureVersion.JJ("4")) {
+          if(signatureVersion.EqualsText("4")) {
             return this.SendV4Request(url);}
           return this.SendV2Request(url);}
-        if(httpMethod.A() == 0 || ! this.DispatchByMethod(httpMethod, url)) {
-          k(url);}
+        if(httpMethod.GetLength() == 0 || ! this.DispatchByMethod(httpMethod, url)) {
+          HttpGet(url);}
       }
-      return MailUtils.JO(this.sn());
+      return MailUtils.DecodeUtf8(this.GetResponseBody());
     }
 
     private string SendV2Request(string url)  {
       AddSignatureParameters();
       TextBuffer baseUrl = new TextBuffer();
       TextBuffer query = new TextBuffer();
-      baseUrl.v(url);
-      query.v(url);
-      int queryStart = baseUrl.JM("?");
+      baseUrl.SetText(url);
+      query.SetText(url);
+      int queryStart = baseUrl.IndexOf("?");
       if(queryStart > -1) {
-        query.Ja(queryStart + 1);
-        baseUrl.X(0, queryStart);
+        query.RemoveStart(queryStart + 1);
+        baseUrl.KeepRange(0, queryStart);
       }
       KeyValueSplitter pairs = new KeyValueSplitter();
-      SetRequestUrl(baseUrl.s());
-      pairs.I(query.s(), "&");
-      while(pairs.v()) {
+      SetRequestUrl(baseUrl.GetText());
+      pairs.Split(query.GetText(), "&");
+      while(pairs.HasMore()) {
         KeyValueSplitter pair = new KeyValueSplitter();
-        pair.I(pairs.q(), "=");
-        string name = pair.A();
-        string value = pair.A();
-        if(v(name) == 0 || v(value) == 0)
+        pair.Split(pairs.Next(), "=");
+        string name = pair.NextOrEmpty();
+        string value = pair.NextOrEmpty();
+        if(LengthOf(name) == 0 || LengthOf(value) == 0)
         {}
         else signatureCalculator.AddParameter(name, value);
       }
       ExecuteGet();
-      return MailUtils.JO(sn());
+      return MailUtils.DecodeUtf8(GetResponseBody());
     }
 
     private string SendV4Request(string url)  {
@@ -361,66 +361,66 @@ namespace GraphMail {
       TextBuffer baseUrl = new TextBuffer();
       TextBuffer query = new TextBuffer();
       TextBuffer hostAndPath = new TextBuffer();
-      baseUrl.v(url);
-      int pos = baseUrl.JM("?");
-      if(pos > -1 && pos + 1 < baseUrl.A()) {
-        query.v(baseUrl.JL(pos + 1) );
-        baseUrl.X(0, pos);
+      baseUrl.SetText(url);
+      int pos = baseUrl.IndexOf("?");
+      if(pos > -1 && pos + 1 < baseUrl.GetLength()) {
+        query.SetText(baseUrl.SubstringFrom(pos + 1) );
+        baseUrl.KeepRange(0, pos);
       }
-      if(query.A() > 0) {
-        ParseQueryString(query.s());}
-      pos = baseUrl.JM("://");
+      if(query.GetLength() > 0) {
+        ParseQueryString(query.GetText());}
+      pos = baseUrl.IndexOf("://");
       int hostStart;
       if(pos > 0) {
         hostStart = pos + 3;
-        hostAndPath.v(baseUrl.JL(hostStart));
-        pos = hostAndPath.JM("/");
-        if(pos > 0 && pos + 1 < hostAndPath.A()) {
-          hostAndPath.Ja(pos + 1);
-          SetResourcePath(hostAndPath.s());
-          baseUrl.X(0, hostStart + pos + 1);
+        hostAndPath.SetText(baseUrl.SubstringFrom(hostStart));
+        pos = hostAndPath.IndexOf("/");
+        if(pos > 0 && pos + 1 < hostAndPath.GetLength()) {
+          hostAndPath.RemoveStart(pos + 1);
+          SetResourcePath(hostAndPath.GetText());
+          baseUrl.KeepRange(0, hostStart + pos + 1);
         }
       }
-      SetRequestUrl(baseUrl.s());
+      SetRequestUrl(baseUrl.GetText());
       TextBuffer emptyPayload = new TextBuffer();
       TextBuffer payloadHash = new TextBuffer();
       TextBuffer versionHeader = new TextBuffer();
       TextBuffer customHeaders = new TextBuffer();
       ClearHeaders();
-      versionHeader.u("x-amz-");
-      versionHeader.u(GetServiceName());
-      versionHeader.u("-version");
-      AddHeader(versionHeader.s(), this.GetApiVersion());
+      versionHeader.Append("x-amz-");
+      versionHeader.Append(GetServiceName());
+      versionHeader.Append("-version");
+      AddHeader(versionHeader.GetText(), this.GetApiVersion());
       HashSha256(emptyPayload, payloadHash);
-      AddHeader("x-amz-content-sha256", payloadHash.s());
-      customHeaders.v(gY());
-      gU("");
-      if(customHeaders.A() > 0) {
+      AddHeader("x-amz-content-sha256", payloadHash.GetText());
+      customHeaders.SetText(GetOtherHeaders());
+      SetOtherHeaders("");
+      if(customHeaders.GetLength() > 0) {
         ParamList names = new ParamList();
         ParamList values = new ParamList();
-        ParseHeaders(customHeaders.s(), names, values);
-        for (int index = 0; index < names.s(); index++) {
-          AddHeader(names.u(index), values.u(index));
+        ParseHeaders(customHeaders.GetText(), names, values);
+        for (int index = 0; index < names.Count(); index++) {
+          AddHeader(names.Get(index), values.Get(index));
         }
       }
-      SignV4(payloadHash.s());
+      SignV4(payloadHash.GetText());
       SendQueryRequest();
-      return MailUtils.JO(sn());
+      return MailUtils.DecodeUtf8(GetResponseBody());
     }
 
     protected internal void ParseQueryString(string query)  {
       KeyValueSplitter pairs = new KeyValueSplitter();
-      pairs.I(query, "&");
-      while(pairs.v()) {
+      pairs.Split(query, "&");
+      while(pairs.HasMore()) {
         KeyValueSplitter pair = new KeyValueSplitter();
-        pair.I(pairs.q(), "=");
-        string name = pair.A();
-        string value = pair.A();
-        if(v(name) == 0) {
+        pair.Split(pairs.Next(), "=");
+        string name = pair.NextOrEmpty();
+        string value = pair.NextOrEmpty();
+        if(LengthOf(name) == 0) {
         }
         else {
-          queryNames.c(name);
-          queryValues.c(value);
+          queryNames.Add(name);
+          queryValues.Add(value);
         }
       }
     }
@@ -430,37 +430,37 @@ namespace GraphMail {
       TextBuffer name = new TextBuffer();
       TextBuffer value = new TextBuffer();
       SplitIntoList(text, "\r\n", lines);
-      for (int index = 0; index < lines.s(); index ++) {
-        name.v(lines.u(index));
-        value.v(lines.u(index) );
-        int colon = name.JP(':');
+      for (int index = 0; index < lines.Count(); index ++) {
+        name.SetText(lines.Get(index));
+        value.SetText(lines.Get(index) );
+        int colon = name.IndexOf(':');
         if (colon == -1) {}
         else
         {
-          name.X(0, colon);
-          value.Ja(colon + 1);
-          name.M();
-          value.M();
+          name.KeepRange(0, colon);
+          value.RemoveStart(colon + 1);
+          name.Trim();
+          value.Trim();
         }
-        names.c(name.s());
-        values.c(value.s());
+        names.Add(name.GetText());
+        values.Add(value.GetText());
       }
       return 0;
     }
 
     public static void SplitIntoList(string text, string separator, ParamList list) {
-      list.j();
-      string[] parts = MailUtils.bd(text, separator);
+      list.Clear();
+      string[] parts = MailUtils.Split(text, separator);
       for (int index = 0; index < parts.Length; index ++) {
         if (parts[index].Length > 0) {
-          list.c(parts[index]);
+          list.Add(parts[index]);
         }
       }
     }
 
     public string GetResponseText(string path) {
       textReader.L(true);
-      textReader.X(MailUtils.JO(sn()));
+      textReader.X(MailUtils.DecodeUtf8(GetResponseBody()));
       if(textReader.sP(path)) {
         textReader.sj(path);
         return textReader.su();
@@ -469,24 +469,24 @@ namespace GraphMail {
     }
 
     public bool DispatchByMethod(TextBuffer method, string url) {
-      if(method.JJ("DELETE")) {
-        xJ(url);
+      if(method.EqualsText("DELETE")) {
+        HttpDelete(url);
         return true;
       }
-      else if(method.JJ("GET")) {
-        k(url);
+      else if(method.EqualsText("GET")) {
+        HttpGet(url);
         return true;
       }
-      else if(method.JJ("HEAD")) {
-        this.s(url);
+      else if(method.EqualsText("HEAD")) {
+        this.HttpHead(url);
         return true;
       }
-      else if(method.JJ("POST")) {
-        this.L(url);
+      else if(method.EqualsText("POST")) {
+        this.HttpPost(url);
         return true;
       }
-      else if(method.JJ("PUT")) {
-        f(url);
+      else if(method.EqualsText("PUT")) {
+        HttpPut(url);
         return true;
       }
       else {
@@ -495,90 +495,90 @@ namespace GraphMail {
     }
 
     protected internal override string GetProperty(ConfigQuery query)  {
-      if(query.s("TransferredData")) {
-        if(query.u()) {
-          return MailUtils.JO(sn());
+      if(query.IsNamed("TransferredData")) {
+        if(query.IsRead()) {
+          return MailUtils.DecodeUtf8(GetResponseBody());
         }
         else {
           return "";
         }
       }
-      else if(query.s("TransferredHeaders")) {
-        if(query.u()) {
-          return sz();}
+      else if(query.IsNamed("TransferredHeaders")) {
+        if(query.IsRead()) {
+          return GetResponseHeaders();}
       }
-      else if(query.s("SignCustomRequest")) {
-        if(query.u()) {
+      else if(query.IsNamed("SignCustomRequest")) {
+        if(query.IsRead()) {
           return signCustomRequests ? "True" : "False";}
-        signCustomRequests = query.X();
+        signCustomRequests = query.GetBoolValue();
         return "";
       }
-      else if(query.s("APIVersion")) {
-        if(query.u()) {
-          return apiVersion.s();}
-        apiVersion.v( query.b() );
+      else if(query.IsNamed("APIVersion")) {
+        if(query.IsRead()) {
+          return apiVersion.GetText();}
+        apiVersion.SetText( query.GetValue() );
         return "";
       }
-      else if(query.s("SentHeaders")) {
-        if(!sA()) {
+      else if(query.IsNamed("SentHeaders")) {
+        if(!IsTransferredRequestOn()) {
           throw new MailException(601, "You must set TransferredRequest to On first.");
         }
-        if(query.u()) {
-          return MailUtils.JP(imo);}
+        if(query.IsRead()) {
+          return MailUtils.ToRawText(lastRequestHead);}
         return "";
       }
-      else if(query.s("HTTPMethod")) {
-        if(query.u()) {
-          return httpMethod.s();}
-        httpMethod.v( query.b() );
+      else if(query.IsNamed("HTTPMethod")) {
+        if(query.IsRead()) {
+          return httpMethod.GetText();}
+        httpMethod.SetText( query.GetValue() );
         return "";
       }
-      else if(query.s("FullRequest")) {
-        if(!sA()) {
+      else if(query.IsNamed("FullRequest")) {
+        if(!IsTransferredRequestOn()) {
           throw new MailException(601, "You must set TransferredRequest to On first.");
         }
-        if(query.u()) {
-          return MailUtils.JP(imo) + MailUtils.JP(imp.j());}
+        if(query.IsRead()) {
+          return MailUtils.ToRawText(lastRequestHead) + MailUtils.ToRawText(lastRequestBody.ToArray());}
         return "";
       }
-      else if(query.s("FullResponse")) {
-        if(query.u()) {
-          return st() + "\r\n" + sz() + "\r\n" + MailUtils.JO(sn());}
+      else if(query.IsNamed("FullResponse")) {
+        if(query.IsRead()) {
+          return GetStatusLine() + "\r\n" + GetResponseHeaders() + "\r\n" + MailUtils.DecodeUtf8(GetResponseBody());}
         return "";
       }
-      else if(query.s("URL")) {
-        if(query.u()) {
+      else if(query.IsNamed("URL")) {
+        if(query.IsRead()) {
           return this.GetRequestUrl();}
-        this.SetRequestUrl( query.b() );
+        this.SetRequestUrl( query.GetValue() );
         return "";
       }
-      else if(query.s("SignatureVersion")) {
-        if(query.u()) {
-          return this.signatureVersion.s();}
-        this.signatureVersion.v(query.M());
+      else if(query.IsNamed("SignatureVersion")) {
+        if(query.IsRead()) {
+          return this.signatureVersion.GetText();}
+        this.signatureVersion.SetText(query.GetValue());
         return "";
       }
-      else if(query.s("Region")) {
-        if(query.u()) {
+      else if(query.IsNamed("Region")) {
+        if(query.IsRead()) {
           return GetRegion();}
-        this.SetRegion(query.b());
+        this.SetRegion(query.GetValue());
         return "";
       }
-      else if(query.s("NameOnlyQueryParams")) {
-        if(query.u()) {
-          return this.nameOnlyQueryParams.s();}
-        this.nameOnlyQueryParams.v( query.b() );
+      else if(query.IsNamed("NameOnlyQueryParams")) {
+        if(query.IsRead()) {
+          return this.nameOnlyQueryParams.GetText();}
+        this.nameOnlyQueryParams.SetText( query.GetValue() );
         return "";
       }
-      else if(query.s("XPath")) {
-        if(query.u()) {
+      else if(query.IsNamed("XPath")) {
+        if(query.IsRead()) {
           return xmlReader.aP();
         }
-        xmlReader.ss(query.M());
+        xmlReader.ss(query.GetValue());
         return "";
       }
-      else if(query.s("XText")) {
-        if(query.u()) {
+      else if(query.IsNamed("XText")) {
+        if(query.IsRead()) {
           return xmlReader.af();
         }
       }
@@ -586,74 +586,74 @@ namespace GraphMail {
     }
 
     public string GetServiceName() {
-      return this.serviceName.s();
+      return this.serviceName.GetText();
     }
 
     public string GetRegion() {
-      return region.s();
+      return region.GetText();
     }
 
     public string GetResourcePath() {
-      return resourcePath.s();
+      return resourcePath.GetText();
     }
 
     public string GetRequestVerb() {
-      return this.requestVerb.s();
+      return this.requestVerb.GetText();
     }
 
     public void SetServiceName(string value) {
-      serviceName.v(value);
-      serviceName.X();
+      serviceName.SetText(value);
+      serviceName.ToLower();
       this.UpdateEndpoint();
     }
 
     public void SetServiceNameQuiet(string value) {
-      serviceName.v(value);
-      serviceName.X();
+      serviceName.SetText(value);
+      serviceName.ToLower();
     }
 
     public void SetRegion(string value) {
-      region.v(value);
+      region.SetText(value);
       this.UpdateEndpoint();
     }
 
     public void SetRegionQuiet(string value) {
-      region.v(value);
+      region.SetText(value);
     }
 
     public void SetResourcePath(string value) {
-      resourcePath.v(value);
+      resourcePath.SetText(value);
     }
 
     public void SetRequestVerb(string value) {
-      requestVerb.v(value);
+      requestVerb.SetText(value);
     }
 
     public void SendQueryRequest() {
       TextBuffer target = new TextBuffer();
       ParamList nameOnly = new ParamList();
-      target.u(this.GetRequestUrl());
-      target.u(GetResourcePath());
-      SplitIntoList(this.nameOnlyQueryParams.s(), ",", nameOnly);
-      if(queryNames.s() > 0) {
-        target.u("?");
-        for (int index = 0; index < queryNames.s(); index++) {
+      target.Append(this.GetRequestUrl());
+      target.Append(GetResourcePath());
+      SplitIntoList(this.nameOnlyQueryParams.GetText(), ",", nameOnly);
+      if(queryNames.Count() > 0) {
+        target.Append("?");
+        for (int index = 0; index < queryNames.Count(); index++) {
           if (index > 0) {
-            target.u("&");
+            target.Append("&");
           }
-          target.u(queryNames.u(index));
-          if (nameOnly.y(queryNames.u(index)) == -1) {
-            target.I('=');
-            target.u(queryValues.u(index));
+          target.Append(queryNames.Get(index));
+          if (nameOnly.IndexOf(queryNames.Get(index)) == -1) {
+            target.AppendChar('=');
+            target.Append(queryValues.Get(index));
           }
         }
       }
-      this.SendRequest(GetRequestVerb(), false, false, target.s());
+      this.SendRequest(GetRequestVerb(), false, false, target.GetText());
     }
 
     private bool HasHeader(string name) {
-      for (int index = 0; index < headerNames.s(); index ++) {
-        if (YK(headerNames.u(index), name) == 0) return true;
+      for (int index = 0; index < headerNames.Count(); index ++) {
+        if (CompareNames(headerNames.Get(index), name) == 0) return true;
       }
       return false;
     }
@@ -661,38 +661,38 @@ namespace GraphMail {
     private bool IsJsonResponse() {
       TextBuffer contentType = new TextBuffer();
       GetHeaderValue("Content-Type", contentType);
-      return contentType.JD("/json");
+      return contentType.Contains("/json");
     }
 
     private bool IsXmlResponse() {
       TextBuffer contentType = new TextBuffer();
       GetHeaderValue("Content-Type", contentType);
-      return contentType.JD("/xml");
+      return contentType.Contains("/xml");
     }
 
     protected internal virtual void UpdateEndpoint() {
       TextBuffer endpoint = new TextBuffer();
-      endpoint.u("");
-      endpoint.u(serviceName.s() );
-      endpoint.u(".");
-      endpoint.u(this. region.s());
-      endpoint.u(".amazonaws.com/");
-      SetRequestUrl(endpoint.s());
+      endpoint.Append("");
+      endpoint.Append(serviceName.GetText() );
+      endpoint.Append(".");
+      endpoint.Append(this. region.GetText());
+      endpoint.Append(".amazonaws.com/");
+      SetRequestUrl(endpoint.GetText());
     }
 
     protected internal void AppendHost(TextBuffer output) {
       TextBuffer host = new TextBuffer();
-      host.v(this.GetRequestUrl());
-      int schemeEnd = host.JM("://");
+      host.SetText(this.GetRequestUrl());
+      int schemeEnd = host.IndexOf("://");
       if(schemeEnd > 0) {
-        host.Ja(schemeEnd + 3);
+        host.RemoveStart(schemeEnd + 3);
       }
-      int pathStart = host.JM("/");
+      int pathStart = host.IndexOf("/");
       if(pathStart > 0) {
-        host.X(0, pathStart);
+        host.KeepRange(0, pathStart);
       }
 
-      output.u(host.s());
+      output.Append(host.GetText());
     }
 
     void AppendCanonicalQuery(TextBuffer output) {
@@ -700,32 +700,32 @@ namespace GraphMail {
       TextBuffer secondName = new TextBuffer();
       TextBuffer firstValue = new TextBuffer();
       TextBuffer secondValue = new TextBuffer();
-      for (int first = 0; first < this.queryNames.s() - 1; first ++) {
-        for (int second = first + 1; second < queryNames.s(); second ++) {
-          firstName.v(queryNames.u(first));
-          firstValue.v(queryValues.u(first));
-          secondName.v(queryNames.u(second));
-          secondValue.v(queryValues.u(second));
-          if(SignatureCalculator.CompareOrdinal(firstName.s(), secondName.s()) > 0) {
-            queryNames.n(first, secondName.s());
-            queryNames.n(second, firstName.s());
-            queryValues.n(first, secondValue.s());
-            queryValues.n(second, firstValue.s());
+      for (int first = 0; first < this.queryNames.Count() - 1; first ++) {
+        for (int second = first + 1; second < queryNames.Count(); second ++) {
+          firstName.SetText(queryNames.Get(first));
+          firstValue.SetText(queryValues.Get(first));
+          secondName.SetText(queryNames.Get(second));
+          secondValue.SetText(queryValues.Get(second));
+          if(SignatureCalculator.CompareOrdinal(firstName.GetText(), secondName.GetText()) > 0) {
+            queryNames.Set(first, secondName.GetText());
+            queryNames.Set(second, firstName.GetText());
+            queryValues.Set(first, secondValue.GetText());
+            queryValues.Set(second, firstValue.GetText());
           }
         }
       }
       AppendSortedQuery(output);
-      output.u("\n");
+      output.Append("\n");
     }
 
     protected internal void AppendSortedQuery(TextBuffer output) {
-      for (int index = 0; index < queryNames.s(); index ++) {
+      for (int index = 0; index < queryNames.Count(); index ++) {
         if (index > 0) {
-          output.u("&");
+          output.Append("&");
         }
-        output.u(queryNames.u(index));
-        output.u("=");
-        output.u(queryValues.u(index));
+        output.Append(queryNames.Get(index));
+        output.Append("=");
+        output.Append(queryValues.Get(index));
       }
     }
 
@@ -734,70 +734,70 @@ namespace GraphMail {
       TextBuffer secondName = new TextBuffer();
       TextBuffer firstValue = new TextBuffer();
       TextBuffer secondValue = new TextBuffer();
-      for (int first = 0; first < names.s() - 1; first ++) {
-        for (int second = first + 1; second < names.s(); second ++) {
-          firstName.v(names.u(first));
-          secondName.v(names.u(second));
-          firstValue.v(values.u(first));
-          secondValue.v(values.u(second));
-          if(SignatureCalculator.CompareOrdinal(firstName.s(), secondName.s()) > 0) {
-            names.n(first, secondName.s());
-            names.n(second, firstName.s());
-            values.n(first, secondValue.s());
-            values.n(second, firstValue.s());
+      for (int first = 0; first < names.Count() - 1; first ++) {
+        for (int second = first + 1; second < names.Count(); second ++) {
+          firstName.SetText(names.Get(first));
+          secondName.SetText(names.Get(second));
+          firstValue.SetText(values.Get(first));
+          secondValue.SetText(values.Get(second));
+          if(SignatureCalculator.CompareOrdinal(firstName.GetText(), secondName.GetText()) > 0) {
+            names.Set(first, secondName.GetText());
+            names.Set(second, firstName.GetText());
+            values.Set(first, secondValue.GetText());
+            values.Set(second, firstValue.GetText());
           }
         }
       }
     }
 
     void AppendSignedHeaders(TextBuffer output, ParamList names) {
-      for (int index = 0; index < names.s(); index ++) {
+      for (int index = 0; index < names.Count(); index ++) {
         if (index > 0) {
-          output.u(";");
+          output.Append(";");
         }
-        output.u(names.u(index));
+        output.Append(names.Get(index));
       }
     }
 
     void AppendCanonicalHeaders(TextBuffer output, ParamList names, ParamList values) {
-      for (int index = 0; index < names.s(); index ++) {
-        output.u(names.u(index));
-        output.u(":");
-        output.u(values.u(index));
-        output.u("\n");
+      for (int index = 0; index < names.Count(); index ++) {
+        output.Append(names.Get(index));
+        output.Append(":");
+        output.Append(values.Get(index));
+        output.Append("\n");
       }
     }
 
     protected internal void ClearQueryParams() {
-      queryNames.j();
-      queryValues.j();
+      queryNames.Clear();
+      queryValues.Clear();
     }
 
     protected internal void ClearHeaders() {
-      headerNames.j();
-      headerValues.j();
+      headerNames.Clear();
+      headerValues.Clear();
     }
 
     protected internal void AddHeader(string name, string value) {
-      headerNames.c(name);
-      headerValues.c(value);
+      headerNames.Add(name);
+      headerValues.Add(value);
     }
 
     protected internal void GetHeaderValue(string name, TextBuffer value)  {
       TextBuffer prefix = new TextBuffer();
       TextBuffer headers = new TextBuffer();
 
-      prefix.v(name);
-      prefix.u(": ");
+      prefix.SetText(name);
+      prefix.Append(": ");
 
-      headers.v(sz());
-      int start = headers.JM(prefix.s());
+      headers.SetText(GetResponseHeaders());
+      int start = headers.IndexOf(prefix.GetText());
       if(start >= 0) {
-        start += prefix.A();
-        int end = headers.O("\r\n", start);
+        start += prefix.GetLength();
+        int end = headers.IndexOf("\r\n", start);
         if (end > start) {
-          headers.X(start, end);
-          value.v(headers.s());
+          headers.KeepRange(start, end);
+          value.SetText(headers.GetText());
         }
       }
     }
@@ -817,97 +817,97 @@ namespace GraphMail {
 
       SignatureCalculator.GetTimestamps(dateHeader, amzDate);
 
-      this.AddHeader("Date", dateHeader.s());
-      this.AddHeader("x-amz-date", amzDate.s());
-      versionHeader.v("x-amz-");
-      versionHeader.u(this.serviceName.s());
-      versionHeader.u("-version");
-      if (!HasHeader(versionHeader.s())) {
-        AddHeader(versionHeader.s(), this.GetApiVersion());
+      this.AddHeader("Date", dateHeader.GetText());
+      this.AddHeader("x-amz-date", amzDate.GetText());
+      versionHeader.SetText("x-amz-");
+      versionHeader.Append(this.serviceName.GetText());
+      versionHeader.Append("-version");
+      if (!HasHeader(versionHeader.GetText())) {
+        AddHeader(versionHeader.GetText(), this.GetApiVersion());
       }
       ParamList names = new ParamList();
       ParamList values = new ParamList();
       TextBuffer lowerName = new TextBuffer();
 
-      for (int index = 0; index < headerNames.s(); index ++) {
-        lowerName.v(headerNames.u(index));
-        lowerName.X();
-        names.c(lowerName.s());
-        values.c(headerValues.u(index));
+      for (int index = 0; index < headerNames.Count(); index ++) {
+        lowerName.SetText(headerNames.Get(index));
+        lowerName.ToLower();
+        names.Add(lowerName.GetText());
+        values.Add(headerValues.Get(index));
       }
       this.AppendHost(host);
-      names.c("host");
-      values.c(host.s());
+      names.Add("host");
+      values.Add(host.GetText());
       this.SortHeaders(names, values);
       this.AppendSignedHeaders(signedHeaders, names);
       TextBuffer canonicalRequest = new TextBuffer();
       TextBuffer canonicalPath = new TextBuffer();
-      canonicalRequest.u(this.GetRequestVerb());
-      canonicalRequest.u("\n");
-      canonicalPath.v(this.GetResourcePath());
-      if (canonicalPath.A() == 0 || ! canonicalPath.Ju("/")) canonicalPath.j("/%s", this.GetResourcePath());
+      canonicalRequest.Append(this.GetRequestVerb());
+      canonicalRequest.Append("\n");
+      canonicalPath.SetText(this.GetResourcePath());
+      if (canonicalPath.GetLength() == 0 || ! canonicalPath.StartsWith("/")) canonicalPath.SetFormatted("/%s", this.GetResourcePath());
       if (decodeSlashes) {
-        canonicalPath.f("%2F", "/");
+        canonicalPath.Replace("%2F", "/");
       }
-      canonicalRequest.u(canonicalPath.s());
-      canonicalRequest.u("\n");
+      canonicalRequest.Append(canonicalPath.GetText());
+      canonicalRequest.Append("\n");
       AppendCanonicalQuery(canonicalRequest);
       this.AppendCanonicalHeaders(canonicalRequest, names, values);
-      canonicalRequest.u("\n");
-      canonicalRequest.u(signedHeaders.s());
-      canonicalRequest.u("\n");
-      canonicalRequest.u(payloadHash);
+      canonicalRequest.Append("\n");
+      canonicalRequest.Append(signedHeaders.GetText());
+      canonicalRequest.Append("\n");
+      canonicalRequest.Append(payloadHash);
       TextBuffer stringToSign = new TextBuffer();
-      stringToSign.u("AWS4-HMAC-SHA256\n");
-      stringToSign.u(amzDate.s());
-      stringToSign.u("\n");
+      stringToSign.Append("AWS4-HMAC-SHA256\n");
+      stringToSign.Append(amzDate.GetText());
+      stringToSign.Append("\n");
       TextBuffer scope = new TextBuffer();
       TextBuffer dateStamp = new TextBuffer();
-      dateStamp.v(amzDate.s());
-      dateStamp.X(0, 8);
-      scope.v(dateStamp.s());
-      scope.u("/");
-      scope.u(this.region.s());
-      scope.u("/");
-      scope.u(this.serviceName.s());
-      scope.u("/aws4_request");
-      stringToSign.u(scope.s());
-      stringToSign.u("\n");
+      dateStamp.SetText(amzDate.GetText());
+      dateStamp.KeepRange(0, 8);
+      scope.SetText(dateStamp.GetText());
+      scope.Append("/");
+      scope.Append(this.region.GetText());
+      scope.Append("/");
+      scope.Append(this.serviceName.GetText());
+      scope.Append("/aws4_request");
+      stringToSign.Append(scope.GetText());
+      stringToSign.Append("\n");
       TextBuffer requestHash = new TextBuffer();
       HashSha256(canonicalRequest, requestHash);
-      stringToSign.u(requestHash.s());
+      stringToSign.Append(requestHash.GetText());
       TextBuffer signingKey = new TextBuffer();
       TextBuffer hmac = new TextBuffer();
-      signingKey.u("AWS4");
-      signingKey.u(this.GetSecretKey());
-      ComputeHmacSha256(signingKey, dateStamp.s(), hmac);
-      signingKey.p(hmac.s(), hmac.A());
-      ComputeHmacSha256(signingKey, this.region.s(), hmac);
-      signingKey.p(hmac.s(), hmac.A());
-      ComputeHmacSha256(signingKey, this.serviceName.s(), hmac);
-      signingKey.p(hmac.s(), hmac.A());
+      signingKey.Append("AWS4");
+      signingKey.Append(this.GetSecretKey());
+      ComputeHmacSha256(signingKey, dateStamp.GetText(), hmac);
+      signingKey.SetText(hmac.GetText(), hmac.GetLength());
+      ComputeHmacSha256(signingKey, this.region.GetText(), hmac);
+      signingKey.SetText(hmac.GetText(), hmac.GetLength());
+      ComputeHmacSha256(signingKey, this.serviceName.GetText(), hmac);
+      signingKey.SetText(hmac.GetText(), hmac.GetLength());
       ComputeHmacSha256(signingKey, "aws4_request", hmac);
-      signingKey.p(hmac.s(), hmac.A());
-      ComputeHmacSha256(signingKey, stringToSign.s(), hmac);
+      signingKey.SetText(hmac.GetText(), hmac.GetLength());
+      ComputeHmacSha256(signingKey, stringToSign.GetText(), hmac);
       TextBuffer signature = new TextBuffer();
       EncodeBase64Digest(hmac, signature);
-      authorization.v("AWS4-HMAC-SHA256 Credential=");
-      authorization.u(this.GetAccessKeyId());
-      authorization.u("/");
-      authorization.u(scope.s());
-      authorization.u(",SignedHeaders=");
-      authorization.u(signedHeaders.s());
-      authorization.u(",Signature=");
-      authorization.u(signature.s());
-      AddHeader("Authorization", authorization.s());
+      authorization.SetText("AWS4-HMAC-SHA256 Credential=");
+      authorization.Append(this.GetAccessKeyId());
+      authorization.Append("/");
+      authorization.Append(scope.GetText());
+      authorization.Append(",SignedHeaders=");
+      authorization.Append(signedHeaders.GetText());
+      authorization.Append(",Signature=");
+      authorization.Append(signature.GetText());
+      AddHeader("Authorization", authorization.GetText());
     }
 
     protected internal void ComputeHmacSha256(TextBuffer key, string data, TextBuffer output)  {
       TextBuffer keyCopy = new TextBuffer();
       TextBuffer message = new TextBuffer();
-      keyCopy.p(key.s(), key.A());
-      message.v(data);
-      output.u();
+      keyCopy.SetText(key.GetText(), key.GetLength());
+      message.SetText(data);
+      output.Clear();
       signatureCalculator.ComputeHmacCore(keyCopy, message, "SHA256", output, false);
     }
 
@@ -916,7 +916,7 @@ namespace GraphMail {
     }
 
     protected internal void HashWithAlgorithm(TextBuffer data, string algorithm, int encoding, TextBuffer output) {
-      byte[] bytes = MailUtils.JN(data.s());
+      byte[] bytes = MailUtils.ToRawBytes(data.GetText());
       byte[] hash = new byte[0];
       try {
         hash = HmacProvider.v(algorithm, bytes);
@@ -924,32 +924,32 @@ namespace GraphMail {
       catch(Exception) {
         throw new MailException(601, "Error when using hashing data with hash method '" + algorithm + "'.");
       }
-      output.u();
+      output.Clear();
       if (encoding == 0) {
-        output.s(hash);}
+        output.SetRawBytes(hash);}
       else if (encoding == 1) {
         TextBuffer raw = new TextBuffer();
-        raw.s(hash);
+        raw.SetRawBytes(hash);
         EncodeBase64Digest(raw, output);
       }
       else if (encoding == 2) {
-        output.M(hash, hash.Length);
+        output.SetHex(hash, hash.Length);
       }
     }
 
 
       protected internal void EncodeBase64Digest(TextBuffer data, TextBuffer output) {
-      byte[] bytes = MailUtils.JN(data.s());
+      byte[] bytes = MailUtils.ToRawBytes(data.GetText());
       byte[] encoded = Base64Encoder.b(bytes, false);
-      output.u(MailUtils.bY(encoded, "US-ASCII"));
+      output.Append(MailUtils.DecodeText(encoded, "US-ASCII"));
     }
 
     protected internal override void WriteHeaders(HeaderWriter writer)  {
-      for (int index = 0; index < headerNames.s(); index ++) {
-        writer.gN(headerNames.u(index));
-        writer.gN(": ");
-        writer.gN(headerValues.u(index));
-        writer.gN("\r\n");
+      for (int index = 0; index < headerNames.Count(); index ++) {
+        writer.Write(headerNames.Get(index));
+        writer.Write(": ");
+        writer.Write(headerValues.Get(index));
+        writer.Write("\r\n");
       }
     }
   }
@@ -966,19 +966,19 @@ namespace GraphMail {
     }
 
     public int SetCanonicalString(string key) {
-      return this.signingKey.v(key);
+      return this.signingKey.SetText(key);
     }
 
     public int AddParameter(string name, string value) {
-      this.paramNames.c(name);
-      this.paramValues.c(value);
+      this.paramNames.Add(name);
+      this.paramValues.Add(value);
       return 0;
     }
 
     public int ResetParameters() {
-      this.paramNames.j();
-      this.paramValues.j();
-      this.signingKey.u();
+      this.paramNames.Clear();
+      this.paramValues.Clear();
+      this.signingKey.Clear();
       this.hashMode = 0;
       return 0;
     }
@@ -988,27 +988,27 @@ namespace GraphMail {
       TextBuffer stringToSign = new TextBuffer();
       TextBuffer host = new TextBuffer();
       TextBuffer path = new TextBuffer();
-      host.v(url);
-      int pos = host.JM("://");
+      host.SetText(url);
+      int pos = host.IndexOf("://");
       if (pos > -1) {
-        host.Ja(pos + 3);
+        host.RemoveStart(pos + 3);
       }
-      pos = host.JM("/");
+      pos = host.IndexOf("/");
       if (pos > -1) {
-        path.JH(host);
-        path.Ja(pos);
-        host.X(0, pos);
+        path.CopyFrom(host);
+        path.RemoveStart(pos);
+        host.KeepRange(0, pos);
       }
-      if(path.A() == 0) path.u("/");
-      stringToSign.v(method);
-      stringToSign.u("\n");
-      stringToSign.u(host.s());
-      stringToSign.u("\n");
-      stringToSign.u(path.s());
-      stringToSign.u("\n");
-      stringToSign.u(query);
+      if(path.GetLength() == 0) path.Append("/");
+      stringToSign.SetText(method);
+      stringToSign.Append("\n");
+      stringToSign.Append(host.GetText());
+      stringToSign.Append("\n");
+      stringToSign.Append(path.GetText());
+      stringToSign.Append("\n");
+      stringToSign.Append(query);
       ComputeHmacBase64(this.signingKey, stringToSign, this.hashMode == 1 ? "SHA256" : "SHA1", signature);
-      return output.v(signature.s());
+      return output.SetText(signature.GetText());
     }
 
     public int ComputeHmacBase64(TextBuffer key, TextBuffer data, string algorithm, TextBuffer output) {
@@ -1019,41 +1019,41 @@ namespace GraphMail {
       TextBuffer result = new TextBuffer();
       try {
         if (encode) {
-          result.v(MailUtils.JP(MailUtils.O(HmacProvider.s("hmac" + algorithm, key.j(), data.j()))));
+          result.SetText(MailUtils.ToRawText(MailUtils.Base64EncodeToBytes(HmacProvider.s("hmac" + algorithm, key.GetRawBytes(), data.GetRawBytes()))));
         }
         else {
-          result.v(MailUtils.JP(HmacProvider.s("hmac" + algorithm, key.j(), data.j())));
+          result.SetText(MailUtils.ToRawText(HmacProvider.s("hmac" + algorithm, key.GetRawBytes(), data.GetRawBytes())));
         }
       }
       catch(Exception) {
         throw new MailException(602, "Cryptographic packages not available, unable to compute HMAC");
       }
-      return output.p(result.s(), result.A());
+      return output.SetText(result.GetText(), result.GetLength());
     }
 
     int BuildCanonicalQuery(TextBuffer output)  {
-      output.u();
+      output.Clear();
       TextBuffer firstName = new TextBuffer();
       TextBuffer secondName = new TextBuffer();
       TextBuffer firstValue = new TextBuffer();
       TextBuffer secondValue = new TextBuffer();
-      for (int first = 0; first < paramNames.s() - 1; first ++) {
-        for (int second = first + 1; second < paramNames.s(); second ++) {
-          firstName.v(paramNames.u(first));
-          firstValue.v(paramValues.u(first));
-          secondName.v(paramNames.u(second));
-          secondValue.v(paramValues.u(second));
-          if(CompareOrdinal(firstName.s(), secondName.s()) > 0) {
-            paramNames.n(first, secondName.s());
-            paramNames.n(second, firstName.s());
-            paramValues.n(first, secondValue.s());
-            paramValues.n(second, firstValue.s());
+      for (int first = 0; first < paramNames.Count() - 1; first ++) {
+        for (int second = first + 1; second < paramNames.Count(); second ++) {
+          firstName.SetText(paramNames.Get(first));
+          firstValue.SetText(paramValues.Get(first));
+          secondName.SetText(paramNames.Get(second));
+          secondValue.SetText(paramValues.Get(second));
+          if(CompareOrdinal(firstName.GetText(), secondName.GetText()) > 0) {
+            paramNames.Set(first, secondName.GetText());
+            paramNames.Set(second, firstName.GetText());
+            paramValues.Set(first, secondValue.GetText());
+            paramValues.Set(second, firstValue.GetText());
           }
         }
       }
-      for (int index = 0; index < paramNames.s(); index ++) {
-        if (output.A() > 0) {
-          output.u("&");
+      for (int index = 0; index < paramNames.Count(); index ++) {
+        if (output.GetLength() > 0) {
+          output.Append("&");
         }
         bool[] safeChars = new bool[] {
           false, false, false, false, false, false, false, false, false, false, false, false, false, true, true, 
@@ -1063,9 +1063,9 @@ namespace GraphMail {
           false, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, 
           true, true, true, true, true, true, true, true, true, true, false, false, false, true, false
         };
-        output.Jg(paramNames.u(index));
-        output.u("=");
-        output.z(paramValues.u(index), safeChars);
+        output.AppendPercentEncoded(paramNames.Get(index));
+        output.Append("=");
+        output.AppendPercentEncoded(paramValues.Get(index), safeChars);
       }
       return 0;
     }
@@ -1076,28 +1076,28 @@ namespace GraphMail {
       TextBuffer encodedSignature = new TextBuffer();
       TextBuffer query = new TextBuffer();
       this.BuildCanonicalQuery(canonicalQuery);
-      this.ComputeHmacSignature(url, canonicalQuery.s(), signature, method);
+      this.ComputeHmacSignature(url, canonicalQuery.GetText(), signature, method);
       this.BuildQueryString(query);
-      output.u(query.s());
-      encodedSignature.Jg(signature.s());
-      output.u("&Signature=");
-      output.u(encodedSignature.s());
+      output.Append(query.GetText());
+      encodedSignature.AppendPercentEncoded(signature.GetText());
+      output.Append("&Signature=");
+      output.Append(encodedSignature.GetText());
       return 0;
     }
 
     public int BuildQueryString(TextBuffer output)  {
-      output.u();
-      for (int index = 0; index < paramNames.s(); index ++) {
-        if (output.A() > 0) {
-          output.u("&");
+      output.Clear();
+      for (int index = 0; index < paramNames.Count(); index ++) {
+        if (output.GetLength() > 0) {
+          output.Append("&");
         }
         TextBuffer name = new TextBuffer();
         TextBuffer value = new TextBuffer();
-        name.v(paramNames.u(index));
-        value.v(paramValues.u(index));
-        output.u(name.s());
-        output.I('=');
-        output.Jg(value.s());
+        name.SetText(paramNames.Get(index));
+        value.SetText(paramValues.Get(index));
+        output.Append(name.GetText());
+        output.AppendChar('=');
+        output.AppendPercentEncoded(value.GetText());
       }
       return 0;
     }
@@ -1105,33 +1105,33 @@ namespace GraphMail {
     public int AddTimestampParam() {
       TextBuffer timestamp = new TextBuffer();
       GetIso8601Timestamp(timestamp);
-      this.paramNames.c("Timestamp");
-      this.paramValues.c(timestamp.s());
+      this.paramNames.Add("Timestamp");
+      this.paramValues.Add(timestamp.GetText());
       return 0;
     }
 
     public static int GetTimestamps(TextBuffer dateHeader, TextBuffer amzDate) {
       System.DateTime now = System.DateTime.UtcNow;
-      amzDate.v(now.ToString("yyyyMMddTHHmmssZ", System.Globalization.CultureInfo.InvariantCulture));
-      dateHeader.v(now.ToString("R"));
+      amzDate.SetText(now.ToString("yyyyMMddTHHmmssZ", System.Globalization.CultureInfo.InvariantCulture));
+      dateHeader.SetText(now.ToString("R"));
       return 0;
     }
 
     public static int GetIso8601Timestamp(TextBuffer output) {
-      output.v(System.DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", System.Globalization.CultureInfo.InvariantCulture));
+      output.SetText(System.DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", System.Globalization.CultureInfo.InvariantCulture));
       return 0;
     }
 
     public static int CompareOrdinal(string first, string second) {
-      return MailUtils.bL(first, second);
+      return MailUtils.CompareOrdinal(first, second);
     }
 
     public override int CompareKeys(string first, string second) {
-      return MailUtils.bo(first, second);
+      return MailUtils.CompareIgnoreCase(first, second);
     }
 
     public override int CompareKeysPrefix(string first, string second, int length) {
-      return MailUtils.q(first, 0, length).Equals(MailUtils.q(second, 0, length)) ? 0 : 1;
+      return MailUtils.SubstringRange(first, 0, length).Equals(MailUtils.SubstringRange(second, 0, length)) ? 0 : 1;
     }
   }
 }

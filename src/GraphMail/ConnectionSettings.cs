@@ -24,13 +24,13 @@ namespace GraphMail
 
 		public ConnectionSettings()
 		{
-			name.b("");
+			name.SetText("");
 			port = 0;
-			host.b("");
-			account.b("");
+			host.SetText("");
+			account.SetText("");
 			secure = false;
-			secret.b("");
-			database.b("");
+			secret.SetText("");
+			database.SetText("");
 		}
 
 		/// <summary>
@@ -38,32 +38,32 @@ namespace GraphMail
 		/// </summary>
 		public ConnectionSettings(string nameValue, int portValue, string hostValue, string accountValue, bool secureValue, string secretValue, string databaseValue)
 		{
-			name.b(nameValue);
+			name.SetText(nameValue);
 			port = portValue;
-			host.b(hostValue);
-			account.b(accountValue);
+			host.SetText(hostValue);
+			account.SetText(accountValue);
 			secure = secureValue;
-			secret.b(secretValue);
-			database.b(databaseValue);
+			secret.SetText(secretValue);
+			database.SetText(databaseValue);
 		}
 		#endregion
 		
 		#region Public Methods
 		public bool IsSecure() { return secure; }
 		public int GetPort() { return port; }
-		public string GetName() { return name.b(); }
-		public string GetHost() { return host.b(); }
-		public string GetAccount() { return account.b(); }
-		public string GetSecret() { return secret.b(); }
-		public string GetDatabase() { return database.b(); }
+		public string GetName() { return name.GetText(); }
+		public string GetHost() { return host.GetText(); }
+		public string GetAccount() { return account.GetText(); }
+		public string GetSecret() { return secret.GetText(); }
+		public string GetDatabase() { return database.GetText(); }
 
 		public void SetSecure(bool value) { secure = value; }
 		public void SetPort(int value) { port = value; }
-		public void SetName(string value) { name.b(value); }
-		public void SetHost(string value) { host.b(value); }
-		public void SetAccount(string value) { account.b(value); }
-		public void SetSecret(string value) { secret.b(value); }
-		public void SetDatabase(string value) { database.b(value); }
+		public void SetName(string value) { name.SetText(value); }
+		public void SetHost(string value) { host.SetText(value); }
+		public void SetAccount(string value) { account.SetText(value); }
+		public void SetSecret(string value) { secret.SetText(value); }
+		public void SetDatabase(string value) { database.SetText(value); }
 		#endregion
 
 		#region ICloneable Members
@@ -72,7 +72,7 @@ namespace GraphMail
 			// The copy gets its own holder objects from the field initializers and only receives
 			// the current text values, so later setters on either instance do not affect the
 			// other.
-			return new ConnectionSettings(name.b(), port, host.b(), account.b(), secure, secret.b(), database.b());
+			return new ConnectionSettings(name.GetText(), port, host.GetText(), account.GetText(), secure, secret.GetText(), database.GetText());
 		}
 
 		#endregion

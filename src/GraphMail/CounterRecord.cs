@@ -23,7 +23,7 @@ namespace GraphMail
 			end = endValue;
 			offset = offsetValue;
 			length = lengthValue;
-			label.b(labelValue);
+			label.SetText(labelValue);
 		}
 
 		public CounterRecord()
@@ -32,7 +32,7 @@ namespace GraphMail
 			end = 0;
 			offset = 0;
 			length = 0;
-			label.b("");
+			label.SetText("");
 
 		}
 
@@ -41,13 +41,13 @@ namespace GraphMail
 		public long ReadEnd() { return end; }
 		public long ReadOffset() { return offset; }
 		public long ReadLength() { return length; }
-		public string ReadLabel() { return label.b(); }
+		public string ReadLabel() { return label.GetText(); }
 
 		public void WriteStart(long value) { start = value; }
 		public void WriteEnd(long value) { end = value; }
 		public void WriteOffset(long value) { offset = value; }
 		public void WriteLength(long value) { length = value; }
-		public void WriteLabel(string value) { label.b(value); }
+		public void WriteLabel(string value) { label.SetText(value); }
 
 		#endregion
 
@@ -57,7 +57,7 @@ namespace GraphMail
 		{
 			// The arguments must keep the constructor's order of start, end, offset, length,
 			// label, or the copy gets its counters shuffled.
-			return new CounterRecord(start, end, offset, length, label.b());
+			return new CounterRecord(start, end, offset, length, label.GetText());
 		}
 
 		#endregion

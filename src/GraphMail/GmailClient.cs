@@ -64,7 +64,7 @@ namespace GraphMail
 				this.events = (IMailComponentHost)owner;
 			}
 
-			be("application/json");
+			SetContentType("application/json");
 			this.json = new JsonDocument(null, context);
 			this.requestJson = new JsonDocument(null, context);
 			this.mimeBuilder = new MimeBuilder(null, context);
@@ -213,12 +213,12 @@ namespace GraphMail
 
 		public byte[] GetRawBytes()
 		{
-			return this.rawBuffer.j();
+			return this.rawBuffer.ToArray();
 		}
 
 		public byte[] GetAttachmentBytes()
 		{
-			return this.attachmentBuffer.j();
+			return this.attachmentBuffer.ToArray();
 		}
 
 		public ItemList GetParts()
@@ -279,60 +279,60 @@ namespace GraphMail
 			this.mimeBuilder.M();
 			this.base64.c();
 			this.oauthClient.k("https://accounts.google.com/o/oauth2/auth", "https://accounts.google.com/o/oauth2/token", "https://www.googleapis.com/auth/gmail.readonly https://www.googleapis.com/auth/gmail.modify https://www.googleapis.com/auth/gmail.compose https://mail.google.com/");
-			base.y();
+			base.ResetHttpState();
 		}
 
 		protected internal override string GetOrSetSetting(ConfigQuery setting)
 		{
-			if (setting.s("MessagePageSize"))
+			if (setting.IsNamed("MessagePageSize"))
 			{
-				if (setting.u())
+				if (setting.IsRead())
 				{
 					// ToString never returns null, so the coalesce has no effect.
 					return this.messagePageSize.ToString() ?? "";
 				}
-				this.messagePageSize = setting.d();
+				this.messagePageSize = setting.GetIntValue();
 			}
-			else if (setting.s("IncludeSpamTrash"))
+			else if (setting.IsNamed("IncludeSpamTrash"))
 			{
-				if (setting.u())
+				if (setting.IsRead())
 				{
 					return this.includeSpamTrash.ToString() ?? "";
 				}
-				this.includeSpamTrash = setting.X();
+				this.includeSpamTrash = setting.GetBoolValue();
 			}
-			else if (setting.s("ResolveLabelNames"))
+			else if (setting.IsNamed("ResolveLabelNames"))
 			{
-				if (setting.u())
+				if (setting.IsRead())
 				{
 					return this.resolveLabelNames.ToString() ?? "";
 				}
-				this.resolveLabelNames = setting.X();
+				this.resolveLabelNames = setting.GetBoolValue();
 			}
-			else if (setting.s("ResponseType"))
+			else if (setting.IsNamed("ResponseType"))
 			{
-				if (setting.u())
+				if (setting.IsRead())
 				{
 					return this.responseType.ToString() ?? "";
 				}
-				this.responseType = setting.d();
+				this.responseType = setting.GetIntValue();
 			}
-			else if (setting.s("MIMEMessage"))
+			else if (setting.IsNamed("MIMEMessage"))
 			{
-				if (setting.u()) return this.mimeMessage;
-				this.mimeMessage = setting.M();
+				if (setting.IsRead()) return this.mimeMessage;
+				this.mimeMessage = setting.GetValue();
 			}
-			else if (setting.s("MessageReplyTo"))
+			else if (setting.IsNamed("MessageReplyTo"))
 			{
-				if (setting.u()) return this.replyTo;
-				this.replyTo = setting.M();
+				if (setting.IsRead()) return this.replyTo;
+				this.replyTo = setting.GetValue();
 			}
-			else if (setting.s("XPath"))
+			else if (setting.IsNamed("XPath"))
 			{
-				if (setting.u()) return this.json.w();
-				this.json.u(setting.M());
+				if (setting.IsRead()) return this.json.w();
+				this.json.u(setting.GetValue());
 			}
-			else if (setting.s("XText") && setting.u())
+			else if (setting.IsNamed("XText") && setting.IsRead())
 			{
 				return this.json.t();
 			}
@@ -340,15 +340,15 @@ namespace GraphMail
 			{
 				return this.oauthClient.H(setting);
 			}
-			else if (setting.s("LogLevel"))
+			else if (setting.IsNamed("LogLevel"))
 			{
 				// Setting LogLevel passes the value to the OAuth client too, before the base class
 				// applies it.
-				if (setting.u()) return base.GetOrSetSetting(setting);
+				if (setting.IsRead()) return base.GetOrSetSetting(setting);
 				this.oauthClient.H(setting);
 				return base.GetOrSetSetting(setting);
 			}
-			else if (setting.s("SentMessageID") && setting.u())
+			else if (setting.IsNamed("SentMessageID") && setting.IsRead())
 			{
 				return this.sentMessageId;
 			}
@@ -374,7 +374,7 @@ namespace GraphMail
 
 		public void SearchMessages(string searchKey)
 		{
-			if (MailUtils.gJ(searchKey))
+			if (MailUtils.IsNullOrEmpty(searchKey))
 				throw new MailException(1301, "Error: The search key cannot be null.");
 
 			ListItems(7, searchKey, null);
@@ -382,7 +382,7 @@ namespace GraphMail
 
 		public override void TrashMessage(string messageId)
 		{
-			if (MailUtils.gJ(messageId))
+			if (MailUtils.IsNullOrEmpty(messageId))
 				throw new MailException(1301, "Error: The message ID cannot be null.");
 
 			// Draft ids start with "r"; this call works on messages only.
@@ -396,7 +396,7 @@ namespace GraphMail
 
 		public void BatchDeleteMessages(string messageIds)
 		{
-			if (MailUtils.gJ(messageIds))
+			if (MailUtils.IsNullOrEmpty(messageIds))
 				throw new MailException(1301, "Error: The message IDs cannot be null.");
 
 			int kind = 11;
@@ -406,7 +406,7 @@ namespace GraphMail
 
 		public void UntrashMessage(string messageId)
 		{
-			if (MailUtils.gJ(messageId))
+			if (MailUtils.IsNullOrEmpty(messageId))
 				throw new MailException(1301, "Error: The message ID cannot be null.");
 
 			int kind = 12;
@@ -416,7 +416,7 @@ namespace GraphMail
 
 		public void SendDraft(string draftId)
 		{
-			if (MailUtils.gJ(draftId))
+			if (MailUtils.IsNullOrEmpty(draftId))
 				throw new MailException(1301, "Error: The draft ID cannot be null.");
 
 			int kind = 13;
@@ -426,7 +426,7 @@ namespace GraphMail
 
 		public void DeleteDraft(string draftId)
 		{
-			if (MailUtils.gJ(draftId))
+			if (MailUtils.IsNullOrEmpty(draftId))
 				throw new MailException(1301, "Error: The draft ID cannot be null.");
 
 			int kind = 15;
@@ -503,7 +503,7 @@ namespace GraphMail
 				// After the listing, each entry is fetched again one by one using its id, so a page of
 				// N results costs N+1 requests. This is skipped for responseType 4 and for thread
 				// listings, which already return full messages.
-				if (this.responseType != 4 && MailUtils.gJ(threadId))
+				if (this.responseType != 4 && MailUtils.IsNullOrEmpty(threadId))
 				{
 					for (int index = 0; index < this.messages.Count; index++)
 					{
@@ -526,7 +526,7 @@ namespace GraphMail
 
 		public void GetMessage(string messageId)
 		{
-			if (MailUtils.gJ(messageId))
+			if (MailUtils.IsNullOrEmpty(messageId))
 				throw new MailException(1301, "Error: The message id cannot be null.");
 
 			if ((this.labels == null || this.labels.Count == 0) && this.resolveLabelNames)
@@ -538,7 +538,7 @@ namespace GraphMail
 
 		public void GetMessageMinimal(string messageId)
 		{
-			if (MailUtils.gJ(messageId))
+			if (MailUtils.IsNullOrEmpty(messageId))
 				throw new MailException(1301, "Error: The message id cannot be null.");
 
 			if ((this.labels == null || this.labels.Count == 0) && this.resolveLabelNames)
@@ -550,7 +550,7 @@ namespace GraphMail
 
 		public void GetMessageFull(string messageId)
 		{
-			if (MailUtils.gJ(messageId))
+			if (MailUtils.IsNullOrEmpty(messageId))
 				throw new MailException(1301, "Error: The message id cannot be null.");
 
 			if ((this.labels == null || this.labels.Count == 0) && this.resolveLabelNames)
@@ -562,7 +562,7 @@ namespace GraphMail
 
 		public void GetRawMessage(string messageId)
 		{
-			if (MailUtils.gJ(messageId))
+			if (MailUtils.IsNullOrEmpty(messageId))
 				throw new MailException(1301, "Error: The message id cannot be null.");
 
 			BuildRequestUrl(6, messageId);
@@ -571,10 +571,10 @@ namespace GraphMail
 
 		public void GetAttachment(string messageId, string attachmentId)
 		{
-			if (MailUtils.gJ(messageId))
+			if (MailUtils.IsNullOrEmpty(messageId))
 				throw new MailException(1301, "Error: The message id cannot be null.");
 
-			if (MailUtils.gJ(attachmentId))
+			if (MailUtils.IsNullOrEmpty(attachmentId))
 				throw new MailException(1301, "Error: The attachment id cannot be null.");
 
 			BuildRequestUrl(5, messageId, attachmentId);
@@ -583,13 +583,13 @@ namespace GraphMail
 
 		public void SendHttpRequest(string httpMethod, string url, string postData)
 		{
-			if (MailUtils.gJ(httpMethod))
+			if (MailUtils.IsNullOrEmpty(httpMethod))
 				throw new MailException(1301, "Error: http method cannot be null.");
 
-			if (MailUtils.gJ(url))
+			if (MailUtils.IsNullOrEmpty(url))
 				throw new MailException(1301, "Error: url cannot be null.");
 
-			bC(url);
+			SetUrl(url);
 			ProcessRequest(9, httpMethod, postData);
 		}
 
@@ -631,7 +631,7 @@ namespace GraphMail
 						// A thread id switches to the threads endpoint and sets isThreadRequest,
 						// which ProcessRequest clears after parsing. That request sends only a
 						// format and none of the paging or query parameters.
-						if (!MailUtils.gJ(threadId))
+						if (!MailUtils.IsNullOrEmpty(threadId))
 						{
 							url = url + "/me/threads/" + threadId;
 							this.isThreadRequest = true;
@@ -645,11 +645,11 @@ namespace GraphMail
 					{
 						query = "maxResults=" + this.messagePageSize.ToString();
 						query = query + "&includeSpamTrash=" + this.includeSpamTrash.ToString();
-						if (!MailUtils.gJ(extra))
-							query = query + "&q=" + TC(extra, true);
+						if (!MailUtils.IsNullOrEmpty(extra))
+							query = query + "&q=" + UrlEncode(extra, true);
 						// An empty page token starts a new listing and clears the collected
 						// messages; a non-empty token appends the next page to them.
-						if (MailUtils.gJ(this.pageToken))
+						if (MailUtils.IsNullOrEmpty(this.pageToken))
 						{
 							this.messages.Clear();
 						}
@@ -729,7 +729,7 @@ namespace GraphMail
 					break;
 			}
 
-			bC(url);
+			SetUrl(url);
 		}
 
 		private string GetFormatString()
@@ -763,7 +763,7 @@ namespace GraphMail
 		{
 			// A token is fetched automatically only when the OAuth client allows it and no access
 			// token has been set.
-			if (this.oauthClient.H() && this.oauthClient.y() && MailUtils.gJ(this.accessToken))
+			if (this.oauthClient.H() && this.oauthClient.y() && MailUtils.IsNullOrEmpty(this.accessToken))
 			{
 				this.oauthClient.k(false);
 				base.SetAccessToken(this.oauthClient.d());
@@ -775,7 +775,7 @@ namespace GraphMail
 				case 1:
 				case 7:
 				{
-					bu(1);
+					Send(1);
 					this.ParseResponse();
 					// The next page token is stored for the following call, and an empty value
 					// marks the last page. A response without a messages or drafts array leaves
@@ -856,11 +856,11 @@ namespace GraphMail
 					{
 						try
 						{
-							bW(1);
+							Send(1);
 						}
 						catch (MailException ex)
 						{
-							if (ex.q() == 151)
+							if (ex.GetCode() == 151)
 							{
 								break;
 							}
@@ -870,7 +870,7 @@ namespace GraphMail
 					}
 					else
 					{
-						bW(1);
+						Send(1);
 					}
 
 					this.ParseResponse();
@@ -920,14 +920,14 @@ namespace GraphMail
 				}
 
 				case 5:
-					bW(1);
+					Send(1);
 					this.ParseResponse();
 					this.json.u("/json");
 					this.ParseAttachmentData(this.json.I());
 					break;
 				case 6:
 				{
-					bW(1);
+					Send(1);
 					this.ParseResponse();
 					this.json.u("/json");
 					JsonNode node = this.json.I();
@@ -943,7 +943,7 @@ namespace GraphMail
 				}
 
 				case 8:
-					bW(1);
+					Send(1);
 					this.ParseResponse();
 					if (this.json.d("/json/messagesTotal"))
 					{
@@ -959,34 +959,34 @@ namespace GraphMail
 				{
 					string httpMethod = (string)arg;
 					string postData = (string)arg2;
-					if (!MailUtils.gJ(postData))
-						bH(MailUtils.Jw(postData));
-					this.dQ(httpMethod);
-					bW(2);
+					if (!MailUtils.IsNullOrEmpty(postData))
+						SetRequestData(MailUtils.EncodeUtf8(postData));
+					this.SetVerbOverride(httpMethod);
+					Send(2);
 					this.ParseResponse();
 					break;
 				}
 
 				case 10:
-					bW(2);
+					Send(2);
 					RemoveMessageById((string)arg);
 					break;
 				case 15:
-					bW(6);
+					Send(6);
 					RemoveMessageById((string)arg);
 					break;
 				case 11:
 				{
 					string ids = (string)arg;
-					bH(MailUtils.Jw(BuildBatchDeleteJson(ids)));
-					bW(2);
-					foreach (string id in MailUtils.w(ids, ";", true))
+					SetRequestData(MailUtils.EncodeUtf8(BuildBatchDeleteJson(ids)));
+					Send(2);
+					foreach (string id in MailUtils.SplitList(ids, ";", true))
 						RemoveMessageById(id);
 					break;
 				}
 
 				case 12:
-					bW(2);
+					Send(2);
 					break;
 				case 13:
 				{
@@ -994,8 +994,8 @@ namespace GraphMail
 					this.requestJson.p();
 					this.requestJson.u("id", (string)arg, JsonDocument.ValueString);
 					this.requestJson.q();
-					bH(MailUtils.Jw(this.requestJson.r()));
-					bW(2);
+					SetRequestData(MailUtils.EncodeUtf8(this.requestJson.r()));
+					Send(2);
 					this.ParseResponse();
 					this.json.u("/json");
 					this.sentMessageId = ParseMessage(this.json.I()).GetSubject();
@@ -1003,8 +1003,8 @@ namespace GraphMail
 				}
 
 				case 14:
-					bH(MailUtils.Jw(BuildMessageJson(true)));
-					bW(2);
+					SetRequestData(MailUtils.EncodeUtf8(BuildMessageJson(true)));
+					Send(2);
 					this.ParseResponse();
 					this.json.u("/json");
 					this.messages.Insert(0, ParseMessage(this.json.I()));
@@ -1012,8 +1012,8 @@ namespace GraphMail
 				case 16:
 				case 17:
 				{
-					bH(MailUtils.Jw(BuildMessageJson(false)));
-					bW(2);
+					SetRequestData(MailUtils.EncodeUtf8(BuildMessageJson(false)));
+					Send(2);
 					this.ParseResponse();
 					this.json.u("/json");
 					this.sentMessageId = ParseMessage(this.json.I()).GetSubject();
@@ -1025,15 +1025,15 @@ namespace GraphMail
 				{
 					string labelNames = (string)arg2;
 					if (kind == 18)
-						bH(MailUtils.Jw(BuildModifyLabelsJson(labelNames, true)));
+						SetRequestData(MailUtils.EncodeUtf8(BuildModifyLabelsJson(labelNames, true)));
 					else
-						bH(MailUtils.Jw(BuildModifyLabelsJson(labelNames, false)));
-					bW(2);
+						SetRequestData(MailUtils.EncodeUtf8(BuildModifyLabelsJson(labelNames, false)));
+					Send(2);
 					break;
 				}
 
 				case 20:
-					bW(1);
+					Send(1);
 					this.ParseResponse();
 					this.json.u("/json/labels");
 					for (JsonNode node = this.json.I().r(); node != null; node = node.y())
@@ -1054,7 +1054,7 @@ namespace GraphMail
 			this.base64.c();
 			this.base64.t(false);
 			this.base64.b(Base64Encoder.FormatBase64Url);
-			this.base64.u(MailUtils.Jw(data));
+			this.base64.u(MailUtils.EncodeUtf8(data));
 			this.base64.j();
 			return this.base64.y();
 		}
@@ -1083,7 +1083,7 @@ namespace GraphMail
 			this.json.A(3);
 			// The whole response body is parsed; any previous document and XPath position are
 			// discarded first.
-			this.json.j(MailUtils.JO(sn()));
+			this.json.j(MailUtils.DecodeUtf8(GetResponseBody()));
 			this.json.d();
 		}
 
@@ -1118,7 +1118,7 @@ namespace GraphMail
 							// attachment's bytes remain in the buffer.
 							BuildRequestUrl(5, this.currentMessageId, attachmentId);
 							ProcessRequest(5);
-							part.SetContentId(this.decodeData ? MailUtils.JO(EncodeBase64(this.attachmentData)) : this.attachmentData);
+							part.SetContentId(this.decodeData ? MailUtils.DecodeUtf8(EncodeBase64(this.attachmentData)) : this.attachmentData);
 						}
 					}
 					else if (child.j("data") != null)
@@ -1126,7 +1126,7 @@ namespace GraphMail
 						string data = child.j("data").Wq();
 						if (this.decodeData)
 						{
-							part.SetContentId(MailUtils.JO(EncodeBase64(data)));
+							part.SetContentId(MailUtils.DecodeUtf8(EncodeBase64(data)));
 						}
 						else
 						{
@@ -1152,7 +1152,7 @@ namespace GraphMail
 		private MessageSummary ParseMessage(JsonNode messageNode)
 		{
 			MessageSummary message = new MessageSummary();
-			this.rawBuffer.M();
+			this.rawBuffer.Clear();
 			for (JsonNode child = messageNode.r(); child != null; child = child.y())
 			{
 				string name = child.d();
@@ -1197,7 +1197,7 @@ namespace GraphMail
 							string labelName = ((JsonNode)labelNodes[index]).Wq();
 							for (int labelIndex = 0; labelIndex < this.labels.Count; labelIndex++)
 							{
-								if (MailUtils.bs(labelName, ((LoginCredentials)this.labels[labelIndex]).GetUserName()))
+								if (MailUtils.EqualsIgnoreCase(labelName, ((LoginCredentials)this.labels[labelIndex]).GetUserName()))
 								{
 									labelName = ((LoginCredentials)this.labels[labelIndex]).GetPassword();
 									break;
@@ -1254,8 +1254,8 @@ namespace GraphMail
 				else if (name.Equals("raw"))
 				{
 					this.rawData = child.Wq();
-					this.rawBuffer.c(EncodeBase64(this.rawData));
-					this.rawMessage = this.rawBuffer.r();
+					this.rawBuffer.Append(EncodeBase64(this.rawData));
+					this.rawMessage = this.rawBuffer.ToRawText();
 				}
 			}
 
@@ -1280,7 +1280,7 @@ namespace GraphMail
 		private void ParseAttachmentData(JsonNode attachmentNode)
 		{
 			JsonNode child = attachmentNode.r();
-			this.attachmentBuffer.M();
+			this.attachmentBuffer.Clear();
 			this.attachmentData = "";
 			while (child != null)
 			{
@@ -1296,9 +1296,9 @@ namespace GraphMail
 			if (this.attachmentData.Length > 0)
 			{
 				if (this.decodeData)
-					this.attachmentBuffer.c(EncodeBase64(this.attachmentData));
+					this.attachmentBuffer.Append(EncodeBase64(this.attachmentData));
 				else
-					this.attachmentBuffer.G(this.attachmentData);
+					this.attachmentBuffer.AppendRawText(this.attachmentData);
 			}
 		}
 
@@ -1330,7 +1330,7 @@ namespace GraphMail
 				string data = payload.j("data").Wq();
 				if (this.decodeData)
 				{
-					part.SetContentId(MailUtils.JO(EncodeBase64(data)));
+					part.SetContentId(MailUtils.DecodeUtf8(EncodeBase64(data)));
 				}
 				else
 				{
@@ -1352,50 +1352,50 @@ namespace GraphMail
 			BinaryBuffer buffer = new BinaryBuffer();
 			if (this.mimeMessage.Length > 0)
 			{
-				buffer.G(this.mimeMessage);
+				buffer.AppendRawText(this.mimeMessage);
 			}
 			else
 			{
 				StringBuilder headerText = new StringBuilder();
-				if (!MailUtils.gJ(this.subject))
+				if (!MailUtils.IsNullOrEmpty(this.subject))
 				{
 					headerText.Append("Subject: ").Append(this.subject).Append("\n");
 				}
 
-				if (!MailUtils.gJ(this.from))
+				if (!MailUtils.IsNullOrEmpty(this.from))
 				{
 					headerText.Append("From: ").Append(this.from).Append("\n");
 				}
 
-				if (!MailUtils.gJ(this.to))
+				if (!MailUtils.IsNullOrEmpty(this.to))
 				{
 					headerText.Append("To: ").Append(this.to).Append("\n");
 				}
 
-				if (!MailUtils.gJ(this.cc))
+				if (!MailUtils.IsNullOrEmpty(this.cc))
 				{
 					headerText.Append("Cc: ").Append(this.cc).Append("\n");
 				}
 
-				if (!MailUtils.gJ(this.bcc))
+				if (!MailUtils.IsNullOrEmpty(this.bcc))
 				{
 					headerText.Append("Bcc: ").Append(this.bcc).Append("\n");
 				}
 
-				if (!MailUtils.gJ(this.replyTo))
+				if (!MailUtils.IsNullOrEmpty(this.replyTo))
 				{
 					headerText.Append("Reply-To: ").Append(this.replyTo).Append("\n");
 				}
 
-				if (!MailUtils.gJ(this.customHeaders))
+				if (!MailUtils.IsNullOrEmpty(this.customHeaders))
 				{
 					// Custom headers are "Name:Value" entries separated by commas. An entry whose
 					// value contains another colon splits into more than two pieces and is
 					// skipped.
-					string[] headerEntries = MailUtils.w(this.customHeaders, ",", true);
+					string[] headerEntries = MailUtils.SplitList(this.customHeaders, ",", true);
 					for (int index = 0; index < headerEntries.Length; index++)
 					{
-						string[] pair = MailUtils.w(headerEntries[index], ":", true);
+						string[] pair = MailUtils.SplitList(headerEntries[index], ":", true);
 						if (pair.Length != 2)
 							continue;
 
@@ -1405,7 +1405,7 @@ namespace GraphMail
 
 				this.mimeBuilder.M();
 				this.mimeBuilder.JE().Add(new MimePart());
-				if (MailUtils.bs(this.bodyType, "html"))
+				if (MailUtils.EqualsIgnoreCase(this.bodyType, "html"))
 				{
 					((MimePart)this.mimeBuilder.JE()[0]).PV("text/html");
 				}
@@ -1415,10 +1415,10 @@ namespace GraphMail
 				}
 
 				((MimePart)this.mimeBuilder.JE()[0]).PB(MimePart.EncodingQuotedPrintable);
-				((MimePart)this.mimeBuilder.JE()[0]).Px(MailUtils.Jw(this.body));
+				((MimePart)this.mimeBuilder.JE()[0]).Px(MailUtils.EncodeUtf8(this.body));
 				// Attachments are file paths separated by semicolons. When a part exposes a
 				// content id, it is wrapped in angle brackets.
-				string[] attachmentFiles = MailUtils.w(this.attachments, ";", true);
+				string[] attachmentFiles = MailUtils.SplitList(this.attachments, ";", true);
 				for (int index = 0; index < attachmentFiles.Length; index++)
 				{
 					MimePart attachmentPart = new MimePart(attachmentFiles[index]);
@@ -1432,12 +1432,12 @@ namespace GraphMail
 
 				this.mimeBuilder.Ja();
 				headerText.Append(this.mimeBuilder.Ju()).Append("\r\n\r\n");
-				buffer.c(MailUtils.Jw(headerText.ToString()));
-				buffer.c(this.mimeBuilder.JT());
+				buffer.Append(MailUtils.EncodeUtf8(headerText.ToString()));
+				buffer.Append(this.mimeBuilder.JT());
 			}
 
 			this.requestJson.p();
-			AddJsonField(this.requestJson, "raw", MailUtils.w(buffer.j()));
+			AddJsonField(this.requestJson, "raw", MailUtils.Base64UrlEncode(buffer.ToArray()));
 			this.requestJson.q();
 			if (asDraft)
 			{
@@ -1459,7 +1459,7 @@ namespace GraphMail
 			builder.Append("\": [\n");
 			// Ids are separated by semicolons. A draft id anywhere fails the whole call before any
 			// request is made.
-			string[] ids = MailUtils.w(messageIds, ";", true);
+			string[] ids = MailUtils.SplitList(messageIds, ";", true);
 			for (int index = 0; index < ids.Length; index++)
 			{
 				if (ids[index].StartsWith("r", StringComparison.Ordinal))
@@ -1485,14 +1485,14 @@ namespace GraphMail
 			builder.Append("\": [\n");
 			// Names are matched against the loaded labels by display name and sent as label ids.
 			// An unknown name throws before anything is sent.
-			string[] names = MailUtils.w(labelNames, ";", true);
+			string[] names = MailUtils.SplitList(labelNames, ";", true);
 			for (int index = 0; index < names.Length; index++)
 			{
 				bool found = false;
 				for (int labelIndex = 0; labelIndex < this.labels.Count; labelIndex++)
 				{
 					string labelName = ((LoginCredentials)this.labels[labelIndex]).GetPassword();
-					if (MailUtils.bs(labelName, names[index]))
+					if (MailUtils.EqualsIgnoreCase(labelName, names[index]))
 					{
 						builder.Append("\"").Append(((LoginCredentials)this.labels[labelIndex]).GetUserName()).Append("\"");
 						found = true;
@@ -1518,7 +1518,7 @@ namespace GraphMail
 
 		private void AddJsonField(JsonDocument document, string name, string value, int valueType)
 		{
-			if (!MailUtils.gJ(value))
+			if (!MailUtils.IsNullOrEmpty(value))
 			{
 				document.u(name, value, valueType);
 			}

@@ -39,7 +39,7 @@ namespace GraphMail {
         attachment.v( pathorfiledata );
 
         fileHandler = new FallbackHandler( pathorfiledata );
-        fileSize = fileHandler.r();
+        fileSize = fileHandler.GetLength();
         // The values passed to s mark which source supplied the size: 1 for the attachment's own
         // source, 2 for a file and 3 for in-memory data.
         attachment.s( 2 );
@@ -55,7 +55,7 @@ namespace GraphMail {
         // are tried in order; it is reported only if none of them gives a size.
         if( attachment.GetStream() != null ) {
           try {
-            fileSize = attachment.GetStream().KT();
+            fileSize = attachment.GetStream().GetLength();
             attachment.s( 1 );
           } catch( Exception ex ) {
             sizeError = ex;
@@ -67,10 +67,10 @@ namespace GraphMail {
           fileHandler = new FallbackHandler( attachment.TM() );
           // A file that fails this check is dropped instead of rejected, so the in-memory data
           // below can still supply the content.
-          if( !fileHandler.s() )
+          if( !fileHandler.Exists() )
             fileHandler = null;
           else {
-            fileSize = fileHandler.r();
+            fileSize = fileHandler.GetLength();
             attachment.s( 2 );
           }
         }
@@ -86,7 +86,7 @@ namespace GraphMail {
 
       // Only the path-argument branch can reach here with a handler that fails this check; the
       // fallback branch already cleared it.
-      if( ( fileHandler != null ) && !fileHandler.s() )
+      if( ( fileHandler != null ) && !fileHandler.Exists() )
         throw new CloudMailException2( 1301 , "Error: The input file does not exist." );
       // 157286400 bytes is 150 * 1024 * 1024, the 150M named in the message. The check runs before
       // the cast below, so a size that passed always fits in an int.
@@ -317,7 +317,7 @@ namespace GraphMail {
       // An empty destination is replaced with the root folder name rather than rejected, and a log
       // entry records the substitution.
       if( StringHelper.IsNullOrEmpty( destfolderid ) ) {
-        dC( "Dest Folder ID is null, use 'msgfolderroot' instead." );
+        LogWarning( "Dest Folder ID is null, use 'msgfolderroot' instead." );
         destfolderid = "msgfolderroot";
       }
 

@@ -80,7 +80,7 @@ namespace GraphMail
               this.ContentBase64 = StringHelper.MimeString(this.Uploader.r());
               // A file opened for this attachment is closed once it is encoded. A caller's stream is
               // left as it is.
-              if (this.ContentStream is ByteContentStream) this.ContentStream.Ko();
+              if (this.ContentStream is ByteContentStream) this.ContentStream.Close();
               return 21;
             case 25:
             case 26:
@@ -163,10 +163,10 @@ namespace GraphMail
             this.FileReader = new FallbackHandler(this.CurrentAttachment.TM());
             // For file content, values read from the file overwrite those on the attachment. The
             // name from the file is used only when none was given.
-            this.CurrentAttachment.sj(this.FileReader.u());
-            this.CurrentAttachment.u((int) this.FileReader.r());
+            this.CurrentAttachment.sj(this.FileReader.GetName());
+            this.CurrentAttachment.u((int) this.FileReader.GetLength());
             if (this.CurrentAttachment.TT().Length == 0)
-              this.CurrentAttachment.L(this.FileReader.u());
+              this.CurrentAttachment.L(this.FileReader.GetName());
             this.FileReader = null;
           }
           else

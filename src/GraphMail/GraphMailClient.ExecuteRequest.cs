@@ -12,13 +12,13 @@ namespace GraphMail {
     // the requests below carry the fresh value from oauthClient.A().
     if (oauthClient.H() && oauthClient.y() && StringHelper.IsNullOrEmpty(authorization)){
       await oauthClient.RefreshAsync(false);
-      d(oauthClient.d());
+      SetAuthorization(oauthClient.d());
     }
     switch (request){
       case 0:
       case 1:
       case 36: {
-        gU(!StringHelper.IsNullOrEmpty(preferHeader) ? "Prefer:" + preferHeader : "");
+        SetOtherHeaders(!StringHelper.IsNullOrEmpty(preferHeader) ? "Prefer:" + preferHeader : "");
         await HttpSendCodeAsync(1);
         await ParseResponseAsync();
         // When @odata.nextLink is absent, messagesNextLink is cleared to an empty string so the caller can
@@ -44,7 +44,7 @@ namespace GraphMail {
       case 2: {
         int maxPageSize = (int)arg1;
         // A size of zero or less sends no Prefer header, which leaves the page size to the server.
-        gU(maxPageSize > 0 ? "Prefer: odata.maxpagesize=" + maxPageSize.ToString() : "");
+        SetOtherHeaders(maxPageSize > 0 ? "Prefer: odata.maxpagesize=" + maxPageSize.ToString() : "");
         await HttpSendAsync(1);
         await ParseResponseAsync();
         bool hasNextLink = await responseJson.TryMoveToAsync("/json/@odata.nextLink");
@@ -71,7 +71,7 @@ namespace GraphMail {
       }
       case 3: {
         string nextToken = await BuildMessageJsonAsync();
-        bH(StringHelper.Utf8Bytes(nextToken));
+        SetRequestData(StringHelper.Utf8Bytes(nextToken));
         await HttpSendAsync(2);
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
@@ -89,7 +89,7 @@ namespace GraphMail {
         break;
       }
       case 7: {
-        gU(!StringHelper.IsNullOrEmpty(preferHeader) ? "Prefer:" + preferHeader : "");
+        SetOtherHeaders(!StringHelper.IsNullOrEmpty(preferHeader) ? "Prefer:" + preferHeader : "");
         await HttpSendAsync(1);
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
@@ -99,24 +99,24 @@ namespace GraphMail {
         break;
       }
       case 38: {
-        gU(!StringHelper.IsNullOrEmpty(preferHeader) ? "Prefer:" + preferHeader : "");
+        SetOtherHeaders(!StringHelper.IsNullOrEmpty(preferHeader) ? "Prefer:" + preferHeader : "");
         await HttpSendAsync(1);
-        messageContent.M();
-        messageContent.c(sn());
-        mimeContent = messageContent.r();
+        messageContent.Clear();
+        messageContent.Append(GetResponseBody());
+        mimeContent = messageContent.ToRawText();
         break;
       }
       case 8: {
         string messageJson = await SaveMessage((string)arg1);
-        bH(StringHelper.Utf8Bytes(messageJson));
+        SetRequestData(StringHelper.Utf8Bytes(messageJson));
         try {
           // The PATCH verb is reset in finally, so a failed update cannot leave later requests
           // sending PATCH.
-          dQ("PATCH");
+          SetVerbOverride("PATCH");
           await HttpSendAsync(2);
         }
         finally {
-          dQ("");
+          SetVerbOverride("");
         }
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
@@ -138,7 +138,7 @@ namespace GraphMail {
         await requestJson.OpenObjectAsync();
         await requestJson.WriteMemberAsync("destinationId", (string)arg1, 2);
         await requestJson.CloseObjectAsync();
-        bH(StringHelper.Utf8Bytes(requestJson.r()));
+        SetRequestData(StringHelper.Utf8Bytes(requestJson.r()));
         await HttpSendAsync(2);
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
@@ -147,7 +147,7 @@ namespace GraphMail {
       }
       case 12: {
         await requestJson.ResetAsync();
-        bH(StringHelper.Utf8Bytes(requestJson.r()));
+        SetRequestData(StringHelper.Utf8Bytes(requestJson.r()));
         await HttpSendAsync(2);
         break;
       }
@@ -180,15 +180,15 @@ namespace GraphMail {
             // Reads the stream to the end in 4096-byte blocks; a read of -1 marks the end, and an
             // IOException fails the upload rather than sending a part of the content.
             while ((offset = await lastPayload.GetStream().ReadAsync(buffer)) != -1){
-              responseInfo.c(buffer, 0, offset);
+              responseInfo.Append(buffer, 0, offset);
             }
             // The caller's stream is closed afterwards only when CloseStreamAfterTransfer is set.
-            if (closeStreamAfterTransfer) lastPayload.GetStream().Ko();
+            if (closeStreamAfterTransfer) lastPayload.GetStream().Close();
           }
           catch (System.IO.IOException readError) {
             throw new CloudMailException2((Exception)readError);
           }
-          name = StringHelper.Base64String(responseInfo.j());
+          name = StringHelper.Base64String(responseInfo.ToArray());
         }
         else if (total == 3){
           name = StringHelper.Base64String(lastPayload.TW());
@@ -247,7 +247,7 @@ namespace GraphMail {
           }
           await requestJson.CloseObjectAsync();
         }
-        bH(StringHelper.Utf8Bytes(requestJson.r()));
+        SetRequestData(StringHelper.Utf8Bytes(requestJson.r()));
         await HttpSendAsync(2);
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
@@ -286,7 +286,7 @@ namespace GraphMail {
         await requestJson.WriteMemberAsync("displayName", (string)arg1, 2);
         await requestJson.WriteMemberAsync("color", (string)arg2, 2);
         await requestJson.CloseObjectAsync();
-        bH(StringHelper.Utf8Bytes(requestJson.r()));
+        SetRequestData(StringHelper.Utf8Bytes(requestJson.r()));
         await HttpSendAsync(2);
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
@@ -309,13 +309,13 @@ namespace GraphMail {
         await requestJson.OpenObjectAsync();
         await requestJson.WriteMemberAsync("color", (string)arg1, 2);
         await requestJson.CloseObjectAsync();
-        bH(StringHelper.Utf8Bytes(requestJson.r()));
+        SetRequestData(StringHelper.Utf8Bytes(requestJson.r()));
         try {
-          dQ("PATCH");
+          SetVerbOverride("PATCH");
           await HttpSendAsync(2);
         }
         finally {
-          dQ("");
+          SetVerbOverride("");
         }
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
@@ -346,7 +346,7 @@ namespace GraphMail {
       }
       case 24: {
         int maxPageSize = (int)arg1;
-        gU(maxPageSize > 0 ? "Prefer: odata.maxpagesize=" + maxPageSize.ToString() : "");
+        SetOtherHeaders(maxPageSize > 0 ? "Prefer: odata.maxpagesize=" + maxPageSize.ToString() : "");
         await HttpSendAsync(1);
         await ParseResponseAsync();
         bool hasMore = await responseJson.TryMoveToAsync("/json/@odata.nextLink");
@@ -375,7 +375,7 @@ namespace GraphMail {
         await requestJson.OpenObjectAsync();
         await requestJson.WriteMemberAsync("displayName", (string)arg1, 2);
         await requestJson.CloseObjectAsync();
-        bH(StringHelper.Utf8Bytes(requestJson.r()));
+        SetRequestData(StringHelper.Utf8Bytes(requestJson.r()));
         await HttpSendAsync(2);
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
@@ -396,13 +396,13 @@ namespace GraphMail {
         await requestJson.OpenObjectAsync();
         await requestJson.WriteMemberAsync("displayName", (string)arg1, 2);
         await requestJson.CloseObjectAsync();
-        bH(StringHelper.Utf8Bytes(requestJson.r()));
+        SetRequestData(StringHelper.Utf8Bytes(requestJson.r()));
         try {
-          dQ("PATCH");
+          SetVerbOverride("PATCH");
           await HttpSendAsync(2);
         }
         finally {
-          dQ("");
+          SetVerbOverride("");
         }
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
@@ -417,7 +417,7 @@ namespace GraphMail {
         await requestJson.OpenObjectAsync();
         await requestJson.WriteMemberAsync("destinationId", (string)arg1, 2);
         await requestJson.CloseObjectAsync();
-        bH(StringHelper.Utf8Bytes(requestJson.r()));
+        SetRequestData(StringHelper.Utf8Bytes(requestJson.r()));
         await HttpSendAsync(2);
         break;
       }
@@ -429,7 +429,7 @@ namespace GraphMail {
         // A null flag is sent as an empty value.
         await requestJson.WriteMemberAsync("saveToSentItems", arg1?.ToString() ?? "", 4);
         await requestJson.CloseObjectAsync();
-        bH(StringHelper.Utf8Bytes(requestJson.r()));
+        SetRequestData(StringHelper.Utf8Bytes(requestJson.r()));
         await HttpSendAsync(2);
         break;
       }
@@ -438,12 +438,12 @@ namespace GraphMail {
         try {
           // Sending a MIME message needs a text/plain body; the finally block restores the JSON
           // content type even when the request fails.
-          be("text/plain");
-          bH(StringHelper.Base64Bytes(StringHelper.MimeBytes(mimeText)));
+          SetContentType("text/plain");
+          SetRequestData(StringHelper.Base64Bytes(StringHelper.MimeBytes(mimeText)));
           await HttpSendAsync(2);
         }
         finally {
-          be("application/json");
+          SetContentType("application/json");
         }
         break;
       }
@@ -464,7 +464,7 @@ namespace GraphMail {
           await requestJson.WriteMemberAsync("message", messageJson, 6);
         }
         await requestJson.CloseObjectAsync();
-        bH(StringHelper.Utf8Bytes(requestJson.r()));
+        SetRequestData(StringHelper.Utf8Bytes(requestJson.r()));
         await HttpSendAsync(2);
         break;
       }
@@ -485,17 +485,17 @@ namespace GraphMail {
           await requestJson.WriteMemberAsync("message", messageJson, 6);
         }
         await requestJson.CloseObjectAsync();
-        bH(StringHelper.Utf8Bytes(requestJson.r()));
+        SetRequestData(StringHelper.Utf8Bytes(requestJson.r()));
         await HttpSendAsync(2);
         break;
       }
       case 37: {
         string httpMethod = (string)arg1;
         string body = (string)arg2;
-        if (body.Length > 0) bH(StringHelper.Utf8Bytes(body));
+        if (body.Length > 0) SetRequestData(StringHelper.Utf8Bytes(body));
         // Here the first argument is used as the HTTP verb for a raw request, with an optional
         // body; the send clears it, so later requests use their own verbs again.
-        dQ(httpMethod);
+        SetVerbOverride(httpMethod);
         await HttpSendAsync(2);
         await ParseResponseAsync();
         break;
@@ -519,12 +519,12 @@ namespace GraphMail {
         }
         await requestJson.CloseObjectAsync();
         await requestJson.CloseObjectAsync();
-        bH(StringHelper.Utf8Bytes(requestJson.r()));
+        SetRequestData(StringHelper.Utf8Bytes(requestJson.r()));
         await HttpSendAsync(2);
         await ParseResponseAsync();
         bool hasUploadUrl = await responseJson.TryMoveToAsync("/json/uploadUrl");
         if (hasUploadUrl){
-          bC(responseJson.t());
+          SetUrl(responseJson.t());
         } else {
           // A missing uploadUrl stops the upload before any bytes are read from the source.
           throw new CloudMailException2(1301, "Create upload session failed.");
@@ -558,20 +558,20 @@ namespace GraphMail {
           catch (System.IO.IOException readError) {
             throw new CloudMailException2((Exception)readError);
           }
-          k(buffer, 0, bytesRead);
+          SetRequestData(buffer, 0, bytesRead);
           // The header value is saved here and put back in the finally block, so the chunk PUT
           // goes out without it while later requests still carry it.
-          string savedHeader = u();
+          string savedHeader = GetAuthorization();
           try {
-            d("");
-            gU(contentRange);
-            be("application/octet-stream");
+            SetAuthorization("");
+            SetOtherHeaders(contentRange);
+            SetContentType("application/octet-stream");
             await HttpSendAsync(5);
           }
           finally {
-            d(savedHeader);
-            be("application/json");
-            gU("");
+            SetAuthorization(savedHeader);
+            SetContentType("application/json");
+            SetOtherHeaders("");
           }
           await ParseResponseAsync();
           // Stops after the chunk that reaches the total size, so nextExpectedRanges is only read
@@ -586,14 +586,14 @@ namespace GraphMail {
           }
         }
         try {
-          if (closeStreamAfterTransfer && attachment.M() == 1) attachment.GetStream().Ko();
-          if (attachment.M() != 1) source.Ko();
+          if (closeStreamAfterTransfer && attachment.M() == 1) attachment.GetStream().Close();
+          if (attachment.M() != 1) source.Close();
         }
         catch (System.IO.IOException) {
         }
         // The new attachment id is read from the Location response header of the last chunk, not
         // from a JSON body.
-        string[] headerLines = StringHelper.Split(sz(), "\r\n");
+        string[] headerLines = StringHelper.Split(GetResponseHeaders(), "\r\n");
         for (int i = 0; i < headerLines.Length; i++){
           string line = headerLines[i];
           if (line.StartsWith("Location:", StringComparison.Ordinal)){

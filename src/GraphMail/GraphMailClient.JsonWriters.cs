@@ -67,7 +67,7 @@ namespace GraphMail {
       await responseJson.ResetAsync();
       responseJson.s(true);
       responseJson.A(3);
-      responseJson.j(StringHelper.BytesToString(sn()));
+      responseJson.j(StringHelper.BytesToString(GetResponseBody()));
       await responseJson.ParseAsync();
     }
 

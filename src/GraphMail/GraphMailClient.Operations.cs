@@ -279,12 +279,12 @@ namespace GraphMail
 			if (StringHelper.IsNullOrEmpty(httpMethod)) throw new CloudMailException2(1301, "Error: http method cannot be null.");
 			if (StringHelper.IsNullOrEmpty(url)) throw new CloudMailException2(1301, "Error: url cannot be null.");
 			string requestUrl = url;
-			if (!url.StartsWith(ou.ToLower(System.Globalization.CultureInfo.InvariantCulture), StringComparison.Ordinal))
+			if (!url.StartsWith(protocol.ToLower(System.Globalization.CultureInfo.InvariantCulture), StringComparison.Ordinal))
 			{
 				requestUrl = baseUrl.Length > 0 ? baseUrl : "https://graph.microsoft.com/v1.0";
 				requestUrl += url[0] == '/' ? url : "/" + url;
 			}
-			bC(requestUrl);
+			SetUrl(requestUrl);
 			await ExecuteRequestAsync(37, httpMethod, body ?? "");
 		}
 
@@ -328,10 +328,10 @@ namespace GraphMail
 			messages.Clear();
 			requestJson.v();
 			responseJson.v();
-			queryParamNames.j();
-			queryParamValues.j();
+			queryParamNames.Clear();
+			queryParamValues.Clear();
 			oauthClient.k("https://login.microsoftonline.com/common/oauth2/v2.0/authorize", "https://login.microsoftonline.com/common/oauth2/v2.0/token", "offline_access mail.readwrite mail.send user.read");
-			base.y();
+			base.ResetHttpState();
 		}
 
 		private AttachmentLoader ParseMessage(FolderInfo node)

@@ -84,170 +84,170 @@ namespace GraphMail {
           // so adding a local name that the OAuth client also claims only works if it is tested
           // above that check.
           default:
-            if (Query.s("AddressFormat")) {
-              if (Query.u()) {
+            if (Query.IsNamed("AddressFormat")) {
+              if (Query.IsRead()) {
                 result = Owner.addressFormat.ToString();
                 break;
               }
               // A write returns an empty string as its result; only reads return a value.
-              Owner.addressFormat = Query.d();
+              Owner.addressFormat = Query.GetIntValue();
               result = "";
               break;
             }
-            if (Query.s("CloseStreamAfterTransfer")) {
-              if (Query.u()) {
+            if (Query.IsNamed("CloseStreamAfterTransfer")) {
+              if (Query.IsRead()) {
                 result = Owner.closeStreamAfterTransfer.ToString();
                 break;
               }
-              Owner.closeStreamAfterTransfer = Query.X();
+              Owner.closeStreamAfterTransfer = Query.GetBoolValue();
               result = "";
               break;
             }
             // TransferredData is read-only; a write with this name is not matched here and falls
             // through to the later handlers.
-            if (Query.s("TransferredData") && Query.u()) {
-              result = StringHelper.BytesToString(Owner.sn());
+            if (Query.IsNamed("TransferredData") && Query.IsRead()) {
+              result = StringHelper.BytesToString(Owner.GetResponseBody());
               break;
             }
-            if (Query.s("FolderPageSize")) {
-              if (Query.u()) {
+            if (Query.IsNamed("FolderPageSize")) {
+              if (Query.IsRead()) {
                 result = Owner.folderPageSize.ToString();
                 break;
               }
-              Owner.folderPageSize = Query.d();
+              Owner.folderPageSize = Query.GetIntValue();
               result = "";
               break;
             }
-            if (Query.s("MessagePageSize")) {
-              if (Query.u()) {
+            if (Query.IsNamed("MessagePageSize")) {
+              if (Query.IsRead()) {
                 result = Owner.messagePageSize.ToString();
                 break;
               }
-              Owner.messagePageSize = Query.d();
+              Owner.messagePageSize = Query.GetIntValue();
               result = "";
               break;
             }
-            if (Query.s("Prefer")) {
-              if (Query.u()) {
+            if (Query.IsNamed("Prefer")) {
+              if (Query.IsRead()) {
                 result = Owner.preferHeader;
                 break;
               }
-              Owner.preferHeader = Query.M();
+              Owner.preferHeader = Query.GetValue();
               result = "";
               break;
             }
             // A write resizes both the name and value lists from one request, so they keep the
             // same count; a read reports only the name list's count.
-            if (Query.s("QueryParamCount")) {
-              if (Query.u()) {
-                result = Owner.queryParamNames.s().ToString();
+            if (Query.IsNamed("QueryParamCount")) {
+              if (Query.IsRead()) {
+                result = Owner.queryParamNames.Count().ToString();
                 break;
               }
               // GetInt is called twice on the same Query; both lists receive whatever each call
               // returns.
-              Owner.queryParamNames.j(Query.d());
-              Owner.queryParamValues.j(Query.d());
+              Owner.queryParamNames.Resize(Query.GetIntValue());
+              Owner.queryParamValues.Resize(Query.GetIntValue());
               result = "";
               break;
             }
-            if (Query.s("QueryParamName")) {
-              nameIndex = Query.s();
+            if (Query.IsNamed("QueryParamName")) {
+              nameIndex = Query.GetIndexNumber();
               // Negative indices and those at or past the count give an empty string instead of
               // throwing.
-              if (nameIndex < 0 || nameIndex >= Owner.queryParamNames.s()) {
+              if (nameIndex < 0 || nameIndex >= Owner.queryParamNames.Count()) {
                 result = "";
                 break;
               }
-              if (Query.u()) {
-                result = Owner.queryParamNames.u(nameIndex);
+              if (Query.IsRead()) {
+                result = Owner.queryParamNames.Get(nameIndex);
                 break;
               }
-              Owner.queryParamNames.n(nameIndex, Query.M());
+              Owner.queryParamNames.Set(nameIndex, Query.GetValue());
               result = "";
               break;
             }
-            if (Query.s("QueryParamValue")) {
-              valueIndex = Query.s();
+            if (Query.IsNamed("QueryParamValue")) {
+              valueIndex = Query.GetIndexNumber();
               // Bounded by the value list's own count, which matches the name list only while both
               // are sized through QueryParamCount.
-              if (valueIndex < 0 || valueIndex >= Owner.queryParamValues.s()) {
+              if (valueIndex < 0 || valueIndex >= Owner.queryParamValues.Count()) {
                 result = "";
                 break;
               }
-              if (Query.u()) {
-                result = Owner.queryParamValues.u(valueIndex);
+              if (Query.IsRead()) {
+                result = Owner.queryParamValues.Get(valueIndex);
                 break;
               }
-              Owner.queryParamValues.n(valueIndex, Query.M());
+              Owner.queryParamValues.Set(valueIndex, Query.GetValue());
               result = "";
               break;
             }
-            if (Query.s("BaseURL")) {
-              if (Query.u()) {
+            if (Query.IsNamed("BaseURL")) {
+              if (Query.IsRead()) {
                 result = Owner.baseUrl;
                 break;
               }
-              Owner.baseUrl = Query.M();
+              Owner.baseUrl = Query.GetValue();
               result = "";
               break;
             }
-            if (Query.s("UserId")) {
-              if (Query.u()) {
+            if (Query.IsNamed("UserId")) {
+              if (Query.IsRead()) {
                 result = Owner.userId;
                 break;
               }
-              Owner.userId = Query.M();
+              Owner.userId = Query.GetValue();
               result = "";
               break;
             }
-            if (Query.s("AttachmentSimpleUploadLimit")) {
-              if (Query.u()) {
+            if (Query.IsNamed("AttachmentSimpleUploadLimit")) {
+              if (Query.IsRead()) {
                 result = Owner.attachmentSimpleUploadLimit.ToString();
                 break;
               }
-              Owner.attachmentSimpleUploadLimit = Query.d();
+              Owner.attachmentSimpleUploadLimit = Query.GetIntValue();
               result = "";
               break;
             }
-            if (Query.s("AttachmentFragmentSize")) {
-              if (Query.u()) {
+            if (Query.IsNamed("AttachmentFragmentSize")) {
+              if (Query.IsRead()) {
                 result = Owner.attachmentFragmentSize.ToString();
                 break;
               }
-              Owner.attachmentFragmentSize = Query.d();
+              Owner.attachmentFragmentSize = Query.GetIntValue();
               result = "";
               break;
             }
-            if (Query.s("MIMEMessage")) {
-              if (Query.u()) {
+            if (Query.IsNamed("MIMEMessage")) {
+              if (Query.IsRead()) {
                 result = Owner.mimeMessage;
                 break;
               }
-              Owner.mimeMessage = Query.M();
+              Owner.mimeMessage = Query.GetValue();
               result = "";
               break;
             }
             // The X names move through the parsed response held by responseJson: XPath sets the
             // current position and the read-only names below report on it.
-            if (Query.s("XPath")) {
-              if (Query.u()) {
+            if (Query.IsNamed("XPath")) {
+              if (Query.IsRead()) {
                 result = Owner.responseJson.w();
                 break;
               }
-              Owner.responseJson.MoveTo(Query.M());
+              Owner.responseJson.MoveTo(Query.GetValue());
               result = "";
               break;
             }
-            if (Query.s("XText") && Query.u()) {
+            if (Query.IsNamed("XText") && Query.IsRead()) {
               result = Owner.responseJson.t();
               break;
             }
-            if (Query.s("XChildCount") && Query.u()) {
+            if (Query.IsNamed("XChildCount") && Query.IsRead()) {
               result = Owner.responseJson.L().ToString();
               break;
             }
-            if (Query.s("XChildName") && Query.u()) {
-              childIndex = Query.s();
+            if (Query.IsNamed("XChildName") && Query.IsRead()) {
+              childIndex = Query.GetIndexNumber();
               // Out-of-range child indices, negative or at or past the count, return an empty
               // string instead of throwing.
               if (childIndex < 0 || childIndex >= Owner.responseJson.L()) {
@@ -259,8 +259,8 @@ namespace GraphMail {
               result = ((FolderInfo)Owner.responseJson.j()[childIndex]).d();
               break;
             }
-            if (Query.s("XChildXText") && Query.u()) {
-              childTextIndex = Query.s();
+            if (Query.IsNamed("XChildXText") && Query.IsRead()) {
+              childTextIndex = Query.GetIndexNumber();
               if (childTextIndex < 0 || childTextIndex >= Owner.responseJson.L()) {
                 result = "";
                 break;
@@ -268,15 +268,15 @@ namespace GraphMail {
               result = ((FolderInfo)Owner.responseJson.j()[childTextIndex]).Wq();
               break;
             }
-            if (Query.s("XElement") && Query.u()) {
+            if (Query.IsNamed("XElement") && Query.IsRead()) {
               result = Owner.responseJson.H();
               break;
             }
-            if (Query.s("XParent") && Query.u()) {
+            if (Query.IsNamed("XParent") && Query.IsRead()) {
               result = Owner.responseJson.s();
               break;
             }
-            if (Query.s("XSubTree") && Query.u()) {
+            if (Query.IsNamed("XSubTree") && Query.IsRead()) {
               result = Owner.responseJson.n();
               break;
             }
@@ -300,15 +300,15 @@ namespace GraphMail {
             // example a write of OAuthScope at index 2 with value x becomes "Scope[2]=x"; a read
             // with no index is just "Scope".
             if (Owner.oauthClient.e(Query)) {
-              requestPath = Query.A();
+              requestPath = Query.GetSettingName();
               // The cut uses the length of "OAuth", 5 characters, and does not check that the name
               // really starts with that text.
               requestPath = StringHelper.SubstringFrom(requestPath, "OAuth".Length);
-              if (!StringHelper.IsNullOrEmpty(Query.j())) {
-                requestPath = requestPath + "[" + Query.j() + "]";
+              if (!StringHelper.IsNullOrEmpty(Query.GetIndexString())) {
+                requestPath = requestPath + "[" + Query.GetIndexString() + "]";
               }
-              if (!Query.u()) {
-                requestPath = requestPath + "=" + Query.b();
+              if (!Query.IsRead()) {
+                requestPath = requestPath + "=" + Query.GetValue();
               }
               awaiter = Owner.oauthClient.ConfigAsync(new RequestContext(requestPath)).GetAwaiter();
               if (!awaiter.IsCompleted) {
@@ -325,8 +325,8 @@ namespace GraphMail {
             // A LogLevel read is answered by the base configuration only. A write goes first to
             // the OAuth client and then to the base configuration, so both share the level; the
             // base reply is the one returned.
-            if (Query.s("LogLevel")) {
-              if (Query.u()) {
+            if (Query.IsNamed("LogLevel")) {
+              if (Query.IsRead()) {
                 awaiter = Owner.BaseGetPropertyAsync(Query).GetAwaiter();
                 if (!awaiter.IsCompleted) {
                   State = 2;
@@ -360,28 +360,28 @@ namespace GraphMail {
               result = fallbackResult;
               break;
             }
-            if (Query.s("IncludeNestedItemAttachments")) {
-              if (Query.u()) {
+            if (Query.IsNamed("IncludeNestedItemAttachments")) {
+              if (Query.IsRead()) {
                 result = Owner.includeNestedItemAttachments.ToString();
                 break;
               }
-              Owner.includeNestedItemAttachments = Query.X();
+              Owner.includeNestedItemAttachments = Query.GetBoolValue();
               result = "";
               break;
             }
-            if (Query.s("ListItemAttachments")) {
-              if (Query.u()) {
+            if (Query.IsNamed("ListItemAttachments")) {
+              if (Query.IsRead()) {
                 result = Owner.listItemAttachments.ToString();
                 break;
               }
-              Owner.listItemAttachments = Query.X();
+              Owner.listItemAttachments = Query.GetBoolValue();
               result = "";
               break;
             }
             // These five reads share the index check and the type check, then pick a field by
             // name.
-            if ((Query.s("ItemAttachmentFrom") || Query.s("ItemAttachmentCc") || Query.s("ItemAttachmentSentDate") || Query.s("ItemAttachmentSubject") || Query.s("ItemAttachmentTo")) && Query.u()) {
-              itemIndex = Query.s();
+            if ((Query.IsNamed("ItemAttachmentFrom") || Query.IsNamed("ItemAttachmentCc") || Query.IsNamed("ItemAttachmentSentDate") || Query.IsNamed("ItemAttachmentSubject") || Query.IsNamed("ItemAttachmentTo")) && Query.IsRead()) {
+              itemIndex = Query.GetIndexNumber();
               // Bounds are checked against attachments, the list the entries are read from.
               if (itemIndex < 0 || itemIndex >= Owner.attachments.Count) {
                 result = "";
@@ -394,23 +394,23 @@ namespace GraphMail {
               if (!currentAttachment.q().Equals("#microsoft.graph.itemAttachment")) throw new GraphMail.CloudMailException2("Error: attachemnt type is " + currentAttachment.q());
               // An item attachment with no item gives an empty string for every field.
               if (currentAttachment.GetItem() != null) {
-                if (Query.s("ItemAttachmentFrom")) {
+                if (Query.IsNamed("ItemAttachmentFrom")) {
                   result = currentAttachment.GetItem().aT();
                   break;
                 }
-                if (Query.s("ItemAttachmentCc")) {
+                if (Query.IsNamed("ItemAttachmentCc")) {
                   result = currentAttachment.GetItem().O();
                   break;
                 }
-                if (Query.s("ItemAttachmentSentDate")) {
+                if (Query.IsNamed("ItemAttachmentSentDate")) {
                   result = currentAttachment.GetItem().aK();
                   break;
                 }
-                if (Query.s("ItemAttachmentSubject")) {
+                if (Query.IsNamed("ItemAttachmentSubject")) {
                   result = currentAttachment.GetItem().av();
                   break;
                 }
-                if (Query.s("ItemAttachmentTo")) {
+                if (Query.IsNamed("ItemAttachmentTo")) {
                   result = currentAttachment.GetItem().aJ();
                   break;
                 }
@@ -420,8 +420,8 @@ namespace GraphMail {
               result = "";
               break;
             }
-            if (Query.s("AttachmentJSON") && Query.u()) {
-              attachmentIndex = Query.s();
+            if (Query.IsNamed("AttachmentJSON") && Query.IsRead()) {
+              attachmentIndex = Query.GetIndexNumber();
               if (attachmentIndex < 0 || attachmentIndex >= Owner.attachments.Count) {
                 result = "";
                 break;
@@ -489,7 +489,7 @@ namespace GraphMail {
             State = -1;
           }
           awaiter.GetResult();
-          Owner.d(Owner.oauthClient.d());
+          Owner.SetAuthorization(Owner.oauthClient.d());
         }
         catch (Exception ex)
         {

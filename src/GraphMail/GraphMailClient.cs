@@ -98,7 +98,7 @@ namespace GraphMail
 			{
 				host = (IMailClient)owner;
 			}
-			be("application/json");
+			SetContentType("application/json");
 			requestJson = new ContactStore(null, context);
 			responseJson = new ContactStore(null, context);
 			oauthClient = new OAuthClient(null, context, this);
@@ -302,7 +302,7 @@ namespace GraphMail
 
 		public byte[] GetMessageContent()
 		{
-			return messageContent.j();
+			return messageContent.ToArray();
 		}
 
 		public OAuthCore GetOAuthState()
@@ -373,11 +373,11 @@ namespace GraphMail
 						string query = "$top=" + messagePageSize.ToString();
 						if (!StringHelper.IsNullOrEmpty(arg))
 						{
-							query += "&$select=" + TC(arg, true);
+							query += "&$select=" + UrlEncode(arg, true);
 						}
 						if (!StringHelper.IsNullOrEmpty(extraArg))
 						{
-							query += "&$filter=" + TC(extraArg, true);
+							query += "&$filter=" + UrlEncode(extraArg, true);
 						}
 						url += "?" + query;
 						// Starting from the first page resets messages, so the next call with a
@@ -397,7 +397,7 @@ namespace GraphMail
 				{
 					// A search link is reused only if it still contains the encoded search text;
 					// searching for different text starts over from page one.
-					bool staleSearchLink = !StringHelper.IsNullOrEmpty(messagesNextLink) && (messages.Count == 0 || !messagesNextLink.Contains(TC(arg, true)));
+					bool staleSearchLink = !StringHelper.IsNullOrEmpty(messagesNextLink) && (messages.Count == 0 || !messagesNextLink.Contains(UrlEncode(arg, true)));
 					if (staleSearchLink && !keepMessagesNextLink)
 					{
 						messagesNextLink = "";
@@ -410,11 +410,11 @@ namespace GraphMail
 						{
 							// $search goes in arg and $select in extraArg here, the reverse of
 							// operations 0 and 1, where arg is $select and extraArg is $filter.
-							query += "&$search=" + TC(arg, true);
+							query += "&$search=" + UrlEncode(arg, true);
 						}
 						if (!StringHelper.IsNullOrEmpty(extraArg))
 						{
-							query += "&$select=" + TC(extraArg, true);
+							query += "&$select=" + UrlEncode(extraArg, true);
 						}
 						url += "?" + query;
 						messages.Clear();
@@ -437,7 +437,7 @@ namespace GraphMail
 						url += "/mailFolders/" + resourceId + "/messages/delta?$top=" + messagePageSize.ToString();
 						if (!StringHelper.IsNullOrEmpty(arg))
 						{
-							url += "&$select=" + TC(arg, true);
+							url += "&$select=" + UrlEncode(arg, true);
 						}
 						messages.Clear();
 					}
@@ -464,7 +464,7 @@ namespace GraphMail
 					url += "/messages/" + resourceId;
 					if (!StringHelper.IsNullOrEmpty(arg))
 					{
-						url += "?$select=" + TC(arg, true);
+						url += "?$select=" + UrlEncode(arg, true);
 					}
 					break;
 				case 8:
@@ -506,7 +506,7 @@ namespace GraphMail
 					}
 					if (!StringHelper.IsNullOrEmpty(arg))
 					{
-						url += (url.Contains("?") ? "&" : "?") + "$select=" + TC(arg, true);
+						url += (url.Contains("?") ? "&" : "?") + "$select=" + UrlEncode(arg, true);
 					}
 					break;
 				case 14:
@@ -560,7 +560,7 @@ namespace GraphMail
 						url += "/mailFolders/delta";
 						if (!StringHelper.IsNullOrEmpty(arg))
 						{
-							url += "?$select=" + TC(arg, true);
+							url += "?$select=" + UrlEncode(arg, true);
 						}
 						folders.Clear();
 					}
@@ -608,12 +608,12 @@ namespace GraphMail
 			// Extra query pairs are added after every operation, including onto a reused next or
 			// delta link. Names go in unencoded and values encoded; queryParamNames and queryParamValues are
 			// read by the same index, so they must stay the same length.
-			for (int index = 0; index < queryParamNames.s(); index++)
+			for (int index = 0; index < queryParamNames.Count(); index++)
 			{
 				url += url.Contains("?") ? "&" : "?";
-				url += queryParamNames.u(index) + "=" + TC(queryParamValues.u(index), true);
+				url += queryParamNames.Get(index) + "=" + UrlEncode(queryParamValues.Get(index), true);
 			}
-			bC(url);
+			SetUrl(url);
 		}
 
 		private string FormatRecipient(FolderInfo recipient)

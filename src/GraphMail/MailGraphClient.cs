@@ -56,7 +56,7 @@ public MailGraphClient(Object owner, Object config) : base(owner, config) {
 if (owner is IMailEngineHost) {
 host = (IMailEngineHost)owner;
 }
-be("application/json");
+SetContentType("application/json");
 requestJson = new JsonDocument(null, config);
 responseJson = new JsonDocument(null, config);
 oauthClient = new OAuthClient(null, config, this);
@@ -180,7 +180,7 @@ public ItemList GetMessages() {
 return messages;
 }
 public byte[] GetBatchBytes() {
-return batchBuffer.j();
+return batchBuffer.ToArray();
 }
 public OAuthConfig GetOAuthState() {
 return oauthClient.r();
@@ -232,178 +232,178 @@ folders.Clear();
 messages.Clear();
 requestJson.v();
 responseJson.v();
-queryParamNames.j();
-queryParamValues.j();
+queryParamNames.Clear();
+queryParamValues.Clear();
 oauthClient.k("https://login.microsoftonline.com/common/oauth2/v2.0/authorize", "https://login.microsoftonline.com/common/oauth2/v2.0/token", "offline_access mail.readwrite mail.send user.read");
-base.y();
+base.ResetHttpState();
 }
 protected internal override String GetProperty(ConfigQuery query) {
-if (query.s("AddressFormat")) {
-if (query.u()) {
+if (query.IsNamed("AddressFormat")) {
+if (query.IsRead()) {
 return addressFormat.ToString();
 }
-addressFormat = query.d();
+addressFormat = query.GetIntValue();
 }
-else if (query.s("CloseStreamAfterTransfer")) {
-if (query.u()) return closeStreamAfterTransfer.ToString();
-closeStreamAfterTransfer = query.X();
+else if (query.IsNamed("CloseStreamAfterTransfer")) {
+if (query.IsRead()) return closeStreamAfterTransfer.ToString();
+closeStreamAfterTransfer = query.GetBoolValue();
 }
-else if (query.s("TransferredData") && query.u()) {
-return MailUtils.JO(sn());
+else if (query.IsNamed("TransferredData") && query.IsRead()) {
+return MailUtils.DecodeUtf8(GetResponseBody());
 }
-else if (query.s("FolderPageSize")) {
-if (query.u()) {
+else if (query.IsNamed("FolderPageSize")) {
+if (query.IsRead()) {
 return folderPageSize.ToString();
 }
-folderPageSize = query.d();
+folderPageSize = query.GetIntValue();
 }
-else if (query.s("MessagePageSize")) {
-if (query.u()) {
+else if (query.IsNamed("MessagePageSize")) {
+if (query.IsRead()) {
 return messagePageSize.ToString();
 }
-messagePageSize = query.d();
+messagePageSize = query.GetIntValue();
 }
-else if (query.s("Prefer")) {
-if (query.u()) {
+else if (query.IsNamed("Prefer")) {
+if (query.IsRead()) {
 return preferHeader;
 }
-preferHeader = query.M();
+preferHeader = query.GetValue();
 }
-else if (query.s("QueryParamCount")) {
-if (query.u()) {
-return queryParamNames.s().ToString();
+else if (query.IsNamed("QueryParamCount")) {
+if (query.IsRead()) {
+return queryParamNames.Count().ToString();
 }
 // Both lists are resized to the same count, so a name and a value at the same index always form
 // one pair.
-queryParamNames.j(query.d());
-queryParamValues.j(query.d());
+queryParamNames.Resize(query.GetIntValue());
+queryParamValues.Resize(query.GetIntValue());
 }
-else if (query.s("QueryParamName")) {
-int nameIndex = query.s();
+else if (query.IsNamed("QueryParamName")) {
+int nameIndex = query.GetIndexNumber();
 // A negative index, or one at or beyond the count, reads and writes nothing and returns an empty
 // string.
-if (nameIndex < 0 || nameIndex >= queryParamNames.s()) return "";
-if (query.u()) {
-return queryParamNames.u(nameIndex);
+if (nameIndex < 0 || nameIndex >= queryParamNames.Count()) return "";
+if (query.IsRead()) {
+return queryParamNames.Get(nameIndex);
 }
-queryParamNames.n(nameIndex, query.M());
+queryParamNames.Set(nameIndex, query.GetValue());
 }
-else if (query.s("QueryParamValue")) {
-int valueIndex = query.s();
-if (valueIndex < 0 || valueIndex >= queryParamValues.s()) return "";
-if (query.u()) {
-return queryParamValues.u(valueIndex);
+else if (query.IsNamed("QueryParamValue")) {
+int valueIndex = query.GetIndexNumber();
+if (valueIndex < 0 || valueIndex >= queryParamValues.Count()) return "";
+if (query.IsRead()) {
+return queryParamValues.Get(valueIndex);
 }
-queryParamValues.n(valueIndex, query.M());
+queryParamValues.Set(valueIndex, query.GetValue());
 }
-else if (query.s("BaseURL")) {
-if (query.u()) {
+else if (query.IsNamed("BaseURL")) {
+if (query.IsRead()) {
 return baseUrl;
 }
-baseUrl = query.M();
+baseUrl = query.GetValue();
 }
-else if (query.s("UserId")) {
-if (query.u()) {
+else if (query.IsNamed("UserId")) {
+if (query.IsRead()) {
 return userId;
 }
-userId = query.M();
+userId = query.GetValue();
 }
-else if (query.s("AttachmentSimpleUploadLimit")) {
-if (query.u()) {
+else if (query.IsNamed("AttachmentSimpleUploadLimit")) {
+if (query.IsRead()) {
 return attachmentSimpleUploadLimit.ToString();
 }
-attachmentSimpleUploadLimit = query.d();
+attachmentSimpleUploadLimit = query.GetIntValue();
 }
-else if (query.s("AttachmentFragmentSize")) {
-if (query.u()) {
+else if (query.IsNamed("AttachmentFragmentSize")) {
+if (query.IsRead()) {
 return attachmentFragmentSize.ToString();
 }
-attachmentFragmentSize = query.d();
+attachmentFragmentSize = query.GetIntValue();
 }
-else if (query.s("MIMEMessage")) {
-if (query.u()) {
+else if (query.IsNamed("MIMEMessage")) {
+if (query.IsRead()) {
 return mimeMessage;
 }
-mimeMessage = query.M();
+mimeMessage = query.GetValue();
 }
-else if (query.s("XPath")) {
-if (query.u()) {
+else if (query.IsNamed("XPath")) {
+if (query.IsRead()) {
 return responseJson.w();
 }
-responseJson.u(query.M());
+responseJson.u(query.GetValue());
 }
-else if (query.s("XText") && query.u()) {
+else if (query.IsNamed("XText") && query.IsRead()) {
 return responseJson.t();
 }
-else if (query.s("XChildCount") && query.u()) {
+else if (query.IsNamed("XChildCount") && query.IsRead()) {
 return responseJson.L().ToString();
 }
-else if (query.s("XChildName") && query.u()) {
-int childIndex = query.s();
+else if (query.IsNamed("XChildName") && query.IsRead()) {
+int childIndex = query.GetIndexNumber();
 if (childIndex < 0 || childIndex >= responseJson.L()) return "";
 return ((JsonNode)responseJson.j()[childIndex]).d();
 }
-else if (query.s("XChildXText") && query.u()) {
-int childTextIndex = query.s();
+else if (query.IsNamed("XChildXText") && query.IsRead()) {
+int childTextIndex = query.GetIndexNumber();
 if (childTextIndex < 0 || childTextIndex >= responseJson.L()) return "";
 return ((JsonNode)responseJson.j()[childTextIndex]).Wq();
 }
-else if (query.s("XElement") && query.u()) {
+else if (query.IsNamed("XElement") && query.IsRead()) {
 return responseJson.H();
 }
-else if (query.s("XParent") && query.u()) {
+else if (query.IsNamed("XParent") && query.IsRead()) {
 return responseJson.s();
 }
-else if (query.s("XSubTree") && query.u()) {
+else if (query.IsNamed("XSubTree") && query.IsRead()) {
 return responseJson.n();
 }
 else if (oauthClient.M(query)) {
 return oauthClient.H(query);
 }
 else if (oauthClient.e(query)) {
-String oauthSetting = query.A();
+String oauthSetting = query.GetSettingName();
 // The 5 characters of the "OAuth" prefix come off the name before it is passed to the OAuth
 // client. Any index and value are then added back, as "Name[index]=value".
-oauthSetting = MailUtils.bg(oauthSetting, "OAuth".Length);
-if (!MailUtils.gJ(query.j())) {
-oauthSetting = oauthSetting + "[" + query.j() + "]";
+oauthSetting = MailUtils.SubstringFrom(oauthSetting, "OAuth".Length);
+if (!MailUtils.IsNullOrEmpty(query.GetIndexString())) {
+oauthSetting = oauthSetting + "[" + query.GetIndexString() + "]";
 }
-if (!query.u()) {
-oauthSetting = oauthSetting + "=" + query.b();
+if (!query.IsRead()) {
+oauthSetting = oauthSetting + "=" + query.GetValue();
 }
 return oauthClient.H(new ConfigQuery(oauthSetting));
 }
-else if (query.s("LogLevel")) {
+else if (query.IsNamed("LogLevel")) {
 // A LogLevel write goes to the OAuth client as well, so both share one logging level.
-if (query.u()) return base.GetProperty(query);
+if (query.IsRead()) return base.GetProperty(query);
 oauthClient.H(query);
 return base.GetProperty(query);
 }
-else if (query.s("IncludeNestedItemAttachments")) {
-if (query.u()) return includeNestedItemAttachments.ToString();
-includeNestedItemAttachments = query.X();
+else if (query.IsNamed("IncludeNestedItemAttachments")) {
+if (query.IsRead()) return includeNestedItemAttachments.ToString();
+includeNestedItemAttachments = query.GetBoolValue();
 }
-else if (query.s("ListItemAttachments")) {
-if (query.u()) return listItemAttachments.ToString();
-listItemAttachments = query.X();
+else if (query.IsNamed("ListItemAttachments")) {
+if (query.IsRead()) return listItemAttachments.ToString();
+listItemAttachments = query.GetBoolValue();
 }
-else if ((query.s("ItemAttachmentFrom") || query.s("ItemAttachmentCc") || query.s("ItemAttachmentSentDate") || query.s("ItemAttachmentSubject") || query.s("ItemAttachmentTo")) && query.u()) {
-int itemIndex = query.s();
+else if ((query.IsNamed("ItemAttachmentFrom") || query.IsNamed("ItemAttachmentCc") || query.IsNamed("ItemAttachmentSentDate") || query.IsNamed("ItemAttachmentSubject") || query.IsNamed("ItemAttachmentTo")) && query.IsRead()) {
+int itemIndex = query.GetIndexNumber();
 if (itemIndex < 0 || itemIndex >= attachments.Count) return "";
 MailAttachment2 itemAttachment = (MailAttachment2)attachments[itemIndex];
 // The ItemAttachment properties only apply to item attachments. Any other type throws instead of
 // returning an empty string.
 if (!itemAttachment.q().Equals("#microsoft.graph.itemAttachment")) throw new MailException("Error: attachemnt type is " + itemAttachment.q());
 if (itemAttachment.TV() != null) {
-if (query.s("ItemAttachmentFrom")) return itemAttachment.TV().aT();
-if (query.s("ItemAttachmentCc")) return itemAttachment.TV().O();
-if (query.s("ItemAttachmentSentDate")) return itemAttachment.TV().aK();
-if (query.s("ItemAttachmentSubject")) return itemAttachment.TV().av();
-if (query.s("ItemAttachmentTo")) return itemAttachment.TV().aJ();
+if (query.IsNamed("ItemAttachmentFrom")) return itemAttachment.TV().aT();
+if (query.IsNamed("ItemAttachmentCc")) return itemAttachment.TV().O();
+if (query.IsNamed("ItemAttachmentSentDate")) return itemAttachment.TV().aK();
+if (query.IsNamed("ItemAttachmentSubject")) return itemAttachment.TV().av();
+if (query.IsNamed("ItemAttachmentTo")) return itemAttachment.TV().aJ();
 }
 }
-else if (query.s("AttachmentJSON") && query.u()) {
-int jsonIndex = query.s();
+else if (query.IsNamed("AttachmentJSON") && query.IsRead()) {
+int jsonIndex = query.GetIndexNumber();
 if (jsonIndex < 0 || jsonIndex >= attachments.Count) return "";
 return ((MailAttachment2)attachments[jsonIndex]).TA();
 }
@@ -424,39 +424,39 @@ base.SetAccessToken(oauthClient.d());
 public void ListMessages(String folderId, String filter) {
 // An empty folder id lists messages across the whole mailbox (request 0). Otherwise only that
 // folder is listed (request 1).
-int request = MailUtils.gJ(folderId) ? 0 : 1;
+int request = MailUtils.IsNullOrEmpty(folderId) ? 0 : 1;
 BuildRequestUrl(request, folderId, currentFolderId, filter);
 ExecuteRequest(request);
 }
 public void GetMessage(String messageId) {
-if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+if (MailUtils.IsNullOrEmpty(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
 BuildRequestUrl(7, messageId, currentFolderId);
 ExecuteRequest(7);
 }
 public void GetMessageMime(String messageId) {
-if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+if (MailUtils.IsNullOrEmpty(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
 BuildRequestUrl(38, messageId);
 ExecuteRequest(38);
 }
 public void SaveMessage(String messageId) {
-if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+if (MailUtils.IsNullOrEmpty(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
 BuildRequestUrl(8, messageId);
 ExecuteRequest(8, messageId);
 }
 public override void DeleteMessage(String messageId) {
-if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+if (MailUtils.IsNullOrEmpty(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
 BuildRequestUrl(9, messageId);
 ExecuteRequest(9, messageId);
 }
 public void CopyMessage(String messageId, String destinationId) {
-if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
-if (MailUtils.gJ(destinationId)) throw new MailException(1301, "Error: The dest message id cannot be null.");
+if (MailUtils.IsNullOrEmpty(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+if (MailUtils.IsNullOrEmpty(destinationId)) throw new MailException(1301, "Error: The dest message id cannot be null.");
 BuildRequestUrl(10, messageId);
 ExecuteRequest(10, destinationId);
 }
 public void MoveMessage(String messageId, String destinationId) {
-if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
-if (MailUtils.gJ(destinationId)) throw new MailException(1301, "Error: The dest message id cannot be null.");
+if (MailUtils.IsNullOrEmpty(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+if (MailUtils.IsNullOrEmpty(destinationId)) throw new MailException(1301, "Error: The dest message id cannot be null.");
 BuildRequestUrl(11, messageId);
 ExecuteRequest(11, destinationId);
 }
@@ -473,23 +473,23 @@ ExecuteRequest(32, saveToSentItems);
 }
 }
 public void ForwardMessage(String messageId, String comment, String recipients) {
-if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
-if (MailUtils.gJ(recipients)) throw new MailException(1301, "Error: The toRecipients cannot be null.");
+if (MailUtils.IsNullOrEmpty(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+if (MailUtils.IsNullOrEmpty(recipients)) throw new MailException(1301, "Error: The toRecipients cannot be null.");
 BuildRequestUrl(33, messageId);
 ExecuteRequest(33, comment, recipients);
 }
 public void ReplyToMessage(String messageId, String comment) {
-if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+if (MailUtils.IsNullOrEmpty(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
 BuildRequestUrl(34, messageId);
 ExecuteRequest(34, comment, comment);
 }
 public void ReplyAllToMessage(String messageId, String comment) {
-if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+if (MailUtils.IsNullOrEmpty(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
 BuildRequestUrl(35, messageId);
 ExecuteRequest(35, comment);
 }
 public void ListAttachments(String messageId) {
-if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+if (MailUtils.IsNullOrEmpty(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
 BuildRequestUrl(13, messageId, currentFolderId);
 ExecuteRequest(13);
 }
@@ -497,7 +497,7 @@ public void AddFileAttachment(String messageId, String name, String localFile) {
 FileHandle file = null;
 long size = 0;
 MailAttachment2 attachment = null;
-if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+if (MailUtils.IsNullOrEmpty(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
 // A local path wins over anything else. Without one, the first outgoing attachment is used, and
 // its source is tried in order: stream, then file path, then bytes.
 if (localFile.Length > 0) {
@@ -506,7 +506,7 @@ attachment.A("#microsoft.graph.fileAttachment");
 attachment.L(name);
 attachment.v(localFile);
 file = new FileHandle(localFile);
-size = file.r();
+size = file.GetLength();
 attachment.s(2);
 }
 else {
@@ -516,7 +516,7 @@ if (attachment.Tl() != null) {
 try {
 // If reading the stream size fails, the size stays 0 and the file path and then the bytes are
 // tried next. With neither of them set, the error is reported.
-size = attachment.Tl().KT();
+size = attachment.Tl().GetLength();
 attachment.s(1);
 }
 catch (Exception sizeError) {
@@ -526,11 +526,11 @@ if (attachment.TM().Length == 0 && (attachment.TW() == null || attachment.TW().L
 if (size == 0 && attachment.TM().Length > 0) {
 file = new FileHandle(attachment.TM());
 // A file path that does not exist is ignored here, and the in-memory bytes are tried instead.
-if (!file.s()) {
+if (!file.Exists()) {
 file = null;
 }
 else {
-size = file.r();
+size = file.GetLength();
 attachment.s(2);
 }
 }
@@ -540,7 +540,7 @@ attachment.s(3);
 }
 }
 // This check applies only when a local path was given and opened as a file above.
-if (file != null && !file.s()) throw new MailException(1301, "Error: The input file does not exist.");
+if (file != null && !file.Exists()) throw new MailException(1301, "Error: The input file does not exist.");
 // The limit is 157286400 bytes (150 MB). Checking it before the cast to int also keeps the size
 // within int range.
 if (size > 150 * 1024 * 1024) throw new MailException(1301, "Error: The input file is too large, the max file size is 150M.");
@@ -557,10 +557,10 @@ ExecuteRequest(14, attachment);
 }
 }
 public void AddItemAttachment(String messageId, String itemMessageId, String itemJson) {
-if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+if (MailUtils.IsNullOrEmpty(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
 // With no item message id, the item is built only from the supplied JSON and nothing is fetched
 // first.
-if (!MailUtils.gJ(itemMessageId)) {
+if (!MailUtils.IsNullOrEmpty(itemMessageId)) {
 BuildRequestUrl(7, itemMessageId);
 ExecuteRequest(7);
 // The attachment listing must come after the message fetch. Request 14 reads the attachments from
@@ -579,14 +579,14 @@ BuildRequestUrl(14, messageId);
 ExecuteRequest(14, itemAttachment);
 }
 public void GetAttachment(String messageId, String attachmentId) {
-if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
-if (MailUtils.gJ(attachmentId)) throw new MailException(1301, "Error: The attachment id cannot be null.");
+if (MailUtils.IsNullOrEmpty(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+if (MailUtils.IsNullOrEmpty(attachmentId)) throw new MailException(1301, "Error: The attachment id cannot be null.");
 BuildRequestUrl(15, messageId, attachmentId);
 ExecuteRequest(15);
 }
 public void DeleteAttachment(String messageId, String attachmentId) {
-if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
-if (MailUtils.gJ(attachmentId)) throw new MailException(1301, "Error: The attachment id cannot be null.");
+if (MailUtils.IsNullOrEmpty(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+if (MailUtils.IsNullOrEmpty(attachmentId)) throw new MailException(1301, "Error: The attachment id cannot be null.");
 BuildRequestUrl(16, messageId, attachmentId);
 ExecuteRequest(16, attachmentId);
 }
@@ -595,84 +595,84 @@ BuildRequestUrl(17);
 ExecuteRequest(17);
 }
 public void CreateCategory(String displayName, String color) {
-if (MailUtils.gJ(displayName)) throw new MailException(1301, "Error: The display name cannot be null.");
-if (MailUtils.gJ(color)) throw new MailException(1301, "Error: The color cannot be null.");
+if (MailUtils.IsNullOrEmpty(displayName)) throw new MailException(1301, "Error: The display name cannot be null.");
+if (MailUtils.IsNullOrEmpty(color)) throw new MailException(1301, "Error: The color cannot be null.");
 BuildRequestUrl(18);
 ExecuteRequest(18, displayName, color);
 }
 public void GetCategory(String categoryId) {
-if (MailUtils.gJ(categoryId)) throw new MailException("Error: The category id cannot be null.");
+if (MailUtils.IsNullOrEmpty(categoryId)) throw new MailException("Error: The category id cannot be null.");
 BuildRequestUrl(19, categoryId);
 ExecuteRequest(19);
 }
 public void UpdateCategory(String categoryId, String color) {
-if (MailUtils.gJ(categoryId)) throw new MailException(1301, "Error: The category id cannot be null.");
-if (MailUtils.gJ(color)) throw new MailException(1301, "Error: The color cannot be null.");
+if (MailUtils.IsNullOrEmpty(categoryId)) throw new MailException(1301, "Error: The category id cannot be null.");
+if (MailUtils.IsNullOrEmpty(color)) throw new MailException(1301, "Error: The color cannot be null.");
 BuildRequestUrl(20, categoryId);
 ExecuteRequest(20, color);
 }
 public void DeleteCategory(String categoryId) {
-if (MailUtils.gJ(categoryId)) throw new MailException("Error: The category id cannot be null.");
+if (MailUtils.IsNullOrEmpty(categoryId)) throw new MailException("Error: The category id cannot be null.");
 BuildRequestUrl(21, categoryId);
 ExecuteRequest(21, categoryId);
 }
 public void ListFolders(String parentFolderId) {
 // An empty parent lists the top-level folders. Otherwise the parent's child folders are listed.
-int request = MailUtils.gJ(parentFolderId) ? 22 : 23;
+int request = MailUtils.IsNullOrEmpty(parentFolderId) ? 22 : 23;
 BuildRequestUrl(request, parentFolderId);
 ExecuteRequest(request);
 }
 public void ListDeltaChanges(String folderId, int maxPageSize) {
 // An empty folder id runs a folder delta. Otherwise the messages in that folder are tracked.
-int request = MailUtils.gJ(folderId) ? 24 : 2;
+int request = MailUtils.IsNullOrEmpty(folderId) ? 24 : 2;
 BuildRequestUrl(request, folderId, currentFolderId);
 ExecuteRequest(request, maxPageSize);
 }
 public void CreateFolder(String folderName, String parentFolderId) {
-if (MailUtils.gJ(folderName)) throw new MailException(1301, "Error: The folder name cannot be null.");
-int request = MailUtils.gJ(parentFolderId) ? 25 : 26;
+if (MailUtils.IsNullOrEmpty(folderName)) throw new MailException(1301, "Error: The folder name cannot be null.");
+int request = MailUtils.IsNullOrEmpty(parentFolderId) ? 25 : 26;
 BuildRequestUrl(request, parentFolderId);
 ExecuteRequest(request, folderName);
 }
 public void GetFolder(String folderId) {
-if (MailUtils.gJ(folderId)) throw new MailException(1301, "Error: The folder id cannot be null.");
+if (MailUtils.IsNullOrEmpty(folderId)) throw new MailException(1301, "Error: The folder id cannot be null.");
 BuildRequestUrl(27, folderId);
 ExecuteRequest(27);
 }
 public void DeleteFolder(String folderId) {
-if (MailUtils.gJ(folderId)) throw new MailException(1301, "Error: The folder id cannot be null.");
+if (MailUtils.IsNullOrEmpty(folderId)) throw new MailException(1301, "Error: The folder id cannot be null.");
 BuildRequestUrl(29, folderId);
 ExecuteRequest(29, folderId);
 }
 public void CopyFolder(String folderId, String destinationFolderId) {
-if (MailUtils.gJ(folderId)) throw new MailException(1301, "Error: The folder id cannot be null.");
+if (MailUtils.IsNullOrEmpty(folderId)) throw new MailException(1301, "Error: The folder id cannot be null.");
 // An empty destination means a copy to the root of the mailbox.
-if (MailUtils.gJ(destinationFolderId)) {
-dC("Dest Folder ID is null, use 'msgfolderroot' instead.");
+if (MailUtils.IsNullOrEmpty(destinationFolderId)) {
+LogWarning("Dest Folder ID is null, use 'msgfolderroot' instead.");
 destinationFolderId = "msgfolderroot";
 }
 BuildRequestUrl(30, folderId);
 ExecuteRequest(30, destinationFolderId);
 }
 public void MoveFolder(String folderId, String destinationFolderId) {
-if (MailUtils.gJ(folderId)) throw new MailException(1301, "Error: The folder id cannot be null.");
-if (MailUtils.gJ(destinationFolderId)) throw new MailException(1301, "Error: The name cannot be null.");
+if (MailUtils.IsNullOrEmpty(folderId)) throw new MailException(1301, "Error: The folder id cannot be null.");
+if (MailUtils.IsNullOrEmpty(destinationFolderId)) throw new MailException(1301, "Error: The name cannot be null.");
 BuildRequestUrl(31, folderId);
 ExecuteRequest(31, destinationFolderId);
 }
 public void SendCustomRequest(String httpMethod, String url, String body) {
-if (MailUtils.gJ(httpMethod)) throw new MailException(1301, "Error: http method cannot be null.");
-if (MailUtils.gJ(url)) throw new MailException(1301, "Error: url cannot be null.");
+if (MailUtils.IsNullOrEmpty(httpMethod)) throw new MailException(1301, "Error: http method cannot be null.");
+if (MailUtils.IsNullOrEmpty(url)) throw new MailException(1301, "Error: url cannot be null.");
 String requestUrl = url;
 // Any URL that does not start with the prefix is treated as relative and joined to the base URL
 // with exactly one slash. "me/messages" and "/me/messages" give the same result.
-if (!url.StartsWith(ou.ToLower(System.Globalization.CultureInfo.InvariantCulture), StringComparison.Ordinal)) {
+if (!url.StartsWith(protocol.ToLower(System.Globalization.CultureInfo.InvariantCulture), StringComparison.Ordinal)) {
 // An empty BaseURL falls back to the public Graph v1.0 endpoint. The same applies to every URL
 // built by this class.
 requestUrl = (baseUrl.Length > 0) ? baseUrl : DefaultBaseUrl;
 requestUrl += (url[0] == '/') ? url : "/" + url;
 }
-bC(requestUrl);
+SetUrl(requestUrl);
 ExecuteRequest(37, httpMethod, body);
 }
 public void CreateDraftMessage(int mode, String messageId) {
@@ -683,7 +683,7 @@ if (mode == 0) {
 request = 3;
 }
 else {
-if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+if (MailUtils.IsNullOrEmpty(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
 if (mode == 3) {
 request = 4;
 }
@@ -699,18 +699,18 @@ BuildRequestUrl(request, messageId);
 ExecuteRequest(request);
 }
 public void SendDraft(String messageId) {
-if (MailUtils.gJ(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
+if (MailUtils.IsNullOrEmpty(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
 BuildRequestUrl(12, messageId);
 ExecuteRequest(12);
 }
 public void RenameFolder(String folderId, String newName) {
-if (MailUtils.gJ(folderId)) throw new MailException(1301, "Error: The message id cannot be null.");
-if (MailUtils.gJ(newName)) throw new MailException(1301, "Error: The new folder name cannot be null.");
+if (MailUtils.IsNullOrEmpty(folderId)) throw new MailException(1301, "Error: The message id cannot be null.");
+if (MailUtils.IsNullOrEmpty(newName)) throw new MailException(1301, "Error: The new folder name cannot be null.");
 BuildRequestUrl(28, folderId);
 ExecuteRequest(28, newName);
 }
 public void SearchMessages(String searchKey) {
-if (MailUtils.gJ(searchKey)) throw new MailException(1301, "Error: The search key cannot be null.");
+if (MailUtils.IsNullOrEmpty(searchKey)) throw new MailException(1301, "Error: The search key cannot be null.");
 BuildRequestUrl(36, "", searchKey, currentFolderId);
 ExecuteRequest(36);
 }
@@ -738,18 +738,18 @@ case 1:
 // A saved next link is dropped when the message list is empty, or when it belongs to another
 // folder (the folder id is not found in it). Setting keepMessagesNextLink overrides this and keeps
 // the link.
-if (!MailUtils.gJ(messagesNextLink) && (messages.Count == 0 || (request == 1 && !messagesNextLink.Contains(resourceId)))) {
+if (!MailUtils.IsNullOrEmpty(messagesNextLink) && (messages.Count == 0 || (request == 1 && !messagesNextLink.Contains(resourceId)))) {
 if (!keepMessagesNextLink) {
 messagesNextLink = "";
 }
 }
 // With no next link, a fresh first page is built and the cached list is cleared. A next link is
 // used as-is, so the pages add to the same list.
-if (MailUtils.gJ(messagesNextLink)) {
+if (MailUtils.IsNullOrEmpty(messagesNextLink)) {
 url += (request == 0) ? "/messages" : "/mailFolders/" + resourceId + "/messages";
 String listQuery = "$top=" + messagePageSize.ToString();
-if (!MailUtils.gJ(option)) listQuery = listQuery + "&$select=" + TC(option, true);
-if (!MailUtils.gJ(extra)) listQuery = listQuery + "&$filter=" + TC(extra, true);
+if (!MailUtils.IsNullOrEmpty(option)) listQuery = listQuery + "&$select=" + UrlEncode(option, true);
+if (!MailUtils.IsNullOrEmpty(extra)) listQuery = listQuery + "&$filter=" + UrlEncode(extra, true);
 url = url + "?" + listQuery;
 messages.Clear();
 }
@@ -760,16 +760,16 @@ break;
 case 36:
 // For searches, the link is kept only if it contains the encoded search key, so a new key starts
 // over from page one.
-if (!MailUtils.gJ(messagesNextLink) && (messages.Count == 0 || !messagesNextLink.Contains(TC(option, true)))) {
+if (!MailUtils.IsNullOrEmpty(messagesNextLink) && (messages.Count == 0 || !messagesNextLink.Contains(UrlEncode(option, true)))) {
 if (!keepMessagesNextLink) {
 messagesNextLink = "";
 }
 }
-if (MailUtils.gJ(messagesNextLink)) {
+if (MailUtils.IsNullOrEmpty(messagesNextLink)) {
 url += "/messages";
 String searchQuery = "$top=" + messagePageSize.ToString();
-if (!MailUtils.gJ(option)) searchQuery = searchQuery + "&$search=" + TC(option, true);
-if (!MailUtils.gJ(extra)) searchQuery = searchQuery + "&$select=" + TC(extra, true);
+if (!MailUtils.IsNullOrEmpty(option)) searchQuery = searchQuery + "&$search=" + UrlEncode(option, true);
+if (!MailUtils.IsNullOrEmpty(extra)) searchQuery = searchQuery + "&$select=" + UrlEncode(extra, true);
 url = url + "?" + searchQuery;
 messages.Clear();
 }
@@ -780,12 +780,12 @@ break;
 case 2:
 // A delta next link is reused only while it still refers to the same folder and some results are
 // cached.
-if (!MailUtils.gJ(deltaNextLink) && (messages.Count == 0 || !deltaNextLink.Contains(resourceId))) {
+if (!MailUtils.IsNullOrEmpty(deltaNextLink) && (messages.Count == 0 || !deltaNextLink.Contains(resourceId))) {
 deltaNextLink = "";
 }
-if (MailUtils.gJ(deltaNextLink)) {
+if (MailUtils.IsNullOrEmpty(deltaNextLink)) {
 url = url + "/mailFolders/" + resourceId + "/messages/delta?$top=" + messagePageSize.ToString();
-if (!MailUtils.gJ(option)) url = url + "&$select=" + TC(option, true);
+if (!MailUtils.IsNullOrEmpty(option)) url = url + "&$select=" + UrlEncode(option, true);
 messages.Clear();
 }
 else {
@@ -806,7 +806,7 @@ url = url + "/messages/" + resourceId + "/createReplyAll";
 break;
 case 7:
 url = url + "/messages/" + resourceId;
-if (!MailUtils.gJ(option)) url = url + "?$select=" + TC(option, true);
+if (!MailUtils.IsNullOrEmpty(option)) url = url + "?$select=" + UrlEncode(option, true);
 break;
 case 8:
 case 9:
@@ -842,8 +842,8 @@ url = url + "/messages/" + resourceId + "/attachments";
 // Item attachments are expanded only when ListItemAttachments is on. The later $select is joined
 // with "&" or "?" to match.
 if (listItemAttachments) url += "?$expand=microsoft.graph.itemattachment/item";
-if (!MailUtils.gJ(option)) {
-url = url + (url.Contains("?") ? "&" : "?") + "$select=" + TC(option, true);
+if (!MailUtils.IsNullOrEmpty(option)) {
+url = url + (url.Contains("?") ? "&" : "?") + "$select=" + UrlEncode(option, true);
 }
 break;
 case 14:
@@ -865,10 +865,10 @@ break;
 case 22:
 // A folders next link is dropped when the folder list is empty, so a caller that cleared the list
 // gets the first page again.
-if (!MailUtils.gJ(foldersNextLink) && folders.Count == 0) {
+if (!MailUtils.IsNullOrEmpty(foldersNextLink) && folders.Count == 0) {
 foldersNextLink = "";
 }
-if (MailUtils.gJ(foldersNextLink)) {
+if (MailUtils.IsNullOrEmpty(foldersNextLink)) {
 url = url + "/mailFolders?$expand=childFolders&$top=" + folderPageSize.ToString();
 folders.Clear();
 }
@@ -880,12 +880,12 @@ case 25:
 url += "/mailFolders";
 break;
 case 24:
-if (!MailUtils.gJ(deltaNextLink) && folders.Count == 0) {
+if (!MailUtils.IsNullOrEmpty(deltaNextLink) && folders.Count == 0) {
 deltaNextLink = "";
 }
-if (MailUtils.gJ(deltaNextLink)) {
+if (MailUtils.IsNullOrEmpty(deltaNextLink)) {
 url += "/mailFolders/delta";
-if (!MailUtils.gJ(option)) url = url + "?$select=" + TC(option, true);
+if (!MailUtils.IsNullOrEmpty(option)) url = url + "?$select=" + UrlEncode(option, true);
 folders.Clear();
 }
 else {
@@ -893,10 +893,10 @@ url = deltaNextLink;
 }
 break;
 case 23:
-if (!MailUtils.gJ(foldersNextLink) && (folders.Count == 0 || !foldersNextLink.Contains(resourceId))) {
+if (!MailUtils.IsNullOrEmpty(foldersNextLink) && (folders.Count == 0 || !foldersNextLink.Contains(resourceId))) {
 foldersNextLink = "";
 }
-if (MailUtils.gJ(foldersNextLink)) {
+if (MailUtils.IsNullOrEmpty(foldersNextLink)) {
 url = url + "/mailFolders/" + resourceId + "/childFolders?$expand=childFolders&$top=" + folderPageSize.ToString();
 folders.Clear();
 }
@@ -924,15 +924,15 @@ break;
 }
 // Extra query parameters are added to every URL, including saved next links. The "?" or "&" is
 // chosen by whether the URL already has a query.
-if (queryParamNames.s() > 0) {
-for (int i = 0; i < queryParamNames.s(); i++) {
+if (queryParamNames.Count() > 0) {
+for (int i = 0; i < queryParamNames.Count(); i++) {
 url += url.Contains("?") ? "&" : "?";
-url += queryParamNames.u(i);
+url += queryParamNames.Get(i);
 url += "=";
-url += TC(queryParamValues.u(i), true);
+url += UrlEncode(queryParamValues.Get(i), true);
 }
 }
-bC(url);
+SetUrl(url);
 }
 private void ExecuteRequest(int request) {
 ExecuteRequest(request, null, null);
@@ -943,7 +943,7 @@ ExecuteRequest(request, arg1, null);
 private void ExecuteRequest(int request, Object arg1, Object arg2) {
 // When no access token is held and the two OAuth checks pass, a token is obtained before the
 // request and given to the base class.
-if (oauthClient.H() && oauthClient.y() && MailUtils.gJ(accessToken)) {
+if (oauthClient.H() && oauthClient.y() && MailUtils.IsNullOrEmpty(accessToken)) {
 oauthClient.k(false);
 base.SetAccessToken(oauthClient.d());
 }
@@ -951,8 +951,8 @@ switch (request) {
 case 0:
 case 1:
 case 36:
-gU(!MailUtils.gJ(preferHeader) ? "Prefer:" + preferHeader : "");
-bu(1);
+SetOtherHeaders(!MailUtils.IsNullOrEmpty(preferHeader) ? "Prefer:" + preferHeader : "");
+Send(1);
 ParseResponse();
 // With no nextLink the saved link is cleared, so the next call starts from page one.
 if (responseJson.d("/json/@odata.nextLink")) {
@@ -974,8 +974,8 @@ case 2:
 int deltaPageSize = (int)arg1;
 // The page size is sent only when it is positive. Zero or a negative value leaves paging to the
 // service.
-gU(deltaPageSize > 0 ? "Prefer: odata.maxpagesize=" + deltaPageSize.ToString() : "");
-bW(1);
+SetOtherHeaders(deltaPageSize > 0 ? "Prefer: odata.maxpagesize=" + deltaPageSize.ToString() : "");
+Send(1);
 ParseResponse();
 if (responseJson.d("/json/@odata.nextLink")) {
 deltaNextLink = responseJson.t();
@@ -997,8 +997,8 @@ messages.Add(ParseMessage(deltaNode));
 }
 break;
 case 3:
-bH(MailUtils.Jw(BuildMessageJson()));
-bW(2);
+SetRequestData(MailUtils.EncodeUtf8(BuildMessageJson()));
+Send(2);
 ParseResponse();
 responseJson.u("/json");
 messages.Insert(0, ParseMessage(responseJson.I()));
@@ -1006,14 +1006,14 @@ break;
 case 4:
 case 5:
 case 6:
-bW(2);
+Send(2);
 ParseResponse();
 responseJson.u("/json");
 messages.Insert(0, ParseMessage(responseJson.I()));
 break;
 case 7:
-gU(!MailUtils.gJ(preferHeader) ? "Prefer:" + preferHeader : "");
-bW(1);
+SetOtherHeaders(!MailUtils.IsNullOrEmpty(preferHeader) ? "Prefer:" + preferHeader : "");
+Send(1);
 ParseResponse();
 responseJson.u("/json");
 MailMessage fetchedMessage = ParseMessage(responseJson.I());
@@ -1023,23 +1023,23 @@ RemoveMessage(fetchedMessage.au());
 messages.Insert(0, fetchedMessage);
 break;
 case 38:
-gU(!MailUtils.gJ(preferHeader) ? "Prefer:" + preferHeader : "");
-bW(1);
+SetOtherHeaders(!MailUtils.IsNullOrEmpty(preferHeader) ? "Prefer:" + preferHeader : "");
+Send(1);
 // The raw MIME response is collected in rawMessageBuffer and also kept as text in mimeContent.
-batchBuffer.M();
-batchBuffer.c(sn());
-mimeContent = batchBuffer.r();
+batchBuffer.Clear();
+batchBuffer.Append(GetResponseBody());
+mimeContent = batchBuffer.ToRawText();
 break;
 case 8:
-bH(MailUtils.Jw(BuildMessageUpdateJson((String)arg1)));
+SetRequestData(MailUtils.EncodeUtf8(BuildMessageUpdateJson((String)arg1)));
 try {
 // The method override is cleared in finally, so a failed PATCH does not turn later requests into
 // PATCH.
-dQ("PATCH");
-bW(2);
+SetVerbOverride("PATCH");
+Send(2);
 }
 finally {
-dQ("");
+SetVerbOverride("");
 }
 
 ParseResponse();
@@ -1049,15 +1049,15 @@ RemoveMessage(savedMessage.au());
 messages.Insert(0, savedMessage);
 break;
 case 9:
-bW(6);
+Send(6);
 break;
 case 10:
 requestJson.v();
 requestJson.p();
 requestJson.u("destinationId", (String)arg1, JsonDocument.ValueString);
 requestJson.q();
-bH(MailUtils.Jw(requestJson.r()));
-bW(2);
+SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+Send(2);
 ParseResponse();
 responseJson.u("/json");
 messages.Insert(0, ParseMessage(responseJson.I()));
@@ -1067,19 +1067,19 @@ requestJson.v();
 requestJson.p();
 requestJson.u("destinationId", (String)arg1, JsonDocument.ValueString);
 requestJson.q();
-bH(MailUtils.Jw(requestJson.r()));
-bW(2);
+SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+Send(2);
 ParseResponse();
 responseJson.u("/json");
 messages.Insert(0, ParseMessage(responseJson.I()));
 break;
 case 12:
 requestJson.v();
-bH(MailUtils.Jw(requestJson.r()));
-bW(2);
+SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+Send(2);
 break;
 case 13:
-bW(1);
+Send(1);
 ParseResponse();
 attachments.Clear();
 responseJson.u("/json/value");
@@ -1103,31 +1103,31 @@ BinaryBuffer streamBuffer = new BinaryBuffer();
 byte[] readBuffer = new byte[4096];
 int bytesRead = 0;
 try {
-while ((bytesRead = newAttachment.Tl().KC(readBuffer)) != -1) {
-streamBuffer.c(readBuffer, 0, bytesRead);
+while ((bytesRead = newAttachment.Tl().ReadFully(readBuffer)) != -1) {
+streamBuffer.Append(readBuffer, 0, bytesRead);
 }
 
 // The caller's stream is closed only when CloseStreamAfterTransfer is true. Otherwise it stays
 // open for the caller.
-if (closeStreamAfterTransfer) newAttachment.Tl().Ko();
+if (closeStreamAfterTransfer) newAttachment.Tl().Close();
 }
 catch (IOException readError) {
 throw new MailException(readError);
 }
-contentBytes = MailUtils.I(streamBuffer.j());
+contentBytes = MailUtils.Base64Encode(streamBuffer.ToArray());
 }
 else if (sourceType == 3) {
-contentBytes = MailUtils.I(newAttachment.TW());
+contentBytes = MailUtils.Base64Encode(newAttachment.TW());
 }
 else {
-contentBytes = MailUtils.I(Base64Helper.gv(newAttachment.TM()));
+contentBytes = MailUtils.Base64Encode(Base64Helper.gv(newAttachment.TM()));
 }
 
 requestJson.v();
 if (newAttachment.q().Equals("#microsoft.graph.itemAttachment")) {
 // When there is no item message id but there is raw item JSON, that JSON is sent as the whole
 // request body.
-if (MailUtils.gJ(newAttachment.I()) && !MailUtils.gJ(newAttachment.TY())) {
+if (MailUtils.IsNullOrEmpty(newAttachment.I()) && !MailUtils.IsNullOrEmpty(newAttachment.TY())) {
 requestJson.M(newAttachment.TY());
 }
 else {
@@ -1143,7 +1143,7 @@ String itemJson = "{\"@odata.type\":\"microsoft.graph.message\",";
 // placed after an injected @odata.type entry.
 int idStart = sourceMessage.ae().IndexOf("\"id\"", StringComparison.Ordinal);
 int bodyEnd = sourceMessage.ae().LastIndexOf("}", StringComparison.Ordinal);
-itemJson += MailUtils.q(sourceMessage.ae(), idStart, bodyEnd);
+itemJson += MailUtils.SubstringRange(sourceMessage.ae(), idStart, bodyEnd);
 if (newAttachment.TY().Length > 0) {
 itemJson = itemJson + "," + newAttachment.TY();
 }
@@ -1153,7 +1153,7 @@ itemJson += ",";
 // This reads the attachment list that request 13 left in responseJson. It only works if
 // AddItemAttachment's listing call is the last response parsed before this one.
 responseJson.u("/json/value");
-String nestedAttachments = MailUtils.q(responseJson.O(), responseJson.I().ibm, responseJson.I().s);
+String nestedAttachments = MailUtils.SubstringRange(responseJson.O(), responseJson.I().ibm, responseJson.I().s);
 itemJson = itemJson + "\"attachments\":" + nestedAttachments;
 }
 
@@ -1180,8 +1180,8 @@ requestJson.u("isInline", newAttachment.A().ToString(), JsonDocument.ValueBoolea
 requestJson.q();
 }
 
-bH(MailUtils.Jw(requestJson.r()));
-bW(2);
+SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+Send(2);
 ParseResponse();
 responseJson.u("/json");
 newAttachment = ParseAttachment(responseJson.I());
@@ -1190,7 +1190,7 @@ RemoveAttachment(newAttachment.c());
 attachments.Insert(0, newAttachment);
 break;
 case 15:
-bW(1);
+Send(1);
 ParseResponse();
 responseJson.u("/json");
 MailAttachment2 fetchedAttachment = ParseAttachment(responseJson.I());
@@ -1198,10 +1198,10 @@ RemoveAttachment(fetchedAttachment.c());
 attachments.Insert(0, fetchedAttachment);
 break;
 case 16:
-bW(6);
+Send(6);
 break;
 case 17:
-bW(1);
+Send(1);
 ParseResponse();
 categories.Clear();
 responseJson.u("/json/value");
@@ -1219,8 +1219,8 @@ requestJson.p();
 requestJson.u("displayName", (String)arg1, JsonDocument.ValueString);
 requestJson.u("color", (String)arg2, JsonDocument.ValueString);
 requestJson.q();
-bH(MailUtils.Jw(requestJson.r()));
-bW(2);
+SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+Send(2);
 ParseResponse();
 responseJson.u("/json");
 MailCategory createdCategory = ParseCategory(responseJson.I());
@@ -1228,7 +1228,7 @@ RemoveCategory(createdCategory.u());
 categories.Insert(0, createdCategory);
 break;
 case 19:
-bW(1);
+Send(1);
 ParseResponse();
 responseJson.u("/json");
 MailCategory fetchedCategory = ParseCategory(responseJson.I());
@@ -1240,13 +1240,13 @@ requestJson.v();
 requestJson.p();
 requestJson.u("color", (String)arg1, JsonDocument.ValueString);
 requestJson.q();
-bH(MailUtils.Jw(requestJson.r()));
+SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
 try {
-dQ("PATCH");
-bW(2);
+SetVerbOverride("PATCH");
+Send(2);
 }
 finally {
-dQ("");
+SetVerbOverride("");
 }
 
 ParseResponse();
@@ -1256,11 +1256,11 @@ RemoveCategory(updatedCategory.u());
 categories.Insert(0, updatedCategory);
 break;
 case 21:
-bW(6);
+Send(6);
 break;
 case 22:
 case 23:
-bW(1);
+Send(1);
 ParseResponse();
 if (responseJson.d("/json/@odata.nextLink")) {
 foldersNextLink = responseJson.t();
@@ -1279,8 +1279,8 @@ FireFolderList(listedFolder.y(), listedFolder.n(), listedFolder.c(), listedFolde
 break;
 case 24:
 int folderDeltaPageSize = (int)arg1;
-gU(folderDeltaPageSize > 0 ? "Prefer: odata.maxpagesize=" + folderDeltaPageSize.ToString() : "");
-bW(1);
+SetOtherHeaders(folderDeltaPageSize > 0 ? "Prefer: odata.maxpagesize=" + folderDeltaPageSize.ToString() : "");
+Send(1);
 ParseResponse();
 if (responseJson.d("/json/@odata.nextLink")) {
 deltaNextLink = responseJson.t();
@@ -1305,14 +1305,14 @@ requestJson.v();
 requestJson.p();
 requestJson.u("displayName", (String)arg1, JsonDocument.ValueString);
 requestJson.q();
-bH(MailUtils.Jw(requestJson.r()));
-bW(2);
+SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+Send(2);
 ParseResponse();
 responseJson.u("/json");
 folders.Insert(0, ParseFolder(responseJson.I()));
 break;
 case 27:
-bW(1);
+Send(1);
 ParseResponse();
 responseJson.u("/json");
 MailFolder fetchedFolder = ParseFolder(responseJson.I());
@@ -1324,13 +1324,13 @@ requestJson.v();
 requestJson.p();
 requestJson.u("displayName", (String)arg1, JsonDocument.ValueString);
 requestJson.q();
-bH(MailUtils.Jw(requestJson.r()));
+SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
 try {
-dQ("PATCH");
-bW(2);
+SetVerbOverride("PATCH");
+Send(2);
 }
 finally {
-dQ("");
+SetVerbOverride("");
 }
 
 ParseResponse();
@@ -1344,19 +1344,19 @@ requestJson.v();
 requestJson.p();
 requestJson.u("destinationId", (String)arg1, JsonDocument.ValueString);
 requestJson.q();
-bH(MailUtils.Jw(requestJson.r()));
-bW(2);
+SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+Send(2);
 break;
 case 31:
 requestJson.v();
 requestJson.p();
 requestJson.u("destinationId", (String)arg1, JsonDocument.ValueString);
 requestJson.q();
-bH(MailUtils.Jw(requestJson.r()));
-bW(2);
+SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+Send(2);
 break;
 case 29:
-bW(6);
+Send(6);
 break;
 case 32:
 String messageJson = BuildMessageJson();
@@ -1366,20 +1366,20 @@ requestJson.u("message", messageJson, 6);
 // The boolean is written as raw text (ValueBoolean), not as a quoted string.
 requestJson.u("saveToSentItems", "" + arg1, JsonDocument.ValueBoolean);
 requestJson.q();
-bH(MailUtils.Jw(requestJson.r()));
-bW(2);
+SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+Send(2);
 break;
 case 40:
 String mime = (String)arg1;
 try {
 // The MIME body is sent as text/plain. The content type goes back to JSON afterwards, even on
 // failure.
-be("text/plain");
-bH(MailUtils.O(MailUtils.JI(mime)));
-bW(2);
+SetContentType("text/plain");
+SetRequestData(MailUtils.Base64EncodeToBytes(MailUtils.ToMimeBytes(mime)));
+Send(2);
 }
 finally {
-be("application/json");
+SetContentType("application/json");
 }
 
 break;
@@ -1399,8 +1399,8 @@ WriteString(requestJson, "comment", forwardComment);
 WriteAddressList(requestJson, "toRecipients", (String)arg2);
 if (forwardMessageJson.Length > 0) requestJson.u("message", forwardMessageJson, 6);
 requestJson.q();
-bH(MailUtils.Jw(requestJson.r()));
-bW(2);
+SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+Send(2);
 break;
 case 34:
 case 35:
@@ -1417,15 +1417,15 @@ requestJson.p();
 requestJson.u("comment", replyComment, JsonDocument.ValueString);
 if (replyMessageJson.Length > 0) requestJson.u("message", replyMessageJson, 6);
 requestJson.q();
-bH(MailUtils.Jw(requestJson.r()));
-bW(2);
+SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+Send(2);
 break;
 case 37:
 String httpMethod = (String)arg1;
 String requestBody = (String)arg2;
-if (requestBody.Length > 0) bH(MailUtils.Jw(requestBody));
-dQ(httpMethod);
-bW(2);
+if (requestBody.Length > 0) SetRequestData(MailUtils.EncodeUtf8(requestBody));
+SetVerbOverride(httpMethod);
+Send(2);
 ParseResponse();
 break;
 case 39:
@@ -1449,13 +1449,13 @@ requestJson.u("isInline", uploadAttachment.A().ToString(), JsonDocument.ValueBoo
 
 requestJson.q();
 requestJson.q();
-bH(MailUtils.Jw(requestJson.r()));
-bW(2);
+SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+Send(2);
 ParseResponse();
 // Chunk requests are sent to the session's uploadUrl, not to the Graph base URL. With no uploadUrl
 // there is nowhere to send them, so the upload stops here.
 if (responseJson.d("/json/uploadUrl")) {
-bC(responseJson.t());
+SetUrl(responseJson.t());
 }
 else {
 throw new MailException(1301, "Create upload session failed.");
@@ -1492,28 +1492,28 @@ int chunkLength = (offset + attachmentFragmentSize) < uploadAttachment.k() ? att
 // 4194304-4999999/5000000".
 String contentRange = "Content-Range:bytes " + offset.ToString() + "-" + (offset + chunkLength - 1).ToString() + "/" + uploadAttachment.k().ToString();
 try {
-chunkRead = uploadStream.Vo(chunk, 0, chunkLength);
+chunkRead = uploadStream.ReadFully(chunk, 0, chunkLength);
 }
 catch (IOException readError) {
 throw new MailException(readError);
 }
 
-k(chunk, 0, chunkRead);
+SetRequestData(chunk, 0, chunkRead);
 // The value read here is put back in the finally block. Each chunk request then runs with its own
 // settings, and later JSON requests are not affected by them.
-String savedValue = u();
+String savedValue = GetAuthorization();
 try {
-base.d("");
-gU(contentRange);
-be("application/octet-stream");
-bW(5);
+base.SetAuthorization("");
+SetOtherHeaders(contentRange);
+SetContentType("application/octet-stream");
+Send(5);
 }
 finally {
-base.d(savedValue);
+base.SetAuthorization(savedValue);
 // The content type goes back to JSON and the Content-Range header is cleared even if a chunk
 // fails. Without this, every later call would carry upload headers.
-be("application/json");
-gU("");
+SetContentType("application/json");
+SetOtherHeaders("");
 }
 
 ParseResponse();
@@ -1530,26 +1530,26 @@ offset = int.Parse(responseJson.t().Split('-')[0]);
 }
 finally {
 // The file opened above for a local path is closed here, also when a chunk fails.
-if (uploadAttachment.M() != 1 && uploadAttachment.M() != 3) uploadStream.Ko();
+if (uploadAttachment.M() != 1 && uploadAttachment.M() != 3) uploadStream.Close();
 }
 
 try {
 // Only a stream supplied by the caller (kind 1) is closed here, and only when
 // CloseStreamAfterTransfer is on.
-if (closeStreamAfterTransfer && uploadAttachment.M() == 1) uploadAttachment.Tl().Ko();
+if (closeStreamAfterTransfer && uploadAttachment.M() == 1) uploadAttachment.Tl().Close();
 }
 catch (IOException) {
 }
 
 // The new attachment's id is only available from the Location response header of the final chunk.
-String[] headerLines = MailUtils.bd(sz(), "\r\n");
+String[] headerLines = MailUtils.Split(GetResponseHeaders(), "\r\n");
 for (int lineIndex = 0; lineIndex < headerLines.Length; lineIndex++) {
 String line = headerLines[lineIndex];
 if (line.StartsWith("Location:", StringComparison.Ordinal)) {
-String location = MailUtils.bg(line, line.IndexOf(":", StringComparison.Ordinal) + 1);
+String location = MailUtils.SubstringFrom(line, line.IndexOf(":", StringComparison.Ordinal) + 1);
 // The 13 is the length of "Attachments('". The id begins right after it, and the end position of
 // Length - 2 leaves out the trailing "')".
-location = MailUtils.q(location, location.IndexOf("Attachments('", StringComparison.Ordinal) + 13, location.Length - 2);
+location = MailUtils.SubstringRange(location, location.IndexOf("Attachments('", StringComparison.Ordinal) + 13, location.Length - 2);
 uploadAttachment.d(location);
 // The uploaded attachment is added only when a Location header is found. Otherwise the list is
 // left unchanged.
@@ -1600,7 +1600,7 @@ return result;
 private void WriteAddresses(String addresses, bool asArray) {
 // Single-address fields such as "from" pass false and get a bare object instead of an array.
 if (asArray) requestJson.c();
-String[] parts = MailUtils.w(addresses, ",", true);
+String[] parts = MailUtils.SplitList(addresses, ",", true);
 for (int i = 0; i < parts.Length; i++) {
 requestJson.p();
 requestJson.b("emailAddress");
@@ -1610,8 +1610,8 @@ int quoteEnd = parts[i].IndexOf("\" ", StringComparison.Ordinal);
 String name = "";
 String address = "";
 if (quoteEnd > 0) {
-name = MailUtils.q(parts[i], 1, quoteEnd);
-address = MailUtils.bg(parts[i], quoteEnd + 2);
+name = MailUtils.SubstringRange(parts[i], 1, quoteEnd);
+address = MailUtils.SubstringFrom(parts[i], quoteEnd + 2);
 }
 else {
 address = parts[i];
@@ -1629,10 +1629,10 @@ if (asArray) requestJson.z();
 }
 private void WriteHeaderArray(String headers) {
 requestJson.c();
-String[] entries = MailUtils.w(headers, ",", true);
+String[] entries = MailUtils.SplitList(headers, ",", true);
 int i = 0;
 while (i < entries.Length) {
-String[] pair = MailUtils.w(entries[i], ":", true);
+String[] pair = MailUtils.SplitList(entries[i], ":", true);
 // Entries that are not exactly "name:value" are skipped without an error.
 if (pair.Length != 2) {
 i++;
@@ -1653,7 +1653,7 @@ private void ParseResponse() {
 responseJson.v();
 responseJson.s(true);
 responseJson.A(3);
-responseJson.j(MailUtils.JO(sn()));
+responseJson.j(MailUtils.DecodeUtf8(GetResponseBody()));
 responseJson.d();
 }
 private void WriteBool(JsonDocument json, String name, bool value) {
@@ -1668,7 +1668,7 @@ WriteValue(json, name, value, JsonDocument.ValueString, false);
 private void WriteValue(JsonDocument json, String name, String value, int valueType, bool writeEmpty) {
 // Empty values are left out unless writeEmpty is set. The Changed variants set it, so a property
 // that was cleared is sent as an empty value.
-if (writeEmpty || !MailUtils.gJ(value)) {
+if (writeEmpty || !MailUtils.IsNullOrEmpty(value)) {
 json.u(name, value, valueType);
 }
 }
@@ -1676,13 +1676,13 @@ private void WriteAddressList(JsonDocument json, String name, String value) {
 WriteAddressProperty(json, name, value, false, true);
 }
 private void WriteAddressProperty(JsonDocument json, String name, String value, bool writeEmpty, bool asArray) {
-if (writeEmpty || !MailUtils.gJ(value)) {
+if (writeEmpty || !MailUtils.IsNullOrEmpty(value)) {
 json.b(name);
 WriteAddresses(value, asArray);
 }
 }
 private void WriteHeaderProperty(JsonDocument json, String name, String value) {
-if (!MailUtils.gJ(value)) {
+if (!MailUtils.IsNullOrEmpty(value)) {
 json.b(name);
 WriteHeaderArray(value);
 }
@@ -1718,7 +1718,7 @@ private MailAttachment2 ParseAttachment(JsonNode node) {
 MailAttachment2 attachment = new MailAttachment2();
 // The raw JSON text of the node is kept on the attachment so the AttachmentJSON property can
 // return it.
-attachment.ss(MailUtils.q(responseJson.O(), node.ibm, node.s));
+attachment.ss(MailUtils.SubstringRange(responseJson.O(), node.ibm, node.s));
 JsonNode child = node.r();
 while (child != null) {
 if (child.G() == JsonNode.TypeNull) {
@@ -1751,7 +1751,7 @@ else if (key.Equals("contentLocation")) {
 attachment.M(child.Wq());
 }
 else if (key.Equals("contentBytes")) {
-attachment.q(MailUtils.u(child.Wq()));
+attachment.q(MailUtils.Base64Decode(child.Wq()));
 }
 else if (key.Equals("@odata.type")) {
 attachment.A(child.Wq());
@@ -1837,7 +1837,7 @@ return folder;
 private MailMessage ParseMessage(JsonNode node) {
 MailMessage message = new MailMessage();
 // The raw JSON is kept so item attachments can reuse the message body later.
-message.Tq(MailUtils.q(responseJson.O(), node.ibm, node.s));
+message.Tq(MailUtils.SubstringRange(responseJson.O(), node.ibm, node.s));
 JsonNode child = node.r();
 while (child != null) {
 if (child.G() == JsonNode.TypeNull) {
@@ -2042,9 +2042,9 @@ throw new MailException(1301, "File \"" + attachment.TM() + "\" does not exist."
 // For file sources, the name (when empty), the content type and the size all come from the file on
 // disk.
 FileHandle file = new FileHandle(attachment.TM());
-attachment.sj(file.u());
-attachment.u((int)file.r());
-if (attachment.TT().Length == 0) attachment.L(file.u());
+attachment.sj(file.GetName());
+attachment.u((int)file.GetLength());
+if (attachment.TT().Length == 0) attachment.L(file.GetName());
 }
 else {
 stream = new ByteArrayStream(attachment.TW());
@@ -2056,8 +2056,8 @@ encoder.sj(false);
 encoder.A(stream);
 encoder.t();
 // A file opened above is closed once it is read. A caller's stream is left as it is.
-if (attachment.Tl() == null && attachment.TM().Length > 0) stream.Ko();
-String encoded = MailUtils.JT(encoder.r());
+if (attachment.Tl() == null && attachment.TM().Length > 0) stream.Close();
+String encoded = MailUtils.ToMimeText(encoder.r());
 requestJson.p();
 WriteString(requestJson, "@odata.type", "#microsoft.graph.fileAttachment");
 WriteString(requestJson, "name", attachment.TT());
@@ -2124,7 +2124,7 @@ WriteChangedString(requestJson, message, "sentDateTime", message.aK());
 WriteChangedString(requestJson, message, "subject", message.av());
 WriteChangedString(requestJson, message, "webLink", message.aR());
 if (message.O("categories")) {
-String[] categoryNames = MailUtils.w(message.X(), ",", true);
+String[] categoryNames = MailUtils.SplitList(message.X(), ",", true);
 requestJson.b("categories");
 requestJson.c();
 for (int j = 0; j < categoryNames.Length; j++) {

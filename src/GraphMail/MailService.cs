@@ -21,7 +21,7 @@ namespace GraphMail
 			this.byteCount = byteCount;
 			this.blockIndex = blockIndex;
 			this.totalLength = totalLength;
-			this.label.v(label);
+			this.label.SetText(label);
 		}
 
 		public TransferState()
@@ -30,7 +30,7 @@ namespace GraphMail
 			byteCount = 0;
 			blockIndex = 0;
 			totalLength = 0;
-			label.v("");
+			label.SetText("");
 		}
 
 		public long GetStartOffset()
@@ -51,7 +51,7 @@ namespace GraphMail
 		}
 		public string GetLabel()
 		{
-			return label.s();
+			return label.GetText();
 		}
 
 		public void SetStartOffset(long value)
@@ -72,13 +72,13 @@ namespace GraphMail
 		}
 		public void SetLabel(string value)
 		{
-			label.v(value);
+			label.SetText(value);
 		}
 
 
 		public object Clone()
 		{
-			return new TransferState(startOffset, byteCount, blockIndex, totalLength, label.s());
+			return new TransferState(startOffset, byteCount, blockIndex, totalLength, label.GetText());
 		}
 	}
 
@@ -137,7 +137,7 @@ namespace GraphMail
 			mailer.A(false);
 			mailer.ou(true);
 			// Enables the BCC header by default on every reset.
-			mailer.KW("AddBCcHeader=True");
+			mailer.Configure("AddBCcHeader=True");
 			serviceProvider = ProviderSmtp;
 
 			messageFields.Reset();
@@ -321,7 +321,7 @@ namespace GraphMail
 		public CertificateHandle GetResultMessage()
 		{
 			IStatusProvider engine = serviceProvider == ProviderGmail ? gmailClient : serviceProvider == ProviderGraph ? graphClient : mailEngine;
-			return engine?.gv();
+			return engine?.GetSslServerCert();
 		}
 
 		public int GetTimeout()
@@ -378,33 +378,33 @@ namespace GraphMail
 		/// KeepQueue, OverrideFilename and ParseHTML are handled here; every other setting goes to
 		/// the current provider, created first if needed.
 		/// </summary>
-		protected internal override string KW(ConfigQuery settings)
+		protected internal override string Configure(ConfigQuery settings)
 		{
 			string retval;
-			if (settings.s("KeepQueue"))
+			if (settings.IsNamed("KeepQueue"))
 			{
 				// With no value, the setting reads the current state; otherwise it stores the
 				// value and returns an empty string.
-				if (settings.u())
+				if (settings.IsRead())
 				{
 					retval = keepQueue.ToString();
 				}
 				else
 				{
-					keepQueue = settings.X();
+					keepQueue = settings.GetBoolValue();
 					retval = "";
 				}
 			}
-			else if (settings.s("OverrideFilename"))
+			else if (settings.IsNamed("OverrideFilename"))
 			{
-				retval = mailer.KW(settings);
+				retval = mailer.Configure(settings);
 			}
-			else if (settings.s("ParseHTML"))
+			else if (settings.IsNamed("ParseHTML"))
 			{
-				if (settings.u()) retval = mailer.z().ToString();
+				if (settings.IsRead()) retval = mailer.z().ToString();
 				else
 				{
-					mailer.ou(settings.X()); retval = "";
+					mailer.ou(settings.GetBoolValue()); retval = "";
 				}
 			}
 			else
@@ -415,7 +415,7 @@ namespace GraphMail
 				{
 					case ProviderSmtp:
 					{
-						retval = mailEngine.KW(settings);
+						retval = mailEngine.Configure(settings);
 						break;
 					}
 					case ProviderGmail:
@@ -496,15 +496,15 @@ namespace GraphMail
 			FileHandle queueFolder = new FileHandle(queuedir);
 			// The normalized path replaces the argument, so the error text and per-file paths use
 			// that form.
-			queuedir = queueFolder.YO();
-			if (!queueFolder.s())
+			queuedir = queueFolder.GetFullPath();
+			if (!queueFolder.Exists())
 			{
 				string error = "Could not find QueueDir \"" + queuedir + "\".";
 
 				throw new MailException(202, error);
 			}
 
-			string[] list = queueFolder.j(new DirectoryFilter());
+			string[] list = queueFolder.List(new DirectoryFilter());
 			if ((list == null) || (list.Length == 0))
 			{
 				return;
@@ -519,7 +519,7 @@ namespace GraphMail
 			}
 			finally
 			{
-				q();
+				ThrowHandlerError();
 			}
 		}
 
@@ -529,27 +529,27 @@ namespace GraphMail
 		/// </summary>
 		private void SendQueuedFile(string queueDir, string filename)
 		{
-			KV();
+			BeginOperation();
 
 			FileHandle messageFile = null;
 			FileReaderStream input = null;
 
 			// Adds the separator only when missing, so "q" and "q/" give the same full path.
-			if (!queueDir.EndsWith(FileHandle.w(), StringComparison.Ordinal))
+			if (!queueDir.EndsWith(FileHandle.GetSeparator(), StringComparison.Ordinal))
 			{
-				queueDir += FileHandle.w();
+				queueDir += FileHandle.GetSeparator();
 			}
 
 			string path = queueDir + filename;
 			// Path without its extension; for "q/msg.queued" this gives "q/msg", from which the
 			// ".sending", ".sent" and ".failed" names are built.
-			string basePath = MailUtils.q(path, 0, path.LastIndexOf(".", StringComparison.Ordinal));
+			string basePath = MailUtils.SubstringRange(path, 0, path.LastIndexOf(".", StringComparison.Ordinal));
 
 			messageFile = new FileHandle(path);
 
 			// If the rename fails, nothing has been read or sent and the file keeps its
 			// original name.
-			if (!messageFile.A(new FileHandle(basePath + ".sending")))
+			if (!messageFile.RenameTo(new FileHandle(basePath + ".sending")))
 			{
 				throw new MailException(306, "Could not create file \"" + basePath + ".sending\".");
 			}
@@ -561,18 +561,18 @@ namespace GraphMail
 				// After the rename the old handle no longer names a file, so a new handle for the
 				// ".sending" file is opened.
 				messageFile = new FileHandle(basePath + ".sending");
-				input = new FileReaderStream(messageFile.YO(), "r");
+				input = new FileReaderStream(messageFile.GetFullPath(), "r");
 				BinaryBuffer content = new BinaryBuffer();
 
 				byte[] buffer = new byte[65536];
 				int count = 0;
 
-				while ((count = input.r(buffer, 0, buffer.Length)) > 0)
+				while ((count = input.Read(buffer, 0, buffer.Length)) > 0)
 				{
-					content.j(buffer, 0, count);
+					content.Append(buffer, 0, count);
 				}
 
-				mimeBuffer.v(MailUtils.JT(content.j()));
+				mimeBuffer.SetText(MailUtils.ToMimeText(content.ToArray()));
 
 				ApplySettings();		// initialize underlying service
 
@@ -580,19 +580,19 @@ namespace GraphMail
 				{
 					case ProviderSmtp:
 					{
-						mailEngine.KW("MIMEMessage=" + mimeBuffer.s());
+						mailEngine.Configure("MIMEMessage=" + mimeBuffer.GetText());
 						mailEngine.hj();
 						break;
 					}
 					case ProviderGmail:
 					{
-						gmailClient.KW("MIMEMessage=" + mimeBuffer.s());
+						gmailClient.Configure("MIMEMessage=" + mimeBuffer.GetText());
 						gmailClient.SendMessage();
 						break;
 					}
 					case ProviderGraph:
 					{
-						graphClient.KW("MIMEMessage=" + mimeBuffer.s());
+						graphClient.Configure("MIMEMessage=" + mimeBuffer.GetText());
 						graphClient.SendMail(false);
 						break;
 					}
@@ -610,7 +610,7 @@ namespace GraphMail
 				{
 					// Close errors are swallowed so the finally block still goes on to rename or
 					// delete the file.
-					if (input != null) input.d();
+					if (input != null) input.Close();
 				}
 				catch (IOException)
 				{
@@ -622,16 +622,16 @@ namespace GraphMail
 				{
 					if (keepQueue)
 					{
-						if (!messageFile.A(new FileHandle(basePath + ".sent"))) throw new MailException(306, "Could not create file \"" + basePath + ".sent\".");
+						if (!messageFile.RenameTo(new FileHandle(basePath + ".sent"))) throw new MailException(306, "Could not create file \"" + basePath + ".sent\".");
 					}
 					else
 					{
-						if (!messageFile.f()) throw new MailException(304, "Could not delete file \"" + basePath + ".sending\".");
+						if (!messageFile.Delete()) throw new MailException(304, "Could not delete file \"" + basePath + ".sending\".");
 					}
 				}
 				else
 				{
-					if (!messageFile.A(new FileHandle(basePath + ".failed"))) throw new MailException(306, "Could not create file \"" + basePath + ".failed\".");
+					if (!messageFile.RenameTo(new FileHandle(basePath + ".failed"))) throw new MailException(306, "Could not create file \"" + basePath + ".failed\".");
 				}
 			}
 		}
@@ -644,7 +644,7 @@ namespace GraphMail
 		{
 			queueToMemory = (message != null) && (message.StartsWith("*", StringComparison.Ordinal));
 
-			mimeBuffer.u();
+			mimeBuffer.Clear();
 
 			FileHandle queueFile;
 			string tempfile;
@@ -660,16 +660,16 @@ namespace GraphMail
 				{
 					// Swapping the stream under the lock closes any stream still open before the
 					// collector takes its place.
-					lock (hlh)
+					lock (syncLock)
 					{
 						CloseOutputStream();
 						outputStream = collector;
 					}
 					BuildMimeMessage();
 
-					outputStream.Ko(MailUtils.JI(mimeBuffer.s()));
+					outputStream.WriteAll(MailUtils.ToMimeBytes(mimeBuffer.GetText()));
 
-					result = collector.G();
+					result = collector.ToArray();
 				}
 				catch (IOException ex)
 				{
@@ -682,22 +682,22 @@ namespace GraphMail
 					CloseOutputStream();
 				}
 
-				return MailUtils.bY(result, ((IEngineConfig)this).T.k());
+				return MailUtils.DecodeText(result, ((IEngineConfig)this).Charset.GetName());
 			}
 			else
 			{
-				queueFile = FileHandle.G(message);
+				queueFile = FileHandle.CreateTempFile(message);
 
-				tempfile = queueFile.YO();
+				tempfile = queueFile.GetFullPath();
 
 				try
 				{
 					OpenOutputFile(tempfile);
 
 					BuildMimeMessage();
-					outputStream.Ko(MailUtils.JI(mimeBuffer.s()));
+					outputStream.WriteAll(MailUtils.ToMimeBytes(mimeBuffer.GetText()));
 					// Closed here, so a failed flush is reported instead of a partial file queued.
-					outputStream.Ko();
+					outputStream.Close();
 				}
 				catch (IOException ex)
 				{
@@ -710,18 +710,18 @@ namespace GraphMail
 
 				// Tries "name.queued", then "name_0.queued", "name_1.queued" and so on, until a
 				// rename succeeds or n reaches 10000; if none succeeds, error 306 is thrown.
-				string queuedPath = MailUtils.q(tempfile, 0, tempfile.LastIndexOf(".", StringComparison.Ordinal));
+				string queuedPath = MailUtils.SubstringRange(tempfile, 0, tempfile.LastIndexOf(".", StringComparison.Ordinal));
 				n = 0;
 				bool queued;
-				while (!(queued = queueFile.A(new FileHandle(queuedPath + ".queued"))) && (n < 10000))
+				while (!(queued = queueFile.RenameTo(new FileHandle(queuedPath + ".queued"))) && (n < 10000))
 				{
-					string basePath = MailUtils.q(tempfile, 0, tempfile.LastIndexOf(".", StringComparison.Ordinal));
+					string basePath = MailUtils.SubstringRange(tempfile, 0, tempfile.LastIndexOf(".", StringComparison.Ordinal));
 					queuedPath = basePath + "_" + (n++).ToString();
 				}
 				if (!queued) throw new MailException(306, "Could not create file \"" + queuedPath + ".queued\".");
 
 				// Returns the queued name chosen in the loop.
-				return new FileHandle(queuedPath + ".queued").YO();
+				return new FileHandle(queuedPath + ".queued").GetFullPath();
 			}
 		}
 
@@ -733,19 +733,19 @@ namespace GraphMail
 		{
 			if (action == 0)
 			{
-				base.KB();
+				base.DefaultAction();
 				return;
 			}
 
 			// The busy check and the claim of currentAction happen under the same lock, so a
 			// second concurrent call fails with 701 instead of running alongside.
-			lock (hlh)
+			lock (syncLock)
 			{
 				if (currentAction != 0)
 				{
 					throw new MailException(701, "Busy performing current action.");
 				}
-				KV();
+				BeginOperation();
 				currentAction = action;
 			}
 
@@ -765,19 +765,19 @@ namespace GraphMail
 				{
 					case ProviderSmtp:
 					{
-						mailEngine.KW("MIMEMessage=" + mimeBuffer.s());
+						mailEngine.Configure("MIMEMessage=" + mimeBuffer.GetText());
 						mailEngine.hj();
 						break;
 					}
 					case ProviderGmail:
 					{
-						gmailClient.KW("MIMEMessage=" + mimeBuffer.s());
+						gmailClient.Configure("MIMEMessage=" + mimeBuffer.GetText());
 						gmailClient.SendMessage();
 						break;
 					}
 					case ProviderGraph:
 					{
-						graphClient.KW("MIMEMessage=" + mimeBuffer.s());
+						graphClient.Configure("MIMEMessage=" + mimeBuffer.GetText());
 						graphClient.SendMail(false);
 						break;
 					}
@@ -787,12 +787,12 @@ namespace GraphMail
 			{
 				// The slot is always released in finally, so a failed send does not leave the
 				// component reporting busy.
-				lock (hlh)
+				lock (syncLock)
 				{
 					currentAction = 0;
-					KU();
+					EndOperation();
 
-					q();
+					ThrowHandlerError();
 				}
 			}
 		}
@@ -809,7 +809,7 @@ namespace GraphMail
 					if (mailEngine == null)
 					{
 						SmtpEventForwarder forwarder = new SmtpEventForwarder(this);
-						mailEngine = new MailEngine(forwarder, hlh);
+						mailEngine = new MailEngine(forwarder, syncLock);
 					}
 
 					break;
@@ -819,7 +819,7 @@ namespace GraphMail
 					if (gmailClient == null)
 					{
 						PopEventForwarder forwarder = new PopEventForwarder(this);
-						gmailClient = new GmailClient(forwarder, hlh);
+						gmailClient = new GmailClient(forwarder, syncLock);
 					}
 
 					break;
@@ -829,7 +829,7 @@ namespace GraphMail
 					if (graphClient == null)
 					{
 						ImapEventForwarder forwarder = new ImapEventForwarder(this);
-						graphClient = new MailGraphClient(forwarder, hlh);
+						graphClient = new MailGraphClient(forwarder, syncLock);
 					}
 
 					break;
@@ -849,35 +849,35 @@ namespace GraphMail
 			{
 				case ProviderSmtp:
 				{
-					mailEngine.hs(targetMessage);
-					mailEngine.hk(sourceMessage);
-					mailEngine.hn(timeout);
+					mailEngine.SetSslCert(targetMessage);
+					mailEngine.SetSslAcceptServerCert(sourceMessage);
+					mailEngine.SetSslProvider(timeout);
 					((IEngineCredentials)mailEngine).M(messageFields.GetFieldOne());
 					mailEngine.b(messageFields.GetFieldTwo());
-					mailEngine.bm(firewallOptions);
-					mailEngine.fL(sslOptions);
+					mailEngine.SetProxy(firewallOptions);
+					mailEngine.SetFirewall(sslOptions);
 
 					break;
 				}
 				case ProviderGmail:
 				{
-					gmailClient.hs(targetMessage);
-					gmailClient.hk(sourceMessage);
-					gmailClient.hn(timeout);
+					gmailClient.SetSslCert(targetMessage);
+					gmailClient.SetSslAcceptServerCert(sourceMessage);
+					gmailClient.SetSslProvider(timeout);
 					gmailClient.SetAccessToken(messageFields.GetFieldThree());
-					gmailClient.bm(firewallOptions);
-					gmailClient.fL(sslOptions);
+					gmailClient.SetProxy(firewallOptions);
+					gmailClient.SetFirewall(sslOptions);
 
 					break;
 				}
 				case ProviderGraph:
 				{
-					graphClient.hs(targetMessage);
-					graphClient.hk(sourceMessage);
-					graphClient.hn(timeout);
+					graphClient.SetSslCert(targetMessage);
+					graphClient.SetSslAcceptServerCert(sourceMessage);
+					graphClient.SetSslProvider(timeout);
 					graphClient.SetAccessToken(messageFields.GetFieldThree());
-					graphClient.bm(firewallOptions);
-					graphClient.fL(sslOptions);
+					graphClient.SetProxy(firewallOptions);
+					graphClient.SetFirewall(sslOptions);
 
 					break;
 				}
@@ -892,22 +892,22 @@ namespace GraphMail
 		{
 			TextBuffer msg = new TextBuffer();
 
-			mimeBuffer.u();
+			mimeBuffer.Clear();
 
 			// Both calls on mailer must run before the header and body are read.
 			mailer.X();
 			mailer.M();
 
-			msg.u(((IMailerBase)mailer).j());
-			msg.u("\r\n");
-			msg.M(mailer.sj());
+			msg.Append(((IMailerBase)mailer).j());
+			msg.Append("\r\n");
+			msg.AppendRawBytes(mailer.sj());
 
-			mimeBuffer.p(msg.s(), msg.A());
+			mimeBuffer.SetText(msg.GetText(), msg.GetLength());
 		}
 
 		private void OpenOutputFile(string tempfile)
 		{
-			lock (hlh)
+			lock (syncLock)
 			{
 				try
 				{
@@ -926,13 +926,13 @@ namespace GraphMail
 		/// </summary>
 		private void CloseOutputStream()
 		{
-			lock (hlh)
+			lock (syncLock)
 			{
 				if (outputStream != null)
 				{
 					try
 					{
-						outputStream.Ko();
+						outputStream.Close();
 					}
 					catch (IOException)
 					{

@@ -3,7 +3,7 @@ namespace GraphMail
 {
 	internal sealed class QueuedFileFilter : FileFilterBase
 	{
-		public bool IsQueued(FallbackHandler dir, string name) {
+		public bool Accept(FallbackHandler dir, string name) {
 			// Ordinal match: "x.QUEUED" or "x.queued.tmp" are not queued; a null name throws.
 			return name.EndsWith(".queued", StringComparison.Ordinal);
 		}

@@ -44,57 +44,57 @@ namespace GraphMail
 
     protected internal string GetEndpoint()
     {
-      return endpoint.b();
+      return endpoint.GetText();
     }
 
     protected internal string GetVersion()
     {
-      return version.b();
+      return version.GetText();
     }
 
     public string GetAccessKeyId()
     {
-      return accessKeyId.b();
+      return accessKeyId.GetText();
     }
 
     public string GetSecretKey()
     {
-      return secretKey.b();
+      return secretKey.GetText();
     }
 
     protected internal int SetVersion(string sValue)
     {
-      return version.b(sValue);
+      return version.SetText(sValue);
     }
 
     protected internal int SetEndpoint(string sValue)
     {
-      return endpoint.b(sValue);
+      return endpoint.SetText(sValue);
     }
 
     protected internal int SetErrorCodeKey(string sValue)
     {
-      return errorCodeKey.b(sValue);
+      return errorCodeKey.SetText(sValue);
     }
 
     protected internal int SetErrorMessageKey(string sValue)
     {
-      return errorMessageKey.b(sValue);
+      return errorMessageKey.SetText(sValue);
     }
 
     public int SetSecretKey(string sValue) // SecretKey
     {
       int ret_code = 0;
-      secretKey.b(sValue);
-      secretKey.b();
+      secretKey.SetText(sValue);
+      secretKey.GetText();
       return ret_code;
     }
 
     public int SetAccessKeyId(string sValue) // AccessKeyId
     {
       int ret_code = 0;
-      accessKeyId.b(sValue);
-      accessKeyId.b();
+      accessKeyId.SetText(sValue);
+      accessKeyId.GetText();
       return ret_code;
     }
 
@@ -102,8 +102,8 @@ namespace GraphMail
     {
       int ret_code = 0;
       Query.ResetParameters();
-      Query.AddParameter("AWSAccessKeyId", accessKeyId.b());
-      Query.AddParameter("Version", version.b());
+      Query.AddParameter("AWSAccessKeyId", accessKeyId.GetText());
+      Query.AddParameter("Version", version.GetText());
       Query.AddParameter("SignatureVersion", "2");
       Query.AddParameter("SignatureMethod", "HmacSHA1");
       Query.AddTimestampParam();
@@ -113,12 +113,12 @@ namespace GraphMail
 
     protected internal int Run()
     {
-      be("");
-      this.dY(0);
-      GX(64000);
-      this.df(1);
-      this.dQ("GET");
-      base.s();
+      SetContentType("");
+      this.SetStartByte(0);
+      SetChunkSize(64000);
+      this.SetRedirectMode(1);
+      this.SetVerbOverride("GET");
+      base.ClearRequestAndResponse();
       XmlReply.ss();
       XmlReply.L(true);
       JsonReply.u();
@@ -143,18 +143,18 @@ namespace GraphMail
         true,true,true,true,true,true,true,true,
         true,true,true,false,false,false,true,false
       };
-      val.O(chars, ucs, "");
+      val.AppendPercentEncoded(chars, ucs, "");
     }
 
     protected internal void AppendParam(string name, string val, TextBuffer ss)
     {
       if (((ICharsetProvider)this).LengthOf(val) == 0) return;
-      if (ss.A() > 0)
-        ss.u("&");
+      if (ss.GetLength() > 0)
+        ss.Append("&");
       if (((ICharsetProvider)this).LengthOf(name) > 0)
       {
-        ss.u(name);
-        ss.I('=');
+        ss.Append(name);
+        ss.AppendChar('=');
         AppendUrlEncoded(val, ss);
       }
     }
@@ -163,22 +163,22 @@ namespace GraphMail
     {
       TextBuffer utc = new TextBuffer();
       QuerySigner.GetIso8601Timestamp(utc);
-      AppendParam("Timestamp", utc.b(), dt);
+      AppendParam("Timestamp", utc.GetText(), dt);
     }
 
     protected internal void AppendValue(string path, TextBuffer dest)
     {
-      dest.k();
+      dest.Clear();
       if (isJsonContent)
       {
         if (JsonReply.sP(path))
         {
           JsonReply.ss(path);
-          dest.b(JsonReply.af());
-          if (dest.JJ("null"))
-            dest.k();
-          if (dest.Ju("\"") && dest.JT("\""))
-            dest.X(1, dest.A() - 1);
+          dest.SetText(JsonReply.af());
+          if (dest.EqualsText("null"))
+            dest.Clear();
+          if (dest.StartsWith("\"") && dest.EndsWith("\""))
+            dest.KeepRange(1, dest.GetLength() - 1);
         }
       }
       else 
@@ -186,7 +186,7 @@ namespace GraphMail
         if (XmlReply.sP(path))
         {
           XmlReply.sj(path);
-          dest.b(XmlReply.su());
+          dest.SetText(XmlReply.su());
         }
       }
     }
@@ -195,12 +195,12 @@ namespace GraphMail
     {
       TextBuffer _path = new TextBuffer();
       index++;
-      _path.b(path);
-      _path.u("[");
-      _path.H(index);
-      _path.u("]/");
-      _path.u(apath);
-      AppendValue(_path.b(), dest);
+      _path.SetText(path);
+      _path.Append("[");
+      _path.AppendInt(index);
+      _path.Append("]/");
+      _path.Append(apath);
+      AppendValue(_path.GetText(), dest);
     }
 
     protected internal async Task<int> GetAsync()
@@ -231,90 +231,90 @@ namespace GraphMail
       try
       {
         if (!(url is object && ((ICharsetProvider)this).LengthOf(url) > 0))
-          url = endpoint.b();
+          url = endpoint.GetText();
 
         TextBuffer _url = new TextBuffer();
-        _url.u(url);
+        _url.Append(url);
         if (ssUseExtended)
         {
-          _url.u("?");
-          Query.SignQuery(endpoint.b(), _url, method);
+          _url.Append("?");
+          Query.SignQuery(endpoint.GetText(), _url, method);
         }
 
         TextBuffer _method = new TextBuffer();
 
-        _method.b(method);
-        if (_method.JJ("GET"))
+        _method.SetText(method);
+        if (_method.EqualsText("GET"))
         {
-          await HttpGetAsync(_url.b());
+          await HttpGetAsync(_url.GetText());
         }
-        else if (_method.JJ("POST"))
+        else if (_method.EqualsText("POST"))
         {
-          await HttpPostAsync(_url.b());
+          await HttpPostAsync(_url.GetText());
         }
-        else if (_method.JJ("PUT"))
+        else if (_method.EqualsText("PUT"))
         {
-          await HttpPutAsync(_url.b());
+          await HttpPutAsync(_url.GetText());
         }
-        else if (_method.JJ("MOVE"))
+        else if (_method.EqualsText("MOVE"))
         {
-          await HttpPutAsync(_url.b());
+          await HttpPutAsync(_url.GetText());
         }
-        else if (_method.JJ("DELETE"))
+        else if (_method.EqualsText("DELETE"))
         {
-          await HttpDeleteAsync(_url.b());
+          await HttpDeleteAsync(_url.GetText());
         }
-        else if (_method.JJ("HEAD"))
+        else if (_method.EqualsText("HEAD"))
         {
-          await HttpHeadAsync(_url.b());
+          await HttpHeadAsync(_url.GetText());
         }
       }
       catch(CloudMailException2 e)
       {
         TextBuffer r = new TextBuffer();
         TextBuffer str = new TextBuffer();
-        _b = sn();
-        r.M(_b);
-        if (r.A() > 0)
+        _b = GetResponseBody();
+        r.AppendRawBytes(_b);
+        if (r.GetLength() > 0)
         {
           isJsonContent = IsJsonResponse();
           if (isJsonContent)
           {
-            await JsonReply.ParseAsync(r.b());
+            await JsonReply.ParseAsync(r.GetText());
 
             TextBuffer tmp = new TextBuffer();
-            AppendValue(errorCodeKey.b(), tmp);
-            if (tmp.A() > 0)
+            AppendValue(errorCodeKey.GetText(), tmp);
+            if (tmp.GetLength() > 0)
             {
-              str.b(tmp.b());
-              str.I(':');
+              str.SetText(tmp.GetText());
+              str.AppendChar(':');
             }
-            tmp.k();
-            AppendValue(errorMessageKey.b(), tmp);
-            str.u(tmp.b());
+            tmp.Clear();
+            AppendValue(errorMessageKey.GetText(), tmp);
+            str.Append(tmp.GetText());
           }
           else if (IsXmlResponse())
           {
-            await XmlReply.ParseAsync(r.b());
+            await XmlReply.ParseAsync(r.GetText());
 
-            if (XmlReply.sP(errorCodeKey.b()))
+            if (XmlReply.sP(errorCodeKey.GetText()))
             {
-              XmlReply.sj(errorCodeKey.b());
-              str.b(XmlReply.su());
-              str.I(':');
+              XmlReply.sj(errorCodeKey.GetText());
+              str.SetText(XmlReply.su());
+              str.AppendChar(':');
             }
-            if (XmlReply.sP(errorMessageKey.b()))
+            if (XmlReply.sP(errorMessageKey.GetText()))
             {
-              XmlReply.sj(errorMessageKey.b());
-              str.u(XmlReply.su());
+              XmlReply.sj(errorMessageKey.GetText());
+              str.Append(XmlReply.su());
             }
           }
         }
-        if (str.A() == 0) throw e;
-        throw new CloudMailException2(601, str.b());
+        if (str.GetLength() == 0) throw e;
+        throw new CloudMailException2(601, str.GetText());
       }
       // Parse data
-      _b = sn();
+      _b = GetResponseBody();
       isJsonContent = IsJsonResponse();
       if (isJsonContent)
       {
@@ -329,7 +329,7 @@ namespace GraphMail
 
     protected internal int SetRequestBody(string val)
     {
-      bH(StringHelper.Latin1Bytes(val));
+      SetRequestData(StringHelper.Latin1Bytes(val));
       return 0;
     }
 
@@ -341,7 +341,7 @@ namespace GraphMail
 
     public virtual async Task<string> PrepareRequestAsync(string url, string requestData, string localFile)
     {
-      if (localFile is object) gU(localFile);
+      if (localFile is object) SetOtherHeaders(localFile);
       if (requestData is object && ((ICharsetProvider)this).LengthOf(requestData) > 0)
       {
         if (!SignCustomRequest)
@@ -350,22 +350,22 @@ namespace GraphMail
         TextBuffer mthd = new TextBuffer();
         TextBuffer rqh = new TextBuffer();
         TextBuffer hsh = new TextBuffer();
-        if (requestMethod.A() == 0)
-          mthd.b("POST");
+        if (requestMethod.GetLength() == 0)
+          mthd.SetText("POST");
         else
-          mthd.JH(requestMethod);
-        if (region.A() == 0)
+          mthd.CopyFrom(requestMethod);
+        if (region.GetLength() == 0)
           SetRegion("us-east-1");
 
-        bC(url);
-        SetResourcePath(sW());
-        rqh.b(requestData);
+        SetUrl(url);
+        SetResourcePath(GetUrlPath());
+        rqh.SetText(requestData);
         SetRequestBody(requestData);
-        SetVerb(mthd.b());
+        SetVerb(mthd.GetText());
         ClearHeaders();
         ComputeSha256(rqh, hsh);
-        AddHeader("x-amz-content-sha256", hsh.b());
-        SignWithHeaders(hsh.b());
+        AddHeader("x-amz-content-sha256", hsh.GetText());
+        SignWithHeaders(hsh.GetText());
 
         bool b = await RouteVerbAsync(mthd, url);
         if (!b)
@@ -374,19 +374,19 @@ namespace GraphMail
       else
       {
         TextBuffer elf = new TextBuffer();
-        elf.b(url);
-        if (elf.JM("Signature=") == -1 && SignCustomRequest)
+        elf.SetText(url);
+        if (elf.IndexOf("Signature=") == -1 && SignCustomRequest)
         {
-          if (signatureVersion.JJ("4"))
+          if (signatureVersion.EqualsText("4"))
             return await SendV4Async(url);
           return await SendV2Async(url);
         }
 
-        bool xsra_flag = requestMethod.A() == 0;
+        bool xsra_flag = requestMethod.GetLength() == 0;
         if (xsra_flag || !await RouteVerbAsync(requestMethod, url))
           await HttpGetAsync(url);
       }
-      return StringHelper.BytesToString(sn());
+      return StringHelper.BytesToString(GetResponseBody());
     }
 
     private async Task<string> SendV2Async(string url)
@@ -401,28 +401,28 @@ namespace GraphMail
       _sps = new TextBuffer();
       _sphs = new TextBuffer();
 
-      _sps.b(url);
-      _sphs.b(url);
+      _sps.SetText(url);
+      _sphs.SetText(url);
 
-      index = _sps.JM("?");
+      index = _sps.IndexOf("?");
       if (index > -1)
       {
-        _sphs.Ja(index + 1);
-        _sps.X(0, index);
+        _sphs.RemoveStart(index + 1);
+        _sps.KeepRange(0, index);
       }
 
       splits = new Tokenizer();
-      SetEndpoint(_sps.b());
-      splits.I(_sphs.b(), "&");
-      while (splits.v())
+      SetEndpoint(_sps.GetText());
+      splits.Split(_sphs.GetText(), "&");
+      while (splits.HasMore())
       {
         Tokenizer nv;
 
         nv = new Tokenizer();
-        nv.I(splits.q(), "=");
+        nv.Split(splits.Next(), "=");
 
-        string n = nv.A();
-        string v = nv.A();
+        string n = nv.NextOrEmpty();
+        string v = nv.NextOrEmpty();
 
         if (((ICharsetProvider)this).LengthOf(n) == 0 || ((ICharsetProvider)this).LengthOf(v) == 0)
           continue;
@@ -432,7 +432,7 @@ namespace GraphMail
 
       await GetAsync();
 
-      return StringHelper.BytesToString(sn());
+      return StringHelper.BytesToString(GetResponseBody());
     }
 
     private async Task<string> SendV4Async(string url)
@@ -455,36 +455,36 @@ namespace GraphMail
       _spsQuery = new TextBuffer();
       _ppPath = new TextBuffer();
 
-      _sps.b(url);
+      _sps.SetText(url);
 
       // Parse query string first
-      index = _sps.JM("?");
-      if (index > -1 && index + 1 < _sps.A())
+      index = _sps.IndexOf("?");
+      if (index > -1 && index + 1 < _sps.GetLength())
       {
-        _spsQuery.b(_sps.JL(index + 1));
-        _sps.X(0, index);
+        _spsQuery.SetText(_sps.SubstringFrom(index + 1));
+        _sps.KeepRange(0, index);
       }
 
-      if (_spsQuery.A() > 0)
-        ParseQueryParams(_spsQuery.b());
+      if (_spsQuery.GetLength() > 0)
+        ParseQueryParams(_spsQuery.GetText());
 
       // Parse host and path
-      index = _sps.JM("://");
+      index = _sps.IndexOf("://");
       if (index > 0)
       {
         int offset = index+3;
 
-        _ppPath.b(_sps.JL(offset));
-        index = _ppPath.JM("/");
-        if (index > 0 && index + 1 < _ppPath.A())
+        _ppPath.SetText(_sps.SubstringFrom(offset));
+        index = _ppPath.IndexOf("/");
+        if (index > 0 && index + 1 < _ppPath.GetLength())
         {
-          _ppPath.Ja(index + 1);
-          SetResourcePath(_ppPath.b());
-          _sps.X(0, offset + index + 1);
+          _ppPath.RemoveStart(index + 1);
+          SetResourcePath(_ppPath.GetText());
+          _sps.KeepRange(0, offset + index + 1);
         }
       }
 
-      SetEndpoint(_sps.b());
+      SetEndpoint(_sps.GetText());
 
       payactualpath = new TextBuffer();
       payqueryparam = new TextBuffer();
@@ -492,41 +492,41 @@ namespace GraphMail
       reqpath = new TextBuffer();
 
       ClearHeaders();
-      postactualpath.u("x-amz-");
-      postactualpath.u(GetServiceName());
-      postactualpath.u("-version");
+      postactualpath.Append("x-amz-");
+      postactualpath.Append(GetServiceName());
+      postactualpath.Append("-version");
 
-      AddHeader(postactualpath.b(), GetVersion());
+      AddHeader(postactualpath.GetText(), GetVersion());
       ComputeSha256(payactualpath, payqueryparam);
-      AddHeader("x-amz-content-sha256", payqueryparam.b());
+      AddHeader("x-amz-content-sha256", payqueryparam.GetText());
 
-      reqpath.b(gY());
+      reqpath.SetText(GetOtherHeaders());
 
-      gU("");
+      SetOtherHeaders("");
 
-      if (reqpath.A() > 0)
+      if (reqpath.GetLength() > 0)
       {
         QueryParameterList keys;
         QueryParameterList vals;
 
         keys = new QueryParameterList();
         vals = new QueryParameterList();
-        ParseHeaders(reqpath.b(), keys, vals);
+        ParseHeaders(reqpath.GetText(), keys, vals);
 
-        for (int i = 0; i < keys.s(); i++)
-          AddHeader(keys.u(i), vals.u(i));
+        for (int i = 0; i < keys.Count(); i++)
+          AddHeader(keys.Get(i), vals.Get(i));
       }
 
-      SignWithHeaders(payqueryparam.b());
+      SignWithHeaders(payqueryparam.GetText());
 
       await RunQueryAsync();
-      return StringHelper.BytesToString(sn());
+      return StringHelper.BytesToString(GetResponseBody());
     }
 
     public async Task<string> ReadValueAsync(string key)
     {
       XmlReply.L(true);
-      await XmlReply.ParseAsync(StringHelper.BytesToString(sn()));
+      await XmlReply.ParseAsync(StringHelper.BytesToString(GetResponseBody()));
       if (XmlReply.sP(key))
       {
         XmlReply.sj(key);
@@ -537,31 +537,31 @@ namespace GraphMail
 
     public async Task<bool> RouteVerbAsync(TextBuffer m, string url)
     {
-      if (m.JJ("DELETE"))
+      if (m.EqualsText("DELETE"))
       {
         await HttpDeleteAsync(url);
         return true;
       }
 
-      if (m.JJ("GET"))
+      if (m.EqualsText("GET"))
       {
         await HttpGetAsync(url);
         return true;
       }
 
-      if (m.JJ("HEAD"))
+      if (m.EqualsText("HEAD"))
       {
         await HttpHeadAsync(url);
         return true;
       }
 
-      if (m.JJ("POST"))
+      if (m.EqualsText("POST"))
       {
         await HttpPostAsync(url);
         return true;
       }
 
-      if (m.JJ("PUT"))
+      if (m.EqualsText("PUT"))
       {
         await HttpPutAsync(url);
         return true;
@@ -571,102 +571,102 @@ namespace GraphMail
 
     protected internal override async Task<string> GetPropertyAsync(RequestContext cfg)
     {
-      if (cfg.s("TransferredData"))
+      if (cfg.IsNamed("TransferredData"))
       {
-        if (cfg.u())
-          return StringHelper.BytesToString(sn());
+        if (cfg.IsRead())
+          return StringHelper.BytesToString(GetResponseBody());
         else
           return "";
       }
 
-      if (cfg.s("TransferredHeaders"))
+      if (cfg.IsNamed("TransferredHeaders"))
       {
-        if (cfg.u())
-          return sz();
+        if (cfg.IsRead())
+          return GetResponseHeaders();
       }
-      else if (cfg.s("SignCustomRequest"))
+      else if (cfg.IsNamed("SignCustomRequest"))
       {
-        if (cfg.u())
+        if (cfg.IsRead())
           return SignCustomRequest ? "True" : "False";
-        SignCustomRequest = cfg.X();
+        SignCustomRequest = cfg.GetBoolValue();
         return "";
       }
-      else if (cfg.s("APIVersion"))
+      else if (cfg.IsNamed("APIVersion"))
       {
-        if (cfg.u())
-          return version.b();
-        version.b(cfg.M());
+        if (cfg.IsRead())
+          return version.GetText();
+        version.SetText(cfg.GetValue());
         return "";
       }
-      else if (cfg.s("SentHeaders"))
+      else if (cfg.IsNamed("SentHeaders"))
       {
-        if (!sA())
+        if (!IsTransferredRequestOn())
           throw new CloudMailException2(601, "You must set TransferredRequest to On first.");
 
-        if (cfg.u())
+        if (cfg.IsRead())
           return StringHelper.Latin1String(TransferredRequestHeaders);
         return "";
       }
-      else if (cfg.s("HTTPMethod"))
+      else if (cfg.IsNamed("HTTPMethod"))
       {
-        if (cfg.u())
-          return requestMethod.b();
-        requestMethod.b(cfg.M());
+        if (cfg.IsRead())
+          return requestMethod.GetText();
+        requestMethod.SetText(cfg.GetValue());
         return "";
       }
-      else if (cfg.s("FullRequest"))
+      else if (cfg.IsNamed("FullRequest"))
       {
-        if (!sA())
+        if (!IsTransferredRequestOn())
           throw new CloudMailException2(601, "You must set TransferredRequest to On first.");
 
-        if (cfg.u())
-          return String.Concat(StringHelper.Latin1String(TransferredRequestHeaders), StringHelper.Latin1String(TransferredRequestBody.j()));
+        if (cfg.IsRead())
+          return String.Concat(StringHelper.Latin1String(TransferredRequestHeaders), StringHelper.Latin1String(TransferredRequestBody.ToArray()));
         return "";
       }
-      else if (cfg.s("FullResponse"))
+      else if (cfg.IsNamed("FullResponse"))
       {
-        if (cfg.u())
-          return st() + "\r\n" + sz() + "\r\n" + StringHelper.BytesToString(sn());
+        if (cfg.IsRead())
+          return GetStatusLine() + "\r\n" + GetResponseHeaders() + "\r\n" + StringHelper.BytesToString(GetResponseBody());
         return "";
       }
-      else if (cfg.s("URL"))
+      else if (cfg.IsNamed("URL"))
       {
-        if (cfg.u())
+        if (cfg.IsRead())
           return GetEndpoint();
-        SetEndpoint(cfg.M());
+        SetEndpoint(cfg.GetValue());
         return "";
       }
-      else if (cfg.s("SignatureVersion"))
+      else if (cfg.IsNamed("SignatureVersion"))
       {
-        if (cfg.u())
-          return signatureVersion.b();
-        signatureVersion.b(cfg.M());
+        if (cfg.IsRead())
+          return signatureVersion.GetText();
+        signatureVersion.SetText(cfg.GetValue());
         return "";
       }
-      else if (cfg.s("Region"))
+      else if (cfg.IsNamed("Region"))
       {
-        if (cfg.u())
+        if (cfg.IsRead())
           return GetRegionName();
-        SetRegion(cfg.M());
+        SetRegion(cfg.GetValue());
         return "";
       }
-      else if (cfg.s("NameOnlyQueryParams"))
+      else if (cfg.IsNamed("NameOnlyQueryParams"))
       {
-        if (cfg.u())
-          return nameOnlyQueryParams.b();
-        nameOnlyQueryParams.b(cfg.M());
+        if (cfg.IsRead())
+          return nameOnlyQueryParams.GetText();
+        nameOnlyQueryParams.SetText(cfg.GetValue());
         return "";
       }
-      else if (cfg.s("XPath"))
+      else if (cfg.IsNamed("XPath"))
       {
-        if (cfg.u())
+        if (cfg.IsRead())
           return JsonReply.aP();
-        JsonReply.ss(cfg.M());
+        JsonReply.ss(cfg.GetValue());
         return "";
       }
-      else if (cfg.s("XText"))
+      else if (cfg.IsNamed("XText"))
       {
-        if (cfg.u())
+        if (cfg.IsRead())
           return JsonReply.af();
       }
 
@@ -676,26 +676,26 @@ namespace GraphMail
 
     public string GetServiceName()
     {
-      return serviceName.b();
+      return serviceName.GetText();
     }
 
     protected internal void ParseQueryParams(string query)
     {
       Tokenizer nvs = new Tokenizer();
-      nvs.I(query, "&");
-      while (nvs.v())
+      nvs.Split(query, "&");
+      while (nvs.HasMore())
       {
         Tokenizer nv = new Tokenizer();
-        nv.I(nvs.q(), "=");
+        nv.Split(nvs.Next(), "=");
 
-        string n = nv.A();
-        string v = nv.A();
+        string n = nv.NextOrEmpty();
+        string v = nv.NextOrEmpty();
 
         if (((ICharsetProvider)this).LengthOf(n) == 0)
           continue;
 
-        queryNames.c(n);
-        queryValues.c(v);
+        queryNames.Add(n);
+        queryValues.Add(v);
       }
     }
 
@@ -708,83 +708,83 @@ namespace GraphMail
 
       SplitInto(query, "\r\n", nvs);
 
-      for (int i = 0; i < nvs.s(); i++)
+      for (int i = 0; i < nvs.Count(); i++)
       {
-        n.b(nvs.u(i));
-        v.b(nvs.u(i));
-        int index = n.JP(':');
+        n.SetText(nvs.Get(i));
+        v.SetText(nvs.Get(i));
+        int index = n.IndexOf(':');
         if (index != -1)
         {
-          n.X(0, index);
-          v.Ja(index+1);
-          n.M();
-          v.M();
+          n.KeepRange(0, index);
+          v.RemoveStart(index+1);
+          n.Trim();
+          v.Trim();
         }
-        keys.c(n.b());
-        vals.c(v.b());
+        keys.Add(n.GetText());
+        vals.Add(v.GetText());
       }
       return ret_code;
     }
 
     public static void SplitInto(string query, string delims, QueryParameterList nvs)
     {
-      nvs.j();
+      nvs.Clear();
 
       string[] pairsArr = StringHelper.Split(query, delims);
       for (int i = 0; i < pairsArr.Length; i++)
       {
         if (pairsArr[i].Length <= 0) continue;
-        nvs.c(pairsArr[i]);
+        nvs.Add(pairsArr[i]);
       }
     }
 
     public string GetRegionName()
     {
-      return region.b();
+      return region.GetText();
     }
 
     public string GetResourcePath()
     {
-      return resourcePath.b();
+      return resourcePath.GetText();
     }
 
     public string GetVerb()
     {
-      return verb.b();
+      return verb.GetText();
     }
 
     public void SetServiceName(string name)
     {
-      serviceName.b(name);
-      serviceName.X();
+      serviceName.SetText(name);
+      serviceName.ToLower();
       BuildEndpointHost();
     }
 
     public void SetServiceNameOnly(string name)
     {
-      serviceName.b(name);
-      serviceName.X();
+      serviceName.SetText(name);
+      serviceName.ToLower();
     }
 
     public void SetRegion(string regionName)
     {
-      region.b(regionName);
+      region.SetText(regionName);
       BuildEndpointHost();
     }
 
     public void SetRegionOnly(string regionName)
     {
-      region.b(regionName);
+      region.SetText(regionName);
     }
 
     public void SetResourcePath(string path)
     {
-      resourcePath.b(path);
+      resourcePath.SetText(path);
     }
 
     public void SetVerb(string verbName)
     {
-      verb.b(verbName);
+      verb.SetText(verbName);
     }
 
     public async Task RunQueryAsync()
@@ -792,33 +792,33 @@ namespace GraphMail
       TextBuffer url = new TextBuffer();
       QueryParameterList nameOnly = new QueryParameterList();
 
-      url.u(GetEndpoint());
-      url.u(GetResourcePath());
-      SplitInto(nameOnlyQueryParams.b(), ",", nameOnly);
-      if (queryNames.s() > 0)
+      url.Append(GetEndpoint());
+      url.Append(GetResourcePath());
+      SplitInto(nameOnlyQueryParams.GetText(), ",", nameOnly);
+      if (queryNames.Count() > 0)
       {
-        url.u("?");
-        for (int i = 0; i < queryNames.s(); i++)
+        url.Append("?");
+        for (int i = 0; i < queryNames.Count(); i++)
         {
           if (i > 0)
-            url.u("&");
-          url.u(queryNames.u(i));
-          if (nameOnly.y(queryNames.u(i)) == -1)
+            url.Append("&");
+          url.Append(queryNames.Get(i));
+          if (nameOnly.IndexOf(queryNames.Get(i)) == -1)
           {
-            url.I('=');
-            url.u(queryValues.u(i));
+            url.AppendChar('=');
+            url.Append(queryValues.Get(i));
           }
         }
       }
 
-      await DispatchAsync(GetVerb(), false, false, url.b());
+      await DispatchAsync(GetVerb(), false, false, url.GetText());
     }
 
     private bool HasHeader(string name)
     {
-      for (int i = 0; i < headerNames.s(); i++)
+      for (int i = 0; i < headerNames.Count(); i++)
       {
-        if (YK(headerNames.u(i), name) == 0) return true;
+        if (CompareNames(headerNames.Get(i), name) == 0) return true;
       }
       return false;
     }
@@ -827,39 +827,39 @@ namespace GraphMail
     {
       TextBuffer contentType = new TextBuffer();
       AppendHeaderValue("Content-Type", contentType);
-      return contentType.JD("/json");
+      return contentType.Contains("/json");
     }
 
     private bool IsXmlResponse()
     {
       TextBuffer contentType = new TextBuffer();
       AppendHeaderValue("Content-Type", contentType);
-      return contentType.JD("/xml");
+      return contentType.Contains("/xml");
     }
 
     protected internal virtual void BuildEndpointHost()
     {
       TextBuffer epud = new TextBuffer();
-      epud.u("");
-      epud.u(serviceName.b());
-      epud.u(".");
-      epud.u(region.b());
-      epud.u(".amazonaws.com/");
-      SetEndpoint(epud.b());
+      epud.Append("");
+      epud.Append(serviceName.GetText());
+      epud.Append(".");
+      epud.Append(region.GetText());
+      epud.Append(".amazonaws.com/");
+      SetEndpoint(epud.GetText());
     }
 
     protected internal void AppendHostName(TextBuffer vb)
     {
       TextBuffer _epu = new TextBuffer();
 
-      _epu.b(GetEndpoint());
-      int index = _epu.JM("://");
+      _epu.SetText(GetEndpoint());
+      int index = _epu.IndexOf("://");
       if (index > 0)
-        _epu.Ja(index+3);
-      index = _epu.JM("/");
+        _epu.RemoveStart(index+3);
+      index = _epu.IndexOf("/");
       if (index > 0)
-        _epu.X(0, index);
-      vb.u(_epu.b());
+        _epu.KeepRange(0, index);
+      vb.Append(_epu.GetText());
     }
 
     private void AppendCanonicalQuery(TextBuffer sigm)
@@ -869,40 +869,40 @@ namespace GraphMail
       TextBuffer nameY = new TextBuffer();
       TextBuffer valueY = new TextBuffer();
 
-      for (int i = 0; i < queryNames.s() - 1; i++)
+      for (int i = 0; i < queryNames.Count() - 1; i++)
       {
-        for (int j = i+1; j < queryNames.s(); j++)
+        for (int j = i+1; j < queryNames.Count(); j++)
         {
-          nameX.b(queryNames.u(i));
-          valueY.b(queryValues.u(i));
+          nameX.SetText(queryNames.Get(i));
+          valueY.SetText(queryValues.Get(i));
 
-          nameY.b(queryNames.u(j));
-          valueX.b(queryValues.u(j));
+          nameY.SetText(queryNames.Get(j));
+          valueX.SetText(queryValues.Get(j));
 
-          if (QuerySigner.CompareOrdinal(nameX.b(), nameY.b()) > 0) // Swap name and values
+          if (QuerySigner.CompareOrdinal(nameX.GetText(), nameY.GetText()) > 0) // Swap name and values
           {
-            queryNames.n(i, nameY.b());
-            queryNames.n(j, nameX.b());
+            queryNames.Set(i, nameY.GetText());
+            queryNames.Set(j, nameX.GetText());
 
-            queryValues.n(i, valueX.b());
-            queryValues.n(j, valueY.b());
+            queryValues.Set(i, valueX.GetText());
+            queryValues.Set(j, valueY.GetText());
           }
         }
       }
 
       AppendHeaderPairs(sigm);
-      sigm.u("\n");
+      sigm.Append("\n");
     }
 
     protected internal void AppendHeaderPairs(TextBuffer query)
     {
-      for (int i = 0; i < queryNames.s(); i++)
+      for (int i = 0; i < queryNames.Count(); i++)
       {
         if (i > 0)
-          query.u("&");
-        query.u(queryNames.u(i));
-        query.u("=");
-        query.u(queryValues.u(i));
+          query.Append("&");
+        query.Append(queryNames.Get(i));
+        query.Append("=");
+        query.Append(queryValues.Get(i));
       }
     }
 
@@ -913,23 +913,23 @@ namespace GraphMail
       TextBuffer nameY = new TextBuffer();
       TextBuffer valueY = new TextBuffer();
 
-      for (int i = 0; i < n.s() - 1; i++)
+      for (int i = 0; i < n.Count() - 1; i++)
       {
-        for (int j = i+1; j < n.s(); j++)
+        for (int j = i+1; j < n.Count(); j++)
         {
-          nameX.b(n.u(i));
-          valueY.b(v.u(i));
+          nameX.SetText(n.Get(i));
+          valueY.SetText(v.Get(i));
 
-          nameY.b(n.u(j));
-          valueX.b(v.u(j));
+          nameY.SetText(n.Get(j));
+          valueX.SetText(v.Get(j));
 
-          if (QuerySigner.CompareOrdinal(nameX.b(), nameY.b()) > 0) // Swap name and values
+          if (QuerySigner.CompareOrdinal(nameX.GetText(), nameY.GetText()) > 0) // Swap name and values
           {
-            n.n(i, nameY.b());
-            n.n(j, nameX.b());
+            n.Set(i, nameY.GetText());
+            n.Set(j, nameX.GetText());
 
-            v.n(i, valueX.b());
-            v.n(j, valueY.b());
+            v.Set(i, valueX.GetText());
+            v.Set(j, valueY.GetText());
           }
         }
       }
@@ -937,41 +937,41 @@ namespace GraphMail
 
     private void JoinHeaderNames(TextBuffer signedHeadersStr, QueryParameterList signedHeaders)
     {
-      for (int i = 0; i < signedHeaders.s(); i++)
+      for (int i = 0; i < signedHeaders.Count(); i++)
       {
         if (i > 0)
-          signedHeadersStr.u(";");
-        signedHeadersStr.u(signedHeaders.u(i));
+          signedHeadersStr.Append(";");
+        signedHeadersStr.Append(signedHeaders.Get(i));
       }
     }
 
     private void AppendCanonicalHeaders(TextBuffer canReqStr, QueryParameterList canHeaders, QueryParameterList canHeaderVals)
     {
-      for (int i = 0; i < canHeaders.s(); i++)
+      for (int i = 0; i < canHeaders.Count(); i++)
       {
-        canReqStr.u(canHeaders.u(i));
-        canReqStr.u(":");
-        canReqStr.u(canHeaderVals.u(i));
-        canReqStr.u("\n");
+        canReqStr.Append(canHeaders.Get(i));
+        canReqStr.Append(":");
+        canReqStr.Append(canHeaderVals.Get(i));
+        canReqStr.Append("\n");
       }
     }
 
     protected internal void ClearParams()
     {
-      queryNames.j();
-      queryValues.j();
+      queryNames.Clear();
+      queryValues.Clear();
     }
 
     protected internal void ClearHeaders()
     {
-      headerNames.j();
-      headerValues.j();
+      headerNames.Clear();
+      headerValues.Clear();
     }
 
     protected internal void AddHeader(string name, string val)
     {
-      headerNames.c(name);
-      headerValues.c(val);
+      headerNames.Add(name);
+      headerValues.Add(val);
     }
 
     protected internal void AppendHeaderValue(string name, TextBuffer val)
@@ -979,21 +979,21 @@ namespace GraphMail
       TextBuffer _k = new TextBuffer();
       TextBuffer _h = new TextBuffer();
 
-      _k.b(name);
-      _k.u(": ");
+      _k.SetText(name);
+      _k.Append(": ");
 
-      _h.b(sz());
+      _h.SetText(GetResponseHeaders());
 
-      int c = _h.JM(_k.b());
+      int c = _h.IndexOf(_k.GetText());
       if (c >= 0)
       {
-        c += _k.A();
+        c += _k.GetLength();
 
-        int e = _h.O("\r\n", c);
+        int e = _h.IndexOf("\r\n", c);
         if (e > c)
         {
-          _h.X(c, e);
-          val.b(_h.b());
+          _h.KeepRange(c, e);
+          val.SetText(_h.GetText());
         }
       }
     }
@@ -1013,31 +1013,31 @@ namespace GraphMail
       TextBuffer signedHeadersStr = new TextBuffer();
 
       QuerySigner.GetTimestamps(datestr, utcstr);
-      this.AddHeader("Date", datestr.b());
-      this.AddHeader("x-amz-date", utcstr.b());
+      this.AddHeader("Date", datestr.GetText());
+      this.AddHeader("x-amz-date", utcstr.GetText());
 
-      emulaheader.b("x-amz-");
-      emulaheader.u(serviceName.b());
-      emulaheader.u("-version");
-      if (!HasHeader(emulaheader.b()))
-        this.AddHeader(emulaheader.b(), this.GetVersion());
+      emulaheader.SetText("x-amz-");
+      emulaheader.Append(serviceName.GetText());
+      emulaheader.Append("-version");
+      if (!HasHeader(emulaheader.GetText()))
+        this.AddHeader(emulaheader.GetText(), this.GetVersion());
 
       QueryParameterList kNames = new QueryParameterList();
       QueryParameterList kVals = new QueryParameterList();
       TextBuffer tk;
 
       tk = new TextBuffer();
-      for (int i = 0; i < headerNames.s(); i++)
+      for (int i = 0; i < headerNames.Count(); i++)
       {
-        tk.b(headerNames.u(i));
-        tk.X(); // Lower case
-        kNames.c(tk.b());
-        kVals.c(headerValues.u(i));
+        tk.SetText(headerNames.Get(i));
+        tk.ToLower(); // Lower case
+        kNames.Add(tk.GetText());
+        kVals.Add(headerValues.Get(i));
       }
 
       AppendHostName(host);
-      kNames.c("host");
-      kVals.c(host.b());
+      kNames.Add("host");
+      kVals.Add(host.GetText());
 
       SortPairs(kNames, kVals);
       JoinHeaderNames(signedHeadersStr, kNames);
@@ -1048,23 +1048,23 @@ namespace GraphMail
       canReqStr = new TextBuffer();
       _absPath = new TextBuffer();
 
-      canReqStr.u(GetVerb());
-      canReqStr.u("\n");
-      _absPath.b(GetResourcePath());
-      if (_absPath.A() == 0 || !_absPath.Ju("/"))
-        _absPath.j("/%s", GetResourcePath());
+      canReqStr.Append(GetVerb());
+      canReqStr.Append("\n");
+      _absPath.SetText(GetResourcePath());
+      if (_absPath.GetLength() == 0 || !_absPath.StartsWith("/"))
+        _absPath.SetFormatted("/%s", GetResourcePath());
       if (esc)
       {
-        _absPath.f("%2F", "/");
+        _absPath.Replace("%2F", "/");
       }
-      canReqStr.u(_absPath.b());
-      canReqStr.u("\n");
+      canReqStr.Append(_absPath.GetText());
+      canReqStr.Append("\n");
       AppendCanonicalQuery(canReqStr);
       AppendCanonicalHeaders(canReqStr, kNames, kVals);
-      canReqStr.u("\n");
-      canReqStr.u(signedHeadersStr.b());
-      canReqStr.u("\n");
-      canReqStr.u(payload);
+      canReqStr.Append("\n");
+      canReqStr.Append(signedHeadersStr.GetText());
+      canReqStr.Append("\n");
+      canReqStr.Append(payload);
 
       TextBuffer stringToSign;
       TextBuffer scope1;
@@ -1072,28 +1072,28 @@ namespace GraphMail
 
       stringToSign = new TextBuffer();
 
-      stringToSign.u("AWS4-HMAC-SHA256\n");
-      stringToSign.u(utcstr.b());
-      stringToSign.u("\n");
+      stringToSign.Append("AWS4-HMAC-SHA256\n");
+      stringToSign.Append(utcstr.GetText());
+      stringToSign.Append("\n");
 
       scope1 = new TextBuffer();
       scope = new TextBuffer();
 
-      scope1.b(utcstr.b());
-      scope1.X(0, 8);
-      scope.b(scope1.b());
-      scope.u("/");
-      scope.u(region.b());
-      scope.u("/");
-      scope.u(serviceName.b());
-      scope.u("/aws4_request");
+      scope1.SetText(utcstr.GetText());
+      scope1.KeepRange(0, 8);
+      scope.SetText(scope1.GetText());
+      scope.Append("/");
+      scope.Append(region.GetText());
+      scope.Append("/");
+      scope.Append(serviceName.GetText());
+      scope.Append("/aws4_request");
 
-      stringToSign.u(scope.b());
-      stringToSign.u("\n");
+      stringToSign.Append(scope.GetText());
+      stringToSign.Append("\n");
 
       TextBuffer hex_digest = new TextBuffer();
       ComputeSha256(canReqStr, hex_digest);
-      stringToSign.u(hex_digest.b());
+      stringToSign.Append(hex_digest.GetText());
 
       TextBuffer signedKey;
       TextBuffer temp;
@@ -1101,36 +1101,36 @@ namespace GraphMail
       signedKey = new TextBuffer();
       temp = new TextBuffer();
 
-      signedKey.u("AWS4");
-      signedKey.u(GetSecretKey());
-      ComputeHmac(signedKey, scope1.b(), temp);
-      signedKey.p(temp.b(), temp.A());
+      signedKey.Append("AWS4");
+      signedKey.Append(GetSecretKey());
+      ComputeHmac(signedKey, scope1.GetText(), temp);
+      signedKey.SetText(temp.GetText(), temp.GetLength());
 
-      ComputeHmac(signedKey, region.b(), temp);
-      signedKey.p(temp.b(), temp.A());
+      ComputeHmac(signedKey, region.GetText(), temp);
+      signedKey.SetText(temp.GetText(), temp.GetLength());
 
-      ComputeHmac(signedKey, serviceName.b(), temp);
-      signedKey.p(temp.b(), temp.A());
+      ComputeHmac(signedKey, serviceName.GetText(), temp);
+      signedKey.SetText(temp.GetText(), temp.GetLength());
 
       ComputeHmac(signedKey, "aws4_request", temp);
-      signedKey.p(temp.b(), temp.A());
+      signedKey.SetText(temp.GetText(), temp.GetLength());
 
-      ComputeHmac(signedKey, stringToSign.b(), temp);
+      ComputeHmac(signedKey, stringToSign.GetText(), temp);
 
       TextBuffer _sv = new TextBuffer();
 
       EncodeBase64(temp, _sv);
 
-      authHeader.b("AWS4-HMAC-SHA256 Credential=");
-      authHeader.u(GetAccessKeyId());
-      authHeader.u("/");
-      authHeader.u(scope.b());
-      authHeader.u(",SignedHeaders=");
-      authHeader.u(signedHeadersStr.b());
-      authHeader.u(",Signature=");
-      authHeader.u(_sv.b());
+      authHeader.SetText("AWS4-HMAC-SHA256 Credential=");
+      authHeader.Append(GetAccessKeyId());
+      authHeader.Append("/");
+      authHeader.Append(scope.GetText());
+      authHeader.Append(",SignedHeaders=");
+      authHeader.Append(signedHeadersStr.GetText());
+      authHeader.Append(",Signature=");
+      authHeader.Append(_sv.GetText());
 
-      this.AddHeader("Authorization", authHeader.b());
+      this.AddHeader("Authorization", authHeader.GetText());
     }
 
     protected internal void ComputeHmac(TextBuffer k, string msg, TextBuffer dest)
@@ -1141,10 +1141,10 @@ namespace GraphMail
       hmac = new TextBuffer();
       hmacMsg = new TextBuffer();
 
-      hmac.p(k.b(), k.A());
-      hmacMsg.b(msg);
+      hmac.SetText(k.GetText(), k.GetLength());
+      hmacMsg.SetText(msg);
 
-      dest.k();
+      dest.Clear();
       Query.ComputeHmacCore(hmac, hmacMsg, "SHA256", dest, false);
     }
 
@@ -1155,7 +1155,7 @@ namespace GraphMail
 
     protected internal void ComputeHash(TextBuffer payload, string hash, int uppercase, TextBuffer dest)
     {
-      byte[] _b = StringHelper.Latin1Bytes(payload.b());
+      byte[] _b = StringHelper.Latin1Bytes(payload.GetText());
       byte[] _hashed = new byte[0];
       try
       {
@@ -1165,34 +1165,34 @@ namespace GraphMail
       {
         throw new CloudMailException2(601, "Error when using hashing data with hash method '" + hash + "'.");
       }
-      dest.k();
+      dest.Clear();
       if (uppercase == 0)
-        dest.M(_hashed);
+        dest.AppendRawBytes(_hashed);
       else if (uppercase == 1)
       {
         TextBuffer hex = new TextBuffer();
-        hex.M(_hashed);
+        hex.AppendRawBytes(_hashed);
         EncodeBase64(hex, dest);
       }
       else if (uppercase == 2)
-        dest.M(_hashed, _hashed.Length);
+        dest.SetHex(_hashed, _hashed.Length);
     }
 
     protected internal void EncodeBase64(TextBuffer src, TextBuffer dest)
     {
-      byte[] bytes = StringHelper.Latin1Bytes(src.b());
+      byte[] bytes = StringHelper.Latin1Bytes(src.GetText());
       byte[] hexBytes = SessionContext.b(bytes, false);
-      dest.u(StringHelper.Decode(hexBytes, "US-ASCII"));
+      dest.Append(StringHelper.Decode(hexBytes, "US-ASCII"));
     }
 
     protected internal override void WriteHeaders(HeaderWriter s)
     {
-      for (int i = 0; i < headerNames.s(); i++)
+      for (int i = 0; i < headerNames.Count(); i++)
       {
-        s.DY(headerNames.u(i));
-        s.DY(": ");
-        s.DY(headerValues.u(i));
-        s.DY("\r\n");
+        s.Write(headerNames.Get(i));
+        s.Write(": ");
+        s.Write(headerValues.Get(i));
+        s.Write("\r\n");
       }
     }
   }

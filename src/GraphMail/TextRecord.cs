@@ -14,9 +14,9 @@ namespace GraphMail
 		#region constructors
 		public TextRecord(string codeValue, string titleValue, string noteValue)
 		{
-			title.b(titleValue);
-			code.b(codeValue);
-			note.b(noteValue);
+			title.SetText(titleValue);
+			code.SetText(codeValue);
+			note.SetText(noteValue);
 		}
 
 		public TextRecord()
@@ -30,18 +30,18 @@ namespace GraphMail
 		#region Public Methods
 		public void ResetAll()
 		{
-			title.k();
-			code.k();
-			note.k();
+			title.Clear();
+			code.Clear();
+			note.Clear();
 		}
 
-		public string ReadTitle() { return title.b(); }
-		public string ReadCode() { return code.b(); }
-		public string ReadNote() { return note.b(); }
+		public string ReadTitle() { return title.GetText(); }
+		public string ReadCode() { return code.GetText(); }
+		public string ReadNote() { return note.GetText(); }
 
-		public void WriteTitle(string value) { title.b(value); }
-		public void WriteCode(string value) { code.b(value); }
-		public void WriteNote(string value) { note.b(value); }
+		public void WriteTitle(string value) { title.SetText(value); }
+		public void WriteCode(string value) { code.SetText(value); }
+		public void WriteNote(string value) { note.SetText(value); }
 
 		#endregion
 
@@ -51,7 +51,7 @@ namespace GraphMail
 		{
 			// Arguments follow the constructor's order (code, then title, then note), not the
 			// field order; swapping the first two would exchange title and code in the copy.
-			return new TextRecord(code.b(), title.b(), note.b());
+			return new TextRecord(code.GetText(), title.GetText(), note.GetText());
 		}
 		#endregion
 	}

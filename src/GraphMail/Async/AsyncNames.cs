@@ -28,33 +28,33 @@ namespace GraphMail
 	internal static class StringHelper
 	{
 
-		public static bool IsNullOrEmpty(string value) { return MailUtils.gJ(value); }
+		public static bool IsNullOrEmpty(string value) { return MailUtils.IsNullOrEmpty(value); }
 
-		public static string SubstringFrom(string value, int start) { return MailUtils.bg(value, start); }
+		public static string SubstringFrom(string value, int start) { return MailUtils.SubstringFrom(value, start); }
 
-		public static string SubstringBetween(string value, int start, int end) { return MailUtils.q(value, start, end); }
+		public static string SubstringBetween(string value, int start, int end) { return MailUtils.SubstringRange(value, start, end); }
 
-		public static string[] SplitList(string value, string separator, bool trim) { return MailUtils.w(value, separator, trim); }
+		public static string[] SplitList(string value, string separator, bool trim) { return MailUtils.SplitList(value, separator, trim); }
 
-		public static string[] Split(string value, string separator) { return MailUtils.bd(value, separator); }
+		public static string[] Split(string value, string separator) { return MailUtils.Split(value, separator); }
 
-		public static string BytesToString(byte[] data) { return MailUtils.JO(data); }
+		public static string BytesToString(byte[] data) { return MailUtils.DecodeUtf8(data); }
 
-		public static byte[] Utf8Bytes(string value) { return MailUtils.Jw(value); }
+		public static byte[] Utf8Bytes(string value) { return MailUtils.EncodeUtf8(value); }
 
-		public static byte[] Latin1Bytes(string value) { return MailUtils.JN(value); }
+		public static byte[] Latin1Bytes(string value) { return MailUtils.ToRawBytes(value); }
 
-		public static string Latin1String(byte[] data) { return MailUtils.JP(data); }
+		public static string Latin1String(byte[] data) { return MailUtils.ToRawText(data); }
 
-		public static byte[] MimeBytes(string value) { return MailUtils.JI(value); }
+		public static byte[] MimeBytes(string value) { return MailUtils.ToMimeBytes(value); }
 
-		public static byte[] Base64Bytes(byte[] data) { return MailUtils.O(data); }
+		public static byte[] Base64Bytes(byte[] data) { return MailUtils.Base64EncodeToBytes(data); }
 
-		public static string Base64String(byte[] data) { return MailUtils.I(data); }
+		public static string Base64String(byte[] data) { return MailUtils.Base64Encode(data); }
 
-		public static string MimeString(byte[] data) { return MailUtils.JT(data); }
+		public static string MimeString(byte[] data) { return MailUtils.ToMimeText(data); }
 
-		public static string Decode(byte[] data, string charset) { return MailUtils.bY(data, charset); }
+		public static string Decode(byte[] data, string charset) { return MailUtils.DecodeText(data, charset); }
 
 		/// <summary>
 		/// A copy of length bytes of data from offset.
@@ -80,7 +80,7 @@ namespace GraphMail
 
 		public static string Decode(byte[] data, string charset)
 		{
-			return TextConverter.A(data, string.IsNullOrEmpty(charset) ? "UTF-8" : charset);
+			return TextConverter.DecodeText(data, string.IsNullOrEmpty(charset) ? "UTF-8" : charset);
 		}
 
 		public static byte[] Encode(string value, string charset)
@@ -95,7 +95,7 @@ namespace GraphMail
 		/// <summary>
 		/// Waits on the held lock for at most ms milliseconds.
 		/// </summary>
-		public static void Wait(object lockObj, int ms) { MessageWaiter.X(lockObj, ms); }
+		public static void Wait(object lockObj, int ms) { MessageWaiter.Wait(lockObj, ms); }
 
 		public static void Put(Hashtable table, object key, object value) { table[key] = value; }
 

@@ -28,7 +28,7 @@ namespace GraphMail
 
 		internal static CloudMailException2 From(MailException error)
 		{
-			return error as CloudMailException2 ?? new CloudMailException2(error, error.q(), error.v());
+			return error as CloudMailException2 ?? new CloudMailException2(error, error.GetCode(), error.GetDescription());
 		}
 	}
 
@@ -48,18 +48,18 @@ namespace GraphMail
 	/// </summary>
 	internal class AttachmentStream2 : AttachmentStream
 	{
-		internal static new AttachmentStream2 From(Stream s) { return s == null || s is AttachmentStream2 ? (AttachmentStream2)s : new AttachmentStream2 { y = s }; }
+		internal static new AttachmentStream2 From(Stream s) { return s == null || s is AttachmentStream2 ? (AttachmentStream2)s : new AttachmentStream2 { inner = s }; }
 
-		public Task<int> ReadAsync(byte[] buffer) { return Task.FromResult(KC(buffer)); }
+		public Task<int> ReadAsync(byte[] buffer) { return Task.FromResult(ReadFully(buffer)); }
 
-		public Task<int> ReadAsync(byte[] buffer, int offset, int length) { return Task.FromResult(Vo(buffer, offset, length)); }
+		public Task<int> ReadAsync(byte[] buffer, int offset, int length) { return Task.FromResult(ReadFully(buffer, offset, length)); }
 	}
 
 	internal sealed class MemoryContentStream : AttachmentStream2
 	{
 		public MemoryContentStream(byte[] data)
 		{
-			y = new MemoryStream(data ?? new byte[0], false);
+			inner = new MemoryStream(data ?? new byte[0], false);
 		}
 	}
 
@@ -70,7 +70,7 @@ namespace GraphMail
 	{
 		public ByteContentStream(string path)
 		{
-			y = new FileStream(path, FileMode.Open, FileAccess.Read);
+			inner = new FileStream(path, FileMode.Open, FileAccess.Read);
 		}
 	}
 
@@ -120,29 +120,29 @@ namespace GraphMail
 
 		internal FirewallSettings Unwrap() { return settings; }
 
-		public bool GetAutoDetect() { return settings.d(); }
+		public bool GetAutoDetect() { return settings.GetAutoDetect(); }
 
-		public void SetAutoDetect(bool value) { settings.r(value); }
+		public void SetAutoDetect(bool value) { settings.SetAutoDetect(value); }
 
-		public int GetFirewallType() { return settings.b(); }
+		public int GetFirewallType() { return settings.GetFirewallType(); }
 
-		public void SetFirewallType(int value) { settings.G(value); }
+		public void SetFirewallType(int value) { settings.SetFirewallType(value); }
 
-		public string GetHost() { return settings.j(); }
+		public string GetHost() { return settings.GetHost(); }
 
-		public void SetHost(string value) { settings.j(value); }
+		public void SetHost(string value) { settings.SetHost(value); }
 
-		public string GetPassword() { return settings.u(); }
+		public string GetPassword() { return settings.GetPassword(); }
 
-		public void SetPassword(string value) { settings.A(value); }
+		public void SetPassword(string value) { settings.SetPassword(value); }
 
-		public int GetPort() { return settings.A(); }
+		public int GetPort() { return settings.GetPort(); }
 
-		public void SetPort(int value) { settings.O(value); }
+		public void SetPort(int value) { settings.SetPort(value); }
 
-		public string GetUser() { return settings.M(); }
+		public string GetUser() { return settings.GetUser(); }
 
-		public void SetUser(string value) { settings.s(value); }
+		public void SetUser(string value) { settings.SetUser(value); }
 
 		public object Clone() { return new FirewallCore((FirewallSettings)settings.Clone()); }
 	}

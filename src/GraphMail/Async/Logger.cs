@@ -56,12 +56,12 @@ namespace GraphMail
 		/// </summary>
 		public virtual void SetAuthorization(string value)
 		{
-			d(value);
+			base.SetAuthorization(value);
 		}
 
 		public virtual string GetAuthorization()
 		{
-			return u();
+			return base.GetAuthorization();
 		}
 
 		/// <summary>
@@ -72,7 +72,7 @@ namespace GraphMail
 		{
 			cancellationRegistration.Dispose();
 			cancellation = token;
-			cancellationRegistration = token.Register(KY);
+			cancellationRegistration = token.Register(Interrupt);
 		}
 
 		internal CancellationToken GetCancellationToken()
@@ -103,47 +103,47 @@ namespace GraphMail
 		/// </summary>
 		public FirewallCore GetFirewall()
 		{
-			FirewallSettings settings = gK();
+            FirewallSettings settings = base.GetFirewall();
 			return settings == null ? null : new FirewallCore(settings);
 		}
 
 		public void SetFirewall(FirewallCore value)
 		{
-			fL(value == null ? null : value.Unwrap());
+			SetFirewall(value == null ? null : value.Unwrap());
 		}
 
-		CertificateCore ISslConfig.GetSslAcceptServerCert() { return JH(); }
+		CertificateCore ISslConfig.GetSslAcceptServerCert() { return GetSslAcceptServerCert(); }
 
-		CertificateCore ISslConfig.GetSslCert() { return gM(); }
+		CertificateCore ISslConfig.GetSslCert() { return GetSslCert(); }
 
-		CertificateCore ISslConfig.GetSslServerCert() { return gv(); }
+		CertificateCore ISslConfig.GetSslServerCert() { return GetSslServerCert(); }
 
-		int ISslConfig.GetSslProvider() { return gg(); }
+		int ISslConfig.GetSslProvider() { return GetSslProvider(); }
 
-		string ICharsetProvider.GetCharset() { return ((IEngineConfig)this).y(); }
+		string ICharsetProvider.GetCharset() { return ((IEngineConfig)this).GetCharsetName(); }
 
-		int ICharsetProvider.LengthOf(string value) { return v(value); }
+		int ICharsetProvider.LengthOf(string value) { return LengthOf(value); }
 
-		protected internal byte[] TransferredRequestHeaders { get { return imo; } }
+		protected internal byte[] TransferredRequestHeaders { get { return lastRequestHead; } }
 
-		protected internal BufferWriter TransferredRequestBody { get { return imp; } }
+		protected internal BufferWriter TransferredRequestBody { get { return lastRequestBody; } }
 
 		/// <summary>
 		/// Sends with a verb code: 1 GET, 2 POST (or the verb set in its place), 5 PUT, 6 DELETE.
 		/// </summary>
-		protected internal Task HttpSendAsync(int verb) { return Run(() => bW(verb)); }
+		protected internal Task HttpSendAsync(int verb) { return Run(() => Send(verb)); }
 
-		protected internal Task HttpSendCodeAsync(int verb) { return Run(() => bu(verb)); }
+		protected internal Task HttpSendCodeAsync(int verb) { return Run(() => Send(verb)); }
 
-		public new Task HttpGetAsync(string url) { return Run(() => base.k(url)); }
+		public new Task HttpGetAsync(string url) { return Run(() => base.HttpGet(url)); }
 
-		public new Task HttpPostAsync(string url) { return Run(() => base.L(url)); }
+		public new Task HttpPostAsync(string url) { return Run(() => base.HttpPost(url)); }
 
-		public new Task HttpPutAsync(string url) { return Run(() => base.f(url)); }
+		public new Task HttpPutAsync(string url) { return Run(() => base.HttpPut(url)); }
 
-		public Task HttpDeleteAsync(string url) { return Run(() => xJ(url)); }
+		public Task HttpDeleteAsync(string url) { return Run(() => HttpDelete(url)); }
 
-		public new Task HttpHeadAsync(string url) { return Run(() => base.s(url)); }
+		public new Task HttpHeadAsync(string url) { return Run(() => base.HttpHead(url)); }
 
 		/// <summary>
 		/// A request not yet started when the token is cancelled is not sent. The sync engine's

@@ -9,28 +9,20 @@ namespace GraphMail
 	/// </summary>
 	internal class AttachmentStream : Stream
 	{
-		protected internal Stream y;
+		protected internal Stream inner;
 
 		/// <summary>
 		/// A caller's Stream as an AttachmentStream: itself when it is one, else wrapped.
 		/// </summary>
 		internal static AttachmentStream From(Stream s)
 		{
-			return s == null || s is AttachmentStream ? (AttachmentStream)s : new AttachmentStream { y = s };
-		}
-
-		/// <summary>
-		/// Close.
-		/// </summary>
-		public void Ko()
-		{
-			Close();
+			return s == null || s is AttachmentStream ? (AttachmentStream)s : new AttachmentStream { inner = s };
 		}
 
 		/// <summary>
 		/// Writes all of data.
 		/// </summary>
-		public void Ko(byte[] data)
+		public void WriteAll(byte[] data)
 		{
 			Write(data, 0, data.Length);
 		}
@@ -38,7 +30,7 @@ namespace GraphMail
 		/// <summary>
 		/// Reads until length bytes are in or the stream ends; -1 when it had already ended.
 		/// </summary>
-		public int Vo(byte[] buffer, int offset, int length)
+		public int ReadFully(byte[] buffer, int offset, int length)
 		{
 			int total = 0;
 			int read;
@@ -49,58 +41,58 @@ namespace GraphMail
 			return total == 0 && length > 0 ? -1 : total;
 		}
 
-		public int KC(byte[] buffer)
+		public int ReadFully(byte[] buffer)
 		{
-			return Vo(buffer, 0, buffer.Length);
+			return ReadFully(buffer, 0, buffer.Length);
 		}
 
 		/// <summary>
 		/// The size of the data.
 		/// </summary>
-		public long KT()
+		public long GetLength()
 		{
 			return Length;
 		}
 
-		public override bool CanRead => y.CanRead;
-		public override bool CanSeek => y.CanSeek;
-		public override bool CanWrite => y.CanWrite;
-		public override long Length => y.Length;
+		public override bool CanRead => inner.CanRead;
+		public override bool CanSeek => inner.CanSeek;
+		public override bool CanWrite => inner.CanWrite;
+		public override long Length => inner.Length;
 
 		public override long Position
 		{
-			get { return y.Position; }
-			set { y.Position = value; }
+			get { return inner.Position; }
+			set { inner.Position = value; }
 		}
 
 		public override void Flush()
 		{
-			y.Flush();
+			inner.Flush();
 		}
 
 		public override int Read(byte[] buffer, int offset, int count)
 		{
-			return y.Read(buffer, offset, count);
+			return inner.Read(buffer, offset, count);
 		}
 
 		public override long Seek(long offset, SeekOrigin origin)
 		{
-			return y.Seek(offset, origin);
+			return inner.Seek(offset, origin);
 		}
 
 		public override void SetLength(long value)
 		{
-			y.SetLength(value);
+			inner.SetLength(value);
 		}
 
 		public override void Write(byte[] buffer, int offset, int count)
 		{
-			y.Write(buffer, offset, count);
+			inner.Write(buffer, offset, count);
 		}
 
 		protected override void Dispose(bool disposing)
 		{
-			if (disposing && y != null) y.Dispose();
+			if (disposing && inner != null) inner.Dispose();
 			base.Dispose(disposing);
 		}
 	}
@@ -112,7 +104,7 @@ namespace GraphMail
 	{
 		public StreamAdapter(AttachmentStream target)
 		{
-			y = new BufferedStream(target);
+			inner = new BufferedStream(target);
 		}
 	}
 
@@ -123,7 +115,7 @@ namespace GraphMail
 	{
 		public ReadAheadStream(AttachmentStream source)
 		{
-			y = new BufferedStream(source);
+			inner = new BufferedStream(source);
 		}
 	}
 
@@ -134,12 +126,12 @@ namespace GraphMail
 	{
 		public StreamCollector()
 		{
-			y = new MemoryStream();
+			inner = new MemoryStream();
 		}
 
-		public byte[] G()
+		public byte[] ToArray()
 		{
-			return ((MemoryStream)y).ToArray();
+			return ((MemoryStream)inner).ToArray();
 		}
 	}
 
@@ -150,7 +142,7 @@ namespace GraphMail
 	{
 		public FileContentStream(string path)
 		{
-			y = new FileStream(path, FileMode.Open, FileAccess.Read);
+			inner = new FileStream(path, FileMode.Open, FileAccess.Read);
 		}
 	}
 
@@ -158,7 +150,7 @@ namespace GraphMail
 	{
 		public ByteArrayStream(byte[] data)
 		{
-			y = new MemoryStream(data, false);
+			inner = new MemoryStream(data, false);
 		}
 	}
 }

@@ -33,7 +33,7 @@ namespace GraphMail
 			name = left.Trim();
 		}
 
-		public bool s(string settingName)
+		public bool IsNamed(string settingName)
 		{
 			return string.Equals(name, settingName, StringComparison.OrdinalIgnoreCase);
 		}
@@ -41,12 +41,12 @@ namespace GraphMail
 		/// <summary>
 		/// True for a read (no "=").
 		/// </summary>
-		public bool u()
+		public bool IsRead()
 		{
 			return isRead;
 		}
 
-		public string A()
+		public string GetSettingName()
 		{
 			return name;
 		}
@@ -54,12 +54,12 @@ namespace GraphMail
 		/// <summary>
 		/// The index, or -1 when there is none.
 		/// </summary>
-		public int s()
+		public int GetIndexNumber()
 		{
 			return index.Length == 0 ? -1 : int.Parse(index, CultureInfo.InvariantCulture);
 		}
 
-		public string j()
+		public string GetIndexString()
 		{
 			return index;
 		}
@@ -67,26 +67,21 @@ namespace GraphMail
 		/// <summary>
 		/// The value text after "=" ("" for a read).
 		/// </summary>
-		public string b()
+		public string GetValue()
 		{
 			return value;
-		}
-
-		public string M()
-		{
-			return b();
 		}
 
 		/// <summary>
 		/// "True", "On" or "1" (any case) are true; anything else is false.
 		/// </summary>
-		public bool X()
+		public bool GetBoolValue()
 		{
 			string text = value.Trim();
 			return text.Equals("true", StringComparison.OrdinalIgnoreCase) || text.Equals("on", StringComparison.OrdinalIgnoreCase) || text == "1";
 		}
 
-		public int d()
+		public int GetIntValue()
 		{
 			return int.Parse(value.Trim(), CultureInfo.InvariantCulture);
 		}
@@ -100,13 +95,13 @@ namespace GraphMail
 		private string[] tokens = new string[0];
 		private int next;
 
-		public void I(string text, string separator)
+		public void Split(string text, string separator)
 		{
 			tokens = text.Split(separator, StringSplitOptions.RemoveEmptyEntries);
 			next = 0;
 		}
 
-		public bool v()
+		public bool HasMore()
 		{
 			return next < tokens.Length;
 		}
@@ -114,7 +109,7 @@ namespace GraphMail
 		/// <summary>
 		/// The next piece; there must be one.
 		/// </summary>
-		public string q()
+		public string Next()
 		{
 			return tokens[next++];
 		}
@@ -122,9 +117,9 @@ namespace GraphMail
 		/// <summary>
 		/// The next piece, or "" when none is left (a name with no value).
 		/// </summary>
-		public string A()
+		public string NextOrEmpty()
 		{
-			return v() ? q() : "";
+			return HasMore() ? Next() : "";
 		}
 	}
 }

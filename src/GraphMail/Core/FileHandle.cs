@@ -19,29 +19,29 @@ namespace GraphMail
 		/// <summary>
 		/// Creates a new empty file with a unique "*.tmp" name in the directory dir.
 		/// </summary>
-		public static FileHandle G(string dir)
+		public static FileHandle CreateTempFile(string dir)
 		{
 			string file = Path.Combine(dir, Path.GetFileNameWithoutExtension(Path.GetRandomFileName()) + ".tmp");
 			new FileStream(file, FileMode.CreateNew).Dispose();
 			return new FileHandle(file);
 		}
 
-		public static string w()
+		public static string GetSeparator()
 		{
 			return Path.DirectorySeparatorChar.ToString();
 		}
 
-		public static Stream f(string path, FileMode mode, FileAccess access, FileShare share)
+		public static Stream OpenStream(string path, FileMode mode, FileAccess access, FileShare share)
 		{
 			return new FileStream(path, mode, access, share);
 		}
 
-		public string Ye()
+		public string GetPath()
 		{
 			return path;
 		}
 
-		public string YO()
+		public string GetFullPath()
 		{
 			return Path.GetFullPath(path);
 		}
@@ -49,7 +49,7 @@ namespace GraphMail
 		/// <summary>
 		/// The last part of the path.
 		/// </summary>
-		public string u()
+		public string GetName()
 		{
 			return Path.GetFileName(path);
 		}
@@ -57,7 +57,7 @@ namespace GraphMail
 		/// <summary>
 		/// True when a file or directory is there.
 		/// </summary>
-		public bool s()
+		public bool Exists()
 		{
 			return File.Exists(path) || Directory.Exists(path);
 		}
@@ -65,7 +65,7 @@ namespace GraphMail
 		/// <summary>
 		/// The file's length, 0 when there is no such file.
 		/// </summary>
-		public long r()
+		public long GetLength()
 		{
 			return File.Exists(path) ? new FileInfo(path).Length : 0;
 		}
@@ -73,7 +73,7 @@ namespace GraphMail
 		/// <summary>
 		/// Renames the file to dest; false if that fails, also when dest already exists.
 		/// </summary>
-		public bool A(FileHandle dest)
+		public bool RenameTo(FileHandle dest)
 		{
 			try
 			{
@@ -89,7 +89,7 @@ namespace GraphMail
 		/// <summary>
 		/// Deletes the file; false if it is not there or cannot be deleted.
 		/// </summary>
-		public bool f()
+		public bool Delete()
 		{
 			try
 			{
@@ -107,11 +107,11 @@ namespace GraphMail
 		/// The names (not paths) in this directory that the filter accepts, sorted; null when this
 		/// is not a directory.
 		/// </summary>
-		public string[] j(FileFilterBase filter)
+		public string[] List(FileFilterBase filter)
 		{
 			if (!Directory.Exists(path)) return null;
 			string[] names = Array.ConvertAll(Directory.GetFileSystemEntries(path), Path.GetFileName);
-			names = Array.FindAll(names, name => filter.IsQueued(this, name));
+			names = Array.FindAll(names, name => filter.Accept(this, name));
 			Array.Sort(names, StringComparer.Ordinal);
 			return names;
 		}
@@ -122,7 +122,7 @@ namespace GraphMail
 	/// </summary>
 	internal interface FileFilterBase
 	{
-		bool IsQueued(FileHandle dir, string name);
+		bool Accept(FileHandle dir, string name);
 	}
 
 	/// <summary>
@@ -140,13 +140,13 @@ namespace GraphMail
 		/// <summary>
 		/// Reads up to length bytes; -1 at the end of the file.
 		/// </summary>
-		public int r(byte[] buffer, int offset, int length)
+		public int Read(byte[] buffer, int offset, int length)
 		{
 			int read = file.Read(buffer, offset, length);
 			return read == 0 && length > 0 ? -1 : read;
 		}
 
-		public void d()
+		public void Close()
 		{
 			file.Dispose();
 		}

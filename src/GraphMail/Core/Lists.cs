@@ -19,12 +19,12 @@ namespace GraphMail
 	{
 		private readonly List<string> items = new List<string>();
 
-		public void c(string value)
+		public void Add(string value)
 		{
 			items.Add(value);
 		}
 
-		public void j()
+		public void Clear()
 		{
 			items.Clear();
 		}
@@ -32,23 +32,23 @@ namespace GraphMail
 		/// <summary>
 		/// Sets the count: extra items are dropped, new ones are "".
 		/// </summary>
-		public void j(int count)
+		public void Resize(int count)
 		{
 			if (count < items.Count) items.RemoveRange(count, items.Count - count);
 			while (items.Count < count) items.Add("");
 		}
 
-		public int s()
+		public int Count()
 		{
 			return items.Count;
 		}
 
-		public string u(int index)
+		public string Get(int index)
 		{
 			return items[index];
 		}
 
-		public void n(int index, string value)
+		public void Set(int index, string value)
 		{
 			items[index] = value;
 		}
@@ -56,7 +56,7 @@ namespace GraphMail
 		/// <summary>
 		/// Index of value (ordinal), or -1.
 		/// </summary>
-		public int y(string value)
+		public int IndexOf(string value)
 		{
 			return items.IndexOf(value);
 		}
@@ -69,37 +69,32 @@ namespace GraphMail
 	{
 		private readonly MemoryStream data = new MemoryStream();
 
-		public void c(byte[] bytes)
+		public void Append(byte[] bytes)
 		{
-			c(bytes, 0, bytes.Length);
+			Append(bytes, 0, bytes.Length);
 		}
 
-		public void c(byte[] bytes, int offset, int length)
+		public void Append(byte[] bytes, int offset, int length)
 		{
 			data.Write(bytes, offset, length);
 		}
 
-		public void j(byte[] bytes, int offset, int length)
+		public void AppendRawText(string value)
 		{
-			c(bytes, offset, length);
+			Append(MailUtils.ToRawBytes(value));
 		}
 
-		public void G(string value)
-		{
-			c(MailUtils.JN(value));
-		}
-
-		public byte[] j()
+		public byte[] ToArray()
 		{
 			return data.ToArray();
 		}
 
-		public string r()
+		public string ToRawText()
 		{
-			return MailUtils.JP(j());
+			return MailUtils.ToRawText(ToArray());
 		}
 
-		public void M()
+		public void Clear()
 		{
 			data.SetLength(0);
 		}

@@ -27,12 +27,12 @@ namespace GraphMail
 			this.code = code;
 		}
 
-		public int q()
+		public int GetCode()
 		{
 			return code;
 		}
 
-		public string v()
+		public string GetDescription()
 		{
 			return Message;
 		}

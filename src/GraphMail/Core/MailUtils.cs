@@ -16,12 +16,12 @@ namespace GraphMail
 			Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 		}
 
-		public static bool gJ(string value)
+		public static bool IsNullOrEmpty(string value)
 		{
 			return string.IsNullOrEmpty(value);
 		}
 
-		public static string bg(string value, int start)
+		public static string SubstringFrom(string value, int start)
 		{
 			return value.Substring(start);
 		}
@@ -29,7 +29,7 @@ namespace GraphMail
 		/// <summary>
 		/// Java substring: the chars from start up to (not including) end.
 		/// </summary>
-		public static string q(string value, int start, int end)
+		public static string SubstringRange(string value, int start, int end)
 		{
 			return value.Substring(start, end - start);
 		}
@@ -37,7 +37,7 @@ namespace GraphMail
 		/// <summary>
 		/// Splits on separator, keeping empty pieces.
 		/// </summary>
-		public static string[] bd(string value, string separator)
+		public static string[] Split(string value, string separator)
 		{
 			return value.Split(separator);
 		}
@@ -46,24 +46,24 @@ namespace GraphMail
 		/// Splits a list such as "a; b;" on separator, trimming each piece when trim is set; empty
 		/// pieces (and a null or empty list) give no entries.
 		/// </summary>
-		public static string[] w(string value, string separator, bool trim)
+		public static string[] SplitList(string value, string separator, bool trim)
 		{
 			StringSplitOptions options = StringSplitOptions.RemoveEmptyEntries;
 			if (trim) options |= StringSplitOptions.TrimEntries;
 			return (value ?? "").Split(separator, options);
 		}
 
-		public static int bL(string first, string second)
+		public static int CompareOrdinal(string first, string second)
 		{
 			return string.CompareOrdinal(first, second);
 		}
 
-		public static int bo(string first, string second)
+		public static int CompareIgnoreCase(string first, string second)
 		{
 			return string.Compare(first, second, StringComparison.OrdinalIgnoreCase);
 		}
 
-		public static bool bs(string first, string second)
+		public static bool EqualsIgnoreCase(string first, string second)
 		{
 			return string.Equals(first, second, StringComparison.OrdinalIgnoreCase);
 		}
@@ -71,7 +71,7 @@ namespace GraphMail
 		/// <summary>
 		/// Response bytes to text (UTF-8); null gives "".
 		/// </summary>
-		public static string JO(byte[] data)
+		public static string DecodeUtf8(byte[] data)
 		{
 			return Decode(Encoding.UTF8, data);
 		}
@@ -79,7 +79,7 @@ namespace GraphMail
 		/// <summary>
 		/// JSON or message text to UTF-8 bytes.
 		/// </summary>
-		public static byte[] Jw(string value)
+		public static byte[] EncodeUtf8(string value)
 		{
 			return Encoding.UTF8.GetBytes(value);
 		}
@@ -87,7 +87,7 @@ namespace GraphMail
 		/// <summary>
 		/// Raw text to bytes, one byte per char.
 		/// </summary>
-		public static byte[] JN(string value)
+		public static byte[] ToRawBytes(string value)
 		{
 			return Encoding.Latin1.GetBytes(value);
 		}
@@ -95,7 +95,7 @@ namespace GraphMail
 		/// <summary>
 		/// Raw bytes to text, one char per byte; null gives "".
 		/// </summary>
-		public static string JP(byte[] data)
+		public static string ToRawText(byte[] data)
 		{
 			return Decode(Encoding.Latin1, data);
 		}
@@ -103,20 +103,20 @@ namespace GraphMail
 		/// <summary>
 		/// MIME text to bytes: raw, like ToRawBytes, so a queued message is written back byte for byte.
 		/// </summary>
-		public static byte[] JI(string value)
+		public static byte[] ToMimeBytes(string value)
 		{
-			return JN(value);
+			return ToRawBytes(value);
 		}
 
 		/// <summary>
 		/// Encoder output or queued MIME bytes to text: raw, like ToRawText.
 		/// </summary>
-		public static string JT(byte[] data)
+		public static string ToMimeText(byte[] data)
 		{
-			return JP(data);
+			return ToRawText(data);
 		}
 
-		public static string bY(byte[] data, string charset)
+		public static string DecodeText(byte[] data, string charset)
 		{
 			return Decode(Encoding.GetEncoding(charset), data);
 		}
@@ -129,17 +129,17 @@ namespace GraphMail
 		/// <summary>
 		/// Base64-encodes data, giving the encoded text's bytes.
 		/// </summary>
-		public static byte[] O(byte[] data)
+		public static byte[] Base64EncodeToBytes(byte[] data)
 		{
-			return Encoding.ASCII.GetBytes(I(data));
+			return Encoding.ASCII.GetBytes(Base64Encode(data));
 		}
 
-		public static string I(byte[] data)
+		public static string Base64Encode(byte[] data)
 		{
 			return Convert.ToBase64String(data);
 		}
 
-		public static byte[] u(string value)
+		public static byte[] Base64Decode(string value)
 		{
 			return Convert.FromBase64String(value);
 		}
@@ -147,17 +147,17 @@ namespace GraphMail
 		/// <summary>
 		/// Base64url (RFC 4648 section 5), as Gmail's "raw" field takes it.
 		/// </summary>
-		public static string w(byte[] data)
+		public static string Base64UrlEncode(byte[] data)
 		{
-			return I(data).Replace('+', '-').Replace('/', '_');
+			return Base64Encode(data).Replace('+', '-').Replace('/', '_');
 		}
 	}
 
 	internal static class TextConverter
 	{
-		public static string A(byte[] data, string charset)
+		public static string DecodeText(byte[] data, string charset)
 		{
-			return MailUtils.bY(data, charset);
+			return MailUtils.DecodeText(data, charset);
 		}
 	}
 
@@ -167,7 +167,7 @@ namespace GraphMail
 		/// Waits up to ms milliseconds on lockObj, which the caller holds; the lock is released
 		/// while waiting.
 		/// </summary>
-		public static void X(object lockObj, int ms)
+		public static void Wait(object lockObj, int ms)
 		{
 			Monitor.Wait(lockObj, ms);
 		}

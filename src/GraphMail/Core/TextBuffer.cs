@@ -25,7 +25,7 @@ namespace GraphMail
 			return table;
 		}
 
-		public string s()
+		public string GetText()
 		{
 			return text.ToString();
 		}
@@ -33,7 +33,7 @@ namespace GraphMail
 		/// <summary>
 		/// Sets the text; null leaves it empty.
 		/// </summary>
-		public int v(string value)
+		public int SetText(string value)
 		{
 			text.Clear().Append(value);
 			return 0;
@@ -42,53 +42,53 @@ namespace GraphMail
 		/// <summary>
 		/// Sets the text from the first length chars of value.
 		/// </summary>
-		public int p(string value, int length)
+		public int SetText(string value, int length)
 		{
-			return v(value.Substring(0, length));
+			return SetText(value.Substring(0, length));
 		}
 
-		public void JH(TextBuffer other)
+		public void CopyFrom(TextBuffer other)
 		{
-			v(other.s());
+			SetText(other.GetText());
 		}
 
 		/// <summary>
 		/// Sets the text to fmt with each "%s" replaced by arg.
 		/// </summary>
-		public void j(string fmt, string arg)
+		public void SetFormatted(string fmt, string arg)
 		{
-			v(fmt.Replace("%s", arg));
+			SetText(fmt.Replace("%s", arg));
 		}
 
 		/// <summary>
 		/// Drops spare capacity (StringBuffer.trimToSize); the text is unchanged.
 		/// </summary>
-		public void b()
+		public void TrimToSize()
 		{
 			text.Capacity = text.Length;
 		}
 
-		public int A()
+		public int GetLength()
 		{
 			return text.Length;
 		}
 
-		public void u()
+		public void Clear()
 		{
 			text.Clear();
 		}
 
-		public void u(string value)
+		public void Append(string value)
 		{
 			text.Append(value);
 		}
 
-		public void I(char value)
+		public void AppendChar(char value)
 		{
 			text.Append(value);
 		}
 
-		public void H(int value)
+		public void AppendInt(int value)
 		{
 			text.Append(value.ToString(CultureInfo.InvariantCulture));
 		}
@@ -97,7 +97,7 @@ namespace GraphMail
 		/// Appends value percent-encoded as UTF-8 (%XX, upper-case hex). An ASCII char is kept as is
 		/// when safe[char - 32] is true or it appears in extra.
 		/// </summary>
-		public void O(string value, bool[] safe, string extra)
+		public void AppendPercentEncoded(string value, bool[] safe, string extra)
 		{
 			foreach (byte c in Encoding.UTF8.GetBytes(value))
 			{
@@ -108,89 +108,89 @@ namespace GraphMail
 			}
 		}
 
-		public void z(string value, bool[] safe)
+		public void AppendPercentEncoded(string value, bool[] safe)
 		{
-			O(value, safe, "");
+			AppendPercentEncoded(value, safe, "");
 		}
 
 		/// <summary>
 		/// Appends value percent-encoded, keeping only the URI unreserved characters.
 		/// </summary>
-		public void Jg(string value)
+		public void AppendPercentEncoded(string value)
 		{
-			O(value, Unreserved, "");
+			AppendPercentEncoded(value, Unreserved, "");
 		}
 
 		/// <summary>
 		/// Keeps only the chars from start up to (not including) end.
 		/// </summary>
-		public void X(int start, int end)
+		public void KeepRange(int start, int end)
 		{
-			v(s().Substring(start, end - start));
+			SetText(GetText().Substring(start, end - start));
 		}
 
 		/// <summary>
 		/// Lower case.
 		/// </summary>
-		public void X()
+		public void ToLower()
 		{
-			v(s().ToLowerInvariant());
+			SetText(GetText().ToLowerInvariant());
 		}
 
-		public void M()
+		public void Trim()
 		{
-			v(s().Trim());
+			SetText(GetText().Trim());
 		}
 
 		/// <summary>
 		/// Drops the chars before index.
 		/// </summary>
-		public void Ja(int index)
+		public void RemoveStart(int index)
 		{
 			text.Remove(0, index);
 		}
 
-		public string JL(int index)
+		public string SubstringFrom(int index)
 		{
-			return s().Substring(index);
+			return GetText().Substring(index);
 		}
 
-		public int JM(string value)
+		public int IndexOf(string value)
 		{
-			return s().IndexOf(value, StringComparison.Ordinal);
+			return GetText().IndexOf(value, StringComparison.Ordinal);
 		}
 
-		public int O(string value, int from)
+		public int IndexOf(string value, int from)
 		{
-			return s().IndexOf(value, from, StringComparison.Ordinal);
+			return GetText().IndexOf(value, from, StringComparison.Ordinal);
 		}
 
-		public int JP(char value)
+		public int IndexOf(char value)
 		{
-			return s().IndexOf(value);
+			return GetText().IndexOf(value);
 		}
 
-		public bool JJ(string value)
+		public bool EqualsText(string value)
 		{
-			return s().Equals(value, StringComparison.Ordinal);
+			return GetText().Equals(value, StringComparison.Ordinal);
 		}
 
-		public bool Ju(string value)
+		public bool StartsWith(string value)
 		{
-			return s().StartsWith(value, StringComparison.Ordinal);
+			return GetText().StartsWith(value, StringComparison.Ordinal);
 		}
 
-		public bool JT(string value)
+		public bool EndsWith(string value)
 		{
-			return s().EndsWith(value, StringComparison.Ordinal);
+			return GetText().EndsWith(value, StringComparison.Ordinal);
 		}
 
-		public bool JD(string value)
+		public bool Contains(string value)
 		{
-			return s().Contains(value, StringComparison.Ordinal);
+			return GetText().Contains(value, StringComparison.Ordinal);
 		}
 
-		public void f(string oldValue, string newValue)
+		public void Replace(string oldValue, string newValue)
 		{
 			text.Replace(oldValue, newValue);
 		}
@@ -198,33 +198,33 @@ namespace GraphMail
 		/// <summary>
 		/// Sets the text from raw bytes, one char per byte.
 		/// </summary>
-		public void s(byte[] data)
+		public void SetRawBytes(byte[] data)
 		{
-			v(MailUtils.JP(data));
+			SetText(MailUtils.ToRawText(data));
 		}
 
 		/// <summary>
 		/// Appends raw bytes, one char per byte.
 		/// </summary>
-		public void M(byte[] data)
+		public void AppendRawBytes(byte[] data)
 		{
-			text.Append(MailUtils.JP(data));
+			text.Append(MailUtils.ToRawText(data));
 		}
 
 		/// <summary>
 		/// Sets the text to the first length bytes of data in upper-case hex.
 		/// </summary>
-		public void M(byte[] data, int length)
+		public void SetHex(byte[] data, int length)
 		{
-			v(Convert.ToHexString(data, 0, length));
+			SetText(Convert.ToHexString(data, 0, length));
 		}
 
 		/// <summary>
 		/// The text as raw bytes, one byte per char.
 		/// </summary>
-		public byte[] j()
+		public byte[] GetRawBytes()
 		{
-			return MailUtils.JN(s());
+			return MailUtils.ToRawBytes(GetText());
 		}
 	}
 
@@ -233,8 +233,7 @@ namespace GraphMail
 	/// </summary>
 	internal partial class ylR : TextBuffer
 	{
-		public new string b() => base.s();
-		public int b(string value) => base.v(value);
-		public void k() => u();
+		public new string GetText() => base.GetText();
+		public int SetText(string value) => base.SetText(value);
 	}
 }

@@ -29,15 +29,15 @@ namespace GraphMail
 		/// <summary>
 		/// Config entry point: "Name" reads, "Name=value" writes, "Name[i]" addresses an index.
 		/// </summary>
-		public string KW(string configurationString)
+		public string Configure(string configurationString)
 		{
-			return KW(new ConfigQuery(configurationString));
+			return Configure(new ConfigQuery(configurationString));
 		}
 
 		/// <summary>
 		/// The config virtual. The root knows no names: a read answers "" and a write is ignored.
 		/// </summary>
-		protected internal virtual string KW(ConfigQuery query)
+		protected internal virtual string Configure(ConfigQuery query)
 		{
 			return "";
 		}
@@ -51,7 +51,7 @@ namespace GraphMail
 		/// </summary>
 		public virtual void Dispose()
 		{
-			KY();
+			Interrupt();
 		}
 
 		/// <summary>
@@ -59,7 +59,7 @@ namespace GraphMail
 		/// operation is cancelled and fails with this error once control is back in the engine.
 		/// Outside an operation the error is dropped.
 		/// </summary>
-		public void n(MailException error)
+		public void ReportHandlerError(MailException error)
 		{
 			lock (gate)
 			{
@@ -74,7 +74,7 @@ namespace GraphMail
 		/// and from an event handler during the operation; without a running operation it does
 		/// nothing.
 		/// </summary>
-		public void KY()
+		public void Interrupt()
 		{
 			lock (gate)
 			{
@@ -84,20 +84,20 @@ namespace GraphMail
 			}
 		}
 
-		public void KY(object syncRoot)
+		public void SetSyncRoot(object syncRoot)
 		{
-			hlh = syncRoot;
+			syncLock = syncRoot;
 		}
 
 		/// <summary>
 		/// Timeout in seconds for one operation; 0 or a negative value means none.
 		/// </summary>
-		public int e()
+		public int GetOperationTimeout()
 		{
 			return timeout;
 		}
 
-		public void KK(int seconds)
+		public void SetOperationTimeout(int seconds)
 		{
 			timeout = seconds;
 		}
@@ -106,12 +106,12 @@ namespace GraphMail
 		/// LocalHost: the local interface (name or address) connections are made from; "" lets the
 		/// system choose.
 		/// </summary>
-		public string Kx()
+		public string GetLocalHost()
 		{
 			return localHost;
 		}
 
-		public void Kg(string value)
+		public void SetLocalHost(string value)
 		{
 			localHost = value ?? "";
 		}
@@ -120,7 +120,7 @@ namespace GraphMail
 		/// DoEvents. Requests run on the caller's thread and fire their events there, so nothing
 		/// waits to be processed; the thread only yields.
 		/// </summary>
-		public void w()
+		public void DoEvents()
 		{
 			Thread.Yield();
 		}
@@ -128,7 +128,7 @@ namespace GraphMail
 		/// <summary>
 		/// Begins an operation.
 		/// </summary>
-		protected internal void KV()
+		protected internal void BeginOperation()
 		{
 			lock (gate)
 			{
@@ -144,7 +144,7 @@ namespace GraphMail
 		/// <summary>
 		/// Ends an operation.
 		/// </summary>
-		protected internal void KU()
+		protected internal void EndOperation()
 		{
 			lock (gate)
 			{
@@ -155,7 +155,7 @@ namespace GraphMail
 		/// <summary>
 		/// Raises, once, the error an event handler reported with ReportHandlerError() during the operation.
 		/// </summary>
-		protected internal void q()
+		protected internal void ThrowHandlerError()
 		{
 			MailException error;
 			lock (gate)
@@ -170,9 +170,9 @@ namespace GraphMail
 		/// <summary>
 		/// The default action (action code 0): DoEvents.
 		/// </summary>
-		protected internal virtual void KB()
+		protected internal virtual void DefaultAction()
 		{
-			w();
+			DoEvents();
 		}
 
 		/// <summary>

@@ -9,36 +9,36 @@ namespace GraphMail
 	/// </summary>
 	internal abstract class IEngineConfig
 	{
-		protected internal object hlh;
+		protected internal object syncLock;
 		private readonly CharsetInfo charset = new CharsetInfo("UTF-8");
 
 		protected IEngineConfig(object syncRoot)
 		{
-			this.hlh = syncRoot;
+			this.syncLock = syncRoot;
 		}
 
-		public void H(string productName)
+		public void SetProductName(string productName)
 		{
 		}
 
-		public void L(string buildNumber)
+		public void SetBuildNumber(string buildNumber)
 		{
 		}
 
 		/// <summary>
 		/// The charset name given to event arguments and used to decode event text.
 		/// </summary>
-		public string y()
+		public string GetCharsetName()
 		{
-			return T.k();
+			return Charset.GetName();
 		}
 
-		public object M()
+		public object GetSyncRoot()
 		{
-			return hlh;
+			return syncLock;
 		}
 
-		protected internal CharsetInfo T
+		protected internal CharsetInfo Charset
 		{
 			get { return charset; }
 		}
@@ -62,7 +62,7 @@ namespace GraphMail
 		/// <summary>
 		/// Length of a string, 0 for null.
 		/// </summary>
-		protected internal static int v(string value)
+		protected internal static int LengthOf(string value)
 		{
 			return value == null ? 0 : value.Length;
 		}
@@ -70,7 +70,7 @@ namespace GraphMail
 		/// <summary>
 		/// Compares two names ignoring case (header names); 0 means equal.
 		/// </summary>
-		protected internal static int YK(string first, string second)
+		protected internal static int CompareNames(string first, string second)
 		{
 			return string.Compare(first, second, StringComparison.OrdinalIgnoreCase);
 		}
@@ -87,7 +87,7 @@ namespace GraphMail
 				this.name = name;
 			}
 
-			public string k()
+			public string GetName()
 			{
 				return name;
 			}

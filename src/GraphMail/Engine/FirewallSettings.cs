@@ -20,23 +20,23 @@ namespace GraphMail
 		private int port = 0;
 		private string user = "";
 
-		public bool d() { return autoDetect; }
-		public void r(bool value) { autoDetect = value; }
+		public bool GetAutoDetect() { return autoDetect; }
+		public void SetAutoDetect(bool value) { autoDetect = value; }
 
-		public int b() { return firewallType; }
-		public void G(int value) { firewallType = value; }
+		public int GetFirewallType() { return firewallType; }
+		public void SetFirewallType(int value) { firewallType = value; }
 
-		public string j() { return host; }
-		public void j(string value) { host = value ?? ""; }
+		public string GetHost() { return host; }
+		public void SetHost(string value) { host = value ?? ""; }
 
-		public string u() { return password; }
-		public void A(string value) { password = value ?? ""; }
+		public string GetPassword() { return password; }
+		public void SetPassword(string value) { password = value ?? ""; }
 
-		public int A() { return port; }
-		public void O(int value) { port = value; }
+		public int GetPort() { return port; }
+		public void SetPort(int value) { port = value; }
 
-		public string M() { return user; }
-		public void s(string value) { user = value ?? ""; }
+		public string GetUser() { return user; }
+		public void SetUser(string value) { user = value ?? ""; }
 
 		public object Clone()
 		{

@@ -15,12 +15,10 @@ namespace GraphMail
 		/// <summary>
 		/// Appends raw text to the header block.
 		/// </summary>
-		public void gN(string value)
+		public void Write(string value)
 		{
 			text.Append(value);
 		}
-
-		public void DY(string value) { gN(value); }
 
 		/// <summary>
 		/// The text written so far.

@@ -45,17 +45,17 @@ namespace GraphMail
 		/// <summary>
 		/// The protocol name; lower-cased it is the prefix of every absolute URL ("http").
 		/// </summary>
-		protected internal string ou = "HTTP";
+		protected internal string protocol = "HTTP";
 
 		/// <summary>
 		/// The request line and headers of the last request, when TransferredRequest is on.
 		/// </summary>
-		protected internal byte[] imo = new byte[0];
+		protected internal byte[] lastRequestHead = new byte[0];
 
 		/// <summary>
 		/// The body of the last request, when TransferredRequest is on.
 		/// </summary>
-		protected internal BinaryBuffer imp = new BinaryBuffer();
+		protected internal BinaryBuffer lastRequestBody = new BinaryBuffer();
 
 		private string url = "";
 		private string authorization = "";
@@ -87,64 +87,64 @@ namespace GraphMail
 		/// </summary>
 		public virtual void Reset()
 		{
-			y();
+			ResetHttpState();
 		}
 
 		/// <summary>
 		/// Clears the HTTP state: URL, Authorization, OtherHeaders, the verb override, the byte
 		/// offset, the body and the last response. Content type and the connection settings stay.
 		/// </summary>
-		public void y()
+		public void ResetHttpState()
 		{
 			url = "";
 			authorization = "";
 			otherHeaders = "";
 			verbOverride = "";
 			startByte = 0;
-			s();
+			ClearRequestAndResponse();
 		}
 
 		/// <summary>
 		/// Idle: true when no request is running.
 		/// </summary>
-		public bool z()
+		public bool IsIdle()
 		{
 			return !Running;
 		}
 
-		public virtual void SetAccessToken(string value) { d(value); }
+		public virtual void SetAccessToken(string value) { SetAuthorization(value); }
 
-		public virtual string GetAccessToken() { return u(); }
+		public virtual string GetAccessToken() { return GetAuthorization(); }
 
 		/// <summary>
 		/// Authorization: the whole header value ("Bearer ..."); "" sends no Authorization header.
 		/// </summary>
-		public void d(string value)
+		public void SetAuthorization(string value)
 		{
 			authorization = value ?? "";
 		}
 
-		public string u()
+		public string GetAuthorization()
 		{
 			return authorization;
 		}
 
-		public FirewallSettings gK()
+		public FirewallSettings GetFirewall()
 		{
 			return firewall;
 		}
 
-		public void fL(FirewallSettings value)
+		public void SetFirewall(FirewallSettings value)
 		{
 			firewall = value;
 		}
 
-		public ProxySettings su()
+		public ProxySettings GetProxy()
 		{
 			return proxy;
 		}
 
-		public void bm(ProxySettings value)
+		public void SetProxy(ProxySettings value)
 		{
 			proxy = value;
 		}
@@ -152,12 +152,12 @@ namespace GraphMail
 		/// <summary>
 		/// SSLAcceptServerCert: a server certificate equal to it is accepted without further checks.
 		/// </summary>
-		public CertificateHandle JH()
+		public CertificateHandle GetSslAcceptServerCert()
 		{
 			return acceptServerCert;
 		}
 
-		public void hk(CertificateHandle value)
+		public void SetSslAcceptServerCert(CertificateHandle value)
 		{
 			acceptServerCert = value;
 		}
@@ -165,12 +165,12 @@ namespace GraphMail
 		/// <summary>
 		/// SSLCert: the client certificate offered to the server.
 		/// </summary>
-		public CertificateHandle gM()
+		public CertificateHandle GetSslCert()
 		{
 			return clientCert;
 		}
 
-		public void hs(CertificateHandle value)
+		public void SetSslCert(CertificateHandle value)
 		{
 			clientCert = value;
 		}
@@ -178,12 +178,12 @@ namespace GraphMail
 		/// <summary>
 		/// SSLProvider (0 automatic, 1 platform, 2 internal). TLS is always the platform's here.
 		/// </summary>
-		public int gg()
+		public int GetSslProvider()
 		{
 			return sslProvider;
 		}
 
-		public void hn(int value)
+		public void SetSslProvider(int value)
 		{
 			sslProvider = value;
 		}
@@ -191,7 +191,7 @@ namespace GraphMail
 		/// <summary>
 		/// SSLServerCert: the certificate the server presented on the last TLS connection.
 		/// </summary>
-		public CertificateHandle gv()
+		public CertificateHandle GetSslServerCert()
 		{
 			return serverCert;
 		}
@@ -200,26 +200,22 @@ namespace GraphMail
 		/// OtherHeaders: "Name: value" lines separated by CRLF, sent with every request until
 		/// replaced.
 		/// </summary>
-		public string gY()
+		public string GetOtherHeaders()
 		{
 			return otherHeaders;
 		}
 
-		public void gU(string value)
+		public void SetOtherHeaders(string value)
 		{
 			otherHeaders = value ?? "";
 		}
-
-		public string GetOrSetSetting(string configurationString) { return KW(configurationString); }
-
-		public string GetProperty(string configurationString) { return KW(configurationString); }
 
 		/// <summary>
 		/// The config virtual goes to GetOrSetSetting, which goes to GetProperty, which answers the
 		/// HTTP settings and hands other names to the root. Each step calls the next as a virtual,
 		/// so an override of any of the three names is reached.
 		/// </summary>
-		protected internal override string KW(ConfigQuery query)
+		protected internal override string Configure(ConfigQuery query)
 		{
 			return GetOrSetSetting(query);
 		}
@@ -231,32 +227,32 @@ namespace GraphMail
 
 		protected internal virtual string GetProperty(ConfigQuery query)
 		{
-			if (query.s("LogLevel"))
+			if (query.IsNamed("LogLevel"))
 			{
-				if (query.u()) return logLevel.ToString();
-				logLevel = query.d();
+				if (query.IsRead()) return logLevel.ToString();
+				logLevel = query.GetIntValue();
 				return "";
 			}
 
-			if (query.s("TransferredRequest"))
+			if (query.IsNamed("TransferredRequest"))
 			{
-				if (query.u()) return transferredRequest ? "On" : "Off";
-				transferredRequest = query.X();
+				if (query.IsRead()) return transferredRequest ? "On" : "Off";
+				transferredRequest = query.GetBoolValue();
 				return "";
 			}
 
-			return base.KW(query);
+			return base.Configure(query);
 		}
 
 		/// <summary>
 		/// TransferredRequest is on: the next requests are kept in lastRequestHead and lastRequestBody.
 		/// </summary>
-		protected internal bool sA()
+		protected internal bool IsTransferredRequestOn()
 		{
 			return transferredRequest;
 		}
 
-		protected internal void bC(string value)
+		protected internal void SetUrl(string value)
 		{
 			url = value ?? "";
 		}
@@ -264,7 +260,7 @@ namespace GraphMail
 		/// <summary>
 		/// Path of the current URL, without the query ("" when the URL has none).
 		/// </summary>
-		protected internal string sW()
+		protected internal string GetUrlPath()
 		{
 			int start = url.IndexOf("://", StringComparison.Ordinal);
 			start = (start < 0) ? 0 : start + 3;
@@ -278,7 +274,7 @@ namespace GraphMail
 		/// URL-encodes a value: every character but the unreserved ones; outside the query part a
 		/// '/' is kept.
 		/// </summary>
-		protected internal static string TC(string value, bool queryPart)
+		protected internal static string UrlEncode(string value, bool queryPart)
 		{
 			string encoded = Uri.EscapeDataString(value ?? "");
 			return queryPart ? encoded : encoded.Replace("%2F", "/");
@@ -287,17 +283,17 @@ namespace GraphMail
 		/// <summary>
 		/// ContentType, sent when a body is set.
 		/// </summary>
-		protected internal void be(string value)
+		protected internal void SetContentType(string value)
 		{
 			contentType = value ?? "";
 		}
 
-		protected internal void bH(byte[] value)
+		protected internal void SetRequestData(byte[] value)
 		{
 			body = value;
 		}
 
-		protected internal void k(byte[] buffer, int offset, int length)
+		protected internal void SetRequestData(byte[] buffer, int offset, int length)
 		{
 			body = new byte[length];
 			Array.Copy(buffer, offset, body, 0, length);
@@ -307,7 +303,7 @@ namespace GraphMail
 		/// The verb the next Send(2) sends instead of POST (PATCH, or a custom request's verb). That
 		/// send uses it up; "" clears it without sending.
 		/// </summary>
-		protected internal void dQ(string verb)
+		protected internal void SetVerbOverride(string verb)
 		{
 			verbOverride = verb ?? "";
 		}
@@ -315,7 +311,7 @@ namespace GraphMail
 		/// <summary>
 		/// Byte offset to start the response at: above 0 a "Range: bytes=n-" header is sent.
 		/// </summary>
-		protected internal void dY(int value)
+		protected internal void SetStartByte(int value)
 		{
 			startByte = value;
 		}
@@ -323,7 +319,7 @@ namespace GraphMail
 		/// <summary>
 		/// Size of the chunks data is moved in, one Transfer event per chunk.
 		/// </summary>
-		protected internal void GX(int value)
+		protected internal void SetChunkSize(int value)
 		{
 			chunkSize = value;
 		}
@@ -331,7 +327,7 @@ namespace GraphMail
 		/// <summary>
 		/// Redirects: 0 never followed (the 3xx is the response), otherwise followed.
 		/// </summary>
-		protected internal void df(int value)
+		protected internal void SetRedirectMode(int value)
 		{
 			redirectMode = value;
 		}
@@ -339,14 +335,14 @@ namespace GraphMail
 		/// <summary>
 		/// Clears the body and the last request and response.
 		/// </summary>
-		protected internal void s()
+		protected internal void ClearRequestAndResponse()
 		{
 			body = null;
 			statusLine = "";
 			responseHeaders = "";
 			responseBody = new byte[0];
-			imo = new byte[0];
-			imp = new BinaryBuffer();
+			lastRequestHead = new byte[0];
+			lastRequestBody = new BinaryBuffer();
 		}
 
 		/// <summary>
@@ -359,7 +355,7 @@ namespace GraphMail
 		/// <summary>
 		/// Reports a warning through the Log event.
 		/// </summary>
-		protected internal void dC(string message)
+		protected internal void LogWarning(string message)
 		{
 			Log(1, message, "Warning");
 		}
@@ -368,7 +364,7 @@ namespace GraphMail
 		/// Sends the request to the URL set with SetUrl: 1 GET, 2 POST (or the verb override), 5 PUT,
 		/// 6 DELETE.
 		/// </summary>
-		protected internal void bW(int verb)
+		protected internal void Send(int verb)
 		{
 			switch (verb)
 			{
@@ -391,46 +387,44 @@ namespace GraphMail
 			}
 		}
 
-		protected internal void bu(int verb) { bW(verb); }
-
-		public void k(string url)
+		public void HttpGet(string url)
 		{
-			bC(url);
+			SetUrl(url);
 			Perform("GET");
 		}
 
-		public void L(string url)
+		public void HttpPost(string url)
 		{
-			bC(url);
+			SetUrl(url);
 			Perform("POST");
 		}
 
-		public void f(string url)
+		public void HttpPut(string url)
 		{
-			bC(url);
+			SetUrl(url);
 			Perform("PUT");
 		}
 
-		public virtual void xJ(string url)
+		public virtual void HttpDelete(string url)
 		{
-			bC(url);
+			SetUrl(url);
 			Perform("DELETE");
 		}
 
-		public void s(string url)
+		public void HttpHead(string url)
 		{
-			bC(url);
+			SetUrl(url);
 			Perform("HEAD");
 		}
 
-		public virtual void TrashMessage(string url) { xJ(url); }
+		public virtual void TrashMessage(string url) { HttpDelete(url); }
 
-		public virtual void DeleteMessage(string url) { xJ(url); }
+		public virtual void DeleteMessage(string url) { HttpDelete(url); }
 
 		/// <summary>
 		/// TransferredData: the body of the last response, also after an HTTP error.
 		/// </summary>
-		protected internal byte[] sn()
+		protected internal byte[] GetResponseBody()
 		{
 			return responseBody;
 		}
@@ -438,12 +432,12 @@ namespace GraphMail
 		/// <summary>
 		/// The response headers, each "Name: value" followed by CRLF, without the status line.
 		/// </summary>
-		protected internal string sz()
+		protected internal string GetResponseHeaders()
 		{
 			return responseHeaders;
 		}
 
-		protected internal string st()
+		protected internal string GetStatusLine()
 		{
 			return statusLine;
 		}
@@ -499,9 +493,9 @@ namespace GraphMail
 			responseBody = reply.Body;
 			if (transferredRequest)
 			{
-				imo = reply.Head;
-				imp = new BinaryBuffer();
-				if (sent != null) imp.c(sent);
+				lastRequestHead = reply.Head;
+				lastRequestBody = new BinaryBuffer();
+				if (sent != null) lastRequestBody.Append(sent);
 			}
 
 			if (reply.Status < 200 || reply.Status > 299)
@@ -524,7 +518,7 @@ namespace GraphMail
 			if (method == null || (target.Scheme != Uri.UriSchemeHttp && target.Scheme != Uri.UriSchemeHttps))
 				throw new MailException(156, "Cannot send \"" + verb + "\" to \"" + address + "\".");
 
-			KV();
+			BeginOperation();
 			CancellationToken token = OperationToken;
 			CertificateCheck check = new CertificateCheck();
 			HttpClient client = null;
@@ -535,7 +529,7 @@ namespace GraphMail
 				client.Timeout = Timeout.InfiniteTimeSpan;
 				if (data != null) request.Content = new BodyContent(this, data, token);
 				List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
-				if (data != null && v(type) > 0) SetHeader(headers, "Content-Type", type);
+				if (data != null && LengthOf(type) > 0) SetHeader(headers, "Content-Type", type);
 				foreach (string line in headerLines.Split('\n'))
 				{
 					int colon = line.IndexOf(':');
@@ -586,7 +580,7 @@ namespace GraphMail
 					if (reply.Body.Length > 0) Log(3, Encoding.UTF8.GetString(reply.Body), "ResponseBody");
 				}
 
-				q();
+				ThrowHandlerError();
 				return reply;
 			}
 			catch (MailException)
@@ -595,12 +589,12 @@ namespace GraphMail
 			}
 			catch (Exception ex)
 			{
-				q();
+				ThrowHandlerError();
 				throw Failure(ex, check, token);
 			}
 			finally
 			{
-				KU();
+				EndOperation();
 				request.Dispose();
 				if (client != null) client.Dispose();
 			}
@@ -613,7 +607,7 @@ namespace GraphMail
 			handler.UseProxy = false;
 			ProxySettings viaProxy = proxy;
 			FirewallSettings viaFirewall = firewall;
-			if ((viaProxy != null && viaProxy.GetAutoDetect()) || (viaFirewall != null && viaFirewall.d()))
+			if ((viaProxy != null && viaProxy.GetAutoDetect()) || (viaFirewall != null && viaFirewall.GetAutoDetect()))
 			{
 				// The system's proxy.
 				handler.UseProxy = true;
@@ -623,20 +617,20 @@ namespace GraphMail
 				handler.UseProxy = true;
 				handler.Proxy = Route("http", viaProxy.GetServer(), viaProxy.GetPort() > 0 ? viaProxy.GetPort() : 80, viaProxy.GetUser(), viaProxy.GetPassword());
 			}
-			else if (viaFirewall != null && viaFirewall.b() != FirewallSettings.None && viaFirewall.j().Length > 0)
+			else if (viaFirewall != null && viaFirewall.GetFirewallType() != FirewallSettings.None && viaFirewall.GetHost().Length > 0)
 			{
-				int type = viaFirewall.b();
+				int type = viaFirewall.GetFirewallType();
 				string scheme = (type == FirewallSettings.Tunnel) ? "http" : (type == FirewallSettings.Socks4) ? "socks4" : "socks5";
-				int port = viaFirewall.A() > 0 ? viaFirewall.A() : (type == FirewallSettings.Tunnel) ? 80 : 1080;
+				int port = viaFirewall.GetPort() > 0 ? viaFirewall.GetPort() : (type == FirewallSettings.Tunnel) ? 80 : 1080;
 				handler.UseProxy = true;
-				handler.Proxy = Route(scheme, viaFirewall.j(), port, viaFirewall.M(), viaFirewall.u());
+				handler.Proxy = Route(scheme, viaFirewall.GetHost(), port, viaFirewall.GetUser(), viaFirewall.GetPassword());
 			}
 
 			handler.SslOptions.RemoteCertificateValidationCallback = (sender, certificate, chain, errors) => CheckServer(check, token, certificate, chain, errors);
 			if (clientCert != null && clientCert.GetCertificate() != null)
 				handler.SslOptions.ClientCertificates = new X509CertificateCollection(new X509Certificate[] { clientCert.GetCertificate() });
 
-			string local = Kx();
+			string local = GetLocalHost();
 			if (local.Length > 0)
 			{
 				handler.ConnectCallback = (context, cancel) =>
@@ -718,7 +712,7 @@ namespace GraphMail
 			}
 
 			if (Interrupted) return new MailException(error, 153, "Interrupted.");
-			if (token.IsCancellationRequested) return new MailException(error, 152, "Timeout: the request did not finish within " + e().ToString() + " seconds.");
+			if (token.IsCancellationRequested) return new MailException(error, 152, "Timeout: the request did not finish within " + GetOperationTimeout().ToString() + " seconds.");
 			if (check.Refused != null) return new MailException(error, 154, "The server certificate was refused: " + check.Refused);
 			string reason = error.Message;
 			if (error.InnerException != null && !reason.Contains(error.InnerException.Message)) reason += " " + error.InnerException.Message;

@@ -86,7 +86,7 @@ namespace GraphMail
 			MemoryStream collected = new MemoryStream();
 			byte[] buffer = new byte[4096];
 			int count;
-			while ((count = this.inputStream.KC(buffer)) > 0)
+			while ((count = this.inputStream.ReadFully(buffer)) > 0)
 			{
 				collected.Write(buffer, 0, count);
 			}

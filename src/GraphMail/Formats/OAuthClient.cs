@@ -75,7 +75,7 @@ namespace GraphMail
 		/// </summary>
 		public bool M(ConfigQuery query)
 		{
-			string name = query.A();
+			string name = query.GetSettingName();
 			return name != null && name.StartsWith("OAuth", StringComparison.OrdinalIgnoreCase) && IsSettingName(BareName(name));
 		}
 
@@ -84,7 +84,7 @@ namespace GraphMail
 		/// </summary>
 		public bool e(ConfigQuery query)
 		{
-			string name = query.A();
+			string name = query.GetSettingName();
 			return name != null && name.StartsWith("OAuth", StringComparison.OrdinalIgnoreCase);
 		}
 
@@ -94,73 +94,73 @@ namespace GraphMail
 		/// </summary>
 		public string H(ConfigQuery query)
 		{
-			string name = BareName(query.A());
-			bool read = query.u();
+			string name = BareName(query.GetSettingName());
+			bool read = query.IsRead();
 			if (name.Equals("LogLevel", StringComparison.OrdinalIgnoreCase))
 			{
 				if (read)
 					return this.logLevel.ToString(CultureInfo.InvariantCulture);
-				this.logLevel = query.d();
+				this.logLevel = query.GetIntValue();
 			}
 			else if (name.Equals("ClientId", StringComparison.OrdinalIgnoreCase))
 			{
 				if (read)
 					return this.config.GetClientId();
-				this.config.SetClientId(query.M());
+				this.config.SetClientId(query.GetValue());
 			}
 			else if (name.Equals("ClientSecret", StringComparison.OrdinalIgnoreCase))
 			{
 				if (read)
 					return this.config.GetClientSecret();
-				this.config.SetClientSecret(query.M());
+				this.config.SetClientSecret(query.GetValue());
 			}
 			else if (name.Equals("AuthorizationCode", StringComparison.OrdinalIgnoreCase))
 			{
 				if (read)
 					return this.config.GetAuthorizationCode();
-				this.config.SetAuthorizationCode(query.M());
+				this.config.SetAuthorizationCode(query.GetValue());
 			}
 			else if (name.Equals("AuthorizationScope", StringComparison.OrdinalIgnoreCase))
 			{
 				if (read)
 					return this.config.GetAuthorizationScope();
-				this.config.SetAuthorizationScope(query.M());
+				this.config.SetAuthorizationScope(query.GetValue());
 			}
 			else if (name.Equals("GrantType", StringComparison.OrdinalIgnoreCase))
 			{
 				if (read)
 					return this.config.GetGrantType().ToString(CultureInfo.InvariantCulture);
-				this.config.SetGrantType(query.d());
+				this.config.SetGrantType(query.GetIntValue());
 			}
 			else if (name.Equals("RefreshToken", StringComparison.OrdinalIgnoreCase))
 			{
 				if (read)
 					return this.config.GetRefreshToken();
-				this.config.SetRefreshToken(query.M());
+				this.config.SetRefreshToken(query.GetValue());
 			}
 			else if (name.Equals("AccessToken", StringComparison.OrdinalIgnoreCase))
 			{
 				if (read)
 					return this.config.GetAccessToken();
-				this.config.SetAccessToken(query.M());
+				this.config.SetAccessToken(query.GetValue());
 			}
 			else if (name.Equals("ReturnURL", StringComparison.OrdinalIgnoreCase))
 			{
 				if (read)
 					return this.config.GetReturnURL();
-				this.config.SetReturnURL(query.M());
+				this.config.SetReturnURL(query.GetValue());
 			}
 			else if (name.Equals("ServerAuthURL", StringComparison.OrdinalIgnoreCase))
 			{
 				if (read)
 					return this.config.GetServerAuthURL();
-				this.config.SetServerAuthURL(query.M());
+				this.config.SetServerAuthURL(query.GetValue());
 			}
 			else if (name.Equals("ServerTokenURL", StringComparison.OrdinalIgnoreCase))
 			{
 				if (read)
 					return this.config.GetServerTokenURL();
-				this.config.SetServerTokenURL(query.M());
+				this.config.SetServerTokenURL(query.GetValue());
 			}
 			else if (name.Equals("WebAuthURL", StringComparison.OrdinalIgnoreCase))
 			{

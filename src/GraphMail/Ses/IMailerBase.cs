@@ -169,15 +169,15 @@ namespace GraphMail
 			return headerBlock;
 		}
 
-		protected internal override string KW(ConfigQuery settings)
+		protected internal override string Configure(ConfigQuery settings)
 		{
-			if (settings.s("AddBCcHeader"))
+			if (settings.IsNamed("AddBCcHeader"))
 			{
-				if (settings.u()) return addBccHeader.ToString();
-				addBccHeader = settings.X();
+				if (settings.IsRead()) return addBccHeader.ToString();
+				addBccHeader = settings.GetBoolValue();
 				return "";
 			}
-			return base.KW(settings);
+			return base.Configure(settings);
 		}
 
 		/// <summary>

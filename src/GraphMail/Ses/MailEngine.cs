@@ -38,7 +38,7 @@ namespace GraphMail
 		{
 			composer = new MailerCore(null, syncRoot);
 			// Recipients are given to SES as Destinations, so BCc stays out of the headers.
-			composer.KW("AddBCcHeader=False");
+			composer.Configure("AddBCcHeader=False");
 		}
 
 		protected internal override void UpdateEndpoint()
@@ -236,10 +236,10 @@ namespace GraphMail
 		protected internal override string GetProperty(ConfigQuery query)
 		{
 			// A complete MIME message to send as it is, in place of the composed one.
-			if (query.s("MIMEMessage"))
+			if (query.IsNamed("MIMEMessage"))
 			{
-				if (query.u()) return mimeMessage;
-				mimeMessage = query.M();
+				if (query.IsRead()) return mimeMessage;
+				mimeMessage = query.GetValue();
 				return "";
 			}
 			return base.GetProperty(query);
@@ -258,7 +258,7 @@ namespace GraphMail
 			quota = null;
 			ResetAccessKeyId("");
 			ResetSecretKey("");
-			base.y();
+			base.ResetHttpState();
 			SetRegion("us-east-1");
 		}
 
@@ -274,7 +274,7 @@ namespace GraphMail
 			ArrayList destinations = new ArrayList();
 			if (mimeMessage.Length > 0)
 			{
-				raw = MailUtils.JI(mimeMessage);
+				raw = MailUtils.ToMimeBytes(mimeMessage);
 			}
 			else
 			{
@@ -303,8 +303,8 @@ namespace GraphMail
 			ResetRequestState();
 			TextBuffer form = new TextBuffer();
 			signatureCalculator.SignQuery(GetRequestUrl(), form, "POST");
-			be("application/x-www-form-urlencoded");
-			SendBody(form.s());
+			SetContentType("application/x-www-form-urlencoded");
+			SendBody(form.GetText());
 			SendRequest("POST", false, false, null);
 		}
 
@@ -339,7 +339,7 @@ namespace GraphMail
 			identityMarker = ReadValue(result + "NextToken");
 			// Events fire after the page is read, so a handler may use the engine; an error a
 			// handler reports (n) is raised by q() afterwards. Interrupt stops the events.
-			KV();
+			BeginOperation();
 			try
 			{
 				foreach (IdentityRecord identity in new ArrayList(identities))
@@ -350,9 +350,9 @@ namespace GraphMail
 			}
 			finally
 			{
-				KU();
+				EndOperation();
 			}
-			q();
+			ThrowHandlerError();
 		}
 
 		/// <summary>
@@ -513,7 +513,7 @@ namespace GraphMail
 		{
 			TextBuffer value = new TextBuffer();
 			ReadResponseValue(path, value);
-			return value.s();
+			return value.GetText();
 		}
 
 		#endregion

@@ -104,17 +104,17 @@ namespace GraphMail
 		{
 		}
 
-		protected internal override string KW(ConfigQuery settings)
+		protected internal override string Configure(ConfigQuery settings)
 		{
 			// OverrideFilename: when on (the default), an attachment's name replaces its file's
 			// own name in the message.
-			if (settings.s("OverrideFilename"))
+			if (settings.IsNamed("OverrideFilename"))
 			{
-				if (settings.u()) return overrideFilename.ToString();
-				overrideFilename = settings.X();
+				if (settings.IsRead()) return overrideFilename.ToString();
+				overrideFilename = settings.GetBoolValue();
 				return "";
 			}
-			return base.KW(settings);
+			return base.Configure(settings);
 		}
 
 		/// <summary>

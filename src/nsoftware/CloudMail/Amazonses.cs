@@ -94,8 +94,8 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
     try {
       syncObj = new Object();
       obj = new MailEngine(this, syncObj);
-      obj.H("CloudMail");
-      ((IEngineConfig) obj).L("8669");
+      obj.SetProductName("CloudMail");
+      ((IEngineConfig) obj).SetBuildNumber("8669");
       ((IEngineCredentials) obj).M("");
       // These calls seed the defaults the designer attributes declare: empty strings for the
       // address and body fields, 0 for Importance and SSLProvider, and 60 for Timeout. The setter
@@ -112,9 +112,9 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
       obj.e("");
       obj.b("");
       obj.TM("");
-      obj.hn(0);
+      obj.SetSslProvider(0);
       obj.TT("");
-      obj.KK(60);
+      obj.SetOperationTimeout(60);
     }catch (MailException e) {}
 
     // An explicit runtime key takes priority over the LicenseManager path, and it is checked right
@@ -240,7 +240,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public void FireError(int errorCode, string description) {
     if (OnError != null) {
       AmazonsesErrorEventArgs e = new AmazonsesErrorEventArgs();
-      e.Charset = ((IEngineConfig) obj).y();
+      e.Charset = ((IEngineConfig) obj).GetCharsetName();
       e._ErrorCode = errorCode;
       e._Description = description;
 
@@ -255,7 +255,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
         // Unlike the other Fire methods, this one does not call ReportEventError, so a throwing
         // Error handler is not fed back into OnError. That avoids an endless error-on-error loop.
         MailException ce = new MailException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-        obj.n(ce);
+        obj.ReportHandlerError(ce);
       }
     }
   }
@@ -275,7 +275,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public void FireIdentityList(string identity) {
     if (OnIdentityList != null) {
       AmazonsesIdentityListEventArgs e = new AmazonsesIdentityListEventArgs();
-      e.Charset = ((IEngineConfig) obj).y();
+      e.Charset = ((IEngineConfig) obj).GetCharsetName();
       e._Identity = identity;
 
       try {
@@ -285,7 +285,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
       }catch (Exception ex) {
         MailException ce = new MailException(ex, -1, "An unhandled error occurred in the IdentityList event handler: " + ex.Message);
         ReportEventError(ce);
-        obj.n(ce);
+        obj.ReportHandlerError(ce);
       }
     }
   }
@@ -305,7 +305,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public void FireLog(int logLevel, string message, string logType) {
     if (OnLog != null) {
       AmazonsesLogEventArgs e = new AmazonsesLogEventArgs();
-      e.Charset = ((IEngineConfig) obj).y();
+      e.Charset = ((IEngineConfig) obj).GetCharsetName();
       e._LogLevel = logLevel;
       e._Message = message;
       e._LogType = logType;
@@ -317,7 +317,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
       }catch (Exception ex) {
         MailException ce = new MailException(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);
         ReportEventError(ce);
-        obj.n(ce);
+        obj.ReportHandlerError(ce);
       }
     }
   }
@@ -337,7 +337,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
     if (OnSSLServerAuthentication != null) {
       AmazonsesSSLServerAuthenticationEventArgs e = new AmazonsesSSLServerAuthenticationEventArgs();
-      e.Charset = ((IEngineConfig) obj).y();
+      e.Charset = ((IEngineConfig) obj).GetCharsetName();
       e._CertEncodedB = certEncoded;
       e._CertSubject = certSubject;
       e._CertIssuer = certIssuer;
@@ -353,7 +353,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
       }catch (Exception ex) {
         MailException ce = new MailException(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
         ReportEventError(ce);
-        obj.n(ce);
+        obj.ReportHandlerError(ce);
       }
       // Copied back after the handler, and also after a handler exception, so the value left in
       // accept[0] is whatever e._Accept held at that point.
@@ -376,7 +376,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public void FireSSLStatus(string message) {
     if (OnSSLStatus != null) {
       AmazonsesSSLStatusEventArgs e = new AmazonsesSSLStatusEventArgs();
-      e.Charset = ((IEngineConfig) obj).y();
+      e.Charset = ((IEngineConfig) obj).GetCharsetName();
       e._Message = message;
 
       try {
@@ -386,7 +386,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
       }catch (Exception ex) {
         MailException ce = new MailException(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
         ReportEventError(ce);
-        obj.n(ce);
+        obj.ReportHandlerError(ce);
       }
     }
   }
@@ -400,8 +400,8 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   private void ReportEventError(MailException ce) {
     if (OnError != null) {
       AmazonsesErrorEventArgs e = new AmazonsesErrorEventArgs();
-      e._ErrorCode = ce.q();
-      e._Description = ce.v();
+      e._ErrorCode = ce.GetCode();
+      e._Description = ce.GetDescription();
 
       OnError(this, e);
     }
@@ -435,7 +435,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
           finished = true;
         }
       }, null);
-      while (!finished) MessageWaiter.X(syncObj, 10);
+      while (!finished) MessageWaiter.Wait(syncObj, 10);
     }
   }
 
@@ -446,8 +446,8 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
     // The getter goes through IEngineConfig while the setter uses the engine's own KY overload.
     // The lock object used by InvokeEvent is syncObj, which was passed to the engine at
     // construction.
-    get {return ((IEngineConfig) obj).M();}
-    set {obj.KY(value);}
+    get {return ((IEngineConfig) obj).GetSyncRoot();}
+    set {obj.SetSyncRoot(value);}
   }
 
 #endregion
@@ -598,7 +598,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public Firewall Firewall {
     get {
       try {
-        FirewallSettings settings = obj.gK();
+        FirewallSettings settings = obj.GetFirewall();
         // A null engine value maps to a null Firewall, and ShouldSerializeFirewall then leaves it
         // out of designer code. Setting null passes null through to the engine.
         return (settings != null)? new Firewall(settings): null;
@@ -606,7 +606,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
     }
     set {
       try {
-        obj.fL((value != null) ? value.Unwrap() : null);
+        obj.SetFirewall((value != null) ? value.Unwrap() : null);
       } catch(MailException e) { throw new CloudMailAmazonsesException(e); }
 
     }
@@ -698,7 +698,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   [Category("AmazonSES")]
   [Description("The current status of the component.")]
   [DefaultValue(true)]
-  public bool Idle { get { try {return obj.z();} catch(MailException e) { throw new CloudMailAmazonsesException(e); }}}
+  public bool Idle { get { try {return obj.IsIdle();} catch(MailException e) { throw new CloudMailAmazonsesException(e); }}}
 
   /// <summary>
   ///   This property includes the embedded images in the HTML message.
@@ -760,14 +760,14 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public string LocalHost {
     get{
         try {
-          return obj.Kx();
+          return obj.GetLocalHost();
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
     }
     set{
         try {
-          obj.Kg(value);
+          obj.SetLocalHost(value);
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
@@ -887,7 +887,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public Proxy Proxy {
     get {
       try {
-        ProxySettings settings = obj.su();
+        ProxySettings settings = obj.GetProxy();
         // Same null mapping as Firewall. A new wrapper is built on every read, so compare the
         // settings themselves rather than the references.
         return (settings != null)? new Proxy(settings): null;
@@ -895,7 +895,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
     }
     set {
       try {
-        obj.bm((value != null) ? value.Unwrap() : null);
+        obj.SetProxy((value != null) ? value.Unwrap() : null);
       } catch(MailException e) { throw new CloudMailAmazonsesException(e); }
 
     }
@@ -1073,14 +1073,14 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public Certificate SSLAcceptServerCert {
     get {
       try {
-        CertificateHandle cert = obj.JH();
+        CertificateHandle cert = obj.GetSslAcceptServerCert();
         // Null means no pinned certificate. Assigning null passes null to the engine.
         return (cert != null)? new Certificate(cert): null;
       } catch (MailException e) { throw new CloudMailAmazonsesException(e); }
     }
     set {
       try {
-        obj.hk((value != null) ? value.Unwrap() : null);
+        obj.SetSslAcceptServerCert((value != null) ? value.Unwrap() : null);
       } catch(MailException e) { throw new CloudMailAmazonsesException(e); }
 
     }
@@ -1107,13 +1107,13 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public Certificate SSLCert {
     get {
       try {
-        CertificateHandle cert = obj.gM();
+        CertificateHandle cert = obj.GetSslCert();
         return (cert != null)? new Certificate(cert): null;
       } catch (MailException e) { throw new CloudMailAmazonsesException(e); }
     }
     set {
       try {
-        obj.hs((value != null) ? value.Unwrap() : null);
+        obj.SetSslCert((value != null) ? value.Unwrap() : null);
       } catch(MailException e) { throw new CloudMailAmazonsesException(e); }
 
     }
@@ -1146,14 +1146,14 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
         try {
           // Same unchecked int-to-enum cast as Importance. The setter passes the enum's int value,
           // so 0, 1 and 2 map to Automatic, Platform and Internal.
-          return (AmazonsesSSLProviders) obj.gg();
+          return (AmazonsesSSLProviders) obj.GetSslProvider();
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
     }
     set{
         try {
-          obj.hn((int) value);
+          obj.SetSslProvider((int) value);
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
@@ -1176,7 +1176,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public Certificate SSLServerCert {
     get {
       try {
-        CertificateHandle cert = obj.gv();
+        CertificateHandle cert = obj.GetSslServerCert();
         // Read-only and null until a connection has been made. ShouldSerializeSSLServerCert keeps
         // it out of designer code.
         return (cert != null)? new Certificate(cert): null;
@@ -1233,14 +1233,14 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
         try {
           // Read through IAsyncEngine but written with KK. The constructor seeds 60, and -1 is
           // documented as no timeout.
-          return ((IAsyncEngine) obj).e();
+          return ((IAsyncEngine) obj).GetOperationTimeout();
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
     }
     set{
         try {
-          obj.KK(value);
+          obj.SetOperationTimeout(value);
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
@@ -1293,7 +1293,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
       try {
         // Every other string, including null, goes to the engine. Engine errors are rewrapped as
         // CloudMailAmazonsesException like in every other member.
-        return obj.KW(configurationString);
+        return obj.Configure(configurationString);
       }
       catch(MailException e) { throw new CloudMailAmazonsesException(e); }
     }
@@ -1327,7 +1327,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public void DoEvents() {
     RTKCheck();
     try {
-      ((IAsyncEngine) obj).w();
+      ((IAsyncEngine) obj).DoEvents();
     }
     catch(MailException e) { throw new CloudMailAmazonsesException(e); }
     
@@ -1413,7 +1413,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
     try {
       // Also gated by RTKCheck, so Interrupt can throw from the license check before it reaches
       // the engine.
-      obj.KY();
+      obj.Interrupt();
     }
     catch(MailException e) { throw new CloudMailAmazonsesException(e); }
     

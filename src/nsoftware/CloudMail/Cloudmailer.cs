@@ -28,7 +28,7 @@ namespace nsoftware.CloudMail {
 			// With no subscribers, no event args are built and nothing is reported.
 			if (OnError == null) return;
 			CloudmailerErrorEventArgs e = new CloudmailerErrorEventArgs();
-			e.Charset = m_cloudmailer.y();
+			e.Charset = m_cloudmailer.GetCharsetName();
 			e._ErrorCode = errorCode;
 			e._Description = description;
 			try {
@@ -44,7 +44,7 @@ namespace nsoftware.CloudMail {
 				// ReportEventError is not called here, which keeps a faulting Error handler from
 				// firing OnError again.
 				GraphMail.MailException ce = new GraphMail.MailException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-				m_cloudmailer.n(ce);
+				m_cloudmailer.ReportHandlerError(ce);
 			}
 		}
 
@@ -55,7 +55,7 @@ namespace nsoftware.CloudMail {
 		public void FireLog(int logLevel, string message, string logType) {
 			if (OnLog == null) return;
 			CloudmailerLogEventArgs e = new CloudmailerLogEventArgs();
-			e.Charset = m_cloudmailer.y();
+			e.Charset = m_cloudmailer.GetCharsetName();
 			e._LogLevel = logLevel;
 			e._Message = message;
 			e._LogType = logType;
@@ -69,7 +69,7 @@ namespace nsoftware.CloudMail {
 				// The handler's failure is raised to OnError first and then to the engine. An
 				// exception from an OnError handler at this point is not caught here.
 				ReportEventError(ce);
-				m_cloudmailer.n(ce);
+				m_cloudmailer.ReportHandlerError(ce);
 			}
 		}
 
@@ -80,7 +80,7 @@ namespace nsoftware.CloudMail {
 		public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
 			if (OnSSLServerAuthentication == null) return;
 			CloudmailerSSLServerAuthenticationEventArgs e = new CloudmailerSSLServerAuthenticationEventArgs();
-			e.Charset = m_cloudmailer.y();
+			e.Charset = m_cloudmailer.GetCharsetName();
 			e._CertEncodedB = certEncoded;
 			e._CertSubject = certSubject;
 			e._CertIssuer = certIssuer;
@@ -94,7 +94,7 @@ namespace nsoftware.CloudMail {
 			catch (Exception ex) {
 				GraphMail.MailException ce = new GraphMail.MailException(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
 				ReportEventError(ce);
-				m_cloudmailer.n(ce);
+				m_cloudmailer.ReportHandlerError(ce);
 			}
 			// The decision is copied back after the try/catch. If the handler throws partway,
 			// whatever it had set on e._Accept before failing is still returned to the caller.
@@ -108,7 +108,7 @@ namespace nsoftware.CloudMail {
 		public void FireSSLStatus(string message) {
 			if (OnSSLStatus == null) return;
 			CloudmailerSSLStatusEventArgs e = new CloudmailerSSLStatusEventArgs();
-			e.Charset = m_cloudmailer.y();
+			e.Charset = m_cloudmailer.GetCharsetName();
 			e._Message = message;
 			try {
 				if ((invoker != null) && (invoker != SynchronizationContext.Current)) {
@@ -118,7 +118,7 @@ namespace nsoftware.CloudMail {
 			catch (Exception ex) {
 				GraphMail.MailException ce = new GraphMail.MailException(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
 				ReportEventError(ce);
-				m_cloudmailer.n(ce);
+				m_cloudmailer.ReportHandlerError(ce);
 			}
 		}
 
@@ -131,8 +131,8 @@ namespace nsoftware.CloudMail {
 		{
 			if (OnError == null) return;
 			CloudmailerErrorEventArgs e = new CloudmailerErrorEventArgs();
-			e._ErrorCode = ex.q();
-			e._Description = ex.v();
+			e._ErrorCode = ex.GetCode();
+			e._Description = ex.GetDescription();
 			OnError(this, e);
 		}
 
@@ -205,7 +205,7 @@ namespace nsoftware.CloudMail {
 				// finished is written by the context's thread and polled here. The loop depends on
 				// each Wait call returning so the flag is read again.
 				while (!finished) {
-					GraphMail.MessageWaiter.X(syncObj, 10);
+					GraphMail.MessageWaiter.Wait(syncObj, 10);
 				}
 			}
 		}
@@ -250,8 +250,8 @@ namespace nsoftware.CloudMail {
 			try {
 				syncObj = new object();
 				m_cloudmailer = new GraphMail.MailService(this, syncObj);
-				m_cloudmailer.H("CloudMail");
-				m_cloudmailer.L("8669");
+				m_cloudmailer.SetProductName("CloudMail");
+				m_cloudmailer.SetBuildNumber("8669");
 				// Every engine setting starts as an empty string or zero. A MailException from any
 				// setter is swallowed, and the remaining setters after it are skipped.
 				m_cloudmailer.SetSubject("");
@@ -397,7 +397,7 @@ namespace nsoftware.CloudMail {
 		[Browsable(false)]
 		[Description("Gets or sets an object that can be used to synchronize access to this component.")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-		public object SyncRoot { get { return m_cloudmailer.M(); } set { m_cloudmailer.KY(value); } }
+		public object SyncRoot { get { return m_cloudmailer.GetSyncRoot(); } set { m_cloudmailer.SetSyncRoot(value); } }
 
 		#endregion //NVT Interface
 
@@ -1057,7 +1057,7 @@ namespace nsoftware.CloudMail {
 			}
 			RTKCheck();
 			try {
-				return m_cloudmailer.KW(configurationString);
+				return m_cloudmailer.Configure(configurationString);
 			}
 			catch (GraphMail.MailException ex) {
 				throw new CloudMailCloudmailerException(ex);

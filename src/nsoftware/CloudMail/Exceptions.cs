@@ -9,8 +9,8 @@ namespace nsoftware.CloudMail {
   public class CloudMailException : Exception {
     private int code;
 
-    internal CloudMailException(MailException ex) : base(ex.v(), ex) {
-      code = ex.q();
+    internal CloudMailException(MailException ex) : base(ex.GetDescription(), ex) {
+      code = ex.GetCode();
     }
 
     /// <summary>

@@ -32,13 +32,13 @@ namespace nsoftware.CloudMail {
       try { 
         syncObj = new object();
         obj = new GmailClient(this, syncObj);
-        obj.H("CloudMail");
-        ((IEngineConfig)obj).L("8669");
+        obj.SetProductName("CloudMail");
+        ((IEngineConfig)obj).SetBuildNumber("8669");
         // Matches the [DefaultValue(true)] on AutoDecodeParts and the sslpAutomatic default on
         // SSLProvider, which is set as 0 on the next line. Designer serialisation skips properties
         // equal to these defaults, so the two must stay in step.
         obj.SetDecodeData(true);
-        obj.hn(0);
+        obj.SetSslProvider(0);
       } catch (MailException ce) {} 
       if (rtk != null) {
         this.rtk = rtk;
@@ -145,7 +145,7 @@ namespace nsoftware.CloudMail {
     public void FireError(int errorCode, string description) {
       if (OnError != null) {
         GmailErrorEventArgs e = new GmailErrorEventArgs();
-        e.Charset = ((IEngineConfig)obj).y();
+        e.Charset = ((IEngineConfig)obj).GetCharsetName();
         e._ErrorCode = errorCode;
         e._Description = description;
         try {
@@ -161,7 +161,7 @@ namespace nsoftware.CloudMail {
           // The Error event handler itself failed, so the failure is not routed back through
           // ReportEventError, which would raise OnError again. It goes only to the engine.
           MailException ce = new MailException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-          obj.n(ce);
+          obj.ReportHandlerError(ce);
         }
       }
 	  }
@@ -172,7 +172,7 @@ namespace nsoftware.CloudMail {
     public void FireLog(int logLevel, string message, string logType) {
       if (OnLog != null) {
         GmailLogEventArgs e = new GmailLogEventArgs();
-        e.Charset = ((IEngineConfig)obj).y();
+        e.Charset = ((IEngineConfig)obj).GetCharsetName();
         e._LogLevel = logLevel;
         e._Message = message;
         e._LogType = logType;
@@ -188,7 +188,7 @@ namespace nsoftware.CloudMail {
           // the other event paths, ReportEventError always calls OnError on the firing thread and
           // bypasses InvokeThrough. If OnError also throws, that exception escapes to the engine.
           ReportEventError(ce);
-          obj.n(ce);
+          obj.ReportHandlerError(ce);
         }
       }
 	  }
@@ -199,7 +199,7 @@ namespace nsoftware.CloudMail {
     public void FireMessageHeader(string field, string value) {
       if (OnMessageHeader != null) {
         GmailMessageHeaderEventArgs e = new GmailMessageHeaderEventArgs();
-        e.Charset = ((IEngineConfig)obj).y();
+        e.Charset = ((IEngineConfig)obj).GetCharsetName();
         e._Field = field;
         e._Value = value;
         try {
@@ -211,7 +211,7 @@ namespace nsoftware.CloudMail {
         catch (Exception ex) {
           MailException ce = new MailException(ex, -1, "An unhandled error occurred in the MessageHeader event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.n(ce);
+          obj.ReportHandlerError(ce);
         }
       }
 	  }
@@ -222,7 +222,7 @@ namespace nsoftware.CloudMail {
     public void FireMessageInfo(string id, string threadId, string historyId, string internalDate, string subject, string labels, string from, string sentTo, string cc, string bcc, string snippet, int size) {
       if (OnMessageInfo != null) {
         GmailMessageInfoEventArgs e = new GmailMessageInfoEventArgs();
-        e.Charset = ((IEngineConfig)obj).y();
+        e.Charset = ((IEngineConfig)obj).GetCharsetName();
         e._Id = id;
         e._ThreadId = threadId;
         e._HistoryId = historyId;
@@ -244,7 +244,7 @@ namespace nsoftware.CloudMail {
         catch (Exception ex) {
           MailException ce = new MailException(ex, -1, "An unhandled error occurred in the MessageInfo event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.n(ce);
+          obj.ReportHandlerError(ce);
         }
       }
 	  }
@@ -255,7 +255,7 @@ namespace nsoftware.CloudMail {
     public void FireMessagePart(string id, string attachmentId, string filename, string contentType, int size, string data) {
       if (OnMessagePart != null) {
         GmailMessagePartEventArgs e = new GmailMessagePartEventArgs();
-        e.Charset = ((IEngineConfig)obj).y();
+        e.Charset = ((IEngineConfig)obj).GetCharsetName();
         e._Id = id;
         e._AttachmentId = attachmentId;
         e._Filename = filename;
@@ -271,7 +271,7 @@ namespace nsoftware.CloudMail {
         catch (Exception ex) {
           MailException ce = new MailException(ex, -1, "An unhandled error occurred in the MessagePart event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.n(ce);
+          obj.ReportHandlerError(ce);
         }
       }
 	  }
@@ -282,7 +282,7 @@ namespace nsoftware.CloudMail {
     public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
       if (OnSSLServerAuthentication != null) {
         GmailSSLServerAuthenticationEventArgs e = new GmailSSLServerAuthenticationEventArgs();
-        e.Charset = ((IEngineConfig)obj).y();
+        e.Charset = ((IEngineConfig)obj).GetCharsetName();
         e._CertEncodedB = certEncoded;
         e._CertSubject = certSubject;
         e._CertIssuer = certIssuer;
@@ -299,7 +299,7 @@ namespace nsoftware.CloudMail {
         catch (Exception ex) {
           MailException ce = new MailException(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.n(ce);
+          obj.ReportHandlerError(ce);
         }
         // Copies the handler's decision back through the one-element array, because the engine
         // reads the result from accept[0] after this call. It also runs after a handler exception,
@@ -314,7 +314,7 @@ namespace nsoftware.CloudMail {
     public void FireSSLStatus(string message) {
       if (OnSSLStatus != null) {
         GmailSSLStatusEventArgs e = new GmailSSLStatusEventArgs();
-        e.Charset = ((IEngineConfig)obj).y();
+        e.Charset = ((IEngineConfig)obj).GetCharsetName();
         e._Message = message;
         try {
           if (invoker != null && !Object.ReferenceEquals(invoker, SynchronizationContext.Current)) {
@@ -325,7 +325,7 @@ namespace nsoftware.CloudMail {
         catch (Exception ex) {
           MailException ce = new MailException(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.n(ce);
+          obj.ReportHandlerError(ce);
         }
       }
 	  }
@@ -336,7 +336,7 @@ namespace nsoftware.CloudMail {
     public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) {
       if (OnTransfer != null) {
         GmailTransferEventArgs e = new GmailTransferEventArgs();
-        e.Charset = ((IEngineConfig)obj).y();
+        e.Charset = ((IEngineConfig)obj).GetCharsetName();
         e._Direction = direction;
         e._BytesTransferred = bytesTransferred;
         e._PercentDone = percentDone;
@@ -350,7 +350,7 @@ namespace nsoftware.CloudMail {
         catch (Exception ex) {
           MailException ce = new MailException(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.n(ce);
+          obj.ReportHandlerError(ce);
         }
       }
 	  }
@@ -362,8 +362,8 @@ namespace nsoftware.CloudMail {
     private void ReportEventError(MailException ce) {
       if (OnError != null) {
         GmailErrorEventArgs e = new GmailErrorEventArgs();
-        e._ErrorCode = ce.q();
-        e._Description = ce.v();
+        e._ErrorCode = ce.GetCode();
+        e._Description = ce.GetDescription();
         OnError(this, e);
       }
     }
@@ -392,7 +392,7 @@ namespace nsoftware.CloudMail {
             onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
           } finally { finished = true; }
         }, null);
-        while (!finished) MessageWaiter.X(syncObj, 10);
+        while (!finished) MessageWaiter.Wait(syncObj, 10);
       }
     }
 
@@ -402,8 +402,8 @@ namespace nsoftware.CloudMail {
     public object SyncRoot {
       // SyncRoot is delegated to the engine. syncObj, created in the constructor, stays the lock
       // used by InvokeEvent even after SyncRoot is replaced.
-      get { return obj.M(); }
-      set { obj.KY(value); }
+      get { return obj.GetSyncRoot(); }
+      set { obj.SetSyncRoot(value); }
     }
 
     [Browsable(false)]
@@ -433,7 +433,7 @@ namespace nsoftware.CloudMail {
     try {
       // Decoding depends on the charset at read time, so changing the charset setting changes what
       // this returns for the same bytes.
-      return TextConverter.A(obj.GetAttachmentBytes(), ((IEngineConfig) obj).y());
+      return TextConverter.DecodeText(obj.GetAttachmentBytes(), ((IEngineConfig) obj).GetCharsetName());
       }
       catch (MailException e) {
         throw new CloudMailGmailException(e);
@@ -499,7 +499,7 @@ namespace nsoftware.CloudMail {
       // that hands settings back through Unwrap. Null clears them.
       get { 
     try {
-      FirewallSettings settings = obj.gK();
+      FirewallSettings settings = obj.GetFirewall();
       return (settings == null) ? null : new Firewall(settings);
       }
       catch (MailException e) {
@@ -508,7 +508,7 @@ namespace nsoftware.CloudMail {
       }
       set { 
     try {
-      obj.fL((value !=null) ? value.Unwrap() : null);
+      obj.SetFirewall((value !=null) ? value.Unwrap() : null);
       }
       catch (MailException e) {
         throw new CloudMailGmailException(e);
@@ -545,7 +545,7 @@ namespace nsoftware.CloudMail {
     public string Message {
       get { 
     try {
-      return TextConverter.A(obj.GetRawBytes(), ((IEngineConfig) obj).y());
+      return TextConverter.DecodeText(obj.GetRawBytes(), ((IEngineConfig) obj).GetCharsetName());
       }
       catch (MailException e) {
         throw new CloudMailGmailException(e);
@@ -905,7 +905,7 @@ namespace nsoftware.CloudMail {
     public Proxy Proxy {
       get { 
     try {
-      ProxySettings settings = obj.su();
+      ProxySettings settings = obj.GetProxy();
       return (settings == null) ? null : new Proxy(settings);
       }
       catch (MailException e) {
@@ -914,7 +914,7 @@ namespace nsoftware.CloudMail {
       }
       set { 
     try {
-      obj.bm((value !=null) ? value.Unwrap() : null);
+      obj.SetProxy((value !=null) ? value.Unwrap() : null);
       }
       catch (MailException e) {
         throw new CloudMailGmailException(e);
@@ -935,7 +935,7 @@ namespace nsoftware.CloudMail {
     public Certificate SSLAcceptServerCert {
       get { 
     try {
-      CertificateHandle cert = obj.JH();
+      CertificateHandle cert = obj.GetSslAcceptServerCert();
       return (cert == null) ? null : new Certificate(cert);
       }
       catch (MailException e) {
@@ -946,7 +946,7 @@ namespace nsoftware.CloudMail {
       // engine.
       set { 
     try {
-      obj.hk((value !=null) ? value.Unwrap() : null);
+      obj.SetSslAcceptServerCert((value !=null) ? value.Unwrap() : null);
       }
       catch (MailException e) {
         throw new CloudMailGmailException(e);
@@ -967,7 +967,7 @@ namespace nsoftware.CloudMail {
     public Certificate SSLCert {
       get { 
     try {
-      CertificateHandle cert = obj.gM();
+      CertificateHandle cert = obj.GetSslCert();
       return (cert == null) ? null : new Certificate(cert);
       }
       catch (MailException e) {
@@ -976,7 +976,7 @@ namespace nsoftware.CloudMail {
       }
       set { 
     try {
-      obj.hs((value !=null) ? value.Unwrap() : null);
+      obj.SetSslCert((value !=null) ? value.Unwrap() : null);
       }
       catch (MailException e) {
         throw new CloudMailGmailException(e);
@@ -997,7 +997,7 @@ namespace nsoftware.CloudMail {
      try {
        // The cast does not check range, so an engine value outside the enum shows up as an
        // undefined GmailSSLProviders value.
-       return (GmailSSLProviders) obj.gg();
+       return (GmailSSLProviders) obj.GetSslProvider();
        }
       catch (MailException e) {
         throw new CloudMailGmailException(e);
@@ -1005,7 +1005,7 @@ namespace nsoftware.CloudMail {
       }
       set { 
      try {
-       obj.hn((int) value);
+       obj.SetSslProvider((int) value);
        }
       catch (MailException e) {
         throw new CloudMailGmailException(e);
@@ -1021,7 +1021,7 @@ namespace nsoftware.CloudMail {
     public Certificate SSLServerCert {
       get { 
     try {
-      CertificateHandle cert = obj.gv();
+      CertificateHandle cert = obj.GetSslServerCert();
       return (cert == null) ? null : new Certificate(cert);
       }
       catch (MailException e) {
@@ -1083,7 +1083,7 @@ namespace nsoftware.CloudMail {
       if (configurationString != null && configurationString.TrimStart((char[])null).StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=') > 0) { LicenseHelper.L(rtk); }
       RTKCheck();
     try {
-      return obj.GetOrSetSetting(configurationString);
+      return obj.Configure(configurationString);
       }
       catch (MailException e) {
         throw new CloudMailGmailException(e);
@@ -1190,7 +1190,7 @@ namespace nsoftware.CloudMail {
     public void Interrupt() {
       RTKCheck();
     try {
-      obj.KY();
+      obj.Interrupt();
       }
       catch (MailException e) {
         throw new CloudMailGmailException(e);

@@ -31,7 +31,7 @@ namespace nsoftware.CloudMail {
 			Office365AttachmentListEventArgs e = new Office365AttachmentListEventArgs();
 			// The argument object carries the engine's current charset, so its string members are
 			// decoded the same way as the rest of the component.
-			e.Charset = ((IEngineConfig)obj).y();
+			e.Charset = ((IEngineConfig)obj).GetCharsetName();
 			e._Id = id;
 			e._Name = name;
 			e._ContentType = contentType;
@@ -53,7 +53,7 @@ namespace nsoftware.CloudMail {
 				// event. It is then passed to the engine and not rethrown here.
 				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the AttachmentList event handler: " + ex.Message);
 				ReportEventError(ce);
-				obj.n(ce);
+				obj.ReportHandlerError(ce);
 			}
 		}
 
@@ -64,7 +64,7 @@ namespace nsoftware.CloudMail {
 	{
 		if (hcc != null) {
 			Office365CategoryListEventArgs e = new Office365CategoryListEventArgs();
-			e.Charset = ((IEngineConfig)obj).y();
+			e.Charset = ((IEngineConfig)obj).GetCharsetName();
 			e._Id = id;
 			e._DisplayName = displayName;
 			e._Color = color;
@@ -75,7 +75,7 @@ namespace nsoftware.CloudMail {
 			} catch (Exception ex) {
 				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the CategoryList event handler: " + ex.Message);
 				ReportEventError(ce);
-				obj.n(ce);
+				obj.ReportHandlerError(ce);
 			}
 		}
 
@@ -86,7 +86,7 @@ namespace nsoftware.CloudMail {
 	{
 		if (hcd != null) {
 			Office365ErrorEventArgs e = new Office365ErrorEventArgs();
-			e.Charset = ((IEngineConfig)obj).y();
+			e.Charset = ((IEngineConfig)obj).GetCharsetName();
 			e._ErrorCode = errorCode;
 			e._Description = description;
 			try {
@@ -97,7 +97,7 @@ namespace nsoftware.CloudMail {
 				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
 				// Unlike the other Fire methods, this one does not call ReportEventError. Doing so
 				// would raise Error again from inside a failing Error handler.
-				obj.n(ce);
+				obj.ReportHandlerError(ce);
 			}
 		}
 
@@ -108,7 +108,7 @@ namespace nsoftware.CloudMail {
 	{
 		if (hce != null) {
 			Office365FolderListEventArgs e = new Office365FolderListEventArgs();
-			e.Charset = ((IEngineConfig)obj).y();
+			e.Charset = ((IEngineConfig)obj).GetCharsetName();
 			e._Id = id;
 			e._DisplayName = displayName;
 			e._ParentFolderId = parentFolderId;
@@ -122,7 +122,7 @@ namespace nsoftware.CloudMail {
 			} catch (Exception ex) {
 				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the FolderList event handler: " + ex.Message);
 				ReportEventError(ce);
-				obj.n(ce);
+				obj.ReportHandlerError(ce);
 			}
 		}
 
@@ -133,7 +133,7 @@ namespace nsoftware.CloudMail {
 	{
 		if (hcf != null) {
 			Office365LogEventArgs e = new Office365LogEventArgs();
-			e.Charset = ((IEngineConfig)obj).y();
+			e.Charset = ((IEngineConfig)obj).GetCharsetName();
 			e._LogLevel = logLevel;
 			e._Message = message;
 			e._LogType = logType;
@@ -144,7 +144,7 @@ namespace nsoftware.CloudMail {
 			} catch (Exception ex) {
 				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);
 				ReportEventError(ce);
-				obj.n(ce);
+				obj.ReportHandlerError(ce);
 			}
 		}
 
@@ -155,7 +155,7 @@ namespace nsoftware.CloudMail {
 	{
 		if (hcg != null) {
 			Office365MessageListEventArgs e = new Office365MessageListEventArgs();
-			e.Charset = ((IEngineConfig)obj).y();
+			e.Charset = ((IEngineConfig)obj).GetCharsetName();
 			e._Id = id;
 			e._Subject = subject;
 			e._MessageSender = messageSender;
@@ -172,7 +172,7 @@ namespace nsoftware.CloudMail {
 			} catch (Exception ex) {
 				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the MessageList event handler: " + ex.Message);
 				ReportEventError(ce);
-				obj.n(ce);
+				obj.ReportHandlerError(ce);
 			}
 		}
 
@@ -187,7 +187,7 @@ namespace nsoftware.CloudMail {
 	{
 		if (hch != null) {
 			Office365SSLServerAuthenticationEventArgs e = new Office365SSLServerAuthenticationEventArgs();
-			e.Charset = ((IEngineConfig)obj).y();
+			e.Charset = ((IEngineConfig)obj).GetCharsetName();
 			e._CertEncodedB = certEncoded;
 			e._CertSubject = certSubject;
 			e._CertIssuer = certIssuer;
@@ -201,7 +201,7 @@ namespace nsoftware.CloudMail {
 			} catch (Exception ex) {
 				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
 				ReportEventError(ce);
-				obj.n(ce);
+				obj.ReportHandlerError(ce);
 			}
 			// The flag is copied back even after a handler exception, so the result is whatever
 			// the handler had set before it failed.
@@ -215,7 +215,7 @@ namespace nsoftware.CloudMail {
 	{
 		if (hci != null) {
 			Office365SSLStatusEventArgs e = new Office365SSLStatusEventArgs();
-			e.Charset = ((IEngineConfig)obj).y();
+			e.Charset = ((IEngineConfig)obj).GetCharsetName();
 			e._Message = message;
 			try {
 				if (invoker != null && !ReferenceEquals(invoker, SynchronizationContext.Current)) {
@@ -224,7 +224,7 @@ namespace nsoftware.CloudMail {
 			} catch (Exception ex) {
 				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
 				ReportEventError(ce);
-				obj.n(ce);
+				obj.ReportHandlerError(ce);
 			}
 		}
 
@@ -235,7 +235,7 @@ namespace nsoftware.CloudMail {
 	{
 		if (hcj != null) {
 			Office365TransferEventArgs e = new Office365TransferEventArgs();
-			e.Charset = ((IEngineConfig)obj).y();
+			e.Charset = ((IEngineConfig)obj).GetCharsetName();
 			e._Direction = direction;
 			e._BytesTransferred = bytesTransferred;
 			e._PercentDone = percentDone;
@@ -247,7 +247,7 @@ namespace nsoftware.CloudMail {
 			} catch (Exception ex) {
 				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);
 				ReportEventError(ce);
-				obj.n(ce);
+				obj.ReportHandlerError(ce);
 			}
 		}
 
@@ -308,14 +308,14 @@ namespace nsoftware.CloudMail {
 		try {
             syncObj = new object();
 			obj = new MailGraphClient(this, syncObj);
-			((IEngineConfig)obj).H("CloudMail");
-			((IEngineConfig)obj).L("8669");
+			((IEngineConfig)obj).SetProductName("CloudMail");
+			((IEngineConfig)obj).SetBuildNumber("8669");
 			// These starting values match the DefaultValue attributes of the receipt properties,
 			// so designer serialization does not write them out.
 			obj.SetDeliveryReceiptRequested(false);
 obj.SetReadReceiptRequested(false);
 // The starting value sent to the SSL provider setting.
-obj.hn(0);
+obj.SetSslProvider(0);
 		} catch (MailException) { }
 
 		// When a runtime key is passed in, it is used instead of the LicenseManager path.
@@ -642,8 +642,8 @@ obj.hn(0);
 	private void ReportEventError(MailException ce) {
 		if (hcd != null) {
 			Office365ErrorEventArgs e = new Office365ErrorEventArgs();
-			e._ErrorCode = ce.q();
-			e._Description = ce.v();
+			e._ErrorCode = ce.GetCode();
+			e._Description = ce.GetDescription();
 			hcd(this, e);
 		}
 	}
@@ -701,7 +701,7 @@ obj.hn(0);
             // path.
             while (!finished)
             {
-                MessageWaiter.X(syncObj, 10);
+                MessageWaiter.Wait(syncObj, 10);
             }
         }
 	}
@@ -710,7 +710,7 @@ obj.hn(0);
 	[Browsable(false)]
 	[Description("Gets or sets an object that can be used to synchronize access to this component.")]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-	public object SyncRoot { get { return ((IEngineConfig)obj).M(); } set { obj.KY(value); } }
+	public object SyncRoot { get { return ((IEngineConfig)obj).GetSyncRoot(); } set { obj.SetSyncRoot(value); } }
 
 	
 	// Runtime Properties
@@ -823,7 +823,7 @@ obj.hn(0);
 			try {
 				// The engine is queried once for the null test and again to build the wrapper.
 				// With no firewall settings the property is null rather than an empty object.
-				return (obj.gK() != null) ? new Firewall(obj.gK()) : null;
+				return (obj.GetFirewall() != null) ? new Firewall(obj.GetFirewall()) : null;
 			} catch (MailException e) {
 				throw new CloudMailOffice365Exception(e);
 			}
@@ -832,7 +832,7 @@ obj.hn(0);
 			try {
 				// Assigning null passes null through to the engine instead of an empty settings
 				// object.
-				obj.fL((value != null) ? value.Unwrap() : null);
+				obj.SetFirewall((value != null) ? value.Unwrap() : null);
 			} catch (MailException e) {
 				throw new CloudMailOffice365Exception(e);
 			}
@@ -952,7 +952,7 @@ obj.hn(0);
 			try {
 				// Decodes the same bytes as MessageB, using the engine's current charset, so
 				// changing that charset changes this string for the same message.
-				return TextConverter.A(obj.GetBatchBytes(), ((IEngineConfig)obj).y());
+				return TextConverter.DecodeText(obj.GetBatchBytes(), ((IEngineConfig)obj).GetCharsetName());
 			} catch (MailException e) {
 				throw new CloudMailOffice365Exception(e);
 			}
@@ -1387,14 +1387,14 @@ obj.hn(0);
 		get { 
 			try {
 				// Same null rule as Firewall.
-				return (obj.su() != null) ? new Proxy(obj.su()) : null;
+				return (obj.GetProxy() != null) ? new Proxy(obj.GetProxy()) : null;
 			} catch (MailException e) {
 				throw new CloudMailOffice365Exception(e);
 			}
 		}
 		set { 
 			try {
-				obj.bm((value != null) ? value.Unwrap() : null);
+				obj.SetProxy((value != null) ? value.Unwrap() : null);
 			} catch (MailException e) {
 				throw new CloudMailOffice365Exception(e);
 			}
@@ -1447,7 +1447,7 @@ obj.hn(0);
 		get { 
 			try {
 				// Null means no certificate was supplied.
-				return (obj.JH() != null) ? new Certificate(obj.JH()) : null;
+				return (obj.GetSslAcceptServerCert() != null) ? new Certificate(obj.GetSslAcceptServerCert()) : null;
 			} catch (MailException e) {
 				throw new CloudMailOffice365Exception(e);
 			}
@@ -1455,7 +1455,7 @@ obj.hn(0);
 		set { 
 			try {
 				// Assigning null passes null to the engine rather than an empty certificate.
-				obj.hk((value != null) ? value.Unwrap() : null);
+				obj.SetSslAcceptServerCert((value != null) ? value.Unwrap() : null);
 			} catch (MailException e) {
 				throw new CloudMailOffice365Exception(e);
 			}
@@ -1480,14 +1480,14 @@ obj.hn(0);
 	public Certificate SSLCert {
 		get {
 			try {
-				return (obj.gM() != null) ? new Certificate(obj.gM()) : null;
+				return (obj.GetSslCert() != null) ? new Certificate(obj.GetSslCert()) : null;
 			} catch (MailException e) {
 				throw new CloudMailOffice365Exception(e);
 			}
 		}
 		set { 
 			try {
-				obj.hs((value != null) ? value.Unwrap() : null);
+				obj.SetSslCert((value != null) ? value.Unwrap() : null);
 			} catch (MailException e) {
 				throw new CloudMailOffice365Exception(e);
 			}
@@ -1514,14 +1514,14 @@ obj.hn(0);
 			try {
 				// The engine's integer is cast directly to the enum. A value outside the defined
 				// members still casts, without an error.
-				return (Office365SSLProviders)obj.gg();
+				return (Office365SSLProviders)obj.GetSslProvider();
 			} catch (MailException e) {
 				throw new CloudMailOffice365Exception(e);
 			}
 		}
 		set {
 			try {
-				obj.hn((int)value);
+				obj.SetSslProvider((int)value);
 			} catch (MailException e) {
 				throw new CloudMailOffice365Exception(e);
 			}
@@ -1541,7 +1541,7 @@ obj.hn(0);
     public Certificate SSLServerCert { 
 		get { 
 			try {
-        		return (obj.gv() != null) ? new Certificate(obj.gv()) : null;
+        		return (obj.GetSslServerCert() != null) ? new Certificate(obj.GetSslServerCert()) : null;
 			} catch (MailException e) {
 				throw new CloudMailOffice365Exception(e);
 			}
@@ -1615,7 +1615,7 @@ obj.hn(0);
 		// Every other key goes through the license check before the engine sees it.
 		RTKCheck();
 		try {
-			return obj.GetProperty(configurationString);
+			return obj.Configure(configurationString);
 		} catch (MailException e) {
 			throw new CloudMailOffice365Exception(e);
 		}
@@ -1825,7 +1825,7 @@ obj.hn(0);
 	{
 		RTKCheck();
 		try {
-			obj.KY();
+			obj.Interrupt();
 		} catch (MailException e) {
 			throw new CloudMailOffice365Exception(e);
 		}

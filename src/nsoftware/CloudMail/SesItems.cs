@@ -64,7 +64,7 @@ namespace nsoftware.CloudMail {
     public string Data {
       get {
         try {
-          return TextConverter.A(obj.n(), obj.hR());
+          return TextConverter.DecodeText(obj.n(), obj.hR());
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }

@@ -31,14 +31,14 @@ namespace nsoftware.CloudMail {
     public bool AutoDetect {
       get {
         try {
-          return obj.d();
+          return obj.GetAutoDetect();
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }
       }
       set {
         try {
-          obj.r(value);
+          obj.SetAutoDetect(value);
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }
@@ -52,14 +52,14 @@ namespace nsoftware.CloudMail {
     public FirewallTypes FirewallType {
       get {
         try {
-          return (FirewallTypes)obj.b();
+          return (FirewallTypes)obj.GetFirewallType();
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }
       }
       set {
         try {
-          obj.G((int)value);
+          obj.SetFirewallType((int)value);
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }
@@ -73,14 +73,14 @@ namespace nsoftware.CloudMail {
     public string Host {
       get {
         try {
-          return obj.j();
+          return obj.GetHost();
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }
       }
       set {
         try {
-          obj.j(value);
+          obj.SetHost(value);
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }
@@ -94,14 +94,14 @@ namespace nsoftware.CloudMail {
     public string Password {
       get {
         try {
-          return obj.u();
+          return obj.GetPassword();
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }
       }
       set {
         try {
-          obj.A(value);
+          obj.SetPassword(value);
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }
@@ -115,14 +115,14 @@ namespace nsoftware.CloudMail {
     public int Port {
       get {
         try {
-          return obj.A();
+          return obj.GetPort();
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }
       }
       set {
         try {
-          obj.O(value);
+          obj.SetPort(value);
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }
@@ -136,14 +136,14 @@ namespace nsoftware.CloudMail {
     public string User {
       get {
         try {
-          return obj.M();
+          return obj.GetUser();
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }
       }
       set {
         try {
-          obj.s(value);
+          obj.SetUser(value);
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }

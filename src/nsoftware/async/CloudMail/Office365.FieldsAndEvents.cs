@@ -84,7 +84,7 @@ namespace nsoftware.@async.CloudMail {
         // The starting values match the DefaultValue attributes of the receipt properties.
         obj.SetDeliveryReceiptRequested(false);
         obj.SetReadReceiptRequested(false);
-        obj.hn((int)Office365SSLProviders.sslpAutomatic);
+        obj.SetSslProvider((int)Office365SSLProviders.sslpAutomatic);
       } catch (CloudMailException2) { }
 
       if (rtk != null) {
@@ -147,7 +147,7 @@ namespace nsoftware.@async.CloudMail {
     /// </summary>
     private void CheckCancelException(CloudMailException2 ex) {
       CancellationToken token = obj.GetCancellationToken();
-      if (token.IsCancellationRequested) throw new OperationCanceledException(ex.v(), ex, token);
+      if (token.IsCancellationRequested) throw new OperationCanceledException(ex.GetDescription(), ex, token);
     }
 
     protected override void Dispose(bool disposing) {
@@ -294,7 +294,7 @@ namespace nsoftware.@async.CloudMail {
       catch (Exception ex) {
         CloudMailException2 ce = new CloudMailException2(ex, -1, "An unhandled error occurred in the " + eventName + " event handler: " + ex.Message);
         if (eventName != "Error") ReportEventError(ce);
-        obj.n(ce);
+        obj.ReportHandlerError(ce);
       }
     }
 

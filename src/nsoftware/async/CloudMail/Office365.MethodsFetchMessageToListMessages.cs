@@ -248,7 +248,7 @@ namespace nsoftware.@async.CloudMail {
           obj.SetCancellationToken(cancellationToken);
 
           // Takes no ID; it acts on whatever operation obj is currently running.
-          obj.KY();
+          obj.Interrupt();
 
           return;
         }

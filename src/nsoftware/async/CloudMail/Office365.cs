@@ -36,7 +36,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             catch (Exception ex) {
               CloudMailException2 ce = new CloudMailException2(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);
               ReportEventError(ce);
-              obj.n(ce);
+              obj.ReportHandlerError(ce);
             }
           }
         }
@@ -51,8 +51,8 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             Office365ErrorEventArgs e = new Office365ErrorEventArgs();
             // Error code and description come from the wrapped exception, so for handler failures
             // the code is -1.
-            e._ErrorCode = ce.q();
-            e._Description = ce.v();
+            e._ErrorCode = ce.GetCode();
+            e._Description = ce.GetDescription();
 
             onError(this, e);
           }
@@ -109,10 +109,10 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           get {
 		  	// Reads and writes go straight to the core object; this wrapper keeps no copy of its
 		  	// own.
-		  	return obj.M();
+		  	return obj.GetSyncRoot();
 		  }
           set {
-		  	obj.KY(value);
+		  	obj.SetSyncRoot(value);
 		  }
 		}
 
@@ -575,7 +575,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           get {
             try {
               // Null is passed through just as for Firewall.
-              ProxyCore r = obj.su();
+              ProxyCore r = obj.GetProxy();
               return r == null ? null : new Proxy(r);
             }
             catch(CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
@@ -584,7 +584,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             try {
               // As with Firewall, the wrapped core object is stored directly, and null clears the
               // setting.
-              obj.bm(value == null ? null : value.Unwrap());
+              obj.SetProxy(value == null ? null : value.Unwrap());
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -633,7 +633,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           set {
             try {
               // Null removes the accepted-certificate override.
-              obj.hk(value == null ? null : value.Unwrap());
+              obj.SetSslAcceptServerCert(value == null ? null : value.Unwrap());
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -662,7 +662,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           set {
             try {
               // Null removes the client certificate.
-              obj.hs(value == null ? null : value.Unwrap());
+              obj.SetSslCert(value == null ? null : value.Unwrap());
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
@@ -690,7 +690,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           set {
             try {
               // The enum's underlying int is passed through unchecked.
-              obj.hn((int) value);
+              obj.SetSslProvider((int) value);
             } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
