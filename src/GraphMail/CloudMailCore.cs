@@ -113,10 +113,10 @@ namespace GraphMail {
       this.SetVerbOverride("GET");
       base.ClearRequestAndResponse();
       ClearHeaders();
-      textReader.ss();
-      textReader.L(true);
-      xmlReader.u();
-      xmlReader.A(true);
+      textReader.Reset();
+      textReader.SetBuildTree(true);
+      xmlReader.Reset();
+      xmlReader.SetBuildTree(true);
       return 0;
     }
 
@@ -151,9 +151,9 @@ namespace GraphMail {
     protected internal void ReadResponseValue(string path, TextBuffer value)  {
       value.Clear();
       if(isJsonResponse) {
-        if(xmlReader.sP(path)) {
-          xmlReader.ss(path);
-          value.SetText(xmlReader.af());
+        if(xmlReader.HasPath(path)) {
+          xmlReader.MoveTo(path);
+          value.SetText(xmlReader.GetToken());
           if(value.EqualsText("null")) {
             value.Clear();
           }
@@ -162,9 +162,9 @@ namespace GraphMail {
           }
         }
       } else {
-        if(textReader.sP(path)) {
-          textReader.sj(path);
-          value.SetText(textReader.su());
+        if(textReader.HasPath(path)) {
+          textReader.MoveTo(path);
+          value.SetText(textReader.GetText());
         }
       }
     }
@@ -193,11 +193,11 @@ namespace GraphMail {
       if(reset) {
         ResetRequestState();
       }
-      xmlReader.u();
-      xmlReader.A(true);
+      xmlReader.Reset();
+      xmlReader.SetBuildTree(true);
 
-      textReader.ss();
-      textReader.L(true);
+      textReader.Reset();
+      textReader.SetBuildTree(true);
 
       try {
       TextBuffer target = new TextBuffer();
@@ -234,7 +234,7 @@ namespace GraphMail {
         if(response.GetLength() != 0) {
           isJsonResponse = this.IsJsonResponse();
           if(isJsonResponse) {
-            xmlReader.sW(response.GetText());
+            xmlReader.Load(response.GetText());
             TextBuffer part = new TextBuffer();
             this.ReadResponseValue(errorCodePath.GetText(), part);
             if(part.GetLength() > 0) {
@@ -246,15 +246,15 @@ namespace GraphMail {
             errorText.Append(part.GetText());
           }
           else if(IsXmlResponse()) {
-            textReader.X(response.GetText());
-            if(textReader.sP(errorCodePath.GetText())) {
-              textReader.sj(errorCodePath.GetText());
-              errorText.SetText(textReader.su());
+            textReader.Load(response.GetText());
+            if(textReader.HasPath(errorCodePath.GetText())) {
+              textReader.MoveTo(errorCodePath.GetText());
+              errorText.SetText(textReader.GetText());
               errorText.AppendChar(':');
             }
-            if(textReader.sP(errorMessagePath.GetText())) {
-              textReader.sj(errorMessagePath.GetText());
-              errorText.Append(textReader.su());
+            if(textReader.HasPath(errorMessagePath.GetText())) {
+              textReader.MoveTo(errorMessagePath.GetText());
+              errorText.Append(textReader.GetText());
             }
           }
         }
@@ -264,10 +264,10 @@ namespace GraphMail {
       }
       isJsonResponse = this.IsJsonResponse();
       if(isJsonResponse) {
-        xmlReader.sW(MailUtils.DecodeUtf8(GetResponseBody()));
+        xmlReader.Load(MailUtils.DecodeUtf8(GetResponseBody()));
       }
       else if(IsXmlResponse()) {
-        textReader.X(MailUtils.DecodeUtf8(GetResponseBody()));
+        textReader.Load(MailUtils.DecodeUtf8(GetResponseBody()));
       }
       return 0;
     }
@@ -459,11 +459,11 @@ namespace GraphMail {
     }
 
     public string GetResponseText(string path) {
-      textReader.L(true);
-      textReader.X(MailUtils.DecodeUtf8(GetResponseBody()));
-      if(textReader.sP(path)) {
-        textReader.sj(path);
-        return textReader.su();
+      textReader.SetBuildTree(true);
+      textReader.Load(MailUtils.DecodeUtf8(GetResponseBody()));
+      if(textReader.HasPath(path)) {
+        textReader.MoveTo(path);
+        return textReader.GetText();
       }
       return null;
     }
@@ -572,14 +572,14 @@ namespace GraphMail {
       }
       else if(query.IsNamed("XPath")) {
         if(query.IsRead()) {
-          return xmlReader.aP();
+          return xmlReader.GetPath();
         }
-        xmlReader.ss(query.GetValue());
+        xmlReader.MoveTo(query.GetValue());
         return "";
       }
       else if(query.IsNamed("XText")) {
         if(query.IsRead()) {
-          return xmlReader.af();
+          return xmlReader.GetToken();
         }
       }
       return base.GetProperty(query);
@@ -919,7 +919,7 @@ namespace GraphMail {
       byte[] bytes = MailUtils.ToRawBytes(data.GetText());
       byte[] hash = new byte[0];
       try {
-        hash = HmacProvider.v(algorithm, bytes);
+        hash = HmacProvider.Digest(algorithm, bytes);
       }
       catch(Exception) {
         throw new MailException(601, "Error when using hashing data with hash method '" + algorithm + "'.");
@@ -940,7 +940,7 @@ namespace GraphMail {
 
       protected internal void EncodeBase64Digest(TextBuffer data, TextBuffer output) {
       byte[] bytes = MailUtils.ToRawBytes(data.GetText());
-      byte[] encoded = Base64Encoder.b(bytes, false);
+      byte[] encoded = Base64Encoder.ToHex(bytes, false);
       output.Append(MailUtils.DecodeText(encoded, "US-ASCII"));
     }
 
@@ -1019,10 +1019,10 @@ namespace GraphMail {
       TextBuffer result = new TextBuffer();
       try {
         if (encode) {
-          result.SetText(MailUtils.ToRawText(MailUtils.Base64EncodeToBytes(HmacProvider.s("hmac" + algorithm, key.GetRawBytes(), data.GetRawBytes()))));
+          result.SetText(MailUtils.ToRawText(MailUtils.Base64EncodeToBytes(HmacProvider.Hmac("hmac" + algorithm, key.GetRawBytes(), data.GetRawBytes()))));
         }
         else {
-          result.SetText(MailUtils.ToRawText(HmacProvider.s("hmac" + algorithm, key.GetRawBytes(), data.GetRawBytes())));
+          result.SetText(MailUtils.ToRawText(HmacProvider.Hmac("hmac" + algorithm, key.GetRawBytes(), data.GetRawBytes())));
         }
       }
       catch(Exception) {

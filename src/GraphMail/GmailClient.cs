@@ -70,7 +70,7 @@ namespace GraphMail
 			this.mimeBuilder = new MimeBuilder(null, context);
 			this.base64 = new Base64Encoder(null, context);
 			this.oauthClient = new OAuthClient(null, context, this);
-			this.oauthClient.k("https://accounts.google.com/o/oauth2/auth", "https://accounts.google.com/o/oauth2/token", "https://www.googleapis.com/auth/gmail.readonly https://www.googleapis.com/auth/gmail.modify https://www.googleapis.com/auth/gmail.compose https://mail.google.com/");
+			this.oauthClient.Reset("https://accounts.google.com/o/oauth2/auth", "https://accounts.google.com/o/oauth2/token", "https://www.googleapis.com/auth/gmail.readonly https://www.googleapis.com/auth/gmail.modify https://www.googleapis.com/auth/gmail.compose https://mail.google.com/");
 		}
 
 		public override void SetAccessToken(string value)
@@ -243,7 +243,7 @@ namespace GraphMail
 
 		public OAuthConfig GetOAuthToken()
 		{
-			return this.oauthClient.r();
+			return this.oauthClient.GetConfig();
 		}
 
 		public override void Reset()
@@ -274,11 +274,11 @@ namespace GraphMail
 			this.messages.Clear();
 			this.headers.Clear();
 			this.labels.Clear();
-			this.json.v();
-			this.requestJson.v();
-			this.mimeBuilder.M();
-			this.base64.c();
-			this.oauthClient.k("https://accounts.google.com/o/oauth2/auth", "https://accounts.google.com/o/oauth2/token", "https://www.googleapis.com/auth/gmail.readonly https://www.googleapis.com/auth/gmail.modify https://www.googleapis.com/auth/gmail.compose https://mail.google.com/");
+			this.json.Reset();
+			this.requestJson.Reset();
+			this.mimeBuilder.Reset();
+			this.base64.Reset();
+			this.oauthClient.Reset("https://accounts.google.com/o/oauth2/auth", "https://accounts.google.com/o/oauth2/token", "https://www.googleapis.com/auth/gmail.readonly https://www.googleapis.com/auth/gmail.modify https://www.googleapis.com/auth/gmail.compose https://mail.google.com/");
 			base.ResetHttpState();
 		}
 
@@ -329,23 +329,23 @@ namespace GraphMail
 			}
 			else if (setting.IsNamed("XPath"))
 			{
-				if (setting.IsRead()) return this.json.w();
-				this.json.u(setting.GetValue());
+				if (setting.IsRead()) return this.json.GetPath();
+				this.json.MoveTo(setting.GetValue());
 			}
 			else if (setting.IsNamed("XText") && setting.IsRead())
 			{
-				return this.json.t();
+				return this.json.GetText();
 			}
-			else if (this.oauthClient.M(setting))
+			else if (this.oauthClient.IsOwnSetting(setting))
 			{
-				return this.oauthClient.H(setting);
+				return this.oauthClient.Config(setting);
 			}
 			else if (setting.IsNamed("LogLevel"))
 			{
 				// Setting LogLevel passes the value to the OAuth client too, before the base class
 				// applies it.
 				if (setting.IsRead()) return base.GetOrSetSetting(setting);
-				this.oauthClient.H(setting);
+				this.oauthClient.Config(setting);
 				return base.GetOrSetSetting(setting);
 			}
 			else if (setting.IsNamed("SentMessageID") && setting.IsRead())
@@ -361,8 +361,8 @@ namespace GraphMail
 
 		public void RefreshAccessToken()
 		{
-			this.oauthClient.k(true);
-			base.SetAccessToken(this.oauthClient.d());
+			this.oauthClient.Refresh(true);
+			base.SetAccessToken(this.oauthClient.GetAuthorizationHeader());
 		}
 
 		public void GetProfile()
@@ -763,10 +763,10 @@ namespace GraphMail
 		{
 			// A token is fetched automatically only when the OAuth client allows it and no access
 			// token has been set.
-			if (this.oauthClient.H() && this.oauthClient.y() && MailUtils.IsNullOrEmpty(this.accessToken))
+			if (this.oauthClient.IsEnabled() && this.oauthClient.CanGetToken() && MailUtils.IsNullOrEmpty(this.accessToken))
 			{
-				this.oauthClient.k(false);
-				base.SetAccessToken(this.oauthClient.d());
+				this.oauthClient.Refresh(false);
+				base.SetAccessToken(this.oauthClient.GetAuthorizationHeader());
 			}
 
 			switch (kind)
@@ -780,9 +780,9 @@ namespace GraphMail
 					// The next page token is stored for the following call, and an empty value
 					// marks the last page. A response without a messages or drafts array leaves
 					// the list untouched.
-					if (this.json.d("/json/nextPageToken"))
+					if (this.json.TryMoveTo("/json/nextPageToken"))
 					{
-						this.pageToken = this.json.t();
+						this.pageToken = this.json.GetText();
 					}
 					else
 					{
@@ -791,27 +791,27 @@ namespace GraphMail
 
 					if (kind == 1)
 					{
-						if (this.json.X("/json/drafts"))
-							this.json.u("/json/drafts");
+						if (this.json.HasPath("/json/drafts"))
+							this.json.MoveTo("/json/drafts");
 						else
 							break;
 					}
 					else
 					{
-						if (this.json.X("/json/messages"))
-							this.json.u("/json/messages");
+						if (this.json.HasPath("/json/messages"))
+							this.json.MoveTo("/json/messages");
 						else
 							break;
 					}
 
-					JsonNode node = this.json.I().r();
+					JsonNode node = this.json.GetCurrent().GetFirstChild();
 					while (node != null)
 					{
 						MessageSummary message;
 						if (kind == 1)
 						{
-							message = ParseMessage(node.j("message"));
-							message.SetSubject(node.j("id").Wq());
+							message = ParseMessage(node.GetChild("message"));
+							message.SetSubject(node.GetChild("id").GetText());
 						}
 						else
 							message = ParseMessage(node);
@@ -821,7 +821,7 @@ namespace GraphMail
 							if (this.responseType < 2)
 							{
 								this.parts.Clear();
-								JsonNode partsNode = node.j("payload").j("parts");
+								JsonNode partsNode = node.GetChild("payload").GetChild("parts");
 								if (partsNode != null)
 								{
 									ParseParts(partsNode);
@@ -836,7 +836,7 @@ namespace GraphMail
 						}
 
 						this.messages.Add(message);
-						node = node.y();
+						node = node.GetNextSibling();
 						FireMessageInfo(message.GetSubject(), message.GetFrom(), message.GetTo(), message.GetCc(), message.GetBcc(), message.GetReplyTo(), message.GetCharset(), message.GetMessageId(), message.GetDate(), message.GetBody(), message.GetHtmlBody(), message.GetPriority());
 					}
 
@@ -878,24 +878,24 @@ namespace GraphMail
 					// wraps the message under "message", and the draft id replaces the message id
 					// as the stored id.
 					if (arg != null && ((string)arg).StartsWith("r", StringComparison.Ordinal))
-						this.json.u("/json/message");
+						this.json.MoveTo("/json/message");
 					else
-						this.json.u("/json");
+						this.json.MoveTo("/json");
 
-					message = ParseMessage(this.json.I());
+					message = ParseMessage(this.json.GetCurrent());
 					if (arg != null && ((string)arg).StartsWith("r", StringComparison.Ordinal))
 						message.SetSubject((string)arg);
 					if (this.responseType < 2)
 					{
 						this.parts.Clear();
-						JsonNode partsNode = this.json.I().j("payload").j("parts");
+						JsonNode partsNode = this.json.GetCurrent().GetChild("payload").GetChild("parts");
 						if (partsNode != null)
 						{
 							ParseParts(partsNode);
 						}
 						else
 						{
-							ParseSinglePart(this.json.I());
+							ParseSinglePart(this.json.GetCurrent());
 						}
 
 						message.SetAttachments(this.parts);
@@ -922,20 +922,20 @@ namespace GraphMail
 				case 5:
 					Send(1);
 					this.ParseResponse();
-					this.json.u("/json");
-					this.ParseAttachmentData(this.json.I());
+					this.json.MoveTo("/json");
+					this.ParseAttachmentData(this.json.GetCurrent());
 					break;
 				case 6:
 				{
 					Send(1);
 					this.ParseResponse();
-					this.json.u("/json");
-					JsonNode node = this.json.I();
+					this.json.MoveTo("/json");
+					JsonNode node = this.json.GetCurrent();
 					while (node != null)
 					{
 						MessageSummary message = ParseMessage(node);
 						this.messages.Add(message);
-						node = node.y();
+						node = node.GetNextSibling();
 						FireMessageInfo(message.GetSubject(), message.GetFrom(), message.GetTo(), message.GetCc(), message.GetBcc(), message.GetReplyTo(), message.GetCharset(), message.GetMessageId(), message.GetDate(), message.GetBody(), message.GetHtmlBody(), message.GetPriority());
 					}
 
@@ -945,9 +945,9 @@ namespace GraphMail
 				case 8:
 					Send(1);
 					this.ParseResponse();
-					if (this.json.d("/json/messagesTotal"))
+					if (this.json.TryMoveTo("/json/messagesTotal"))
 					{
-						this.totalMessages = ParseInt(this.json.t());
+						this.totalMessages = ParseInt(this.json.GetText());
 					}
 					else
 					{
@@ -990,15 +990,15 @@ namespace GraphMail
 					break;
 				case 13:
 				{
-					this.requestJson.v();
-					this.requestJson.p();
-					this.requestJson.u("id", (string)arg, JsonDocument.ValueString);
-					this.requestJson.q();
-					SetRequestData(MailUtils.EncodeUtf8(this.requestJson.r()));
+					this.requestJson.Reset();
+					this.requestJson.StartObject();
+					this.requestJson.WriteMember("id", (string)arg, JsonDocument.ValueString);
+					this.requestJson.EndObject();
+					SetRequestData(MailUtils.EncodeUtf8(this.requestJson.GetOutput()));
 					Send(2);
 					this.ParseResponse();
-					this.json.u("/json");
-					this.sentMessageId = ParseMessage(this.json.I()).GetSubject();
+					this.json.MoveTo("/json");
+					this.sentMessageId = ParseMessage(this.json.GetCurrent()).GetSubject();
 					break;
 				}
 
@@ -1006,8 +1006,8 @@ namespace GraphMail
 					SetRequestData(MailUtils.EncodeUtf8(BuildMessageJson(true)));
 					Send(2);
 					this.ParseResponse();
-					this.json.u("/json");
-					this.messages.Insert(0, ParseMessage(this.json.I()));
+					this.json.MoveTo("/json");
+					this.messages.Insert(0, ParseMessage(this.json.GetCurrent()));
 					break;
 				case 16:
 				case 17:
@@ -1015,8 +1015,8 @@ namespace GraphMail
 					SetRequestData(MailUtils.EncodeUtf8(BuildMessageJson(false)));
 					Send(2);
 					this.ParseResponse();
-					this.json.u("/json");
-					this.sentMessageId = ParseMessage(this.json.I()).GetSubject();
+					this.json.MoveTo("/json");
+					this.sentMessageId = ParseMessage(this.json.GetCurrent()).GetSubject();
 					break;
 				}
 
@@ -1035,8 +1035,8 @@ namespace GraphMail
 				case 20:
 					Send(1);
 					this.ParseResponse();
-					this.json.u("/json/labels");
-					for (JsonNode node = this.json.I().r(); node != null; node = node.y())
+					this.json.MoveTo("/json/labels");
+					for (JsonNode node = this.json.GetCurrent().GetFirstChild(); node != null; node = node.GetNextSibling())
 					{
 						this.labels.Add(ParseLabel(node));
 					}
@@ -1051,12 +1051,12 @@ namespace GraphMail
 		/// </summary>
 		internal byte[] EncodeBase64(string data)
 		{
-			this.base64.c();
-			this.base64.t(false);
-			this.base64.b(Base64Encoder.FormatBase64Url);
-			this.base64.u(MailUtils.EncodeUtf8(data));
-			this.base64.j();
-			return this.base64.y();
+			this.base64.Reset();
+			this.base64.SetOption(false);
+			this.base64.SetFormat(Base64Encoder.FormatBase64Url);
+			this.base64.SetInput(MailUtils.EncodeUtf8(data));
+			this.base64.Decode();
+			return this.base64.GetDecoded();
 		}
 
 		/// <summary>
@@ -1078,35 +1078,35 @@ namespace GraphMail
 
 		private void ParseResponse()
 		{
-			this.json.v();
-			this.json.s(true);
-			this.json.A(3);
+			this.json.Reset();
+			this.json.SetBuildTree(true);
+			this.json.SetParseOption(3);
 			// The whole response body is parsed; any previous document and XPath position are
 			// discarded first.
-			this.json.j(MailUtils.DecodeUtf8(GetResponseBody()));
-			this.json.d();
+			this.json.AddInput(MailUtils.DecodeUtf8(GetResponseBody()));
+			this.json.ParseInput();
 		}
 
 		private AttachmentInfo ParsePart(JsonNode partNode)
 		{
 			AttachmentInfo part = new AttachmentInfo();
-			for (JsonNode child = partNode.r(); child != null; child = child.y())
+			for (JsonNode child = partNode.GetFirstChild(); child != null; child = child.GetNextSibling())
 			{
-				string name = child.d();
+				string name = child.GetName();
 				if (name.Equals("partId"))
 				{
-					part.SetFileName(child.Wq());
+					part.SetFileName(child.GetText());
 				}
 				else if (name.Equals("filename"))
 				{
-					part.SetDescription(child.Wq());
+					part.SetDescription(child.GetText());
 				}
 				else if (name.Equals("body"))
 				{
-					part.SetSize(ParseInt(child.j("size").Wq()));
-					if (child.j("attachmentId") != null)
+					part.SetSize(ParseInt(child.GetChild("size").GetText()));
+					if (child.GetChild("attachmentId") != null)
 					{
-						string attachmentId = child.j("attachmentId").Wq();
+						string attachmentId = child.GetChild("attachmentId").GetText();
 						// The attachment id is stored in ContentType and the data in ContentId,
 						// matching the argument order used by FireMessagePart.
 						part.SetContentType(attachmentId);
@@ -1121,9 +1121,9 @@ namespace GraphMail
 							part.SetContentId(this.decodeData ? MailUtils.DecodeUtf8(EncodeBase64(this.attachmentData)) : this.attachmentData);
 						}
 					}
-					else if (child.j("data") != null)
+					else if (child.GetChild("data") != null)
 					{
-						string data = child.j("data").Wq();
+						string data = child.GetChild("data").GetText();
 						if (this.decodeData)
 						{
 							part.SetContentId(MailUtils.DecodeUtf8(EncodeBase64(data)));
@@ -1136,7 +1136,7 @@ namespace GraphMail
 				}
 				else if (name.Equals("mimeType"))
 				{
-					part.SetEncoding(child.Wq());
+					part.SetEncoding(child.GetText());
 				}
 			}
 
@@ -1153,48 +1153,48 @@ namespace GraphMail
 		{
 			MessageSummary message = new MessageSummary();
 			this.rawBuffer.Clear();
-			for (JsonNode child = messageNode.r(); child != null; child = child.y())
+			for (JsonNode child = messageNode.GetFirstChild(); child != null; child = child.GetNextSibling())
 			{
-				string name = child.d();
+				string name = child.GetName();
 				if (name.Equals("id"))
 				{
 					// Remembered so that ParsePart can fetch attachment data for this message
 					// while its payload is being parsed.
-					this.currentMessageId = child.Wq();
+					this.currentMessageId = child.GetText();
 					message.SetSubject(this.currentMessageId);
 				}
 				else if (name.Equals("threadId"))
 				{
-					message.SetFrom(child.Wq());
+					message.SetFrom(child.GetText());
 				}
 				else if (name.Equals("historyId"))
 				{
-					message.SetTo(child.Wq());
+					message.SetTo(child.GetText());
 				}
 				else if (name.Equals("internalDate"))
 				{
-					message.SetCc(child.Wq());
+					message.SetCc(child.GetText());
 				}
 				else if (name.Equals("snippet"))
 				{
-					message.SetHtmlBody(child.Wq());
+					message.SetHtmlBody(child.GetText());
 				}
 				else if (name.Equals("sizeEstimate"))
 				{
-					message.SetPriority(ParseInt(child.Wq()));
+					message.SetPriority(ParseInt(child.GetText()));
 				}
 				else if (name.Equals("labelIds"))
 				{
 					// Label ids are joined with commas. With resolveLabelNames set, each id is
 					// swapped for its display name from the loaded labels, and an id with no match
 					// is kept as it is.
-					ItemList labelNodes = child.M();
+					ItemList labelNodes = child.GetChildren();
 					StringBuilder labelText = new StringBuilder();
-					for (int index = 0; index < child.f(); index++)
+					for (int index = 0; index < child.GetChildCount(); index++)
 					{
 						if (this.resolveLabelNames)
 						{
-							string labelName = ((JsonNode)labelNodes[index]).Wq();
+							string labelName = ((JsonNode)labelNodes[index]).GetText();
 							for (int labelIndex = 0; labelIndex < this.labels.Count; labelIndex++)
 							{
 								if (MailUtils.EqualsIgnoreCase(labelName, ((LoginCredentials)this.labels[labelIndex]).GetUserName()))
@@ -1208,10 +1208,10 @@ namespace GraphMail
 						}
 						else
 						{
-							labelText.Append(((JsonNode)labelNodes[index]).Wq());
+							labelText.Append(((JsonNode)labelNodes[index]).GetText());
 						}
 
-						if (index != child.f() - 1) labelText.Append(",");
+						if (index != child.GetChildCount() - 1) labelText.Append(",");
 					}
 
 					message.SetReplyTo(labelText.ToString());
@@ -1219,14 +1219,14 @@ namespace GraphMail
 				else if (name.Equals("payload") && this.responseType < 3)
 				{
 					this.headers.Clear();
-					for (int index = 0; index < child.j("headers").f(); index++)
+					for (int index = 0; index < child.GetChild("headers").GetChildCount(); index++)
 					{
 						// Each header object is read by position, taking its first child as the
 						// name and its second as the value, so it relies on name coming before
 						// value.
-						ItemList headerPair = child.j("headers").f(index).M();
-						string headerName = ((JsonNode)headerPair[0]).Wq();
-						string headerValue = ((JsonNode)headerPair[1]).Wq();
+						ItemList headerPair = child.GetChild("headers").GetChild(index).GetChildren();
+						string headerName = ((JsonNode)headerPair[0]).GetText();
+						string headerValue = ((JsonNode)headerPair[1]).GetText();
 						// Header values also land in mismatched setters: To or Delivered-To goes
 						// to MessageId, From to Charset, Subject to Bcc, Cc to Date, Bcc to Body.
 						// When both To and Delivered-To are present, the later one wins.
@@ -1253,7 +1253,7 @@ namespace GraphMail
 				}
 				else if (name.Equals("raw"))
 				{
-					this.rawData = child.Wq();
+					this.rawData = child.GetText();
 					this.rawBuffer.Append(EncodeBase64(this.rawData));
 					this.rawMessage = this.rawBuffer.ToRawText();
 				}
@@ -1265,13 +1265,13 @@ namespace GraphMail
 		private LoginCredentials ParseLabel(JsonNode labelNode)
 		{
 			LoginCredentials label = new LoginCredentials();
-			for (JsonNode child = labelNode.r(); child != null; child = child.y())
+			for (JsonNode child = labelNode.GetFirstChild(); child != null; child = child.GetNextSibling())
 			{
-				string name = child.d();
+				string name = child.GetName();
 				if (name.Equals("id"))
-					label.SetUserName(child.Wq());
+					label.SetUserName(child.GetText());
 				else if (name.Equals("name"))
-					label.SetPassword(child.Wq());
+					label.SetPassword(child.GetText());
 			}
 
 			return label;
@@ -1279,17 +1279,17 @@ namespace GraphMail
 
 		private void ParseAttachmentData(JsonNode attachmentNode)
 		{
-			JsonNode child = attachmentNode.r();
+			JsonNode child = attachmentNode.GetFirstChild();
 			this.attachmentBuffer.Clear();
 			this.attachmentData = "";
 			while (child != null)
 			{
-				string name = child.d();
+				string name = child.GetName();
 				if (name.Equals("data"))
 				{
-					this.attachmentData = child.Wq();
+					this.attachmentData = child.GetText();
 				}
-				child = child.y();
+				child = child.GetNextSibling();
 			}
 
 			// Left empty when the response has no data; the buffer is still cleared either way.
@@ -1304,14 +1304,14 @@ namespace GraphMail
 
 		private void ParseParts(JsonNode partsNode)
 		{
-			for (int index = 0; index < partsNode.f(); index++)
+			for (int index = 0; index < partsNode.GetChildCount(); index++)
 			{
-				JsonNode partNode = partsNode.f(index);
+				JsonNode partNode = partsNode.GetChild(index);
 				AttachmentInfo part = ParsePart(partNode);
 				this.parts.Add(part);
 				FireMessagePart(part.GetFileName(), part.GetContentType(), part.GetDescription(), part.GetEncoding(), part.GetSize(), part.GetContentId());
-				JsonNode subParts = partNode.j("parts");
-				if (subParts != null && subParts.f() > 0)
+				JsonNode subParts = partNode.GetChild("parts");
+				if (subParts != null && subParts.GetChildCount() > 0)
 					ParseParts(subParts);
 			}
 		}
@@ -1319,15 +1319,15 @@ namespace GraphMail
 		private void ParseSinglePart(JsonNode messageNode)
 		{
 			AttachmentInfo part = new AttachmentInfo();
-			JsonNode payload = messageNode.j("payload");
-			part.SetDescription(payload.j("filename").Wq());
-			part.SetEncoding(payload.j("mimeType").Wq());
-			part.SetFileName(payload.j("partId").Wq());
-			payload = payload.j("body");
-			part.SetSize(ParseInt(payload.j("size").Wq()));
-			if (payload.j("data") != null)
+			JsonNode payload = messageNode.GetChild("payload");
+			part.SetDescription(payload.GetChild("filename").GetText());
+			part.SetEncoding(payload.GetChild("mimeType").GetText());
+			part.SetFileName(payload.GetChild("partId").GetText());
+			payload = payload.GetChild("body");
+			part.SetSize(ParseInt(payload.GetChild("size").GetText()));
+			if (payload.GetChild("data") != null)
 			{
-				string data = payload.j("data").Wq();
+				string data = payload.GetChild("data").GetText();
 				if (this.decodeData)
 				{
 					part.SetContentId(MailUtils.DecodeUtf8(EncodeBase64(data)));
@@ -1348,7 +1348,7 @@ namespace GraphMail
 		/// </summary>
 		private string BuildMessageJson(bool asDraft)
 		{
-			this.requestJson.v();
+			this.requestJson.Reset();
 			BinaryBuffer buffer = new BinaryBuffer();
 			if (this.mimeMessage.Length > 0)
 			{
@@ -1403,51 +1403,51 @@ namespace GraphMail
 					}
 				}
 
-				this.mimeBuilder.M();
-				this.mimeBuilder.JE().Add(new MimePart());
+				this.mimeBuilder.Reset();
+				this.mimeBuilder.GetParts().Add(new MimePart());
 				if (MailUtils.EqualsIgnoreCase(this.bodyType, "html"))
 				{
-					((MimePart)this.mimeBuilder.JE()[0]).PV("text/html");
+					((MimePart)this.mimeBuilder.GetParts()[0]).SetContentType("text/html");
 				}
 				else
 				{
-					((MimePart)this.mimeBuilder.JE()[0]).PV("text/plain");
+					((MimePart)this.mimeBuilder.GetParts()[0]).SetContentType("text/plain");
 				}
 
-				((MimePart)this.mimeBuilder.JE()[0]).PB(MimePart.EncodingQuotedPrintable);
-				((MimePart)this.mimeBuilder.JE()[0]).Px(MailUtils.EncodeUtf8(this.body));
+				((MimePart)this.mimeBuilder.GetParts()[0]).SetEncoding(MimePart.EncodingQuotedPrintable);
+				((MimePart)this.mimeBuilder.GetParts()[0]).SetData(MailUtils.EncodeUtf8(this.body));
 				// Attachments are file paths separated by semicolons. When a part exposes a
 				// content id, it is wrapped in angle brackets.
 				string[] attachmentFiles = MailUtils.SplitList(this.attachments, ";", true);
 				for (int index = 0; index < attachmentFiles.Length; index++)
 				{
 					MimePart attachmentPart = new MimePart(attachmentFiles[index]);
-					if (attachmentPart.A().Length > 0)
+					if (attachmentPart.GetContentId().Length > 0)
 					{
-						attachmentPart.PU("<" + attachmentPart.A() + ">");
+						attachmentPart.SetContentId("<" + attachmentPart.GetContentId() + ">");
 					}
 
-					this.mimeBuilder.JE().Add(attachmentPart);
+					this.mimeBuilder.GetParts().Add(attachmentPart);
 				}
 
-				this.mimeBuilder.Ja();
-				headerText.Append(this.mimeBuilder.Ju()).Append("\r\n\r\n");
+				this.mimeBuilder.Encode();
+				headerText.Append(this.mimeBuilder.GetHeaders()).Append("\r\n\r\n");
 				buffer.Append(MailUtils.EncodeUtf8(headerText.ToString()));
-				buffer.Append(this.mimeBuilder.JT());
+				buffer.Append(this.mimeBuilder.GetBody());
 			}
 
-			this.requestJson.p();
+			this.requestJson.StartObject();
 			AddJsonField(this.requestJson, "raw", MailUtils.Base64UrlEncode(buffer.ToArray()));
-			this.requestJson.q();
+			this.requestJson.EndObject();
 			if (asDraft)
 			{
 				// The drafts endpoints expect the raw message nested under "message"; send and
 				// import take it at the top level.
-				return "{ \"message\": " + this.requestJson.r() + " }";
+				return "{ \"message\": " + this.requestJson.GetOutput() + " }";
 			}
 			else
 			{
-				return this.requestJson.r();
+				return this.requestJson.GetOutput();
 			}
 		}
 
@@ -1520,7 +1520,7 @@ namespace GraphMail
 		{
 			if (!MailUtils.IsNullOrEmpty(value))
 			{
-				document.u(name, value, valueType);
+				document.WriteMember(name, value, valueType);
 			}
 		}
 

@@ -34,15 +34,15 @@ namespace GraphMail {
       // branch.
       if( pathorfiledata.Length > 0 ) {
         attachment = new Attachment();
-        attachment.A( "#microsoft.graph.fileAttachment" );
-        attachment.L( name );
-        attachment.v( pathorfiledata );
+        attachment.SetODataType( "#microsoft.graph.fileAttachment" );
+        attachment.SetName( name );
+        attachment.SetLocalFile( pathorfiledata );
 
         fileHandler = new FallbackHandler( pathorfiledata );
         fileSize = fileHandler.GetLength();
         // The values passed to s mark which source supplied the size: 1 for the attachment's own
         // source, 2 for a file and 3 for in-memory data.
-        attachment.s( 2 );
+        attachment.SetSourceKind( 2 );
       } else {
         // With no path or data, the first selected item is the attachment to send, and it must
         // exist.
@@ -56,29 +56,29 @@ namespace GraphMail {
         if( attachment.GetStream() != null ) {
           try {
             fileSize = attachment.GetStream().GetLength();
-            attachment.s( 1 );
+            attachment.SetSourceKind( 1 );
           } catch( Exception ex ) {
             sizeError = ex;
           }
         }
         // Falls back to the file named by the attachment only when the first source gave no size,
         // including when reading it threw and fileSize stayed zero.
-        if( ( fileSize == 0L ) && ( attachment.TM().Length > 0 ) ) {
-          fileHandler = new FallbackHandler( attachment.TM() );
+        if( ( fileSize == 0L ) && ( attachment.GetLocalFile().Length > 0 ) ) {
+          fileHandler = new FallbackHandler( attachment.GetLocalFile() );
           // A file that fails this check is dropped instead of rejected, so the in-memory data
           // below can still supply the content.
           if( !fileHandler.Exists() )
             fileHandler = null;
           else {
             fileSize = fileHandler.GetLength();
-            attachment.s( 2 );
+            attachment.SetSourceKind( 2 );
           }
         }
         // In-memory data is the last resort, used only when neither the attachment's own source
         // nor a readable file gave a non-zero size.
-        if( ( fileSize == 0L ) && ( attachment.TW() != null ) && ( attachment.TW().Length != 0 ) ) {
-          fileSize = attachment.TW().Length;
-          attachment.s( 3 );
+        if( ( fileSize == 0L ) && ( attachment.GetContentBytes() != null ) && ( attachment.GetContentBytes().Length != 0 ) ) {
+          fileSize = attachment.GetContentBytes().Length;
+          attachment.SetSourceKind( 3 );
         }
         if( ( fileSize == 0L ) && ( sizeError != null ) )
           throw new CloudMailException2( sizeError );
@@ -94,8 +94,8 @@ namespace GraphMail {
         throw new CloudMailException2( 1301 , "Error: The input file is too large, the max file size is 150M." );
 
       // Safe from overflow only because the 150M limit was enforced just above.
-      attachment.u( ( int )fileSize );
-      attachment.sj( attachment.TM() );
+      attachment.SetSize( ( int )fileSize );
+      attachment.ResolveContentType( attachment.GetLocalFile() );
 
       // Content larger than attachmentSimpleUploadLimit takes the chunked path; anything up to and including it
       // is sent as one request.
@@ -132,9 +132,9 @@ namespace GraphMail {
       }
 
       Attachment attachment = new Attachment();
-      attachment.A( "#microsoft.graph.itemAttachment" );
-      attachment.y( messageid2 );
-      attachment.n( name );
+      attachment.SetODataType( "#microsoft.graph.itemAttachment" );
+      attachment.SetItemMessageId( messageid2 );
+      attachment.SetItemJson( name );
       BuildRequestUrl( 14 , messageid );
       await ExecuteRequestAsync( 14 , attachment );
     }

@@ -44,7 +44,7 @@ namespace GraphMail
               }
               awaiter.GetResult();
             }
-            result = this.Owner.requestJson.r();
+            result = this.Owner.requestJson.GetOutput();
           }
           catch (Exception ex)
           {
@@ -77,7 +77,7 @@ namespace GraphMail
             case 20:
               // Takes the encoded content once step 20 has finished, so step 26 can test its
               // length.
-              this.ContentBase64 = StringHelper.MimeString(this.Uploader.r());
+              this.ContentBase64 = StringHelper.MimeString(this.Uploader.GetEncoded());
               // A file opened for this attachment is closed once it is encoded. A caller's stream is
               // left as it is.
               if (this.ContentStream is ByteContentStream) this.ContentStream.Close();
@@ -112,11 +112,11 @@ namespace GraphMail
         {
           if (completed < 26 && this.ContentBase64.Length > 0)
             return 26;
-          if (completed < 27 && this.CurrentAttachment.n().Length > 0)
+          if (completed < 27 && this.CurrentAttachment.GetContentId().Length > 0)
             return 27;
-          if (completed < 28 && this.CurrentAttachment.k() > 0)
+          if (completed < 28 && this.CurrentAttachment.GetSize() > 0)
             return 28;
-          if (completed < 29 && this.CurrentAttachment.e().Length > 0)
+          if (completed < 29 && this.CurrentAttachment.GetLastModifiedDateTime().Length > 0)
             return 29;
           return 30;
         }
@@ -136,12 +136,12 @@ namespace GraphMail
           this.ContentStream = null;
           // A missing content type falls back to the value of q(), and to "text/plain" when that
           // is empty too.
-          if (this.CurrentAttachment.Tx().Length == 0)
+          if (this.CurrentAttachment.GetContentType().Length == 0)
           {
-            if (this.CurrentAttachment.TT().Length > 0)
-              this.CurrentAttachment.sj(this.CurrentAttachment.TT());
+            if (this.CurrentAttachment.GetName().Length > 0)
+              this.CurrentAttachment.ResolveContentType(this.CurrentAttachment.GetName());
             else
-              this.CurrentAttachment.X("text/plain");
+              this.CurrentAttachment.SetContentType("text/plain");
           }
           // Content comes from the attachment's own stream first, then from the file path, then
           // from the in-memory data.
@@ -149,34 +149,34 @@ namespace GraphMail
           {
             this.ContentStream = this.CurrentAttachment.GetStream();
           }
-          else if (this.CurrentAttachment.TM().Length > 0)
+          else if (this.CurrentAttachment.GetLocalFile().Length > 0)
           {
             try
             {
-              this.ContentStream = new ByteContentStream(this.CurrentAttachment.TM());
+              this.ContentStream = new ByteContentStream(this.CurrentAttachment.GetLocalFile());
             }
             catch (System.IO.IOException ex)
             {
               this.IoError = ex;
-              throw new GraphException(1301, "File \"" + this.CurrentAttachment.TM() + "\" does not exist.");
+              throw new GraphException(1301, "File \"" + this.CurrentAttachment.GetLocalFile() + "\" does not exist.");
             }
-            this.FileReader = new FallbackHandler(this.CurrentAttachment.TM());
+            this.FileReader = new FallbackHandler(this.CurrentAttachment.GetLocalFile());
             // For file content, values read from the file overwrite those on the attachment. The
             // name from the file is used only when none was given.
-            this.CurrentAttachment.sj(this.FileReader.GetName());
-            this.CurrentAttachment.u((int) this.FileReader.GetLength());
-            if (this.CurrentAttachment.TT().Length == 0)
-              this.CurrentAttachment.L(this.FileReader.GetName());
+            this.CurrentAttachment.ResolveContentType(this.FileReader.GetName());
+            this.CurrentAttachment.SetSize((int) this.FileReader.GetLength());
+            if (this.CurrentAttachment.GetName().Length == 0)
+              this.CurrentAttachment.SetName(this.FileReader.GetName());
             this.FileReader = null;
           }
           else
           {
-            this.ContentStream = new MemoryContentStream(this.CurrentAttachment.TW());
+            this.ContentStream = new MemoryContentStream(this.CurrentAttachment.GetContentBytes());
           }
           // A new uploader is made for each attachment, so encoding starts fresh for every item.
           this.Uploader = new SessionContext(null, new object());
-          this.Uploader.b(1);
-          this.Uploader.sj(false);
+          this.Uploader.SetFormat(1);
+          this.Uploader.SetWrapLines(false);
         }
 
         private Task StartStep(int step)
@@ -226,19 +226,19 @@ namespace GraphMail
             case 22:
               return this.Owner.WriteStringAsync(this.Owner.requestJson, "@odata.type", "#microsoft.graph.fileAttachment");
             case 23:
-              return this.Owner.WriteStringAsync(this.Owner.requestJson, "name", this.CurrentAttachment.TT());
+              return this.Owner.WriteStringAsync(this.Owner.requestJson, "name", this.CurrentAttachment.GetName());
             case 24:
-              return this.Owner.WriteStringAsync(this.Owner.requestJson, "contentType", this.CurrentAttachment.Tx());
+              return this.Owner.WriteStringAsync(this.Owner.requestJson, "contentType", this.CurrentAttachment.GetContentType());
             case 25:
-              return this.Owner.WriteBoolAsync(this.Owner.requestJson, "isInline", this.CurrentAttachment.A());
+              return this.Owner.WriteBoolAsync(this.Owner.requestJson, "isInline", this.CurrentAttachment.IsInline());
             case 26:
               return this.Owner.WriteStringAsync(this.Owner.requestJson, "contentBytes", this.ContentBase64);
             case 27:
-              return this.Owner.WriteStringAsync(this.Owner.requestJson, "contentId", this.CurrentAttachment.n());
+              return this.Owner.WriteStringAsync(this.Owner.requestJson, "contentId", this.CurrentAttachment.GetContentId());
             case 28:
-              return this.Owner.WriteIntAsync(this.Owner.requestJson, "size", this.CurrentAttachment.k());
+              return this.Owner.WriteIntAsync(this.Owner.requestJson, "size", this.CurrentAttachment.GetSize());
             case 29:
-              return this.Owner.WriteStringAsync(this.Owner.requestJson, "lastModifiedDateTime", this.CurrentAttachment.e());
+              return this.Owner.WriteStringAsync(this.Owner.requestJson, "lastModifiedDateTime", this.CurrentAttachment.GetLastModifiedDateTime());
             case 31:
               return this.Owner.requestJson.CloseArrayAsync();
             default:

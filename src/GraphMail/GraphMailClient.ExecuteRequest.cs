@@ -10,9 +10,9 @@ namespace GraphMail {
   internal async Task ExecuteRequestAsync(int request, object arg1, object arg2){
     // Renews the token first when the client reports it can and the response format is empty, so
     // the requests below carry the fresh value from oauthClient.A().
-    if (oauthClient.H() && oauthClient.y() && StringHelper.IsNullOrEmpty(authorization)){
+    if (oauthClient.IsEnabled() && oauthClient.CanGetToken() && StringHelper.IsNullOrEmpty(authorization)){
       await oauthClient.RefreshAsync(false);
-      SetAuthorization(oauthClient.d());
+      SetAuthorization(oauthClient.GetAuthorizationHeader());
     }
     switch (request){
       case 0:
@@ -25,19 +25,19 @@ namespace GraphMail {
         // tell the last page has been reached.
         bool isDone = await responseJson.TryMoveToAsync("/json/@odata.nextLink");
         if (isDone){
-          messagesNextLink = responseJson.t();
+          messagesNextLink = responseJson.GetText();
         } else {
           messagesNextLink = "";
         }
         responseJson.MoveTo("/json/value");
-        var pageInfo = responseJson.I().r();
+        var pageInfo = responseJson.GetCurrent().GetFirstChild();
         while (pageInfo != null){
           var itemInfo = ParseMessage(pageInfo);
           messages.Add(itemInfo);
-          pageInfo = pageInfo.y();
+          pageInfo = pageInfo.GetNextSibling();
           // The event fires once for each item, in response order, after the item has been added
           // to messages.
-          FireMessageList(itemInfo.au(), itemInfo.av(), itemInfo.af(), itemInfo.aM(), itemInfo.aK(), itemInfo.n(), itemInfo.v(), itemInfo.f(), itemInfo.e());
+          FireMessageList(itemInfo.GetId(), itemInfo.GetSubject(), itemInfo.GetSender(), itemInfo.GetReceivedDateTime(), itemInfo.GetSentDateTime(), itemInfo.HasAttachments(), itemInfo.GetContentType(), itemInfo.GetContent(), itemInfo.GetBodyPreview());
         }
         break;
       }
@@ -49,7 +49,7 @@ namespace GraphMail {
         await ParseResponseAsync();
         bool hasNextLink = await responseJson.TryMoveToAsync("/json/@odata.nextLink");
         if (hasNextLink){
-          deltaLink = responseJson.t();
+          deltaLink = responseJson.GetText();
         } else {
           deltaLink = "";
         }
@@ -57,15 +57,15 @@ namespace GraphMail {
         // deltaNextLink; both are cleared when they are absent.
         bool isReady = await responseJson.TryMoveToAsync("/json/@odata.deltaLink");
         if (isReady){
-          deltaNextLink = responseJson.t();
+          deltaNextLink = responseJson.GetText();
         } else {
           deltaNextLink = "";
         }
         responseJson.MoveTo("/json/value");
-        var folderInfo = responseJson.I().r();
+        var folderInfo = responseJson.GetCurrent().GetFirstChild();
         while (folderInfo != null){
           messages.Add(ParseMessage(folderInfo));
-          folderInfo = folderInfo.y();
+          folderInfo = folderInfo.GetNextSibling();
         }
         break;
       }
@@ -76,7 +76,7 @@ namespace GraphMail {
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
         // Single-item results go to index 0, so the newest item is always messages[0].
-        messages.Insert(0, ParseMessage(responseJson.I()));
+        messages.Insert(0, ParseMessage(responseJson.GetCurrent()));
         break;
       }
       case 4:
@@ -85,7 +85,7 @@ namespace GraphMail {
         await HttpSendAsync(2);
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
-        messages.Insert(0, ParseMessage(responseJson.I()));
+        messages.Insert(0, ParseMessage(responseJson.GetCurrent()));
         break;
       }
       case 7: {
@@ -93,8 +93,8 @@ namespace GraphMail {
         await HttpSendAsync(1);
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
-        var currentItem = ParseMessage(responseJson.I());
-        RemoveMessage(currentItem.au());
+        var currentItem = ParseMessage(responseJson.GetCurrent());
+        RemoveMessage(currentItem.GetId());
         messages.Insert(0, currentItem);
         break;
       }
@@ -120,8 +120,8 @@ namespace GraphMail {
         }
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
-        var previousItem = ParseMessage(responseJson.I());
-        RemoveMessage(previousItem.au());
+        var previousItem = ParseMessage(responseJson.GetCurrent());
+        RemoveMessage(previousItem.GetId());
         messages.Insert(0, previousItem);
         break;
       }
@@ -138,16 +138,16 @@ namespace GraphMail {
         await requestJson.OpenObjectAsync();
         await requestJson.WriteMemberAsync("destinationId", (string)arg1, 2);
         await requestJson.CloseObjectAsync();
-        SetRequestData(StringHelper.Utf8Bytes(requestJson.r()));
+        SetRequestData(StringHelper.Utf8Bytes(requestJson.GetOutput()));
         await HttpSendAsync(2);
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
-        messages.Insert(0, ParseMessage(responseJson.I()));
+        messages.Insert(0, ParseMessage(responseJson.GetCurrent()));
         break;
       }
       case 12: {
         await requestJson.ResetAsync();
-        SetRequestData(StringHelper.Utf8Bytes(requestJson.r()));
+        SetRequestData(StringHelper.Utf8Bytes(requestJson.GetOutput()));
         await HttpSendAsync(2);
         break;
       }
@@ -157,19 +157,19 @@ namespace GraphMail {
         // The list is emptied first, so attachments holds only the latest listing.
         attachments.Clear();
         responseJson.MoveTo("/json/value");
-        var parentFolder = responseJson.I().r();
+        var parentFolder = responseJson.GetCurrent().GetFirstChild();
         while (parentFolder != null){
           var firstPayload = ParseAttachment(parentFolder);
           attachments.Add(firstPayload);
-          parentFolder = parentFolder.y();
-          FireAttachmentList(firstPayload.c(), firstPayload.TT(), firstPayload.Tx(), firstPayload.G(), firstPayload.TW(), firstPayload.n(), firstPayload.e(), firstPayload.A(), firstPayload.k());
+          parentFolder = parentFolder.GetNextSibling();
+          FireAttachmentList(firstPayload.GetId(), firstPayload.GetName(), firstPayload.GetContentType(), firstPayload.GetContentLocation(), firstPayload.GetContentBytes(), firstPayload.GetContentId(), firstPayload.GetLastModifiedDateTime(), firstPayload.IsInline(), firstPayload.GetSize());
         }
         break;
       }
       case 14: {
         Attachment lastPayload = (Attachment)arg1;
         string name = "";
-        int total = lastPayload.M();
+        int total = lastPayload.GetSourceKind();
         // Source kind 1 is a stream, 3 is held content and anything else is a byte array, and each
         // one ends up as the same contentBytes string.
         if (total == 1){
@@ -191,41 +191,41 @@ namespace GraphMail {
           name = StringHelper.Base64String(responseInfo.ToArray());
         }
         else if (total == 3){
-          name = StringHelper.Base64String(lastPayload.TW());
+          name = StringHelper.Base64String(lastPayload.GetContentBytes());
         }
         else {
-          name = StringHelper.Base64String(GraphMail.jA.ReadAllBytes(lastPayload.TM()));
+          name = StringHelper.Base64String(GraphMail.jA.ReadAllBytes(lastPayload.GetLocalFile()));
         }
         await requestJson.ResetAsync();
-        if (lastPayload.q().Equals("#microsoft.graph.itemAttachment")){
+        if (lastPayload.GetODataType().Equals("#microsoft.graph.itemAttachment")){
           // An item attachment whose first field is empty but second field is not is sent as that
           // raw value unchanged, and no body is built.
-          if (StringHelper.IsNullOrEmpty(lastPayload.I()) && !StringHelper.IsNullOrEmpty(lastPayload.TY())){
-            await requestJson.ReplaceOutputAsync(lastPayload.TY());
+          if (StringHelper.IsNullOrEmpty(lastPayload.GetItemMessageId()) && !StringHelper.IsNullOrEmpty(lastPayload.GetItemJson())){
+            await requestJson.ReplaceOutputAsync(lastPayload.GetItemJson());
           }
           else {
             // Builds the item attachment from the message at the front of messages, so a message
             // must have been fetched or created before this call.
             AttachmentLoader sourceItem = (AttachmentLoader)messages[0];
             await requestJson.OpenObjectAsync();
-            await requestJson.WriteMemberAsync("@odata.type", lastPayload.q(), 2);
-            await requestJson.WriteMemberAsync("name", sourceItem.av(), 2);
+            await requestJson.WriteMemberAsync("@odata.type", lastPayload.GetODataType(), 2);
+            await requestJson.WriteMemberAsync("name", sourceItem.GetSubject(), 2);
             await requestJson.WriteNameAsync("item");
             string contentType = "{\"@odata.type\":\"microsoft.graph.message\",";
             // Copies the cached message JSON from its "id" key up to, but not including, the final
             // closing brace, so more fields can be added before the object is closed.
-            int index = sourceItem.ae().IndexOf("\"id\"", StringComparison.Ordinal);
-            int chunkSize = sourceItem.ae().LastIndexOf("}", StringComparison.Ordinal);
-            contentType += StringHelper.SubstringBetween(sourceItem.ae(), index, chunkSize);
-            if (lastPayload.TY().Length > 0){
-              contentType = contentType + "," + lastPayload.TY();
+            int index = sourceItem.GetJson().IndexOf("\"id\"", StringComparison.Ordinal);
+            int chunkSize = sourceItem.GetJson().LastIndexOf("}", StringComparison.Ordinal);
+            contentType += StringHelper.SubstringBetween(sourceItem.GetJson(), index, chunkSize);
+            if (lastPayload.GetItemJson().Length > 0){
+              contentType = contentType + "," + lastPayload.GetItemJson();
             }
             // When the flag is set, the raw JSON array at /json/value from the previous response
             // is copied in as the embedded message's attachments.
             if (includeNestedItemAttachments){
               contentType += ",";
               responseJson.MoveTo("/json/value");
-              string fileName = StringHelper.SubstringBetween(responseJson.O(), responseJson.I().ibm, responseJson.I().s);
+              string fileName = StringHelper.SubstringBetween(responseJson.GetSource(), responseJson.GetCurrent().start, responseJson.GetCurrent().end);
               contentType = contentType + "\"attachments\":" + fileName;
             }
             contentType += "}";
@@ -236,23 +236,23 @@ namespace GraphMail {
         else {
           await requestJson.OpenObjectAsync();
           await requestJson.WriteMemberAsync("@odata.type", "#microsoft.graph.fileAttachment", 2);
-          await requestJson.WriteMemberAsync("name", lastPayload.TT(), 2);
+          await requestJson.WriteMemberAsync("name", lastPayload.GetName(), 2);
           await requestJson.WriteMemberAsync("contentBytes", name, 2);
-          await requestJson.WriteMemberAsync("contentType", lastPayload.Tx(), 2);
-          if (lastPayload.n().Length > 0){
-            await requestJson.WriteMemberAsync("contentId", lastPayload.n(), 2);
+          await requestJson.WriteMemberAsync("contentType", lastPayload.GetContentType(), 2);
+          if (lastPayload.GetContentId().Length > 0){
+            await requestJson.WriteMemberAsync("contentId", lastPayload.GetContentId(), 2);
           }
-          if (lastPayload.A()){
-            await requestJson.WriteMemberAsync("isInline", lastPayload.A().ToString(), 4);
+          if (lastPayload.IsInline()){
+            await requestJson.WriteMemberAsync("isInline", lastPayload.IsInline().ToString(), 4);
           }
           await requestJson.CloseObjectAsync();
         }
-        SetRequestData(StringHelper.Utf8Bytes(requestJson.r()));
+        SetRequestData(StringHelper.Utf8Bytes(requestJson.GetOutput()));
         await HttpSendAsync(2);
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
-        lastPayload = ParseAttachment(responseJson.I());
-        RemoveAttachment(lastPayload.c());
+        lastPayload = ParseAttachment(responseJson.GetCurrent());
+        RemoveAttachment(lastPayload.GetId());
         attachments.Insert(0, lastPayload);
         break;
       }
@@ -260,8 +260,8 @@ namespace GraphMail {
         await HttpSendAsync(1);
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
-        var payload = ParseAttachment(responseJson.I());
-        RemoveAttachment(payload.c());
+        var payload = ParseAttachment(responseJson.GetCurrent());
+        RemoveAttachment(payload.GetId());
         attachments.Insert(0, payload);
         break;
       }
@@ -271,12 +271,12 @@ namespace GraphMail {
         // The category list is replaced, not appended to, on each listing.
         categories.Clear();
         responseJson.MoveTo("/json/value");
-        var targetFolder = responseJson.I().r();
+        var targetFolder = responseJson.GetCurrent().GetFirstChild();
         while (targetFolder != null){
           var readStream = ParseCategory(targetFolder);
           categories.Add(readStream);
-          targetFolder = targetFolder.y();
-          FireCategoryList(readStream.u(), readStream.j(), readStream.s());
+          targetFolder = targetFolder.GetNextSibling();
+          FireCategoryList(readStream.GetId(), readStream.GetDisplayName(), readStream.GetColor());
         }
         break;
       }
@@ -286,12 +286,12 @@ namespace GraphMail {
         await requestJson.WriteMemberAsync("displayName", (string)arg1, 2);
         await requestJson.WriteMemberAsync("color", (string)arg2, 2);
         await requestJson.CloseObjectAsync();
-        SetRequestData(StringHelper.Utf8Bytes(requestJson.r()));
+        SetRequestData(StringHelper.Utf8Bytes(requestJson.GetOutput()));
         await HttpSendAsync(2);
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
-        var writeStream = ParseCategory(responseJson.I());
-        RemoveCategory(writeStream.u());
+        var writeStream = ParseCategory(responseJson.GetCurrent());
+        RemoveCategory(writeStream.GetId());
         categories.Insert(0, writeStream);
         break;
       }
@@ -299,8 +299,8 @@ namespace GraphMail {
         await HttpSendAsync(1);
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
-        var tempStream = ParseCategory(responseJson.I());
-        RemoveCategory(tempStream.u());
+        var tempStream = ParseCategory(responseJson.GetCurrent());
+        RemoveCategory(tempStream.GetId());
         categories.Insert(0, tempStream);
         break;
       }
@@ -309,7 +309,7 @@ namespace GraphMail {
         await requestJson.OpenObjectAsync();
         await requestJson.WriteMemberAsync("color", (string)arg1, 2);
         await requestJson.CloseObjectAsync();
-        SetRequestData(StringHelper.Utf8Bytes(requestJson.r()));
+        SetRequestData(StringHelper.Utf8Bytes(requestJson.GetOutput()));
         try {
           SetVerbOverride("PATCH");
           await HttpSendAsync(2);
@@ -319,8 +319,8 @@ namespace GraphMail {
         }
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
-        var outputStream = ParseCategory(responseJson.I());
-        RemoveCategory(outputStream.u());
+        var outputStream = ParseCategory(responseJson.GetCurrent());
+        RemoveCategory(outputStream.GetId());
         categories.Insert(0, outputStream);
         break;
       }
@@ -330,17 +330,17 @@ namespace GraphMail {
         await ParseResponseAsync();
         bool isComplete = await responseJson.TryMoveToAsync("/json/@odata.nextLink");
         if (isComplete){
-          foldersNextLink = responseJson.t();
+          foldersNextLink = responseJson.GetText();
         } else {
           foldersNextLink = "";
         }
         responseJson.MoveTo("/json/value");
-        var folder = responseJson.I().r();
+        var folder = responseJson.GetCurrent().GetFirstChild();
         while (folder != null){
           var attachmentInfo = ParseFolder(folder);
           folders.Add(attachmentInfo);
-          folder = folder.y();
-          FireFolderList(attachmentInfo.y(), attachmentInfo.n(), attachmentInfo.c(), attachmentInfo.k(), attachmentInfo.f(), attachmentInfo.O());
+          folder = folder.GetNextSibling();
+          FireFolderList(attachmentInfo.GetId(), attachmentInfo.GetDisplayName(), attachmentInfo.GetParentFolderId(), attachmentInfo.GetChildFolderCount(), attachmentInfo.GetUnreadItemCount(), attachmentInfo.GetTotalItemCount());
         }
         break;
       }
@@ -351,21 +351,21 @@ namespace GraphMail {
         await ParseResponseAsync();
         bool hasMore = await responseJson.TryMoveToAsync("/json/@odata.nextLink");
         if (hasMore){
-          deltaLink = responseJson.t();
+          deltaLink = responseJson.GetText();
         } else {
           deltaLink = "";
         }
         bool isEncrypted = await responseJson.TryMoveToAsync("/json/@odata.deltaLink");
         if (isEncrypted){
-          deltaNextLink = responseJson.t();
+          deltaNextLink = responseJson.GetText();
         } else {
           deltaNextLink = "";
         }
         responseJson.MoveTo("/json/value");
-        var selectedFolder = responseJson.I().r();
+        var selectedFolder = responseJson.GetCurrent().GetFirstChild();
         while (selectedFolder != null){
           folders.Add(ParseFolder(selectedFolder));
-          selectedFolder = selectedFolder.y();
+          selectedFolder = selectedFolder.GetNextSibling();
         }
         break;
       }
@@ -375,19 +375,19 @@ namespace GraphMail {
         await requestJson.OpenObjectAsync();
         await requestJson.WriteMemberAsync("displayName", (string)arg1, 2);
         await requestJson.CloseObjectAsync();
-        SetRequestData(StringHelper.Utf8Bytes(requestJson.r()));
+        SetRequestData(StringHelper.Utf8Bytes(requestJson.GetOutput()));
         await HttpSendAsync(2);
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
-        folders.Insert(0, ParseFolder(responseJson.I()));
+        folders.Insert(0, ParseFolder(responseJson.GetCurrent()));
         break;
       }
       case 27: {
         await HttpSendAsync(1);
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
-        var attachment = ParseFolder(responseJson.I());
-        RemoveFolder(attachment.y());
+        var attachment = ParseFolder(responseJson.GetCurrent());
+        RemoveFolder(attachment.GetId());
         folders.Insert(0, attachment);
         break;
       }
@@ -396,7 +396,7 @@ namespace GraphMail {
         await requestJson.OpenObjectAsync();
         await requestJson.WriteMemberAsync("displayName", (string)arg1, 2);
         await requestJson.CloseObjectAsync();
-        SetRequestData(StringHelper.Utf8Bytes(requestJson.r()));
+        SetRequestData(StringHelper.Utf8Bytes(requestJson.GetOutput()));
         try {
           SetVerbOverride("PATCH");
           await HttpSendAsync(2);
@@ -406,8 +406,8 @@ namespace GraphMail {
         }
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
-        var lastAttachment = ParseFolder(responseJson.I());
-        RemoveFolder(lastAttachment.y());
+        var lastAttachment = ParseFolder(responseJson.GetCurrent());
+        RemoveFolder(lastAttachment.GetId());
         folders.Insert(0, lastAttachment);
         break;
       }
@@ -417,7 +417,7 @@ namespace GraphMail {
         await requestJson.OpenObjectAsync();
         await requestJson.WriteMemberAsync("destinationId", (string)arg1, 2);
         await requestJson.CloseObjectAsync();
-        SetRequestData(StringHelper.Utf8Bytes(requestJson.r()));
+        SetRequestData(StringHelper.Utf8Bytes(requestJson.GetOutput()));
         await HttpSendAsync(2);
         break;
       }
@@ -429,7 +429,7 @@ namespace GraphMail {
         // A null flag is sent as an empty value.
         await requestJson.WriteMemberAsync("saveToSentItems", arg1?.ToString() ?? "", 4);
         await requestJson.CloseObjectAsync();
-        SetRequestData(StringHelper.Utf8Bytes(requestJson.r()));
+        SetRequestData(StringHelper.Utf8Bytes(requestJson.GetOutput()));
         await HttpSendAsync(2);
         break;
       }
@@ -464,7 +464,7 @@ namespace GraphMail {
           await requestJson.WriteMemberAsync("message", messageJson, 6);
         }
         await requestJson.CloseObjectAsync();
-        SetRequestData(StringHelper.Utf8Bytes(requestJson.r()));
+        SetRequestData(StringHelper.Utf8Bytes(requestJson.GetOutput()));
         await HttpSendAsync(2);
         break;
       }
@@ -485,7 +485,7 @@ namespace GraphMail {
           await requestJson.WriteMemberAsync("message", messageJson, 6);
         }
         await requestJson.CloseObjectAsync();
-        SetRequestData(StringHelper.Utf8Bytes(requestJson.r()));
+        SetRequestData(StringHelper.Utf8Bytes(requestJson.GetOutput()));
         await HttpSendAsync(2);
         break;
       }
@@ -508,23 +508,23 @@ namespace GraphMail {
         await requestJson.WriteNameAsync("AttachmentItem");
         await requestJson.OpenObjectAsync();
         await requestJson.WriteMemberAsync("attachmentType", "file", 2);
-        await requestJson.WriteMemberAsync("name", attachment.TT(), 2);
-        await requestJson.WriteMemberAsync("size", attachment.k().ToString(), 3);
-        await requestJson.WriteMemberAsync("contentType", attachment.Tx(), 2);
-        if (attachment.n().Length > 0){
-          await requestJson.WriteMemberAsync("contentId", attachment.n(), 2);
+        await requestJson.WriteMemberAsync("name", attachment.GetName(), 2);
+        await requestJson.WriteMemberAsync("size", attachment.GetSize().ToString(), 3);
+        await requestJson.WriteMemberAsync("contentType", attachment.GetContentType(), 2);
+        if (attachment.GetContentId().Length > 0){
+          await requestJson.WriteMemberAsync("contentId", attachment.GetContentId(), 2);
         }
-        if (attachment.A()){
-          await requestJson.WriteMemberAsync("isInline", attachment.A().ToString(), 4);
+        if (attachment.IsInline()){
+          await requestJson.WriteMemberAsync("isInline", attachment.IsInline().ToString(), 4);
         }
         await requestJson.CloseObjectAsync();
         await requestJson.CloseObjectAsync();
-        SetRequestData(StringHelper.Utf8Bytes(requestJson.r()));
+        SetRequestData(StringHelper.Utf8Bytes(requestJson.GetOutput()));
         await HttpSendAsync(2);
         await ParseResponseAsync();
         bool hasUploadUrl = await responseJson.TryMoveToAsync("/json/uploadUrl");
         if (hasUploadUrl){
-          SetUrl(responseJson.t());
+          SetUrl(responseJson.GetText());
         } else {
           // A missing uploadUrl stops the upload before any bytes are read from the source.
           throw new CloudMailException2(1301, "Create upload session failed.");
@@ -532,26 +532,26 @@ namespace GraphMail {
         byte[] buffer = new byte[attachmentFragmentSize];
         AttachmentStream2 source = null;
         try {
-          if (attachment.M() == 1){
+          if (attachment.GetSourceKind() == 1){
             source = attachment.GetStream();
-          } else if (attachment.M() == 3){
-            source = new MemoryContentStream(attachment.TW());
+          } else if (attachment.GetSourceKind() == 3){
+            source = new MemoryContentStream(attachment.GetContentBytes());
           } else {
-            source = new ByteContentStream(attachment.TM());
+            source = new ByteContentStream(attachment.GetLocalFile());
           }
         }
         catch (System.IO.IOException ioError) {
           throw new CloudMailException2((Exception)ioError);
         }
-        while (offset < attachment.k()){
+        while (offset < attachment.GetSize()){
           int bytesRead = 0;
           int length;
           // The last chunk is cut to what remains: with size 10000 and a fragment size of 4096 the chunks are
           // 4096, 4096 and 1808 bytes.
-          if (offset + attachmentFragmentSize >= attachment.k()) length = attachment.k() - offset; else length = attachmentFragmentSize;
+          if (offset + attachmentFragmentSize >= attachment.GetSize()) length = attachment.GetSize() - offset; else length = attachmentFragmentSize;
           // The range end is inclusive, so the first 4096-byte chunk is sent as "bytes
           // 0-4095/10000".
-          string contentRange = "Content-Range:bytes " + offset.ToString() + "-" + (offset + length - 1).ToString() + "/" + attachment.k().ToString();
+          string contentRange = "Content-Range:bytes " + offset.ToString() + "-" + (offset + length - 1).ToString() + "/" + attachment.GetSize().ToString();
           try {
             bytesRead = await source.ReadAsync(buffer, 0, length);
           }
@@ -576,18 +576,18 @@ namespace GraphMail {
           await ParseResponseAsync();
           // Stops after the chunk that reaches the total size, so nextExpectedRanges is only read
           // while data remains.
-          if (!(offset + attachmentFragmentSize < attachment.k())) break;
+          if (!(offset + attachmentFragmentSize < attachment.GetSize())) break;
           bool hasNextRange = await responseJson.TryMoveToAsync("/json/nextExpectedRanges/[1]");
           if (hasNextRange){
             // The next offset is the start of the server's first expected range ("4096-" or
             // "4096-9999"); if the field is missing, offset stays the same and the same range is
             // sent again.
-            offset = int.Parse(responseJson.t().Split('-')[0]);
+            offset = int.Parse(responseJson.GetText().Split('-')[0]);
           }
         }
         try {
-          if (closeStreamAfterTransfer && attachment.M() == 1) attachment.GetStream().Close();
-          if (attachment.M() != 1) source.Close();
+          if (closeStreamAfterTransfer && attachment.GetSourceKind() == 1) attachment.GetStream().Close();
+          if (attachment.GetSourceKind() != 1) source.Close();
         }
         catch (System.IO.IOException) {
         }
@@ -601,7 +601,7 @@ namespace GraphMail {
             // Takes the text after "Attachments('" (13 characters) and drops the last two
             // characters, the closing quote and bracket, leaving the bare id.
             location = StringHelper.SubstringBetween(location, location.IndexOf("Attachments('", StringComparison.Ordinal) + 13, location.Length - 2);
-            attachment.d(location);
+            attachment.SetId(location);
             attachments.Insert(0, attachment);
             break;
           }

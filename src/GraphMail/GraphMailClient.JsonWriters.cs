@@ -65,9 +65,9 @@ namespace GraphMail {
 
     private async Task ParseResponseAsync() {
       await responseJson.ResetAsync();
-      responseJson.s(true);
-      responseJson.A(3);
-      responseJson.j(StringHelper.BytesToString(GetResponseBody()));
+      responseJson.SetBuildTree(true);
+      responseJson.SetParseOption(3);
+      responseJson.AddInput(StringHelper.BytesToString(GetResponseBody()));
       await responseJson.ParseAsync();
     }
 
@@ -110,13 +110,13 @@ namespace GraphMail {
     }
 
     private async Task WriteChangedBoolAsync(ContactStore store, AttachmentLoader validator, string key, bool includeCount) {
-      if (validator.O(key)) {
+      if (validator.IsChanged(key)) {
         await WriteValueAsync(store, key, includeCount.ToString(), 4, true);
       }
     }
 
     private async Task WriteChangedIntAsync(ContactStore store, AttachmentLoader validator, string key, int count) {
-      if (validator.O(key)) {
+      if (validator.IsChanged(key)) {
         await WriteValueAsync(store, key, count.ToString(), 3, true);
       }
     }

@@ -291,7 +291,7 @@ namespace GraphMail
 		public async Task SetAttachmentInStream(int index, AttachmentStream2 stream)
 		{
 			if (!(outgoingAttachments.Count > index)) throw new CloudMailException2(1301, "Error: Bad Message Attachments size.");
-			((MailAttachment2)outgoingAttachments[index]).z(stream);
+			((MailAttachment2)outgoingAttachments[index]).SetInputStream(stream);
 		}
 
 		/// <summary>
@@ -326,11 +326,11 @@ namespace GraphMail
 			categories.Clear();
 			folders.Clear();
 			messages.Clear();
-			requestJson.v();
-			responseJson.v();
+			requestJson.Reset();
+			responseJson.Reset();
 			queryParamNames.Clear();
 			queryParamValues.Clear();
-			oauthClient.k("https://login.microsoftonline.com/common/oauth2/v2.0/authorize", "https://login.microsoftonline.com/common/oauth2/v2.0/token", "offline_access mail.readwrite mail.send user.read");
+			oauthClient.Reset("https://login.microsoftonline.com/common/oauth2/v2.0/authorize", "https://login.microsoftonline.com/common/oauth2/v2.0/token", "offline_access mail.readwrite mail.send user.read");
 			base.ResetHttpState();
 		}
 
@@ -338,102 +338,102 @@ namespace GraphMail
 		{
 			AttachmentLoader message = new AttachmentLoader();
 			// The raw JSON is kept so item attachments can reuse the message body later.
-			message.Tq(StringHelper.SubstringBetween(responseJson.O(), node.ibm, node.s));
-			FolderInfo child = node.r();
+			message.SetJson(StringHelper.SubstringBetween(responseJson.GetSource(), node.start, node.end));
+			FolderInfo child = node.GetFirstChild();
 			while (child != null)
 			{
-				if (child.G() == 5)
+				if (child.GetValueType() == 5)
 				{
-					child = child.y();
+					child = child.GetNextSibling();
 					continue;
 				}
-				string key = child.d();
-				if (key.Equals("id")) message.iu(child.Wq());
-				else if (key.Equals("createdDateTime")) message.iq(child.Wq());
-				else if (key.Equals("lastModifiedDateTime")) message.TS(child.Wq());
-				else if (key.Equals("changeKey")) message.@in(child.Wq());
+				string key = child.GetName();
+				if (key.Equals("id")) message.SetId(child.GetText());
+				else if (key.Equals("createdDateTime")) message.SetCreatedDateTime(child.GetText());
+				else if (key.Equals("lastModifiedDateTime")) message.SetLastModifiedDateTime(child.GetText());
+				else if (key.Equals("changeKey")) message.SetChangeKey(child.GetText());
 				else if (key.Equals("categories"))
 				{
 					string categoryNames = "";
-					for (FolderInfo category = child.r(); category != null; category = category.y())
+					for (FolderInfo category = child.GetFirstChild(); category != null; category = category.GetNextSibling())
 					{
 						if (categoryNames.Length > 0) categoryNames += ",";
-						categoryNames += category.Wq();
+						categoryNames += category.GetText();
 					}
-					message.d(categoryNames);
+					message.SetCategories(categoryNames);
 				}
-				else if (key.Equals("receivedDateTime")) message.TT(child.Wq());
-				else if (key.Equals("sentDateTime")) message.TO(child.Wq());
-				else if (key.Equals("hasAttachments")) message.f(bool.Parse(child.Wq()));
-				else if (key.Equals("internetMessageId")) message.id(child.Wq());
-				else if (key.Equals("subject")) message.Tf(child.Wq());
-				else if (key.Equals("bodyPreview")) message.X(child.Wq());
-				else if (key.Equals("importance")) message.ie(child.Wq());
-				else if (key.Equals("parentFolderId")) message.Ti(child.Wq());
-				else if (key.Equals("conversationId")) message.iO(child.Wq());
-				else if (key.Equals("conversationIndex")) message.@if(child.Wq());
+				else if (key.Equals("receivedDateTime")) message.SetReceivedDateTime(child.GetText());
+				else if (key.Equals("sentDateTime")) message.SetSentDateTime(child.GetText());
+				else if (key.Equals("hasAttachments")) message.SetHasAttachments(bool.Parse(child.GetText()));
+				else if (key.Equals("internetMessageId")) message.SetInternetMessageId(child.GetText());
+				else if (key.Equals("subject")) message.SetSubject(child.GetText());
+				else if (key.Equals("bodyPreview")) message.SetBodyPreview(child.GetText());
+				else if (key.Equals("importance")) message.SetImportance(child.GetText());
+				else if (key.Equals("parentFolderId")) message.SetParentFolderId(child.GetText());
+				else if (key.Equals("conversationId")) message.SetConversationId(child.GetText());
+				else if (key.Equals("conversationIndex")) message.SetConversationIndex(child.GetText());
 				else if (key.Equals("isDeliveryReceiptRequested"))
 				{
 					// A value that cannot be parsed becomes false here, as in the sync engine.
 					try
 					{
-						message.q(bool.Parse(child.Wq()));
+						message.SetDeliveryReceiptRequested(bool.Parse(child.GetText()));
 					}
 					catch (Exception)
 					{
-						message.q(false);
+						message.SetDeliveryReceiptRequested(false);
 					}
 				}
-				else if (key.Equals("isReadReceiptRequested")) message.M(bool.Parse(child.Wq()));
-				else if (key.Equals("isRead")) message.y(bool.Parse(child.Wq()));
-				else if (key.Equals("isDraft")) message.n(bool.Parse(child.Wq()));
-				else if (key.Equals("webLink")) message.Ta(child.Wq());
-				else if (key.Equals("inferenceClassification")) message.ic(child.Wq());
+				else if (key.Equals("isReadReceiptRequested")) message.SetReadReceiptRequested(bool.Parse(child.GetText()));
+				else if (key.Equals("isRead")) message.SetRead(bool.Parse(child.GetText()));
+				else if (key.Equals("isDraft")) message.SetDraft(bool.Parse(child.GetText()));
+				else if (key.Equals("webLink")) message.SetWebLink(child.GetText());
+				else if (key.Equals("inferenceClassification")) message.SetInferenceClassification(child.GetText());
 				else if (key.Equals("body"))
 				{
-					for (FolderInfo part = child.r(); part != null; part = part.y())
+					for (FolderInfo part = child.GetFirstChild(); part != null; part = part.GetNextSibling())
 					{
-						if (part.d().Equals("content")) message.e(part.Wq());
-						else if (part.d().Equals("contentType")) message.c(part.Wq());
+						if (part.GetName().Equals("content")) message.SetContent(part.GetText());
+						else if (part.GetName().Equals("contentType")) message.SetContentType(part.GetText());
 					}
 				}
-				else if (key.Equals("sender")) message.Tk(FormatRecipient(child));
-				else if (key.Equals("from")) message.iM(FormatRecipient(child));
-				else if (key.Equals("toRecipients")) message.Th(FormatRecipients(child));
-				else if (key.Equals("ccRecipients")) message.ik(FormatRecipients(child));
-				else if (key.Equals("bccRecipients")) message.u(FormatRecipients(child));
-				else if (key.Equals("replyTo")) message.Tl(FormatRecipients(child));
+				else if (key.Equals("sender")) message.SetSender(FormatRecipient(child));
+				else if (key.Equals("from")) message.SetFrom(FormatRecipient(child));
+				else if (key.Equals("toRecipients")) message.SetToRecipients(FormatRecipients(child));
+				else if (key.Equals("ccRecipients")) message.SetCcRecipients(FormatRecipients(child));
+				else if (key.Equals("bccRecipients")) message.SetBccRecipients(FormatRecipients(child));
+				else if (key.Equals("replyTo")) message.SetReplyTo(FormatRecipients(child));
 				else if (key.Equals("flag"))
 				{
-					for (FolderInfo flag = child.r(); flag != null; flag = flag.y())
+					for (FolderInfo flag = child.GetFirstChild(); flag != null; flag = flag.GetNextSibling())
 					{
-						if (flag.d().Equals("flagStatus")) message.iy(flag.Wq());
+						if (flag.GetName().Equals("flagStatus")) message.SetFlagStatus(flag.GetText());
 					}
 				}
 				else if (key.Equals("internetMessageHeaders"))
 				{
 					// Headers are joined as "name:value" lines separated by CRLF.
 					string headers = "";
-					for (FolderInfo header = child.r(); header != null; header = header.y())
+					for (FolderInfo header = child.GetFirstChild(); header != null; header = header.GetNextSibling())
 					{
-						for (FolderInfo field = header.r(); field != null; field = field.y())
+						for (FolderInfo field = header.GetFirstChild(); field != null; field = field.GetNextSibling())
 						{
-							if (field.d().Equals("name"))
+							if (field.GetName().Equals("name"))
 							{
 								if (headers.Length > 0) headers += "\r\n";
-								headers = headers + field.Wq() + ":";
+								headers = headers + field.GetText() + ":";
 							}
-							else if (field.d().Equals("value"))
+							else if (field.GetName().Equals("value"))
 							{
-								headers += field.Wq();
+								headers += field.GetText();
 							}
 						}
 					}
-					message.iX(headers);
+					message.SetInternetMessageHeaders(headers);
 				}
-				child = child.y();
+				child = child.GetNextSibling();
 			}
-			message.y();
+			message.ClearChanges();
 			return message;
 		}
 
@@ -441,22 +441,22 @@ namespace GraphMail
 		{
 			Attachment attachment = new Attachment();
 			// The raw JSON is kept for the AttachmentJSON setting.
-			attachment.ss(StringHelper.SubstringBetween(responseJson.O(), node.ibm, node.s));
-			for (FolderInfo child = node.r(); child != null; child = child.y())
+			attachment.SetJson(StringHelper.SubstringBetween(responseJson.GetSource(), node.start, node.end));
+			for (FolderInfo child = node.GetFirstChild(); child != null; child = child.GetNextSibling())
 			{
-				if (child.G() == 5) continue;
-				string key = child.d();
-				if (key.Equals("id")) attachment.d(child.Wq());
-				else if (key.Equals("name")) attachment.L(child.Wq());
-				else if (key.Equals("lastModifiedDateTime")) attachment.t(child.Wq());
-				else if (key.Equals("isInline")) attachment.j(bool.Parse(child.Wq()));
-				else if (key.Equals("size")) attachment.u(int.Parse(child.Wq()));
-				else if (key.Equals("contentType")) attachment.X(child.Wq());
-				else if (key.Equals("contentId")) attachment.b(child.Wq());
-				else if (key.Equals("contentLocation")) attachment.M(child.Wq());
-				else if (key.Equals("contentBytes")) attachment.q(Convert.FromBase64String(child.Wq()));
-				else if (key.Equals("@odata.type")) attachment.A(child.Wq());
-				else if (key.Equals("item")) attachment.sP(ParseMessage(child));
+				if (child.GetValueType() == 5) continue;
+				string key = child.GetName();
+				if (key.Equals("id")) attachment.SetId(child.GetText());
+				else if (key.Equals("name")) attachment.SetName(child.GetText());
+				else if (key.Equals("lastModifiedDateTime")) attachment.SetLastModifiedDateTime(child.GetText());
+				else if (key.Equals("isInline")) attachment.SetInline(bool.Parse(child.GetText()));
+				else if (key.Equals("size")) attachment.SetSize(int.Parse(child.GetText()));
+				else if (key.Equals("contentType")) attachment.SetContentType(child.GetText());
+				else if (key.Equals("contentId")) attachment.SetContentId(child.GetText());
+				else if (key.Equals("contentLocation")) attachment.SetContentLocation(child.GetText());
+				else if (key.Equals("contentBytes")) attachment.SetContentBytes(Convert.FromBase64String(child.GetText()));
+				else if (key.Equals("@odata.type")) attachment.SetODataType(child.GetText());
+				else if (key.Equals("item")) attachment.SetItemMessage(ParseMessage(child));
 			}
 			return attachment;
 		}
@@ -464,13 +464,13 @@ namespace GraphMail
 		private GraphCategory ParseCategory(FolderInfo node)
 		{
 			GraphCategory category = new GraphCategory();
-			for (FolderInfo child = node.r(); child != null; child = child.y())
+			for (FolderInfo child = node.GetFirstChild(); child != null; child = child.GetNextSibling())
 			{
-				if (child.G() == 5) continue;
-				string key = child.d();
-				if (key.Equals("id")) category.u(child.Wq());
-				else if (key.Equals("displayName")) category.j(child.Wq());
-				else if (key.Equals("color")) category.s(child.Wq());
+				if (child.GetValueType() == 5) continue;
+				string key = child.GetName();
+				if (key.Equals("id")) category.SetId(child.GetText());
+				else if (key.Equals("displayName")) category.SetDisplayName(child.GetText());
+				else if (key.Equals("color")) category.SetColor(child.GetText());
 			}
 			return category;
 		}
@@ -478,16 +478,16 @@ namespace GraphMail
 		private GraphFolder ParseFolder(FolderInfo node)
 		{
 			GraphFolder folder = new GraphFolder();
-			for (FolderInfo child = node.r(); child != null; child = child.y())
+			for (FolderInfo child = node.GetFirstChild(); child != null; child = child.GetNextSibling())
 			{
-				if (child.G() == 5) continue;
-				string key = child.d();
-				if (key.Equals("id")) folder.gZ(child.Wq());
-				else if (key.Equals("displayName")) folder.gl(child.Wq());
-				else if (key.Equals("parentFolderId")) folder.PU(child.Wq());
-				else if (key.Equals("childFolderCount")) folder.gN(int.Parse(child.Wq()));
-				else if (key.Equals("unreadItemCount")) folder.gJ(int.Parse(child.Wq()));
-				else if (key.Equals("totalItemCount")) folder.gS(int.Parse(child.Wq()));
+				if (child.GetValueType() == 5) continue;
+				string key = child.GetName();
+				if (key.Equals("id")) folder.SetId(child.GetText());
+				else if (key.Equals("displayName")) folder.SetDisplayName(child.GetText());
+				else if (key.Equals("parentFolderId")) folder.SetParentFolderId(child.GetText());
+				else if (key.Equals("childFolderCount")) folder.SetChildFolderCount(int.Parse(child.GetText()));
+				else if (key.Equals("unreadItemCount")) folder.SetUnreadItemCount(int.Parse(child.GetText()));
+				else if (key.Equals("totalItemCount")) folder.SetTotalItemCount(int.Parse(child.GetText()));
 			}
 			return folder;
 		}
@@ -496,7 +496,7 @@ namespace GraphMail
 		{
 			for (int i = 0; i < messages.Count; i++)
 			{
-				if (((MailMessage)messages[i]).au().Equals(messageId))
+				if (((MailMessage)messages[i]).GetId().Equals(messageId))
 				{
 					messages.RemoveAt(i);
 					break;
@@ -508,7 +508,7 @@ namespace GraphMail
 		{
 			for (int i = 0; i < categories.Count; i++)
 			{
-				if (((MailCategory)categories[i]).u().Equals(categoryId))
+				if (((MailCategory)categories[i]).GetId().Equals(categoryId))
 				{
 					categories.RemoveAt(i);
 					break;
@@ -520,7 +520,7 @@ namespace GraphMail
 		{
 			for (int i = 0; i < folders.Count; i++)
 			{
-				if (((MailFolder)folders[i]).y().Equals(folderId))
+				if (((MailFolder)folders[i]).GetId().Equals(folderId))
 				{
 					folders.RemoveAt(i);
 					break;
@@ -532,7 +532,7 @@ namespace GraphMail
 		{
 			for (int i = 0; i < attachments.Count; i++)
 			{
-				if (((MailAttachment2)attachments[i]).c().Equals(attachmentId))
+				if (((MailAttachment2)attachments[i]).GetId().Equals(attachmentId))
 				{
 					attachments.RemoveAt(i);
 					break;
@@ -546,22 +546,22 @@ namespace GraphMail
 		/// </summary>
 		private async Task WriteChangedStringAsync(ContactStore store, AttachmentLoader message, string name, string value)
 		{
-			if (message.O(name)) await WriteValueAsync(store, name, value, 2, true);
+			if (message.IsChanged(name)) await WriteValueAsync(store, name, value, 2, true);
 		}
 
 		private async Task WriteChangedRawAsync(ContactStore store, AttachmentLoader message, string name, string value, int valueType)
 		{
-			if (message.O(name)) await WriteValueAsync(store, name, value, valueType, true);
+			if (message.IsChanged(name)) await WriteValueAsync(store, name, value, valueType, true);
 		}
 
 		private async Task WriteChangedAddressListAsync(ContactStore store, AttachmentLoader message, string name, string value)
 		{
-			if (message.O(name)) await WriteAddressPropertyAsync(store, name, value, true, true);
+			if (message.IsChanged(name)) await WriteAddressPropertyAsync(store, name, value, true, true);
 		}
 
 		private async Task WriteChangedAddressesAsync(ContactStore store, AttachmentLoader message, string name, string value, bool asArray)
 		{
-			if (message.O(name)) await WriteAddressPropertyAsync(store, name, value, true, asArray);
+			if (message.IsChanged(name)) await WriteAddressPropertyAsync(store, name, value, true, asArray);
 		}
 
 		/// <summary>

@@ -14,7 +14,7 @@ namespace GraphMail
 			for (; index < messages.Count; index++)
 			{
 				loader = (AttachmentLoader)messages[index];
-				if (loader.au().Equals(messageId))
+				if (loader.GetId().Equals(messageId))
 				{
 					break;
 				}
@@ -28,33 +28,33 @@ namespace GraphMail
 			}
 			await requestJson.ResetAsync();
 			await requestJson.OpenObjectAsync();
-			await WriteChangedBoolAsync(requestJson, loader, "hasAttachments", loader.n());
-			await WriteChangedBoolAsync(requestJson, loader, "isDeliveryReceiptRequested", loader.u());
-			await WriteChangedBoolAsync(requestJson, loader, "isDraft", loader.d());
-			await WriteChangedBoolAsync(requestJson, loader, "isRead", loader.I());
-			await WriteChangedBoolAsync(requestJson, loader, "isReadReceiptRequested", loader.q());
-			await WriteChangedStringAsync(requestJson, loader, "bodyPreview", loader.e());
-			await WriteChangedStringAsync(requestJson, loader, "conversationId", loader.s());
-			await WriteChangedStringAsync(requestJson, loader, "conversationIndex", loader.ay());
-			await WriteChangedStringAsync(requestJson, loader, "createdDateTime", loader.aa());
-			await WriteChangedStringAsync(requestJson, loader, "id", loader.au());
-			await WriteChangedStringAsync(requestJson, loader, "importance", loader.ag());
-			await WriteChangedStringAsync(requestJson, loader, "inferenceClassification", loader.aW());
-			await WriteChangedRawAsync(requestJson, loader, "internetMessageHeaders", loader.ad(), 6);
-			await WriteChangedStringAsync(requestJson, loader, "internetMessageId", loader.aI());
-			await WriteChangedStringAsync(requestJson, loader, "lastModifiedDateTime", loader.aq());
-			await WriteChangedStringAsync(requestJson, loader, "parentFolderId", loader.aP());
-			await WriteChangedStringAsync(requestJson, loader, "receivedDateTime", loader.aM());
-			await WriteChangedStringAsync(requestJson, loader, "sentDateTime", loader.aK());
-			await WriteChangedStringAsync(requestJson, loader, "subject", loader.av());
-			await WriteChangedStringAsync(requestJson, loader, "webLink", loader.aR());
+			await WriteChangedBoolAsync(requestJson, loader, "hasAttachments", loader.HasAttachments());
+			await WriteChangedBoolAsync(requestJson, loader, "isDeliveryReceiptRequested", loader.IsDeliveryReceiptRequested());
+			await WriteChangedBoolAsync(requestJson, loader, "isDraft", loader.IsDraft());
+			await WriteChangedBoolAsync(requestJson, loader, "isRead", loader.IsRead());
+			await WriteChangedBoolAsync(requestJson, loader, "isReadReceiptRequested", loader.IsReadReceiptRequested());
+			await WriteChangedStringAsync(requestJson, loader, "bodyPreview", loader.GetBodyPreview());
+			await WriteChangedStringAsync(requestJson, loader, "conversationId", loader.GetConversationId());
+			await WriteChangedStringAsync(requestJson, loader, "conversationIndex", loader.GetConversationIndex());
+			await WriteChangedStringAsync(requestJson, loader, "createdDateTime", loader.GetCreatedDateTime());
+			await WriteChangedStringAsync(requestJson, loader, "id", loader.GetId());
+			await WriteChangedStringAsync(requestJson, loader, "importance", loader.GetImportance());
+			await WriteChangedStringAsync(requestJson, loader, "inferenceClassification", loader.GetInferenceClassification());
+			await WriteChangedRawAsync(requestJson, loader, "internetMessageHeaders", loader.GetInternetMessageHeaders(), 6);
+			await WriteChangedStringAsync(requestJson, loader, "internetMessageId", loader.GetInternetMessageId());
+			await WriteChangedStringAsync(requestJson, loader, "lastModifiedDateTime", loader.GetLastModifiedDateTime());
+			await WriteChangedStringAsync(requestJson, loader, "parentFolderId", loader.GetParentFolderId());
+			await WriteChangedStringAsync(requestJson, loader, "receivedDateTime", loader.GetReceivedDateTime());
+			await WriteChangedStringAsync(requestJson, loader, "sentDateTime", loader.GetSentDateTime());
+			await WriteChangedStringAsync(requestJson, loader, "subject", loader.GetSubject());
+			await WriteChangedStringAsync(requestJson, loader, "webLink", loader.GetWebLink());
 			// Optional groups are written only when the entry has the field, so absent data
 			// produces no empty array or object.
-			if (loader.O("categories"))
+			if (loader.IsChanged("categories"))
 			{
 				// The stored categories are one comma-separated string, split here into separate
 				// array elements.
-				string[] categories = StringHelper.SplitList(loader.X(), ",", true);
+				string[] categories = StringHelper.SplitList(loader.GetCategories(), ",", true);
 				await requestJson.WriteNameAsync("categories");
 				await requestJson.OpenArrayAsync();
 				int i = 0;
@@ -66,34 +66,34 @@ namespace GraphMail
 				await requestJson.CloseArrayAsync();
 				categories = null;
 			}
-			if (loader.O("flagStatus"))
+			if (loader.IsChanged("flagStatus"))
 			{
 				await requestJson.WriteNameAsync("flag");
 				await requestJson.OpenObjectAsync();
-				await WriteValueAsync(requestJson, "flagStatus", loader.an(), 2, false);
+				await WriteValueAsync(requestJson, "flagStatus", loader.GetFlagStatus(), 2, false);
 				await requestJson.CloseObjectAsync();
 			}
 			// The body object is emitted if either part is present; the other part is still
 			// written.
-			if (loader.O("content") || loader.O("contentType"))
+			if (loader.IsChanged("content") || loader.IsChanged("contentType"))
 			{
 				await requestJson.WriteNameAsync("body");
 				await requestJson.OpenObjectAsync();
-				await WriteStringAsync(requestJson, "content", loader.f());
-				await WriteStringAsync(requestJson, "contentType", loader.v());
+				await WriteStringAsync(requestJson, "content", loader.GetContent());
+				await WriteStringAsync(requestJson, "contentType", loader.GetContentType());
 				await requestJson.CloseObjectAsync();
 			}
-			await WriteChangedAddressListAsync(requestJson, loader, "bccRecipients", loader.M());
-			await WriteChangedAddressListAsync(requestJson, loader, "ccRecipients", loader.O());
-			await WriteChangedAddressesAsync(requestJson, loader, "from", loader.aT(), false);
-			await WriteChangedAddressListAsync(requestJson, loader, "replyTo", loader.aC());
-			await WriteChangedAddressesAsync(requestJson, loader, "sender", loader.af(), false);
-			await WriteChangedAddressListAsync(requestJson, loader, "toRecipients", loader.aJ());
+			await WriteChangedAddressListAsync(requestJson, loader, "bccRecipients", loader.GetBccRecipients());
+			await WriteChangedAddressListAsync(requestJson, loader, "ccRecipients", loader.GetCcRecipients());
+			await WriteChangedAddressesAsync(requestJson, loader, "from", loader.GetFrom(), false);
+			await WriteChangedAddressListAsync(requestJson, loader, "replyTo", loader.GetReplyTo());
+			await WriteChangedAddressesAsync(requestJson, loader, "sender", loader.GetSender(), false);
+			await WriteChangedAddressListAsync(requestJson, loader, "toRecipients", loader.GetToRecipients());
 			// Called only after every field has been read from the entry.
-			loader.y();
+			loader.ClearChanges();
 			await requestJson.CloseObjectAsync();
 			// The text is taken only after the outer object is closed.
-			return requestJson.r();
+			return requestJson.GetOutput();
 		}
 
 	}

@@ -231,7 +231,7 @@ namespace GraphMail {
             // current position and the read-only names below report on it.
             if (Query.IsNamed("XPath")) {
               if (Query.IsRead()) {
-                result = Owner.responseJson.w();
+                result = Owner.responseJson.GetPath();
                 break;
               }
               Owner.responseJson.MoveTo(Query.GetValue());
@@ -239,50 +239,50 @@ namespace GraphMail {
               break;
             }
             if (Query.IsNamed("XText") && Query.IsRead()) {
-              result = Owner.responseJson.t();
+              result = Owner.responseJson.GetText();
               break;
             }
             if (Query.IsNamed("XChildCount") && Query.IsRead()) {
-              result = Owner.responseJson.L().ToString();
+              result = Owner.responseJson.GetChildCount().ToString();
               break;
             }
             if (Query.IsNamed("XChildName") && Query.IsRead()) {
               childIndex = Query.GetIndexNumber();
               // Out-of-range child indices, negative or at or past the count, return an empty
               // string instead of throwing.
-              if (childIndex < 0 || childIndex >= Owner.responseJson.L()) {
+              if (childIndex < 0 || childIndex >= Owner.responseJson.GetChildCount()) {
                 result = "";
                 break;
               }
               // Every child is cast to FolderInfo; a child of any other type makes the cast throw,
               // and the exception goes to the task.
-              result = ((FolderInfo)Owner.responseJson.j()[childIndex]).d();
+              result = ((FolderInfo)Owner.responseJson.GetChildren()[childIndex]).GetName();
               break;
             }
             if (Query.IsNamed("XChildXText") && Query.IsRead()) {
               childTextIndex = Query.GetIndexNumber();
-              if (childTextIndex < 0 || childTextIndex >= Owner.responseJson.L()) {
+              if (childTextIndex < 0 || childTextIndex >= Owner.responseJson.GetChildCount()) {
                 result = "";
                 break;
               }
-              result = ((FolderInfo)Owner.responseJson.j()[childTextIndex]).Wq();
+              result = ((FolderInfo)Owner.responseJson.GetChildren()[childTextIndex]).GetText();
               break;
             }
             if (Query.IsNamed("XElement") && Query.IsRead()) {
-              result = Owner.responseJson.H();
+              result = Owner.responseJson.GetName();
               break;
             }
             if (Query.IsNamed("XParent") && Query.IsRead()) {
-              result = Owner.responseJson.s();
+              result = Owner.responseJson.GetParentPath();
               break;
             }
             if (Query.IsNamed("XSubTree") && Query.IsRead()) {
-              result = Owner.responseJson.n();
+              result = Owner.responseJson.GetSubTree();
               break;
             }
             // Settings the OAuth client recognises are passed to it whole and its reply is
             // returned unchanged.
-            if (Owner.oauthClient.M(Query)) {
+            if (Owner.oauthClient.IsOwnSetting(Query)) {
               awaiter = Owner.oauthClient.ConfigAsync(Query).GetAwaiter();
               if (!awaiter.IsCompleted) {
                 State = 0;
@@ -299,7 +299,7 @@ namespace GraphMail {
             // prefix is cut, an index is appended in brackets, and a write adds "=value". For
             // example a write of OAuthScope at index 2 with value x becomes "Scope[2]=x"; a read
             // with no index is just "Scope".
-            if (Owner.oauthClient.e(Query)) {
+            if (Owner.oauthClient.IsOAuthSetting(Query)) {
               requestPath = Query.GetSettingName();
               // The cut uses the length of "OAuth", 5 characters, and does not check that the name
               // really starts with that text.
@@ -391,27 +391,27 @@ namespace GraphMail {
               // Only item attachments carry an embedded message. Any other OData type throws, so
               // asking for these fields on a file attachment fails instead of returning an empty
               // string.
-              if (!currentAttachment.q().Equals("#microsoft.graph.itemAttachment")) throw new GraphMail.CloudMailException2("Error: attachemnt type is " + currentAttachment.q());
+              if (!currentAttachment.GetODataType().Equals("#microsoft.graph.itemAttachment")) throw new GraphMail.CloudMailException2("Error: attachemnt type is " + currentAttachment.GetODataType());
               // An item attachment with no item gives an empty string for every field.
               if (currentAttachment.GetItem() != null) {
                 if (Query.IsNamed("ItemAttachmentFrom")) {
-                  result = currentAttachment.GetItem().aT();
+                  result = currentAttachment.GetItem().GetFrom();
                   break;
                 }
                 if (Query.IsNamed("ItemAttachmentCc")) {
-                  result = currentAttachment.GetItem().O();
+                  result = currentAttachment.GetItem().GetCcRecipients();
                   break;
                 }
                 if (Query.IsNamed("ItemAttachmentSentDate")) {
-                  result = currentAttachment.GetItem().aK();
+                  result = currentAttachment.GetItem().GetSentDateTime();
                   break;
                 }
                 if (Query.IsNamed("ItemAttachmentSubject")) {
-                  result = currentAttachment.GetItem().av();
+                  result = currentAttachment.GetItem().GetSubject();
                   break;
                 }
                 if (Query.IsNamed("ItemAttachmentTo")) {
-                  result = currentAttachment.GetItem().aJ();
+                  result = currentAttachment.GetItem().GetToRecipients();
                   break;
                 }
               }
@@ -426,7 +426,7 @@ namespace GraphMail {
                 result = "";
                 break;
               }
-              result = ((Attachment)Owner.attachments[attachmentIndex]).TA();
+              result = ((Attachment)Owner.attachments[attachmentIndex]).GetJson();
               break;
             }
             // Any name not matched above is passed to the base configuration; its reply becomes
@@ -489,7 +489,7 @@ namespace GraphMail {
             State = -1;
           }
           awaiter.GetResult();
-          Owner.SetAuthorization(Owner.oauthClient.d());
+          Owner.SetAuthorization(Owner.oauthClient.GetAuthorizationHeader());
         }
         catch (Exception ex)
         {

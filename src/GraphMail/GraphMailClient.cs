@@ -102,7 +102,7 @@ namespace GraphMail
 			requestJson = new ContactStore(null, context);
 			responseJson = new ContactStore(null, context);
 			oauthClient = new OAuthClient(null, context, this);
-			oauthClient.k("https://login.microsoftonline.com/common/oauth2/v2.0/authorize", "https://login.microsoftonline.com/common/oauth2/v2.0/token", "offline_access mail.readwrite mail.send user.read");
+			oauthClient.Reset("https://login.microsoftonline.com/common/oauth2/v2.0/authorize", "https://login.microsoftonline.com/common/oauth2/v2.0/token", "offline_access mail.readwrite mail.send user.read");
 		}
 
 		public void SetSelect(string value)
@@ -307,7 +307,7 @@ namespace GraphMail
 
 		public OAuthCore GetOAuthState()
 		{
-			return oauthClient.r();
+			return oauthClient.GetConfig();
 		}
 
 		public override void SetAuthorization(string format)
@@ -624,22 +624,22 @@ namespace GraphMail
 			string address = "";
 			// The name and address fields sit one level below the recipient entry, hence the two
 			// r() calls before walking siblings.
-			FolderInfo child = recipient.r().r();
+			FolderInfo child = recipient.GetFirstChild().GetFirstChild();
 			while (child != null)
 			{
 				// Children whose I() is 5 are skipped both here and in FormatRecipients.
-				if (child.G() != 5)
+				if (child.GetValueType() != 5)
 				{
-					if (child.d().Equals("name"))
+					if (child.GetName().Equals("name"))
 					{
-						name = child.Wq();
+						name = child.GetText();
 					}
-					else if (child.d().Equals("address"))
+					else if (child.GetName().Equals("address"))
 					{
-						address = child.Wq();
+						address = child.GetText();
 					}
 				}
-				child = child.y();
+				child = child.GetNextSibling();
 			}
 			if (addressFormat == 0 && name.Length > 0)
 			{
@@ -651,10 +651,10 @@ namespace GraphMail
 		private string FormatRecipients(FolderInfo recipients)
 		{
 			string result = "";
-			FolderInfo entry = recipients.r();
+			FolderInfo entry = recipients.GetFirstChild();
 			while (entry != null)
 			{
-				if (entry.G() != 5)
+				if (entry.GetValueType() != 5)
 				{
 					// Entries are joined with a bare comma and no space; an empty list gives "".
 					// An entry that formats as "" still adds a comma.
@@ -664,7 +664,7 @@ namespace GraphMail
 					}
 					result += FormatRecipient(entry);
 				}
-				entry = entry.y();
+				entry = entry.GetNextSibling();
 			}
 			return result;
 		}

@@ -60,7 +60,7 @@ SetContentType("application/json");
 requestJson = new JsonDocument(null, config);
 responseJson = new JsonDocument(null, config);
 oauthClient = new OAuthClient(null, config, this);
-oauthClient.k("https://login.microsoftonline.com/common/oauth2/v2.0/authorize", "https://login.microsoftonline.com/common/oauth2/v2.0/token", "offline_access mail.readwrite mail.send user.read");
+oauthClient.Reset("https://login.microsoftonline.com/common/oauth2/v2.0/authorize", "https://login.microsoftonline.com/common/oauth2/v2.0/token", "offline_access mail.readwrite mail.send user.read");
 }
 public void SetCurrentFolderId(String value) {
 currentFolderId = value;
@@ -183,12 +183,12 @@ public byte[] GetBatchBytes() {
 return batchBuffer.ToArray();
 }
 public OAuthConfig GetOAuthState() {
-return oauthClient.r();
+return oauthClient.GetConfig();
 }
 public void SetOutgoingAttachmentStream(int index, AttachmentStream stream) {
 // The index must be below the number of outgoing attachments. Otherwise error 1301 is thrown.
 if (outgoingAttachments.Count <= index) throw new MailException(1301, "Error: Bad Message Attachments size.");
-((MailAttachment2)outgoingAttachments[index]).z(stream);
+((MailAttachment2)outgoingAttachments[index]).SetInputStream(stream);
 }
 public override void SetAccessToken(String value) {
 accessToken = value;
@@ -230,11 +230,11 @@ attachments.Clear();
 categories.Clear();
 folders.Clear();
 messages.Clear();
-requestJson.v();
-responseJson.v();
+requestJson.Reset();
+responseJson.Reset();
 queryParamNames.Clear();
 queryParamValues.Clear();
-oauthClient.k("https://login.microsoftonline.com/common/oauth2/v2.0/authorize", "https://login.microsoftonline.com/common/oauth2/v2.0/token", "offline_access mail.readwrite mail.send user.read");
+oauthClient.Reset("https://login.microsoftonline.com/common/oauth2/v2.0/authorize", "https://login.microsoftonline.com/common/oauth2/v2.0/token", "offline_access mail.readwrite mail.send user.read");
 base.ResetHttpState();
 }
 protected internal override String GetProperty(ConfigQuery query) {
@@ -328,39 +328,39 @@ mimeMessage = query.GetValue();
 }
 else if (query.IsNamed("XPath")) {
 if (query.IsRead()) {
-return responseJson.w();
+return responseJson.GetPath();
 }
-responseJson.u(query.GetValue());
+responseJson.MoveTo(query.GetValue());
 }
 else if (query.IsNamed("XText") && query.IsRead()) {
-return responseJson.t();
+return responseJson.GetText();
 }
 else if (query.IsNamed("XChildCount") && query.IsRead()) {
-return responseJson.L().ToString();
+return responseJson.GetChildCount().ToString();
 }
 else if (query.IsNamed("XChildName") && query.IsRead()) {
 int childIndex = query.GetIndexNumber();
-if (childIndex < 0 || childIndex >= responseJson.L()) return "";
-return ((JsonNode)responseJson.j()[childIndex]).d();
+if (childIndex < 0 || childIndex >= responseJson.GetChildCount()) return "";
+return ((JsonNode)responseJson.GetChildren()[childIndex]).GetName();
 }
 else if (query.IsNamed("XChildXText") && query.IsRead()) {
 int childTextIndex = query.GetIndexNumber();
-if (childTextIndex < 0 || childTextIndex >= responseJson.L()) return "";
-return ((JsonNode)responseJson.j()[childTextIndex]).Wq();
+if (childTextIndex < 0 || childTextIndex >= responseJson.GetChildCount()) return "";
+return ((JsonNode)responseJson.GetChildren()[childTextIndex]).GetText();
 }
 else if (query.IsNamed("XElement") && query.IsRead()) {
-return responseJson.H();
+return responseJson.GetName();
 }
 else if (query.IsNamed("XParent") && query.IsRead()) {
-return responseJson.s();
+return responseJson.GetParentPath();
 }
 else if (query.IsNamed("XSubTree") && query.IsRead()) {
-return responseJson.n();
+return responseJson.GetSubTree();
 }
-else if (oauthClient.M(query)) {
-return oauthClient.H(query);
+else if (oauthClient.IsOwnSetting(query)) {
+return oauthClient.Config(query);
 }
-else if (oauthClient.e(query)) {
+else if (oauthClient.IsOAuthSetting(query)) {
 String oauthSetting = query.GetSettingName();
 // The 5 characters of the "OAuth" prefix come off the name before it is passed to the OAuth
 // client. Any index and value are then added back, as "Name[index]=value".
@@ -371,12 +371,12 @@ oauthSetting = oauthSetting + "[" + query.GetIndexString() + "]";
 if (!query.IsRead()) {
 oauthSetting = oauthSetting + "=" + query.GetValue();
 }
-return oauthClient.H(new ConfigQuery(oauthSetting));
+return oauthClient.Config(new ConfigQuery(oauthSetting));
 }
 else if (query.IsNamed("LogLevel")) {
 // A LogLevel write goes to the OAuth client as well, so both share one logging level.
 if (query.IsRead()) return base.GetProperty(query);
-oauthClient.H(query);
+oauthClient.Config(query);
 return base.GetProperty(query);
 }
 else if (query.IsNamed("IncludeNestedItemAttachments")) {
@@ -393,19 +393,19 @@ if (itemIndex < 0 || itemIndex >= attachments.Count) return "";
 MailAttachment2 itemAttachment = (MailAttachment2)attachments[itemIndex];
 // The ItemAttachment properties only apply to item attachments. Any other type throws instead of
 // returning an empty string.
-if (!itemAttachment.q().Equals("#microsoft.graph.itemAttachment")) throw new MailException("Error: attachemnt type is " + itemAttachment.q());
-if (itemAttachment.TV() != null) {
-if (query.IsNamed("ItemAttachmentFrom")) return itemAttachment.TV().aT();
-if (query.IsNamed("ItemAttachmentCc")) return itemAttachment.TV().O();
-if (query.IsNamed("ItemAttachmentSentDate")) return itemAttachment.TV().aK();
-if (query.IsNamed("ItemAttachmentSubject")) return itemAttachment.TV().av();
-if (query.IsNamed("ItemAttachmentTo")) return itemAttachment.TV().aJ();
+if (!itemAttachment.GetODataType().Equals("#microsoft.graph.itemAttachment")) throw new MailException("Error: attachemnt type is " + itemAttachment.GetODataType());
+if (itemAttachment.GetItemMessage() != null) {
+if (query.IsNamed("ItemAttachmentFrom")) return itemAttachment.GetItemMessage().GetFrom();
+if (query.IsNamed("ItemAttachmentCc")) return itemAttachment.GetItemMessage().GetCcRecipients();
+if (query.IsNamed("ItemAttachmentSentDate")) return itemAttachment.GetItemMessage().GetSentDateTime();
+if (query.IsNamed("ItemAttachmentSubject")) return itemAttachment.GetItemMessage().GetSubject();
+if (query.IsNamed("ItemAttachmentTo")) return itemAttachment.GetItemMessage().GetToRecipients();
 }
 }
 else if (query.IsNamed("AttachmentJSON") && query.IsRead()) {
 int jsonIndex = query.GetIndexNumber();
 if (jsonIndex < 0 || jsonIndex >= attachments.Count) return "";
-return ((MailAttachment2)attachments[jsonIndex]).TA();
+return ((MailAttachment2)attachments[jsonIndex]).GetJson();
 }
 else {
 return base.GetProperty(query);
@@ -418,8 +418,8 @@ return "";
 /// the token in the base class, which GetAccessToken reads, but not the local accessToken field.
 /// </summary>
 public void RefreshAccessToken() {
-oauthClient.k(true);
-base.SetAccessToken(oauthClient.d());
+oauthClient.Refresh(true);
+base.SetAccessToken(oauthClient.GetAuthorizationHeader());
 }
 public void ListMessages(String folderId, String filter) {
 // An empty folder id lists messages across the whole mailbox (request 0). Otherwise only that
@@ -502,41 +502,41 @@ if (MailUtils.IsNullOrEmpty(messageId)) throw new MailException(1301, "Error: Th
 // its source is tried in order: stream, then file path, then bytes.
 if (localFile.Length > 0) {
 attachment = new MailAttachment2();
-attachment.A("#microsoft.graph.fileAttachment");
-attachment.L(name);
-attachment.v(localFile);
+attachment.SetODataType("#microsoft.graph.fileAttachment");
+attachment.SetName(name);
+attachment.SetLocalFile(localFile);
 file = new FileHandle(localFile);
 size = file.GetLength();
-attachment.s(2);
+attachment.SetSourceKind(2);
 }
 else {
 if (outgoingAttachments.Count == 0) throw new MailException(1301, "Error: The local file and attachment is null.");
 attachment = (MailAttachment2)outgoingAttachments[0];
-if (attachment.Tl() != null) {
+if (attachment.GetInputStream() != null) {
 try {
 // If reading the stream size fails, the size stays 0 and the file path and then the bytes are
 // tried next. With neither of them set, the error is reported.
-size = attachment.Tl().GetLength();
-attachment.s(1);
+size = attachment.GetInputStream().GetLength();
+attachment.SetSourceKind(1);
 }
 catch (Exception sizeError) {
-if (attachment.TM().Length == 0 && (attachment.TW() == null || attachment.TW().Length == 0)) throw new MailException(sizeError);
+if (attachment.GetLocalFile().Length == 0 && (attachment.GetContentBytes() == null || attachment.GetContentBytes().Length == 0)) throw new MailException(sizeError);
 }
 }
-if (size == 0 && attachment.TM().Length > 0) {
-file = new FileHandle(attachment.TM());
+if (size == 0 && attachment.GetLocalFile().Length > 0) {
+file = new FileHandle(attachment.GetLocalFile());
 // A file path that does not exist is ignored here, and the in-memory bytes are tried instead.
 if (!file.Exists()) {
 file = null;
 }
 else {
 size = file.GetLength();
-attachment.s(2);
+attachment.SetSourceKind(2);
 }
 }
-if (size == 0 && attachment.TW() != null && attachment.TW().Length != 0) {
-size = attachment.TW().Length;
-attachment.s(3);
+if (size == 0 && attachment.GetContentBytes() != null && attachment.GetContentBytes().Length != 0) {
+size = attachment.GetContentBytes().Length;
+attachment.SetSourceKind(3);
 }
 }
 // This check applies only when a local path was given and opened as a file above.
@@ -544,8 +544,8 @@ if (file != null && !file.Exists()) throw new MailException(1301, "Error: The in
 // The limit is 157286400 bytes (150 MB). Checking it before the cast to int also keeps the size
 // within int range.
 if (size > 150 * 1024 * 1024) throw new MailException(1301, "Error: The input file is too large, the max file size is 150M.");
-attachment.u((int)size);
-attachment.sj(attachment.TM());
+attachment.SetSize((int)size);
+attachment.ResolveContentType(attachment.GetLocalFile());
 // Up to attachmentSimpleUploadLimit bytes (2097152 by default), the content is posted inline.
 // Anything larger uses an upload session.
 if (size > attachmentSimpleUploadLimit) {
@@ -572,9 +572,9 @@ ExecuteRequest(13);
 }
 
 MailAttachment2 itemAttachment = new MailAttachment2();
-itemAttachment.A("#microsoft.graph.itemAttachment");
-itemAttachment.y(itemMessageId);
-itemAttachment.n(itemJson);
+itemAttachment.SetODataType("#microsoft.graph.itemAttachment");
+itemAttachment.SetItemMessageId(itemMessageId);
+itemAttachment.SetItemJson(itemJson);
 BuildRequestUrl(14, messageId);
 ExecuteRequest(14, itemAttachment);
 }
@@ -943,9 +943,9 @@ ExecuteRequest(request, arg1, null);
 private void ExecuteRequest(int request, Object arg1, Object arg2) {
 // When no access token is held and the two OAuth checks pass, a token is obtained before the
 // request and given to the base class.
-if (oauthClient.H() && oauthClient.y() && MailUtils.IsNullOrEmpty(accessToken)) {
-oauthClient.k(false);
-base.SetAccessToken(oauthClient.d());
+if (oauthClient.IsEnabled() && oauthClient.CanGetToken() && MailUtils.IsNullOrEmpty(accessToken)) {
+oauthClient.Refresh(false);
+base.SetAccessToken(oauthClient.GetAuthorizationHeader());
 }
 switch (request) {
 case 0:
@@ -955,19 +955,19 @@ SetOtherHeaders(!MailUtils.IsNullOrEmpty(preferHeader) ? "Prefer:" + preferHeade
 Send(1);
 ParseResponse();
 // With no nextLink the saved link is cleared, so the next call starts from page one.
-if (responseJson.d("/json/@odata.nextLink")) {
-messagesNextLink = responseJson.t();
+if (responseJson.TryMoveTo("/json/@odata.nextLink")) {
+messagesNextLink = responseJson.GetText();
 }
 else {
 messagesNextLink = "";
 }
-responseJson.u("/json/value");
-JsonNode messageNode = responseJson.I().r();
+responseJson.MoveTo("/json/value");
+JsonNode messageNode = responseJson.GetCurrent().GetFirstChild();
 while (messageNode != null) {
 MailMessage listedMessage = ParseMessage(messageNode);
 messages.Add(listedMessage);
-messageNode = messageNode.y();
-FireMessageList(listedMessage.au(), listedMessage.av(), listedMessage.af(), listedMessage.aM(), listedMessage.aK(), listedMessage.n(), listedMessage.v(), listedMessage.f(), listedMessage.e());
+messageNode = messageNode.GetNextSibling();
+FireMessageList(listedMessage.GetId(), listedMessage.GetSubject(), listedMessage.GetSender(), listedMessage.GetReceivedDateTime(), listedMessage.GetSentDateTime(), listedMessage.HasAttachments(), listedMessage.GetContentType(), listedMessage.GetContent(), listedMessage.GetBodyPreview());
 }
 break;
 case 2:
@@ -977,22 +977,22 @@ int deltaPageSize = (int)arg1;
 SetOtherHeaders(deltaPageSize > 0 ? "Prefer: odata.maxpagesize=" + deltaPageSize.ToString() : "");
 Send(1);
 ParseResponse();
-if (responseJson.d("/json/@odata.nextLink")) {
-deltaNextLink = responseJson.t();
+if (responseJson.TryMoveTo("/json/@odata.nextLink")) {
+deltaNextLink = responseJson.GetText();
 }
 else {
 deltaNextLink = "";
 }
 // Both links are reset on every delta page. Only the last page carries a deltaLink, for the next
 // round of changes.
-if (responseJson.d("/json/@odata.deltaLink")) {
-deltaLink = responseJson.t();
+if (responseJson.TryMoveTo("/json/@odata.deltaLink")) {
+deltaLink = responseJson.GetText();
 }
 else {
 deltaLink = "";
 }
-responseJson.u("/json/value");
-for (JsonNode deltaNode = responseJson.I().r(); deltaNode != null; deltaNode = deltaNode.y()) {
+responseJson.MoveTo("/json/value");
+for (JsonNode deltaNode = responseJson.GetCurrent().GetFirstChild(); deltaNode != null; deltaNode = deltaNode.GetNextSibling()) {
 messages.Add(ParseMessage(deltaNode));
 }
 break;
@@ -1000,26 +1000,26 @@ case 3:
 SetRequestData(MailUtils.EncodeUtf8(BuildMessageJson()));
 Send(2);
 ParseResponse();
-responseJson.u("/json");
-messages.Insert(0, ParseMessage(responseJson.I()));
+responseJson.MoveTo("/json");
+messages.Insert(0, ParseMessage(responseJson.GetCurrent()));
 break;
 case 4:
 case 5:
 case 6:
 Send(2);
 ParseResponse();
-responseJson.u("/json");
-messages.Insert(0, ParseMessage(responseJson.I()));
+responseJson.MoveTo("/json");
+messages.Insert(0, ParseMessage(responseJson.GetCurrent()));
 break;
 case 7:
 SetOtherHeaders(!MailUtils.IsNullOrEmpty(preferHeader) ? "Prefer:" + preferHeader : "");
 Send(1);
 ParseResponse();
-responseJson.u("/json");
-MailMessage fetchedMessage = ParseMessage(responseJson.I());
+responseJson.MoveTo("/json");
+MailMessage fetchedMessage = ParseMessage(responseJson.GetCurrent());
 // Any older copy with the same id is removed first, so the list holds one entry per id and the
 // newest is first.
-RemoveMessage(fetchedMessage.au());
+RemoveMessage(fetchedMessage.GetId());
 messages.Insert(0, fetchedMessage);
 break;
 case 38:
@@ -1043,59 +1043,59 @@ SetVerbOverride("");
 }
 
 ParseResponse();
-responseJson.u("/json");
-MailMessage savedMessage = ParseMessage(responseJson.I());
-RemoveMessage(savedMessage.au());
+responseJson.MoveTo("/json");
+MailMessage savedMessage = ParseMessage(responseJson.GetCurrent());
+RemoveMessage(savedMessage.GetId());
 messages.Insert(0, savedMessage);
 break;
 case 9:
 Send(6);
 break;
 case 10:
-requestJson.v();
-requestJson.p();
-requestJson.u("destinationId", (String)arg1, JsonDocument.ValueString);
-requestJson.q();
-SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+requestJson.Reset();
+requestJson.StartObject();
+requestJson.WriteMember("destinationId", (String)arg1, JsonDocument.ValueString);
+requestJson.EndObject();
+SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
 Send(2);
 ParseResponse();
-responseJson.u("/json");
-messages.Insert(0, ParseMessage(responseJson.I()));
+responseJson.MoveTo("/json");
+messages.Insert(0, ParseMessage(responseJson.GetCurrent()));
 break;
 case 11:
-requestJson.v();
-requestJson.p();
-requestJson.u("destinationId", (String)arg1, JsonDocument.ValueString);
-requestJson.q();
-SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+requestJson.Reset();
+requestJson.StartObject();
+requestJson.WriteMember("destinationId", (String)arg1, JsonDocument.ValueString);
+requestJson.EndObject();
+SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
 Send(2);
 ParseResponse();
-responseJson.u("/json");
-messages.Insert(0, ParseMessage(responseJson.I()));
+responseJson.MoveTo("/json");
+messages.Insert(0, ParseMessage(responseJson.GetCurrent()));
 break;
 case 12:
-requestJson.v();
-SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+requestJson.Reset();
+SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
 Send(2);
 break;
 case 13:
 Send(1);
 ParseResponse();
 attachments.Clear();
-responseJson.u("/json/value");
+responseJson.MoveTo("/json/value");
 // Each listing call replaces the attachment list. Message listings, by contrast, add to theirs.
-JsonNode attachmentNode = responseJson.I().r();
+JsonNode attachmentNode = responseJson.GetCurrent().GetFirstChild();
 while (attachmentNode != null) {
 MailAttachment2 listedAttachment = ParseAttachment(attachmentNode);
 attachments.Add(listedAttachment);
-attachmentNode = attachmentNode.y();
-FireAttachmentList(listedAttachment.c(), listedAttachment.TT(), listedAttachment.Tx(), listedAttachment.G(), listedAttachment.TW(), listedAttachment.n(), listedAttachment.e(), listedAttachment.A(), listedAttachment.k());
+attachmentNode = attachmentNode.GetNextSibling();
+FireAttachmentList(listedAttachment.GetId(), listedAttachment.GetName(), listedAttachment.GetContentType(), listedAttachment.GetContentLocation(), listedAttachment.GetContentBytes(), listedAttachment.GetContentId(), listedAttachment.GetLastModifiedDateTime(), listedAttachment.IsInline(), listedAttachment.GetSize());
 }
 break;
 case 14:
 MailAttachment2 newAttachment = (MailAttachment2)arg1;
 String contentBytes = "";
-int sourceType = newAttachment.M();
+int sourceType = newAttachment.GetSourceKind();
 // Source kind 1 reads the stream to its end in 4096-byte blocks. An IOException stops the request,
 // so a partly read stream is never sent.
 if (sourceType == 1) {
@@ -1103,13 +1103,13 @@ BinaryBuffer streamBuffer = new BinaryBuffer();
 byte[] readBuffer = new byte[4096];
 int bytesRead = 0;
 try {
-while ((bytesRead = newAttachment.Tl().ReadFully(readBuffer)) != -1) {
+while ((bytesRead = newAttachment.GetInputStream().ReadFully(readBuffer)) != -1) {
 streamBuffer.Append(readBuffer, 0, bytesRead);
 }
 
 // The caller's stream is closed only when CloseStreamAfterTransfer is true. Otherwise it stays
 // open for the caller.
-if (closeStreamAfterTransfer) newAttachment.Tl().Close();
+if (closeStreamAfterTransfer) newAttachment.GetInputStream().Close();
 }
 catch (IOException readError) {
 throw new MailException(readError);
@@ -1117,84 +1117,84 @@ throw new MailException(readError);
 contentBytes = MailUtils.Base64Encode(streamBuffer.ToArray());
 }
 else if (sourceType == 3) {
-contentBytes = MailUtils.Base64Encode(newAttachment.TW());
+contentBytes = MailUtils.Base64Encode(newAttachment.GetContentBytes());
 }
 else {
-contentBytes = MailUtils.Base64Encode(Base64Helper.gv(newAttachment.TM()));
+contentBytes = MailUtils.Base64Encode(Base64Helper.Read(newAttachment.GetLocalFile()));
 }
 
-requestJson.v();
-if (newAttachment.q().Equals("#microsoft.graph.itemAttachment")) {
+requestJson.Reset();
+if (newAttachment.GetODataType().Equals("#microsoft.graph.itemAttachment")) {
 // When there is no item message id but there is raw item JSON, that JSON is sent as the whole
 // request body.
-if (MailUtils.IsNullOrEmpty(newAttachment.I()) && !MailUtils.IsNullOrEmpty(newAttachment.TY())) {
-requestJson.M(newAttachment.TY());
+if (MailUtils.IsNullOrEmpty(newAttachment.GetItemMessageId()) && !MailUtils.IsNullOrEmpty(newAttachment.GetItemJson())) {
+requestJson.SetOutput(newAttachment.GetItemJson());
 }
 else {
 // This assumes messages[0] is the item message. AddItemAttachment fetches it with request 7 just
 // before, and that request inserts at index 0. Changing that order would attach the wrong message.
 MailMessage sourceMessage = (MailMessage)messages[0];
-requestJson.p();
-requestJson.u("@odata.type", newAttachment.q(), JsonDocument.ValueString);
-requestJson.u("name", sourceMessage.av(), JsonDocument.ValueString);
-requestJson.b("item");
+requestJson.StartObject();
+requestJson.WriteMember("@odata.type", newAttachment.GetODataType(), JsonDocument.ValueString);
+requestJson.WriteMember("name", sourceMessage.GetSubject(), JsonDocument.ValueString);
+requestJson.WriteName("item");
 String itemJson = "{\"@odata.type\":\"microsoft.graph.message\",";
 // The item body is the source message's raw JSON, from its "id" key to its last closing brace,
 // placed after an injected @odata.type entry.
-int idStart = sourceMessage.ae().IndexOf("\"id\"", StringComparison.Ordinal);
-int bodyEnd = sourceMessage.ae().LastIndexOf("}", StringComparison.Ordinal);
-itemJson += MailUtils.SubstringRange(sourceMessage.ae(), idStart, bodyEnd);
-if (newAttachment.TY().Length > 0) {
-itemJson = itemJson + "," + newAttachment.TY();
+int idStart = sourceMessage.GetJson().IndexOf("\"id\"", StringComparison.Ordinal);
+int bodyEnd = sourceMessage.GetJson().LastIndexOf("}", StringComparison.Ordinal);
+itemJson += MailUtils.SubstringRange(sourceMessage.GetJson(), idStart, bodyEnd);
+if (newAttachment.GetItemJson().Length > 0) {
+itemJson = itemJson + "," + newAttachment.GetItemJson();
 }
 
 if (includeNestedItemAttachments) {
 itemJson += ",";
 // This reads the attachment list that request 13 left in responseJson. It only works if
 // AddItemAttachment's listing call is the last response parsed before this one.
-responseJson.u("/json/value");
-String nestedAttachments = MailUtils.SubstringRange(responseJson.O(), responseJson.I().ibm, responseJson.I().s);
+responseJson.MoveTo("/json/value");
+String nestedAttachments = MailUtils.SubstringRange(responseJson.GetSource(), responseJson.GetCurrent().start, responseJson.GetCurrent().end);
 itemJson = itemJson + "\"attachments\":" + nestedAttachments;
 }
 
 itemJson += "}";
-requestJson.s(itemJson, 6);
-requestJson.q();
+requestJson.WriteValue(itemJson, 6);
+requestJson.EndObject();
 }
 }
 else {
-requestJson.p();
-requestJson.u("@odata.type", "#microsoft.graph.fileAttachment", JsonDocument.ValueString);
-requestJson.u("name", newAttachment.TT(), JsonDocument.ValueString);
-requestJson.u("contentBytes", contentBytes, JsonDocument.ValueString);
-requestJson.u("contentType", newAttachment.Tx(), JsonDocument.ValueString);
-if (newAttachment.n().Length > 0) {
-requestJson.u("contentId", newAttachment.n(), JsonDocument.ValueString);
+requestJson.StartObject();
+requestJson.WriteMember("@odata.type", "#microsoft.graph.fileAttachment", JsonDocument.ValueString);
+requestJson.WriteMember("name", newAttachment.GetName(), JsonDocument.ValueString);
+requestJson.WriteMember("contentBytes", contentBytes, JsonDocument.ValueString);
+requestJson.WriteMember("contentType", newAttachment.GetContentType(), JsonDocument.ValueString);
+if (newAttachment.GetContentId().Length > 0) {
+requestJson.WriteMember("contentId", newAttachment.GetContentId(), JsonDocument.ValueString);
 }
 
-if (newAttachment.A()) {
+if (newAttachment.IsInline()) {
 // isInline is written only when it is true, so the service default applies otherwise.
-requestJson.u("isInline", newAttachment.A().ToString(), JsonDocument.ValueBoolean);
+requestJson.WriteMember("isInline", newAttachment.IsInline().ToString(), JsonDocument.ValueBoolean);
 }
 
-requestJson.q();
+requestJson.EndObject();
 }
 
-SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
 Send(2);
 ParseResponse();
-responseJson.u("/json");
-newAttachment = ParseAttachment(responseJson.I());
+responseJson.MoveTo("/json");
+newAttachment = ParseAttachment(responseJson.GetCurrent());
 // The server's copy replaces any cached attachment with the same id.
-RemoveAttachment(newAttachment.c());
+RemoveAttachment(newAttachment.GetId());
 attachments.Insert(0, newAttachment);
 break;
 case 15:
 Send(1);
 ParseResponse();
-responseJson.u("/json");
-MailAttachment2 fetchedAttachment = ParseAttachment(responseJson.I());
-RemoveAttachment(fetchedAttachment.c());
+responseJson.MoveTo("/json");
+MailAttachment2 fetchedAttachment = ParseAttachment(responseJson.GetCurrent());
+RemoveAttachment(fetchedAttachment.GetId());
 attachments.Insert(0, fetchedAttachment);
 break;
 case 16:
@@ -1204,43 +1204,43 @@ case 17:
 Send(1);
 ParseResponse();
 categories.Clear();
-responseJson.u("/json/value");
-JsonNode categoryNode = responseJson.I().r();
+responseJson.MoveTo("/json/value");
+JsonNode categoryNode = responseJson.GetCurrent().GetFirstChild();
 while (categoryNode != null) {
 MailCategory listedCategory = ParseCategory(categoryNode);
 categories.Add(listedCategory);
-categoryNode = categoryNode.y();
-FireCategoryList(listedCategory.u(), listedCategory.j(), listedCategory.s());
+categoryNode = categoryNode.GetNextSibling();
+FireCategoryList(listedCategory.GetId(), listedCategory.GetDisplayName(), listedCategory.GetColor());
 }
 break;
 case 18:
-requestJson.v();
-requestJson.p();
-requestJson.u("displayName", (String)arg1, JsonDocument.ValueString);
-requestJson.u("color", (String)arg2, JsonDocument.ValueString);
-requestJson.q();
-SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+requestJson.Reset();
+requestJson.StartObject();
+requestJson.WriteMember("displayName", (String)arg1, JsonDocument.ValueString);
+requestJson.WriteMember("color", (String)arg2, JsonDocument.ValueString);
+requestJson.EndObject();
+SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
 Send(2);
 ParseResponse();
-responseJson.u("/json");
-MailCategory createdCategory = ParseCategory(responseJson.I());
-RemoveCategory(createdCategory.u());
+responseJson.MoveTo("/json");
+MailCategory createdCategory = ParseCategory(responseJson.GetCurrent());
+RemoveCategory(createdCategory.GetId());
 categories.Insert(0, createdCategory);
 break;
 case 19:
 Send(1);
 ParseResponse();
-responseJson.u("/json");
-MailCategory fetchedCategory = ParseCategory(responseJson.I());
-RemoveCategory(fetchedCategory.u());
+responseJson.MoveTo("/json");
+MailCategory fetchedCategory = ParseCategory(responseJson.GetCurrent());
+RemoveCategory(fetchedCategory.GetId());
 categories.Insert(0, fetchedCategory);
 break;
 case 20:
-requestJson.v();
-requestJson.p();
-requestJson.u("color", (String)arg1, JsonDocument.ValueString);
-requestJson.q();
-SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+requestJson.Reset();
+requestJson.StartObject();
+requestJson.WriteMember("color", (String)arg1, JsonDocument.ValueString);
+requestJson.EndObject();
+SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
 try {
 SetVerbOverride("PATCH");
 Send(2);
@@ -1250,9 +1250,9 @@ SetVerbOverride("");
 }
 
 ParseResponse();
-responseJson.u("/json");
-MailCategory updatedCategory = ParseCategory(responseJson.I());
-RemoveCategory(updatedCategory.u());
+responseJson.MoveTo("/json");
+MailCategory updatedCategory = ParseCategory(responseJson.GetCurrent());
+RemoveCategory(updatedCategory.GetId());
 categories.Insert(0, updatedCategory);
 break;
 case 21:
@@ -1262,19 +1262,19 @@ case 22:
 case 23:
 Send(1);
 ParseResponse();
-if (responseJson.d("/json/@odata.nextLink")) {
-foldersNextLink = responseJson.t();
+if (responseJson.TryMoveTo("/json/@odata.nextLink")) {
+foldersNextLink = responseJson.GetText();
 }
 else {
 foldersNextLink = "";
 }
-responseJson.u("/json/value");
-JsonNode folderNode = responseJson.I().r();
+responseJson.MoveTo("/json/value");
+JsonNode folderNode = responseJson.GetCurrent().GetFirstChild();
 while (folderNode != null) {
 MailFolder listedFolder = ParseFolder(folderNode);
 folders.Add(listedFolder);
-folderNode = folderNode.y();
-FireFolderList(listedFolder.y(), listedFolder.n(), listedFolder.c(), listedFolder.k(), listedFolder.f(), listedFolder.O());
+folderNode = folderNode.GetNextSibling();
+FireFolderList(listedFolder.GetId(), listedFolder.GetDisplayName(), listedFolder.GetParentFolderId(), listedFolder.GetChildFolderCount(), listedFolder.GetUnreadItemCount(), listedFolder.GetTotalItemCount());
 }
 break;
 case 24:
@@ -1282,49 +1282,49 @@ int folderDeltaPageSize = (int)arg1;
 SetOtherHeaders(folderDeltaPageSize > 0 ? "Prefer: odata.maxpagesize=" + folderDeltaPageSize.ToString() : "");
 Send(1);
 ParseResponse();
-if (responseJson.d("/json/@odata.nextLink")) {
-deltaNextLink = responseJson.t();
+if (responseJson.TryMoveTo("/json/@odata.nextLink")) {
+deltaNextLink = responseJson.GetText();
 }
 else {
 deltaNextLink = "";
 }
-if (responseJson.d("/json/@odata.deltaLink")) {
-deltaLink = responseJson.t();
+if (responseJson.TryMoveTo("/json/@odata.deltaLink")) {
+deltaLink = responseJson.GetText();
 }
 else {
 deltaLink = "";
 }
-responseJson.u("/json/value");
-for (JsonNode folderDeltaNode = responseJson.I().r(); folderDeltaNode != null; folderDeltaNode = folderDeltaNode.y()) {
+responseJson.MoveTo("/json/value");
+for (JsonNode folderDeltaNode = responseJson.GetCurrent().GetFirstChild(); folderDeltaNode != null; folderDeltaNode = folderDeltaNode.GetNextSibling()) {
 folders.Add(ParseFolder(folderDeltaNode));
 }
 break;
 case 25:
 case 26:
-requestJson.v();
-requestJson.p();
-requestJson.u("displayName", (String)arg1, JsonDocument.ValueString);
-requestJson.q();
-SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+requestJson.Reset();
+requestJson.StartObject();
+requestJson.WriteMember("displayName", (String)arg1, JsonDocument.ValueString);
+requestJson.EndObject();
+SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
 Send(2);
 ParseResponse();
-responseJson.u("/json");
-folders.Insert(0, ParseFolder(responseJson.I()));
+responseJson.MoveTo("/json");
+folders.Insert(0, ParseFolder(responseJson.GetCurrent()));
 break;
 case 27:
 Send(1);
 ParseResponse();
-responseJson.u("/json");
-MailFolder fetchedFolder = ParseFolder(responseJson.I());
-RemoveFolder(fetchedFolder.y());
+responseJson.MoveTo("/json");
+MailFolder fetchedFolder = ParseFolder(responseJson.GetCurrent());
+RemoveFolder(fetchedFolder.GetId());
 folders.Insert(0, fetchedFolder);
 break;
 case 28:
-requestJson.v();
-requestJson.p();
-requestJson.u("displayName", (String)arg1, JsonDocument.ValueString);
-requestJson.q();
-SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+requestJson.Reset();
+requestJson.StartObject();
+requestJson.WriteMember("displayName", (String)arg1, JsonDocument.ValueString);
+requestJson.EndObject();
+SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
 try {
 SetVerbOverride("PATCH");
 Send(2);
@@ -1334,25 +1334,25 @@ SetVerbOverride("");
 }
 
 ParseResponse();
-responseJson.u("/json");
-MailFolder renamedFolder = ParseFolder(responseJson.I());
-RemoveFolder(renamedFolder.y());
+responseJson.MoveTo("/json");
+MailFolder renamedFolder = ParseFolder(responseJson.GetCurrent());
+RemoveFolder(renamedFolder.GetId());
 folders.Insert(0, renamedFolder);
 break;
 case 30:
-requestJson.v();
-requestJson.p();
-requestJson.u("destinationId", (String)arg1, JsonDocument.ValueString);
-requestJson.q();
-SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+requestJson.Reset();
+requestJson.StartObject();
+requestJson.WriteMember("destinationId", (String)arg1, JsonDocument.ValueString);
+requestJson.EndObject();
+SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
 Send(2);
 break;
 case 31:
-requestJson.v();
-requestJson.p();
-requestJson.u("destinationId", (String)arg1, JsonDocument.ValueString);
-requestJson.q();
-SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+requestJson.Reset();
+requestJson.StartObject();
+requestJson.WriteMember("destinationId", (String)arg1, JsonDocument.ValueString);
+requestJson.EndObject();
+SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
 Send(2);
 break;
 case 29:
@@ -1360,13 +1360,13 @@ Send(6);
 break;
 case 32:
 String messageJson = BuildMessageJson();
-requestJson.v();
-requestJson.p();
-requestJson.u("message", messageJson, 6);
+requestJson.Reset();
+requestJson.StartObject();
+requestJson.WriteMember("message", messageJson, 6);
 // The boolean is written as raw text (ValueBoolean), not as a quoted string.
-requestJson.u("saveToSentItems", "" + arg1, JsonDocument.ValueBoolean);
-requestJson.q();
-SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+requestJson.WriteMember("saveToSentItems", "" + arg1, JsonDocument.ValueBoolean);
+requestJson.EndObject();
+SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
 Send(2);
 break;
 case 40:
@@ -1393,13 +1393,13 @@ if (forwardComment.Length == 0) {
 if (bodyContent.Length > 0) forwardComment = bodyContent;
 forwardMessageJson = BuildMessageJson(true, true);
 }
-requestJson.v();
-requestJson.p();
+requestJson.Reset();
+requestJson.StartObject();
 WriteString(requestJson, "comment", forwardComment);
 WriteAddressList(requestJson, "toRecipients", (String)arg2);
-if (forwardMessageJson.Length > 0) requestJson.u("message", forwardMessageJson, 6);
-requestJson.q();
-SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+if (forwardMessageJson.Length > 0) requestJson.WriteMember("message", forwardMessageJson, 6);
+requestJson.EndObject();
+SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
 Send(2);
 break;
 case 34:
@@ -1412,12 +1412,12 @@ if (replyComment.Length == 0) {
 if (bodyContent.Length > 0) replyComment = bodyContent;
 replyMessageJson = BuildMessageJson(true);
 }
-requestJson.v();
-requestJson.p();
-requestJson.u("comment", replyComment, JsonDocument.ValueString);
-if (replyMessageJson.Length > 0) requestJson.u("message", replyMessageJson, 6);
-requestJson.q();
-SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+requestJson.Reset();
+requestJson.StartObject();
+requestJson.WriteMember("comment", replyComment, JsonDocument.ValueString);
+if (replyMessageJson.Length > 0) requestJson.WriteMember("message", replyMessageJson, 6);
+requestJson.EndObject();
+SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
 Send(2);
 break;
 case 37:
@@ -1431,31 +1431,31 @@ break;
 case 39:
 int offset = 0;
 MailAttachment2 uploadAttachment = (MailAttachment2)arg1;
-requestJson.v();
-requestJson.p();
-requestJson.b("AttachmentItem");
-requestJson.p();
-requestJson.u("attachmentType", "file", JsonDocument.ValueString);
-requestJson.u("name", uploadAttachment.TT(), JsonDocument.ValueString);
-requestJson.u("size", uploadAttachment.k().ToString(), 3);
-requestJson.u("contentType", uploadAttachment.Tx(), JsonDocument.ValueString);
-if (uploadAttachment.n().Length > 0) {
-requestJson.u("contentId", uploadAttachment.n(), JsonDocument.ValueString);
+requestJson.Reset();
+requestJson.StartObject();
+requestJson.WriteName("AttachmentItem");
+requestJson.StartObject();
+requestJson.WriteMember("attachmentType", "file", JsonDocument.ValueString);
+requestJson.WriteMember("name", uploadAttachment.GetName(), JsonDocument.ValueString);
+requestJson.WriteMember("size", uploadAttachment.GetSize().ToString(), 3);
+requestJson.WriteMember("contentType", uploadAttachment.GetContentType(), JsonDocument.ValueString);
+if (uploadAttachment.GetContentId().Length > 0) {
+requestJson.WriteMember("contentId", uploadAttachment.GetContentId(), JsonDocument.ValueString);
 }
 
-if (uploadAttachment.A()) {
-requestJson.u("isInline", uploadAttachment.A().ToString(), JsonDocument.ValueBoolean);
+if (uploadAttachment.IsInline()) {
+requestJson.WriteMember("isInline", uploadAttachment.IsInline().ToString(), JsonDocument.ValueBoolean);
 }
 
-requestJson.q();
-requestJson.q();
-SetRequestData(MailUtils.EncodeUtf8(requestJson.r()));
+requestJson.EndObject();
+requestJson.EndObject();
+SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
 Send(2);
 ParseResponse();
 // Chunk requests are sent to the session's uploadUrl, not to the Graph base URL. With no uploadUrl
 // there is nowhere to send them, so the upload stops here.
-if (responseJson.d("/json/uploadUrl")) {
-SetUrl(responseJson.t());
+if (responseJson.TryMoveTo("/json/uploadUrl")) {
+SetUrl(responseJson.GetText());
 }
 else {
 throw new MailException(1301, "Create upload session failed.");
@@ -1467,14 +1467,14 @@ AttachmentStream uploadStream = null;
 try {
 // Source kinds match those set in AddFileAttachment: 1 is a caller stream, 3 is an in-memory byte
 // array, and anything else is a local file path.
-if (uploadAttachment.M() == 1) {
-uploadStream = uploadAttachment.Tl();
+if (uploadAttachment.GetSourceKind() == 1) {
+uploadStream = uploadAttachment.GetInputStream();
 }
-else if (uploadAttachment.M() == 3) {
-uploadStream = new ByteArrayStream(uploadAttachment.TW());
+else if (uploadAttachment.GetSourceKind() == 3) {
+uploadStream = new ByteArrayStream(uploadAttachment.GetContentBytes());
 }
 else {
-uploadStream = new ReadAheadStream(new FileContentStream(uploadAttachment.TM()));
+uploadStream = new ReadAheadStream(new FileContentStream(uploadAttachment.GetLocalFile()));
 }
 }
 catch (IOException openError) {
@@ -1482,15 +1482,15 @@ throw new MailException(openError);
 }
 
 try {
-while (offset < uploadAttachment.k()) {
+while (offset < uploadAttachment.GetSize()) {
 int chunkRead = 0;
 // Each chunk is attachmentFragmentSize bytes except the last, which takes the remainder. With the
 // 2097152 default and a 5000000-byte file, the chunks start at 0, 2097152 and 4194304, and the
 // last one is 805696 bytes long.
-int chunkLength = (offset + attachmentFragmentSize) < uploadAttachment.k() ? attachmentFragmentSize : uploadAttachment.k() - offset;
+int chunkLength = (offset + attachmentFragmentSize) < uploadAttachment.GetSize() ? attachmentFragmentSize : uploadAttachment.GetSize() - offset;
 // The header range is inclusive at both ends. For the last chunk in that example it reads "bytes
 // 4194304-4999999/5000000".
-String contentRange = "Content-Range:bytes " + offset.ToString() + "-" + (offset + chunkLength - 1).ToString() + "/" + uploadAttachment.k().ToString();
+String contentRange = "Content-Range:bytes " + offset.ToString() + "-" + (offset + chunkLength - 1).ToString() + "/" + uploadAttachment.GetSize().ToString();
 try {
 chunkRead = uploadStream.ReadFully(chunk, 0, chunkLength);
 }
@@ -1519,24 +1519,24 @@ SetOtherHeaders("");
 ParseResponse();
 // This stops after the chunk that reached the end of the data, so no request with zero length or a
 // negative range is ever sent.
-if (offset + attachmentFragmentSize >= uploadAttachment.k()) {
+if (offset + attachmentFragmentSize >= uploadAttachment.GetSize()) {
 break;
 }
 
-if (responseJson.d("/json/nextExpectedRanges/[1]")) {
-offset = int.Parse(responseJson.t().Split('-')[0]);
+if (responseJson.TryMoveTo("/json/nextExpectedRanges/[1]")) {
+offset = int.Parse(responseJson.GetText().Split('-')[0]);
 }
 }
 }
 finally {
 // The file opened above for a local path is closed here, also when a chunk fails.
-if (uploadAttachment.M() != 1 && uploadAttachment.M() != 3) uploadStream.Close();
+if (uploadAttachment.GetSourceKind() != 1 && uploadAttachment.GetSourceKind() != 3) uploadStream.Close();
 }
 
 try {
 // Only a stream supplied by the caller (kind 1) is closed here, and only when
 // CloseStreamAfterTransfer is on.
-if (closeStreamAfterTransfer && uploadAttachment.M() == 1) uploadAttachment.Tl().Close();
+if (closeStreamAfterTransfer && uploadAttachment.GetSourceKind() == 1) uploadAttachment.GetInputStream().Close();
 }
 catch (IOException) {
 }
@@ -1550,7 +1550,7 @@ String location = MailUtils.SubstringFrom(line, line.IndexOf(":", StringComparis
 // The 13 is the length of "Attachments('". The id begins right after it, and the end position of
 // Length - 2 leaves out the trailing "')".
 location = MailUtils.SubstringRange(location, location.IndexOf("Attachments('", StringComparison.Ordinal) + 13, location.Length - 2);
-uploadAttachment.d(location);
+uploadAttachment.SetId(location);
 // The uploaded attachment is added only when a Location header is found. Otherwise the list is
 // left unchanged.
 attachments.Insert(0, uploadAttachment);
@@ -1564,19 +1564,19 @@ break;
 private String ParseEmailAddress(JsonNode node) {
 String name = "";
 String address = "";
-JsonNode child = node.r().r();
+JsonNode child = node.GetFirstChild().GetFirstChild();
 while (child != null) {
-if (child.G() == JsonNode.TypeNull) {
-child = child.y();
+if (child.GetValueType() == JsonNode.TypeNull) {
+child = child.GetNextSibling();
 continue;
 }
-if (child.d().Equals("name")) {
-name = child.Wq();
+if (child.GetName().Equals("name")) {
+name = child.GetText();
 }
-else if (child.d().Equals("address")) {
-address = child.Wq();
+else if (child.GetName().Equals("address")) {
+address = child.GetText();
 }
-child = child.y();
+child = child.GetNextSibling();
 }
 if (addressFormat == 0 && name.Length > 0) {
 return "\"" + name + "\" " + address;
@@ -1585,26 +1585,26 @@ return address;
 }
 private String ParseRecipients(JsonNode node) {
 String result = "";
-JsonNode child = node.r();
+JsonNode child = node.GetFirstChild();
 while (child != null) {
-if (child.G() == JsonNode.TypeNull) {
-child = child.y();
+if (child.GetValueType() == JsonNode.TypeNull) {
+child = child.GetNextSibling();
 continue;
 }
 if (result.Length > 0) result += ",";
 result += ParseEmailAddress(child);
-child = child.y();
+child = child.GetNextSibling();
 }
 return result;
 }
 private void WriteAddresses(String addresses, bool asArray) {
 // Single-address fields such as "from" pass false and get a bare object instead of an array.
-if (asArray) requestJson.c();
+if (asArray) requestJson.StartArray();
 String[] parts = MailUtils.SplitList(addresses, ",", true);
 for (int i = 0; i < parts.Length; i++) {
-requestJson.p();
-requestJson.b("emailAddress");
-requestJson.p();
+requestJson.StartObject();
+requestJson.WriteName("emailAddress");
+requestJson.StartObject();
 if (addressFormat == 0) {
 int quoteEnd = parts[i].IndexOf("\" ", StringComparison.Ordinal);
 String name = "";
@@ -1622,13 +1622,13 @@ WriteString(requestJson, "address", address);
 else {
 WriteString(requestJson, "address", parts[i]);
 }
-requestJson.q();
-requestJson.q();
+requestJson.EndObject();
+requestJson.EndObject();
 }
-if (asArray) requestJson.z();
+if (asArray) requestJson.EndArray();
 }
 private void WriteHeaderArray(String headers) {
-requestJson.c();
+requestJson.StartArray();
 String[] entries = MailUtils.SplitList(headers, ",", true);
 int i = 0;
 while (i < entries.Length) {
@@ -1641,26 +1641,26 @@ continue;
 String headerName = pair[0];
 // Names are forced to start with "x-" (in any case), so "Trace:1" is sent as "x-Trace" with the value "1".
 if (!headerName.StartsWith("x-", StringComparison.OrdinalIgnoreCase)) headerName = "x-" + headerName;
-requestJson.p();
+requestJson.StartObject();
 WriteString(requestJson, "name", headerName);
 WriteString(requestJson, "value", pair[1]);
-requestJson.q();
+requestJson.EndObject();
 i++;
 }
-requestJson.z();
+requestJson.EndArray();
 }
 private void ParseResponse() {
-responseJson.v();
-responseJson.s(true);
-responseJson.A(3);
-responseJson.j(MailUtils.DecodeUtf8(GetResponseBody()));
-responseJson.d();
+responseJson.Reset();
+responseJson.SetBuildTree(true);
+responseJson.SetParseOption(3);
+responseJson.AddInput(MailUtils.DecodeUtf8(GetResponseBody()));
+responseJson.ParseInput();
 }
 private void WriteBool(JsonDocument json, String name, bool value) {
-json.u(name, value.ToString(), JsonDocument.ValueBoolean);
+json.WriteMember(name, value.ToString(), JsonDocument.ValueBoolean);
 }
 private void WriteInt(JsonDocument json, String name, int value) {
-json.u(name, value.ToString(), 3);
+json.WriteMember(name, value.ToString(), 3);
 }
 private void WriteString(JsonDocument json, String name, String value) {
 WriteValue(json, name, value, JsonDocument.ValueString, false);
@@ -1669,7 +1669,7 @@ private void WriteValue(JsonDocument json, String name, String value, int valueT
 // Empty values are left out unless writeEmpty is set. The Changed variants set it, so a property
 // that was cleared is sent as an empty value.
 if (writeEmpty || !MailUtils.IsNullOrEmpty(value)) {
-json.u(name, value, valueType);
+json.WriteMember(name, value, valueType);
 }
 }
 private void WriteAddressList(JsonDocument json, String name, String value) {
@@ -1677,40 +1677,40 @@ WriteAddressProperty(json, name, value, false, true);
 }
 private void WriteAddressProperty(JsonDocument json, String name, String value, bool writeEmpty, bool asArray) {
 if (writeEmpty || !MailUtils.IsNullOrEmpty(value)) {
-json.b(name);
+json.WriteName(name);
 WriteAddresses(value, asArray);
 }
 }
 private void WriteHeaderProperty(JsonDocument json, String name, String value) {
 if (!MailUtils.IsNullOrEmpty(value)) {
-json.b(name);
+json.WriteName(name);
 WriteHeaderArray(value);
 }
 }
 private void WriteChangedBool(JsonDocument json, MailMessage message, String name, bool value) {
 // Only properties that the message reports as changed go into the PATCH body. Unchanged fields are
 // never sent.
-if (message.O(name)) {
+if (message.IsChanged(name)) {
 WriteValue(json, name, value.ToString(), JsonDocument.ValueBoolean, true);
 }
 }
 private void WriteChangedString(JsonDocument json, MailMessage message, String name, String value) {
-if (message.O(name)) {
+if (message.IsChanged(name)) {
 WriteValue(json, name, value, JsonDocument.ValueString, true);
 }
 }
 private void WriteChangedRaw(JsonDocument json, MailMessage message, String name, String value, int valueType) {
-if (message.O(name)) {
+if (message.IsChanged(name)) {
 WriteValue(json, name, value, valueType, true);
 }
 }
 private void WriteChangedAddressList(JsonDocument json, MailMessage message, String name, String value) {
-if (message.O(name)) {
+if (message.IsChanged(name)) {
 WriteAddressProperty(json, name, value, true, true);
 }
 }
 private void WriteChangedAddresses(JsonDocument json, MailMessage message, String name, String value, bool asArray) {
-if (message.O(name)) {
+if (message.IsChanged(name)) {
 WriteAddressProperty(json, name, value, true, asArray);
 }
 }
@@ -1718,274 +1718,274 @@ private MailAttachment2 ParseAttachment(JsonNode node) {
 MailAttachment2 attachment = new MailAttachment2();
 // The raw JSON text of the node is kept on the attachment so the AttachmentJSON property can
 // return it.
-attachment.ss(MailUtils.SubstringRange(responseJson.O(), node.ibm, node.s));
-JsonNode child = node.r();
+attachment.SetJson(MailUtils.SubstringRange(responseJson.GetSource(), node.start, node.end));
+JsonNode child = node.GetFirstChild();
 while (child != null) {
-if (child.G() == JsonNode.TypeNull) {
-child = child.y();
+if (child.GetValueType() == JsonNode.TypeNull) {
+child = child.GetNextSibling();
 continue;
 }
-String key = child.d();
+String key = child.GetName();
 if (key.Equals("id")) {
-attachment.d(child.Wq());
+attachment.SetId(child.GetText());
 }
 else if (key.Equals("name")) {
-attachment.L(child.Wq());
+attachment.SetName(child.GetText());
 }
 else if (key.Equals("lastModifiedDateTime")) {
-attachment.t(child.Wq());
+attachment.SetLastModifiedDateTime(child.GetText());
 }
 else if (key.Equals("isInline")) {
-attachment.j(bool.Parse(child.Wq()));
+attachment.SetInline(bool.Parse(child.GetText()));
 }
 else if (key.Equals("size")) {
-attachment.u(int.Parse(child.Wq()));
+attachment.SetSize(int.Parse(child.GetText()));
 }
 else if (key.Equals("contentType")) {
-attachment.X(child.Wq());
+attachment.SetContentType(child.GetText());
 }
 else if (key.Equals("contentId")) {
-attachment.b(child.Wq());
+attachment.SetContentId(child.GetText());
 }
 else if (key.Equals("contentLocation")) {
-attachment.M(child.Wq());
+attachment.SetContentLocation(child.GetText());
 }
 else if (key.Equals("contentBytes")) {
-attachment.q(MailUtils.Base64Decode(child.Wq()));
+attachment.SetContentBytes(MailUtils.Base64Decode(child.GetText()));
 }
 else if (key.Equals("@odata.type")) {
-attachment.A(child.Wq());
+attachment.SetODataType(child.GetText());
 }
 else if (key.Equals("item")) {
 MailMessage itemMessage = ParseMessage(child);
-attachment.sP(itemMessage);
+attachment.SetItemMessage(itemMessage);
 }
-child = child.y();
+child = child.GetNextSibling();
 }
 return attachment;
 }
 private MailCategory ParseCategory(JsonNode node) {
 MailCategory category = new MailCategory();
-JsonNode child = node.r();
+JsonNode child = node.GetFirstChild();
 while (child != null) {
-if (child.G() == JsonNode.TypeNull) {
-child = child.y();
+if (child.GetValueType() == JsonNode.TypeNull) {
+child = child.GetNextSibling();
 continue;
 }
-String key = child.d();
+String key = child.GetName();
 if (key.Equals("id")) {
-category.u(child.Wq());
+category.SetId(child.GetText());
 }
 else if (key.Equals("displayName")) {
-category.j(child.Wq());
+category.SetDisplayName(child.GetText());
 }
 else if (key.Equals("color")) {
-category.s(child.Wq());
+category.SetColor(child.GetText());
 }
-child = child.y();
+child = child.GetNextSibling();
 }
 return category;
 }
 private MailFolder ParseFolder(JsonNode node) {
 MailFolder folder = new MailFolder();
-JsonNode child = node.r();
+JsonNode child = node.GetFirstChild();
 while (child != null) {
-if (child.G() == JsonNode.TypeNull) {
-child = child.y();
+if (child.GetValueType() == JsonNode.TypeNull) {
+child = child.GetNextSibling();
 continue;
 }
-String key = child.d();
+String key = child.GetName();
 if (key.Equals("id")) {
-folder.gZ(child.Wq());
+folder.SetId(child.GetText());
 }
 else if (key.Equals("displayName")) {
-folder.gl(child.Wq());
+folder.SetDisplayName(child.GetText());
 }
 else if (key.Equals("parentFolderId")) {
-folder.PU(child.Wq());
+folder.SetParentFolderId(child.GetText());
 }
 else if (key.Equals("childFolderCount")) {
-folder.gN(int.Parse(child.Wq()));
+folder.SetChildFolderCount(int.Parse(child.GetText()));
 }
 else if (key.Equals("unreadItemCount")) {
-folder.gJ(int.Parse(child.Wq()));
+folder.SetUnreadItemCount(int.Parse(child.GetText()));
 }
 else if (key.Equals("totalItemCount")) {
-folder.gS(int.Parse(child.Wq()));
+folder.SetTotalItemCount(int.Parse(child.GetText()));
 }
 else if (key.Equals("childFolders")) {
 String childNames = "";
-JsonNode childFolder = child.r();
+JsonNode childFolder = child.GetFirstChild();
 while (childFolder != null) {
-JsonNode property = childFolder.r();
+JsonNode property = childFolder.GetFirstChild();
 while (property != null) {
-if (property.d().Equals("displayName")) {
+if (property.GetName().Equals("displayName")) {
 if (childNames.Length > 0) childNames += ",";
-childNames += property.Wq();
+childNames += property.GetText();
 break;
 }
-property = property.y();
+property = property.GetNextSibling();
 }
-childFolder = childFolder.y();
+childFolder = childFolder.GetNextSibling();
 }
-folder.gQ(childNames);
+folder.SetChildFolderNames(childNames);
 }
-child = child.y();
+child = child.GetNextSibling();
 }
 return folder;
 }
 private MailMessage ParseMessage(JsonNode node) {
 MailMessage message = new MailMessage();
 // The raw JSON is kept so item attachments can reuse the message body later.
-message.Tq(MailUtils.SubstringRange(responseJson.O(), node.ibm, node.s));
-JsonNode child = node.r();
+message.SetJson(MailUtils.SubstringRange(responseJson.GetSource(), node.start, node.end));
+JsonNode child = node.GetFirstChild();
 while (child != null) {
-if (child.G() == JsonNode.TypeNull) {
-child = child.y();
+if (child.GetValueType() == JsonNode.TypeNull) {
+child = child.GetNextSibling();
 continue;
 }
-String key = child.d();
+String key = child.GetName();
 if (key.Equals("id")) {
-message.iu(child.Wq());
+message.SetId(child.GetText());
 }
 else if (key.Equals("createdDateTime")) {
-message.iq(child.Wq());
+message.SetCreatedDateTime(child.GetText());
 }
 else if (key.Equals("lastModifiedDateTime")) {
-message.TS(child.Wq());
+message.SetLastModifiedDateTime(child.GetText());
 }
 else if (key.Equals("changeKey")) {
-message.@in(child.Wq());
+message.SetChangeKey(child.GetText());
 }
 else if (key.Equals("categories")) {
 String categoryNames = "";
-JsonNode categoryNode = child.r();
+JsonNode categoryNode = child.GetFirstChild();
 while (categoryNode != null) {
 if (categoryNames.Length > 0) categoryNames += ",";
-categoryNames += categoryNode.Wq();
-categoryNode = categoryNode.y();
+categoryNames += categoryNode.GetText();
+categoryNode = categoryNode.GetNextSibling();
 }
-message.d(categoryNames);
+message.SetCategories(categoryNames);
 }
 else if (key.Equals("receivedDateTime")) {
-message.TT(child.Wq());
+message.SetReceivedDateTime(child.GetText());
 }
 else if (key.Equals("sentDateTime")) {
-message.TO(child.Wq());
+message.SetSentDateTime(child.GetText());
 }
 else if (key.Equals("hasAttachments")) {
-message.f(bool.Parse(child.Wq()));
+message.SetHasAttachments(bool.Parse(child.GetText()));
 }
 else if (key.Equals("internetMessageId")) {
-message.id(child.Wq());
+message.SetInternetMessageId(child.GetText());
 }
 else if (key.Equals("subject")) {
-message.Tf(child.Wq());
+message.SetSubject(child.GetText());
 }
 else if (key.Equals("bodyPreview")) {
-message.X(child.Wq());
+message.SetBodyPreview(child.GetText());
 }
 else if (key.Equals("importance")) {
-message.ie(child.Wq());
+message.SetImportance(child.GetText());
 }
 else if (key.Equals("parentFolderId")) {
-message.Ti(child.Wq());
+message.SetParentFolderId(child.GetText());
 }
 else if (key.Equals("conversationId")) {
-message.iO(child.Wq());
+message.SetConversationId(child.GetText());
 }
 else if (key.Equals("conversationIndex")) {
-message.@if(child.Wq());
+message.SetConversationIndex(child.GetText());
 }
 else if (key.Equals("isDeliveryReceiptRequested")) {
 // A value that cannot be parsed becomes false here. The similar flags below do not catch parse
 // errors.
 try {
-message.q(bool.Parse(child.Wq()));
+message.SetDeliveryReceiptRequested(bool.Parse(child.GetText()));
 }
 catch (Exception) {
-message.q(false);
+message.SetDeliveryReceiptRequested(false);
 }
 }
 else if (key.Equals("isReadReceiptRequested")) {
-message.M(bool.Parse(child.Wq()));
+message.SetReadReceiptRequested(bool.Parse(child.GetText()));
 }
 else if (key.Equals("isRead")) {
-message.y(bool.Parse(child.Wq()));
+message.SetRead(bool.Parse(child.GetText()));
 }
 else if (key.Equals("isDraft")) {
-message.n(bool.Parse(child.Wq()));
+message.SetDraft(bool.Parse(child.GetText()));
 }
 else if (key.Equals("webLink")) {
-message.Ta(child.Wq());
+message.SetWebLink(child.GetText());
 }
 else if (key.Equals("inferenceClassification")) {
-message.ic(child.Wq());
+message.SetInferenceClassification(child.GetText());
 }
 else if (key.Equals("body")) {
-JsonNode bodyNode = child.r();
+JsonNode bodyNode = child.GetFirstChild();
 while (bodyNode != null) {
-key = bodyNode.d();
+key = bodyNode.GetName();
 if (key.Equals("content")) {
-message.e(bodyNode.Wq());
+message.SetContent(bodyNode.GetText());
 }
 else if (key.Equals("contentType")) {
-message.c(bodyNode.Wq());
+message.SetContentType(bodyNode.GetText());
 }
-bodyNode = bodyNode.y();
+bodyNode = bodyNode.GetNextSibling();
 }
 }
 else if (key.Equals("sender")) {
-message.Tk(ParseEmailAddress(child));
+message.SetSender(ParseEmailAddress(child));
 }
 else if (key.Equals("from")) {
-message.iM(ParseEmailAddress(child));
+message.SetFrom(ParseEmailAddress(child));
 }
 else if (key.Equals("toRecipients")) {
-message.Th(ParseRecipients(child));
+message.SetToRecipients(ParseRecipients(child));
 }
 else if (key.Equals("ccRecipients")) {
-message.ik(ParseRecipients(child));
+message.SetCcRecipients(ParseRecipients(child));
 }
 else if (key.Equals("bccRecipients")) {
-message.u(ParseRecipients(child));
+message.SetBccRecipients(ParseRecipients(child));
 }
 else if (key.Equals("replyTo")) {
-message.Tl(ParseRecipients(child));
+message.SetReplyTo(ParseRecipients(child));
 }
 else if (key.Equals("flag")) {
-JsonNode flagNode = child.r();
+JsonNode flagNode = child.GetFirstChild();
 while (flagNode != null) {
-key = flagNode.d();
+key = flagNode.GetName();
 if (key.Equals("flagStatus")) {
-message.iy(flagNode.Wq());
+message.SetFlagStatus(flagNode.GetText());
 }
-flagNode = flagNode.y();
+flagNode = flagNode.GetNextSibling();
 }
 }
 else if (key.Equals("internetMessageHeaders")) {
 String headers = "";
-JsonNode headerNode = child.r();
+JsonNode headerNode = child.GetFirstChild();
 while (headerNode != null) {
-JsonNode headerField = headerNode.r();
+JsonNode headerField = headerNode.GetFirstChild();
 while (headerField != null) {
-if (headerField.d().Equals("name")) {
+if (headerField.GetName().Equals("name")) {
 // Headers are joined as "name:value" lines separated by CRLF.
 if (headers.Length > 0) headers += "\r\n";
-headers = headers + headerField.Wq() + ":";
+headers = headers + headerField.GetText() + ":";
 }
-else if (headerField.d().Equals("value")) {
-headers += headerField.Wq();
+else if (headerField.GetName().Equals("value")) {
+headers += headerField.GetText();
 }
-headerField = headerField.y();
+headerField = headerField.GetNextSibling();
 }
-headerNode = headerNode.y();
+headerNode = headerNode.GetNextSibling();
 }
-message.iX(headers);
+message.SetInternetMessageHeaders(headers);
 }
-child = child.y();
+child = child.GetNextSibling();
 }
-message.y();
+message.ClearChanges();
 return message;
 }
 private String BuildMessageJson() {
@@ -1995,18 +1995,18 @@ private String BuildMessageJson(bool omitBody) {
 return BuildMessageJson(omitBody, false);
 }
 private String BuildMessageJson(bool omitBody, bool omitToRecipients) {
-requestJson.v();
-requestJson.p();
+requestJson.Reset();
+requestJson.StartObject();
 WriteString(requestJson, "subject", subject);
 WriteString(requestJson, "importance", importance);
 WriteBool(requestJson, "isDeliveryReceiptRequested", deliveryReceiptRequested);
 WriteBool(requestJson, "isReadReceiptRequested", readReceiptRequested);
 if (!omitBody && bodyContentType.Length > 0 && bodyContent.Length > 0) {
-requestJson.b("body");
-requestJson.p();
+requestJson.WriteName("body");
+requestJson.StartObject();
 WriteString(requestJson, "content", bodyContent);
 WriteString(requestJson, "contentType", bodyContentType);
-requestJson.q();
+requestJson.EndObject();
 }
 WriteAddressProperty(requestJson, "from", fromAddress, false, false);
 if (!omitToRecipients) {
@@ -2017,76 +2017,76 @@ WriteAddressList(requestJson, "bccRecipients", bccRecipients);
 WriteAddressList(requestJson, "replyTo", replyToRecipients);
 WriteHeaderProperty(requestJson, "internetMessageHeaders", internetMessageHeaders);
 if (outgoingAttachments.Count > 0) {
-requestJson.b("attachments");
-requestJson.c();
+requestJson.WriteName("attachments");
+requestJson.StartArray();
 // Every outgoing attachment is base64-encoded inline, so large files make the send request equally
 // large.
 for (int i = 0; i < outgoingAttachments.Count; i++) {
 MailAttachment2 attachment = (MailAttachment2)outgoingAttachments[i];
 AttachmentStream stream = null;
 // A missing content type is taken from the name if there is one, and otherwise set to text/plain.
-if (attachment.Tx().Length == 0) {
-if (attachment.TT().Length > 0) attachment.sj(attachment.TT()); else attachment.X("text/plain");
+if (attachment.GetContentType().Length == 0) {
+if (attachment.GetName().Length > 0) attachment.ResolveContentType(attachment.GetName()); else attachment.SetContentType("text/plain");
 }
-if (attachment.Tl() != null) {
-stream = attachment.Tl();
+if (attachment.GetInputStream() != null) {
+stream = attachment.GetInputStream();
 }
-else if (attachment.TM().Length > 0) {
+else if (attachment.GetLocalFile().Length > 0) {
 try {
-stream = new ReadAheadStream(new FileContentStream(attachment.TM()));
+stream = new ReadAheadStream(new FileContentStream(attachment.GetLocalFile()));
 }
 catch (IOException) {
-throw new MailException(1301, "File \"" + attachment.TM() + "\" does not exist.");
+throw new MailException(1301, "File \"" + attachment.GetLocalFile() + "\" does not exist.");
 }
 
 // For file sources, the name (when empty), the content type and the size all come from the file on
 // disk.
-FileHandle file = new FileHandle(attachment.TM());
-attachment.sj(file.GetName());
-attachment.u((int)file.GetLength());
-if (attachment.TT().Length == 0) attachment.L(file.GetName());
+FileHandle file = new FileHandle(attachment.GetLocalFile());
+attachment.ResolveContentType(file.GetName());
+attachment.SetSize((int)file.GetLength());
+if (attachment.GetName().Length == 0) attachment.SetName(file.GetName());
 }
 else {
-stream = new ByteArrayStream(attachment.TW());
+stream = new ByteArrayStream(attachment.GetContentBytes());
 }
 
 Base64Encoder encoder = new Base64Encoder(null, new Object());
-encoder.b(Base64Encoder.FormatBase64);
-encoder.sj(false);
-encoder.A(stream);
-encoder.t();
+encoder.SetFormat(Base64Encoder.FormatBase64);
+encoder.SetWrapLines(false);
+encoder.SetInputStream(stream);
+encoder.Encode();
 // A file opened above is closed once it is read. A caller's stream is left as it is.
-if (attachment.Tl() == null && attachment.TM().Length > 0) stream.Close();
-String encoded = MailUtils.ToMimeText(encoder.r());
-requestJson.p();
+if (attachment.GetInputStream() == null && attachment.GetLocalFile().Length > 0) stream.Close();
+String encoded = MailUtils.ToMimeText(encoder.GetEncoded());
+requestJson.StartObject();
 WriteString(requestJson, "@odata.type", "#microsoft.graph.fileAttachment");
-WriteString(requestJson, "name", attachment.TT());
-WriteString(requestJson, "contentType", attachment.Tx());
-WriteBool(requestJson, "isInline", attachment.A());
+WriteString(requestJson, "name", attachment.GetName());
+WriteString(requestJson, "contentType", attachment.GetContentType());
+WriteBool(requestJson, "isInline", attachment.IsInline());
 if (encoded.Length > 0) {
 WriteString(requestJson, "contentBytes", encoded);
 }
 
-if (attachment.n().Length > 0) {
-WriteString(requestJson, "contentId", attachment.n());
+if (attachment.GetContentId().Length > 0) {
+WriteString(requestJson, "contentId", attachment.GetContentId());
 }
 
 // The size is written only when it is positive, and the modified time only when it is not empty.
-if (attachment.k() > 0) {
-WriteInt(requestJson, "size", attachment.k());
+if (attachment.GetSize() > 0) {
+WriteInt(requestJson, "size", attachment.GetSize());
 }
 
-if (attachment.e().Length > 0) {
-WriteString(requestJson, "lastModifiedDateTime", attachment.e());
+if (attachment.GetLastModifiedDateTime().Length > 0) {
+WriteString(requestJson, "lastModifiedDateTime", attachment.GetLastModifiedDateTime());
 }
 
-requestJson.q();
+requestJson.EndObject();
 }
-requestJson.z();
+requestJson.EndArray();
 }
 
-requestJson.q();
-return requestJson.r();
+requestJson.EndObject();
+return requestJson.GetOutput();
 }
 private String BuildMessageUpdateJson(String messageId) {
 MailMessage message = null;
@@ -2094,78 +2094,78 @@ MailMessage message = null;
 // string and no update JSON is built.
 for (int i = 0; i < messages.Count; i++) {
 message = (MailMessage)messages[i];
-if (message.au().Equals(messageId)) {
+if (message.GetId().Equals(messageId)) {
 break;
 }
 message = null;
 }
 
 if (message != null) {
-requestJson.v();
-requestJson.p();
-WriteChangedBool(requestJson, message, "hasAttachments", message.n());
-WriteChangedBool(requestJson, message, "isDeliveryReceiptRequested", message.u());
-WriteChangedBool(requestJson, message, "isDraft", message.d());
-WriteChangedBool(requestJson, message, "isRead", message.I());
-WriteChangedBool(requestJson, message, "isReadReceiptRequested", message.q());
-WriteChangedString(requestJson, message, "bodyPreview", message.e());
-WriteChangedString(requestJson, message, "conversationId", message.s());
-WriteChangedString(requestJson, message, "conversationIndex", message.ay());
-WriteChangedString(requestJson, message, "createdDateTime", message.aa());
-WriteChangedString(requestJson, message, "id", message.au());
-WriteChangedString(requestJson, message, "importance", message.ag());
-WriteChangedString(requestJson, message, "inferenceClassification", message.aW());
-WriteChangedRaw(requestJson, message, "internetMessageHeaders", message.ad(), 6);
-WriteChangedString(requestJson, message, "internetMessageId", message.aI());
-WriteChangedString(requestJson, message, "lastModifiedDateTime", message.aq());
-WriteChangedString(requestJson, message, "parentFolderId", message.aP());
-WriteChangedString(requestJson, message, "receivedDateTime", message.aM());
-WriteChangedString(requestJson, message, "sentDateTime", message.aK());
-WriteChangedString(requestJson, message, "subject", message.av());
-WriteChangedString(requestJson, message, "webLink", message.aR());
-if (message.O("categories")) {
-String[] categoryNames = MailUtils.SplitList(message.X(), ",", true);
-requestJson.b("categories");
-requestJson.c();
+requestJson.Reset();
+requestJson.StartObject();
+WriteChangedBool(requestJson, message, "hasAttachments", message.HasAttachments());
+WriteChangedBool(requestJson, message, "isDeliveryReceiptRequested", message.IsDeliveryReceiptRequested());
+WriteChangedBool(requestJson, message, "isDraft", message.IsDraft());
+WriteChangedBool(requestJson, message, "isRead", message.IsRead());
+WriteChangedBool(requestJson, message, "isReadReceiptRequested", message.IsReadReceiptRequested());
+WriteChangedString(requestJson, message, "bodyPreview", message.GetBodyPreview());
+WriteChangedString(requestJson, message, "conversationId", message.GetConversationId());
+WriteChangedString(requestJson, message, "conversationIndex", message.GetConversationIndex());
+WriteChangedString(requestJson, message, "createdDateTime", message.GetCreatedDateTime());
+WriteChangedString(requestJson, message, "id", message.GetId());
+WriteChangedString(requestJson, message, "importance", message.GetImportance());
+WriteChangedString(requestJson, message, "inferenceClassification", message.GetInferenceClassification());
+WriteChangedRaw(requestJson, message, "internetMessageHeaders", message.GetInternetMessageHeaders(), 6);
+WriteChangedString(requestJson, message, "internetMessageId", message.GetInternetMessageId());
+WriteChangedString(requestJson, message, "lastModifiedDateTime", message.GetLastModifiedDateTime());
+WriteChangedString(requestJson, message, "parentFolderId", message.GetParentFolderId());
+WriteChangedString(requestJson, message, "receivedDateTime", message.GetReceivedDateTime());
+WriteChangedString(requestJson, message, "sentDateTime", message.GetSentDateTime());
+WriteChangedString(requestJson, message, "subject", message.GetSubject());
+WriteChangedString(requestJson, message, "webLink", message.GetWebLink());
+if (message.IsChanged("categories")) {
+String[] categoryNames = MailUtils.SplitList(message.GetCategories(), ",", true);
+requestJson.WriteName("categories");
+requestJson.StartArray();
 for (int j = 0; j < categoryNames.Length; j++) {
-requestJson.s(categoryNames[j], JsonDocument.ValueString);
+requestJson.WriteValue(categoryNames[j], JsonDocument.ValueString);
 }
 
-requestJson.z();
+requestJson.EndArray();
 }
 
-if (message.O("flagStatus")) {
-requestJson.b("flag");
-requestJson.p();
-WriteValue(requestJson, "flagStatus", message.an(), JsonDocument.ValueString, false);
-requestJson.q();
+if (message.IsChanged("flagStatus")) {
+requestJson.WriteName("flag");
+requestJson.StartObject();
+WriteValue(requestJson, "flagStatus", message.GetFlagStatus(), JsonDocument.ValueString, false);
+requestJson.EndObject();
 }
 
 // A change to either content or contentType sends both, so the body object is always complete.
-if (message.O("content") || message.O("contentType")) {
-requestJson.b("body");
-requestJson.p();
-WriteString(requestJson, "content", message.f());
-WriteString(requestJson, "contentType", message.v());
-requestJson.q();
+if (message.IsChanged("content") || message.IsChanged("contentType")) {
+requestJson.WriteName("body");
+requestJson.StartObject();
+WriteString(requestJson, "content", message.GetContent());
+WriteString(requestJson, "contentType", message.GetContentType());
+requestJson.EndObject();
 }
 
-WriteChangedAddressList(requestJson, message, "bccRecipients", message.M());
-WriteChangedAddressList(requestJson, message, "ccRecipients", message.O());
-WriteChangedAddresses(requestJson, message, "from", message.aT(), false);
-WriteChangedAddressList(requestJson, message, "replyTo", message.aC());
-WriteChangedAddresses(requestJson, message, "sender", message.af(), false);
-WriteChangedAddressList(requestJson, message, "toRecipients", message.aJ());
-message.y();
-requestJson.q();
-return requestJson.r();
+WriteChangedAddressList(requestJson, message, "bccRecipients", message.GetBccRecipients());
+WriteChangedAddressList(requestJson, message, "ccRecipients", message.GetCcRecipients());
+WriteChangedAddresses(requestJson, message, "from", message.GetFrom(), false);
+WriteChangedAddressList(requestJson, message, "replyTo", message.GetReplyTo());
+WriteChangedAddresses(requestJson, message, "sender", message.GetSender(), false);
+WriteChangedAddressList(requestJson, message, "toRecipients", message.GetToRecipients());
+message.ClearChanges();
+requestJson.EndObject();
+return requestJson.GetOutput();
 }
 else return "";
 }
 private void RemoveAttachment(String attachmentId) {
 for (int i = 0; i < attachments.Count; i++) {
 MailAttachment2 attachment = (MailAttachment2)attachments[i];
-if (attachment.c().Equals(attachmentId)) {
+if (attachment.GetId().Equals(attachmentId)) {
 attachments.RemoveAt(i);
 break;
 }
@@ -2174,7 +2174,7 @@ break;
 private void RemoveCategory(String categoryId) {
 for (int i = 0; i < categories.Count; i++) {
 MailCategory category = (MailCategory)categories[i];
-if (category.u().Equals(categoryId)) {
+if (category.GetId().Equals(categoryId)) {
 categories.RemoveAt(i);
 break;
 }
@@ -2183,7 +2183,7 @@ break;
 private void RemoveFolder(String folderId) {
 for (int i = 0; i < folders.Count; i++) {
 MailFolder folder = (MailFolder)folders[i];
-if (folder.y().Equals(folderId)) {
+if (folder.GetId().Equals(folderId)) {
 folders.RemoveAt(i);
 break;
 }
@@ -2192,7 +2192,7 @@ break;
 private void RemoveMessage(String messageId) {
 for (int i = 0; i < messages.Count; i++) {
 MailMessage message = (MailMessage)messages[i];
-if (message.au().Equals(messageId)) {
+if (message.GetId().Equals(messageId)) {
 messages.RemoveAt(i);
 break;
 }

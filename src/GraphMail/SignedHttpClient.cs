@@ -119,10 +119,10 @@ namespace GraphMail
       this.SetRedirectMode(1);
       this.SetVerbOverride("GET");
       base.ClearRequestAndResponse();
-      XmlReply.ss();
-      XmlReply.L(true);
-      JsonReply.u();
-      JsonReply.A(true);
+      XmlReply.Reset();
+      XmlReply.SetBuildTree(true);
+      JsonReply.Reset();
+      JsonReply.SetBuildTree(true);
       return 0;
     }
 
@@ -171,10 +171,10 @@ namespace GraphMail
       dest.Clear();
       if (isJsonContent)
       {
-        if (JsonReply.sP(path))
+        if (JsonReply.HasPath(path))
         {
-          JsonReply.ss(path);
-          dest.SetText(JsonReply.af());
+          JsonReply.MoveTo(path);
+          dest.SetText(JsonReply.GetToken());
           if (dest.EqualsText("null"))
             dest.Clear();
           if (dest.StartsWith("\"") && dest.EndsWith("\""))
@@ -183,10 +183,10 @@ namespace GraphMail
       }
       else 
       {
-        if (XmlReply.sP(path))
+        if (XmlReply.HasPath(path))
         {
-          XmlReply.sj(path);
-          dest.SetText(XmlReply.su());
+          XmlReply.MoveTo(path);
+          dest.SetText(XmlReply.GetText());
         }
       }
     }
@@ -224,10 +224,10 @@ namespace GraphMail
       {
         Run();
       }
-      JsonReply.u();
-      JsonReply.A(true);
-      XmlReply.ss();
-      XmlReply.L(true);
+      JsonReply.Reset();
+      JsonReply.SetBuildTree(true);
+      XmlReply.Reset();
+      XmlReply.SetBuildTree(true);
       try
       {
         if (!(url is object && ((ICharsetProvider)this).LengthOf(url) > 0))
@@ -297,16 +297,16 @@ namespace GraphMail
           {
             await XmlReply.ParseAsync(r.GetText());
 
-            if (XmlReply.sP(errorCodeKey.GetText()))
+            if (XmlReply.HasPath(errorCodeKey.GetText()))
             {
-              XmlReply.sj(errorCodeKey.GetText());
-              str.SetText(XmlReply.su());
+              XmlReply.MoveTo(errorCodeKey.GetText());
+              str.SetText(XmlReply.GetText());
               str.AppendChar(':');
             }
-            if (XmlReply.sP(errorMessageKey.GetText()))
+            if (XmlReply.HasPath(errorMessageKey.GetText()))
             {
-              XmlReply.sj(errorMessageKey.GetText());
-              str.Append(XmlReply.su());
+              XmlReply.MoveTo(errorMessageKey.GetText());
+              str.Append(XmlReply.GetText());
             }
           }
         }
@@ -525,12 +525,12 @@ namespace GraphMail
 
     public async Task<string> ReadValueAsync(string key)
     {
-      XmlReply.L(true);
+      XmlReply.SetBuildTree(true);
       await XmlReply.ParseAsync(StringHelper.BytesToString(GetResponseBody()));
-      if (XmlReply.sP(key))
+      if (XmlReply.HasPath(key))
       {
-        XmlReply.sj(key);
-        return XmlReply.su();
+        XmlReply.MoveTo(key);
+        return XmlReply.GetText();
       }
       return null;
     }
@@ -660,14 +660,14 @@ namespace GraphMail
       else if (cfg.IsNamed("XPath"))
       {
         if (cfg.IsRead())
-          return JsonReply.aP();
-        JsonReply.ss(cfg.GetValue());
+          return JsonReply.GetPath();
+        JsonReply.MoveTo(cfg.GetValue());
         return "";
       }
       else if (cfg.IsNamed("XText"))
       {
         if (cfg.IsRead())
-          return JsonReply.af();
+          return JsonReply.GetToken();
       }
 
       string val = await base.GetPropertyAsync(cfg);
@@ -1159,7 +1159,7 @@ namespace GraphMail
       byte[] _hashed = new byte[0];
       try
       {
-        _hashed = HmacProvider.v(hash, _b);
+        _hashed = HmacProvider.Digest(hash, _b);
       }
       catch (Exception)
       {
@@ -1181,7 +1181,7 @@ namespace GraphMail
     protected internal void EncodeBase64(TextBuffer src, TextBuffer dest)
     {
       byte[] bytes = StringHelper.Latin1Bytes(src.GetText());
-      byte[] hexBytes = SessionContext.b(bytes, false);
+      byte[] hexBytes = SessionContext.ToHex(bytes, false);
       dest.Append(StringHelper.Decode(hexBytes, "US-ASCII"));
     }
 

@@ -109,7 +109,7 @@ namespace GraphMail
 		/// <summary>
 		/// The bytes of a file.
 		/// </summary>
-		public static byte[] ReadAllBytes(string path) { return Base64Helper.gv(path); }
+		public static byte[] ReadAllBytes(string path) { return Base64Helper.Read(path); }
 	}
 
 	internal static class MachineIdentity

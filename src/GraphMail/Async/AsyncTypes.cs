@@ -166,12 +166,12 @@ namespace GraphMail
 		{
 		}
 
-		public Task SetInputStreamAsync(AttachmentStream2 stream) { A(stream); return Task.CompletedTask; }
+		public Task SetInputStreamAsync(AttachmentStream2 stream) { SetInputStream(stream); return Task.CompletedTask; }
 
 		/// <summary>
 		/// Encodes the input.
 		/// </summary>
-		public Task EncodeAsync() { t(); return Task.CompletedTask; }
+		public Task EncodeAsync() { Encode(); return Task.CompletedTask; }
 	}
 
 	internal sealed class ResponseReader : TextResponseReader
@@ -180,7 +180,7 @@ namespace GraphMail
 		{
 		}
 
-		public Task ParseAsync(string text) { X(text); return Task.CompletedTask; }
+		public Task ParseAsync(string text) { Load(text); return Task.CompletedTask; }
 	}
 
 	/// <summary>
@@ -192,7 +192,7 @@ namespace GraphMail
 		{
 		}
 
-		public Task ParseAsync(string text) { sW(text); return Task.CompletedTask; }
+		public Task ParseAsync(string text) { Load(text); return Task.CompletedTask; }
 	}
 
 	/// <summary>
@@ -243,7 +243,7 @@ namespace GraphMail
 		{
 			try
 			{
-				return Task.FromResult(H(query));
+				return Task.FromResult(Config(query));
 			}
 			catch (MailException error)
 			{
@@ -260,7 +260,7 @@ namespace GraphMail
 			{
 				try
 				{
-					k(force);
+					Refresh(force);
 				}
 				catch (MailException error)
 				{

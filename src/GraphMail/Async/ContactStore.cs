@@ -16,14 +16,14 @@ namespace GraphMail
 		/// <summary>
 		/// Resets the document.
 		/// </summary>
-		public new Task ResetAsync() { v(); return Task.CompletedTask; }
+		public new Task ResetAsync() { Reset(); return Task.CompletedTask; }
 
-		public Task ParseAsync() { d(); return Task.CompletedTask; }
+		public Task ParseAsync() { ParseInput(); return Task.CompletedTask; }
 
 		/// <summary>
 		/// Moves the cursor to the path when it exists and tells whether it did.
 		/// </summary>
-		public Task<bool> TryMoveToAsync(string path) { return Task.FromResult(d(path)); }
+		public Task<bool> TryMoveToAsync(string path) { return Task.FromResult(TryMoveTo(path)); }
 
 		/// <summary>
 		/// Moves the cursor; a path that does not exist throws.
@@ -32,7 +32,7 @@ namespace GraphMail
 		{
 			try
 			{
-				u(path);
+				base.MoveTo(path);
 			}
 			catch (MailException error)
 			{
@@ -40,23 +40,23 @@ namespace GraphMail
 			}
 		}
 
-		public Task OpenObjectAsync() { base.p(); return Task.CompletedTask; }
+		public Task OpenObjectAsync() { base.StartObject(); return Task.CompletedTask; }
 
-		public Task CloseObjectAsync() { base.q(); return Task.CompletedTask; }
+		public Task CloseObjectAsync() { base.EndObject(); return Task.CompletedTask; }
 
-		public Task OpenArrayAsync() { c(); return Task.CompletedTask; }
+		public Task OpenArrayAsync() { StartArray(); return Task.CompletedTask; }
 
-		public Task CloseArrayAsync() { base.z(); return Task.CompletedTask; }
+		public Task CloseArrayAsync() { base.EndArray(); return Task.CompletedTask; }
 
-		public Task WriteNameAsync(string name) { b(name); return Task.CompletedTask; }
+		public Task WriteNameAsync(string name) { WriteName(name); return Task.CompletedTask; }
 
-		public Task WriteMemberAsync(string name, string value, int valueType) { u(name, value, valueType); return Task.CompletedTask; }
+		public Task WriteMemberAsync(string name, string value, int valueType) { WriteMember(name, value, valueType); return Task.CompletedTask; }
 
-		public new Task WriteValueAsync(string value, int valueType) { base.s(value, valueType); return Task.CompletedTask; }
+		public new Task WriteValueAsync(string value, int valueType) { base.WriteValue(value, valueType); return Task.CompletedTask; }
 
 		/// <summary>
 		/// Replaces everything written with the given JSON text.
 		/// </summary>
-		public new Task ReplaceOutputAsync(string json) { base.M(json); return Task.CompletedTask; }
+		public new Task ReplaceOutputAsync(string json) { base.SetOutput(json); return Task.CompletedTask; }
 	}
 }

@@ -17,32 +17,32 @@ namespace GraphMail
 			MailAttachment2 source = (MailAttachment2)item;
 			if (source is Attachment) return (Attachment)source;
 			MailAttachment2 copy = new Attachment();
-			copy.d(source.c());
-			copy.L(source.TT());
-			copy.X(source.Tx());
-			copy.M(source.G());
-			copy.q(source.TW());
-			copy.b(source.n());
-			copy.t(source.e());
-			copy.j(source.A());
-			copy.u(source.k());
-			copy.A(source.q());
-			copy.s(source.M());
-			copy.z(source.Tl());
-			copy.v(source.TM());
-			copy.y(source.I());
-			copy.n(source.TY());
-			copy.sP(source.TV());
-			copy.ss(source.TA());
+			copy.SetId(source.GetId());
+			copy.SetName(source.GetName());
+			copy.SetContentType(source.GetContentType());
+			copy.SetContentLocation(source.GetContentLocation());
+			copy.SetContentBytes(source.GetContentBytes());
+			copy.SetContentId(source.GetContentId());
+			copy.SetLastModifiedDateTime(source.GetLastModifiedDateTime());
+			copy.SetInline(source.IsInline());
+			copy.SetSize(source.GetSize());
+			copy.SetODataType(source.GetODataType());
+			copy.SetSourceKind(source.GetSourceKind());
+			copy.SetInputStream(source.GetInputStream());
+			copy.SetLocalFile(source.GetLocalFile());
+			copy.SetItemMessageId(source.GetItemMessageId());
+			copy.SetItemJson(source.GetItemJson());
+			copy.SetItemMessage(source.GetItemMessage());
+			copy.SetJson(source.GetJson());
 			return (Attachment)copy;
 		}
 
 		/// <summary>
 		/// The attachment's stream as an async stream.
 		/// </summary>
-		public AttachmentStream2 GetStream() { return AttachmentStream2.From(Tl()); }
+		public AttachmentStream2 GetStream() { return AttachmentStream2.From(GetInputStream()); }
 
-		public AttachmentLoader GetItem() { return (AttachmentLoader)TV(); }
+		public AttachmentLoader GetItem() { return (AttachmentLoader)GetItemMessage(); }
 	}
 
 	/// <summary>

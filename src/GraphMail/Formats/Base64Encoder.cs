@@ -28,7 +28,7 @@ namespace GraphMail
 		/// <summary>
 		/// Resets the format, the options, the input and both outputs.
 		/// </summary>
-		public void c()
+		public void Reset()
 		{
 			this.format = FormatBase64;
 			this.wrapLines = true;
@@ -38,7 +38,7 @@ namespace GraphMail
 			this.encoded = new byte[0];
 		}
 
-		public void b(int format)
+		public void SetFormat(int format)
 		{
 			this.format = format;
 		}
@@ -47,7 +47,7 @@ namespace GraphMail
 		/// An option the callers only ever set to false; its meaning is not known and it has no
 		/// effect.
 		/// </summary>
-		public void t(bool value)
+		public void SetOption(bool value)
 		{
 		}
 
@@ -55,7 +55,7 @@ namespace GraphMail
 		/// Line wrapping of the encoded output (76 characters a line, CRLF). JSON fields turn it
 		/// off.
 		/// </summary>
-		public void sj(bool value)
+		public void SetWrapLines(bool value)
 		{
 			this.wrapLines = value;
 		}
@@ -63,7 +63,7 @@ namespace GraphMail
 		/// <summary>
 		/// Input bytes: the data to encode, or the encoded text to decode.
 		/// </summary>
-		public void u(byte[] data)
+		public void SetInput(byte[] data)
 		{
 			this.input = data;
 			this.inputStream = null;
@@ -72,7 +72,7 @@ namespace GraphMail
 		/// <summary>
 		/// Input stream, read to its end by the next encode or decode. The stream is not closed.
 		/// </summary>
-		public void A(AttachmentStream stream)
+		public void SetInputStream(AttachmentStream stream)
 		{
 			this.inputStream = stream;
 			this.input = null;
@@ -97,7 +97,7 @@ namespace GraphMail
 		/// <summary>
 		/// Decodes the input into GetDecoded().
 		/// </summary>
-		public void j()
+		public void Decode()
 		{
 			string text = Encoding.ASCII.GetString(ReadInput());
 			StringBuilder clean = new StringBuilder(text.Length + 3);
@@ -132,7 +132,7 @@ namespace GraphMail
 		/// <summary>
 		/// Encodes the input into GetEncoded().
 		/// </summary>
-		public void t()
+		public void Encode()
 		{
 			byte[] data = ReadInput();
 			string text;
@@ -146,7 +146,7 @@ namespace GraphMail
 		/// <summary>
 		/// The decoded output.
 		/// </summary>
-		public byte[] y()
+		public byte[] GetDecoded()
 		{
 			return this.decoded;
 		}
@@ -154,7 +154,7 @@ namespace GraphMail
 		/// <summary>
 		/// The encoded output, as ASCII bytes.
 		/// </summary>
-		public byte[] r()
+		public byte[] GetEncoded()
 		{
 			return this.encoded;
 		}
@@ -163,7 +163,7 @@ namespace GraphMail
 		/// Hex, not Base64: the data as ASCII hex digits, lower case unless upper is set (the
 		/// form request signing needs).
 		/// </summary>
-		public static byte[] b(byte[] data, bool upper)
+		public static byte[] ToHex(byte[] data, bool upper)
 		{
 			string hex = upper ? Convert.ToHexString(data) : Convert.ToHexStringLower(data);
 			return Encoding.ASCII.GetBytes(hex);
@@ -175,7 +175,7 @@ namespace GraphMail
 		/// <summary>
 		/// Reads a file's bytes (the caller encodes them); no path gives no bytes.
 		/// </summary>
-		public static byte[] gv(string path)
+		public static byte[] Read(string path)
 		{
 			if (string.IsNullOrEmpty(path))
 				return new byte[0];

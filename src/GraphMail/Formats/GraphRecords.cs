@@ -37,32 +37,32 @@ namespace GraphMail
 			return value == null ? "" : value;
 		}
 
-		public string c()
+		public string GetId()
 		{
 			return this.id;
 		}
 
-		public void d(string value)
+		public void SetId(string value)
 		{
 			this.id = NotNull(value);
 		}
 
-		public string TT()
+		public string GetName()
 		{
 			return this.name;
 		}
 
-		public void L(string value)
+		public void SetName(string value)
 		{
 			this.name = NotNull(value);
 		}
 
-		public string Tx()
+		public string GetContentType()
 		{
 			return this.contentType;
 		}
 
-		public void X(string value)
+		public void SetContentType(string value)
 		{
 			this.contentType = NotNull(value);
 		}
@@ -72,7 +72,7 @@ namespace GraphMail
 		/// attachments use: an unknown extension keeps the type already set, and text/plain is
 		/// used when none is.
 		/// </summary>
-		public void sj(string fileName)
+		public void ResolveContentType(string fileName)
 		{
 			FileAttachment resolver = new FileAttachment();
 			resolver.SetContentType(this.contentType);
@@ -80,62 +80,62 @@ namespace GraphMail
 			this.contentType = resolver.GetContentType();
 		}
 
-		public string G()
+		public string GetContentLocation()
 		{
 			return this.contentLocation;
 		}
 
-		public void M(string value)
+		public void SetContentLocation(string value)
 		{
 			this.contentLocation = NotNull(value);
 		}
 
-		public byte[] TW()
+		public byte[] GetContentBytes()
 		{
 			return this.contentBytes;
 		}
 
-		public void q(byte[] value)
+		public void SetContentBytes(byte[] value)
 		{
 			this.contentBytes = value == null ? new byte[0] : value;
 		}
 
-		public string n()
+		public string GetContentId()
 		{
 			return this.contentId;
 		}
 
-		public void b(string value)
+		public void SetContentId(string value)
 		{
 			this.contentId = NotNull(value);
 		}
 
-		public string e()
+		public string GetLastModifiedDateTime()
 		{
 			return this.lastModifiedDateTime;
 		}
 
-		public void t(string value)
+		public void SetLastModifiedDateTime(string value)
 		{
 			this.lastModifiedDateTime = NotNull(value);
 		}
 
-		public bool A()
+		public bool IsInline()
 		{
 			return this.isInline;
 		}
 
-		public void j(bool value)
+		public void SetInline(bool value)
 		{
 			this.isInline = value;
 		}
 
-		public int k()
+		public int GetSize()
 		{
 			return this.size;
 		}
 
-		public void u(int value)
+		public void SetSize(int value)
 		{
 			this.size = value;
 		}
@@ -143,12 +143,12 @@ namespace GraphMail
 		/// <summary>
 		/// The @odata.type, e.g. "#microsoft.graph.fileAttachment".
 		/// </summary>
-		public string q()
+		public string GetODataType()
 		{
 			return this.odataType;
 		}
 
-		public void A(string value)
+		public void SetODataType(string value)
 		{
 			this.odataType = NotNull(value);
 		}
@@ -156,32 +156,32 @@ namespace GraphMail
 		/// <summary>
 		/// Where the content of an outgoing attachment comes from: 1 stream, 2 file, 3 bytes.
 		/// </summary>
-		public int M()
+		public int GetSourceKind()
 		{
 			return this.sourceKind;
 		}
 
-		public void s(int value)
+		public void SetSourceKind(int value)
 		{
 			this.sourceKind = value;
 		}
 
-		public AttachmentStream Tl()
+		public AttachmentStream GetInputStream()
 		{
 			return this.inputStream;
 		}
 
-		public void z(AttachmentStream value)
+		public void SetInputStream(AttachmentStream value)
 		{
 			this.inputStream = value;
 		}
 
-		public string TM()
+		public string GetLocalFile()
 		{
 			return this.localFile;
 		}
 
-		public void v(string value)
+		public void SetLocalFile(string value)
 		{
 			this.localFile = NotNull(value);
 		}
@@ -189,12 +189,12 @@ namespace GraphMail
 		/// <summary>
 		/// For an item attachment: the id of the message to attach.
 		/// </summary>
-		public string I()
+		public string GetItemMessageId()
 		{
 			return this.itemMessageId;
 		}
 
-		public void y(string value)
+		public void SetItemMessageId(string value)
 		{
 			this.itemMessageId = NotNull(value);
 		}
@@ -203,12 +203,12 @@ namespace GraphMail
 		/// For an item attachment: JSON members added to the item, or the whole request body when
 		/// there is no item message id.
 		/// </summary>
-		public string TY()
+		public string GetItemJson()
 		{
 			return this.itemJson;
 		}
 
-		public void n(string value)
+		public void SetItemJson(string value)
 		{
 			this.itemJson = NotNull(value);
 		}
@@ -216,12 +216,12 @@ namespace GraphMail
 		/// <summary>
 		/// For a listed item attachment: the attached message.
 		/// </summary>
-		public MailMessage TV()
+		public MailMessage GetItemMessage()
 		{
 			return this.itemMessage;
 		}
 
-		public void sP(MailMessage value)
+		public void SetItemMessage(MailMessage value)
 		{
 			this.itemMessage = value;
 		}
@@ -229,12 +229,12 @@ namespace GraphMail
 		/// <summary>
 		/// The attachment's JSON as the service sent it.
 		/// </summary>
-		public string TA()
+		public string GetJson()
 		{
 			return this.rawJson;
 		}
 
-		public void ss(string value)
+		public void SetJson(string value)
 		{
 			this.rawJson = NotNull(value);
 		}
@@ -250,32 +250,32 @@ namespace GraphMail
 		{
 		}
 
-		public string u()
+		public string GetId()
 		{
 			return this.id;
 		}
 
-		public void u(string value)
+		public void SetId(string value)
 		{
 			this.id = value == null ? "" : value;
 		}
 
-		public string j()
+		public string GetDisplayName()
 		{
 			return this.displayName;
 		}
 
-		public void j(string value)
+		public void SetDisplayName(string value)
 		{
 			this.displayName = value == null ? "" : value;
 		}
 
-		public string s()
+		public string GetColor()
 		{
 			return this.color;
 		}
 
-		public void s(string value)
+		public void SetColor(string value)
 		{
 			this.color = value == null ? "" : value;
 		}
@@ -294,62 +294,62 @@ namespace GraphMail
 		{
 		}
 
-		public string y()
+		public string GetId()
 		{
 			return this.id;
 		}
 
-		public void gZ(string value)
+		public void SetId(string value)
 		{
 			this.id = value == null ? "" : value;
 		}
 
-		public string n()
+		public string GetDisplayName()
 		{
 			return this.displayName;
 		}
 
-		public void gl(string value)
+		public void SetDisplayName(string value)
 		{
 			this.displayName = value == null ? "" : value;
 		}
 
-		public string c()
+		public string GetParentFolderId()
 		{
 			return this.parentFolderId;
 		}
 
-		public void PU(string value)
+		public void SetParentFolderId(string value)
 		{
 			this.parentFolderId = value == null ? "" : value;
 		}
 
-		public int k()
+		public int GetChildFolderCount()
 		{
 			return this.childFolderCount;
 		}
 
-		public void gN(int value)
+		public void SetChildFolderCount(int value)
 		{
 			this.childFolderCount = value;
 		}
 
-		public int f()
+		public int GetUnreadItemCount()
 		{
 			return this.unreadItemCount;
 		}
 
-		public void gJ(int value)
+		public void SetUnreadItemCount(int value)
 		{
 			this.unreadItemCount = value;
 		}
 
-		public int O()
+		public int GetTotalItemCount()
 		{
 			return this.totalItemCount;
 		}
 
-		public void gS(int value)
+		public void SetTotalItemCount(int value)
 		{
 			this.totalItemCount = value;
 		}
@@ -357,7 +357,7 @@ namespace GraphMail
 		/// <summary>
 		/// Display names of the child folders the response expanded, comma-separated; not kept.
 		/// </summary>
-		public void gQ(string value)
+		public void SetChildFolderNames(string value)
 		{
 		}
 	}
@@ -433,7 +433,7 @@ namespace GraphMail
 		/// <summary>
 		/// Whether the field with this JSON name was set since the last ClearChanges().
 		/// </summary>
-		public bool O(string field)
+		public bool IsChanged(string field)
 		{
 			return this.changedFields.Contains(field);
 		}
@@ -441,67 +441,67 @@ namespace GraphMail
 		/// <summary>
 		/// Forgets the changes; the values stay.
 		/// </summary>
-		public void y()
+		public void ClearChanges()
 		{
 			this.changedFields.Clear();
 		}
 
-		public bool n()
+		public bool HasAttachments()
 		{
 			return this.hasAttachments;
 		}
 
-		public void f(bool value)
+		public void SetHasAttachments(bool value)
 		{
 			this.hasAttachments = Change("hasAttachments", value);
 		}
 
-		public bool u()
+		public bool IsDeliveryReceiptRequested()
 		{
 			return this.isDeliveryReceiptRequested;
 		}
 
-		public void q(bool value)
+		public void SetDeliveryReceiptRequested(bool value)
 		{
 			this.isDeliveryReceiptRequested = Change("isDeliveryReceiptRequested", value);
 		}
 
-		public bool d()
+		public bool IsDraft()
 		{
 			return this.isDraft;
 		}
 
-		public void n(bool value)
+		public void SetDraft(bool value)
 		{
 			this.isDraft = Change("isDraft", value);
 		}
 
-		public bool I()
+		public bool IsRead()
 		{
 			return this.isRead;
 		}
 
-		public void y(bool value)
+		public void SetRead(bool value)
 		{
 			this.isRead = Change("isRead", value);
 		}
 
-		public bool q()
+		public bool IsReadReceiptRequested()
 		{
 			return this.isReadReceiptRequested;
 		}
 
-		public void M(bool value)
+		public void SetReadReceiptRequested(bool value)
 		{
 			this.isReadReceiptRequested = Change("isReadReceiptRequested", value);
 		}
 
-		public string M()
+		public string GetBccRecipients()
 		{
 			return this.bccRecipients;
 		}
 
-		public void u(string value)
+		public void SetBccRecipients(string value)
 		{
 			this.bccRecipients = Change("bccRecipients", value);
 		}
@@ -509,12 +509,12 @@ namespace GraphMail
 		/// <summary>
 		/// Body content.
 		/// </summary>
-		public string f()
+		public string GetContent()
 		{
 			return this.content;
 		}
 
-		public void e(string value)
+		public void SetContent(string value)
 		{
 			this.content = Change("content", value);
 		}
@@ -522,22 +522,22 @@ namespace GraphMail
 		/// <summary>
 		/// Body content type ("text" or "html").
 		/// </summary>
-		public string v()
+		public string GetContentType()
 		{
 			return this.contentType;
 		}
 
-		public void c(string value)
+		public void SetContentType(string value)
 		{
 			this.contentType = Change("contentType", value);
 		}
 
-		public string e()
+		public string GetBodyPreview()
 		{
 			return this.bodyPreview;
 		}
 
-		public void X(string value)
+		public void SetBodyPreview(string value)
 		{
 			this.bodyPreview = Change("bodyPreview", value);
 		}
@@ -545,107 +545,107 @@ namespace GraphMail
 		/// <summary>
 		/// Category names, comma-separated.
 		/// </summary>
-		public string X()
+		public string GetCategories()
 		{
 			return this.categories;
 		}
 
-		public void d(string value)
+		public void SetCategories(string value)
 		{
 			this.categories = Change("categories", value);
 		}
 
-		public string O()
+		public string GetCcRecipients()
 		{
 			return this.ccRecipients;
 		}
 
-		public void ik(string value)
+		public void SetCcRecipients(string value)
 		{
 			this.ccRecipients = Change("ccRecipients", value);
 		}
 
-		public string s()
+		public string GetConversationId()
 		{
 			return this.conversationId;
 		}
 
-		public void iO(string value)
+		public void SetConversationId(string value)
 		{
 			this.conversationId = Change("conversationId", value);
 		}
 
-		public string ay()
+		public string GetConversationIndex()
 		{
 			return this.conversationIndex;
 		}
 
-		public void @if(string value)
+		public void SetConversationIndex(string value)
 		{
 			this.conversationIndex = Change("conversationIndex", value);
 		}
 
-		public string aa()
+		public string GetCreatedDateTime()
 		{
 			return this.createdDateTime;
 		}
 
-		public void iq(string value)
+		public void SetCreatedDateTime(string value)
 		{
 			this.createdDateTime = Change("createdDateTime", value);
 		}
 
-		public void @in(string value)
+		public void SetChangeKey(string value)
 		{
 			Change("changeKey", value);
 		}
 
-		public string an()
+		public string GetFlagStatus()
 		{
 			return this.flagStatus;
 		}
 
-		public void iy(string value)
+		public void SetFlagStatus(string value)
 		{
 			this.flagStatus = Change("flagStatus", value);
 		}
 
-		public string aT()
+		public string GetFrom()
 		{
 			return this.from;
 		}
 
-		public void iM(string value)
+		public void SetFrom(string value)
 		{
 			this.from = Change("from", value);
 		}
 
-		public string au()
+		public string GetId()
 		{
 			return this.messageId;
 		}
 
-		public void iu(string value)
+		public void SetId(string value)
 		{
 			this.messageId = Change("id", value);
 		}
 
-		public string ag()
+		public string GetImportance()
 		{
 			return this.importance;
 		}
 
-		public void ie(string value)
+		public void SetImportance(string value)
 		{
 			this.importance = Change("importance", value);
 		}
 
-		public string aW()
+		public string GetInferenceClassification()
 		{
 			return this.inferenceClassification;
 		}
 
-		public void ic(string value)
+		public void SetInferenceClassification(string value)
 		{
 			this.inferenceClassification = Change("inferenceClassification", value);
 		}
@@ -653,112 +653,112 @@ namespace GraphMail
 		/// <summary>
 		/// Internet message headers as "name:value" lines joined by CRLF.
 		/// </summary>
-		public string ad()
+		public string GetInternetMessageHeaders()
 		{
 			return this.internetMessageHeaders;
 		}
 
-		public void iX(string value)
+		public void SetInternetMessageHeaders(string value)
 		{
 			this.internetMessageHeaders = Change("internetMessageHeaders", value);
 		}
 
-		public string aI()
+		public string GetInternetMessageId()
 		{
 			return this.internetMessageId;
 		}
 
-		public void id(string value)
+		public void SetInternetMessageId(string value)
 		{
 			this.internetMessageId = Change("internetMessageId", value);
 		}
 
-		public string aq()
+		public string GetLastModifiedDateTime()
 		{
 			return this.lastModifiedDateTime;
 		}
 
-		public void TS(string value)
+		public void SetLastModifiedDateTime(string value)
 		{
 			this.lastModifiedDateTime = Change("lastModifiedDateTime", value);
 		}
 
-		public string aP()
+		public string GetParentFolderId()
 		{
 			return this.parentFolderId;
 		}
 
-		public void Ti(string value)
+		public void SetParentFolderId(string value)
 		{
 			this.parentFolderId = Change("parentFolderId", value);
 		}
 
-		public string aM()
+		public string GetReceivedDateTime()
 		{
 			return this.receivedDateTime;
 		}
 
-		public void TT(string value)
+		public void SetReceivedDateTime(string value)
 		{
 			this.receivedDateTime = Change("receivedDateTime", value);
 		}
 
-		public string aC()
+		public string GetReplyTo()
 		{
 			return this.replyTo;
 		}
 
-		public void Tl(string value)
+		public void SetReplyTo(string value)
 		{
 			this.replyTo = Change("replyTo", value);
 		}
 
-		public string af()
+		public string GetSender()
 		{
 			return this.sender;
 		}
 
-		public void Tk(string value)
+		public void SetSender(string value)
 		{
 			this.sender = Change("sender", value);
 		}
 
-		public string aK()
+		public string GetSentDateTime()
 		{
 			return this.sentDateTime;
 		}
 
-		public void TO(string value)
+		public void SetSentDateTime(string value)
 		{
 			this.sentDateTime = Change("sentDateTime", value);
 		}
 
-		public string av()
+		public string GetSubject()
 		{
 			return this.subject;
 		}
 
-		public void Tf(string value)
+		public void SetSubject(string value)
 		{
 			this.subject = Change("subject", value);
 		}
 
-		public string aJ()
+		public string GetToRecipients()
 		{
 			return this.toRecipients;
 		}
 
-		public void Th(string value)
+		public void SetToRecipients(string value)
 		{
 			this.toRecipients = Change("toRecipients", value);
 		}
 
-		public string aR()
+		public string GetWebLink()
 		{
 			return this.webLink;
 		}
 
-		public void Ta(string value)
+		public void SetWebLink(string value)
 		{
 			this.webLink = Change("webLink", value);
 		}
@@ -766,12 +766,12 @@ namespace GraphMail
 		/// <summary>
 		/// The message's JSON as the service sent it.
 		/// </summary>
-		public string ae()
+		public string GetJson()
 		{
 			return this.json;
 		}
 
-		public void Tq(string value)
+		public void SetJson(string value)
 		{
 			this.json = Change("json", value);
 		}

@@ -18,7 +18,7 @@ namespace GraphMail
 		/// <summary>
 		/// Message digest: SHA-1 or SHA-256.
 		/// </summary>
-		public static byte[] v(string algorithm, byte[] data)
+		public static byte[] Digest(string algorithm, byte[] data)
 		{
 			switch (Normalize(algorithm))
 			{
@@ -34,7 +34,7 @@ namespace GraphMail
 		/// <summary>
 		/// HMAC with "hmacSHA1" or "hmacSHA256".
 		/// </summary>
-		public static byte[] s(string algorithm, byte[] key, byte[] data)
+		public static byte[] Hmac(string algorithm, byte[] key, byte[] data)
 		{
 			switch (Normalize(algorithm))
 			{

@@ -47,7 +47,7 @@ namespace GraphMail
 		/// <summary>
 		/// Resets the parsed tree, the cursor, any unparsed input and the written output.
 		/// </summary>
-		public void v()
+		public void Reset()
 		{
 			this.input.Clear();
 			this.source = "";
@@ -61,21 +61,21 @@ namespace GraphMail
 		/// <summary>
 		/// Option set before parsing (build the tree). The tree is always built.
 		/// </summary>
-		public void s(bool value)
+		public void SetBuildTree(bool value)
 		{
 		}
 
 		/// <summary>
 		/// Parse option, always 3 at the call sites; its meaning is not known and it has no effect.
 		/// </summary>
-		public void A(int value)
+		public void SetParseOption(int value)
 		{
 		}
 
 		/// <summary>
 		/// Adds text to parse.
 		/// </summary>
-		public void j(string text)
+		public void AddInput(string text)
 		{
 			if (text != null)
 				this.input.Append(text);
@@ -86,7 +86,7 @@ namespace GraphMail
 		/// or not JSON leaves an empty document (no path exists), so a request with a non-JSON
 		/// answer fails only when its caller looks for a value.
 		/// </summary>
-		public void d()
+		public void ParseInput()
 		{
 			this.source = this.input.ToString();
 			this.input.Clear();
@@ -152,7 +152,7 @@ namespace GraphMail
 					int end = (int)reader.BytesConsumed;
 					lastChar += Encoding.UTF8.GetCharCount(bytes, lastByte, end - lastByte);
 					lastByte = end;
-					closed.s = lastChar;
+					closed.end = lastChar;
 					if (stack.Count == 0)
 						break;
 
@@ -164,7 +164,7 @@ namespace GraphMail
 				int start = (int)reader.TokenStartIndex;
 				lastChar += Encoding.UTF8.GetCharCount(bytes, lastByte, start - lastByte);
 				lastByte = start;
-				node.ibm = lastChar;
+				node.start = lastChar;
 				if (stack.Count == 0)
 				{
 					node.name = "json";
@@ -215,7 +215,7 @@ namespace GraphMail
 				int valueEnd = (int)reader.BytesConsumed;
 				lastChar += Encoding.UTF8.GetCharCount(bytes, lastByte, valueEnd - lastByte);
 				lastByte = valueEnd;
-				node.s = lastChar;
+				node.end = lastChar;
 				if (stack.Count == 0)
 					break;
 			}
@@ -291,7 +291,7 @@ namespace GraphMail
 
 				if (stepName.Length > 0)
 				{
-					node = node.j(stepName);
+					node = node.GetChild(stepName);
 					if (node == null)
 						return null;
 
@@ -354,7 +354,7 @@ namespace GraphMail
 		/// When the path exists, moves the cursor there and returns true; otherwise returns false
 		/// and leaves the cursor.
 		/// </summary>
-		public bool d(string path)
+		public bool TryMoveTo(string path)
 		{
 			JsonNode node = Find(path);
 			if (node == null)
@@ -367,7 +367,7 @@ namespace GraphMail
 		/// <summary>
 		/// Tells whether the path exists, without moving the cursor.
 		/// </summary>
-		public bool X(string path)
+		public bool HasPath(string path)
 		{
 			return Find(path) != null;
 		}
@@ -375,7 +375,7 @@ namespace GraphMail
 		/// <summary>
 		/// Moves the cursor (XPath setter). A path that does not exist throws.
 		/// </summary>
-		public void u(string path)
+		public void MoveTo(string path)
 		{
 			JsonNode node = Find(path);
 			if (node == null)
@@ -387,7 +387,7 @@ namespace GraphMail
 		/// <summary>
 		/// The cursor's path (XPath getter).
 		/// </summary>
-		public string w()
+		public string GetPath()
 		{
 			return PathOf(this.current);
 		}
@@ -395,15 +395,15 @@ namespace GraphMail
 		/// <summary>
 		/// XText: the cursor's value as text (see JsonNode.GetText()).
 		/// </summary>
-		public string t()
+		public string GetText()
 		{
-			return this.current == null ? "" : this.current.Wq();
+			return this.current == null ? "" : this.current.GetText();
 		}
 
 		/// <summary>
 		/// The node at the cursor.
 		/// </summary>
-		public JsonNode I()
+		public JsonNode GetCurrent()
 		{
 			return this.current;
 		}
@@ -411,31 +411,31 @@ namespace GraphMail
 		/// <summary>
 		/// XChildCount.
 		/// </summary>
-		public int L()
+		public int GetChildCount()
 		{
-			return this.current == null ? 0 : this.current.f();
+			return this.current == null ? 0 : this.current.GetChildCount();
 		}
 
 		/// <summary>
 		/// The cursor's children (JsonNode items).
 		/// </summary>
-		public ItemList j()
+		public ItemList GetChildren()
 		{
-			return this.current == null ? new ItemList() : this.current.M();
+			return this.current == null ? new ItemList() : this.current.GetChildren();
 		}
 
 		/// <summary>
 		/// XElement: the cursor's name.
 		/// </summary>
-		public string H()
+		public string GetName()
 		{
-			return this.current == null ? "" : this.current.d();
+			return this.current == null ? "" : this.current.GetName();
 		}
 
 		/// <summary>
 		/// XParent: the path of the cursor's parent.
 		/// </summary>
-		public string s()
+		public string GetParentPath()
 		{
 			return this.current == null ? "" : PathOf(this.current.parent);
 		}
@@ -443,15 +443,15 @@ namespace GraphMail
 		/// <summary>
 		/// XSubTree: the cursor's JSON text as it was parsed.
 		/// </summary>
-		public string n()
+		public string GetSubTree()
 		{
-			return this.current == null ? "" : this.source.Substring(this.current.ibm, this.current.s - this.current.ibm);
+			return this.current == null ? "" : this.source.Substring(this.current.start, this.current.end - this.current.start);
 		}
 
 		/// <summary>
 		/// The whole parsed text; node offsets index into it.
 		/// </summary>
-		public string O()
+		public string GetSource()
 		{
 			return this.source;
 		}
@@ -507,7 +507,7 @@ namespace GraphMail
 		/// <summary>
 		/// Opens an object.
 		/// </summary>
-		public void p()
+		public void StartObject()
 		{
 			BeginValue();
 			this.output.Append('{');
@@ -517,7 +517,7 @@ namespace GraphMail
 		/// <summary>
 		/// Closes an object.
 		/// </summary>
-		public void q()
+		public void EndObject()
 		{
 			this.output.Append('}');
 			if (this.openLevels.Count > 0)
@@ -527,7 +527,7 @@ namespace GraphMail
 		/// <summary>
 		/// Opens an array.
 		/// </summary>
-		public void c()
+		public void StartArray()
 		{
 			BeginValue();
 			this.output.Append('[');
@@ -537,7 +537,7 @@ namespace GraphMail
 		/// <summary>
 		/// Closes an array.
 		/// </summary>
-		public void z()
+		public void EndArray()
 		{
 			this.output.Append(']');
 			if (this.openLevels.Count > 0)
@@ -547,7 +547,7 @@ namespace GraphMail
 		/// <summary>
 		/// Writes a member name; the next value written is its value.
 		/// </summary>
-		public void b(string memberName)
+		public void WriteName(string memberName)
 		{
 			BeginValue();
 			AppendString(memberName);
@@ -558,16 +558,16 @@ namespace GraphMail
 		/// <summary>
 		/// Writes a member.
 		/// </summary>
-		public void u(string memberName, string value, int valueType)
+		public void WriteMember(string memberName, string value, int valueType)
 		{
-			b(memberName);
-			s(value, valueType);
+			WriteName(memberName);
+			WriteValue(value, valueType);
 		}
 
 		/// <summary>
 		/// Writes a value: an array element, or the value of the member named just before.
 		/// </summary>
-		public void s(string value, int valueType)
+		public void WriteValue(string value, int valueType)
 		{
 			BeginValue();
 			AppendValue(value, valueType);
@@ -576,7 +576,7 @@ namespace GraphMail
 		/// <summary>
 		/// Replaces everything written with the given JSON text.
 		/// </summary>
-		public void M(string json)
+		public void SetOutput(string json)
 		{
 			this.output.Clear();
 			this.output.Append(json);
@@ -587,7 +587,7 @@ namespace GraphMail
 		/// <summary>
 		/// The JSON written so far.
 		/// </summary>
-		public string r()
+		public string GetOutput()
 		{
 			return this.output.ToString();
 		}

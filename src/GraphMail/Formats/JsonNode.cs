@@ -25,8 +25,8 @@ namespace GraphMail
 		/// Start offset and exclusive end offset of the node's value within the parsed source text
 		/// (JsonDocument.GetSource()).
 		/// </summary>
-		internal int ibm;
-		internal int s;
+		internal int start;
+		internal int end;
 
 		internal string name = "";
 		internal int type = TypeNull;
@@ -43,7 +43,7 @@ namespace GraphMail
 		/// <summary>
 		/// The property name of the node.
 		/// </summary>
-		public string d()
+		public string GetName()
 		{
 			return this.name;
 		}
@@ -52,10 +52,10 @@ namespace GraphMail
 		/// The value as text: strings without quotes and unescaped, numbers as written, booleans as
 		/// "true"/"false" and null as "". Objects and arrays give their JSON text.
 		/// </summary>
-		public string Wq()
+		public string GetText()
 		{
 			if (this.type == TypeObject || this.type == TypeArray)
-				return this.source.Substring(this.ibm, this.s - this.ibm);
+				return this.source.Substring(this.start, this.end - this.start);
 
 			return this.value;
 		}
@@ -63,7 +63,7 @@ namespace GraphMail
 		/// <summary>
 		/// The first child, or null.
 		/// </summary>
-		public JsonNode r()
+		public JsonNode GetFirstChild()
 		{
 			return this.children.Count > 0 ? this.children[0] : null;
 		}
@@ -71,7 +71,7 @@ namespace GraphMail
 		/// <summary>
 		/// The next sibling, or null (always null for the root).
 		/// </summary>
-		public JsonNode y()
+		public JsonNode GetNextSibling()
 		{
 			if (this.parent == null || this.index + 1 >= this.parent.children.Count)
 				return null;
@@ -82,7 +82,7 @@ namespace GraphMail
 		/// <summary>
 		/// The first child with the given name, or null.
 		/// </summary>
-		public JsonNode j(string childName)
+		public JsonNode GetChild(string childName)
 		{
 			for (int i = 0; i < this.children.Count; i++)
 			{
@@ -93,7 +93,7 @@ namespace GraphMail
 			return null;
 		}
 
-		public int f()
+		public int GetChildCount()
 		{
 			return this.children.Count;
 		}
@@ -101,12 +101,12 @@ namespace GraphMail
 		/// <summary>
 		/// The child at a 0-based index.
 		/// </summary>
-		public JsonNode f(int childIndex)
+		public JsonNode GetChild(int childIndex)
 		{
 			return this.children[childIndex];
 		}
 
-		public ItemList M()
+		public ItemList GetChildren()
 		{
 			ItemList list = new ItemList();
 			for (int i = 0; i < this.children.Count; i++)
@@ -117,7 +117,7 @@ namespace GraphMail
 			return list;
 		}
 
-		public int G()
+		public int GetValueType()
 		{
 			return this.type;
 		}

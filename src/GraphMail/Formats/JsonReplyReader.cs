@@ -13,72 +13,32 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// Resets the document and the cursor.
-		/// </summary>
-		public void u()
-		{
-			v();
-		}
-
-		/// <summary>
-		/// Build-tree option, set before parsing.
-		/// </summary>
-		public void A(bool value)
-		{
-			s(value);
-		}
-
-		/// <summary>
 		/// Parses a whole response, replacing any earlier document.
 		/// </summary>
-		public void sW(string text)
+		public void Load(string text)
 		{
-			v();
-			j(text);
-			d();
-		}
-
-		/// <summary>
-		/// Tells whether the path exists.
-		/// </summary>
-		public bool sP(string path)
-		{
-			return X(path);
-		}
-
-		/// <summary>
-		/// Moves the cursor (XPath setter).
-		/// </summary>
-		public void ss(string path)
-		{
-			u(path);
+			Reset();
+			AddInput(text);
+			ParseInput();
 		}
 
 		/// <summary>
 		/// XText as a JSON token: a string comes back inside double quotes (unescaped), a null as
 		/// "null", other values as their text. The callers strip the quotes and map null to "".
 		/// </summary>
-		public string af()
+		public string GetToken()
 		{
-			JsonNode node = I();
+			JsonNode node = GetCurrent();
 			if (node == null)
 				return "";
 
-			if (node.G() == JsonNode.TypeString)
-				return "\"" + node.Wq() + "\"";
+			if (node.GetValueType() == JsonNode.TypeString)
+				return "\"" + node.GetText() + "\"";
 
-			if (node.G() == JsonNode.TypeNull)
+			if (node.GetValueType() == JsonNode.TypeNull)
 				return "null";
 
-			return node.Wq();
-		}
-
-		/// <summary>
-		/// The cursor's path (XPath getter).
-		/// </summary>
-		public string aP()
-		{
-			return w();
+			return node.GetText();
 		}
 	}
 }

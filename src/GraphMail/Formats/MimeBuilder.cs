@@ -24,7 +24,7 @@ namespace GraphMail
 		/// <summary>
 		/// Clears the parts and the last result.
 		/// </summary>
-		public void M()
+		public void Reset()
 		{
 			this.parts.Clear();
 			this.headers = "";
@@ -34,7 +34,7 @@ namespace GraphMail
 		/// <summary>
 		/// The parts (MimePart items), in order; the first is normally the message text.
 		/// </summary>
-		public ItemList JE()
+		public ItemList GetParts()
 		{
 			return this.parts;
 		}
@@ -42,7 +42,7 @@ namespace GraphMail
 		/// <summary>
 		/// Encodes the parts.
 		/// </summary>
-		public void Ja()
+		public void Encode()
 		{
 			MimeEntity entity;
 			if (this.parts.Count == 1)
@@ -98,7 +98,7 @@ namespace GraphMail
 		/// The entity's headers (MIME-Version, Content-Type and so on), CRLF-separated, without a
 		/// trailing line break.
 		/// </summary>
-		public string Ju()
+		public string GetHeaders()
 		{
 			return this.headers;
 		}
@@ -106,7 +106,7 @@ namespace GraphMail
 		/// <summary>
 		/// The encoded body.
 		/// </summary>
-		public byte[] JT()
+		public byte[] GetBody()
 		{
 			return this.body;
 		}
@@ -147,7 +147,7 @@ namespace GraphMail
 		/// Content type, e.g. "text/plain". Without one a data part is text/plain and a file part
 		/// gets the type of its extension.
 		/// </summary>
-		public void PV(string value)
+		public void SetContentType(string value)
 		{
 			this.contentType = value == null ? "" : value;
 		}
@@ -156,7 +156,7 @@ namespace GraphMail
 		/// Transfer encoding: 0 7bit, 1 quoted-printable, 2 base64, 3 8bit, 4 binary. File parts
 		/// use base64 unless one is set.
 		/// </summary>
-		public void PB(int value)
+		public void SetEncoding(int value)
 		{
 			this.encoding = value;
 			this.encodingSet = true;
@@ -165,7 +165,7 @@ namespace GraphMail
 		/// <summary>
 		/// The part's data, not yet encoded.
 		/// </summary>
-		public void Px(byte[] value)
+		public void SetData(byte[] value)
 		{
 			this.data = value == null ? new byte[0] : value;
 		}
@@ -173,7 +173,7 @@ namespace GraphMail
 		/// <summary>
 		/// The Content-ID ("" when none is set).
 		/// </summary>
-		public string A()
+		public string GetContentId()
 		{
 			return this.contentId;
 		}
@@ -181,7 +181,7 @@ namespace GraphMail
 		/// <summary>
 		/// Sets the Content-ID header value as given (the caller adds the angle brackets).
 		/// </summary>
-		public void PU(string value)
+		public void SetContentId(string value)
 		{
 			this.contentId = value == null ? "" : value;
 		}

@@ -32,7 +32,7 @@ namespace GraphMail
 		/// <summary>
 		/// Resets all settings and the token state, then sets the default endpoints and scope.
 		/// </summary>
-		public void k(string authUrl, string tokenUrl, string scope)
+		public void Reset(string authUrl, string tokenUrl, string scope)
 		{
 			this.config.Reset();
 			this.config.SetServerAuthURL(authUrl);
@@ -43,7 +43,7 @@ namespace GraphMail
 		/// <summary>
 		/// The live settings object.
 		/// </summary>
-		public OAuthConfig r()
+		public OAuthConfig GetConfig()
 		{
 			return this.config;
 		}
@@ -73,7 +73,7 @@ namespace GraphMail
 		/// <summary>
 		/// True for this client's own settings: "OAuth" followed by one of the setting names.
 		/// </summary>
-		public bool M(ConfigQuery query)
+		public bool IsOwnSetting(ConfigQuery query)
 		{
 			string name = query.GetSettingName();
 			return name != null && name.StartsWith("OAuth", StringComparison.OrdinalIgnoreCase) && IsSettingName(BareName(name));
@@ -82,7 +82,7 @@ namespace GraphMail
 		/// <summary>
 		/// True for any setting name that starts with "OAuth".
 		/// </summary>
-		public bool e(ConfigQuery query)
+		public bool IsOAuthSetting(ConfigQuery query)
 		{
 			string name = query.GetSettingName();
 			return name != null && name.StartsWith("OAuth", StringComparison.OrdinalIgnoreCase);
@@ -92,7 +92,7 @@ namespace GraphMail
 		/// Reads or writes a setting, named with or without the "OAuth" prefix. LogLevel is taken
 		/// too. A read returns the value, a write or an unknown name returns "".
 		/// </summary>
-		public string H(ConfigQuery query)
+		public string Config(ConfigQuery query)
 		{
 			string name = BareName(query.GetSettingName());
 			bool read = query.IsRead();
@@ -179,7 +179,7 @@ namespace GraphMail
 		/// <summary>
 		/// OAuth is in use: a client id or an access token is set.
 		/// </summary>
-		public bool H()
+		public bool IsEnabled()
 		{
 			return this.config.GetClientId().Length > 0 || this.config.GetAccessToken().Length > 0;
 		}
@@ -188,7 +188,7 @@ namespace GraphMail
 		/// A token can be had without the user: one is held, or there is a refresh token, a client
 		/// credentials grant or an authorization code to exchange.
 		/// </summary>
-		public bool y()
+		public bool CanGetToken()
 		{
 			return this.config.GetAccessToken().Length > 0 || this.config.GetRefreshToken().Length > 0 || this.config.GetGrantType() == OAuthConfig.GrantClientCredentials || this.config.GetAuthorizationCode().Length > 0;
 		}
@@ -197,7 +197,7 @@ namespace GraphMail
 		/// Makes sure an access token is held. Without force, a held token that has not expired is
 		/// kept; with force (Authorize), a new one is always requested.
 		/// </summary>
-		public void k(bool force)
+		public void Refresh(bool force)
 		{
 			string body = BuildTokenRequest(force);
 			if (body == null)
@@ -268,12 +268,12 @@ namespace GraphMail
 		protected void ReadTokenResponse(string text, int status)
 		{
 			JsonDocument json = new JsonDocument(null, this.context);
-			json.j(text);
-			json.d();
-			string error = json.X("/json/error") ? Text(json, "/json/error") : "";
-			if (status >= 300 || error.Length > 0 || !json.X("/json/access_token"))
+			json.AddInput(text);
+			json.ParseInput();
+			string error = json.HasPath("/json/error") ? Text(json, "/json/error") : "";
+			if (status >= 300 || error.Length > 0 || !json.HasPath("/json/access_token"))
 			{
-				string description = json.X("/json/error_description") ? Text(json, "/json/error_description") : "";
+				string description = json.HasPath("/json/error_description") ? Text(json, "/json/error_description") : "";
 				string message = "OAuth: the token request failed";
 				if (status > 0)
 					message += " (HTTP " + status.ToString(CultureInfo.InvariantCulture) + ")";
@@ -285,10 +285,10 @@ namespace GraphMail
 			}
 
 			int lifetime = 0;
-			if (json.X("/json/expires_in"))
+			if (json.HasPath("/json/expires_in"))
 				int.TryParse(Text(json, "/json/expires_in"), NumberStyles.Integer, CultureInfo.InvariantCulture, out lifetime);
 			this.config.SetToken(Text(json, "/json/access_token"), lifetime);
-			if (json.X("/json/refresh_token"))
+			if (json.HasPath("/json/refresh_token"))
 				this.config.SetRefreshToken(Text(json, "/json/refresh_token"));
 			// A code can be exchanged once only.
 			this.config.SetAuthorizationCode("");
@@ -296,15 +296,15 @@ namespace GraphMail
 
 		private static string Text(JsonDocument json, string path)
 		{
-			json.u(path);
-			return json.t();
+			json.MoveTo(path);
+			return json.GetText();
 		}
 
 		/// <summary>
 		/// The Authorization header value for the engine: "Bearer " and the access token, or ""
 		/// when no token is held.
 		/// </summary>
-		public string d()
+		public string GetAuthorizationHeader()
 		{
 			string token = this.config.GetAccessToken();
 			return token.Length == 0 ? "" : "Bearer " + token;

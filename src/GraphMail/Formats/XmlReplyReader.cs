@@ -22,7 +22,7 @@ namespace GraphMail
 		/// <summary>
 		/// Resets the document and the cursor.
 		/// </summary>
-		public void ss()
+		public void Reset()
 		{
 			this.document = null;
 			this.current = null;
@@ -31,7 +31,7 @@ namespace GraphMail
 		/// <summary>
 		/// Build-tree option, set before parsing. The tree is always built.
 		/// </summary>
-		public void L(bool value)
+		public void SetBuildTree(bool value)
 		{
 		}
 
@@ -39,7 +39,7 @@ namespace GraphMail
 		/// Parses a whole response, replacing any earlier document, and puts the cursor on the
 		/// document element. Text that is not XML leaves an empty document.
 		/// </summary>
-		public void X(string text)
+		public void Load(string text)
 		{
 			this.document = null;
 			this.current = null;
@@ -70,7 +70,7 @@ namespace GraphMail
 		/// <summary>
 		/// Tells whether the path exists.
 		/// </summary>
-		public bool sP(string path)
+		public bool HasPath(string path)
 		{
 			return Find(path) != null;
 		}
@@ -78,7 +78,7 @@ namespace GraphMail
 		/// <summary>
 		/// Moves the cursor (XPath setter). A path that does not exist throws.
 		/// </summary>
-		public void sj(string path)
+		public void MoveTo(string path)
 		{
 			XmlNode node = Find(path);
 			if (node == null)
@@ -90,7 +90,7 @@ namespace GraphMail
 		/// <summary>
 		/// XText: the text of the element at the cursor.
 		/// </summary>
-		public string su()
+		public string GetText()
 		{
 			return this.current == null ? "" : this.current.InnerText;
 		}

@@ -29,61 +29,61 @@ namespace nsoftware.CloudMail {
     /// The Graph attachment type, e.g. "#microsoft.graph.fileAttachment".
     /// </summary>
     public string AttachmentType {
-      get { return obj.q(); }
-      set { obj.A(value); }
+      get { return obj.GetODataType(); }
+      set { obj.SetODataType(value); }
     }
 
     public string Id {
-      get { return obj.c(); }
-      set { obj.d(value); }
+      get { return obj.GetId(); }
+      set { obj.SetId(value); }
     }
 
     public string Name {
-      get { return obj.TT(); }
-      set { obj.L(value); }
+      get { return obj.GetName(); }
+      set { obj.SetName(value); }
     }
 
     public string ContentType {
-      get { return obj.Tx(); }
-      set { obj.X(value); }
+      get { return obj.GetContentType(); }
+      set { obj.SetContentType(value); }
     }
 
     public string ContentLocation {
-      get { return obj.G(); }
-      set { obj.M(value); }
+      get { return obj.GetContentLocation(); }
+      set { obj.SetContentLocation(value); }
     }
 
     public byte[] ContentBytes {
-      get { return obj.TW(); }
-      set { obj.q(value); }
+      get { return obj.GetContentBytes(); }
+      set { obj.SetContentBytes(value); }
     }
 
     public string ContentId {
-      get { return obj.n(); }
-      set { obj.b(value); }
+      get { return obj.GetContentId(); }
+      set { obj.SetContentId(value); }
     }
 
     public string LastModifiedDateTime {
-      get { return obj.e(); }
-      set { obj.t(value); }
+      get { return obj.GetLastModifiedDateTime(); }
+      set { obj.SetLastModifiedDateTime(value); }
     }
 
     public bool IsInline {
-      get { return obj.A(); }
-      set { obj.j(value); }
+      get { return obj.IsInline(); }
+      set { obj.SetInline(value); }
     }
 
     public int Size {
-      get { return obj.k(); }
-      set { obj.u(value); }
+      get { return obj.GetSize(); }
+      set { obj.SetSize(value); }
     }
 
     /// <summary>
     /// A local file to send as the attachment's content.
     /// </summary>
     public string LocalFile {
-      get { return obj.TM(); }
-      set { obj.v(value); }
+      get { return obj.GetLocalFile(); }
+      set { obj.SetLocalFile(value); }
     }
 
     /// <summary>
@@ -92,8 +92,8 @@ namespace nsoftware.CloudMail {
     [Browsable(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     public Stream InputStream {
-      get { return obj.Tl(); }
-      set { obj.z(AttachmentStream.From(value)); }
+      get { return obj.GetInputStream(); }
+      set { obj.SetInputStream(AttachmentStream.From(value)); }
     }
 
     public Object Clone() {
@@ -118,18 +118,18 @@ namespace nsoftware.CloudMail {
     }
 
     public string Id {
-      get { return obj.u(); }
-      set { obj.u(value); }
+      get { return obj.GetId(); }
+      set { obj.SetId(value); }
     }
 
     public string DisplayName {
-      get { return obj.j(); }
-      set { obj.j(value); }
+      get { return obj.GetDisplayName(); }
+      set { obj.SetDisplayName(value); }
     }
 
     public string Color {
-      get { return obj.s(); }
-      set { obj.s(value); }
+      get { return obj.GetColor(); }
+      set { obj.SetColor(value); }
     }
 
     public Object Clone() {
@@ -154,33 +154,33 @@ namespace nsoftware.CloudMail {
     }
 
     public string Id {
-      get { return obj.y(); }
-      set { obj.gZ(value); }
+      get { return obj.GetId(); }
+      set { obj.SetId(value); }
     }
 
     public string DisplayName {
-      get { return obj.n(); }
-      set { obj.gl(value); }
+      get { return obj.GetDisplayName(); }
+      set { obj.SetDisplayName(value); }
     }
 
     public string ParentFolderId {
-      get { return obj.c(); }
-      set { obj.PU(value); }
+      get { return obj.GetParentFolderId(); }
+      set { obj.SetParentFolderId(value); }
     }
 
     public int ChildFolderCount {
-      get { return obj.k(); }
-      set { obj.gN(value); }
+      get { return obj.GetChildFolderCount(); }
+      set { obj.SetChildFolderCount(value); }
     }
 
     public int UnreadItemCount {
-      get { return obj.f(); }
-      set { obj.gJ(value); }
+      get { return obj.GetUnreadItemCount(); }
+      set { obj.SetUnreadItemCount(value); }
     }
 
     public int TotalItemCount {
-      get { return obj.O(); }
-      set { obj.gS(value); }
+      get { return obj.GetTotalItemCount(); }
+      set { obj.SetTotalItemCount(value); }
     }
 
     public Object Clone() {
@@ -209,159 +209,159 @@ namespace nsoftware.CloudMail {
     }
 
     public string Id {
-      get { return obj.au(); }
-      set { obj.iu(value); }
+      get { return obj.GetId(); }
+      set { obj.SetId(value); }
     }
 
     public string Subject {
-      get { return obj.av(); }
-      set { obj.Tf(value); }
+      get { return obj.GetSubject(); }
+      set { obj.SetSubject(value); }
     }
 
     public string Sender {
-      get { return obj.af(); }
-      set { obj.Tk(value); }
+      get { return obj.GetSender(); }
+      set { obj.SetSender(value); }
     }
 
     public string From {
-      get { return obj.aT(); }
-      set { obj.iM(value); }
+      get { return obj.GetFrom(); }
+      set { obj.SetFrom(value); }
     }
 
     public string To {
-      get { return obj.aJ(); }
-      set { obj.Th(value); }
+      get { return obj.GetToRecipients(); }
+      set { obj.SetToRecipients(value); }
     }
 
     public string Cc {
-      get { return obj.O(); }
-      set { obj.ik(value); }
+      get { return obj.GetCcRecipients(); }
+      set { obj.SetCcRecipients(value); }
     }
 
     public string Bcc {
-      get { return obj.M(); }
-      set { obj.u(value); }
+      get { return obj.GetBccRecipients(); }
+      set { obj.SetBccRecipients(value); }
     }
 
     public string ReplyTo {
-      get { return obj.aC(); }
-      set { obj.Tl(value); }
+      get { return obj.GetReplyTo(); }
+      set { obj.SetReplyTo(value); }
     }
 
     public string ReceivedDateTime {
-      get { return obj.aM(); }
-      set { obj.TT(value); }
+      get { return obj.GetReceivedDateTime(); }
+      set { obj.SetReceivedDateTime(value); }
     }
 
     public string SentDateTime {
-      get { return obj.aK(); }
-      set { obj.TO(value); }
+      get { return obj.GetSentDateTime(); }
+      set { obj.SetSentDateTime(value); }
     }
 
     public string CreatedDateTime {
-      get { return obj.aa(); }
-      set { obj.iq(value); }
+      get { return obj.GetCreatedDateTime(); }
+      set { obj.SetCreatedDateTime(value); }
     }
 
     public string LastModifiedDateTime {
-      get { return obj.aq(); }
-      set { obj.TS(value); }
+      get { return obj.GetLastModifiedDateTime(); }
+      set { obj.SetLastModifiedDateTime(value); }
     }
 
     public bool HasAttachments {
-      get { return obj.n(); }
-      set { obj.f(value); }
+      get { return obj.HasAttachments(); }
+      set { obj.SetHasAttachments(value); }
     }
 
     public string BodyContentType {
-      get { return obj.v(); }
-      set { obj.c(value); }
+      get { return obj.GetContentType(); }
+      set { obj.SetContentType(value); }
     }
 
     public string BodyContent {
-      get { return obj.f(); }
-      set { obj.e(value); }
+      get { return obj.GetContent(); }
+      set { obj.SetContent(value); }
     }
 
     public string BodyPreview {
-      get { return obj.e(); }
-      set { obj.X(value); }
+      get { return obj.GetBodyPreview(); }
+      set { obj.SetBodyPreview(value); }
     }
 
     public string Importance {
-      get { return obj.ag(); }
-      set { obj.ie(value); }
+      get { return obj.GetImportance(); }
+      set { obj.SetImportance(value); }
     }
 
     public string ParentFolderId {
-      get { return obj.aP(); }
-      set { obj.Ti(value); }
+      get { return obj.GetParentFolderId(); }
+      set { obj.SetParentFolderId(value); }
     }
 
     public string ConversationId {
-      get { return obj.s(); }
-      set { obj.iO(value); }
+      get { return obj.GetConversationId(); }
+      set { obj.SetConversationId(value); }
     }
 
     public string ConversationIndex {
-      get { return obj.ay(); }
-      set { obj.@if(value); }
+      get { return obj.GetConversationIndex(); }
+      set { obj.SetConversationIndex(value); }
     }
 
     public string InternetMessageId {
-      get { return obj.aI(); }
-      set { obj.id(value); }
+      get { return obj.GetInternetMessageId(); }
+      set { obj.SetInternetMessageId(value); }
     }
 
     /// <summary>
     /// The internet message headers, one "name:value" per line.
     /// </summary>
     public string InternetMessageHeaders {
-      get { return obj.ad(); }
-      set { obj.iX(value); }
+      get { return obj.GetInternetMessageHeaders(); }
+      set { obj.SetInternetMessageHeaders(value); }
     }
 
     public string WebLink {
-      get { return obj.aR(); }
-      set { obj.Ta(value); }
+      get { return obj.GetWebLink(); }
+      set { obj.SetWebLink(value); }
     }
 
     public string InferenceClassification {
-      get { return obj.aW(); }
-      set { obj.ic(value); }
+      get { return obj.GetInferenceClassification(); }
+      set { obj.SetInferenceClassification(value); }
     }
 
     /// <summary>
     /// The category names, separated by commas.
     /// </summary>
     public string Categories {
-      get { return obj.X(); }
-      set { obj.d(value); }
+      get { return obj.GetCategories(); }
+      set { obj.SetCategories(value); }
     }
 
     public string FlagStatus {
-      get { return obj.an(); }
-      set { obj.iy(value); }
+      get { return obj.GetFlagStatus(); }
+      set { obj.SetFlagStatus(value); }
     }
 
     public bool DeliveryReceiptRequested {
-      get { return obj.u(); }
-      set { obj.q(value); }
+      get { return obj.IsDeliveryReceiptRequested(); }
+      set { obj.SetDeliveryReceiptRequested(value); }
     }
 
     public bool ReadReceiptRequested {
-      get { return obj.q(); }
-      set { obj.M(value); }
+      get { return obj.IsReadReceiptRequested(); }
+      set { obj.SetReadReceiptRequested(value); }
     }
 
     public bool IsRead {
-      get { return obj.I(); }
-      set { obj.y(value); }
+      get { return obj.IsRead(); }
+      set { obj.SetRead(value); }
     }
 
     public bool IsDraft {
-      get { return obj.d(); }
-      set { obj.n(value); }
+      get { return obj.IsDraft(); }
+      set { obj.SetDraft(value); }
     }
 
     public Object Clone() {
