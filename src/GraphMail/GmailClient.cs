@@ -46,11 +46,11 @@ namespace GraphMail
 		private ItemList messages = new ItemList();
 		private ItemList headers = new ItemList();
 		private ItemList labels = new ItemList();
-		private JsonDocument json = null;
+		private JsonDocument responseJson = null;
 		private JsonDocument requestJson = null;
 		private MimeBuilder mimeBuilder = null;
 		private Base64Encoder base64 = null;
-		private IMailComponentHost events = null;
+		private IMailComponentHost host = null;
 		private OAuthClient oauthClient = null;
 
 		/// <summary>
@@ -61,11 +61,11 @@ namespace GraphMail
 		{
 			if (owner is IMailComponentHost)
 			{
-				this.events = (IMailComponentHost)owner;
+				this.host = (IMailComponentHost)owner;
 			}
 
 			SetContentType("application/json");
-			this.json = new JsonDocument(null, context);
+			this.responseJson = new JsonDocument(null, context);
 			this.requestJson = new JsonDocument(null, context);
 			this.mimeBuilder = new MimeBuilder(null, context);
 			this.base64 = new Base64Encoder(null, context);
@@ -241,7 +241,7 @@ namespace GraphMail
 			return this.customHeaders;
 		}
 
-		public OAuthConfig GetOAuthToken()
+		public OAuthConfig GetOAuthState()
 		{
 			return this.oauthClient.GetConfig();
 		}
@@ -274,7 +274,7 @@ namespace GraphMail
 			this.messages.Clear();
 			this.headers.Clear();
 			this.labels.Clear();
-			this.json.Reset();
+			this.responseJson.Reset();
 			this.requestJson.Reset();
 			this.mimeBuilder.Reset();
 			this.base64.Reset();
@@ -329,12 +329,12 @@ namespace GraphMail
 			}
 			else if (setting.IsNamed("XPath"))
 			{
-				if (setting.IsRead()) return this.json.GetPath();
-				this.json.MoveTo(setting.GetValue());
+				if (setting.IsRead()) return this.responseJson.GetPath();
+				this.responseJson.MoveTo(setting.GetValue());
 			}
 			else if (setting.IsNamed("XText") && setting.IsRead())
 			{
-				return this.json.GetText();
+				return this.responseJson.GetText();
 			}
 			else if (this.oauthClient.IsOwnSetting(setting))
 			{
@@ -524,7 +524,7 @@ namespace GraphMail
 			}
 		}
 
-		public void GetMessage(string messageId)
+		public void FetchMessageHeaders(string messageId)
 		{
 			if (MailUtils.IsNullOrEmpty(messageId))
 				throw new MailException(1301, "Error: The message id cannot be null.");
@@ -536,7 +536,7 @@ namespace GraphMail
 			ProcessRequest(2, messageId);
 		}
 
-		public void GetMessageMinimal(string messageId)
+		public void FetchMessageInfo(string messageId)
 		{
 			if (MailUtils.IsNullOrEmpty(messageId))
 				throw new MailException(1301, "Error: The message id cannot be null.");
@@ -548,7 +548,7 @@ namespace GraphMail
 			ProcessRequest(3, messageId);
 		}
 
-		public void GetMessageFull(string messageId)
+		public void FetchMessage(string messageId)
 		{
 			if (MailUtils.IsNullOrEmpty(messageId))
 				throw new MailException(1301, "Error: The message id cannot be null.");
@@ -780,9 +780,9 @@ namespace GraphMail
 					// The next page token is stored for the following call, and an empty value
 					// marks the last page. A response without a messages or drafts array leaves
 					// the list untouched.
-					if (this.json.TryMoveTo("/json/nextPageToken"))
+					if (this.responseJson.TryMoveTo("/json/nextPageToken"))
 					{
-						this.pageToken = this.json.GetText();
+						this.pageToken = this.responseJson.GetText();
 					}
 					else
 					{
@@ -791,20 +791,20 @@ namespace GraphMail
 
 					if (kind == 1)
 					{
-						if (this.json.HasPath("/json/drafts"))
-							this.json.MoveTo("/json/drafts");
+						if (this.responseJson.HasPath("/json/drafts"))
+							this.responseJson.MoveTo("/json/drafts");
 						else
 							break;
 					}
 					else
 					{
-						if (this.json.HasPath("/json/messages"))
-							this.json.MoveTo("/json/messages");
+						if (this.responseJson.HasPath("/json/messages"))
+							this.responseJson.MoveTo("/json/messages");
 						else
 							break;
 					}
 
-					JsonNode node = this.json.GetCurrent().GetFirstChild();
+					JsonNode node = this.responseJson.GetCurrent().GetFirstChild();
 					while (node != null)
 					{
 						MessageSummary message;
@@ -878,24 +878,24 @@ namespace GraphMail
 					// wraps the message under "message", and the draft id replaces the message id
 					// as the stored id.
 					if (arg != null && ((string)arg).StartsWith("r", StringComparison.Ordinal))
-						this.json.MoveTo("/json/message");
+						this.responseJson.MoveTo("/json/message");
 					else
-						this.json.MoveTo("/json");
+						this.responseJson.MoveTo("/json");
 
-					message = ParseMessage(this.json.GetCurrent());
+					message = ParseMessage(this.responseJson.GetCurrent());
 					if (arg != null && ((string)arg).StartsWith("r", StringComparison.Ordinal))
 						message.SetSubject((string)arg);
 					if (this.responseType < 2)
 					{
 						this.parts.Clear();
-						JsonNode partsNode = this.json.GetCurrent().GetChild("payload").GetChild("parts");
+						JsonNode partsNode = this.responseJson.GetCurrent().GetChild("payload").GetChild("parts");
 						if (partsNode != null)
 						{
 							ParseParts(partsNode);
 						}
 						else
 						{
-							ParseSinglePart(this.json.GetCurrent());
+							ParseSinglePart(this.responseJson.GetCurrent());
 						}
 
 						message.SetAttachments(this.parts);
@@ -922,15 +922,15 @@ namespace GraphMail
 				case 5:
 					Send(1);
 					this.ParseResponse();
-					this.json.MoveTo("/json");
-					this.ParseAttachmentData(this.json.GetCurrent());
+					this.responseJson.MoveTo("/json");
+					this.ParseAttachmentData(this.responseJson.GetCurrent());
 					break;
 				case 6:
 				{
 					Send(1);
 					this.ParseResponse();
-					this.json.MoveTo("/json");
-					JsonNode node = this.json.GetCurrent();
+					this.responseJson.MoveTo("/json");
+					JsonNode node = this.responseJson.GetCurrent();
 					while (node != null)
 					{
 						MessageSummary message = ParseMessage(node);
@@ -945,9 +945,9 @@ namespace GraphMail
 				case 8:
 					Send(1);
 					this.ParseResponse();
-					if (this.json.TryMoveTo("/json/messagesTotal"))
+					if (this.responseJson.TryMoveTo("/json/messagesTotal"))
 					{
-						this.totalMessages = ParseInt(this.json.GetText());
+						this.totalMessages = ParseInt(this.responseJson.GetText());
 					}
 					else
 					{
@@ -997,8 +997,8 @@ namespace GraphMail
 					SetRequestData(MailUtils.EncodeUtf8(this.requestJson.GetOutput()));
 					Send(2);
 					this.ParseResponse();
-					this.json.MoveTo("/json");
-					this.sentMessageId = ParseMessage(this.json.GetCurrent()).GetSubject();
+					this.responseJson.MoveTo("/json");
+					this.sentMessageId = ParseMessage(this.responseJson.GetCurrent()).GetSubject();
 					break;
 				}
 
@@ -1006,8 +1006,8 @@ namespace GraphMail
 					SetRequestData(MailUtils.EncodeUtf8(BuildMessageJson(true)));
 					Send(2);
 					this.ParseResponse();
-					this.json.MoveTo("/json");
-					this.messages.Insert(0, ParseMessage(this.json.GetCurrent()));
+					this.responseJson.MoveTo("/json");
+					this.messages.Insert(0, ParseMessage(this.responseJson.GetCurrent()));
 					break;
 				case 16:
 				case 17:
@@ -1015,8 +1015,8 @@ namespace GraphMail
 					SetRequestData(MailUtils.EncodeUtf8(BuildMessageJson(false)));
 					Send(2);
 					this.ParseResponse();
-					this.json.MoveTo("/json");
-					this.sentMessageId = ParseMessage(this.json.GetCurrent()).GetSubject();
+					this.responseJson.MoveTo("/json");
+					this.sentMessageId = ParseMessage(this.responseJson.GetCurrent()).GetSubject();
 					break;
 				}
 
@@ -1035,8 +1035,8 @@ namespace GraphMail
 				case 20:
 					Send(1);
 					this.ParseResponse();
-					this.json.MoveTo("/json/labels");
-					for (JsonNode node = this.json.GetCurrent().GetFirstChild(); node != null; node = node.GetNextSibling())
+					this.responseJson.MoveTo("/json/labels");
+					for (JsonNode node = this.responseJson.GetCurrent().GetFirstChild(); node != null; node = node.GetNextSibling())
 					{
 						this.labels.Add(ParseLabel(node));
 					}
@@ -1049,7 +1049,7 @@ namespace GraphMail
 		/// Turns one of the API's base64url fields into bytes. The encoder is reset on each call, so
 		/// the result must be read before the next call.
 		/// </summary>
-		internal byte[] EncodeBase64(string data)
+		internal byte[] DecodeBase64Url(string data)
 		{
 			this.base64.Reset();
 			this.base64.SetOption(false);
@@ -1078,13 +1078,13 @@ namespace GraphMail
 
 		private void ParseResponse()
 		{
-			this.json.Reset();
-			this.json.SetBuildTree(true);
-			this.json.SetParseOption(3);
+			this.responseJson.Reset();
+			this.responseJson.SetBuildTree(true);
+			this.responseJson.SetParseOption(3);
 			// The whole response body is parsed; any previous document and XPath position are
 			// discarded first.
-			this.json.AddInput(MailUtils.DecodeUtf8(GetResponseBody()));
-			this.json.ParseInput();
+			this.responseJson.AddInput(MailUtils.DecodeUtf8(GetResponseBody()));
+			this.responseJson.ParseInput();
 		}
 
 		private AttachmentInfo ParsePart(JsonNode partNode)
@@ -1118,7 +1118,7 @@ namespace GraphMail
 							// attachment's bytes remain in the buffer.
 							BuildRequestUrl(5, this.currentMessageId, attachmentId);
 							ProcessRequest(5);
-							part.SetContentId(this.decodeData ? MailUtils.DecodeUtf8(EncodeBase64(this.attachmentData)) : this.attachmentData);
+							part.SetContentId(this.decodeData ? MailUtils.DecodeUtf8(DecodeBase64Url(this.attachmentData)) : this.attachmentData);
 						}
 					}
 					else if (child.GetChild("data") != null)
@@ -1126,7 +1126,7 @@ namespace GraphMail
 						string data = child.GetChild("data").GetText();
 						if (this.decodeData)
 						{
-							part.SetContentId(MailUtils.DecodeUtf8(EncodeBase64(data)));
+							part.SetContentId(MailUtils.DecodeUtf8(DecodeBase64Url(data)));
 						}
 						else
 						{
@@ -1254,7 +1254,7 @@ namespace GraphMail
 				else if (name.Equals("raw"))
 				{
 					this.rawData = child.GetText();
-					this.rawBuffer.Append(EncodeBase64(this.rawData));
+					this.rawBuffer.Append(DecodeBase64Url(this.rawData));
 					this.rawMessage = this.rawBuffer.ToRawText();
 				}
 			}
@@ -1296,7 +1296,7 @@ namespace GraphMail
 			if (this.attachmentData.Length > 0)
 			{
 				if (this.decodeData)
-					this.attachmentBuffer.Append(EncodeBase64(this.attachmentData));
+					this.attachmentBuffer.Append(DecodeBase64Url(this.attachmentData));
 				else
 					this.attachmentBuffer.AppendRawText(this.attachmentData);
 			}
@@ -1330,7 +1330,7 @@ namespace GraphMail
 				string data = payload.GetChild("data").GetText();
 				if (this.decodeData)
 				{
-					part.SetContentId(MailUtils.DecodeUtf8(EncodeBase64(data)));
+					part.SetContentId(MailUtils.DecodeUtf8(DecodeBase64Url(data)));
 				}
 				else
 				{
@@ -1539,67 +1539,67 @@ namespace GraphMail
 
 		public override void FireLog(int level, string message, string logType)
 		{
-			if (this.events != null)
+			if (this.host != null)
 			{
-				this.events.FireLog(level, message, logType);
+				this.host.FireLog(level, message, logType);
 			}
 		}
 
 		public override void FireError(int code, string description)
 		{
-			if (this.events != null)
+			if (this.host != null)
 			{
-				this.events.FireError(code, description);
+				this.host.FireError(code, description);
 			}
 		}
 
 		public override void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text)
 		{
-			if (this.events != null)
+			if (this.host != null)
 			{
-				this.events.FireTransfer(direction, bytesTransferred, percentDone, text);
+				this.host.FireTransfer(direction, bytesTransferred, percentDone, text);
 			}
 		}
 
 		public void FireMessageInfo(string id, string threadId, string historyId, string internalDate, string subject, string labels, string from, string sentTo, string cc, string bcc, string snippet, int size)
 		{
-			if (this.events != null)
+			if (this.host != null)
 			{
-				this.events.FireMessageInfo(id, threadId, historyId, internalDate, subject, labels, from, sentTo, cc, bcc, snippet, size);
+				this.host.FireMessageInfo(id, threadId, historyId, internalDate, subject, labels, from, sentTo, cc, bcc, snippet, size);
 			}
 		}
 
 		public void FireMessageHeader(string field, string value)
 		{
-			if (this.events != null)
+			if (this.host != null)
 			{
-				this.events.FireMessageHeader(field, value);
+				this.host.FireMessageHeader(field, value);
 			}
 		}
 
 		public void FireMessagePart(string id, string attachmentId, string filename, string contentType, int size, string data)
 		{
-			if (this.events != null)
+			if (this.host != null)
 			{
-				this.events.FireMessagePart(id, attachmentId, filename, contentType, size, data);
+				this.host.FireMessagePart(id, attachmentId, filename, contentType, size, data);
 			}
 		}
 
 		public override void FireSSLStatus(string message)
 		{
 			base.FireSSLStatus(message);
-			if (this.events != null)
+			if (this.host != null)
 			{
-				this.events.FireSSLStatus(message);
+				this.host.FireSSLStatus(message);
 			}
 		}
 
 		public override void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept)
 		{
 			base.FireSSLServerAuthentication(certEncoded, certSubject, certIssuer, status, accept);
-			if (this.events != null)
+			if (this.host != null)
 			{
-				this.events.FireSSLServerAuthentication(certEncoded, certSubject, certIssuer, status, accept);
+				this.host.FireSSLServerAuthentication(certEncoded, certSubject, certIssuer, status, accept);
 			}
 		}
 	}

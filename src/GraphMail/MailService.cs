@@ -358,7 +358,7 @@ namespace GraphMail
 			{
 				case ProviderGmail:
 				{
-					return gmailClient.GetOAuthToken();
+					return gmailClient.GetOAuthState();
 				}
 				case ProviderGraph:
 				{

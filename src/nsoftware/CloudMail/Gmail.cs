@@ -882,7 +882,7 @@ namespace nsoftware.CloudMail {
     public OAuthSettings OAuth {
       get { 
     try {
-      OAuthConfig config = obj.GetOAuthToken();
+      OAuthConfig config = obj.GetOAuthState();
       return (config == null) ? null : new OAuthSettings(config);
       }
       catch (MailException e) {
@@ -1150,7 +1150,7 @@ namespace nsoftware.CloudMail {
     public void FetchMessage(string messageId) {
       RTKCheck();
     try {
-      obj.GetMessageFull(messageId);
+      obj.FetchMessage(messageId);
       }
       catch (MailException e) {
         throw new CloudMailGmailException(e);
@@ -1159,7 +1159,7 @@ namespace nsoftware.CloudMail {
     public void FetchMessageHeaders(string messageId) {
       RTKCheck();
     try {
-      obj.GetMessage(messageId);
+      obj.FetchMessageHeaders(messageId);
       }
       catch (MailException e) {
         throw new CloudMailGmailException(e);
@@ -1168,7 +1168,7 @@ namespace nsoftware.CloudMail {
     public void FetchMessageInfo(string messageId) {
       RTKCheck();
     try {
-      obj.GetMessageMinimal(messageId);
+      obj.FetchMessageInfo(messageId);
       }
       catch (MailException e) {
         throw new CloudMailGmailException(e);
