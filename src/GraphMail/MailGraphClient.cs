@@ -24,7 +24,7 @@ private System.String messagesNextLink = "";
 private System.String foldersNextLink = "";
 private System.String deltaNextLink = "";
 private System.String deltaLink = "";
-private System.String currentFolderId = "";
+private System.String selectProperties = "";
 private System.String bccRecipients = "";
 private System.String bodyContent = "";
 private System.String bodyContentType = "";
@@ -46,7 +46,7 @@ private ItemList folders = new ItemList();
 private ItemList messages = new ItemList();
 private ParamList queryParamNames = new ParamList();
 private ParamList queryParamValues = new ParamList();
-private BinaryBuffer batchBuffer = new BinaryBuffer();
+private BinaryBuffer rawMessageBuffer = new BinaryBuffer();
 private bool keepMessagesNextLink = false;
 private JsonDocument requestJson = null;
 private JsonDocument responseJson = null;
@@ -62,8 +62,8 @@ responseJson = new JsonDocument(null, config);
 oauthClient = new OAuthClient(null, config, this);
 oauthClient.Reset("https://login.microsoftonline.com/common/oauth2/v2.0/authorize", "https://login.microsoftonline.com/common/oauth2/v2.0/token", "offline_access mail.readwrite mail.send user.read");
 }
-public void SetCurrentFolderId(String value) {
-currentFolderId = value;
+public void SetSelectProperties(String value) {
+selectProperties = value;
 }
 public void SetMessagesNextLink(String value) {
 messagesNextLink = value;
@@ -113,8 +113,8 @@ subject = value;
 public void SetToRecipients(String value) {
 toRecipients = value;
 }
-public String GetCurrentFolderId() {
-return currentFolderId;
+public String GetSelectProperties() {
+return selectProperties;
 }
 public bool IsReadReceiptRequested() {
 return readReceiptRequested;
@@ -179,8 +179,8 @@ return folders;
 public ItemList GetMessages() {
 return messages;
 }
-public byte[] GetBatchBytes() {
-return batchBuffer.ToArray();
+public byte[] GetRawMessageBytes() {
+return rawMessageBuffer.ToArray();
 }
 public OAuthConfig GetOAuthState() {
 return oauthClient.GetConfig();
@@ -224,7 +224,7 @@ mimeContent = "";
 mimeMessage = "";
 // A new buffer is created rather than the old one being cleared, so bytes returned earlier by
 // GetRawMessageBytes are not reused.
-batchBuffer = new BinaryBuffer();
+rawMessageBuffer = new BinaryBuffer();
 outgoingAttachments.Clear();
 attachments.Clear();
 categories.Clear();
@@ -425,12 +425,12 @@ public void ListMessages(String folderId, String filter) {
 // An empty folder id lists messages across the whole mailbox (request 0). Otherwise only that
 // folder is listed (request 1).
 int request = MailUtils.IsNullOrEmpty(folderId) ? 0 : 1;
-BuildRequestUrl(request, folderId, currentFolderId, filter);
+BuildRequestUrl(request, folderId, selectProperties, filter);
 ExecuteRequest(request);
 }
 public void GetMessage(String messageId) {
 if (MailUtils.IsNullOrEmpty(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
-BuildRequestUrl(7, messageId, currentFolderId);
+BuildRequestUrl(7, messageId, selectProperties);
 ExecuteRequest(7);
 }
 public void GetMessageMime(String messageId) {
@@ -490,7 +490,7 @@ ExecuteRequest(35, comment);
 }
 public void ListAttachments(String messageId) {
 if (MailUtils.IsNullOrEmpty(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
-BuildRequestUrl(13, messageId, currentFolderId);
+BuildRequestUrl(13, messageId, selectProperties);
 ExecuteRequest(13);
 }
 public void AddFileAttachment(String messageId, String name, String localFile) {
@@ -566,7 +566,7 @@ ExecuteRequest(7);
 // The attachment listing must come after the message fetch. Request 14 reads the attachments from
 // the last parsed response and the message from messages[0].
 if (includeNestedItemAttachments) {
-BuildRequestUrl(13, itemMessageId, currentFolderId);
+BuildRequestUrl(13, itemMessageId, selectProperties);
 ExecuteRequest(13);
 }
 }
@@ -625,7 +625,7 @@ ExecuteRequest(request);
 public void ListDeltaChanges(String folderId, int maxPageSize) {
 // An empty folder id runs a folder delta. Otherwise the messages in that folder are tracked.
 int request = MailUtils.IsNullOrEmpty(folderId) ? 24 : 2;
-BuildRequestUrl(request, folderId, currentFolderId);
+BuildRequestUrl(request, folderId, selectProperties);
 ExecuteRequest(request, maxPageSize);
 }
 public void CreateFolder(String folderName, String parentFolderId) {
@@ -711,7 +711,7 @@ ExecuteRequest(28, newName);
 }
 public void SearchMessages(String searchKey) {
 if (MailUtils.IsNullOrEmpty(searchKey)) throw new MailException(1301, "Error: The search key cannot be null.");
-BuildRequestUrl(36, "", searchKey, currentFolderId);
+BuildRequestUrl(36, "", searchKey, selectProperties);
 ExecuteRequest(36);
 }
 public void UploadLargeAttachment(String messageId, MailAttachment2 attachment) {
@@ -1026,9 +1026,9 @@ case 38:
 SetOtherHeaders(!MailUtils.IsNullOrEmpty(preferHeader) ? "Prefer:" + preferHeader : "");
 Send(1);
 // The raw MIME response is collected in rawMessageBuffer and also kept as text in mimeContent.
-batchBuffer.Clear();
-batchBuffer.Append(GetResponseBody());
-mimeContent = batchBuffer.ToRawText();
+rawMessageBuffer.Clear();
+rawMessageBuffer.Append(GetResponseBody());
+mimeContent = rawMessageBuffer.ToRawText();
 break;
 case 8:
 SetRequestData(MailUtils.EncodeUtf8(BuildMessageUpdateJson((String)arg1)));

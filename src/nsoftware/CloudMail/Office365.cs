@@ -27,7 +27,7 @@ namespace nsoftware.CloudMail {
 	public void FireAttachmentList(string id, string name, string contentType, string contentLocation, byte[] contentBytes, string contentId, string lastModifiedDateTime, bool isInline, int size)
 	{
 		// No work is done, and no argument object is built, when nobody has subscribed.
-		if (hcb != null) {
+		if (onAttachmentList != null) {
 			Office365AttachmentListEventArgs e = new Office365AttachmentListEventArgs();
 			// The argument object carries the engine's current charset, so its string members are
 			// decoded the same way as the rest of the component.
@@ -46,8 +46,8 @@ namespace nsoftware.CloudMail {
 				// different context. Posting to the current context and then waiting would block,
 				// because the posted call could not run until this thread returned.
 				if (invoker != null && !ReferenceEquals(invoker, SynchronizationContext.Current)) {
-					InvokeEvent(hcb, e);
-				} else { hcb(this, e); }
+					InvokeEvent(onAttachmentList, e);
+				} else { onAttachmentList(this, e); }
 			} catch (Exception ex) {
 				// A handler exception is wrapped with code -1 and first reported through the Error
 				// event. It is then passed to the engine and not rethrown here.
@@ -62,7 +62,7 @@ namespace nsoftware.CloudMail {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireCategoryList(string id, string displayName, string color)
 	{
-		if (hcc != null) {
+		if (onCategoryList != null) {
 			Office365CategoryListEventArgs e = new Office365CategoryListEventArgs();
 			e.Charset = ((IEngineConfig)obj).GetCharsetName();
 			e._Id = id;
@@ -70,8 +70,8 @@ namespace nsoftware.CloudMail {
 			e._Color = color;
 			try {
 				if (invoker != null && !ReferenceEquals(invoker, SynchronizationContext.Current)) {
-					InvokeEvent(hcc, e);
-				} else { hcc(this, e); }
+					InvokeEvent(onCategoryList, e);
+				} else { onCategoryList(this, e); }
 			} catch (Exception ex) {
 				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the CategoryList event handler: " + ex.Message);
 				ReportEventError(ce);
@@ -84,15 +84,15 @@ namespace nsoftware.CloudMail {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireError(int errorCode, string description)
 	{
-		if (hcd != null) {
+		if (onError != null) {
 			Office365ErrorEventArgs e = new Office365ErrorEventArgs();
 			e.Charset = ((IEngineConfig)obj).GetCharsetName();
 			e._ErrorCode = errorCode;
 			e._Description = description;
 			try {
 				if (invoker != null && !ReferenceEquals(invoker, SynchronizationContext.Current)) {
-					InvokeEvent(hcd, e);
-				} else { hcd(this, e); }
+					InvokeEvent(onError, e);
+				} else { onError(this, e); }
 			} catch (Exception ex) {
 				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
 				// Unlike the other Fire methods, this one does not call ReportEventError. Doing so
@@ -106,7 +106,7 @@ namespace nsoftware.CloudMail {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireFolderList(string id, string displayName, string parentFolderId, int childFolderCount, int unreadItemCount, int totalItemCount)
 	{
-		if (hce != null) {
+		if (onFolderList != null) {
 			Office365FolderListEventArgs e = new Office365FolderListEventArgs();
 			e.Charset = ((IEngineConfig)obj).GetCharsetName();
 			e._Id = id;
@@ -117,8 +117,8 @@ namespace nsoftware.CloudMail {
 			e._TotalItemCount = totalItemCount;
 			try {
 				if (invoker != null && !ReferenceEquals(invoker, SynchronizationContext.Current)) {
-					InvokeEvent(hce, e);
-				} else { hce(this, e); }
+					InvokeEvent(onFolderList, e);
+				} else { onFolderList(this, e); }
 			} catch (Exception ex) {
 				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the FolderList event handler: " + ex.Message);
 				ReportEventError(ce);
@@ -131,7 +131,7 @@ namespace nsoftware.CloudMail {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireLog(int logLevel, string message, string logType)
 	{
-		if (hcf != null) {
+		if (onLog != null) {
 			Office365LogEventArgs e = new Office365LogEventArgs();
 			e.Charset = ((IEngineConfig)obj).GetCharsetName();
 			e._LogLevel = logLevel;
@@ -139,8 +139,8 @@ namespace nsoftware.CloudMail {
 			e._LogType = logType;
 			try {
 				if (invoker != null && !ReferenceEquals(invoker, SynchronizationContext.Current)) {
-					InvokeEvent(hcf, e);
-				} else { hcf(this, e); }
+					InvokeEvent(onLog, e);
+				} else { onLog(this, e); }
 			} catch (Exception ex) {
 				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);
 				ReportEventError(ce);
@@ -153,7 +153,7 @@ namespace nsoftware.CloudMail {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireMessageList(string id, string subject, string messageSender, string receivedDateTime, string sentDateTime, bool hasAttachments, string bodyContentType, string bodyContent, string bodyPreview)
 	{
-		if (hcg != null) {
+		if (onMessageList != null) {
 			Office365MessageListEventArgs e = new Office365MessageListEventArgs();
 			e.Charset = ((IEngineConfig)obj).GetCharsetName();
 			e._Id = id;
@@ -167,8 +167,8 @@ namespace nsoftware.CloudMail {
 			e._BodyPreview = bodyPreview;
 			try {
 				if (invoker != null && !ReferenceEquals(invoker, SynchronizationContext.Current)) {
-					InvokeEvent(hcg, e);
-				} else { hcg(this, e); }
+					InvokeEvent(onMessageList, e);
+				} else { onMessageList(this, e); }
 			} catch (Exception ex) {
 				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the MessageList event handler: " + ex.Message);
 				ReportEventError(ce);
@@ -185,7 +185,7 @@ namespace nsoftware.CloudMail {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept)
 	{
-		if (hch != null) {
+		if (onSSLServerAuthentication != null) {
 			Office365SSLServerAuthenticationEventArgs e = new Office365SSLServerAuthenticationEventArgs();
 			e.Charset = ((IEngineConfig)obj).GetCharsetName();
 			e._CertEncodedB = certEncoded;
@@ -196,8 +196,8 @@ namespace nsoftware.CloudMail {
 			e._Accept = accept[0];
 			try {
 				if (invoker != null && !ReferenceEquals(invoker, SynchronizationContext.Current)) {
-					InvokeEvent(hch, e);
-				} else { hch(this, e); }
+					InvokeEvent(onSSLServerAuthentication, e);
+				} else { onSSLServerAuthentication(this, e); }
 			} catch (Exception ex) {
 				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
 				ReportEventError(ce);
@@ -213,14 +213,14 @@ namespace nsoftware.CloudMail {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireSSLStatus(string message)
 	{
-		if (hci != null) {
+		if (onSSLStatus != null) {
 			Office365SSLStatusEventArgs e = new Office365SSLStatusEventArgs();
 			e.Charset = ((IEngineConfig)obj).GetCharsetName();
 			e._Message = message;
 			try {
 				if (invoker != null && !ReferenceEquals(invoker, SynchronizationContext.Current)) {
-					InvokeEvent(hci, e);
-				} else { hci(this, e); }
+					InvokeEvent(onSSLStatus, e);
+				} else { onSSLStatus(this, e); }
 			} catch (Exception ex) {
 				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
 				ReportEventError(ce);
@@ -233,7 +233,7 @@ namespace nsoftware.CloudMail {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text)
 	{
-		if (hcj != null) {
+		if (onTransfer != null) {
 			Office365TransferEventArgs e = new Office365TransferEventArgs();
 			e.Charset = ((IEngineConfig)obj).GetCharsetName();
 			e._Direction = direction;
@@ -242,8 +242,8 @@ namespace nsoftware.CloudMail {
 			e._TextB = text;
 			try {
 				if (invoker != null && !ReferenceEquals(invoker, SynchronizationContext.Current)) {
-					InvokeEvent(hcj, e);
-				} else { hcj(this, e); }
+					InvokeEvent(onTransfer, e);
+				} else { onTransfer(this, e); }
 			} catch (Exception ex) {
 				MailException ce = new MailException(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);
 				ReportEventError(ce);
@@ -257,15 +257,15 @@ namespace nsoftware.CloudMail {
     private object syncObj;
 	private string rtk;
 
-	private Office365.OnAttachmentListHandler hcb;
-	private Office365.OnCategoryListHandler hcc;
-	private Office365.OnErrorHandler hcd;
-	private Office365.OnFolderListHandler hce;
-	private Office365.OnLogHandler hcf;
-	private Office365.OnMessageListHandler hcg;
-	private Office365.OnSSLServerAuthenticationHandler hch;
-	private Office365.OnSSLStatusHandler hci;
-	private Office365.OnTransferHandler hcj;
+	private Office365.OnAttachmentListHandler onAttachmentList;
+	private Office365.OnCategoryListHandler onCategoryList;
+	private Office365.OnErrorHandler onError;
+	private Office365.OnFolderListHandler onFolderList;
+	private Office365.OnLogHandler onLog;
+	private Office365.OnMessageListHandler onMessageList;
+	private Office365.OnSSLServerAuthenticationHandler onSSLServerAuthentication;
+	private Office365.OnSSLStatusHandler onSSLStatus;
+	private Office365.OnTransferHandler onTransfer;
 
     private SynchronizationContext invoker;
 
@@ -429,209 +429,209 @@ obj.SetSslProvider(0);
 	// Lock-free subscribe. Each pass rebuilds the list from a snapshot, and CompareExchange only
 	// stores it if no other thread changed the field in the meantime. Otherwise the loop retries,
 	// so no concurrent subscription is lost.
-	add { Office365.OnAttachmentListHandler origVal = hcb;
+	add { Office365.OnAttachmentListHandler origVal = onAttachmentList;
 		Office365.OnAttachmentListHandler newVal;
 		do {
-			origVal = this.hcb;
+			origVal = this.onAttachmentList;
 			newVal = (Office365.OnAttachmentListHandler)System.Delegate.Combine(origVal, value);
 		} while (
 			(object)System.Threading.Interlocked.CompareExchange<Office365.OnAttachmentListHandler>
-			(ref this.hcb, newVal, origVal) != (object)origVal);
+			(ref this.onAttachmentList, newVal, origVal) != (object)origVal);
 	}
 	// Lock-free unsubscribe, using the same retry rule as add. Removing a handler that was never
 	// added leaves the list unchanged.
-	remove { Office365.OnAttachmentListHandler origVal = hcb;
+	remove { Office365.OnAttachmentListHandler origVal = onAttachmentList;
 		Office365.OnAttachmentListHandler newVal;
 		do {
-			origVal = this.hcb;
+			origVal = this.onAttachmentList;
 			newVal = (Office365.OnAttachmentListHandler)System.Delegate.Remove(origVal, value);
 		} while (
 			(object)System.Threading.Interlocked.CompareExchange<Office365.OnAttachmentListHandler>
-			(ref this.hcb, newVal, origVal) != (object)origVal);
+			(ref this.onAttachmentList, newVal, origVal) != (object)origVal);
 	}
 	}
 	
 	[Description("Fired when an attachment is retrieved from the server.")]
 	public event Office365.OnCategoryListHandler OnCategoryList {
 	// Same compare-and-swap pattern as OnAttachmentList, applied to the category handler field.
-	add { Office365.OnCategoryListHandler origVal = hcc;
+	add { Office365.OnCategoryListHandler origVal = onCategoryList;
 		Office365.OnCategoryListHandler newVal;
 		do {
-			origVal = this.hcc;
+			origVal = this.onCategoryList;
 			newVal = (Office365.OnCategoryListHandler)System.Delegate.Combine(origVal, value);
 		} while (
 			(object)System.Threading.Interlocked.CompareExchange<Office365.OnCategoryListHandler>
-			(ref this.hcc, newVal, origVal) != (object)origVal);
+			(ref this.onCategoryList, newVal, origVal) != (object)origVal);
 	}
-	remove { Office365.OnCategoryListHandler origVal = hcc;
+	remove { Office365.OnCategoryListHandler origVal = onCategoryList;
 		Office365.OnCategoryListHandler newVal;
 		do {
-			origVal = this.hcc;
+			origVal = this.onCategoryList;
 			newVal = (Office365.OnCategoryListHandler)System.Delegate.Remove(origVal, value);
 		} while (
 			(object)System.Threading.Interlocked.CompareExchange<Office365.OnCategoryListHandler>
-			(ref this.hcc, newVal, origVal) != (object)origVal);
+			(ref this.onCategoryList, newVal, origVal) != (object)origVal);
 	}
 	}
 	
 	[Description("Information about errors during data delivery.")]
 	public event Office365.OnErrorHandler OnError {
 	// Same compare-and-swap pattern, applied to the Error handler field.
-	add { Office365.OnErrorHandler origVal = hcd;
+	add { Office365.OnErrorHandler origVal = onError;
 		Office365.OnErrorHandler newVal;
 		do {
-			origVal = this.hcd;
+			origVal = this.onError;
 			newVal = (Office365.OnErrorHandler)System.Delegate.Combine(origVal, value);
 		} while (
 			(object)System.Threading.Interlocked.CompareExchange<Office365.OnErrorHandler>
-			(ref this.hcd, newVal, origVal) != (object)origVal);
+			(ref this.onError, newVal, origVal) != (object)origVal);
 	}
-	remove { Office365.OnErrorHandler origVal = hcd;
+	remove { Office365.OnErrorHandler origVal = onError;
 		Office365.OnErrorHandler newVal;
 		do {
-			origVal = this.hcd;
+			origVal = this.onError;
 			newVal = (Office365.OnErrorHandler)System.Delegate.Remove(origVal, value);
 		} while (
 			(object)System.Threading.Interlocked.CompareExchange<Office365.OnErrorHandler>
-			(ref this.hcd, newVal, origVal) != (object)origVal);
+			(ref this.onError, newVal, origVal) != (object)origVal);
 	}
 	}
 	
 	[Description("Fired when a folder is retrieved by the server.")]
 	public event Office365.OnFolderListHandler OnFolderList {
 	// Same compare-and-swap pattern, applied to the folder handler field.
-	add { Office365.OnFolderListHandler origVal = hce;
+	add { Office365.OnFolderListHandler origVal = onFolderList;
 		Office365.OnFolderListHandler newVal;
 		do {
-			origVal = this.hce;
+			origVal = this.onFolderList;
 			newVal = (Office365.OnFolderListHandler)System.Delegate.Combine(origVal, value);
 		} while (
 			(object)System.Threading.Interlocked.CompareExchange<Office365.OnFolderListHandler>
-			(ref this.hce, newVal, origVal) != (object)origVal);
+			(ref this.onFolderList, newVal, origVal) != (object)origVal);
 	}
-	remove { Office365.OnFolderListHandler origVal = hce;
+	remove { Office365.OnFolderListHandler origVal = onFolderList;
 		Office365.OnFolderListHandler newVal;
 		do {
-			origVal = this.hce;
+			origVal = this.onFolderList;
 			newVal = (Office365.OnFolderListHandler)System.Delegate.Remove(origVal, value);
 		} while (
 			(object)System.Threading.Interlocked.CompareExchange<Office365.OnFolderListHandler>
-			(ref this.hce, newVal, origVal) != (object)origVal);
+			(ref this.onFolderList, newVal, origVal) != (object)origVal);
 	}
 	}
 	
 	[Description("This event fires once for each log message.")]
 	public event Office365.OnLogHandler OnLog {
 	// Same compare-and-swap pattern, applied to the log handler field.
-	add { Office365.OnLogHandler origVal = hcf;
+	add { Office365.OnLogHandler origVal = onLog;
 		Office365.OnLogHandler newVal;
 		do {
-			origVal = this.hcf;
+			origVal = this.onLog;
 			newVal = (Office365.OnLogHandler)System.Delegate.Combine(origVal, value);
 		} while (
 			(object)System.Threading.Interlocked.CompareExchange<Office365.OnLogHandler>
-			(ref this.hcf, newVal, origVal) != (object)origVal);
+			(ref this.onLog, newVal, origVal) != (object)origVal);
 	}
-	remove { Office365.OnLogHandler origVal = hcf;
+	remove { Office365.OnLogHandler origVal = onLog;
 		Office365.OnLogHandler newVal;
 		do {
-			origVal = this.hcf;
+			origVal = this.onLog;
 			newVal = (Office365.OnLogHandler)System.Delegate.Remove(origVal, value);
 		} while (
 			(object)System.Threading.Interlocked.CompareExchange<Office365.OnLogHandler>
-			(ref this.hcf, newVal, origVal) != (object)origVal);
+			(ref this.onLog, newVal, origVal) != (object)origVal);
 	}
 	}
 	
 	[Description("Fired when a message is retrieved from the server.")]
 	public event Office365.OnMessageListHandler OnMessageList {
 	// Same compare-and-swap pattern, applied to the message handler field.
-	add { Office365.OnMessageListHandler origVal = hcg;
+	add { Office365.OnMessageListHandler origVal = onMessageList;
 		Office365.OnMessageListHandler newVal;
 		do {
-			origVal = this.hcg;
+			origVal = this.onMessageList;
 			newVal = (Office365.OnMessageListHandler)System.Delegate.Combine(origVal, value);
 		} while (
 			(object)System.Threading.Interlocked.CompareExchange<Office365.OnMessageListHandler>
-			(ref this.hcg, newVal, origVal) != (object)origVal);
+			(ref this.onMessageList, newVal, origVal) != (object)origVal);
 	}
-	remove { Office365.OnMessageListHandler origVal = hcg;
+	remove { Office365.OnMessageListHandler origVal = onMessageList;
 		Office365.OnMessageListHandler newVal;
 		do {
-			origVal = this.hcg;
+			origVal = this.onMessageList;
 			newVal = (Office365.OnMessageListHandler)System.Delegate.Remove(origVal, value);
 		} while (
 			(object)System.Threading.Interlocked.CompareExchange<Office365.OnMessageListHandler>
-			(ref this.hcg, newVal, origVal) != (object)origVal);
+			(ref this.onMessageList, newVal, origVal) != (object)origVal);
 	}
 	}
 	
 	[Description("Fired after the server presents its certificate to the client.")]
 	public event Office365.OnSSLServerAuthenticationHandler OnSSLServerAuthentication {
 	// Same compare-and-swap pattern, applied to the certificate handler field.
-	add { Office365.OnSSLServerAuthenticationHandler origVal = hch;
+	add { Office365.OnSSLServerAuthenticationHandler origVal = onSSLServerAuthentication;
 		Office365.OnSSLServerAuthenticationHandler newVal;
 		do {
-			origVal = this.hch;
+			origVal = this.onSSLServerAuthentication;
 			newVal = (Office365.OnSSLServerAuthenticationHandler)System.Delegate.Combine(origVal, value);
 		} while (
 			(object)System.Threading.Interlocked.CompareExchange<Office365.OnSSLServerAuthenticationHandler>
-			(ref this.hch, newVal, origVal) != (object)origVal);
+			(ref this.onSSLServerAuthentication, newVal, origVal) != (object)origVal);
 	}
-	remove { Office365.OnSSLServerAuthenticationHandler origVal = hch;
+	remove { Office365.OnSSLServerAuthenticationHandler origVal = onSSLServerAuthentication;
 		Office365.OnSSLServerAuthenticationHandler newVal;
 		do {
-			origVal = this.hch;
+			origVal = this.onSSLServerAuthentication;
 			newVal = (Office365.OnSSLServerAuthenticationHandler)System.Delegate.Remove(origVal, value);
 		} while (
 			(object)System.Threading.Interlocked.CompareExchange<Office365.OnSSLServerAuthenticationHandler>
-			(ref this.hch, newVal, origVal) != (object)origVal);
+			(ref this.onSSLServerAuthentication, newVal, origVal) != (object)origVal);
 	}
 	}
 	
 	[Description("Shows the progress of the secure connection.")]
 	public event Office365.OnSSLStatusHandler OnSSLStatus {
 	// Same compare-and-swap pattern, applied to the SSL status handler field.
-	add { Office365.OnSSLStatusHandler origVal = hci;
+	add { Office365.OnSSLStatusHandler origVal = onSSLStatus;
 		Office365.OnSSLStatusHandler newVal;
 		do {
-			origVal = this.hci;
+			origVal = this.onSSLStatus;
 			newVal = (Office365.OnSSLStatusHandler)System.Delegate.Combine(origVal, value);
 		} while (
 			(object)System.Threading.Interlocked.CompareExchange<Office365.OnSSLStatusHandler>
-			(ref this.hci, newVal, origVal) != (object)origVal);
+			(ref this.onSSLStatus, newVal, origVal) != (object)origVal);
 	}
-	remove { Office365.OnSSLStatusHandler origVal = hci;
+	remove { Office365.OnSSLStatusHandler origVal = onSSLStatus;
 		Office365.OnSSLStatusHandler newVal;
 		do {
-			origVal = this.hci;
+			origVal = this.onSSLStatus;
 			newVal = (Office365.OnSSLStatusHandler)System.Delegate.Remove(origVal, value);
 		} while (
 			(object)System.Threading.Interlocked.CompareExchange<Office365.OnSSLStatusHandler>
-			(ref this.hci, newVal, origVal) != (object)origVal);
+			(ref this.onSSLStatus, newVal, origVal) != (object)origVal);
 	}
 	}
 	
 	[Description("This event is fired while a document transfers (delivers document).")]
 	public event Office365.OnTransferHandler OnTransfer {
 	// Same compare-and-swap pattern, applied to the transfer handler field.
-	add { Office365.OnTransferHandler origVal = hcj;
+	add { Office365.OnTransferHandler origVal = onTransfer;
 		Office365.OnTransferHandler newVal;
 		do {
-			origVal = this.hcj;
+			origVal = this.onTransfer;
 			newVal = (Office365.OnTransferHandler)System.Delegate.Combine(origVal, value);
 		} while (
 			(object)System.Threading.Interlocked.CompareExchange<Office365.OnTransferHandler>
-			(ref this.hcj, newVal, origVal) != (object)origVal);
+			(ref this.onTransfer, newVal, origVal) != (object)origVal);
 	}
-	remove { Office365.OnTransferHandler origVal = hcj;
+	remove { Office365.OnTransferHandler origVal = onTransfer;
 		Office365.OnTransferHandler newVal;
 		do {
-			origVal = this.hcj;
+			origVal = this.onTransfer;
 			newVal = (Office365.OnTransferHandler)System.Delegate.Remove(origVal, value);
 		} while (
 			(object)System.Threading.Interlocked.CompareExchange<Office365.OnTransferHandler>
-			(ref this.hcj, newVal, origVal) != (object)origVal);
+			(ref this.onTransfer, newVal, origVal) != (object)origVal);
 	}
 	}
 
@@ -640,11 +640,11 @@ obj.SetSslProvider(0);
 	/// charset. An exception thrown here is not caught in this method.
 	/// </summary>
 	private void ReportEventError(MailException ce) {
-		if (hcd != null) {
+		if (onError != null) {
 			Office365ErrorEventArgs e = new Office365ErrorEventArgs();
 			e._ErrorCode = ce.GetCode();
 			e._Description = ce.GetDescription();
-			hcd(this, e);
+			onError(this, e);
 		}
 	}
 
@@ -930,7 +930,7 @@ obj.SetSslProvider(0);
 	public byte[] MessageB {
 		get {
 			try {
-				return obj.GetBatchBytes();
+				return obj.GetRawMessageBytes();
 			} catch (MailException e) {
 				throw new CloudMailOffice365Exception(e);
 			}
@@ -952,7 +952,7 @@ obj.SetSslProvider(0);
 			try {
 				// Decodes the same bytes as MessageB, using the engine's current charset, so
 				// changing that charset changes this string for the same message.
-				return TextConverter.DecodeText(obj.GetBatchBytes(), ((IEngineConfig)obj).GetCharsetName());
+				return TextConverter.DecodeText(obj.GetRawMessageBytes(), ((IEngineConfig)obj).GetCharsetName());
 			} catch (MailException e) {
 				throw new CloudMailOffice365Exception(e);
 			}
@@ -1419,14 +1419,14 @@ obj.SetSslProvider(0);
 	public string Select {
 		get {
 			try {
-				return obj.GetCurrentFolderId();
+				return obj.GetSelectProperties();
 			} catch (MailException e) {
 				throw new CloudMailOffice365Exception(e);
 			}
 		}
 		set {
 			try {
-				obj.SetCurrentFolderId(value);
+				obj.SetSelectProperties(value);
 			} catch (MailException e) {
 				throw new CloudMailOffice365Exception(e);
 			}
