@@ -735,17 +735,17 @@ namespace nsoftware.@async.CloudMail {
 		/// <summary>
 		/// The delegate passed in turns each inner item into its public wrapper.
 		/// </summary>
-		private GraphMail.WrapDelegate Wrap;
+		private GraphMail.WrapDelegate wrapItem;
 		
       private IEnumerator m_Enumerator = null;
 
       internal FileAttachmentEnumerator(IEnumerator enumerator, GraphMail.WrapDelegate wrap) {
         m_Enumerator = enumerator;
-		Wrap = wrap;
+		wrapItem = wrap;
       }
 
       protected object WrapHelper(object o) {
-        return o == null ? null : Wrap(o);
+        return o == null ? null : wrapItem(o);
       }
 
       /// <summary>
@@ -1251,17 +1251,17 @@ namespace nsoftware.@async.CloudMail {
     ///   Custom Firewall enumerator
     /// </summary>
     public class FirewallEnumerator : IEnumerator<Firewall>, IDisposable, IEnumerator {
-		private GraphMail.WrapDelegate Wrap;
+		private GraphMail.WrapDelegate wrapItem;
 		
       private IEnumerator m_Enumerator = null;
 
       internal FirewallEnumerator(IEnumerator enumerator, GraphMail.WrapDelegate wrap) {
         m_Enumerator = enumerator;
-		Wrap = wrap;
+		wrapItem = wrap;
       }
 
       protected object WrapHelper(object o) {
-        return o == null ? null : Wrap(o);
+        return o == null ? null : wrapItem(o);
       }
 
       /// <summary>
