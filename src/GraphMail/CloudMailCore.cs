@@ -88,12 +88,6 @@ namespace GraphMail {
       return 0;
     }
 
-    public new string u() { return GetAccessKeyId(); }
-    public int M(string value) { return ResetAccessKeyId(value); }
-    public string A() { return GetSecretKey(); }
-    public int b(string value) { return ResetSecretKey(value); }
-    public string k(string url, string data, string headers) { return SendSignedRequest(url, data, headers); }
-
     protected internal int AddSignatureParameters()  {
       signatureCalculator.ResetParameters();
       this.signatureCalculator.AddParameter("AWSAccessKeyId", this.accessKeyId.GetText());
@@ -101,7 +95,7 @@ namespace GraphMail {
       this.signatureCalculator.AddParameter("SignatureVersion", "2");
       this.signatureCalculator.AddParameter("SignatureMethod", "HmacSHA1");
       this.signatureCalculator.AddTimestampParam();
-      this.signatureCalculator.SetCanonicalString(this.GetSecretKey());
+      this.signatureCalculator.SetSigningKey(this.GetSecretKey());
       return 0;
     }
 
@@ -890,7 +884,7 @@ namespace GraphMail {
       signingKey.SetText(hmac.GetText(), hmac.GetLength());
       ComputeHmacSha256(signingKey, stringToSign.GetText(), hmac);
       TextBuffer signature = new TextBuffer();
-      EncodeBase64Digest(hmac, signature);
+      EncodeHex(hmac, signature);
       authorization.SetText("AWS4-HMAC-SHA256 Credential=");
       authorization.Append(this.GetAccessKeyId());
       authorization.Append("/");
@@ -930,7 +924,7 @@ namespace GraphMail {
       else if (encoding == 1) {
         TextBuffer raw = new TextBuffer();
         raw.SetRawBytes(hash);
-        EncodeBase64Digest(raw, output);
+        EncodeHex(raw, output);
       }
       else if (encoding == 2) {
         output.SetHex(hash, hash.Length);
@@ -938,7 +932,7 @@ namespace GraphMail {
     }
 
 
-      protected internal void EncodeBase64Digest(TextBuffer data, TextBuffer output) {
+      protected internal void EncodeHex(TextBuffer data, TextBuffer output) {
       byte[] bytes = MailUtils.ToRawBytes(data.GetText());
       byte[] encoded = Base64Encoder.ToHex(bytes, false);
       output.Append(MailUtils.DecodeText(encoded, "US-ASCII"));
@@ -965,7 +959,7 @@ namespace GraphMail {
       this.hashMode = 0;
     }
 
-    public int SetCanonicalString(string key) {
+    public int SetSigningKey(string key) {
       return this.signingKey.SetText(key);
     }
 

@@ -135,8 +135,8 @@ namespace GraphMail
 			this.headers.Clear();
 			this.parts.Clear();
 			MessageSummary message = (MessageSummary)this.messages[this.messageIndex];
-			if (message.GetAttachments() != null && message.GetAttachments().Count > 0)
-				this.parts.AddRange(message.GetAttachments());
+			if (message.GetParts() != null && message.GetParts().Count > 0)
+				this.parts.AddRange(message.GetParts());
 			if (message.GetHeaders() != null && message.GetHeaders().Count > 0)
 				this.headers.AddRange(message.GetHeaders());
 		}
@@ -510,8 +510,8 @@ namespace GraphMail
 						this.currentListIndex = index;
 						MessageSummary message = (MessageSummary)this.messages[index];
 						kind = 3;
-						BuildRequestUrl(kind, message.GetSubject());
-						ProcessRequest(kind, message.GetSubject());
+						BuildRequestUrl(kind, message.GetId());
+						ProcessRequest(kind, message.GetId());
 					}
 
 					this.currentListIndex = 0;
@@ -811,7 +811,7 @@ namespace GraphMail
 						if (kind == 1)
 						{
 							message = ParseMessage(node.GetChild("message"));
-							message.SetSubject(node.GetChild("id").GetText());
+							message.SetId(node.GetChild("id").GetText());
 						}
 						else
 							message = ParseMessage(node);
@@ -831,13 +831,13 @@ namespace GraphMail
 									ParseSinglePart(node);
 								}
 
-								message.SetAttachments(this.parts);
+								message.SetParts(this.parts);
 							}
 						}
 
 						this.messages.Add(message);
 						node = node.GetNextSibling();
-						FireMessageInfo(message.GetSubject(), message.GetFrom(), message.GetTo(), message.GetCc(), message.GetBcc(), message.GetReplyTo(), message.GetCharset(), message.GetMessageId(), message.GetDate(), message.GetBody(), message.GetHtmlBody(), message.GetPriority());
+						FireMessageInfo(message.GetId(), message.GetThreadId(), message.GetHistoryId(), message.GetInternalDate(), message.GetSubject(), message.GetLabels(), message.GetFrom(), message.GetSentTo(), message.GetCc(), message.GetBcc(), message.GetSnippet(), message.GetSize());
 					}
 
 					this.isThreadRequest = false;
@@ -884,7 +884,7 @@ namespace GraphMail
 
 					message = ParseMessage(this.responseJson.GetCurrent());
 					if (arg != null && ((string)arg).StartsWith("r", StringComparison.Ordinal))
-						message.SetSubject((string)arg);
+						message.SetId((string)arg);
 					if (this.responseType < 2)
 					{
 						this.parts.Clear();
@@ -898,7 +898,7 @@ namespace GraphMail
 							ParseSinglePart(this.responseJson.GetCurrent());
 						}
 
-						message.SetAttachments(this.parts);
+						message.SetParts(this.parts);
 					}
 
 					// During a list refresh the placeholder at currentListIndex is replaced in
@@ -911,11 +911,11 @@ namespace GraphMail
 					}
 					else
 					{
-						RemoveMessageById(message.GetSubject());
+						RemoveMessageById(message.GetId());
 						this.messages.Insert(0, message);
 					}
 
-					FireMessageInfo(message.GetSubject(), message.GetFrom(), message.GetTo(), message.GetCc(), message.GetBcc(), message.GetReplyTo(), message.GetCharset(), message.GetMessageId(), message.GetDate(), message.GetBody(), message.GetHtmlBody(), message.GetPriority());
+					FireMessageInfo(message.GetId(), message.GetThreadId(), message.GetHistoryId(), message.GetInternalDate(), message.GetSubject(), message.GetLabels(), message.GetFrom(), message.GetSentTo(), message.GetCc(), message.GetBcc(), message.GetSnippet(), message.GetSize());
 					break;
 				}
 
@@ -936,7 +936,7 @@ namespace GraphMail
 						MessageSummary message = ParseMessage(node);
 						this.messages.Add(message);
 						node = node.GetNextSibling();
-						FireMessageInfo(message.GetSubject(), message.GetFrom(), message.GetTo(), message.GetCc(), message.GetBcc(), message.GetReplyTo(), message.GetCharset(), message.GetMessageId(), message.GetDate(), message.GetBody(), message.GetHtmlBody(), message.GetPriority());
+						FireMessageInfo(message.GetId(), message.GetThreadId(), message.GetHistoryId(), message.GetInternalDate(), message.GetSubject(), message.GetLabels(), message.GetFrom(), message.GetSentTo(), message.GetCc(), message.GetBcc(), message.GetSnippet(), message.GetSize());
 					}
 
 					break;
@@ -998,7 +998,7 @@ namespace GraphMail
 					Send(2);
 					this.ParseResponse();
 					this.responseJson.MoveTo("/json");
-					this.sentMessageId = ParseMessage(this.responseJson.GetCurrent()).GetSubject();
+					this.sentMessageId = ParseMessage(this.responseJson.GetCurrent()).GetId();
 					break;
 				}
 
@@ -1016,7 +1016,7 @@ namespace GraphMail
 					Send(2);
 					this.ParseResponse();
 					this.responseJson.MoveTo("/json");
-					this.sentMessageId = ParseMessage(this.responseJson.GetCurrent()).GetSubject();
+					this.sentMessageId = ParseMessage(this.responseJson.GetCurrent()).GetId();
 					break;
 				}
 
@@ -1095,11 +1095,11 @@ namespace GraphMail
 				string name = child.GetName();
 				if (name.Equals("partId"))
 				{
-					part.SetFileName(child.GetText());
+					part.SetPartId(child.GetText());
 				}
 				else if (name.Equals("filename"))
 				{
-					part.SetDescription(child.GetText());
+					part.SetFileName(child.GetText());
 				}
 				else if (name.Equals("body"))
 				{
@@ -1109,7 +1109,7 @@ namespace GraphMail
 						string attachmentId = child.GetChild("attachmentId").GetText();
 						// The attachment id is stored in ContentType and the data in ContentId,
 						// matching the argument order used by FireMessagePart.
-						part.SetContentType(attachmentId);
+						part.SetAttachmentId(attachmentId);
 						if (this.responseType == 0)
 						{
 							// Only with responseType 0 does each attachment cost one extra request
@@ -1118,7 +1118,7 @@ namespace GraphMail
 							// attachment's bytes remain in the buffer.
 							BuildRequestUrl(5, this.currentMessageId, attachmentId);
 							ProcessRequest(5);
-							part.SetContentId(this.decodeData ? MailUtils.DecodeUtf8(DecodeBase64Url(this.attachmentData)) : this.attachmentData);
+							part.SetData(this.decodeData ? MailUtils.DecodeUtf8(DecodeBase64Url(this.attachmentData)) : this.attachmentData);
 						}
 					}
 					else if (child.GetChild("data") != null)
@@ -1126,17 +1126,17 @@ namespace GraphMail
 						string data = child.GetChild("data").GetText();
 						if (this.decodeData)
 						{
-							part.SetContentId(MailUtils.DecodeUtf8(DecodeBase64Url(data)));
+							part.SetData(MailUtils.DecodeUtf8(DecodeBase64Url(data)));
 						}
 						else
 						{
-							part.SetContentId(data);
+							part.SetData(data);
 						}
 					}
 				}
 				else if (name.Equals("mimeType"))
 				{
-					part.SetEncoding(child.GetText());
+					part.SetContentType(child.GetText());
 				}
 			}
 
@@ -1161,27 +1161,27 @@ namespace GraphMail
 					// Remembered so that ParsePart can fetch attachment data for this message
 					// while its payload is being parsed.
 					this.currentMessageId = child.GetText();
-					message.SetSubject(this.currentMessageId);
+					message.SetId(this.currentMessageId);
 				}
 				else if (name.Equals("threadId"))
 				{
-					message.SetFrom(child.GetText());
+					message.SetThreadId(child.GetText());
 				}
 				else if (name.Equals("historyId"))
 				{
-					message.SetTo(child.GetText());
+					message.SetHistoryId(child.GetText());
 				}
 				else if (name.Equals("internalDate"))
 				{
-					message.SetCc(child.GetText());
+					message.SetInternalDate(child.GetText());
 				}
 				else if (name.Equals("snippet"))
 				{
-					message.SetHtmlBody(child.GetText());
+					message.SetSnippet(child.GetText());
 				}
 				else if (name.Equals("sizeEstimate"))
 				{
-					message.SetPriority(ParseInt(child.GetText()));
+					message.SetSize(ParseInt(child.GetText()));
 				}
 				else if (name.Equals("labelIds"))
 				{
@@ -1197,9 +1197,9 @@ namespace GraphMail
 							string labelName = ((JsonNode)labelNodes[index]).GetText();
 							for (int labelIndex = 0; labelIndex < this.labels.Count; labelIndex++)
 							{
-								if (MailUtils.EqualsIgnoreCase(labelName, ((LoginCredentials)this.labels[labelIndex]).GetUserName()))
+								if (MailUtils.EqualsIgnoreCase(labelName, ((LoginCredentials)this.labels[labelIndex]).GetName()))
 								{
-									labelName = ((LoginCredentials)this.labels[labelIndex]).GetPassword();
+									labelName = ((LoginCredentials)this.labels[labelIndex]).GetValue();
 									break;
 								}
 							}
@@ -1214,7 +1214,7 @@ namespace GraphMail
 						if (index != child.GetChildCount() - 1) labelText.Append(",");
 					}
 
-					message.SetReplyTo(labelText.ToString());
+					message.SetLabels(labelText.ToString());
 				}
 				else if (name.Equals("payload") && this.responseType < 3)
 				{
@@ -1231,20 +1231,20 @@ namespace GraphMail
 						// to MessageId, From to Charset, Subject to Bcc, Cc to Date, Bcc to Body.
 						// When both To and Delivered-To are present, the later one wins.
 						if (headerName.Equals("Delivered-To") || headerName.Equals("To"))
-							message.SetMessageId(headerValue);
+							message.SetSentTo(headerValue);
 						else if (headerName.Equals("From"))
-							message.SetCharset(headerValue);
+							message.SetFrom(headerValue);
 						else if (headerName.Equals("Subject"))
-							message.SetBcc(headerValue);
+							message.SetSubject(headerValue);
 						else if (headerName.Equals("Cc"))
-							message.SetDate(headerValue);
+							message.SetCc(headerValue);
 						else if (headerName.Equals("Bcc"))
-							message.SetBody(headerValue);
+							message.SetBcc(headerValue);
 						// Headers and labels reuse LoginCredentials as a name/value pair: UserName
 						// holds the name or id, Password holds the value or display name.
 						LoginCredentials header = new LoginCredentials();
-						header.SetUserName(headerName);
-						header.SetPassword(headerValue);
+						header.SetName(headerName);
+						header.SetValue(headerValue);
 						this.headers.Add(header);
 						FireMessageHeader(headerName, headerValue);
 					}
@@ -1269,9 +1269,9 @@ namespace GraphMail
 			{
 				string name = child.GetName();
 				if (name.Equals("id"))
-					label.SetUserName(child.GetText());
+					label.SetName(child.GetText());
 				else if (name.Equals("name"))
-					label.SetPassword(child.GetText());
+					label.SetValue(child.GetText());
 			}
 
 			return label;
@@ -1309,7 +1309,7 @@ namespace GraphMail
 				JsonNode partNode = partsNode.GetChild(index);
 				AttachmentInfo part = ParsePart(partNode);
 				this.parts.Add(part);
-				FireMessagePart(part.GetFileName(), part.GetContentType(), part.GetDescription(), part.GetEncoding(), part.GetSize(), part.GetContentId());
+				FireMessagePart(part.GetPartId(), part.GetAttachmentId(), part.GetFileName(), part.GetContentType(), part.GetSize(), part.GetData());
 				JsonNode subParts = partNode.GetChild("parts");
 				if (subParts != null && subParts.GetChildCount() > 0)
 					ParseParts(subParts);
@@ -1320,9 +1320,9 @@ namespace GraphMail
 		{
 			AttachmentInfo part = new AttachmentInfo();
 			JsonNode payload = messageNode.GetChild("payload");
-			part.SetDescription(payload.GetChild("filename").GetText());
-			part.SetEncoding(payload.GetChild("mimeType").GetText());
-			part.SetFileName(payload.GetChild("partId").GetText());
+			part.SetFileName(payload.GetChild("filename").GetText());
+			part.SetContentType(payload.GetChild("mimeType").GetText());
+			part.SetPartId(payload.GetChild("partId").GetText());
 			payload = payload.GetChild("body");
 			part.SetSize(ParseInt(payload.GetChild("size").GetText()));
 			if (payload.GetChild("data") != null)
@@ -1330,11 +1330,11 @@ namespace GraphMail
 				string data = payload.GetChild("data").GetText();
 				if (this.decodeData)
 				{
-					part.SetContentId(MailUtils.DecodeUtf8(DecodeBase64Url(data)));
+					part.SetData(MailUtils.DecodeUtf8(DecodeBase64Url(data)));
 				}
 				else
 				{
-					part.SetContentId(data);
+					part.SetData(data);
 				}
 			}
 
@@ -1491,10 +1491,10 @@ namespace GraphMail
 				bool found = false;
 				for (int labelIndex = 0; labelIndex < this.labels.Count; labelIndex++)
 				{
-					string labelName = ((LoginCredentials)this.labels[labelIndex]).GetPassword();
+					string labelName = ((LoginCredentials)this.labels[labelIndex]).GetValue();
 					if (MailUtils.EqualsIgnoreCase(labelName, names[index]))
 					{
-						builder.Append("\"").Append(((LoginCredentials)this.labels[labelIndex]).GetUserName()).Append("\"");
+						builder.Append("\"").Append(((LoginCredentials)this.labels[labelIndex]).GetName()).Append("\"");
 						found = true;
 						break;
 					}
@@ -1529,7 +1529,7 @@ namespace GraphMail
 			for (int index = 0; index < this.messages.Count; index++)
 			{
 				MessageSummary message = (MessageSummary)this.messages[index];
-				if (message.GetSubject().Equals(messageId))
+				if (message.GetId().Equals(messageId))
 				{
 					this.messages.Remove(message);
 					return;

@@ -84,24 +84,24 @@ namespace GraphMail
 
 	internal sealed class MailService : IAsyncEngine, IMailClient3, IMailClient2
 	{
-		private const int ProviderSmtp = 0;
+		private const int ProviderAmazonSes = 0;
 		private const int ProviderGmail = 1;
-		private const int ProviderGraph = 2;
+		private const int ProviderOffice365 = 2;
 
 		private bool keepQueue;
 		private MailEngine mailEngine;
 		private GmailClient gmailClient;
 		private MailGraphClient graphClient;
 		private int currentAction;
-		private FirewallSettings sslOptions;
-		private ProxySettings firewallOptions;
+		private FirewallSettings firewall;
+		private ProxySettings proxy;
 		private bool queueToMemory;
 		private MailerCore mailer;
-		private CertificateHandle sourceMessage;
-		private CertificateHandle targetMessage;
-		private int timeout;
-		private MessageFields messageFields = new MessageFields();
-		private int serviceProvider = ProviderSmtp;
+		private CertificateHandle sslAcceptServerCert;
+		private CertificateHandle sslCert;
+		private int sslProvider;
+		private MessageFields account = new MessageFields();
+		private int serviceProvider = ProviderAmazonSes;
 		private IMailClient3 host = null;
 		private TextBuffer mimeBuffer = new TextBuffer();
 		private AttachmentStream outputStream = null;
@@ -115,15 +115,15 @@ namespace GraphMail
 
 			mailer = new MailerCore(parent, settingsObj);
 
-			sslOptions = new FirewallSettings();
-			firewallOptions = new ProxySettings();
+			firewall = new FirewallSettings();
+			proxy = new ProxySettings();
 
 			ResetState();
 		}
 
 		public ItemList GetAttachments()
 		{
-			return mailer.d();
+			return mailer.GetAttachments();
 		}
 
 
@@ -135,13 +135,13 @@ namespace GraphMail
 		{
 			mailer.j(false);
 			mailer.A(false);
-			mailer.ou(true);
+			mailer.SetParseHtml(true);
 			// Enables the BCC header by default on every reset.
 			mailer.Configure("AddBCcHeader=True");
-			serviceProvider = ProviderSmtp;
+			serviceProvider = ProviderAmazonSes;
 
-			messageFields.Reset();
-			timeout = 0;
+			account.Reset();
+			sslProvider = 0;
 			queueToMemory = false;
 
 			mailEngine = null;
@@ -150,122 +150,122 @@ namespace GraphMail
 			outputStream = null;
 			keepQueue = false;
 
-			SetSubject("");
-			SetBody("");
+			SetBcc("");
+			SetCc("");
 			SetFrom("");
+			SetDeliveryNotificationTo("");
+			SetImportance(0);
+			SetMessageHtml("");
+			SetMessageText("");
+			SetOtherHeaders("");
+			SetReadReceiptTo("");
 			SetReplyTo("");
-			SetPort(0);
-			SetHost("");
-			SetUserName("");
-			SetPassword("");
-			SetServer("");
-			SetCharset("");
-			SetAttachmentPath("");
-			SetAuthToken("");
-			mailer.d().Clear();
+			SetSendTo("");
+			SetSubject("");
+			mailer.GetAttachments().Clear();
 		}
 
-		public string GetSubject()
+		public string GetBcc()
 		{
-			return ((IMailerBase)mailer).L();
+			return ((IMailerBase)mailer).GetBcc();
 		}
-		public string GetBody()
+		public string GetCc()
 		{
-			return mailer.v();
+			return mailer.GetCc();
 		}
-		public string GetCharset()
+		public string GetDeliveryNotificationTo()
 		{
-			return mailer.sR();
+			return mailer.GetDeliveryNotificationTo();
 		}
 		public string GetFrom()
 		{
-			return mailer.t();
+			return mailer.GetFrom();
 		}
-		public int GetPort()
+		public int GetImportance()
 		{
-			return mailer.sA();
+			return mailer.GetImportance();
 		}
-		public string GetUserName()
+		public string GetMessageHtml()
 		{
-			return mailer.L();
+			return mailer.GetMessageHtml();
+		}
+		public string GetMessageText()
+		{
+			return mailer.GetMessageText();
+		}
+		public string GetReadReceiptTo()
+		{
+			return mailer.GetReadReceiptTo();
 		}
 		public string GetReplyTo()
 		{
-			return mailer.gJ();
+			return ((IMailerBase)mailer).GetReplyTo();
 		}
-		public string GetAuthToken()
+		public string GetSendTo()
 		{
-			return mailer.si();
+			return mailer.GetSendTo();
 		}
-		public string GetHost()
+		public string GetSubject()
 		{
-			return ((IMailerBase)mailer).z();
-		}
-		public string GetServer()
-		{
-			return mailer.q();
-		}
-		public string GetAttachmentPath()
-		{
-			return mailer.ss();
+			return mailer.GetSubject();
 		}
 
-		public void SetSubject(string value)
+		public void SetBcc(string value)
 		{
-			((IMailerBase)mailer).I(value);
+			((IMailerBase)mailer).SetBcc(value);
 		}
-		public void SetBody(string value)
+		public void SetCc(string value)
 		{
-			mailer.d(value);
+			mailer.SetCc(value);
 		}
 		public void SetFrom(string value)
 		{
-			mailer.t(value);
+			mailer.SetFrom(value);
+		}
+		public void SetDeliveryNotificationTo(string value)
+		{
+			mailer.SetDeliveryNotificationTo(value);
+		}
+		public void SetImportance(int value)
+		{
+			mailer.SetImportance(value);
+		}
+		public void SetMessageHtml(string value)
+		{
+			mailer.SetMessageHtml(value);
+		}
+		public void SetMessageText(string value)
+		{
+			mailer.SetMessageText(value);
+		}
+		public void SetOtherHeaders(string value)
+		{
+			mailer.SetOtherHeaders(value);
+		}
+		public void SetReadReceiptTo(string value)
+		{
+			mailer.SetReadReceiptTo(value);
 		}
 		public void SetReplyTo(string value)
 		{
-			mailer.oQ(value);
+			mailer.SetReplyTo(value);
 		}
-		public void SetPort(int value)
+		public void SetSendTo(string value)
 		{
-			mailer.oF(value);
+			mailer.SetSendTo(value);
 		}
-		public void SetHost(string value)
+		public void SetSubject(string value)
 		{
-			mailer.I(value);
-		}
-		public void SetUserName(string value)
-		{
-			mailer.gT(value);
-		}
-		public void SetPassword(string value)
-		{
-			mailer.ob(value);
-		}
-		public void SetServer(string value)
-		{
-			mailer.oY(value);
-		}
-		public void SetCharset(string value)
-		{
-			mailer.oo(value);
-		}
-		public void SetAttachmentPath(string value)
-		{
-			mailer.p(value);
-		}
-		public void SetAuthToken(string value)
-		{
-			mailer.oj(value);
+			mailer.SetSubject(value);
 		}
 
-		public FirewallSettings GetSslOptions()
+		public FirewallSettings GetFirewall()
 		{
-			return sslOptions;
+			return firewall;
 		}
-		public void SetSslOptions(FirewallSettings value)
+		public void SetFirewall(FirewallSettings value)
 		{
-			sslOptions = value;
+			firewall = value;
 		}
 
 		public bool IsIdle()
@@ -273,13 +273,13 @@ namespace GraphMail
 			return currentAction == 0;
 		}
 
-		public ProxySettings GetFirewallOptions()
+		public ProxySettings GetProxy()
 		{
-			return firewallOptions;
+			return proxy;
 		}
-		public void SetFirewallOptions(ProxySettings value)
+		public void SetProxy(ProxySettings value)
 		{
-			firewallOptions = value;
+			proxy = value;
 		}
 
 		public int GetServiceProvider()
@@ -297,57 +297,57 @@ namespace GraphMail
 			serviceProvider = value;
 		}
 
-		public CertificateHandle GetSourceMessage()
+		public CertificateHandle GetSslAcceptServerCert()
 		{
-			return sourceMessage;
+			return sslAcceptServerCert;
 		}
-		public void SetSourceMessage(CertificateHandle value)
+		public void SetSslAcceptServerCert(CertificateHandle value)
 		{
-			sourceMessage = value;
+			sslAcceptServerCert = value;
 		}
 
-		public CertificateHandle GetTargetMessage()
+		public CertificateHandle GetSslCert()
 		{
-			return targetMessage;
+			return sslCert;
 		}
-		public void SetTargetMessage(CertificateHandle value)
+		public void SetSslCert(CertificateHandle value)
 		{
-			targetMessage = value;
+			sslCert = value;
 		}
 
 		/// <summary>
 		/// The certificate of the current provider's last connection, read from its engine when asked.
 		/// </summary>
-		public CertificateHandle GetResultMessage()
+		public CertificateHandle GetSslServerCert()
 		{
-			IStatusProvider engine = serviceProvider == ProviderGmail ? gmailClient : serviceProvider == ProviderGraph ? graphClient : mailEngine;
+			IStatusProvider engine = serviceProvider == ProviderGmail ? gmailClient : serviceProvider == ProviderOffice365 ? graphClient : mailEngine;
 			return engine?.GetSslServerCert();
 		}
 
-		public int GetTimeout()
+		public int GetSslProvider()
 		{
-			return timeout;
+			return sslProvider;
 		}
-		public void SetTimeout(int value)
+		public void SetSslProvider(int value)
 		{
-			timeout = value;
+			sslProvider = value;
 		}
 
-		public MessageFields GetMessageFields()
+		public MessageFields GetAccount()
 		{
-			return messageFields;
+			return account;
 		}
-		public void SetMessageFields(MessageFields value)
+		public void SetAccount(MessageFields value)
 		{
-			messageFields = value;
+			account = value;
 		}
 
 		/// <summary>
 		/// Amazon SES has no token state, so it gets an empty OAuthConfig and no client is created.
 		/// </summary>
-		public OAuthConfig GetServiceResult()
+		public OAuthConfig GetOAuth()
 		{
-			if ((serviceProvider != ProviderGmail) && (serviceProvider != ProviderGraph))
+			if ((serviceProvider != ProviderGmail) && (serviceProvider != ProviderOffice365))
 			{
 				return new OAuthConfig();
 			}
@@ -360,7 +360,7 @@ namespace GraphMail
 				{
 					return gmailClient.GetOAuthState();
 				}
-				case ProviderGraph:
+				case ProviderOffice365:
 				{
 					return graphClient.GetOAuthState();
 				}
@@ -401,10 +401,10 @@ namespace GraphMail
 			}
 			else if (settings.IsNamed("ParseHTML"))
 			{
-				if (settings.IsRead()) retval = mailer.z().ToString();
+				if (settings.IsRead()) retval = mailer.GetParseHtml().ToString();
 				else
 				{
-					mailer.ou(settings.GetBoolValue()); retval = "";
+					mailer.SetParseHtml(settings.GetBoolValue()); retval = "";
 				}
 			}
 			else
@@ -413,7 +413,7 @@ namespace GraphMail
 
 				switch (serviceProvider)
 				{
-					case ProviderSmtp:
+					case ProviderAmazonSes:
 					{
 						retval = mailEngine.Configure(settings);
 						break;
@@ -423,7 +423,7 @@ namespace GraphMail
 						retval = gmailClient.GetOrSetSetting(settings);
 						break;
 					}
-					case ProviderGraph:
+					case ProviderOffice365:
 					{
 						retval = graphClient.GetProperty(settings);
 						break;
@@ -440,9 +440,9 @@ namespace GraphMail
 		/// <summary>
 		/// Only refreshes the access token of the two token providers; for Amazon SES it does nothing.
 		/// </summary>
-		public void ProcessQueue()
+		public void Authorize()
 		{
-			if ((serviceProvider != ProviderGmail) && (serviceProvider != ProviderGraph))
+			if ((serviceProvider != ProviderGmail) && (serviceProvider != ProviderOffice365))
 			{
 				return;
 			}
@@ -456,7 +456,7 @@ namespace GraphMail
 					gmailClient.RefreshAccessToken();
 					break;
 				}
-				case ProviderGraph:
+				case ProviderOffice365:
 				{
 					graphClient.RefreshAccessToken();
 					break;
@@ -469,9 +469,9 @@ namespace GraphMail
 			DoAction(1);
 		}
 
-		public void SetLocalFile(string value)
+		public void AddAttachment(string value)
 		{
-			mailer.L(value);
+			mailer.AddAttachment(value);
 		}
 
 		/// <summary>
@@ -479,12 +479,12 @@ namespace GraphMail
 		/// </summary>
 		public void SetAttachmentStream(int index, AttachmentStream inputStream)
 		{
-			if (mailer.d().Count <= index)
+			if (mailer.GetAttachments().Count <= index)
 			{
 				throw new MailException(202, "Error: Bad Message Attachments size.");
 			}
 
-			((MailAttachment)(mailer.d()[index])).A(inputStream);
+			((MailAttachment)(mailer.GetAttachments()[index])).SetInputStream(inputStream);
 		}
 
 		/// <summary>
@@ -578,10 +578,10 @@ namespace GraphMail
 
 				switch (serviceProvider)
 				{
-					case ProviderSmtp:
+					case ProviderAmazonSes:
 					{
 						mailEngine.Configure("MIMEMessage=" + mimeBuffer.GetText());
-						mailEngine.hj();
+						mailEngine.Send();
 						break;
 					}
 					case ProviderGmail:
@@ -590,7 +590,7 @@ namespace GraphMail
 						gmailClient.SendMessage();
 						break;
 					}
-					case ProviderGraph:
+					case ProviderOffice365:
 					{
 						graphClient.Configure("MIMEMessage=" + mimeBuffer.GetText());
 						graphClient.SendMail(false);
@@ -763,10 +763,10 @@ namespace GraphMail
 
 				switch (serviceProvider)
 				{
-					case ProviderSmtp:
+					case ProviderAmazonSes:
 					{
 						mailEngine.Configure("MIMEMessage=" + mimeBuffer.GetText());
-						mailEngine.hj();
+						mailEngine.Send();
 						break;
 					}
 					case ProviderGmail:
@@ -775,7 +775,7 @@ namespace GraphMail
 						gmailClient.SendMessage();
 						break;
 					}
-					case ProviderGraph:
+					case ProviderOffice365:
 					{
 						graphClient.Configure("MIMEMessage=" + mimeBuffer.GetText());
 						graphClient.SendMail(false);
@@ -804,7 +804,7 @@ namespace GraphMail
 		{
 			switch (serviceProvider)
 			{
-				case ProviderSmtp:
+				case ProviderAmazonSes:
 				{
 					if (mailEngine == null)
 					{
@@ -824,7 +824,7 @@ namespace GraphMail
 
 					break;
 				}
-				case ProviderGraph:
+				case ProviderOffice365:
 				{
 					if (graphClient == null)
 					{
@@ -847,37 +847,37 @@ namespace GraphMail
 
 			switch (serviceProvider)
 			{
-				case ProviderSmtp:
+				case ProviderAmazonSes:
 				{
-					mailEngine.SetSslCert(targetMessage);
-					mailEngine.SetSslAcceptServerCert(sourceMessage);
-					mailEngine.SetSslProvider(timeout);
-					((IEngineCredentials)mailEngine).M(messageFields.GetFieldOne());
-					mailEngine.b(messageFields.GetFieldTwo());
-					mailEngine.SetProxy(firewallOptions);
-					mailEngine.SetFirewall(sslOptions);
+					mailEngine.SetSslCert(sslCert);
+					mailEngine.SetSslAcceptServerCert(sslAcceptServerCert);
+					mailEngine.SetSslProvider(sslProvider);
+					((IEngineCredentials)mailEngine).ResetAccessKeyId(account.GetAccessKey());
+					mailEngine.ResetSecretKey(account.GetSecretKey());
+					mailEngine.SetProxy(proxy);
+					mailEngine.SetFirewall(firewall);
 
 					break;
 				}
 				case ProviderGmail:
 				{
-					gmailClient.SetSslCert(targetMessage);
-					gmailClient.SetSslAcceptServerCert(sourceMessage);
-					gmailClient.SetSslProvider(timeout);
-					gmailClient.SetAccessToken(messageFields.GetFieldThree());
-					gmailClient.SetProxy(firewallOptions);
-					gmailClient.SetFirewall(sslOptions);
+					gmailClient.SetSslCert(sslCert);
+					gmailClient.SetSslAcceptServerCert(sslAcceptServerCert);
+					gmailClient.SetSslProvider(sslProvider);
+					gmailClient.SetAccessToken(account.GetAuthorization());
+					gmailClient.SetProxy(proxy);
+					gmailClient.SetFirewall(firewall);
 
 					break;
 				}
-				case ProviderGraph:
+				case ProviderOffice365:
 				{
-					graphClient.SetSslCert(targetMessage);
-					graphClient.SetSslAcceptServerCert(sourceMessage);
-					graphClient.SetSslProvider(timeout);
-					graphClient.SetAccessToken(messageFields.GetFieldThree());
-					graphClient.SetProxy(firewallOptions);
-					graphClient.SetFirewall(sslOptions);
+					graphClient.SetSslCert(sslCert);
+					graphClient.SetSslAcceptServerCert(sslAcceptServerCert);
+					graphClient.SetSslProvider(sslProvider);
+					graphClient.SetAccessToken(account.GetAuthorization());
+					graphClient.SetProxy(proxy);
+					graphClient.SetFirewall(firewall);
 
 					break;
 				}
@@ -895,12 +895,12 @@ namespace GraphMail
 			mimeBuffer.Clear();
 
 			// Both calls on mailer must run before the header and body are read.
-			mailer.X();
-			mailer.M();
+			mailer.BuildBody();
+			mailer.AddHeaders();
 
-			msg.Append(((IMailerBase)mailer).j());
+			msg.Append(((IMailerBase)mailer).GetHeaderBlock());
 			msg.Append("\r\n");
-			msg.AppendRawBytes(mailer.sj());
+			msg.AppendRawBytes(mailer.GetBodyBytes());
 
 			mimeBuffer.SetText(msg.GetText(), msg.GetLength());
 		}
@@ -1102,141 +1102,141 @@ namespace GraphMail
 
 	internal sealed class MessageFields : DataRecord
 	{
-		private string fieldOne = "";
-		private string fieldTwo = "";
-		private string fieldThree = "";
+		private string accessKey = "";
+		private string secretKey = "";
+		private string authorization = "";
 
 		public void Reset()
 		{
-			fieldOne = "";
-			fieldTwo = "";
-			fieldThree = "";
+			accessKey = "";
+			secretKey = "";
+			authorization = "";
 		}
 
-		public void SetFieldOne(string value)
+		public void SetAccessKey(string value)
 		{
-			fieldOne = value;
+			accessKey = value;
 		}
-		public void SetFieldTwo(string value)
+		public void SetSecretKey(string value)
 		{
-			fieldTwo = value;
+			secretKey = value;
 		}
-		public void SetFieldThree(string value)
+		public void SetAuthorization(string value)
 		{
-			fieldThree = value;
+			authorization = value;
 		}
 
-		public string GetFieldOne()
+		public string GetAccessKey()
 		{
-			return fieldOne;
+			return accessKey;
 		}
-		public string GetFieldTwo()
+		public string GetSecretKey()
 		{
-			return fieldTwo;
+			return secretKey;
 		}
-		public string GetFieldThree()
+		public string GetAuthorization()
 		{
-			return fieldThree;
+			return authorization;
 		}
 	}
 
 	internal sealed class LoginCredentials : DataRecord
 	{
-		private string userName;
-		private string password;
+		private string name;
+		private string valueText;
 
-		public void SetUserName(string value)
+		public void SetName(string value)
 		{
-			userName = value;
+			name = value;
 		}
-		public void SetPassword(string value)
+		public void SetValue(string value)
 		{
-			password = value;
+			valueText = value;
 		}
 
-		public string GetUserName()
+		public string GetName()
 		{
-			return userName;
+			return name;
 		}
-		public string GetPassword()
+		public string GetValue()
 		{
-			return password;
+			return valueText;
 		}
 	}
 
 	internal sealed class MessageSummary : DataRecord
 	{
-		private string subject;
+		private string id;
+		private string threadId;
+		private string historyId;
+		private string internalDate;
 		private string from;
-		private string to;
-		private string cc;
-		private string charset;
-		private string replyTo;
-		private string messageId;
-		private string body;
-		private string date;
+		private string labels;
+		private string sentTo;
 		private string bcc;
-		private string htmlBody;
-		private int priority;
-		private ItemList attachments;
+		private string cc;
+		private string subject;
+		private string snippet;
+		private int size;
+		private ItemList parts;
 		private ItemList headers;
 
-		public void SetSubject(string value)
+		public void SetId(string value)
 		{
-			subject = value;
+			id = value;
+		}
+		public void SetThreadId(string value)
+		{
+			threadId = value;
+		}
+		public void SetHistoryId(string value)
+		{
+			historyId = value;
+		}
+		public void SetInternalDate(string value)
+		{
+			internalDate = value;
+		}
+		public void SetSnippet(string value)
+		{
+			snippet = value;
+		}
+		public void SetSize(int value)
+		{
+			size = value;
+		}
+		public void SetLabels(string value)
+		{
+			labels = value;
 		}
 		public void SetFrom(string value)
 		{
 			from = value;
 		}
-		public void SetTo(string value)
+		public void SetSubject(string value)
 		{
-			to = value;
+			subject = value;
+		}
+		public void SetSentTo(string value)
+		{
+			sentTo = value;
 		}
 		public void SetCc(string value)
 		{
 			cc = value;
 		}
-		public void SetHtmlBody(string value)
-		{
-			htmlBody = value;
-		}
-		public void SetPriority(int value)
-		{
-			priority = value;
-		}
-		public void SetReplyTo(string value)
-		{
-			replyTo = value;
-		}
-		public void SetCharset(string value)
-		{
-			charset = value;
-		}
 		public void SetBcc(string value)
 		{
 			bcc = value;
-		}
-		public void SetMessageId(string value)
-		{
-			messageId = value;
-		}
-		public void SetDate(string value)
-		{
-			date = value;
-		}
-		public void SetBody(string value)
-		{
-			body = value;
 		}
 		/// <summary>
 		/// Copies the items into a new list, so later changes to the caller's list do not show
 		/// here.
 		/// </summary>
-		public void SetAttachments(ItemList value)
+		public void SetParts(ItemList value)
 		{
-			attachments = new ItemList();
-			attachments.AddRange(value);
+			parts = new ItemList();
+			parts.AddRange(value);
 		}
 		public void SetHeaders(ItemList value)
 		{
@@ -1244,57 +1244,57 @@ namespace GraphMail
 			headers.AddRange(value);
 		}
 
-		public string GetSubject()
+		public string GetId()
 		{
-			return subject;
+			return id;
+		}
+		public string GetThreadId()
+		{
+			return threadId;
+		}
+		public string GetHistoryId()
+		{
+			return historyId;
+		}
+		public string GetInternalDate()
+		{
+			return internalDate;
+		}
+		public string GetSnippet()
+		{
+			return snippet;
+		}
+		public string GetLabels()
+		{
+			return labels;
+		}
+		public int GetSize()
+		{
+			return size;
 		}
 		public string GetFrom()
 		{
 			return from;
 		}
-		public string GetTo()
+		public string GetSubject()
 		{
-			return to;
+			return subject;
+		}
+		public string GetSentTo()
+		{
+			return sentTo;
 		}
 		public string GetCc()
 		{
 			return cc;
 		}
-		public string GetHtmlBody()
-		{
-			return htmlBody;
-		}
-		public string GetReplyTo()
-		{
-			return replyTo;
-		}
-		public int GetPriority()
-		{
-			return priority;
-		}
-		public string GetCharset()
-		{
-			return charset;
-		}
 		public string GetBcc()
 		{
 			return bcc;
 		}
-		public string GetMessageId()
+		public ItemList GetParts()
 		{
-			return messageId;
-		}
-		public string GetDate()
-		{
-			return date;
-		}
-		public string GetBody()
-		{
-			return body;
-		}
-		public ItemList GetAttachments()
-		{
-			return attachments;
+			return parts;
 		}
 		public ItemList GetHeaders()
 		{
@@ -1304,14 +1304,26 @@ namespace GraphMail
 
 	internal sealed class AttachmentInfo : DataRecord
 	{
+		private string partId;
+		private string attachmentId;
 		private string fileName;
 		private string contentType;
-		private string description;
-		private string encoding;
 		private int size;
 
-		private string contentId;
+		private string data;
 
+		public void SetPartId(string value)
+		{
+			partId = value;
+		}
+		public void SetAttachmentId(string value)
+		{
+			attachmentId = value;
+		}
+		public void SetSize(int value)
+		{
+			size = value;
+		}
 		public void SetFileName(string value)
 		{
 			fileName = value;
@@ -1320,46 +1332,34 @@ namespace GraphMail
 		{
 			contentType = value;
 		}
-		public void SetSize(int value)
+		public void SetData(string value)
 		{
-			size = value;
-		}
-		public void SetDescription(string value)
-		{
-			description = value;
-		}
-		public void SetEncoding(string value)
-		{
-			encoding = value;
-		}
-		public void SetContentId(string value)
-		{
-			contentId = value;
+			data = value;
 		}
 
-		public string GetFileName()
+		public string GetPartId()
 		{
-			return fileName;
+			return partId;
+		}
+		public string GetAttachmentId()
+		{
+			return attachmentId;
 		}
 		public string GetContentType()
 		{
 			return contentType;
 		}
-		public string GetEncoding()
+		public string GetFileName()
 		{
-			return encoding;
-		}
-		public string GetDescription()
-		{
-			return description;
+			return fileName;
 		}
 		public int GetSize()
 		{
 			return size;
 		}
-		public string GetContentId()
+		public string GetData()
 		{
-			return contentId;
+			return data;
 		}
 	}
 }

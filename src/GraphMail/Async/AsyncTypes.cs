@@ -208,7 +208,7 @@ namespace GraphMail
 
 		public int AddTimestampParam() { return calculator.AddTimestampParam(); }
 
-		public int SetCanonicalString(string key) { return calculator.SetCanonicalString(key); }
+		public int SetCanonicalString(string key) { return calculator.SetSigningKey(key); }
 
 		public int SignQuery(string url, ylR output, string method) { return calculator.SignQuery(url, output, method); }
 

@@ -34,11 +34,11 @@ namespace GraphMail
 		/// <summary>
 		/// BCc.
 		/// </summary>
-		public string L()
+		public string GetBcc()
 		{
 			return bcc;
 		}
-		public void I(string value)
+		public void SetBcc(string value)
 		{
 			bcc = value;
 		}
@@ -46,11 +46,11 @@ namespace GraphMail
 		/// <summary>
 		/// Cc.
 		/// </summary>
-		public string v()
+		public string GetCc()
 		{
 			return cc;
 		}
-		public void d(string value)
+		public void SetCc(string value)
 		{
 			cc = value;
 		}
@@ -58,11 +58,11 @@ namespace GraphMail
 		/// <summary>
 		/// From.
 		/// </summary>
-		public string t()
+		public string GetFrom()
 		{
 			return from;
 		}
-		public void t(string value)
+		public void SetFrom(string value)
 		{
 			from = value;
 		}
@@ -70,11 +70,11 @@ namespace GraphMail
 		/// <summary>
 		/// ReplyTo.
 		/// </summary>
-		public string z()
+		public string GetReplyTo()
 		{
 			return replyTo;
 		}
-		public void oo(string value)
+		public void SetReplyTo(string value)
 		{
 			replyTo = value;
 		}
@@ -82,11 +82,11 @@ namespace GraphMail
 		/// <summary>
 		/// SendTo.
 		/// </summary>
-		public string q()
+		public string GetSendTo()
 		{
 			return sendTo;
 		}
-		public void p(string value)
+		public void SetSendTo(string value)
 		{
 			sendTo = value;
 		}
@@ -94,11 +94,11 @@ namespace GraphMail
 		/// <summary>
 		/// Subject.
 		/// </summary>
-		public string ss()
+		public string GetSubject()
 		{
 			return subject;
 		}
-		public void oj(string value)
+		public void SetSubject(string value)
 		{
 			subject = value;
 		}
@@ -106,11 +106,11 @@ namespace GraphMail
 		/// <summary>
 		/// DeliveryNotificationTo, sent as a Return-Receipt-To header.
 		/// </summary>
-		public string sR()
+		public string GetDeliveryNotificationTo()
 		{
 			return deliveryNotificationTo;
 		}
-		public void oQ(string value)
+		public void SetDeliveryNotificationTo(string value)
 		{
 			deliveryNotificationTo = value;
 		}
@@ -118,11 +118,11 @@ namespace GraphMail
 		/// <summary>
 		/// Importance: 0 unspecified, 1 high, 2 normal, 3 low.
 		/// </summary>
-		public int sA()
+		public int GetImportance()
 		{
 			return importance;
 		}
-		public void oF(int value)
+		public void SetImportance(int value)
 		{
 			importance = value;
 		}
@@ -130,11 +130,11 @@ namespace GraphMail
 		/// <summary>
 		/// ReadReceiptTo, sent as a Disposition-Notification-To header.
 		/// </summary>
-		public string si()
+		public string GetReadReceiptTo()
 		{
 			return readReceiptTo;
 		}
-		public void oY(string value)
+		public void SetReadReceiptTo(string value)
 		{
 			readReceiptTo = value;
 		}
@@ -147,7 +147,7 @@ namespace GraphMail
 		{
 			return otherHeaders;
 		}
-		public void ob(string value)
+		public void SetOtherHeaders(string value)
 		{
 			otherHeaders = value;
 		}
@@ -164,7 +164,7 @@ namespace GraphMail
 		/// <summary>
 		/// The header block of the last composed message, each line ending in CRLF.
 		/// </summary>
-		public string j()
+		public string GetHeaderBlock()
 		{
 			return headerBlock;
 		}

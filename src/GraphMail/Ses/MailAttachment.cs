@@ -48,15 +48,15 @@ namespace GraphMail
 		/// <summary>
 		/// Data bytes.
 		/// </summary>
-		public byte[] n()
+		public byte[] GetData()
 		{
 			return data;
 		}
-		public void d(byte[] value)
+		public void SetData(byte[] value)
 		{
 			data = value;
 		}
-		public void c(byte[] value, int offset, int length)
+		public void SetData(byte[] value, int offset, int length)
 		{
 			data = new byte[length];
 			Array.Copy(value, offset, data, 0, length);
@@ -65,7 +65,7 @@ namespace GraphMail
 		/// <summary>
 		/// Text encoding of the data when it is read or set as a string.
 		/// </summary>
-		public string hR()
+		public string GetEncoding()
 		{
 			return encoding;
 		}
@@ -73,11 +73,11 @@ namespace GraphMail
 		/// <summary>
 		/// Local file.
 		/// </summary>
-		public string y()
+		public string GetFile()
 		{
 			return file;
 		}
-		public void H(string value)
+		public void SetFile(string value)
 		{
 			file = value;
 		}
@@ -85,11 +85,11 @@ namespace GraphMail
 		/// <summary>
 		/// Input stream.
 		/// </summary>
-		public AttachmentStream u()
+		public AttachmentStream GetInputStream()
 		{
 			return inputStream;
 		}
-		public void A(AttachmentStream value)
+		public void SetInputStream(AttachmentStream value)
 		{
 			inputStream = value;
 		}
@@ -97,11 +97,11 @@ namespace GraphMail
 		/// <summary>
 		/// Name shown in the message.
 		/// </summary>
-		public string q()
+		public string GetName()
 		{
 			return name;
 		}
-		public void Wg(string value)
+		public void SetName(string value)
 		{
 			name = value;
 		}

@@ -49,156 +49,156 @@ namespace GraphMail
 		#region Message properties
 
 		// BCc
-		public string G()
+		public string GetBcc()
 		{
-			return ((IMailerBase)composer).L();
+			return ((IMailerBase)composer).GetBcc();
 		}
-		public void A(string value)
+		public void SetBcc(string value)
 		{
-			((IMailerBase)composer).I(value);
+			((IMailerBase)composer).SetBcc(value);
 		}
 
 		// Cc
-		public string X()
+		public string GetCc()
 		{
-			return composer.v();
+			return composer.GetCc();
 		}
-		public void k(string value)
+		public void SetCc(string value)
 		{
-			composer.d(value);
+			composer.SetCc(value);
 		}
 
 		// DeliveryNotificationTo
-		public string v()
+		public string GetDeliveryNotificationTo()
 		{
-			return composer.sR();
+			return composer.GetDeliveryNotificationTo();
 		}
-		public void q(string value)
+		public void SetDeliveryNotificationTo(string value)
 		{
-			composer.oQ(value);
+			composer.SetDeliveryNotificationTo(value);
 		}
 
 		// From
-		public string gV()
+		public string GetFrom()
 		{
-			return composer.t();
+			return composer.GetFrom();
 		}
-		public void xZ(string value)
+		public void SetFrom(string value)
 		{
-			composer.t(value);
+			composer.SetFrom(value);
 		}
 
 		// Importance
-		public int b()
+		public int GetImportance()
 		{
-			return composer.sA();
+			return composer.GetImportance();
 		}
-		public void n(int value)
+		public void SetImportance(int value)
 		{
-			composer.oF(value);
+			composer.SetImportance(value);
 		}
 
 		// MessageHTML
-		public string j()
+		public string GetMessageHtml()
 		{
-			return composer.L();
+			return composer.GetMessageHtml();
 		}
-		public void G(string value)
+		public void SetMessageHtml(string value)
 		{
-			composer.I(value);
+			composer.SetMessageHtml(value);
 		}
 
 		// MessageText
-		public string u()
+		public string GetMessageText()
 		{
-			return composer.gJ();
+			return composer.GetMessageText();
 		}
-		public void c(string value)
+		public void SetMessageText(string value)
 		{
-			composer.gT(value);
+			composer.SetMessageText(value);
 		}
 
 		// OtherHeaders (mail headers; the HTTP ones of the base stay apart)
-		public string gY()
+		public string GetOtherHeaders()
 		{
 			return composer.GetOtherHeaders();
 		}
-		public void gU(string value)
+		public void SetOtherHeaders(string value)
 		{
-			composer.ob(value);
+			composer.SetOtherHeaders(value);
 		}
 
 		// ReadReceiptTo
-		public string L()
+		public string GetReadReceiptTo()
 		{
-			return composer.si();
+			return composer.GetReadReceiptTo();
 		}
-		public void I(string value)
+		public void SetReadReceiptTo(string value)
 		{
-			composer.oY(value);
+			composer.SetReadReceiptTo(value);
 		}
 
 		// ReplyTo
-		public string w()
+		public string GetReplyTo()
 		{
-			return ((IMailerBase)composer).z();
+			return ((IMailerBase)composer).GetReplyTo();
 		}
-		public void e(string value)
+		public void SetReplyTo(string value)
 		{
-			composer.oo(value);
+			composer.SetReplyTo(value);
 		}
 
 		// SendTo
-		public string r()
+		public string GetSendTo()
 		{
-			return composer.q();
+			return composer.GetSendTo();
 		}
-		public void TM(string value)
+		public void SetSendTo(string value)
 		{
-			composer.p(value);
+			composer.SetSendTo(value);
 		}
 
 		// Subject
-		public string y()
+		public string GetSubject()
 		{
-			return composer.ss();
+			return composer.GetSubject();
 		}
-		public void TT(string value)
+		public void SetSubject(string value)
 		{
-			composer.oj(value);
+			composer.SetSubject(value);
 		}
 
 		// IdentityMarker (NextToken of ListIdentities)
-		public string f()
+		public string GetIdentityMarker()
 		{
 			return identityMarker;
 		}
-		public void M(string value)
+		public void SetIdentityMarker(string value)
 		{
 			identityMarker = (value == null) ? "" : value;
 		}
 
-		public ItemList hr()
+		public ItemList GetAttachments()
 		{
-			return composer.d();
+			return composer.GetAttachments();
 		}
-		public ItemList hy()
+		public ItemList GetImages()
 		{
 			return composer.GetImages();
 		}
-		public ItemList hd()
+		public ItemList GetRecipients()
 		{
 			return composer.GetRecipients();
 		}
-		public ItemList hw()
+		public ItemList GetIdentities()
 		{
 			return identities;
 		}
-		public ItemList hL()
+		public ItemList GetDataPoints()
 		{
 			return dataPoints;
 		}
-		public SendQuota hu()
+		public SendQuota GetQuota()
 		{
 			return quota;
 		}
@@ -206,27 +206,27 @@ namespace GraphMail
 		/// <summary>
 		/// AddAttachment.
 		/// </summary>
-		public void Tx(string file)
+		public void AddAttachment(string file)
 		{
-			composer.L(file);
+			composer.AddAttachment(file);
 		}
 
 		/// <summary>
 		/// SetAttachmentInStream.
 		/// </summary>
-		public void j(int index, AttachmentStream inputStream)
+		public void SetAttachmentInStream(int index, AttachmentStream inputStream)
 		{
-			if (hr().Count <= index)
+			if (GetAttachments().Count <= index)
 			{
 				throw new MailException(202, "Error: Bad Message Attachments size.");
 			}
-			((MailAttachment)hr()[index]).A(inputStream);
+			((MailAttachment)GetAttachments()[index]).SetInputStream(inputStream);
 		}
 
 		/// <summary>
 		/// SetMessageHTMLStream.
 		/// </summary>
-		public void To(AttachmentStream messageStream)
+		public void SetMessageHtmlStream(AttachmentStream messageStream)
 		{
 			composer.SetHtmlStream(messageStream);
 		}
@@ -248,7 +248,7 @@ namespace GraphMail
 		/// <summary>
 		/// Reset: clears the message, the results and the keys, then the HTTP state.
 		/// </summary>
-		public void Kh()
+		public void ResetEngine()
 		{
 			NewComposer();
 			mimeMessage = "";
@@ -268,7 +268,7 @@ namespace GraphMail
 		/// Send: SendRawEmail with the MIMEMessage setting, or with the message composed from the
 		/// properties and its SendTo, Cc, BCc and recipients as Destinations.
 		/// </summary>
-		public void hj()
+		public void Send()
 		{
 			byte[] raw;
 			ArrayList destinations = new ArrayList();
@@ -278,17 +278,17 @@ namespace GraphMail
 			}
 			else
 			{
-				composer.X();
-				composer.M();
-				byte[] head = Encoding.ASCII.GetBytes(((IMailerBase)composer).j() + "\r\n");
-				byte[] body = composer.sj();
+				composer.BuildBody();
+				composer.AddHeaders();
+				byte[] head = Encoding.ASCII.GetBytes(((IMailerBase)composer).GetHeaderBlock() + "\r\n");
+				byte[] body = composer.GetBodyBytes();
 				raw = new byte[head.Length + body.Length];
 				head.CopyTo(raw, 0);
 				body.CopyTo(raw, head.Length);
-				AddDestinations(destinations, r());
-				AddDestinations(destinations, X());
-				AddDestinations(destinations, G());
-				foreach (RecipientInfo recipient in hd())
+				AddDestinations(destinations, GetSendTo());
+				AddDestinations(destinations, GetCc());
+				AddDestinations(destinations, GetBcc());
+				foreach (RecipientInfo recipient in GetRecipients())
 				{
 					AddDestinations(destinations, recipient.GetEmailAddress());
 				}
@@ -323,7 +323,7 @@ namespace GraphMail
 		/// when IdentityMarker is empty, else from the marker, and leaves the next page's marker
 		/// ("" after the last page).
 		/// </summary>
-		public void TP(int type)
+		public void ListIdentities(int type)
 		{
 			BeginAction("ListIdentities");
 			if (type == 1) signatureCalculator.AddParameter("IdentityType", "EmailAddress");
@@ -359,7 +359,7 @@ namespace GraphMail
 		/// GetIdentityAttributes: type 0 verification, 1 DKIM, 2 notification attributes of the
 		/// identity (or comma separated identities); the identities list is replaced by them.
 		/// </summary>
-		public void u(string id, int attrType)
+		public void GetIdentityAttributes(string id, int attrType)
 		{
 			string[] kinds = { "Verification", "Dkim", "Notification" };
 			if (attrType < 0 || attrType >= kinds.Length)
@@ -410,7 +410,7 @@ namespace GraphMail
 		/// <summary>
 		/// VerifyEmail.
 		/// </summary>
-		public void Tq(string id)
+		public void VerifyEmail(string id)
 		{
 			BeginAction("VerifyEmailIdentity");
 			signatureCalculator.AddParameter("EmailAddress", id);
@@ -420,7 +420,7 @@ namespace GraphMail
 		/// <summary>
 		/// VerifyDomain; returns the verification token.
 		/// </summary>
-		public string TD(string id)
+		public string VerifyDomain(string id)
 		{
 			BeginAction("VerifyDomainIdentity");
 			signatureCalculator.AddParameter("Domain", id);
@@ -431,7 +431,7 @@ namespace GraphMail
 		/// <summary>
 		/// DeleteIdentity.
 		/// </summary>
-		public void Tk(string id)
+		public void DeleteIdentity(string id)
 		{
 			BeginAction("DeleteIdentity");
 			signatureCalculator.AddParameter("Identity", id);
@@ -441,7 +441,7 @@ namespace GraphMail
 		/// <summary>
 		/// SetIdentityFeedbackForwarding.
 		/// </summary>
-		public void A(string id, bool on)
+		public void SetIdentityFeedbackForwarding(string id, bool on)
 		{
 			BeginAction("SetIdentityFeedbackForwardingEnabled");
 			signatureCalculator.AddParameter("Identity", id);
@@ -453,7 +453,7 @@ namespace GraphMail
 		/// SetIdentityNotificationTopic: type 0 bounce, 1 complaint, 2 delivery; an empty topic
 		/// turns the notifications off.
 		/// </summary>
-		public void A(string id, int type, string topic)
+		public void SetIdentityNotificationTopic(string id, int type, string topic)
 		{
 			string[] types = { "Bounce", "Complaint", "Delivery" };
 			if (type < 0 || type >= types.Length)
@@ -470,7 +470,7 @@ namespace GraphMail
 		/// <summary>
 		/// GetSendQuota.
 		/// </summary>
-		public void hv()
+		public void GetSendQuota()
 		{
 			BeginAction("GetSendQuota");
 			ExecuteGet();
@@ -481,7 +481,7 @@ namespace GraphMail
 		/// <summary>
 		/// GetSendStatistics.
 		/// </summary>
-		public void hb()
+		public void GetSendStatistics()
 		{
 			BeginAction("GetSendStatistics");
 			ExecuteGet();
@@ -497,7 +497,7 @@ namespace GraphMail
 		/// <summary>
 		/// GetXValue: a value of the last XML response, "" when the path is not there.
 		/// </summary>
-		public string v(string xpath)
+		public string GetXValue(string xpath)
 		{
 			string value = GetResponseText(xpath);
 			return (value == null) ? "" : value;

@@ -29,7 +29,7 @@ namespace GraphMail
 		/// <summary>
 		/// Attachments (MailAttachment items).
 		/// </summary>
-		public ItemList d()
+		public ItemList GetAttachments()
 		{
 			return attachments;
 		}
@@ -46,11 +46,11 @@ namespace GraphMail
 		/// <summary>
 		/// MessageHTML.
 		/// </summary>
-		public string L()
+		public string GetMessageHtml()
 		{
 			return messageHtml;
 		}
-		public void I(string value)
+		public void SetMessageHtml(string value)
 		{
 			messageHtml = value;
 		}
@@ -66,11 +66,11 @@ namespace GraphMail
 		/// <summary>
 		/// MessageText.
 		/// </summary>
-		public string gJ()
+		public string GetMessageText()
 		{
 			return messageText;
 		}
-		public void gT(string value)
+		public void SetMessageText(string value)
 		{
 			messageText = value;
 		}
@@ -78,7 +78,7 @@ namespace GraphMail
 		/// <summary>
 		/// AddAttachment.
 		/// </summary>
-		public void L(string file)
+		public void AddAttachment(string file)
 		{
 			attachments.Add(new MailAttachment(file));
 		}
@@ -87,11 +87,11 @@ namespace GraphMail
 		/// ParseHTML: when on, local files the HTML names in src attributes are embedded and
 		/// referred to by content id.
 		/// </summary>
-		public bool z()
+		public bool GetParseHtml()
 		{
 			return parseHtml;
 		}
-		public void ou(bool value)
+		public void SetParseHtml(bool value)
 		{
 			parseHtml = value;
 		}
@@ -121,7 +121,7 @@ namespace GraphMail
 		/// Builds the body: text and/or HTML (multipart/alternative when both), embedded images
 		/// (multipart/related) and attachments (multipart/mixed).
 		/// </summary>
-		public void X()
+		public void BuildBody()
 		{
 			MK.BodyBuilder builder = new MK.BodyBuilder();
 			string html = messageHtml;
@@ -152,7 +152,7 @@ namespace GraphMail
 		/// <summary>
 		/// Puts the headers on the body BuildBody() built.
 		/// </summary>
-		public void M()
+		public void AddHeaders()
 		{
 			ComposeMessage(body);
 		}
@@ -160,7 +160,7 @@ namespace GraphMail
 		/// <summary>
 		/// The encoded body of the last composed message.
 		/// </summary>
-		public byte[] sj()
+		public byte[] GetBodyBytes()
 		{
 			return bodyBytes;
 		}

@@ -96,24 +96,24 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
       obj = new MailEngine(this, syncObj);
       obj.SetProductName("CloudMail");
       ((IEngineConfig) obj).SetBuildNumber("8669");
-      ((IEngineCredentials) obj).M("");
+      ((IEngineCredentials) obj).ResetAccessKeyId("");
       // These calls seed the defaults the designer attributes declare: empty strings for the
       // address and body fields, 0 for Importance and SSLProvider, and 60 for Timeout. The setter
       // mapping is BCc=A, Cc=k, DeliveryNotificationTo=q, From=xZ, MessageHTML=G, MessageText=c,
       // ReadReceiptTo=I, ReplyTo=e, SecretKey=b, SendTo=TM, Subject=TT, Timeout=KK.
-      obj.A("");
-      obj.k("");
-      obj.q("");
-      obj.xZ("");
-      obj.n(0);
-      obj.G("");
-      obj.c("");
-      obj.I("");
-      obj.e("");
-      obj.b("");
-      obj.TM("");
+      obj.SetBcc("");
+      obj.SetCc("");
+      obj.SetDeliveryNotificationTo("");
+      obj.SetFrom("");
+      obj.SetImportance(0);
+      obj.SetMessageHtml("");
+      obj.SetMessageText("");
+      obj.SetReadReceiptTo("");
+      obj.SetReplyTo("");
+      obj.ResetSecretKey("");
+      obj.SetSendTo("");
       obj.SetSslProvider(0);
-      obj.TT("");
+      obj.SetSubject("");
       obj.SetOperationTimeout(60);
     }catch (MailException e) {}
 
@@ -467,14 +467,14 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public string AccessKey {
     get{
         try {
-          return ((IEngineCredentials) obj).u();
+          return ((IEngineCredentials) obj).GetAccessKeyId();
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
     }
     set{
         try {
-          ((IEngineCredentials) obj).M(value);
+          ((IEngineCredentials) obj).ResetAccessKeyId(value);
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
@@ -499,7 +499,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   [Browsable(false)]
   [Category("AmazonSES")]
   [Description("This property contains paths of the files to attach to the message.")]
-  public FileAttachmentList Attachments { get { try {return new FileAttachmentList(obj.hr(), false);} catch(MailException e) { throw new CloudMailAmazonsesException(e); }}}
+  public FileAttachmentList Attachments { get { try {return new FileAttachmentList(obj.GetAttachments(), false);} catch(MailException e) { throw new CloudMailAmazonsesException(e); }}}
 
   /// <summary>
   ///   A comma separated list of addresses for blind carbon copies (optional).
@@ -515,14 +515,14 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public string BCc {
     get{
         try {
-          return obj.G();
+          return obj.GetBcc();
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
     }
     set{
         try {
-          obj.A(value);
+          obj.SetBcc(value);
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
@@ -543,14 +543,14 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public string Cc {
     get{
         try {
-          return obj.X();
+          return obj.GetCc();
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
     }
     set{
         try {
-          obj.k(value);
+          obj.SetCc(value);
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
@@ -571,14 +571,14 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public string DeliveryNotificationTo {
     get{
         try {
-          return obj.v();
+          return obj.GetDeliveryNotificationTo();
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
     }
     set{
         try {
-          obj.q(value);
+          obj.SetDeliveryNotificationTo(value);
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
@@ -629,14 +629,14 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public string From {
     get{
         try {
-          return obj.gV();
+          return obj.GetFrom();
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
     }
     set{
         try {
-          obj.xZ(value);
+          obj.SetFrom(value);
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
@@ -654,7 +654,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   [Browsable(false)]
   [Category("AmazonSES")]
   [Description("A collection of identity attributes.")]
-  public AmazonSESIdentityList Identities { get { try {return new AmazonSESIdentityList(obj.hw(), true);} catch(MailException e) { throw new CloudMailAmazonsesException(e); }}}
+  public AmazonSESIdentityList Identities { get { try {return new AmazonSESIdentityList(obj.GetIdentities(), true);} catch(MailException e) { throw new CloudMailAmazonsesException(e); }}}
 
   /// <summary>
   ///   The offset marker used to navigate paged results.
@@ -670,14 +670,14 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public string IdentityMarker {
     get{
         try {
-          return obj.f();
+          return obj.GetIdentityMarker();
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
     }
     set{
         try {
-          obj.M(value);
+          obj.SetIdentityMarker(value);
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
@@ -714,7 +714,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   [Browsable(true)]
   [Category("AmazonSES")]
   [Description("This property includes the embedded images in the HTML message.")]
-  public HTMLImageList Images { get { try {return new HTMLImageList(obj.hy(), false);} catch(MailException e) { throw new CloudMailAmazonsesException(e); }}}
+  public HTMLImageList Images { get { try {return new HTMLImageList(obj.GetImages(), false);} catch(MailException e) { throw new CloudMailAmazonsesException(e); }}}
 
   /// <summary>
   ///   Importance of the mail message (optional).
@@ -732,14 +732,14 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
         try {
           // The engine's int is cast straight to the enum. A value outside the declared members
           // still comes back as an undefined AmazonsesImportances value.
-          return (AmazonsesImportances) obj.b();
+          return (AmazonsesImportances) obj.GetImportance();
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
     }
     set{
         try {
-          obj.n((int) value);
+          obj.SetImportance((int) value);
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
@@ -788,14 +788,14 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public string MessageHTML {
     get{
         try {
-          return obj.j();
+          return obj.GetMessageHtml();
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
     }
     set{
         try {
-          obj.G(value);
+          obj.SetMessageHtml(value);
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
@@ -816,7 +816,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   [Browsable(true)]
   [Category("AmazonSES")]
   [Description("The collection of recipients of the message.")]
-  public MessageRecipientList MessageRecipients { get { try {return new MessageRecipientList(obj.hd(), false);} catch(MailException e) { throw new CloudMailAmazonsesException(e); }}}
+  public MessageRecipientList MessageRecipients { get { try {return new MessageRecipientList(obj.GetRecipients(), false);} catch(MailException e) { throw new CloudMailAmazonsesException(e); }}}
 
   /// <summary>
   ///   This property includes the plaintext version of the message.
@@ -832,14 +832,14 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public string MessageText {
     get{
         try {
-          return obj.u();
+          return obj.GetMessageText();
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
     }
     set{
         try {
-          obj.c(value);
+          obj.SetMessageText(value);
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
@@ -860,14 +860,14 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public string OtherHeaders {
     get{
         try {
-          return obj.gY();
+          return obj.GetOtherHeaders();
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
     }
     set{
         try {
-          obj.gU(value);
+          obj.SetOtherHeaders(value);
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
@@ -918,7 +918,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public AmazonSESQuotaInfo QuotaInfo {
     get {
       try {
-        SendQuota quota = obj.hu();
+        SendQuota quota = obj.GetQuota();
         // Stays null until the engine holds quota data, and GetSendQuota fills it in. It is never
         // serialized.
         return (quota != null)? new AmazonSESQuotaInfo(quota): null;
@@ -943,14 +943,14 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public string ReadReceiptTo {
     get{
         try {
-          return obj.L();
+          return obj.GetReadReceiptTo();
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
     }
     set{
         try {
-          obj.I(value);
+          obj.SetReadReceiptTo(value);
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
@@ -971,14 +971,14 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public string ReplyTo {
     get{
         try {
-          return obj.w();
+          return obj.GetReplyTo();
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
     }
     set{
         try {
-          obj.e(value);
+          obj.SetReplyTo(value);
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
@@ -999,14 +999,14 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public string SecretKey {
     get{
         try {
-          return obj.A();
+          return obj.GetSecretKey();
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
     }
     set{
         try {
-          obj.b(value);
+          obj.ResetSecretKey(value);
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
@@ -1023,7 +1023,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   [Category("AmazonSES")]
   [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
   [Description("A collection of sending statistic data points.")]
-  public AmazonSESSendDataPointList SendStatDetails { get { try {return new AmazonSESSendDataPointList(obj.hL(), true);} catch(MailException e) { throw new CloudMailAmazonsesException(e); }}}
+  public AmazonSESSendDataPointList SendStatDetails { get { try {return new AmazonSESSendDataPointList(obj.GetDataPoints(), true);} catch(MailException e) { throw new CloudMailAmazonsesException(e); }}}
 
   /// <summary>
   ///   A comma separated list of addresses for destinations (required).
@@ -1039,14 +1039,14 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public string SendTo {
     get{
         try {
-          return obj.r();
+          return obj.GetSendTo();
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
     }
     set{
         try {
-          obj.TM(value);
+          obj.SetSendTo(value);
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
@@ -1201,14 +1201,14 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public string Subject {
     get{
         try {
-          return obj.y();
+          return obj.GetSubject();
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
     }
     set{
         try {
-          obj.TT(value);
+          obj.SetSubject(value);
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
@@ -1261,7 +1261,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
     // surfaces on the first call rather than at construction.
     RTKCheck();
     try {
-      obj.Tx(fileName);
+      obj.AddAttachment(fileName);
     }
     catch(MailException e) { throw new CloudMailAmazonsesException(e); }
     
@@ -1310,7 +1310,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public void DeleteIdentity(string identity) {
     RTKCheck();
     try {
-      obj.Tk(identity);
+      obj.DeleteIdentity(identity);
     }
     catch(MailException e) { throw new CloudMailAmazonsesException(e); }
     
@@ -1346,7 +1346,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
     RTKCheck();
     try {
       // attributeType is passed through as an int without range checks here.
-      obj.u(identity, attributeType);
+      obj.GetIdentityAttributes(identity, attributeType);
     }
     catch(MailException e) { throw new CloudMailAmazonsesException(e); }
     
@@ -1362,7 +1362,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public void GetSendQuota() {
     RTKCheck();
     try {
-      obj.hv();
+      obj.GetSendQuota();
     }
     catch(MailException e) { throw new CloudMailAmazonsesException(e); }
     
@@ -1378,7 +1378,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public void GetSendStatistics() {
     RTKCheck();
     try {
-      obj.hb();
+      obj.GetSendStatistics();
     }
     catch(MailException e) { throw new CloudMailAmazonsesException(e); }
     
@@ -1395,7 +1395,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public string GetXValue(string XPath) {
     RTKCheck();
     try {
-      return obj.v(XPath);
+      return obj.GetXValue(XPath);
     }
     catch(MailException e) { throw new CloudMailAmazonsesException(e); }
     
@@ -1432,7 +1432,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
     try {
       // Results arrive through OnIdentityList per identity and in the Identities collection.
       // IdentityMarker selects the page.
-      obj.TP(identityType);
+      obj.ListIdentities(identityType);
     }
     catch(MailException e) { throw new CloudMailAmazonsesException(e); }
     
@@ -1450,7 +1450,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
     try {
       // Resets engine state through Kh. The RuntimeLicense key, InvokeThrough and the rtk_pass
       // flag are held by this wrapper and are left unchanged.
-      obj.Kh();
+      obj.ResetEngine();
     }
     catch(MailException e) { throw new CloudMailAmazonsesException(e); }
     
@@ -1469,7 +1469,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
       // Send errors arrive as MailException and are rethrown as CloudMailAmazonsesException.
       // Handler exceptions raised during the send are passed to the engine through obj.n instead
       // of being thrown here.
-      obj.hj();
+      obj.Send();
     }
     catch(MailException e) { throw new CloudMailAmazonsesException(e); }
     
@@ -1489,7 +1489,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
     RTKCheck();
     try {
       // The engine's result string is returned unchanged.
-      return obj.k(url, requestData, otherHeaders);
+      return obj.SendSignedRequest(url, requestData, otherHeaders);
     }
     catch(MailException e) { throw new CloudMailAmazonsesException(e); }
     
@@ -1507,7 +1507,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public void SetAttachmentInStream(int index, System.IO.Stream inputStream) {
     RTKCheck();
     try {
-      obj.j(index, AttachmentStream.From(inputStream));
+      obj.SetAttachmentInStream(index, AttachmentStream.From(inputStream));
     }
     catch(MailException e) { throw new CloudMailAmazonsesException(e); }
     
@@ -1527,7 +1527,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
     try {
       // This two-argument A overload is different from the one-argument BCc setter and the
       // three-argument notification-topic overload.
-      obj.A(identity, forwardingEnabled);
+      obj.SetIdentityFeedbackForwarding(identity, forwardingEnabled);
     }
     catch(MailException e) { throw new CloudMailAmazonsesException(e); }
     
@@ -1546,7 +1546,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public void SetIdentityNotificationTopic(string identity, int notificationType, string snsTopic) {
     RTKCheck();
     try {
-      obj.A(identity, notificationType, snsTopic);
+      obj.SetIdentityNotificationTopic(identity, notificationType, snsTopic);
     }
     catch(MailException e) { throw new CloudMailAmazonsesException(e); }
     
@@ -1563,7 +1563,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public void SetMessageHTMLStream(System.IO.Stream messageStream) {
     RTKCheck();
     try {
-      obj.To(AttachmentStream.From(messageStream));
+      obj.SetMessageHtmlStream(AttachmentStream.From(messageStream));
     }
     catch(MailException e) { throw new CloudMailAmazonsesException(e); }
     
@@ -1581,7 +1581,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
     RTKCheck();
     try {
       // Returns the token the engine reports for the domain.
-      return obj.TD(identity);
+      return obj.VerifyDomain(identity);
     }
     catch(MailException e) { throw new CloudMailAmazonsesException(e); }
     
@@ -1598,7 +1598,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public void VerifyEmail(string identity) {
     RTKCheck();
     try {
-      obj.Tq(identity);
+      obj.VerifyEmail(identity);
     }
     catch(MailException e) { throw new CloudMailAmazonsesException(e); }
     

@@ -254,18 +254,18 @@ namespace nsoftware.CloudMail {
 				m_cloudmailer.SetBuildNumber("8669");
 				// Every engine setting starts as an empty string or zero. A MailException from any
 				// setter is swallowed, and the remaining setters after it are skipped.
-				m_cloudmailer.SetSubject("");
-				m_cloudmailer.SetBody("");
-				m_cloudmailer.SetReplyTo("");
+				m_cloudmailer.SetBcc("");
+				m_cloudmailer.SetCc("");
+				m_cloudmailer.SetDeliveryNotificationTo("");
 				m_cloudmailer.SetFrom("");
-				m_cloudmailer.SetPort(0);
-				m_cloudmailer.SetHost("");
-				m_cloudmailer.SetUserName("");
-				m_cloudmailer.SetServer("");
-				m_cloudmailer.SetCharset("");
-				m_cloudmailer.SetAttachmentPath("");
-				m_cloudmailer.SetTimeout(0);
-				m_cloudmailer.SetAuthToken("");
+				m_cloudmailer.SetImportance(0);
+				m_cloudmailer.SetMessageHtml("");
+				m_cloudmailer.SetMessageText("");
+				m_cloudmailer.SetReadReceiptTo("");
+				m_cloudmailer.SetReplyTo("");
+				m_cloudmailer.SetSendTo("");
+				m_cloudmailer.SetSslProvider(0);
+				m_cloudmailer.SetSubject("");
 			} catch (GraphMail.MailException) {
 			}
 			// An explicit runtime key is checked at once and causes an exception here if it is
@@ -412,7 +412,7 @@ namespace nsoftware.CloudMail {
 		public CloudMailerAccount Account {
 			get {
 				try {
-					GraphMail.MessageFields fields = m_cloudmailer.GetMessageFields();
+					GraphMail.MessageFields fields = m_cloudmailer.GetAccount();
 					// Each read builds a new wrapper around the engine's current object. A null
 					// from the engine stays null.
 					return fields == null ? null : new CloudMailerAccount(fields);
@@ -425,7 +425,7 @@ namespace nsoftware.CloudMail {
 				try {
 					// Assigning null passes null through to the engine rather than raising an
 					// error here.
-					m_cloudmailer.SetMessageFields(value == null ? null : value.Unwrap());
+					m_cloudmailer.SetAccount(value == null ? null : value.Unwrap());
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -469,7 +469,7 @@ namespace nsoftware.CloudMail {
 		public string BCc {
 			get {
 				try {
-					return m_cloudmailer.GetSubject();
+					return m_cloudmailer.GetBcc();
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -477,7 +477,7 @@ namespace nsoftware.CloudMail {
 			}
 			set {
 				try {
-					m_cloudmailer.SetSubject(value);
+					m_cloudmailer.SetBcc(value);
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -496,7 +496,7 @@ namespace nsoftware.CloudMail {
 		public string Cc {
 			get {
 				try {
-					return m_cloudmailer.GetBody();
+					return m_cloudmailer.GetCc();
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -504,7 +504,7 @@ namespace nsoftware.CloudMail {
 			}
 			set {
 				try {
-					m_cloudmailer.SetBody(value);
+					m_cloudmailer.SetCc(value);
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -523,7 +523,7 @@ namespace nsoftware.CloudMail {
 		public string DeliveryNotificationTo {
 			get {
 				try {
-					return m_cloudmailer.GetCharset();
+					return m_cloudmailer.GetDeliveryNotificationTo();
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -531,7 +531,7 @@ namespace nsoftware.CloudMail {
 			}
 			set {
 				try {
-					m_cloudmailer.SetReplyTo(value);
+					m_cloudmailer.SetDeliveryNotificationTo(value);
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -549,7 +549,7 @@ namespace nsoftware.CloudMail {
 		public Firewall Firewall {
 			get {
 				try {
-					GraphMail.FirewallSettings settings = m_cloudmailer.GetSslOptions();
+					GraphMail.FirewallSettings settings = m_cloudmailer.GetFirewall();
 					return settings == null ? null : new Firewall(settings);
 				}
 				catch (GraphMail.MailException ex) {
@@ -558,7 +558,7 @@ namespace nsoftware.CloudMail {
 			}
 			set {
 				try {
-					m_cloudmailer.SetSslOptions(value == null ? null : value.Unwrap());
+					m_cloudmailer.SetFirewall(value == null ? null : value.Unwrap());
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -630,7 +630,7 @@ namespace nsoftware.CloudMail {
 				try {
 					// The engine stores the value as an int, so the cast accepts numbers with no
 					// named member of the enum.
-					return (CloudmailerImportances) m_cloudmailer.GetPort();
+					return (CloudmailerImportances) m_cloudmailer.GetImportance();
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -638,7 +638,7 @@ namespace nsoftware.CloudMail {
 			}
 			set {
 				try {
-					m_cloudmailer.SetPort((int) value);
+					m_cloudmailer.SetImportance((int) value);
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -657,7 +657,7 @@ namespace nsoftware.CloudMail {
 		public string MessageHTML {
 			get {
 				try {
-					return m_cloudmailer.GetUserName();
+					return m_cloudmailer.GetMessageHtml();
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -665,7 +665,7 @@ namespace nsoftware.CloudMail {
 			}
 			set {
 				try {
-					m_cloudmailer.SetHost(value);
+					m_cloudmailer.SetMessageHtml(value);
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -684,7 +684,7 @@ namespace nsoftware.CloudMail {
 		public string MessageText {
 			get {
 				try {
-					return m_cloudmailer.GetReplyTo();
+					return m_cloudmailer.GetMessageText();
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -692,7 +692,7 @@ namespace nsoftware.CloudMail {
 			}
 			set {
 				try {
-					m_cloudmailer.SetUserName(value);
+					m_cloudmailer.SetMessageText(value);
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -711,7 +711,7 @@ namespace nsoftware.CloudMail {
 		public OAuthSettings OAuth {
 			get {
 				try {
-					GraphMail.OAuthConfig config = m_cloudmailer.GetServiceResult();
+					GraphMail.OAuthConfig config = m_cloudmailer.GetOAuth();
 					return config == null ? null : new OAuthSettings(config);
 				}
 				catch (GraphMail.MailException ex) {
@@ -735,7 +735,7 @@ namespace nsoftware.CloudMail {
 		public Proxy Proxy {
 			get {
 				try {
-					GraphMail.ProxySettings settings = m_cloudmailer.GetFirewallOptions();
+					GraphMail.ProxySettings settings = m_cloudmailer.GetProxy();
 					return settings == null ? null : new Proxy(settings);
 				}
 				catch (GraphMail.MailException ex) {
@@ -744,7 +744,7 @@ namespace nsoftware.CloudMail {
 			}
 			set {
 				try {
-					m_cloudmailer.SetFirewallOptions(value == null ? null : value.Unwrap());
+					m_cloudmailer.SetProxy(value == null ? null : value.Unwrap());
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -767,7 +767,7 @@ namespace nsoftware.CloudMail {
 		public string ReadReceiptTo {
 			get {
 				try {
-					return m_cloudmailer.GetAuthToken();
+					return m_cloudmailer.GetReadReceiptTo();
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -775,7 +775,7 @@ namespace nsoftware.CloudMail {
 			}
 			set {
 				try {
-					m_cloudmailer.SetServer(value);
+					m_cloudmailer.SetReadReceiptTo(value);
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -794,7 +794,7 @@ namespace nsoftware.CloudMail {
 		public string ReplyTo {
 			get {
 				try {
-					return m_cloudmailer.GetHost();
+					return m_cloudmailer.GetReplyTo();
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -802,7 +802,7 @@ namespace nsoftware.CloudMail {
 			}
 			set {
 				try {
-					m_cloudmailer.SetCharset(value);
+					m_cloudmailer.SetReplyTo(value);
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -821,7 +821,7 @@ namespace nsoftware.CloudMail {
 		public string SendTo {
 			get {
 				try {
-					return m_cloudmailer.GetServer();
+					return m_cloudmailer.GetSendTo();
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -829,7 +829,7 @@ namespace nsoftware.CloudMail {
 			}
 			set {
 				try {
-					m_cloudmailer.SetAttachmentPath(value);
+					m_cloudmailer.SetSendTo(value);
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -875,7 +875,7 @@ namespace nsoftware.CloudMail {
 		public Certificate SSLAcceptServerCert {
 			get {
 				try {
-					GraphMail.CertificateHandle cert = m_cloudmailer.GetSourceMessage();
+					GraphMail.CertificateHandle cert = m_cloudmailer.GetSslAcceptServerCert();
 					return cert == null ? null : new Certificate(cert);
 				}
 				catch (GraphMail.MailException ex) {
@@ -884,7 +884,7 @@ namespace nsoftware.CloudMail {
 			}
 			set {
 				try {
-					m_cloudmailer.SetSourceMessage(value == null ? null : value.Unwrap());
+					m_cloudmailer.SetSslAcceptServerCert(value == null ? null : value.Unwrap());
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -907,7 +907,7 @@ namespace nsoftware.CloudMail {
 		public Certificate SSLCert {
 			get {
 				try {
-					GraphMail.CertificateHandle cert = m_cloudmailer.GetTargetMessage();
+					GraphMail.CertificateHandle cert = m_cloudmailer.GetSslCert();
 					return cert == null ? null : new Certificate(cert);
 				}
 				catch (GraphMail.MailException ex) {
@@ -916,7 +916,7 @@ namespace nsoftware.CloudMail {
 			}
 			set {
 				try {
-					m_cloudmailer.SetTargetMessage(value == null ? null : value.Unwrap());
+					m_cloudmailer.SetSslCert(value == null ? null : value.Unwrap());
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -939,7 +939,7 @@ namespace nsoftware.CloudMail {
 		public CloudmailerSSLProviders SSLProvider {
 			get {
 				try {
-					return (CloudmailerSSLProviders) m_cloudmailer.GetTimeout();
+					return (CloudmailerSSLProviders) m_cloudmailer.GetSslProvider();
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -947,7 +947,7 @@ namespace nsoftware.CloudMail {
 			}
 			set {
 				try {
-					m_cloudmailer.SetTimeout((int) value);
+					m_cloudmailer.SetSslProvider((int) value);
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -966,7 +966,7 @@ namespace nsoftware.CloudMail {
 		public Certificate SSLServerCert {
 			get {
 				try {
-					GraphMail.CertificateHandle cert = m_cloudmailer.GetResultMessage();
+					GraphMail.CertificateHandle cert = m_cloudmailer.GetSslServerCert();
 					return cert == null ? null : new Certificate(cert);
 				}
 				catch (GraphMail.MailException ex) {
@@ -991,7 +991,7 @@ namespace nsoftware.CloudMail {
 		public string Subject {
 			get {
 				try {
-					return m_cloudmailer.GetAttachmentPath();
+					return m_cloudmailer.GetSubject();
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -999,7 +999,7 @@ namespace nsoftware.CloudMail {
 			}
 			set {
 				try {
-					m_cloudmailer.SetAuthToken(value);
+					m_cloudmailer.SetSubject(value);
 				}
 				catch (GraphMail.MailException ex) {
 					throw new CloudMailCloudmailerException(ex);
@@ -1019,7 +1019,7 @@ namespace nsoftware.CloudMail {
 			// rethrown wrapped in CloudMailCloudmailerException.
 			RTKCheck();
 			try {
-				m_cloudmailer.SetLocalFile(fileName);
+				m_cloudmailer.AddAttachment(fileName);
 			}
 			catch (GraphMail.MailException ex) {
 				throw new CloudMailCloudmailerException(ex);
@@ -1032,7 +1032,7 @@ namespace nsoftware.CloudMail {
 		public void Authorize() {
 			RTKCheck();
 			try {
-				m_cloudmailer.ProcessQueue();
+				m_cloudmailer.Authorize();
 			}
 			catch (GraphMail.MailException ex) {
 				throw new CloudMailCloudmailerException(ex);

@@ -25,86 +25,86 @@ namespace nsoftware.CloudMail {
     }
 
     public string Id {
-      get { return obj.GetSubject(); }
-      set { obj.SetSubject(value); }
+      get { return obj.GetId(); }
+      set { obj.SetId(value); }
     }
 
     public string ThreadId {
-      get { return obj.GetFrom(); }
-      set { obj.SetFrom(value); }
+      get { return obj.GetThreadId(); }
+      set { obj.SetThreadId(value); }
     }
 
     public string HistoryId {
-      get { return obj.GetTo(); }
-      set { obj.SetTo(value); }
+      get { return obj.GetHistoryId(); }
+      set { obj.SetHistoryId(value); }
     }
 
     public string InternalDate {
-      get { return obj.GetCc(); }
-      set { obj.SetCc(value); }
+      get { return obj.GetInternalDate(); }
+      set { obj.SetInternalDate(value); }
     }
 
     public string Subject {
-      get { return obj.GetBcc(); }
-      set { obj.SetBcc(value); }
+      get { return obj.GetSubject(); }
+      set { obj.SetSubject(value); }
     }
 
     /// <summary>
     /// The label ids (or names) of the message, separated by commas.
     /// </summary>
     public string Labels {
-      get { return obj.GetReplyTo(); }
-      set { obj.SetReplyTo(value); }
+      get { return obj.GetLabels(); }
+      set { obj.SetLabels(value); }
     }
 
     public string From {
-      get { return obj.GetCharset(); }
-      set { obj.SetCharset(value); }
+      get { return obj.GetFrom(); }
+      set { obj.SetFrom(value); }
     }
 
     public string SentTo {
-      get { return obj.GetMessageId(); }
-      set { obj.SetMessageId(value); }
+      get { return obj.GetSentTo(); }
+      set { obj.SetSentTo(value); }
     }
 
     public string Cc {
-      get { return obj.GetDate(); }
-      set { obj.SetDate(value); }
+      get { return obj.GetCc(); }
+      set { obj.SetCc(value); }
     }
 
     public string Bcc {
-      get { return obj.GetBody(); }
-      set { obj.SetBody(value); }
+      get { return obj.GetBcc(); }
+      set { obj.SetBcc(value); }
     }
 
     public string Snippet {
-      get { return obj.GetHtmlBody(); }
-      set { obj.SetHtmlBody(value); }
+      get { return obj.GetSnippet(); }
+      set { obj.SetSnippet(value); }
     }
 
     /// <summary>
     /// The estimated size of the message in bytes.
     /// </summary>
     public int Size {
-      get { return obj.GetPriority(); }
-      set { obj.SetPriority(value); }
+      get { return obj.GetSize(); }
+      set { obj.SetSize(value); }
     }
 
     public Object Clone() {
       MessageSummary copy = new MessageSummary();
+      copy.SetId(obj.GetId());
+      copy.SetThreadId(obj.GetThreadId());
+      copy.SetHistoryId(obj.GetHistoryId());
+      copy.SetInternalDate(obj.GetInternalDate());
       copy.SetSubject(obj.GetSubject());
+      copy.SetLabels(obj.GetLabels());
       copy.SetFrom(obj.GetFrom());
-      copy.SetTo(obj.GetTo());
+      copy.SetSentTo(obj.GetSentTo());
       copy.SetCc(obj.GetCc());
       copy.SetBcc(obj.GetBcc());
-      copy.SetReplyTo(obj.GetReplyTo());
-      copy.SetCharset(obj.GetCharset());
-      copy.SetMessageId(obj.GetMessageId());
-      copy.SetDate(obj.GetDate());
-      copy.SetBody(obj.GetBody());
-      copy.SetHtmlBody(obj.GetHtmlBody());
-      copy.SetPriority(obj.GetPriority());
-      if (obj.GetAttachments() != null) copy.SetAttachments(obj.GetAttachments());
+      copy.SetSnippet(obj.GetSnippet());
+      copy.SetSize(obj.GetSize());
+      if (obj.GetParts() != null) copy.SetParts(obj.GetParts());
       if (obj.GetHeaders() != null) copy.SetHeaders(obj.GetHeaders());
       return new GLMessageInfo(copy);
     }
@@ -130,19 +130,19 @@ namespace nsoftware.CloudMail {
     }
 
     public string Field {
-      get { return obj.GetUserName(); }
-      set { obj.SetUserName(value); }
+      get { return obj.GetName(); }
+      set { obj.SetName(value); }
     }
 
     public string Value {
-      get { return obj.GetPassword(); }
-      set { obj.SetPassword(value); }
+      get { return obj.GetValue(); }
+      set { obj.SetValue(value); }
     }
 
     public Object Clone() {
       LoginCredentials copy = new LoginCredentials();
-      copy.SetUserName(obj.GetUserName());
-      copy.SetPassword(obj.GetPassword());
+      copy.SetName(obj.GetName());
+      copy.SetValue(obj.GetValue());
       return new GLMessageHeader(copy);
     }
   }
@@ -166,22 +166,22 @@ namespace nsoftware.CloudMail {
     /// The part id.
     /// </summary>
     public string Id {
-      get { return obj.GetFileName(); }
+      get { return obj.GetPartId(); }
     }
 
     /// <summary>
     /// The attachment id, when the part's body is held as an attachment on the server.
     /// </summary>
     public string AttachmentId {
-      get { return obj.GetContentType(); }
+      get { return obj.GetAttachmentId(); }
     }
 
     public string Filename {
-      get { return obj.GetDescription(); }
+      get { return obj.GetFileName(); }
     }
 
     public string ContentType {
-      get { return obj.GetEncoding(); }
+      get { return obj.GetContentType(); }
     }
 
     public int Size {
@@ -192,17 +192,17 @@ namespace nsoftware.CloudMail {
     /// The part's data (decoded when AutoDecodeParts is set).
     /// </summary>
     public string Data {
-      get { return obj.GetContentId(); }
+      get { return obj.GetData(); }
     }
 
     public Object Clone() {
       AttachmentInfo copy = new AttachmentInfo();
+      copy.SetPartId(obj.GetPartId());
+      copy.SetAttachmentId(obj.GetAttachmentId());
       copy.SetFileName(obj.GetFileName());
       copy.SetContentType(obj.GetContentType());
-      copy.SetDescription(obj.GetDescription());
-      copy.SetEncoding(obj.GetEncoding());
       copy.SetSize(obj.GetSize());
-      copy.SetContentId(obj.GetContentId());
+      copy.SetData(obj.GetData());
       return new GLMessagePart(copy);
     }
   }

@@ -44,14 +44,14 @@ namespace nsoftware.CloudMail {
     public byte[] DataB {
       get {
         try {
-          return obj.n();
+          return obj.GetData();
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }
       }
       set {
         try {
-          obj.d(value != null ? (byte[])value.Clone() : null);
+          obj.SetData(value != null ? (byte[])value.Clone() : null);
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }
@@ -64,16 +64,16 @@ namespace nsoftware.CloudMail {
     public string Data {
       get {
         try {
-          return TextConverter.DecodeText(obj.n(), obj.hR());
+          return TextConverter.DecodeText(obj.GetData(), obj.GetEncoding());
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }
       }
       set {
         try {
-          string charset = obj.hR();
+          string charset = obj.GetEncoding();
           Encoding encoding = (charset == null || charset.Length == 0) ? Encoding.UTF8 : Encoding.GetEncoding(charset);
-          obj.d(value == null ? null : encoding.GetBytes(value));
+          obj.SetData(value == null ? null : encoding.GetBytes(value));
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }
@@ -82,7 +82,7 @@ namespace nsoftware.CloudMail {
 
     public void SetData(byte[] data, int offset, int length) {
       try {
-        obj.c(data, offset, length);
+        obj.SetData(data, offset, length);
       } catch (MailException ex) {
         throw new CloudMailException(ex);
       }
@@ -92,14 +92,14 @@ namespace nsoftware.CloudMail {
     public string File {
       get {
         try {
-          return obj.y();
+          return obj.GetFile();
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }
       }
       set {
         try {
-          obj.H(value);
+          obj.SetFile(value);
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }
@@ -111,14 +111,14 @@ namespace nsoftware.CloudMail {
     public Stream InputStream {
       get {
         try {
-          return obj.u();
+          return obj.GetInputStream();
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }
       }
       set {
         try {
-          obj.A(AttachmentStream.From(value));
+          obj.SetInputStream(AttachmentStream.From(value));
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }
@@ -129,14 +129,14 @@ namespace nsoftware.CloudMail {
     public string Name {
       get {
         try {
-          return obj.q();
+          return obj.GetName();
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }
       }
       set {
         try {
-          obj.Wg(value);
+          obj.SetName(value);
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }
@@ -169,7 +169,7 @@ namespace nsoftware.CloudMail {
 
     public HTMLImage(string id, string file) : this() {
       obj.SetContentId(id);
-      obj.H(file);
+      obj.SetFile(file);
     }
 
     internal HTMLImage(MailAttachment obj) {
@@ -191,8 +191,8 @@ namespace nsoftware.CloudMail {
 
     [DefaultValue("")]
     public string File {
-      get { return obj.y(); }
-      set { obj.H(value); }
+      get { return obj.GetFile(); }
+      set { obj.SetFile(value); }
     }
 
     /// <summary>
@@ -200,20 +200,20 @@ namespace nsoftware.CloudMail {
     /// </summary>
     [DefaultValue("")]
     public string Name {
-      get { return obj.q(); }
-      set { obj.Wg(value); }
+      get { return obj.GetName(); }
+      set { obj.SetName(value); }
     }
 
     public byte[] ImageData {
-      get { return obj.n(); }
-      set { obj.d(value != null ? (byte[])value.Clone() : null); }
+      get { return obj.GetData(); }
+      set { obj.SetData(value != null ? (byte[])value.Clone() : null); }
     }
 
     [Browsable(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     public Stream InputStream {
-      get { return obj.u(); }
-      set { obj.A(AttachmentStream.From(value)); }
+      get { return obj.GetInputStream(); }
+      set { obj.SetInputStream(AttachmentStream.From(value)); }
     }
 
     public Object Clone() {

@@ -445,20 +445,20 @@ namespace nsoftware.CloudMail {
 
     [DefaultValue("")]
     public string AccessKey {
-      get { return obj.GetFieldOne(); }
-      set { obj.SetFieldOne(value); }
+      get { return obj.GetAccessKey(); }
+      set { obj.SetAccessKey(value); }
     }
 
     [DefaultValue("")]
     public string SecretKey {
-      get { return obj.GetFieldTwo(); }
-      set { obj.SetFieldTwo(value); }
+      get { return obj.GetSecretKey(); }
+      set { obj.SetSecretKey(value); }
     }
 
     [DefaultValue("")]
     public string Authorization {
-      get { return obj.GetFieldThree(); }
-      set { obj.SetFieldThree(value); }
+      get { return obj.GetAuthorization(); }
+      set { obj.SetAuthorization(value); }
     }
   }
 
