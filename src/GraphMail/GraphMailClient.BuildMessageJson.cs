@@ -158,7 +158,7 @@ namespace GraphMail
             catch (System.IO.IOException ex)
             {
               this.IoError = ex;
-              throw new GraphException(1301, "File \"" + this.CurrentAttachment.GetLocalFile() + "\" does not exist.");
+              throw new LabeledItem(1301, "File \"" + this.CurrentAttachment.GetLocalFile() + "\" does not exist.");
             }
             this.FileReader = new FallbackHandler(this.CurrentAttachment.GetLocalFile());
             // For file content, values read from the file overwrite those on the attachment. The

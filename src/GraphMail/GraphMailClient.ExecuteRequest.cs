@@ -173,7 +173,7 @@ namespace GraphMail {
         // Source kind 1 is a stream, 3 is held content and anything else is a byte array, and each
         // one ends up as the same contentBytes string.
         if (total == 1){
-          var responseInfo = new BufferWriter();
+          var responseInfo = new BinaryBuffer();
           byte[] buffer = new byte[4096];
           int offset;
           try {
@@ -194,7 +194,7 @@ namespace GraphMail {
           name = StringHelper.Base64String(lastPayload.GetContentBytes());
         }
         else {
-          name = StringHelper.Base64String(GraphMail.jA.ReadAllBytes(lastPayload.GetLocalFile()));
+          name = StringHelper.Base64String(GraphMail.FileContent.ReadAllBytes(lastPayload.GetLocalFile()));
         }
         await requestJson.ResetAsync();
         if (lastPayload.GetODataType().Equals("#microsoft.graph.itemAttachment")){

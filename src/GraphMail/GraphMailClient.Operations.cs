@@ -320,7 +320,7 @@ namespace GraphMail
 			preferHeader = "";
 			mimeContent = "";
 			mimeMessage = "";
-			messageContent = new BufferWriter();
+			messageContent = new BinaryBuffer();
 			outgoingAttachments.Clear();
 			attachments.Clear();
 			categories.Clear();
@@ -334,12 +334,12 @@ namespace GraphMail
 			base.ResetHttpState();
 		}
 
-		private AttachmentLoader ParseMessage(FolderInfo node)
+		private AttachmentLoader ParseMessage(JsonNode node)
 		{
 			AttachmentLoader message = new AttachmentLoader();
 			// The raw JSON is kept so item attachments can reuse the message body later.
 			message.SetJson(StringHelper.SubstringBetween(responseJson.GetSource(), node.start, node.end));
-			FolderInfo child = node.GetFirstChild();
+			JsonNode child = node.GetFirstChild();
 			while (child != null)
 			{
 				if (child.GetValueType() == 5)
@@ -355,7 +355,7 @@ namespace GraphMail
 				else if (key.Equals("categories"))
 				{
 					string categoryNames = "";
-					for (FolderInfo category = child.GetFirstChild(); category != null; category = category.GetNextSibling())
+					for (JsonNode category = child.GetFirstChild(); category != null; category = category.GetNextSibling())
 					{
 						if (categoryNames.Length > 0) categoryNames += ",";
 						categoryNames += category.GetText();
@@ -391,7 +391,7 @@ namespace GraphMail
 				else if (key.Equals("inferenceClassification")) message.SetInferenceClassification(child.GetText());
 				else if (key.Equals("body"))
 				{
-					for (FolderInfo part = child.GetFirstChild(); part != null; part = part.GetNextSibling())
+					for (JsonNode part = child.GetFirstChild(); part != null; part = part.GetNextSibling())
 					{
 						if (part.GetName().Equals("content")) message.SetContent(part.GetText());
 						else if (part.GetName().Equals("contentType")) message.SetContentType(part.GetText());
@@ -405,7 +405,7 @@ namespace GraphMail
 				else if (key.Equals("replyTo")) message.SetReplyTo(FormatRecipients(child));
 				else if (key.Equals("flag"))
 				{
-					for (FolderInfo flag = child.GetFirstChild(); flag != null; flag = flag.GetNextSibling())
+					for (JsonNode flag = child.GetFirstChild(); flag != null; flag = flag.GetNextSibling())
 					{
 						if (flag.GetName().Equals("flagStatus")) message.SetFlagStatus(flag.GetText());
 					}
@@ -414,9 +414,9 @@ namespace GraphMail
 				{
 					// Headers are joined as "name:value" lines separated by CRLF.
 					string headers = "";
-					for (FolderInfo header = child.GetFirstChild(); header != null; header = header.GetNextSibling())
+					for (JsonNode header = child.GetFirstChild(); header != null; header = header.GetNextSibling())
 					{
-						for (FolderInfo field = header.GetFirstChild(); field != null; field = field.GetNextSibling())
+						for (JsonNode field = header.GetFirstChild(); field != null; field = field.GetNextSibling())
 						{
 							if (field.GetName().Equals("name"))
 							{
@@ -437,12 +437,12 @@ namespace GraphMail
 			return message;
 		}
 
-		private Attachment ParseAttachment(FolderInfo node)
+		private Attachment ParseAttachment(JsonNode node)
 		{
 			Attachment attachment = new Attachment();
 			// The raw JSON is kept for the AttachmentJSON setting.
 			attachment.SetJson(StringHelper.SubstringBetween(responseJson.GetSource(), node.start, node.end));
-			for (FolderInfo child = node.GetFirstChild(); child != null; child = child.GetNextSibling())
+			for (JsonNode child = node.GetFirstChild(); child != null; child = child.GetNextSibling())
 			{
 				if (child.GetValueType() == 5) continue;
 				string key = child.GetName();
@@ -461,10 +461,10 @@ namespace GraphMail
 			return attachment;
 		}
 
-		private GraphCategory ParseCategory(FolderInfo node)
+		private MailCategory ParseCategory(JsonNode node)
 		{
-			GraphCategory category = new GraphCategory();
-			for (FolderInfo child = node.GetFirstChild(); child != null; child = child.GetNextSibling())
+			MailCategory category = new MailCategory();
+			for (JsonNode child = node.GetFirstChild(); child != null; child = child.GetNextSibling())
 			{
 				if (child.GetValueType() == 5) continue;
 				string key = child.GetName();
@@ -475,10 +475,10 @@ namespace GraphMail
 			return category;
 		}
 
-		private GraphFolder ParseFolder(FolderInfo node)
+		private MailFolder ParseFolder(JsonNode node)
 		{
-			GraphFolder folder = new GraphFolder();
-			for (FolderInfo child = node.GetFirstChild(); child != null; child = child.GetNextSibling())
+			MailFolder folder = new MailFolder();
+			for (JsonNode child = node.GetFirstChild(); child != null; child = child.GetNextSibling())
 			{
 				if (child.GetValueType() == 5) continue;
 				string key = child.GetName();

@@ -256,7 +256,7 @@ namespace GraphMail {
               }
               // Every child is cast to FolderInfo; a child of any other type makes the cast throw,
               // and the exception goes to the task.
-              result = ((FolderInfo)Owner.responseJson.GetChildren()[childIndex]).GetName();
+              result = ((JsonNode)Owner.responseJson.GetChildren()[childIndex]).GetName();
               break;
             }
             if (Query.IsNamed("XChildXText") && Query.IsRead()) {
@@ -265,7 +265,7 @@ namespace GraphMail {
                 result = "";
                 break;
               }
-              result = ((FolderInfo)Owner.responseJson.GetChildren()[childTextIndex]).GetText();
+              result = ((JsonNode)Owner.responseJson.GetChildren()[childTextIndex]).GetText();
               break;
             }
             if (Query.IsNamed("XElement") && Query.IsRead()) {

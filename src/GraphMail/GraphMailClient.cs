@@ -66,21 +66,21 @@ namespace GraphMail
 
 		private string mimeMessage = "";
 
-		private ObjectList outgoingAttachments = new ObjectList();
+		private ItemList outgoingAttachments = new ItemList();
 
-		private ObjectList attachments = new ObjectList();
+		private ItemList attachments = new ItemList();
 
-		private ObjectList categories = new ObjectList();
+		private ItemList categories = new ItemList();
 
-		private ObjectList folders = new ObjectList();
+		private ItemList folders = new ItemList();
 
-		private ObjectList messages = new ObjectList();
+		private ItemList messages = new ItemList();
 
-		private QueryParameterList queryParamNames = new QueryParameterList();
+		private ParamList queryParamNames = new ParamList();
 
-		private QueryParameterList queryParamValues = new QueryParameterList();
+		private ParamList queryParamValues = new ParamList();
 
-		private BufferWriter messageContent = new BufferWriter();
+		private BinaryBuffer messageContent = new BinaryBuffer();
 
 		private bool keepMessagesNextLink = false;
 
@@ -275,27 +275,27 @@ namespace GraphMail
 			return deltaNextLink;
 		}
 
-		public ObjectList GetOutgoingAttachments()
+		public ItemList GetOutgoingAttachments()
 		{
 			return outgoingAttachments;
 		}
 
-		public ObjectList GetAttachments()
+		public ItemList GetAttachments()
 		{
 			return attachments;
 		}
 
-		public ObjectList GetCategories()
+		public ItemList GetCategories()
 		{
 			return categories;
 		}
 
-		public ObjectList GetFolders()
+		public ItemList GetFolders()
 		{
 			return folders;
 		}
 
-		public ObjectList GetMessages()
+		public ItemList GetMessages()
 		{
 			return messages;
 		}
@@ -305,7 +305,7 @@ namespace GraphMail
 			return messageContent.ToArray();
 		}
 
-		public OAuthCore GetOAuthState()
+		public OAuthConfig GetOAuthState()
 		{
 			return oauthClient.GetConfig();
 		}
@@ -616,7 +616,7 @@ namespace GraphMail
 			SetUrl(url);
 		}
 
-		private string FormatRecipient(FolderInfo recipient)
+		private string FormatRecipient(JsonNode recipient)
 		{
 			// Name and address stay empty if the entry lacks them, so an entry with neither gives
 			// an empty string.
@@ -624,7 +624,7 @@ namespace GraphMail
 			string address = "";
 			// The name and address fields sit one level below the recipient entry, hence the two
 			// r() calls before walking siblings.
-			FolderInfo child = recipient.GetFirstChild().GetFirstChild();
+			JsonNode child = recipient.GetFirstChild().GetFirstChild();
 			while (child != null)
 			{
 				// Children whose I() is 5 are skipped both here and in FormatRecipients.
@@ -648,10 +648,10 @@ namespace GraphMail
 			return address;
 		}
 
-		private string FormatRecipients(FolderInfo recipients)
+		private string FormatRecipients(JsonNode recipients)
 		{
 			string result = "";
-			FolderInfo entry = recipients.GetFirstChild();
+			JsonNode entry = recipients.GetFirstChild();
 			while (entry != null)
 			{
 				if (entry.GetValueType() != 5)

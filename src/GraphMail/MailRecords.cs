@@ -1089,7 +1089,7 @@ public string GetHint()
 	/// <summary>
 	/// Starts empty, so a new message reports no changes until a setter runs.
 	/// </summary>
-	ObjectList changedFields = new ObjectList();
+	ItemList changedFields = new ItemList();
 	bool hasAttachments = false;
 	bool isDeliveryReceiptRequested = false;
 	bool isDraft = false;

@@ -7,38 +7,38 @@ namespace GraphMail
   internal partial class SignedHttpClient : Logger
   {
     protected internal bool SignCustomRequest;
-    private TextBuffer accessKeyId = new TextBuffer(); /* AccessKeyId */
-    private TextBuffer secretKey = new TextBuffer(); /* SecretKey */
-    private TextBuffer version = new TextBuffer(); /* Version */
-    private TextBuffer endpoint = new TextBuffer(); /* Endpoint */
-    private TextBuffer errorCodeKey = new TextBuffer(); /* Error code path */
-    private TextBuffer errorMessageKey = new TextBuffer(); /* Error message path */
-    protected internal TextBuffer requestMethod = new TextBuffer(); /* HTTP Method */
-    protected internal TextBuffer signatureVersion = new TextBuffer(); /* Signature Version */
-    private TextBuffer nameOnlyQueryParams = new TextBuffer(); /* Name Only Query Params */
-    protected internal ResponseReader XmlReply;
-    protected internal XmlNavigator JsonReply;
+    private ylR accessKeyId = new ylR(); /* AccessKeyId */
+    private ylR secretKey = new ylR(); /* SecretKey */
+    private ylR version = new ylR(); /* Version */
+    private ylR endpoint = new ylR(); /* Endpoint */
+    private ylR errorCodeKey = new ylR(); /* Error code path */
+    private ylR errorMessageKey = new ylR(); /* Error message path */
+    protected internal ylR requestMethod = new ylR(); /* HTTP Method */
+    protected internal ylR signatureVersion = new ylR(); /* Signature Version */
+    private ylR nameOnlyQueryParams = new ylR(); /* Name Only Query Params */
+    protected internal AsyncXmlReplyReader XmlReply;
+    protected internal AsyncJsonReplyReader JsonReply;
     protected internal QuerySigner Query = new QuerySigner(); /* Amazon helper */
-    private ClientSettings settings = null;
-    private TextBuffer serviceName = new TextBuffer(); /* ServiceName */
-    private TextBuffer region = new TextBuffer(); /* Region */
-    private TextBuffer resourcePath = new TextBuffer(); /* CanonicalURI */
-    private TextBuffer verb = new TextBuffer(); /* HTTP verb used for signing */
-    private QueryParameterList headerNames = new QueryParameterList(); /* SignedHeaders */
-    private QueryParameterList headerValues = new QueryParameterList(); /* SignedHeaderValues */
-    private QueryParameterList queryNames = new QueryParameterList(); /* CanonicalQueryStringNs */
-    private QueryParameterList queryValues = new QueryParameterList(); /* CanonicalQueryStringVs */
-    private TextBuffer copySource = new TextBuffer();
+    private ConnectionSettings settings = null;
+    private ylR serviceName = new ylR(); /* ServiceName */
+    private ylR region = new ylR(); /* Region */
+    private ylR resourcePath = new ylR(); /* CanonicalURI */
+    private ylR verb = new ylR(); /* HTTP verb used for signing */
+    private ParamList headerNames = new ParamList(); /* SignedHeaders */
+    private ParamList headerValues = new ParamList(); /* SignedHeaderValues */
+    private ParamList queryNames = new ParamList(); /* CanonicalQueryStringNs */
+    private ParamList queryValues = new ParamList(); /* CanonicalQueryStringVs */
+    private ylR copySource = new ylR();
     private bool started = false;
     private bool isJsonContent = false; /* IsJsonContent */
 
     // Constructor.
     public SignedHttpClient(object sender, object arg) : base(sender, arg)
     {
-      if (sender is ClientSettings)
-        settings = (ClientSettings)sender;
-      XmlReply = new ResponseReader(null, this);
-      JsonReply = new XmlNavigator(null, this);
+      if (sender is ConnectionSettings)
+        settings = (ConnectionSettings)sender;
+      XmlReply = new AsyncXmlReplyReader(null, this);
+      JsonReply = new AsyncJsonReplyReader(null, this);
       SignCustomRequest = true;
     }
 
@@ -126,7 +126,7 @@ namespace GraphMail
       return 0;
     }
 
-    protected internal void AppendUrlEncoded(string chars, TextBuffer val)
+    protected internal void AppendUrlEncoded(string chars, ylR val)
     {
       // UnreservedCharSet for URI "[^A-Za-z0-9_.~-]"
       bool[] ucs = {
@@ -146,7 +146,7 @@ namespace GraphMail
       val.AppendPercentEncoded(chars, ucs, "");
     }
 
-    protected internal void AppendParam(string name, string val, TextBuffer ss)
+    protected internal void AppendParam(string name, string val, ylR ss)
     {
       if (((ICharsetProvider)this).LengthOf(val) == 0) return;
       if (ss.GetLength() > 0)
@@ -159,14 +159,14 @@ namespace GraphMail
       }
     }
 
-    protected internal void AppendTimestamp(TextBuffer dt)
+    protected internal void AppendTimestamp(ylR dt)
     {
-      TextBuffer utc = new TextBuffer();
+      ylR utc = new ylR();
       QuerySigner.GetIso8601Timestamp(utc);
       AppendParam("Timestamp", utc.GetText(), dt);
     }
 
-    protected internal void AppendValue(string path, TextBuffer dest)
+    protected internal void AppendValue(string path, ylR dest)
     {
       dest.Clear();
       if (isJsonContent)
@@ -191,9 +191,9 @@ namespace GraphMail
       }
     }
 
-    protected internal void AppendMemberValue(string path, int index, string apath, TextBuffer dest)
+    protected internal void AppendMemberValue(string path, int index, string apath, ylR dest)
     {
-      TextBuffer _path = new TextBuffer();
+      ylR _path = new ylR();
       index++;
       _path.SetText(path);
       _path.Append("[");
@@ -233,7 +233,7 @@ namespace GraphMail
         if (!(url is object && ((ICharsetProvider)this).LengthOf(url) > 0))
           url = endpoint.GetText();
 
-        TextBuffer _url = new TextBuffer();
+        ylR _url = new ylR();
         _url.Append(url);
         if (ssUseExtended)
         {
@@ -241,7 +241,7 @@ namespace GraphMail
           Query.SignQuery(endpoint.GetText(), _url, method);
         }
 
-        TextBuffer _method = new TextBuffer();
+        ylR _method = new ylR();
 
         _method.SetText(method);
         if (_method.EqualsText("GET"))
@@ -271,8 +271,8 @@ namespace GraphMail
       }
       catch(CloudMailException2 e)
       {
-        TextBuffer r = new TextBuffer();
-        TextBuffer str = new TextBuffer();
+        ylR r = new ylR();
+        ylR str = new ylR();
         _b = GetResponseBody();
         r.AppendRawBytes(_b);
         if (r.GetLength() > 0)
@@ -282,7 +282,7 @@ namespace GraphMail
           {
             await JsonReply.ParseAsync(r.GetText());
 
-            TextBuffer tmp = new TextBuffer();
+            ylR tmp = new ylR();
             AppendValue(errorCodeKey.GetText(), tmp);
             if (tmp.GetLength() > 0)
             {
@@ -347,9 +347,9 @@ namespace GraphMail
         if (!SignCustomRequest)
           throw new CloudMailException2(601, "This component only supports GETs. You cannot use this method to PUT custom requests containing RequestData.");
       
-        TextBuffer mthd = new TextBuffer();
-        TextBuffer rqh = new TextBuffer();
-        TextBuffer hsh = new TextBuffer();
+        ylR mthd = new ylR();
+        ylR rqh = new ylR();
+        ylR hsh = new ylR();
         if (requestMethod.GetLength() == 0)
           mthd.SetText("POST");
         else
@@ -373,7 +373,7 @@ namespace GraphMail
       }
       else
       {
-        TextBuffer elf = new TextBuffer();
+        ylR elf = new ylR();
         elf.SetText(url);
         if (elf.IndexOf("Signature=") == -1 && SignCustomRequest)
         {
@@ -391,15 +391,15 @@ namespace GraphMail
 
     private async Task<string> SendV2Async(string url)
     {
-      TextBuffer _sps;
-      TextBuffer _sphs;
+      ylR _sps;
+      ylR _sphs;
       int index;
-      Tokenizer splits;
+      KeyValueSplitter splits;
 
       BuildSignatureParams();
 
-      _sps = new TextBuffer();
-      _sphs = new TextBuffer();
+      _sps = new ylR();
+      _sphs = new ylR();
 
       _sps.SetText(url);
       _sphs.SetText(url);
@@ -411,14 +411,14 @@ namespace GraphMail
         _sps.KeepRange(0, index);
       }
 
-      splits = new Tokenizer();
+      splits = new KeyValueSplitter();
       SetEndpoint(_sps.GetText());
       splits.Split(_sphs.GetText(), "&");
       while (splits.HasMore())
       {
-        Tokenizer nv;
+        KeyValueSplitter nv;
 
-        nv = new Tokenizer();
+        nv = new KeyValueSplitter();
         nv.Split(splits.Next(), "=");
 
         string n = nv.NextOrEmpty();
@@ -438,22 +438,22 @@ namespace GraphMail
     private async Task<string> SendV4Async(string url)
     {
       int index;
-      TextBuffer _sps;
-      TextBuffer _spsQuery;
-      TextBuffer _ppPath;
-      TextBuffer payactualpath;
-      TextBuffer payqueryparam;
-      TextBuffer postactualpath;
-      TextBuffer reqpath;
+      ylR _sps;
+      ylR _spsQuery;
+      ylR _ppPath;
+      ylR payactualpath;
+      ylR payqueryparam;
+      ylR postactualpath;
+      ylR reqpath;
 
       ClearParams();
       ClearHeaders();
       SetVerb("GET");
       SetResourcePath("");
 
-      _sps = new TextBuffer();
-      _spsQuery = new TextBuffer();
-      _ppPath = new TextBuffer();
+      _sps = new ylR();
+      _spsQuery = new ylR();
+      _ppPath = new ylR();
 
       _sps.SetText(url);
 
@@ -486,10 +486,10 @@ namespace GraphMail
 
       SetEndpoint(_sps.GetText());
 
-      payactualpath = new TextBuffer();
-      payqueryparam = new TextBuffer();
-      postactualpath = new TextBuffer();
-      reqpath = new TextBuffer();
+      payactualpath = new ylR();
+      payqueryparam = new ylR();
+      postactualpath = new ylR();
+      reqpath = new ylR();
 
       ClearHeaders();
       postactualpath.Append("x-amz-");
@@ -506,11 +506,11 @@ namespace GraphMail
 
       if (reqpath.GetLength() > 0)
       {
-        QueryParameterList keys;
-        QueryParameterList vals;
+        ParamList keys;
+        ParamList vals;
 
-        keys = new QueryParameterList();
-        vals = new QueryParameterList();
+        keys = new ParamList();
+        vals = new ParamList();
         ParseHeaders(reqpath.GetText(), keys, vals);
 
         for (int i = 0; i < keys.Count(); i++)
@@ -535,7 +535,7 @@ namespace GraphMail
       return null;
     }
 
-    public async Task<bool> RouteVerbAsync(TextBuffer m, string url)
+    public async Task<bool> RouteVerbAsync(ylR m, string url)
     {
       if (m.EqualsText("DELETE"))
       {
@@ -681,11 +681,11 @@ namespace GraphMail
 
     protected internal void ParseQueryParams(string query)
     {
-      Tokenizer nvs = new Tokenizer();
+      KeyValueSplitter nvs = new KeyValueSplitter();
       nvs.Split(query, "&");
       while (nvs.HasMore())
       {
-        Tokenizer nv = new Tokenizer();
+        KeyValueSplitter nv = new KeyValueSplitter();
         nv.Split(nvs.Next(), "=");
 
         string n = nv.NextOrEmpty();
@@ -699,12 +699,12 @@ namespace GraphMail
       }
     }
 
-    protected internal int ParseHeaders(string query, QueryParameterList keys, QueryParameterList vals)
+    protected internal int ParseHeaders(string query, ParamList keys, ParamList vals)
     {
       int ret_code = 0;
-      QueryParameterList nvs = new QueryParameterList();
-      TextBuffer n = new TextBuffer();
-      TextBuffer v = new TextBuffer();
+      ParamList nvs = new ParamList();
+      ylR n = new ylR();
+      ylR v = new ylR();
 
       SplitInto(query, "\r\n", nvs);
 
@@ -726,7 +726,7 @@ namespace GraphMail
       return ret_code;
     }
 
-    public static void SplitInto(string query, string delims, QueryParameterList nvs)
+    public static void SplitInto(string query, string delims, ParamList nvs)
     {
       nvs.Clear();
 
@@ -789,8 +789,8 @@ namespace GraphMail
 
     public async Task RunQueryAsync()
     {
-      TextBuffer url = new TextBuffer();
-      QueryParameterList nameOnly = new QueryParameterList();
+      ylR url = new ylR();
+      ParamList nameOnly = new ParamList();
 
       url.Append(GetEndpoint());
       url.Append(GetResourcePath());
@@ -825,21 +825,21 @@ namespace GraphMail
 
     private bool IsJsonResponse()
     {
-      TextBuffer contentType = new TextBuffer();
+      ylR contentType = new ylR();
       AppendHeaderValue("Content-Type", contentType);
       return contentType.Contains("/json");
     }
 
     private bool IsXmlResponse()
     {
-      TextBuffer contentType = new TextBuffer();
+      ylR contentType = new ylR();
       AppendHeaderValue("Content-Type", contentType);
       return contentType.Contains("/xml");
     }
 
     protected internal virtual void BuildEndpointHost()
     {
-      TextBuffer epud = new TextBuffer();
+      ylR epud = new ylR();
       epud.Append("");
       epud.Append(serviceName.GetText());
       epud.Append(".");
@@ -848,9 +848,9 @@ namespace GraphMail
       SetEndpoint(epud.GetText());
     }
 
-    protected internal void AppendHostName(TextBuffer vb)
+    protected internal void AppendHostName(ylR vb)
     {
-      TextBuffer _epu = new TextBuffer();
+      ylR _epu = new ylR();
 
       _epu.SetText(GetEndpoint());
       int index = _epu.IndexOf("://");
@@ -862,12 +862,12 @@ namespace GraphMail
       vb.Append(_epu.GetText());
     }
 
-    private void AppendCanonicalQuery(TextBuffer sigm)
+    private void AppendCanonicalQuery(ylR sigm)
     {
-      TextBuffer nameX = new TextBuffer();
-      TextBuffer valueX = new TextBuffer();
-      TextBuffer nameY = new TextBuffer();
-      TextBuffer valueY = new TextBuffer();
+      ylR nameX = new ylR();
+      ylR valueX = new ylR();
+      ylR nameY = new ylR();
+      ylR valueY = new ylR();
 
       for (int i = 0; i < queryNames.Count() - 1; i++)
       {
@@ -894,7 +894,7 @@ namespace GraphMail
       sigm.Append("\n");
     }
 
-    protected internal void AppendHeaderPairs(TextBuffer query)
+    protected internal void AppendHeaderPairs(ylR query)
     {
       for (int i = 0; i < queryNames.Count(); i++)
       {
@@ -906,12 +906,12 @@ namespace GraphMail
       }
     }
 
-    private void SortPairs(QueryParameterList n, QueryParameterList v)
+    private void SortPairs(ParamList n, ParamList v)
     {
-      TextBuffer nameX = new TextBuffer();
-      TextBuffer valueX = new TextBuffer();
-      TextBuffer nameY = new TextBuffer();
-      TextBuffer valueY = new TextBuffer();
+      ylR nameX = new ylR();
+      ylR valueX = new ylR();
+      ylR nameY = new ylR();
+      ylR valueY = new ylR();
 
       for (int i = 0; i < n.Count() - 1; i++)
       {
@@ -935,7 +935,7 @@ namespace GraphMail
       }
     }
 
-    private void JoinHeaderNames(TextBuffer signedHeadersStr, QueryParameterList signedHeaders)
+    private void JoinHeaderNames(ylR signedHeadersStr, ParamList signedHeaders)
     {
       for (int i = 0; i < signedHeaders.Count(); i++)
       {
@@ -945,7 +945,7 @@ namespace GraphMail
       }
     }
 
-    private void AppendCanonicalHeaders(TextBuffer canReqStr, QueryParameterList canHeaders, QueryParameterList canHeaderVals)
+    private void AppendCanonicalHeaders(ylR canReqStr, ParamList canHeaders, ParamList canHeaderVals)
     {
       for (int i = 0; i < canHeaders.Count(); i++)
       {
@@ -974,10 +974,10 @@ namespace GraphMail
       headerValues.Add(val);
     }
 
-    protected internal void AppendHeaderValue(string name, TextBuffer val)
+    protected internal void AppendHeaderValue(string name, ylR val)
     {
-      TextBuffer _k = new TextBuffer();
-      TextBuffer _h = new TextBuffer();
+      ylR _k = new ylR();
+      ylR _h = new ylR();
 
       _k.SetText(name);
       _k.Append(": ");
@@ -1005,12 +1005,12 @@ namespace GraphMail
     
     protected internal void SignV4(string payload, bool esc)
     {
-      TextBuffer authHeader = new TextBuffer();
-      TextBuffer datestr = new TextBuffer();
-      TextBuffer utcstr = new TextBuffer();
-      TextBuffer emulaheader = new TextBuffer();
-      TextBuffer host = new TextBuffer();
-      TextBuffer signedHeadersStr = new TextBuffer();
+      ylR authHeader = new ylR();
+      ylR datestr = new ylR();
+      ylR utcstr = new ylR();
+      ylR emulaheader = new ylR();
+      ylR host = new ylR();
+      ylR signedHeadersStr = new ylR();
 
       QuerySigner.GetTimestamps(datestr, utcstr);
       this.AddHeader("Date", datestr.GetText());
@@ -1022,11 +1022,11 @@ namespace GraphMail
       if (!HasHeader(emulaheader.GetText()))
         this.AddHeader(emulaheader.GetText(), this.GetVersion());
 
-      QueryParameterList kNames = new QueryParameterList();
-      QueryParameterList kVals = new QueryParameterList();
-      TextBuffer tk;
+      ParamList kNames = new ParamList();
+      ParamList kVals = new ParamList();
+      ylR tk;
 
-      tk = new TextBuffer();
+      tk = new ylR();
       for (int i = 0; i < headerNames.Count(); i++)
       {
         tk.SetText(headerNames.Get(i));
@@ -1042,11 +1042,11 @@ namespace GraphMail
       SortPairs(kNames, kVals);
       JoinHeaderNames(signedHeadersStr, kNames);
 
-      TextBuffer canReqStr;
-      TextBuffer _absPath;
+      ylR canReqStr;
+      ylR _absPath;
 
-      canReqStr = new TextBuffer();
-      _absPath = new TextBuffer();
+      canReqStr = new ylR();
+      _absPath = new ylR();
 
       canReqStr.Append(GetVerb());
       canReqStr.Append("\n");
@@ -1066,18 +1066,18 @@ namespace GraphMail
       canReqStr.Append("\n");
       canReqStr.Append(payload);
 
-      TextBuffer stringToSign;
-      TextBuffer scope1;
-      TextBuffer scope;
+      ylR stringToSign;
+      ylR scope1;
+      ylR scope;
 
-      stringToSign = new TextBuffer();
+      stringToSign = new ylR();
 
       stringToSign.Append("AWS4-HMAC-SHA256\n");
       stringToSign.Append(utcstr.GetText());
       stringToSign.Append("\n");
 
-      scope1 = new TextBuffer();
-      scope = new TextBuffer();
+      scope1 = new ylR();
+      scope = new ylR();
 
       scope1.SetText(utcstr.GetText());
       scope1.KeepRange(0, 8);
@@ -1091,15 +1091,15 @@ namespace GraphMail
       stringToSign.Append(scope.GetText());
       stringToSign.Append("\n");
 
-      TextBuffer hex_digest = new TextBuffer();
+      ylR hex_digest = new ylR();
       ComputeSha256(canReqStr, hex_digest);
       stringToSign.Append(hex_digest.GetText());
 
-      TextBuffer signedKey;
-      TextBuffer temp;
+      ylR signedKey;
+      ylR temp;
 
-      signedKey = new TextBuffer();
-      temp = new TextBuffer();
+      signedKey = new ylR();
+      temp = new ylR();
 
       signedKey.Append("AWS4");
       signedKey.Append(GetSecretKey());
@@ -1117,7 +1117,7 @@ namespace GraphMail
 
       ComputeHmac(signedKey, stringToSign.GetText(), temp);
 
-      TextBuffer _sv = new TextBuffer();
+      ylR _sv = new ylR();
 
       EncodeBase64(temp, _sv);
 
@@ -1133,13 +1133,13 @@ namespace GraphMail
       this.AddHeader("Authorization", authHeader.GetText());
     }
 
-    protected internal void ComputeHmac(TextBuffer k, string msg, TextBuffer dest)
+    protected internal void ComputeHmac(ylR k, string msg, ylR dest)
     {
-      TextBuffer hmac;
-      TextBuffer hmacMsg;
+      ylR hmac;
+      ylR hmacMsg;
 
-      hmac = new TextBuffer();
-      hmacMsg = new TextBuffer();
+      hmac = new ylR();
+      hmacMsg = new ylR();
 
       hmac.SetText(k.GetText(), k.GetLength());
       hmacMsg.SetText(msg);
@@ -1148,12 +1148,12 @@ namespace GraphMail
       Query.ComputeHmacCore(hmac, hmacMsg, "SHA256", dest, false);
     }
 
-    protected internal void ComputeSha256(TextBuffer payload, TextBuffer dest)
+    protected internal void ComputeSha256(ylR payload, ylR dest)
     {
       ComputeHash(payload, "sha-256", 1, dest);
     }
 
-    protected internal void ComputeHash(TextBuffer payload, string hash, int uppercase, TextBuffer dest)
+    protected internal void ComputeHash(ylR payload, string hash, int uppercase, ylR dest)
     {
       byte[] _b = StringHelper.Latin1Bytes(payload.GetText());
       byte[] _hashed = new byte[0];
@@ -1170,7 +1170,7 @@ namespace GraphMail
         dest.AppendRawBytes(_hashed);
       else if (uppercase == 1)
       {
-        TextBuffer hex = new TextBuffer();
+        ylR hex = new ylR();
         hex.AppendRawBytes(_hashed);
         EncodeBase64(hex, dest);
       }
@@ -1178,7 +1178,7 @@ namespace GraphMail
         dest.SetHex(_hashed, _hashed.Length);
     }
 
-    protected internal void EncodeBase64(TextBuffer src, TextBuffer dest)
+    protected internal void EncodeBase64(ylR src, ylR dest)
     {
       byte[] bytes = StringHelper.Latin1Bytes(src.GetText());
       byte[] hexBytes = SessionContext.ToHex(bytes, false);

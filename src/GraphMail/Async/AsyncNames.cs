@@ -1,16 +1,3 @@
-// The async-side files (GraphMailClient, SignedHttpClient, MailRecords.cs and the async Office365)
-// name the shared runtime differently from the sync side. Where a type is never named with its
-// namespace, the async name is an alias of the sync type, and the async member names are the
-// extension methods below.
-global using QueryParameterList = GraphMail.ParamList;
-global using BufferWriter = GraphMail.BinaryBuffer;
-global using Tokenizer = GraphMail.KeyValueSplitter;
-global using FolderInfo = GraphMail.JsonNode;
-global using ProxyCore = GraphMail.ProxySettings;
-global using CertificateCore = GraphMail.CertificateHandle;
-global using OAuthCore = GraphMail.OAuthConfig;
-global using GraphException = GraphMail.LabeledItem;
-global using ClientSettings = GraphMail.ConnectionSettings;
 
 using System;
 using System.Collections;
@@ -18,9 +5,6 @@ using System.Text;
 
 namespace GraphMail
 {
-	internal static class AsyncNames
-	{
-	}
 
 	/// <summary>
 	/// The sync MailUtils under the async names.
@@ -104,7 +88,7 @@ namespace GraphMail
 		public static int Count(Hashtable table) { return table.Count; }
 	}
 
-	internal static class jA
+	internal static class FileContent
 	{
 		/// <summary>
 		/// The bytes of a file.

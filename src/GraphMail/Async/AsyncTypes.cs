@@ -39,10 +39,6 @@ namespace GraphMail
 	{
 	}
 
-	internal class ObjectList : ItemList
-	{
-	}
-
 	/// <summary>
 	/// The async engines' stream; its reads return tasks.
 	/// </summary>
@@ -174,9 +170,9 @@ namespace GraphMail
 		public Task EncodeAsync() { Encode(); return Task.CompletedTask; }
 	}
 
-	internal sealed class ResponseReader : TextResponseReader
+	internal sealed class AsyncXmlReplyReader : TextResponseReader
 	{
-		public ResponseReader(object owner, object context) : base(owner, context)
+		public AsyncXmlReplyReader(object owner, object context) : base(owner, context)
 		{
 		}
 
@@ -186,9 +182,9 @@ namespace GraphMail
 	/// <summary>
 	/// The JSON reader of the Amazon replies.
 	/// </summary>
-	internal sealed class XmlNavigator : XmlResponseReader
+	internal sealed class AsyncJsonReplyReader : XmlResponseReader
 	{
-		public XmlNavigator(object owner, object context) : base(owner, context)
+		public AsyncJsonReplyReader(object owner, object context) : base(owner, context)
 		{
 		}
 

@@ -51,18 +51,4 @@ namespace GraphMail
 	internal class AttachmentLoader : MailMessage
 	{
 	}
-
-	/// <summary>
-	/// A mail category.
-	/// </summary>
-	internal class GraphCategory : MailCategory
-	{
-	}
-
-	/// <summary>
-	/// A mail folder.
-	/// </summary>
-	internal class GraphFolder : MailFolder
-	{
-	}
 }

@@ -20,11 +20,11 @@ namespace GraphMail
 	/// </summary>
 	internal interface ISslConfig
 	{
-		CertificateCore GetSslAcceptServerCert();
+		CertificateHandle GetSslAcceptServerCert();
 
-		CertificateCore GetSslCert();
+		CertificateHandle GetSslCert();
 
-		CertificateCore GetSslServerCert();
+		CertificateHandle GetSslServerCert();
 
 		int GetSslProvider();
 	}
@@ -112,11 +112,11 @@ namespace GraphMail
 			SetFirewall(value == null ? null : value.Unwrap());
 		}
 
-		CertificateCore ISslConfig.GetSslAcceptServerCert() { return GetSslAcceptServerCert(); }
+		CertificateHandle ISslConfig.GetSslAcceptServerCert() { return GetSslAcceptServerCert(); }
 
-		CertificateCore ISslConfig.GetSslCert() { return GetSslCert(); }
+		CertificateHandle ISslConfig.GetSslCert() { return GetSslCert(); }
 
-		CertificateCore ISslConfig.GetSslServerCert() { return GetSslServerCert(); }
+		CertificateHandle ISslConfig.GetSslServerCert() { return GetSslServerCert(); }
 
 		int ISslConfig.GetSslProvider() { return GetSslProvider(); }
 
@@ -126,7 +126,7 @@ namespace GraphMail
 
 		protected internal byte[] TransferredRequestHeaders { get { return lastRequestHead; } }
 
-		protected internal BufferWriter TransferredRequestBody { get { return lastRequestBody; } }
+		protected internal BinaryBuffer TransferredRequestBody { get { return lastRequestBody; } }
 
 		/// <summary>
 		/// Sends with a verb code: 1 GET, 2 POST (or the verb set in its place), 5 PUT, 6 DELETE.

@@ -720,7 +720,7 @@ namespace nsoftware.@async.CloudMail {
       /// <returns> A copy of the list. </returns>
       public Object Clone() {
         // Clones every item, and the copy keeps the read-only flag of this list.
-        GraphMail.ObjectList list = new GraphMail.ObjectList();
+        GraphMail.ItemList list = new GraphMail.ItemList();
         for (int i = 0; i < Count; i++) {
           list.Add(this[i].Clone());
         }
@@ -1239,7 +1239,7 @@ namespace nsoftware.@async.CloudMail {
       /// <returns> A copy of the list. </returns>
       public Object Clone() {
         // Clones every item, and the copy keeps the read-only flag of this list.
-        GraphMail.ObjectList list = new GraphMail.ObjectList();
+        GraphMail.ItemList list = new GraphMail.ItemList();
         for (int i = 0; i < Count; i++) {
           list.Add(this[i].Clone());
         }

@@ -551,7 +551,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             try {
               // Read-only here. The core's OAuth object is wrapped on each read, and null means no
               // settings are present.
-              OAuthCore r = obj.GetOAuthState();
+              OAuthConfig r = obj.GetOAuthState();
               return r == null ? null : new OAuthSettings(r);
             }
             catch(CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
@@ -575,7 +575,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           get {
             try {
               // Null is passed through just as for Firewall.
-              ProxyCore r = obj.GetProxy();
+              ProxySettings r = obj.GetProxy();
               return r == null ? null : new Proxy(r);
             }
             catch(CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
@@ -625,7 +625,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
               // The ISslConfig cast requires the core object to implement that interface;
               // otherwise InvalidCastException is thrown, which the catch below does not turn into
               // a component exception.
-              CertificateCore r = ((ISslConfig)obj).GetSslAcceptServerCert();
+              CertificateHandle r = ((ISslConfig)obj).GetSslAcceptServerCert();
               return r == null ? null : new Certificate(r);
             }
             catch(CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
@@ -654,7 +654,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
         public Certificate SSLCert {
           get {
             try {
-              CertificateCore r = ((ISslConfig)obj).GetSslCert();
+              CertificateHandle r = ((ISslConfig)obj).GetSslCert();
               return r == null ? null : new Certificate(r);
             }
             catch(CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
@@ -704,7 +704,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             try {
               // The certificate from the last connection. It is null until a connection has been
               // made.
-              CertificateCore r = ((ISslConfig)obj).GetSslServerCert();
+              CertificateHandle r = ((ISslConfig)obj).GetSslServerCert();
               return r == null ? null : new Certificate(r);
             }
             catch(CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
