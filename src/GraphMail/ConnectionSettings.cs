@@ -10,13 +10,13 @@ namespace GraphMail
 	{
 		#region Private Instance Fields
 
-		private ylR name = new ylR();
+		private TextBuffer name = new TextBuffer();
 			private int port;
-		private ylR host = new ylR();
-			private ylR account = new ylR();
+		private TextBuffer host = new TextBuffer();
+			private TextBuffer account = new TextBuffer();
 			private bool secure;
-		private ylR secret = new ylR();
-			private ylR database = new ylR();
+		private TextBuffer secret = new TextBuffer();
+			private TextBuffer database = new TextBuffer();
 
 		#endregion
 

@@ -11,7 +11,7 @@ namespace GraphMail
 			private long end;
 			private long offset;
 			private long length;
-		private ylR label = new ylR();
+		private TextBuffer label = new TextBuffer();
 
 		/// <summary>
 		/// Values are kept in argument order with no check that end follows start or that any

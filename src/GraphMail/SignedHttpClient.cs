@@ -7,28 +7,28 @@ namespace GraphMail
   internal partial class SignedHttpClient : Logger
   {
     protected internal bool SignCustomRequest;
-    private ylR accessKeyId = new ylR(); /* AccessKeyId */
-    private ylR secretKey = new ylR(); /* SecretKey */
-    private ylR version = new ylR(); /* Version */
-    private ylR endpoint = new ylR(); /* Endpoint */
-    private ylR errorCodeKey = new ylR(); /* Error code path */
-    private ylR errorMessageKey = new ylR(); /* Error message path */
-    protected internal ylR requestMethod = new ylR(); /* HTTP Method */
-    protected internal ylR signatureVersion = new ylR(); /* Signature Version */
-    private ylR nameOnlyQueryParams = new ylR(); /* Name Only Query Params */
+    private TextBuffer accessKeyId = new TextBuffer(); /* AccessKeyId */
+    private TextBuffer secretKey = new TextBuffer(); /* SecretKey */
+    private TextBuffer version = new TextBuffer(); /* Version */
+    private TextBuffer endpoint = new TextBuffer(); /* Endpoint */
+    private TextBuffer errorCodeKey = new TextBuffer(); /* Error code path */
+    private TextBuffer errorMessageKey = new TextBuffer(); /* Error message path */
+    protected internal TextBuffer requestMethod = new TextBuffer(); /* HTTP Method */
+    protected internal TextBuffer signatureVersion = new TextBuffer(); /* Signature Version */
+    private TextBuffer nameOnlyQueryParams = new TextBuffer(); /* Name Only Query Params */
     protected internal AsyncXmlReplyReader XmlReply;
     protected internal AsyncJsonReplyReader JsonReply;
     protected internal QuerySigner Query = new QuerySigner(); /* Amazon helper */
     private ConnectionSettings settings = null;
-    private ylR serviceName = new ylR(); /* ServiceName */
-    private ylR region = new ylR(); /* Region */
-    private ylR resourcePath = new ylR(); /* CanonicalURI */
-    private ylR verb = new ylR(); /* HTTP verb used for signing */
+    private TextBuffer serviceName = new TextBuffer(); /* ServiceName */
+    private TextBuffer region = new TextBuffer(); /* Region */
+    private TextBuffer resourcePath = new TextBuffer(); /* CanonicalURI */
+    private TextBuffer verb = new TextBuffer(); /* HTTP verb used for signing */
     private ParamList headerNames = new ParamList(); /* SignedHeaders */
     private ParamList headerValues = new ParamList(); /* SignedHeaderValues */
     private ParamList queryNames = new ParamList(); /* CanonicalQueryStringNs */
     private ParamList queryValues = new ParamList(); /* CanonicalQueryStringVs */
-    private ylR copySource = new ylR();
+    private TextBuffer copySource = new TextBuffer();
     private bool started = false;
     private bool isJsonContent = false; /* IsJsonContent */
 
@@ -126,7 +126,7 @@ namespace GraphMail
       return 0;
     }
 
-    protected internal void AppendUrlEncoded(string chars, ylR val)
+    protected internal void AppendUrlEncoded(string chars, TextBuffer val)
     {
       // UnreservedCharSet for URI "[^A-Za-z0-9_.~-]"
       bool[] ucs = {
@@ -146,7 +146,7 @@ namespace GraphMail
       val.AppendPercentEncoded(chars, ucs, "");
     }
 
-    protected internal void AppendParam(string name, string val, ylR ss)
+    protected internal void AppendParam(string name, string val, TextBuffer ss)
     {
       if (((ICharsetProvider)this).LengthOf(val) == 0) return;
       if (ss.GetLength() > 0)
@@ -159,14 +159,14 @@ namespace GraphMail
       }
     }
 
-    protected internal void AppendTimestamp(ylR dt)
+    protected internal void AppendTimestamp(TextBuffer dt)
     {
-      ylR utc = new ylR();
+      TextBuffer utc = new TextBuffer();
       QuerySigner.GetIso8601Timestamp(utc);
       AppendParam("Timestamp", utc.GetText(), dt);
     }
 
-    protected internal void AppendValue(string path, ylR dest)
+    protected internal void AppendValue(string path, TextBuffer dest)
     {
       dest.Clear();
       if (isJsonContent)
@@ -191,9 +191,9 @@ namespace GraphMail
       }
     }
 
-    protected internal void AppendMemberValue(string path, int index, string apath, ylR dest)
+    protected internal void AppendMemberValue(string path, int index, string apath, TextBuffer dest)
     {
-      ylR _path = new ylR();
+      TextBuffer _path = new TextBuffer();
       index++;
       _path.SetText(path);
       _path.Append("[");
@@ -233,7 +233,7 @@ namespace GraphMail
         if (!(url is object && ((ICharsetProvider)this).LengthOf(url) > 0))
           url = endpoint.GetText();
 
-        ylR _url = new ylR();
+        TextBuffer _url = new TextBuffer();
         _url.Append(url);
         if (ssUseExtended)
         {
@@ -241,7 +241,7 @@ namespace GraphMail
           Query.SignQuery(endpoint.GetText(), _url, method);
         }
 
-        ylR _method = new ylR();
+        TextBuffer _method = new TextBuffer();
 
         _method.SetText(method);
         if (_method.EqualsText("GET"))
@@ -271,8 +271,8 @@ namespace GraphMail
       }
       catch(CloudMailException2 e)
       {
-        ylR r = new ylR();
-        ylR str = new ylR();
+        TextBuffer r = new TextBuffer();
+        TextBuffer str = new TextBuffer();
         _b = GetResponseBody();
         r.AppendRawBytes(_b);
         if (r.GetLength() > 0)
@@ -282,7 +282,7 @@ namespace GraphMail
           {
             await JsonReply.ParseAsync(r.GetText());
 
-            ylR tmp = new ylR();
+            TextBuffer tmp = new TextBuffer();
             AppendValue(errorCodeKey.GetText(), tmp);
             if (tmp.GetLength() > 0)
             {
@@ -347,9 +347,9 @@ namespace GraphMail
         if (!SignCustomRequest)
           throw new CloudMailException2(601, "This component only supports GETs. You cannot use this method to PUT custom requests containing RequestData.");
       
-        ylR mthd = new ylR();
-        ylR rqh = new ylR();
-        ylR hsh = new ylR();
+        TextBuffer mthd = new TextBuffer();
+        TextBuffer rqh = new TextBuffer();
+        TextBuffer hsh = new TextBuffer();
         if (requestMethod.GetLength() == 0)
           mthd.SetText("POST");
         else
@@ -373,7 +373,7 @@ namespace GraphMail
       }
       else
       {
-        ylR elf = new ylR();
+        TextBuffer elf = new TextBuffer();
         elf.SetText(url);
         if (elf.IndexOf("Signature=") == -1 && SignCustomRequest)
         {
@@ -391,15 +391,15 @@ namespace GraphMail
 
     private async Task<string> SendV2Async(string url)
     {
-      ylR _sps;
-      ylR _sphs;
+      TextBuffer _sps;
+      TextBuffer _sphs;
       int index;
       KeyValueSplitter splits;
 
       BuildSignatureParams();
 
-      _sps = new ylR();
-      _sphs = new ylR();
+      _sps = new TextBuffer();
+      _sphs = new TextBuffer();
 
       _sps.SetText(url);
       _sphs.SetText(url);
@@ -438,22 +438,22 @@ namespace GraphMail
     private async Task<string> SendV4Async(string url)
     {
       int index;
-      ylR _sps;
-      ylR _spsQuery;
-      ylR _ppPath;
-      ylR payactualpath;
-      ylR payqueryparam;
-      ylR postactualpath;
-      ylR reqpath;
+      TextBuffer _sps;
+      TextBuffer _spsQuery;
+      TextBuffer _ppPath;
+      TextBuffer payactualpath;
+      TextBuffer payqueryparam;
+      TextBuffer postactualpath;
+      TextBuffer reqpath;
 
       ClearParams();
       ClearHeaders();
       SetVerb("GET");
       SetResourcePath("");
 
-      _sps = new ylR();
-      _spsQuery = new ylR();
-      _ppPath = new ylR();
+      _sps = new TextBuffer();
+      _spsQuery = new TextBuffer();
+      _ppPath = new TextBuffer();
 
       _sps.SetText(url);
 
@@ -486,10 +486,10 @@ namespace GraphMail
 
       SetEndpoint(_sps.GetText());
 
-      payactualpath = new ylR();
-      payqueryparam = new ylR();
-      postactualpath = new ylR();
-      reqpath = new ylR();
+      payactualpath = new TextBuffer();
+      payqueryparam = new TextBuffer();
+      postactualpath = new TextBuffer();
+      reqpath = new TextBuffer();
 
       ClearHeaders();
       postactualpath.Append("x-amz-");
@@ -535,7 +535,7 @@ namespace GraphMail
       return null;
     }
 
-    public async Task<bool> RouteVerbAsync(ylR m, string url)
+    public async Task<bool> RouteVerbAsync(TextBuffer m, string url)
     {
       if (m.EqualsText("DELETE"))
       {
@@ -703,8 +703,8 @@ namespace GraphMail
     {
       int ret_code = 0;
       ParamList nvs = new ParamList();
-      ylR n = new ylR();
-      ylR v = new ylR();
+      TextBuffer n = new TextBuffer();
+      TextBuffer v = new TextBuffer();
 
       SplitInto(query, "\r\n", nvs);
 
@@ -789,7 +789,7 @@ namespace GraphMail
 
     public async Task RunQueryAsync()
     {
-      ylR url = new ylR();
+      TextBuffer url = new TextBuffer();
       ParamList nameOnly = new ParamList();
 
       url.Append(GetEndpoint());
@@ -825,21 +825,21 @@ namespace GraphMail
 
     private bool IsJsonResponse()
     {
-      ylR contentType = new ylR();
+      TextBuffer contentType = new TextBuffer();
       AppendHeaderValue("Content-Type", contentType);
       return contentType.Contains("/json");
     }
 
     private bool IsXmlResponse()
     {
-      ylR contentType = new ylR();
+      TextBuffer contentType = new TextBuffer();
       AppendHeaderValue("Content-Type", contentType);
       return contentType.Contains("/xml");
     }
 
     protected internal virtual void BuildEndpointHost()
     {
-      ylR epud = new ylR();
+      TextBuffer epud = new TextBuffer();
       epud.Append("");
       epud.Append(serviceName.GetText());
       epud.Append(".");
@@ -848,9 +848,9 @@ namespace GraphMail
       SetEndpoint(epud.GetText());
     }
 
-    protected internal void AppendHostName(ylR vb)
+    protected internal void AppendHostName(TextBuffer vb)
     {
-      ylR _epu = new ylR();
+      TextBuffer _epu = new TextBuffer();
 
       _epu.SetText(GetEndpoint());
       int index = _epu.IndexOf("://");
@@ -862,12 +862,12 @@ namespace GraphMail
       vb.Append(_epu.GetText());
     }
 
-    private void AppendCanonicalQuery(ylR sigm)
+    private void AppendCanonicalQuery(TextBuffer sigm)
     {
-      ylR nameX = new ylR();
-      ylR valueX = new ylR();
-      ylR nameY = new ylR();
-      ylR valueY = new ylR();
+      TextBuffer nameX = new TextBuffer();
+      TextBuffer valueX = new TextBuffer();
+      TextBuffer nameY = new TextBuffer();
+      TextBuffer valueY = new TextBuffer();
 
       for (int i = 0; i < queryNames.Count() - 1; i++)
       {
@@ -894,7 +894,7 @@ namespace GraphMail
       sigm.Append("\n");
     }
 
-    protected internal void AppendHeaderPairs(ylR query)
+    protected internal void AppendHeaderPairs(TextBuffer query)
     {
       for (int i = 0; i < queryNames.Count(); i++)
       {
@@ -908,10 +908,10 @@ namespace GraphMail
 
     private void SortPairs(ParamList n, ParamList v)
     {
-      ylR nameX = new ylR();
-      ylR valueX = new ylR();
-      ylR nameY = new ylR();
-      ylR valueY = new ylR();
+      TextBuffer nameX = new TextBuffer();
+      TextBuffer valueX = new TextBuffer();
+      TextBuffer nameY = new TextBuffer();
+      TextBuffer valueY = new TextBuffer();
 
       for (int i = 0; i < n.Count() - 1; i++)
       {
@@ -935,7 +935,7 @@ namespace GraphMail
       }
     }
 
-    private void JoinHeaderNames(ylR signedHeadersStr, ParamList signedHeaders)
+    private void JoinHeaderNames(TextBuffer signedHeadersStr, ParamList signedHeaders)
     {
       for (int i = 0; i < signedHeaders.Count(); i++)
       {
@@ -945,7 +945,7 @@ namespace GraphMail
       }
     }
 
-    private void AppendCanonicalHeaders(ylR canReqStr, ParamList canHeaders, ParamList canHeaderVals)
+    private void AppendCanonicalHeaders(TextBuffer canReqStr, ParamList canHeaders, ParamList canHeaderVals)
     {
       for (int i = 0; i < canHeaders.Count(); i++)
       {
@@ -974,10 +974,10 @@ namespace GraphMail
       headerValues.Add(val);
     }
 
-    protected internal void AppendHeaderValue(string name, ylR val)
+    protected internal void AppendHeaderValue(string name, TextBuffer val)
     {
-      ylR _k = new ylR();
-      ylR _h = new ylR();
+      TextBuffer _k = new TextBuffer();
+      TextBuffer _h = new TextBuffer();
 
       _k.SetText(name);
       _k.Append(": ");
@@ -1005,12 +1005,12 @@ namespace GraphMail
     
     protected internal void SignV4(string payload, bool esc)
     {
-      ylR authHeader = new ylR();
-      ylR datestr = new ylR();
-      ylR utcstr = new ylR();
-      ylR emulaheader = new ylR();
-      ylR host = new ylR();
-      ylR signedHeadersStr = new ylR();
+      TextBuffer authHeader = new TextBuffer();
+      TextBuffer datestr = new TextBuffer();
+      TextBuffer utcstr = new TextBuffer();
+      TextBuffer emulaheader = new TextBuffer();
+      TextBuffer host = new TextBuffer();
+      TextBuffer signedHeadersStr = new TextBuffer();
 
       QuerySigner.GetTimestamps(datestr, utcstr);
       this.AddHeader("Date", datestr.GetText());
@@ -1024,9 +1024,9 @@ namespace GraphMail
 
       ParamList kNames = new ParamList();
       ParamList kVals = new ParamList();
-      ylR tk;
+      TextBuffer tk;
 
-      tk = new ylR();
+      tk = new TextBuffer();
       for (int i = 0; i < headerNames.Count(); i++)
       {
         tk.SetText(headerNames.Get(i));
@@ -1042,11 +1042,11 @@ namespace GraphMail
       SortPairs(kNames, kVals);
       JoinHeaderNames(signedHeadersStr, kNames);
 
-      ylR canReqStr;
-      ylR _absPath;
+      TextBuffer canReqStr;
+      TextBuffer _absPath;
 
-      canReqStr = new ylR();
-      _absPath = new ylR();
+      canReqStr = new TextBuffer();
+      _absPath = new TextBuffer();
 
       canReqStr.Append(GetVerb());
       canReqStr.Append("\n");
@@ -1066,18 +1066,18 @@ namespace GraphMail
       canReqStr.Append("\n");
       canReqStr.Append(payload);
 
-      ylR stringToSign;
-      ylR scope1;
-      ylR scope;
+      TextBuffer stringToSign;
+      TextBuffer scope1;
+      TextBuffer scope;
 
-      stringToSign = new ylR();
+      stringToSign = new TextBuffer();
 
       stringToSign.Append("AWS4-HMAC-SHA256\n");
       stringToSign.Append(utcstr.GetText());
       stringToSign.Append("\n");
 
-      scope1 = new ylR();
-      scope = new ylR();
+      scope1 = new TextBuffer();
+      scope = new TextBuffer();
 
       scope1.SetText(utcstr.GetText());
       scope1.KeepRange(0, 8);
@@ -1091,15 +1091,15 @@ namespace GraphMail
       stringToSign.Append(scope.GetText());
       stringToSign.Append("\n");
 
-      ylR hex_digest = new ylR();
+      TextBuffer hex_digest = new TextBuffer();
       ComputeSha256(canReqStr, hex_digest);
       stringToSign.Append(hex_digest.GetText());
 
-      ylR signedKey;
-      ylR temp;
+      TextBuffer signedKey;
+      TextBuffer temp;
 
-      signedKey = new ylR();
-      temp = new ylR();
+      signedKey = new TextBuffer();
+      temp = new TextBuffer();
 
       signedKey.Append("AWS4");
       signedKey.Append(GetSecretKey());
@@ -1117,7 +1117,7 @@ namespace GraphMail
 
       ComputeHmac(signedKey, stringToSign.GetText(), temp);
 
-      ylR _sv = new ylR();
+      TextBuffer _sv = new TextBuffer();
 
       EncodeBase64(temp, _sv);
 
@@ -1133,13 +1133,13 @@ namespace GraphMail
       this.AddHeader("Authorization", authHeader.GetText());
     }
 
-    protected internal void ComputeHmac(ylR k, string msg, ylR dest)
+    protected internal void ComputeHmac(TextBuffer k, string msg, TextBuffer dest)
     {
-      ylR hmac;
-      ylR hmacMsg;
+      TextBuffer hmac;
+      TextBuffer hmacMsg;
 
-      hmac = new ylR();
-      hmacMsg = new ylR();
+      hmac = new TextBuffer();
+      hmacMsg = new TextBuffer();
 
       hmac.SetText(k.GetText(), k.GetLength());
       hmacMsg.SetText(msg);
@@ -1148,12 +1148,12 @@ namespace GraphMail
       Query.ComputeHmacCore(hmac, hmacMsg, "SHA256", dest, false);
     }
 
-    protected internal void ComputeSha256(ylR payload, ylR dest)
+    protected internal void ComputeSha256(TextBuffer payload, TextBuffer dest)
     {
       ComputeHash(payload, "sha-256", 1, dest);
     }
 
-    protected internal void ComputeHash(ylR payload, string hash, int uppercase, ylR dest)
+    protected internal void ComputeHash(TextBuffer payload, string hash, int uppercase, TextBuffer dest)
     {
       byte[] _b = StringHelper.Latin1Bytes(payload.GetText());
       byte[] _hashed = new byte[0];
@@ -1170,7 +1170,7 @@ namespace GraphMail
         dest.AppendRawBytes(_hashed);
       else if (uppercase == 1)
       {
-        ylR hex = new ylR();
+        TextBuffer hex = new TextBuffer();
         hex.AppendRawBytes(_hashed);
         EncodeBase64(hex, dest);
       }
@@ -1178,7 +1178,7 @@ namespace GraphMail
         dest.SetHex(_hashed, _hashed.Length);
     }
 
-    protected internal void EncodeBase64(ylR src, ylR dest)
+    protected internal void EncodeBase64(TextBuffer src, TextBuffer dest)
     {
       byte[] bytes = StringHelper.Latin1Bytes(src.GetText());
       byte[] hexBytes = SessionContext.ToHex(bytes, false);

@@ -5,9 +5,9 @@ namespace GraphMail
 	internal sealed class TextRecord : ICloneable
 	{
 		#region private instance fields
-		private ylR title = new ylR();
-			private ylR code = new ylR();
-			private ylR note = new ylR();
+		private TextBuffer title = new TextBuffer();
+			private TextBuffer code = new TextBuffer();
+			private TextBuffer note = new TextBuffer();
 
 		#endregion
 

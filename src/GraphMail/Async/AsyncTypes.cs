@@ -206,13 +206,13 @@ namespace GraphMail
 
 		public int SetCanonicalString(string key) { return calculator.SetSigningKey(key); }
 
-		public int SignQuery(string url, ylR output, string method) { return calculator.SignQuery(url, output, method); }
+		public int SignQuery(string url, TextBuffer output, string method) { return calculator.SignQuery(url, output, method); }
 
-		public int ComputeHmacCore(ylR key, ylR data, string algorithm, ylR output, bool encode) { return calculator.ComputeHmacCore(key, data, algorithm, output, encode); }
+		public int ComputeHmacCore(TextBuffer key, TextBuffer data, string algorithm, TextBuffer output, bool encode) { return calculator.ComputeHmacCore(key, data, algorithm, output, encode); }
 
-		public static int GetIso8601Timestamp(ylR output) { return SignatureCalculator.GetIso8601Timestamp(output); }
+		public static int GetIso8601Timestamp(TextBuffer output) { return SignatureCalculator.GetIso8601Timestamp(output); }
 
-		public static int GetTimestamps(ylR dateHeader, ylR amzDate) { return SignatureCalculator.GetTimestamps(dateHeader, amzDate); }
+		public static int GetTimestamps(TextBuffer dateHeader, TextBuffer amzDate) { return SignatureCalculator.GetTimestamps(dateHeader, amzDate); }
 
 		public static int CompareOrdinal(string first, string second) { return SignatureCalculator.CompareOrdinal(first, second); }
 	}
@@ -222,13 +222,6 @@ namespace GraphMail
 	}
 
 	internal static partial class HmacProvider
-	{
-	}
-
-	/// <summary>
-	/// The A-dialect names of the text buffer.
-	/// </summary>
-	internal partial class ylR
 	{
 	}
 

@@ -227,13 +227,4 @@ namespace GraphMail
 			return MailUtils.ToRawBytes(GetText());
 		}
 	}
-
-	/// <summary>
-	/// The text buffer under the names the async-side files use.
-	/// </summary>
-	internal partial class ylR : TextBuffer
-	{
-		public new string GetText() => base.GetText();
-		public int SetText(string value) => base.SetText(value);
-	}
 }
