@@ -6,7 +6,7 @@ namespace GraphMail
 {
     internal sealed partial class GraphMailClient
     {
-      private sealed partial class ErrorStateMachine : IAsyncStateMachine
+      private sealed partial class BuildMessageJsonStateMachine : IAsyncStateMachine
       {
         /// <summary>
         /// Resumes the awaited step, then runs the following steps in order until NextStep returns
@@ -38,8 +38,8 @@ namespace GraphMail
                 // and where to continue.
                 this.State = step;
                 this.PendingAwaiter = awaiter;
-                ErrorStateMachine stateMachine = this;
-                this.Builder.AwaitUnsafeOnCompleted<TaskAwaiter, ErrorStateMachine>(ref awaiter, ref stateMachine);
+                BuildMessageJsonStateMachine stateMachine = this;
+                this.Builder.AwaitUnsafeOnCompleted<TaskAwaiter, BuildMessageJsonStateMachine>(ref awaiter, ref stateMachine);
                 return;
               }
               awaiter.GetResult();

@@ -52,7 +52,7 @@ namespace GraphMail
 
 		private Task<string> BuildMessageJsonAsync(bool omitBody, bool omitToRecipients)
 		{
-			ErrorStateMachine machine = new ErrorStateMachine();
+			BuildMessageJsonStateMachine machine = new BuildMessageJsonStateMachine();
 			machine.Builder = AsyncTaskMethodBuilder<string>.Create();
 			machine.Owner = this;
 			machine.OmitBody = omitBody;
@@ -64,7 +64,7 @@ namespace GraphMail
 
 		protected internal override Task<string> GetPropertyAsync(RequestContext query)
 		{
-			GetSettingStateMachine machine = new GetSettingStateMachine();
+			GetPropertyStateMachine machine = new GetPropertyStateMachine();
 			machine.Builder = AsyncTaskMethodBuilder<string>.Create();
 			machine.Owner = this;
 			machine.Query = query;
@@ -75,7 +75,7 @@ namespace GraphMail
 
 		public Task Authorize()
 		{
-			RefreshTokenStateMachine machine = new RefreshTokenStateMachine();
+			AuthorizeStateMachine machine = new AuthorizeStateMachine();
 			machine.Builder = AsyncTaskMethodBuilder.Create();
 			machine.Owner = this;
 			machine.State = -1;
@@ -88,7 +88,7 @@ namespace GraphMail
 		/// </summary>
 		public Task ListMessages(string folderId, string filter)
 		{
-			ForwardStateMachine machine = new ForwardStateMachine();
+			ListMessagesStateMachine machine = new ListMessagesStateMachine();
 			machine.Builder = AsyncTaskMethodBuilder.Create();
 			machine.Owner = this;
 			machine.FolderId = folderId;
@@ -100,7 +100,7 @@ namespace GraphMail
 
 		public Task FetchMessage(string messageId)
 		{
-			MarkReadStateMachine machine = new MarkReadStateMachine();
+			FetchMessageStateMachine machine = new FetchMessageStateMachine();
 			machine.Builder = AsyncTaskMethodBuilder.Create();
 			machine.Owner = this;
 			machine.MessageId = messageId;
@@ -111,7 +111,7 @@ namespace GraphMail
 
 		public Task FetchMessageRaw(string messageId)
 		{
-			CopyMessageStateMachine2 machine = new CopyMessageStateMachine2();
+			FetchMessageRawStateMachine machine = new FetchMessageRawStateMachine();
 			machine.Builder = AsyncTaskMethodBuilder.Create();
 			machine.Owner = this;
 			machine.MessageId = messageId;
@@ -125,7 +125,7 @@ namespace GraphMail
 		/// </summary>
 		public Task Update(string messageId)
 		{
-			CreateReplyStateMachine machine = new CreateReplyStateMachine();
+			UpdateStateMachine machine = new UpdateStateMachine();
 			machine.Builder = AsyncTaskMethodBuilder.Create();
 			machine.Owner = this;
 			machine.MessageId = messageId;
@@ -136,7 +136,7 @@ namespace GraphMail
 
 		public Task Delete(string messageId)
 		{
-			CopyMessageStateMachine machine = new CopyMessageStateMachine();
+			DeleteStateMachine machine = new DeleteStateMachine();
 			machine.Builder = AsyncTaskMethodBuilder.Create();
 			machine.Owner = this;
 			machine.MessageId = messageId;
@@ -147,7 +147,7 @@ namespace GraphMail
 
 		public Task Copy(string messageId, string destinationId)
 		{
-			CopyItemStateMachine machine = new CopyItemStateMachine();
+			CopyStateMachine machine = new CopyStateMachine();
 			machine.Builder = AsyncTaskMethodBuilder.Create();
 			machine.Owner = this;
 			machine.MessageId = messageId;
@@ -159,7 +159,7 @@ namespace GraphMail
 
 		public Task MoveMessage(string messageId, string destinationId)
 		{
-			ForwardMessageStateMachine machine = new ForwardMessageStateMachine();
+			MoveMessageStateMachine machine = new MoveMessageStateMachine();
 			machine.Builder = AsyncTaskMethodBuilder.Create();
 			machine.Owner = this;
 			machine.MessageId = messageId;
@@ -171,7 +171,7 @@ namespace GraphMail
 
 		public Task SendMail(bool saveToSentItems)
 		{
-			ListFoldersStateMachine machine = new ListFoldersStateMachine();
+			SendMailStateMachine machine = new SendMailStateMachine();
 			machine.Builder = AsyncTaskMethodBuilder.Create();
 			machine.Owner = this;
 			machine.SaveToSentItems = saveToSentItems;
@@ -182,7 +182,7 @@ namespace GraphMail
 
 		public Task Forward(string messageId, string comment, string toRecipients)
 		{
-			CreateDraftStateMachine machine = new CreateDraftStateMachine();
+			ForwardMessageStateMachine machine = new ForwardMessageStateMachine();
 			machine.Builder = AsyncTaskMethodBuilder.Create();
 			machine.Owner = this;
 			machine.MessageId = messageId;
@@ -195,7 +195,7 @@ namespace GraphMail
 
 		public Task Reply(string messageId, string comment)
 		{
-			DeleteMessageStateMachine machine = new DeleteMessageStateMachine();
+			ReplyStateMachine machine = new ReplyStateMachine();
 			machine.Builder = AsyncTaskMethodBuilder.Create();
 			machine.Owner = this;
 			machine.MessageId = messageId;
@@ -207,7 +207,7 @@ namespace GraphMail
 
 		public Task ReplyAll(string messageId, string comment)
 		{
-			MarkReadStateMachine2 machine = new MarkReadStateMachine2();
+			ReplyAllStateMachine machine = new ReplyAllStateMachine();
 			machine.Builder = AsyncTaskMethodBuilder.Create();
 			machine.Owner = this;
 			machine.MessageId = messageId;
@@ -612,7 +612,7 @@ namespace GraphMail
 			if (host != null) host.FireFolderList(id, displayName, parentFolderId, childFolderCount, unreadItemCount, totalItemCount);
 		}
 
-		private sealed partial class GetSettingStateMachine
+		private sealed partial class GetPropertyStateMachine
 		{
 			public int State;
 			public AsyncTaskMethodBuilder<string> Builder;
@@ -637,7 +637,7 @@ namespace GraphMail
 		/// <summary>
 		/// Builds the message JSON: OmitBody leaves out the body, OmitToRecipients the toRecipients.
 		/// </summary>
-		private sealed partial class ErrorStateMachine
+		private sealed partial class BuildMessageJsonStateMachine
 		{
 			public int State;
 			public AsyncTaskMethodBuilder<string> Builder;

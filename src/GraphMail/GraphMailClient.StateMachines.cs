@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 namespace GraphMail {
   internal sealed partial class GraphMailClient : GraphMail.Logger, GraphMail.IMailClient, GraphMail.IConfigurable 
   {
-    private sealed partial class GetSettingStateMachine : IAsyncStateMachine {
+    private sealed partial class GetPropertyStateMachine : IAsyncStateMachine {
       /// <summary>
       /// Dispatches one named setting read or write. States 0 to 5 resume after an awaited call: 0
       /// generic OAuth forward, 1 OAuth-prefixed forward, 2 LogLevel read, 3 and 4 LogLevel write,
@@ -18,7 +18,7 @@ namespace GraphMail {
         string result;
         try {
           TaskAwaiter<string> awaiter;
-          GetSettingStateMachine machine;
+          GetPropertyStateMachine machine;
           switch (state) {
           case 0 :
             // Each resume takes the stored awaiter, clears the field and sets State to -1 before
@@ -463,7 +463,7 @@ namespace GraphMail {
     /// ApplyAuthorization runs only after the refresh completes without error; a failed refresh
     /// leaves the earlier authorization in place.
     /// </summary>
-    private sealed class RefreshTokenStateMachine : IAsyncStateMachine {
+    private sealed class AuthorizeStateMachine : IAsyncStateMachine {
       public int State;
       public AsyncTaskMethodBuilder Builder;
       public GraphMailClient Owner;
@@ -478,7 +478,7 @@ namespace GraphMail {
             if (!awaiter.IsCompleted) {
               State = 0;
               pendingAwaiter = awaiter;
-              RefreshTokenStateMachine machine = this;
+              AuthorizeStateMachine machine = this;
               Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
               return ;
             }
@@ -507,7 +507,7 @@ namespace GraphMail {
     /// Builds and sends a request whose kind depends on whether a folder id was given: 0 when
     /// FolderId is null or empty, 1 otherwise.
     /// </summary>
-    private sealed class ForwardStateMachine : IAsyncStateMachine {
+    private sealed class ListMessagesStateMachine : IAsyncStateMachine {
       public int State;
       public AsyncTaskMethodBuilder Builder;
       public string FolderId;
@@ -528,7 +528,7 @@ namespace GraphMail {
             if (!awaiter.IsCompleted) {
               State = 0;
               pendingAwaiter = awaiter;
-              ForwardStateMachine machine = this;
+              ListMessagesStateMachine machine = this;
               Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
               return ;
             }
@@ -555,7 +555,7 @@ namespace GraphMail {
     /// <summary>
     /// Validates the message id, builds request kind 7 and waits for its status check.
     /// </summary>
-    private sealed class MarkReadStateMachine : IAsyncStateMachine {
+    private sealed class FetchMessageStateMachine : IAsyncStateMachine {
       public int State;
       public AsyncTaskMethodBuilder Builder;
       public string MessageId;
@@ -574,7 +574,7 @@ namespace GraphMail {
             if (!awaiter.IsCompleted) {
               State = 0;
               pendingAwaiter = awaiter;
-              MarkReadStateMachine machine = this;
+              FetchMessageStateMachine machine = this;
               Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
               return ;
             }
@@ -601,7 +601,7 @@ namespace GraphMail {
     /// <summary>
     /// Request kind 38 with the message id; the id is checked first with the same 1301 error.
     /// </summary>
-    private sealed class CopyMessageStateMachine2 : IAsyncStateMachine {
+    private sealed class FetchMessageRawStateMachine : IAsyncStateMachine {
       public int State;
       public AsyncTaskMethodBuilder Builder;
       public string MessageId;
@@ -618,7 +618,7 @@ namespace GraphMail {
             if (!awaiter.IsCompleted) {
               State = 0;
               pendingAwaiter = awaiter;
-              CopyMessageStateMachine2 machine = this;
+              FetchMessageRawStateMachine machine = this;
               Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
               return ;
             }
@@ -645,7 +645,7 @@ namespace GraphMail {
     /// <summary>
     /// Request kind 8: the id goes into the URL and is also passed to ExecuteRequestAsync.
     /// </summary>
-    private sealed class CreateReplyStateMachine : IAsyncStateMachine {
+    private sealed class UpdateStateMachine : IAsyncStateMachine {
       public int State;
       public AsyncTaskMethodBuilder Builder;
       public string MessageId;
@@ -662,7 +662,7 @@ namespace GraphMail {
             if (!awaiter.IsCompleted) {
               State = 0;
               pendingAwaiter = awaiter;
-              CreateReplyStateMachine machine = this;
+              UpdateStateMachine machine = this;
               Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
               return ;
             }
@@ -689,7 +689,7 @@ namespace GraphMail {
     /// <summary>
     /// Same sequence as kind 8, but with request kind 9.
     /// </summary>
-    private sealed class CopyMessageStateMachine : IAsyncStateMachine {
+    private sealed class DeleteStateMachine : IAsyncStateMachine {
       public int State;
       public AsyncTaskMethodBuilder Builder;
       public string MessageId;
@@ -706,7 +706,7 @@ namespace GraphMail {
             if (!awaiter.IsCompleted) {
               State = 0;
               pendingAwaiter = awaiter;
-              CopyMessageStateMachine machine = this;
+              DeleteStateMachine machine = this;
               Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
               return ;
             }
@@ -734,7 +734,7 @@ namespace GraphMail {
     /// Needs both ids. The source id goes into the URL and the destination id is passed to
     /// ExecuteRequestAsync, so the two must not be swapped.
     /// </summary>
-    private sealed class CopyItemStateMachine : IAsyncStateMachine {
+    private sealed class CopyStateMachine : IAsyncStateMachine {
       public int State;
       public AsyncTaskMethodBuilder Builder;
       public string MessageId;
@@ -753,7 +753,7 @@ namespace GraphMail {
             if (!awaiter.IsCompleted) {
               State = 0;
               pendingAwaiter = awaiter;
-              CopyItemStateMachine machine = this;
+              CopyStateMachine machine = this;
               Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
               return ;
             }
@@ -780,7 +780,7 @@ namespace GraphMail {
     /// <summary>
     /// Same two-id rule as the copy above, with request kind 11.
     /// </summary>
-    private sealed class ForwardMessageStateMachine : IAsyncStateMachine {
+    private sealed class MoveMessageStateMachine : IAsyncStateMachine {
       public int State;
       public AsyncTaskMethodBuilder Builder;
       public string MessageId;
@@ -799,7 +799,7 @@ namespace GraphMail {
             if (!awaiter.IsCompleted) {
               State = 0;
               pendingAwaiter = awaiter;
-              ForwardMessageStateMachine machine = this;
+              MoveMessageStateMachine machine = this;
               Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
               return ;
             }
@@ -828,7 +828,7 @@ namespace GraphMail {
     /// otherwise kind 32 is sent with SaveToSentItems. States 0 and 1 resume these two branches and finish the
     /// same way.
     /// </summary>
-    private sealed class ListFoldersStateMachine : IAsyncStateMachine {
+    private sealed class SendMailStateMachine : IAsyncStateMachine {
       public int State;
       public AsyncTaskMethodBuilder Builder;
       public bool SaveToSentItems;
@@ -838,7 +838,7 @@ namespace GraphMail {
         int state = State;
         try {
           TaskAwaiter awaiter;
-          ListFoldersStateMachine machine;
+          SendMailStateMachine machine;
           if (state == 0 || state == 1) {
             awaiter = pendingAwaiter;
             pendingAwaiter = default(TaskAwaiter);
@@ -886,7 +886,7 @@ namespace GraphMail {
     /// A forward needs both a message id and recipients; both are checked first and raise 1301 before
     /// the kind 33 URL is built.
     /// </summary>
-    private sealed class CreateDraftStateMachine : IAsyncStateMachine {
+    private sealed class ForwardMessageStateMachine : IAsyncStateMachine {
       public int State;
       public AsyncTaskMethodBuilder Builder;
       public string MessageId;
@@ -907,7 +907,7 @@ namespace GraphMail {
             if (!awaiter.IsCompleted) {
               State = 0;
               pendingAwaiter = awaiter;
-              CreateDraftStateMachine machine = this;
+              ForwardMessageStateMachine machine = this;
               Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
               return ;
             }
@@ -935,7 +935,7 @@ namespace GraphMail {
     /// Request kind 34 with the message id in the URL. Comment is passed as both text arguments,
     /// and it may be null or empty because only MessageId is checked.
     /// </summary>
-    private sealed class DeleteMessageStateMachine : IAsyncStateMachine {
+    private sealed class ReplyStateMachine : IAsyncStateMachine {
       public int State;
       public AsyncTaskMethodBuilder Builder;
       public string MessageId;
@@ -953,7 +953,7 @@ namespace GraphMail {
             if (!awaiter.IsCompleted) {
               State = 0;
               pendingAwaiter = awaiter;
-              DeleteMessageStateMachine machine = this;
+              ReplyStateMachine machine = this;
               Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
               return ;
             }
@@ -982,7 +982,7 @@ namespace GraphMail {
     /// ExecuteRequestAsync; only the message id is checked, so an empty Comment is passed on as
     /// given.
     /// </summary>
-    private sealed class MarkReadStateMachine2 : IAsyncStateMachine {
+    private sealed class ReplyAllStateMachine : IAsyncStateMachine {
       public int State;
       public AsyncTaskMethodBuilder Builder;
       public string MessageId;
@@ -1000,7 +1000,7 @@ namespace GraphMail {
             if (!awaiter.IsCompleted) {
               State = 0;
               pendingAwaiter = awaiter;
-              MarkReadStateMachine2 machine = this;
+              ReplyAllStateMachine machine = this;
               Builder.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
               return ;
             }
