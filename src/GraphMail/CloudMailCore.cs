@@ -7,7 +7,7 @@ using nsoftware.CloudMail;
 #pragma warning disable 1591
 
 namespace GraphMail {
-  internal class IEngineCredentials : IStatusProvider {
+  internal class IEngineCredentials : HttpEngine {
     protected internal TextResponseReader textReader;
     protected internal XmlResponseReader xmlReader;
     bool disposed;
@@ -948,7 +948,7 @@ namespace GraphMail {
     }
   }
 
-  sealed class SignatureCalculator : IEngineConfig {
+  sealed class SignatureCalculator : EngineRoot {
     private int hashMode;
     ParamList paramNames = new ParamList();
     ParamList paramValues = new ParamList();

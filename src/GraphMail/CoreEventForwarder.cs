@@ -3,10 +3,10 @@ namespace GraphMail {
 	/// Passes log, error and secure-connection events on to the shared sink; identity-list events
 	/// are dropped here.
 	/// </summary>
-	internal sealed class CoreEventForwarder : CoreForwarderBase, IContactAddressing {
+	internal sealed class CoreEventForwarder : ISesEngineHost, IMailObject {
 
-		protected internal EventSource Sink;
-		public CoreEventForwarder(EventSource sink) {
+		protected internal IEngineHost Sink;
+		public CoreEventForwarder(IEngineHost sink) {
 			Sink = sink;
 		}
 

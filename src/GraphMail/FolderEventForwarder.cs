@@ -3,10 +3,10 @@ namespace GraphMail {
 	/// Same forwarding rule as the message forwarder: log, error and secure-connection events go to
 	/// the sink, list and transfer events are ignored.
 	/// </summary>
-	internal sealed class FolderEventForwarder : FolderForwarderBase, IContactAddressing {
+	internal sealed class FolderEventForwarder : IGraphEngineHost, IMailObject {
 
-		protected internal EventSource Sink;
-		public FolderEventForwarder(EventSource sink) {
+		protected internal IEngineHost Sink;
+		public FolderEventForwarder(IEngineHost sink) {
 			Sink = sink;
 		}
 

@@ -10,7 +10,7 @@ namespace GraphMail
 	/// the URL for it with BuildRequestUrl and then sends and parses with ProcessRequest; both
 	/// switches must agree on the kind numbers.
 	/// </summary>
-	internal sealed class GmailClient : IStatusProvider, IMailComponentHost, IMailClient2
+	internal sealed class GmailClient : HttpEngine, IGmailEngineHost, IMailObject
 	{
 		private int messagePageSize = 100;
 		private bool includeSpamTrash = false;
@@ -50,7 +50,7 @@ namespace GraphMail
 		private JsonDocument requestJson = null;
 		private MimeBuilder mimeBuilder = null;
 		private Base64Encoder base64 = null;
-		private IMailComponentHost host = null;
+		private IGmailEngineHost host = null;
 		private OAuthClient oauthClient = null;
 
 		/// <summary>
@@ -59,9 +59,9 @@ namespace GraphMail
 		/// </summary>
 		public GmailClient(object owner, object context) : base(owner, context)
 		{
-			if (owner is IMailComponentHost)
+			if (owner is IGmailEngineHost)
 			{
-				this.host = (IMailComponentHost)owner;
+				this.host = (IGmailEngineHost)owner;
 			}
 
 			SetContentType("application/json");

@@ -3,9 +3,9 @@ namespace GraphMail
 	/// <summary>
 	/// Sealed error type; carries code and message to CloudMailException2 unchanged.
 	/// </summary>
-	internal sealed class LabeledItem : CloudMailException2
+	internal sealed class GraphException : CloudMailException2
 	{
-		public LabeledItem(int code, string message) : base(code, message)
+		public GraphException(int code, string message) : base(code, message)
 		{
 		}
 	}

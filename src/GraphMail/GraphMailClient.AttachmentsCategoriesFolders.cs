@@ -27,7 +27,7 @@ namespace GraphMail {
         throw new CloudMailException2( 1301 , "Error: The message id cannot be null." );
 
       Attachment attachment = null;
-      FallbackHandler fileHandler = null;
+      FileHandle fileHandler = null;
       long fileSize = 0L;
       // A non-empty path or data argument wins over any selected attachment; only an empty string
       // falls through to outgoingAttachments. A null argument throws here rather than reaching the else
@@ -38,7 +38,7 @@ namespace GraphMail {
         attachment.SetName( name );
         attachment.SetLocalFile( pathorfiledata );
 
-        fileHandler = new FallbackHandler( pathorfiledata );
+        fileHandler = new FileHandle( pathorfiledata );
         fileSize = fileHandler.GetLength();
         // The values passed to s mark which source supplied the size: 1 for the attachment's own
         // source, 2 for a file and 3 for in-memory data.
@@ -64,7 +64,7 @@ namespace GraphMail {
         // Falls back to the file named by the attachment only when the first source gave no size,
         // including when reading it threw and fileSize stayed zero.
         if( ( fileSize == 0L ) && ( attachment.GetLocalFile().Length > 0 ) ) {
-          fileHandler = new FallbackHandler( attachment.GetLocalFile() );
+          fileHandler = new FileHandle( attachment.GetLocalFile() );
           // A file that fails this check is dropped instead of rejected, so the in-memory data
           // below can still supply the content.
           if( !fileHandler.Exists() )

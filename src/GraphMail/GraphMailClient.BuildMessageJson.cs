@@ -158,9 +158,9 @@ namespace GraphMail
             catch (System.IO.IOException ex)
             {
               this.IoError = ex;
-              throw new LabeledItem(1301, "File \"" + this.CurrentAttachment.GetLocalFile() + "\" does not exist.");
+              throw new GraphException(1301, "File \"" + this.CurrentAttachment.GetLocalFile() + "\" does not exist.");
             }
-            this.FileReader = new FallbackHandler(this.CurrentAttachment.GetLocalFile());
+            this.FileReader = new FileHandle(this.CurrentAttachment.GetLocalFile());
             // For file content, values read from the file overwrite those on the attachment. The
             // name from the file is used only when none was given.
             this.CurrentAttachment.ResolveContentType(this.FileReader.GetName());

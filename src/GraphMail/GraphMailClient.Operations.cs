@@ -650,7 +650,7 @@ namespace GraphMail
 			private AttachmentStream2 ContentStream;
 			private SessionContext Uploader;
 			private string ContentBase64;
-			private FallbackHandler FileReader;
+			private FileHandle FileReader;
 			private IOException IoError;
 		}
 	}

@@ -4,17 +4,17 @@ namespace GraphMail
     /// Holds a Kerberos principal, realm and service name; a new record starts with all three
     /// empty.
     /// </summary>
-    internal class TextRecord2 : CopyableBase
+    internal class KerberosPrincipal : CopyableBase
     {
         protected internal string Principal = "";
         protected internal string Realm = "";
         protected internal string ServiceName = "";
-        public TextRecord2() : this("", "", "") {}
+        public KerberosPrincipal() : this("", "", "") {}
 
         /// <summary>
         /// Arguments are stored as given, with no null check, so the getters can return null.
         /// </summary>
-        public TextRecord2(string principal, string realm, string serviceName)
+        public KerberosPrincipal(string principal, string realm, string serviceName)
         {
             Principal = principal;
             Realm = realm;

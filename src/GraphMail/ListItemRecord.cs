@@ -2,7 +2,7 @@ namespace GraphMail {
 	/// <summary>
 	/// List-item record; text fields default to null and index defaults to 0.
 	/// </summary>
-	internal sealed class ListItemRecord : RecordBase {
+	internal sealed class ListItemRecord : DataRecord {
 
 		public void SetIdentifier(string value) {
 			identifier = value;

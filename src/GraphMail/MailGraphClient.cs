@@ -6,7 +6,7 @@ namespace GraphMail {
 /// A Graph mail client that keeps the last listed messages, folders, categories and attachments,
 /// with their paging links, in memory between calls.
 /// </summary>
-internal sealed class MailGraphClient : IStatusProvider, IMailEngineHost, IMailClient2 {
+internal sealed class MailGraphClient : HttpEngine, IGraphEngineHost, IMailObject {
 const System.String DefaultBaseUrl = "https://graph.microsoft.com/v1.0";
 private bool closeStreamAfterTransfer = true;
 private bool deliveryReceiptRequested = false;
@@ -51,10 +51,10 @@ private bool keepMessagesNextLink = false;
 private JsonDocument requestJson = null;
 private JsonDocument responseJson = null;
 private OAuthClient oauthClient = null;
-private IMailEngineHost host = null;
+private IGraphEngineHost host = null;
 public MailGraphClient(Object owner, Object config) : base(owner, config) {
-if (owner is IMailEngineHost) {
-host = (IMailEngineHost)owner;
+if (owner is IGraphEngineHost) {
+host = (IGraphEngineHost)owner;
 }
 SetContentType("application/json");
 requestJson = new JsonDocument(null, config);

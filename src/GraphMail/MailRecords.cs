@@ -62,7 +62,7 @@ namespace GraphMail {
 			SetFilePath(filePath);
 			// The extension taken from the path is set first so that an explicit fileExtension,
 			// applied next, replaces it.
-			SetFileExtension(new FallbackHandler(filePath).GetName());
+			SetFileExtension(new FileHandle(filePath).GetName());
 		}
 		// This runs after the path step on purpose: a non-empty extension argument always wins
 		// over the one derived from the path.

@@ -82,7 +82,7 @@ namespace GraphMail
 		}
 	}
 
-	internal sealed class MailService : IAsyncEngine, IMailClient3, IMailClient2
+	internal sealed class MailService : EngineBase, IEngineHost, IMailObject
 	{
 		private const int ProviderAmazonSes = 0;
 		private const int ProviderGmail = 1;
@@ -102,15 +102,15 @@ namespace GraphMail
 		private int sslProvider;
 		private MessageFields account = new MessageFields();
 		private int serviceProvider = ProviderAmazonSes;
-		private IMailClient3 host = null;
+		private IEngineHost host = null;
 		private TextBuffer mimeBuffer = new TextBuffer();
 		private AttachmentStream outputStream = null;
 
 		public MailService(object parent, object settingsObj) : base(settingsObj)
 		{
-			if (parent is IMailClient3)
+			if (parent is IEngineHost)
 			{
-				host = (IMailClient3)parent;
+				host = (IEngineHost)parent;
 			}
 
 			mailer = new MailerCore(parent, settingsObj);
@@ -320,7 +320,7 @@ namespace GraphMail
 		/// </summary>
 		public CertificateHandle GetSslServerCert()
 		{
-			IStatusProvider engine = serviceProvider == ProviderGmail ? gmailClient : serviceProvider == ProviderOffice365 ? graphClient : mailEngine;
+			HttpEngine engine = serviceProvider == ProviderGmail ? gmailClient : serviceProvider == ProviderOffice365 ? graphClient : mailEngine;
 			return engine?.GetSslServerCert();
 		}
 
@@ -504,7 +504,7 @@ namespace GraphMail
 				throw new MailException(202, error);
 			}
 
-			string[] list = queueFolder.List(new DirectoryFilter());
+			string[] list = queueFolder.List(new QueuedFileFilter());
 			if ((list == null) || (list.Length == 0))
 			{
 				return;
@@ -682,7 +682,7 @@ namespace GraphMail
 					CloseOutputStream();
 				}
 
-				return MailUtils.DecodeText(result, ((IEngineConfig)this).Charset.GetName());
+				return MailUtils.DecodeText(result, ((EngineRoot)this).Charset.GetName());
 			}
 			else
 			{
@@ -912,7 +912,7 @@ namespace GraphMail
 				try
 				{
 					CloseOutputStream();
-					outputStream = new StreamAdapter(new FileStreamSource(tempfile));
+					outputStream = new StreamAdapter(new FileOutputStream(tempfile));
 				}
 				catch (IOException ex)
 				{
@@ -971,7 +971,7 @@ namespace GraphMail
 	/// Passes the Amazon SES engine's log and security events to the owning MailService; the identity
 	/// list event is ignored.
 	/// </summary>
-	internal sealed class SmtpEventForwarder : IMailClient4, IMailClient2
+	internal sealed class SmtpEventForwarder : ISesEngineHost, IMailObject
 	{
 		protected internal MailService owner; // parent class instance
 
@@ -1007,7 +1007,7 @@ namespace GraphMail
 	/// Passes the Gmail client's log and security events to the owner; transfer and message events
 	/// are ignored.
 	/// </summary>
-	internal sealed class PopEventForwarder : IMailComponentHost, IMailClient2
+	internal sealed class PopEventForwarder : IGmailEngineHost, IMailObject
 	{
 		protected internal MailService owner; // parent class instance
 
@@ -1054,7 +1054,7 @@ namespace GraphMail
 	/// Passes the Graph client's log and security events to the owner; list and transfer events are
 	/// ignored.
 	/// </summary>
-	internal sealed class ImapEventForwarder : IMailEngineHost, IMailClient2
+	internal sealed class ImapEventForwarder : IGraphEngineHost, IMailObject
 	{
 		protected internal MailService owner; // parent class instance
 

@@ -3,10 +3,10 @@ namespace GraphMail {
 	/// Forwards only log, error and secure-connection events; transfer, header, info and part
 	/// events are accepted and ignored.
 	/// </summary>
-	internal sealed class MessageEventForwarder : MessageForwarderBase, IContactAddressing {
+	internal sealed class MessageEventForwarder : IGmailEngineHost, IMailObject {
 
-		protected internal EventSource Sink;
-		public MessageEventForwarder(EventSource sink) {
+		protected internal IEngineHost Sink;
+		public MessageEventForwarder(IEngineHost sink) {
 			Sink = sink;
 		}
 

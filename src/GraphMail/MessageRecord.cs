@@ -3,7 +3,7 @@ namespace GraphMail {
 	/// <summary>
 	/// Message record; text fields and both lists stay null until set.
 	/// </summary>
-	internal sealed class MessageRecord : RecordBase {
+	internal sealed class MessageRecord : DataRecord {
 
 		public void SetKey(string value) {
 			key = value;

@@ -3,7 +3,7 @@ namespace GraphMail {
 	/// Both values start as null until set, unlike the three-text holder, which starts with empty
 	/// strings.
 	/// </summary>
-	internal sealed class TextPair : RecordBase {
+	internal sealed class TextPair : DataRecord {
 
 		public void SetFirstValue(string value) {
 			firstValue = value;

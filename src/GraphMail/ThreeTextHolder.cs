@@ -2,7 +2,7 @@ namespace GraphMail {
 	/// <summary>
 	/// Holds three texts that start as empty strings rather than null.
 	/// </summary>
-	internal sealed class ThreeTextHolder : RecordBase {
+	internal sealed class ThreeTextHolder : DataRecord {
 
 		/// <summary>
 		/// Resets every text to empty, never to null, matching the field initializers.

@@ -35,7 +35,7 @@ namespace GraphMail
 	/// <summary>
 	/// The owner of the async Graph engine; it takes the same events as the sync one.
 	/// </summary>
-	internal interface IMailClient : IMailEngineHost
+	internal interface IMailClient : IGraphEngineHost
 	{
 	}
 

@@ -41,7 +41,7 @@ namespace GraphMail
 	/// the request has. A token handed over with SetCancellationToken interrupts the request that
 	/// is running when it is cancelled.
 	/// </summary>
-	internal class Logger : IStatusProvider, ICharsetProvider, ISslConfig
+	internal class Logger : HttpEngine, ICharsetProvider, ISslConfig
 	{
 		private CancellationToken cancellation = CancellationToken.None;
 
@@ -120,7 +120,7 @@ namespace GraphMail
 
 		int ISslConfig.GetSslProvider() { return GetSslProvider(); }
 
-		string ICharsetProvider.GetCharset() { return ((IEngineConfig)this).GetCharsetName(); }
+		string ICharsetProvider.GetCharset() { return ((EngineRoot)this).GetCharsetName(); }
 
 		int ICharsetProvider.LengthOf(string value) { return LengthOf(value); }
 

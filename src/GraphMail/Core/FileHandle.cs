@@ -107,7 +107,7 @@ namespace GraphMail
 		/// The names (not paths) in this directory that the filter accepts, sorted; null when this
 		/// is not a directory.
 		/// </summary>
-		public string[] List(FileFilterBase filter)
+		public string[] List(IFileNameFilter filter)
 		{
 			if (!Directory.Exists(path)) return null;
 			string[] names = Array.ConvertAll(Directory.GetFileSystemEntries(path), Path.GetFileName);
@@ -120,7 +120,7 @@ namespace GraphMail
 	/// <summary>
 	/// Chooses directory entries, like Java's FilenameFilter.
 	/// </summary>
-	internal interface FileFilterBase
+	internal interface IFileNameFilter
 	{
 		bool Accept(FileHandle dir, string name);
 	}

@@ -3,14 +3,14 @@ namespace GraphMail
 	/// <summary>
 	/// Marks the components and forwarders; nothing is called through it.
 	/// </summary>
-	internal interface IMailClient2
+	internal interface IMailObject
 	{
 	}
 
 	/// <summary>
 	/// The log, error and TLS events every engine reports to its owner.
 	/// </summary>
-	internal interface IMailClient3
+	internal interface IEngineHost
 	{
 		void FireLog(int logLevel, string message, string logType);
 		void FireError(int errorCode, string description);
@@ -21,7 +21,7 @@ namespace GraphMail
 	/// <summary>
 	/// The owner of the Amazon SES engine.
 	/// </summary>
-	internal interface IMailClient4 : IMailClient3
+	internal interface ISesEngineHost : IEngineHost
 	{
 		void FireIdentityList(string identity);
 	}
@@ -29,7 +29,7 @@ namespace GraphMail
 	/// <summary>
 	/// The owner of the Gmail engine.
 	/// </summary>
-	internal interface IMailComponentHost : IMailClient3
+	internal interface IGmailEngineHost : IEngineHost
 	{
 		void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text);
 		void FireMessageHeader(string field, string value);
@@ -40,7 +40,7 @@ namespace GraphMail
 	/// <summary>
 	/// The owner of the Microsoft Graph engine.
 	/// </summary>
-	internal interface IMailEngineHost : IMailClient3
+	internal interface IGraphEngineHost : IEngineHost
 	{
 		void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text);
 		void FireMessageList(string id, string subject, string messageSender, string receivedDateTime, string sentDateTime, bool hasAttachments, string bodyContentType, string bodyContent, string bodyPreview);

@@ -12,7 +12,7 @@ namespace GraphMail
 	/// Timeout clock. Interrupt() and an error reported with ReportHandlerError() cancel the
 	/// running operation's token. ThrowHandlerError() raises the error a handler reported, if any.
 	/// </summary>
-	internal abstract class IAsyncEngine : IEngineConfig
+	internal abstract class EngineBase : EngineRoot
 	{
 		private readonly object gate = new object();
 		private CancellationTokenSource operation = new CancellationTokenSource();
@@ -22,7 +22,7 @@ namespace GraphMail
 		private int timeout = 0;
 		private string localHost = "";
 
-		protected IAsyncEngine(object syncRoot) : base(syncRoot)
+		protected EngineBase(object syncRoot) : base(syncRoot)
 		{
 		}
 

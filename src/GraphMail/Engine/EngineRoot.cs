@@ -7,12 +7,12 @@ namespace GraphMail
 	/// object callers lock on (SyncRoot). The product name and build number the component sets
 	/// after creating its engine are not kept.
 	/// </summary>
-	internal abstract class IEngineConfig
+	internal abstract class EngineRoot
 	{
 		protected internal object syncLock;
 		private readonly CharsetInfo charset = new CharsetInfo("UTF-8");
 
-		protected IEngineConfig(object syncRoot)
+		protected EngineRoot(object syncRoot)
 		{
 			this.syncLock = syncRoot;
 		}

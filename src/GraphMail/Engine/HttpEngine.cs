@@ -40,7 +40,7 @@ namespace GraphMail
 	/// (direction 0 sending, 1 receiving; bytes so far, percent, the chunk), FireSSLStatus and
 	/// FireSSLServerAuthentication. The base implementations do nothing; subclasses forward them.
 	/// </summary>
-	internal abstract class IStatusProvider : IAsyncEngine
+	internal abstract class HttpEngine : EngineBase
 	{
 		/// <summary>
 		/// The protocol name; lower-cased it is the prefix of every absolute URL ("http").
@@ -78,7 +78,7 @@ namespace GraphMail
 		private CertificateHandle serverCert = null;
 		private int sslProvider = 0;
 
-		protected IStatusProvider(object owner, object syncRoot) : base(syncRoot)
+		protected HttpEngine(object owner, object syncRoot) : base(syncRoot)
 		{
 		}
 
@@ -774,11 +774,11 @@ namespace GraphMail
 		/// </summary>
 		private sealed class BodyContent : HttpContent
 		{
-			private readonly IStatusProvider engine;
+			private readonly HttpEngine engine;
 			private readonly byte[] data;
 			private readonly CancellationToken token;
 
-			public BodyContent(IStatusProvider engine, byte[] data, CancellationToken token)
+			public BodyContent(HttpEngine engine, byte[] data, CancellationToken token)
 			{
 				this.engine = engine;
 				this.data = data;

@@ -203,7 +203,7 @@ namespace GraphMail
 			if (body == null)
 				return;
 
-			IStatusProvider transport = this.host as IStatusProvider;
+			HttpEngine transport = this.host as HttpEngine;
 			if (transport == null)
 				throw new MailException("OAuth: no transport to reach the token endpoint.");
 

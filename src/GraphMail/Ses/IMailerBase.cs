@@ -10,7 +10,7 @@ namespace GraphMail
 	/// headers. ComposeMessage puts them on a body and splits the encoded message into the header
 	/// block GetHeaderBlock() and the body bytes.
 	/// </summary>
-	internal class IMailerBase : IAsyncEngine
+	internal class IMailerBase : EngineBase
 	{
 		private string bcc = "";
 		private string cc = "";

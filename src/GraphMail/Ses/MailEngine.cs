@@ -11,9 +11,9 @@ namespace GraphMail
 	/// properties live in a MailerCore, which composes the raw MIME message unless a prebuilt one
 	/// is given through the MIMEMessage setting.
 	/// </summary>
-	internal sealed class MailEngine : IEngineCredentials, IMailClient4, IMailClient2
+	internal sealed class MailEngine : IEngineCredentials, ISesEngineHost, IMailObject
 	{
-		private IMailClient4 host = null;
+		private ISesEngineHost host = null;
 		private object syncRoot;
 		private MailerCore composer;
 		private string mimeMessage = "";
@@ -24,7 +24,7 @@ namespace GraphMail
 
 		public MailEngine(object owner, object lockObj) : base(owner, lockObj)
 		{
-			host = owner as IMailClient4;
+			host = owner as ISesEngineHost;
 			syncRoot = lockObj;
 			NewComposer();
 			SetServiceNameQuiet("email");

@@ -48,7 +48,7 @@ namespace nsoftware.CloudMail {
 /// </remarks>
 [DefaultEvent("OnSSLStatus")]
 [LicenseProvider(typeof(AmazonsesExtraValues))]
-public class Amazonses : Component, IMailClient4, IMailClient2 {
+public class Amazonses : Component, ISesEngineHost, IMailObject {
 
   private MailEngine obj;
   private Object syncObj;
@@ -95,7 +95,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
       syncObj = new Object();
       obj = new MailEngine(this, syncObj);
       obj.SetProductName("CloudMail");
-      ((IEngineConfig) obj).SetBuildNumber("8669");
+      ((EngineRoot) obj).SetBuildNumber("8669");
       ((IEngineCredentials) obj).ResetAccessKeyId("");
       // These calls seed the defaults the designer attributes declare: empty strings for the
       // address and body fields, 0 for Importance and SSLProvider, and 60 for Timeout. The setter
@@ -240,7 +240,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public void FireError(int errorCode, string description) {
     if (OnError != null) {
       AmazonsesErrorEventArgs e = new AmazonsesErrorEventArgs();
-      e.Charset = ((IEngineConfig) obj).GetCharsetName();
+      e.Charset = ((EngineRoot) obj).GetCharsetName();
       e._ErrorCode = errorCode;
       e._Description = description;
 
@@ -275,7 +275,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public void FireIdentityList(string identity) {
     if (OnIdentityList != null) {
       AmazonsesIdentityListEventArgs e = new AmazonsesIdentityListEventArgs();
-      e.Charset = ((IEngineConfig) obj).GetCharsetName();
+      e.Charset = ((EngineRoot) obj).GetCharsetName();
       e._Identity = identity;
 
       try {
@@ -305,7 +305,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public void FireLog(int logLevel, string message, string logType) {
     if (OnLog != null) {
       AmazonsesLogEventArgs e = new AmazonsesLogEventArgs();
-      e.Charset = ((IEngineConfig) obj).GetCharsetName();
+      e.Charset = ((EngineRoot) obj).GetCharsetName();
       e._LogLevel = logLevel;
       e._Message = message;
       e._LogType = logType;
@@ -337,7 +337,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
     if (OnSSLServerAuthentication != null) {
       AmazonsesSSLServerAuthenticationEventArgs e = new AmazonsesSSLServerAuthenticationEventArgs();
-      e.Charset = ((IEngineConfig) obj).GetCharsetName();
+      e.Charset = ((EngineRoot) obj).GetCharsetName();
       e._CertEncodedB = certEncoded;
       e._CertSubject = certSubject;
       e._CertIssuer = certIssuer;
@@ -376,7 +376,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public void FireSSLStatus(string message) {
     if (OnSSLStatus != null) {
       AmazonsesSSLStatusEventArgs e = new AmazonsesSSLStatusEventArgs();
-      e.Charset = ((IEngineConfig) obj).GetCharsetName();
+      e.Charset = ((EngineRoot) obj).GetCharsetName();
       e._Message = message;
 
       try {
@@ -446,7 +446,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
     // The getter goes through IEngineConfig while the setter uses the engine's own KY overload.
     // The lock object used by InvokeEvent is syncObj, which was passed to the engine at
     // construction.
-    get {return ((IEngineConfig) obj).GetSyncRoot();}
+    get {return ((EngineRoot) obj).GetSyncRoot();}
     set {obj.SetSyncRoot(value);}
   }
 
@@ -1233,7 +1233,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
         try {
           // Read through IAsyncEngine but written with KK. The constructor seeds 60, and -1 is
           // documented as no timeout.
-          return ((IAsyncEngine) obj).GetOperationTimeout();
+          return ((EngineBase) obj).GetOperationTimeout();
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
@@ -1327,7 +1327,7 @@ public class Amazonses : Component, IMailClient4, IMailClient2 {
   public void DoEvents() {
     RTKCheck();
     try {
-      ((IAsyncEngine) obj).DoEvents();
+      ((EngineBase) obj).DoEvents();
     }
     catch(MailException e) { throw new CloudMailAmazonsesException(e); }
     

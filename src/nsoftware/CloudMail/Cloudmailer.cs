@@ -11,7 +11,7 @@ namespace nsoftware.CloudMail {
 	/// </summary>
 	[LicenseProvider(typeof(CloudmailerExtraValues))]
 	[DefaultEvent("OnSSLStatus")]
-	public class Cloudmailer : System.ComponentModel.Component, GraphMail.IMailClient3, GraphMail.IMailClient2 {
+	public class Cloudmailer : System.ComponentModel.Component, GraphMail.IEngineHost, GraphMail.IMailObject {
 
 		#region Events and Event Handlers
 
