@@ -8,8 +8,8 @@ using nsoftware.CloudMail;
 
 namespace GraphMail {
   internal class IEngineCredentials : HttpEngine {
-    protected internal TextResponseReader textReader;
-    protected internal XmlResponseReader xmlReader;
+    protected internal XmlReplyReader textReader;
+    protected internal JsonReplyReader xmlReader;
     bool disposed;
     bool isJsonResponse;
     protected internal bool signCustomRequests;
@@ -35,8 +35,8 @@ namespace GraphMail {
 
     public IEngineCredentials(object owner, object context) : base(owner, context) {
       if(owner is OwnerClient) ownerClient = (OwnerClient)owner;
-      textReader = new TextResponseReader(null, this);
-      xmlReader = new XmlResponseReader(null, this);
+      textReader = new XmlReplyReader(null, this);
+      xmlReader = new JsonReplyReader(null, this);
       this.signCustomRequests = true;
 
       disposed = false;

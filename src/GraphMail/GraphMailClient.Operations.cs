@@ -291,7 +291,7 @@ namespace GraphMail
 		public async Task SetAttachmentInStream(int index, AttachmentStream2 stream)
 		{
 			if (!(outgoingAttachments.Count > index)) throw new CloudMailException2(1301, "Error: Bad Message Attachments size.");
-			((MailAttachment2)outgoingAttachments[index]).SetInputStream(stream);
+			((MessageAttachment)outgoingAttachments[index]).SetInputStream(stream);
 		}
 
 		/// <summary>
@@ -532,7 +532,7 @@ namespace GraphMail
 		{
 			for (int i = 0; i < attachments.Count; i++)
 			{
-				if (((MailAttachment2)attachments[i]).GetId().Equals(attachmentId))
+				if (((MessageAttachment)attachments[i]).GetId().Equals(attachmentId))
 				{
 					attachments.RemoveAt(i);
 					break;

@@ -188,7 +188,7 @@ return oauthClient.GetConfig();
 public void SetOutgoingAttachmentStream(int index, AttachmentStream stream) {
 // The index must be below the number of outgoing attachments. Otherwise error 1301 is thrown.
 if (outgoingAttachments.Count <= index) throw new MailException(1301, "Error: Bad Message Attachments size.");
-((MailAttachment2)outgoingAttachments[index]).SetInputStream(stream);
+((MessageAttachment)outgoingAttachments[index]).SetInputStream(stream);
 }
 public override void SetAccessToken(String value) {
 accessToken = value;
@@ -390,7 +390,7 @@ listItemAttachments = query.GetBoolValue();
 else if ((query.IsNamed("ItemAttachmentFrom") || query.IsNamed("ItemAttachmentCc") || query.IsNamed("ItemAttachmentSentDate") || query.IsNamed("ItemAttachmentSubject") || query.IsNamed("ItemAttachmentTo")) && query.IsRead()) {
 int itemIndex = query.GetIndexNumber();
 if (itemIndex < 0 || itemIndex >= attachments.Count) return "";
-MailAttachment2 itemAttachment = (MailAttachment2)attachments[itemIndex];
+MessageAttachment itemAttachment = (MessageAttachment)attachments[itemIndex];
 // The ItemAttachment properties only apply to item attachments. Any other type throws instead of
 // returning an empty string.
 if (!itemAttachment.GetODataType().Equals("#microsoft.graph.itemAttachment")) throw new MailException("Error: attachemnt type is " + itemAttachment.GetODataType());
@@ -405,7 +405,7 @@ if (query.IsNamed("ItemAttachmentTo")) return itemAttachment.GetItemMessage().Ge
 else if (query.IsNamed("AttachmentJSON") && query.IsRead()) {
 int jsonIndex = query.GetIndexNumber();
 if (jsonIndex < 0 || jsonIndex >= attachments.Count) return "";
-return ((MailAttachment2)attachments[jsonIndex]).GetJson();
+return ((MessageAttachment)attachments[jsonIndex]).GetJson();
 }
 else {
 return base.GetProperty(query);
@@ -496,12 +496,12 @@ ExecuteRequest(13);
 public void AddFileAttachment(String messageId, String name, String localFile) {
 FileHandle file = null;
 long size = 0;
-MailAttachment2 attachment = null;
+MessageAttachment attachment = null;
 if (MailUtils.IsNullOrEmpty(messageId)) throw new MailException(1301, "Error: The message id cannot be null.");
 // A local path wins over anything else. Without one, the first outgoing attachment is used, and
 // its source is tried in order: stream, then file path, then bytes.
 if (localFile.Length > 0) {
-attachment = new MailAttachment2();
+attachment = new MessageAttachment();
 attachment.SetODataType("#microsoft.graph.fileAttachment");
 attachment.SetName(name);
 attachment.SetLocalFile(localFile);
@@ -511,7 +511,7 @@ attachment.SetSourceKind(2);
 }
 else {
 if (outgoingAttachments.Count == 0) throw new MailException(1301, "Error: The local file and attachment is null.");
-attachment = (MailAttachment2)outgoingAttachments[0];
+attachment = (MessageAttachment)outgoingAttachments[0];
 if (attachment.GetInputStream() != null) {
 try {
 // If reading the stream size fails, the size stays 0 and the file path and then the bytes are
@@ -571,7 +571,7 @@ ExecuteRequest(13);
 }
 }
 
-MailAttachment2 itemAttachment = new MailAttachment2();
+MessageAttachment itemAttachment = new MessageAttachment();
 itemAttachment.SetODataType("#microsoft.graph.itemAttachment");
 itemAttachment.SetItemMessageId(itemMessageId);
 itemAttachment.SetItemJson(itemJson);
@@ -714,7 +714,7 @@ if (MailUtils.IsNullOrEmpty(searchKey)) throw new MailException(1301, "Error: Th
 BuildRequestUrl(36, "", searchKey, selectProperties);
 ExecuteRequest(36);
 }
-public void UploadLargeAttachment(String messageId, MailAttachment2 attachment) {
+public void UploadLargeAttachment(String messageId, MessageAttachment attachment) {
 BuildRequestUrl(39, messageId);
 ExecuteRequest(39, attachment);
 }
@@ -1086,14 +1086,14 @@ responseJson.MoveTo("/json/value");
 // Each listing call replaces the attachment list. Message listings, by contrast, add to theirs.
 JsonNode attachmentNode = responseJson.GetCurrent().GetFirstChild();
 while (attachmentNode != null) {
-MailAttachment2 listedAttachment = ParseAttachment(attachmentNode);
+MessageAttachment listedAttachment = ParseAttachment(attachmentNode);
 attachments.Add(listedAttachment);
 attachmentNode = attachmentNode.GetNextSibling();
 FireAttachmentList(listedAttachment.GetId(), listedAttachment.GetName(), listedAttachment.GetContentType(), listedAttachment.GetContentLocation(), listedAttachment.GetContentBytes(), listedAttachment.GetContentId(), listedAttachment.GetLastModifiedDateTime(), listedAttachment.IsInline(), listedAttachment.GetSize());
 }
 break;
 case 14:
-MailAttachment2 newAttachment = (MailAttachment2)arg1;
+MessageAttachment newAttachment = (MessageAttachment)arg1;
 String contentBytes = "";
 int sourceType = newAttachment.GetSourceKind();
 // Source kind 1 reads the stream to its end in 4096-byte blocks. An IOException stops the request,
@@ -1120,7 +1120,7 @@ else if (sourceType == 3) {
 contentBytes = MailUtils.Base64Encode(newAttachment.GetContentBytes());
 }
 else {
-contentBytes = MailUtils.Base64Encode(Base64Helper.Read(newAttachment.GetLocalFile()));
+contentBytes = MailUtils.Base64Encode(FileBytes.Read(newAttachment.GetLocalFile()));
 }
 
 requestJson.Reset();
@@ -1193,7 +1193,7 @@ case 15:
 Send(1);
 ParseResponse();
 responseJson.MoveTo("/json");
-MailAttachment2 fetchedAttachment = ParseAttachment(responseJson.GetCurrent());
+MessageAttachment fetchedAttachment = ParseAttachment(responseJson.GetCurrent());
 RemoveAttachment(fetchedAttachment.GetId());
 attachments.Insert(0, fetchedAttachment);
 break;
@@ -1430,7 +1430,7 @@ ParseResponse();
 break;
 case 39:
 int offset = 0;
-MailAttachment2 uploadAttachment = (MailAttachment2)arg1;
+MessageAttachment uploadAttachment = (MessageAttachment)arg1;
 requestJson.Reset();
 requestJson.StartObject();
 requestJson.WriteName("AttachmentItem");
@@ -1714,8 +1714,8 @@ if (message.IsChanged(name)) {
 WriteAddressProperty(json, name, value, true, asArray);
 }
 }
-private MailAttachment2 ParseAttachment(JsonNode node) {
-MailAttachment2 attachment = new MailAttachment2();
+private MessageAttachment ParseAttachment(JsonNode node) {
+MessageAttachment attachment = new MessageAttachment();
 // The raw JSON text of the node is kept on the attachment so the AttachmentJSON property can
 // return it.
 attachment.SetJson(MailUtils.SubstringRange(responseJson.GetSource(), node.start, node.end));
@@ -2022,7 +2022,7 @@ requestJson.StartArray();
 // Every outgoing attachment is base64-encoded inline, so large files make the send request equally
 // large.
 for (int i = 0; i < outgoingAttachments.Count; i++) {
-MailAttachment2 attachment = (MailAttachment2)outgoingAttachments[i];
+MessageAttachment attachment = (MessageAttachment)outgoingAttachments[i];
 AttachmentStream stream = null;
 // A missing content type is taken from the name if there is one, and otherwise set to text/plain.
 if (attachment.GetContentType().Length == 0) {
@@ -2164,7 +2164,7 @@ else return "";
 }
 private void RemoveAttachment(String attachmentId) {
 for (int i = 0; i < attachments.Count; i++) {
-MailAttachment2 attachment = (MailAttachment2)attachments[i];
+MessageAttachment attachment = (MessageAttachment)attachments[i];
 if (attachment.GetId().Equals(attachmentId)) {
 attachments.RemoveAt(i);
 break;

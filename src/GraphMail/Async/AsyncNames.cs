@@ -93,7 +93,7 @@ namespace GraphMail
 		/// <summary>
 		/// The bytes of a file.
 		/// </summary>
-		public static byte[] ReadAllBytes(string path) { return Base64Helper.Read(path); }
+		public static byte[] ReadAllBytes(string path) { return FileBytes.Read(path); }
 	}
 
 	internal static class MachineIdentity

@@ -170,7 +170,7 @@ namespace GraphMail
 		public Task EncodeAsync() { Encode(); return Task.CompletedTask; }
 	}
 
-	internal sealed class AsyncXmlReplyReader : TextResponseReader
+	internal sealed class AsyncXmlReplyReader : XmlReplyReader
 	{
 		public AsyncXmlReplyReader(object owner, object context) : base(owner, context)
 		{
@@ -182,7 +182,7 @@ namespace GraphMail
 	/// <summary>
 	/// The JSON reader of the Amazon replies.
 	/// </summary>
-	internal sealed class AsyncJsonReplyReader : XmlResponseReader
+	internal sealed class AsyncJsonReplyReader : JsonReplyReader
 	{
 		public AsyncJsonReplyReader(object owner, object context) : base(owner, context)
 		{

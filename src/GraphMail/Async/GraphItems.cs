@@ -6,7 +6,7 @@ namespace GraphMail
 	/// A Graph attachment as the async engine reads it: the sync record, with its stream as an
 	/// async stream.
 	/// </summary>
-	internal class Attachment : MailAttachment2
+	internal class Attachment : MessageAttachment
 	{
 		/// <summary>
 		/// An outgoing attachment of MessageAttachments under the async names: itself when it is
@@ -14,9 +14,9 @@ namespace GraphMail
 		/// </summary>
 		public static Attachment From(object item)
 		{
-			MailAttachment2 source = (MailAttachment2)item;
+			MessageAttachment source = (MessageAttachment)item;
 			if (source is Attachment) return (Attachment)source;
-			MailAttachment2 copy = new Attachment();
+			MessageAttachment copy = new Attachment();
 			copy.SetId(source.GetId());
 			copy.SetName(source.GetName());
 			copy.SetContentType(source.GetContentType());

@@ -170,7 +170,7 @@ namespace GraphMail
 		}
 	}
 
-	internal static class Base64Helper
+	internal static class FileBytes
 	{
 		/// <summary>
 		/// Reads a file's bytes (the caller encodes them); no path gives no bytes.

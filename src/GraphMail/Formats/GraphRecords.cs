@@ -8,7 +8,7 @@ namespace GraphMail
 	/// a stream, a local file or bytes (the source kind GetSourceKind(): 1, 2 or 3). Strings
 	/// default to "".
 	/// </summary>
-	internal class MailAttachment2 : CopyableBase
+	internal class MessageAttachment : CopyableBase
 	{
 		private string id = "";
 		private string name = "";
@@ -28,7 +28,7 @@ namespace GraphMail
 		private MailMessage itemMessage = null;
 		private string rawJson = "";
 
-		public MailAttachment2()
+		public MessageAttachment()
 		{
 		}
 

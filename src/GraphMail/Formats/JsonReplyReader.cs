@@ -6,9 +6,9 @@ namespace GraphMail
 	/// The reader the Amazon engine feeds JSON responses to. Paths are those of JsonDocument: the
 	/// root is "json" and "list[n]/field" takes the n-th (1-based) element of the array "list".
 	/// </summary>
-	internal class XmlResponseReader : JsonDocument
+	internal class JsonReplyReader : JsonDocument
 	{
-		public XmlResponseReader(object owner, object context) : base(owner, context)
+		public JsonReplyReader(object owner, object context) : base(owner, context)
 		{
 		}
 

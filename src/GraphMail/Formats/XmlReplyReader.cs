@@ -10,12 +10,12 @@ namespace GraphMail
 	/// element's local name (namespaces are ignored), "name[n]" is the n-th (1-based) child
 	/// element of that name, "[n]" the n-th child element, and ".." the parent.
 	/// </summary>
-	internal class TextResponseReader
+	internal class XmlReplyReader
 	{
 		private XmlDocument document = null;
 		private XmlNode current = null;
 
-		public TextResponseReader(object owner, object context)
+		public XmlReplyReader(object owner, object context)
 		{
 		}
 

@@ -222,7 +222,7 @@ namespace nsoftware.CloudMail {
     }
 
     internal override OLAttachment Wrap(object o) {
-      return new OLAttachment((GraphMail.MailAttachment2)o);
+      return new OLAttachment((GraphMail.MessageAttachment)o);
     }
 
     internal override object Unwrap(OLAttachment value) {

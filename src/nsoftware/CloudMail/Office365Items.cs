@@ -11,17 +11,17 @@ namespace nsoftware.CloudMail {
   /// </summary>
   [TypeConverter(typeof(ExpandableObjectConverter))]
   public class OLAttachment : ICloneable {
-    private MailAttachment2 obj = null;
+    private MessageAttachment obj = null;
 
     public OLAttachment() {
-      obj = new MailAttachment2();
+      obj = new MessageAttachment();
     }
 
-    internal OLAttachment(MailAttachment2 obj) {
+    internal OLAttachment(MessageAttachment obj) {
       this.obj = obj;
     }
 
-    internal MailAttachment2 Unwrap() {
+    internal MessageAttachment Unwrap() {
       return obj;
     }
 
@@ -97,7 +97,7 @@ namespace nsoftware.CloudMail {
     }
 
     public Object Clone() {
-      return new OLAttachment((MailAttachment2)obj.Clone());
+      return new OLAttachment((MessageAttachment)obj.Clone());
     }
   }
 
