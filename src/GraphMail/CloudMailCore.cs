@@ -7,7 +7,7 @@ using nsoftware.CloudMail;
 #pragma warning disable 1591
 
 namespace GraphMail {
-  internal class IEngineCredentials : HttpEngine {
+  internal class AmazonClient : HttpEngine {
     protected internal XmlReplyReader textReader;
     protected internal JsonReplyReader xmlReader;
     bool disposed;
@@ -33,7 +33,7 @@ namespace GraphMail {
     ParamList queryNames = new ParamList();
     ParamList queryValues = new ParamList();
 
-    public IEngineCredentials(object owner, object context) : base(owner, context) {
+    public AmazonClient(object owner, object context) : base(owner, context) {
       if(owner is OwnerClient) ownerClient = (OwnerClient)owner;
       textReader = new XmlReplyReader(null, this);
       xmlReader = new JsonReplyReader(null, this);

@@ -134,7 +134,7 @@ namespace GraphMail
 			this.messageIndex = index;
 			this.headers.Clear();
 			this.parts.Clear();
-			MessageSummary message = (MessageSummary)this.messages[this.messageIndex];
+			GmailMessageRecord message = (GmailMessageRecord)this.messages[this.messageIndex];
 			if (message.GetParts() != null && message.GetParts().Count > 0)
 				this.parts.AddRange(message.GetParts());
 			if (message.GetHeaders() != null && message.GetHeaders().Count > 0)
@@ -508,7 +508,7 @@ namespace GraphMail
 					for (int index = 0; index < this.messages.Count; index++)
 					{
 						this.currentListIndex = index;
-						MessageSummary message = (MessageSummary)this.messages[index];
+						GmailMessageRecord message = (GmailMessageRecord)this.messages[index];
 						kind = 3;
 						BuildRequestUrl(kind, message.GetId());
 						ProcessRequest(kind, message.GetId());
@@ -807,7 +807,7 @@ namespace GraphMail
 					JsonNode node = this.responseJson.GetCurrent().GetFirstChild();
 					while (node != null)
 					{
-						MessageSummary message;
+						GmailMessageRecord message;
 						if (kind == 1)
 						{
 							message = ParseMessage(node.GetChild("message"));
@@ -848,7 +848,7 @@ namespace GraphMail
 				case 3:
 				case 4:
 				{
-					MessageSummary message;
+					GmailMessageRecord message;
 					// Unless responseType is 4, an error with code 151 from the request ends this
 					// case quietly, leaving the list and events as they were. With type 4 every
 					// error is rethrown.
@@ -933,7 +933,7 @@ namespace GraphMail
 					JsonNode node = this.responseJson.GetCurrent();
 					while (node != null)
 					{
-						MessageSummary message = ParseMessage(node);
+						GmailMessageRecord message = ParseMessage(node);
 						this.messages.Add(message);
 						node = node.GetNextSibling();
 						FireMessageInfo(message.GetId(), message.GetThreadId(), message.GetHistoryId(), message.GetInternalDate(), message.GetSubject(), message.GetLabels(), message.GetFrom(), message.GetSentTo(), message.GetCc(), message.GetBcc(), message.GetSnippet(), message.GetSize());
@@ -1087,9 +1087,9 @@ namespace GraphMail
 			this.responseJson.ParseInput();
 		}
 
-		private AttachmentInfo ParsePart(JsonNode partNode)
+		private GmailPartRecord ParsePart(JsonNode partNode)
 		{
-			AttachmentInfo part = new AttachmentInfo();
+			GmailPartRecord part = new GmailPartRecord();
 			for (JsonNode child = partNode.GetFirstChild(); child != null; child = child.GetNextSibling())
 			{
 				string name = child.GetName();
@@ -1149,9 +1149,9 @@ namespace GraphMail
 		/// sizeEstimate to Priority, labelIds to ReplyTo. Other code reads the id back through
 		/// GetSubject, so this mapping must stay consistent everywhere.
 		/// </summary>
-		private MessageSummary ParseMessage(JsonNode messageNode)
+		private GmailMessageRecord ParseMessage(JsonNode messageNode)
 		{
-			MessageSummary message = new MessageSummary();
+			GmailMessageRecord message = new GmailMessageRecord();
 			this.rawBuffer.Clear();
 			for (JsonNode child = messageNode.GetFirstChild(); child != null; child = child.GetNextSibling())
 			{
@@ -1197,9 +1197,9 @@ namespace GraphMail
 							string labelName = ((JsonNode)labelNodes[index]).GetText();
 							for (int labelIndex = 0; labelIndex < this.labels.Count; labelIndex++)
 							{
-								if (MailUtils.EqualsIgnoreCase(labelName, ((LoginCredentials)this.labels[labelIndex]).GetName()))
+								if (MailUtils.EqualsIgnoreCase(labelName, ((NameValueRecord)this.labels[labelIndex]).GetName()))
 								{
-									labelName = ((LoginCredentials)this.labels[labelIndex]).GetValue();
+									labelName = ((NameValueRecord)this.labels[labelIndex]).GetValue();
 									break;
 								}
 							}
@@ -1242,7 +1242,7 @@ namespace GraphMail
 							message.SetBcc(headerValue);
 						// Headers and labels reuse LoginCredentials as a name/value pair: UserName
 						// holds the name or id, Password holds the value or display name.
-						LoginCredentials header = new LoginCredentials();
+						NameValueRecord header = new NameValueRecord();
 						header.SetName(headerName);
 						header.SetValue(headerValue);
 						this.headers.Add(header);
@@ -1262,9 +1262,9 @@ namespace GraphMail
 			return message;
 		}
 
-		private LoginCredentials ParseLabel(JsonNode labelNode)
+		private NameValueRecord ParseLabel(JsonNode labelNode)
 		{
-			LoginCredentials label = new LoginCredentials();
+			NameValueRecord label = new NameValueRecord();
 			for (JsonNode child = labelNode.GetFirstChild(); child != null; child = child.GetNextSibling())
 			{
 				string name = child.GetName();
@@ -1307,7 +1307,7 @@ namespace GraphMail
 			for (int index = 0; index < partsNode.GetChildCount(); index++)
 			{
 				JsonNode partNode = partsNode.GetChild(index);
-				AttachmentInfo part = ParsePart(partNode);
+				GmailPartRecord part = ParsePart(partNode);
 				this.parts.Add(part);
 				FireMessagePart(part.GetPartId(), part.GetAttachmentId(), part.GetFileName(), part.GetContentType(), part.GetSize(), part.GetData());
 				JsonNode subParts = partNode.GetChild("parts");
@@ -1318,7 +1318,7 @@ namespace GraphMail
 
 		private void ParseSinglePart(JsonNode messageNode)
 		{
-			AttachmentInfo part = new AttachmentInfo();
+			GmailPartRecord part = new GmailPartRecord();
 			JsonNode payload = messageNode.GetChild("payload");
 			part.SetFileName(payload.GetChild("filename").GetText());
 			part.SetContentType(payload.GetChild("mimeType").GetText());
@@ -1491,10 +1491,10 @@ namespace GraphMail
 				bool found = false;
 				for (int labelIndex = 0; labelIndex < this.labels.Count; labelIndex++)
 				{
-					string labelName = ((LoginCredentials)this.labels[labelIndex]).GetValue();
+					string labelName = ((NameValueRecord)this.labels[labelIndex]).GetValue();
 					if (MailUtils.EqualsIgnoreCase(labelName, names[index]))
 					{
-						builder.Append("\"").Append(((LoginCredentials)this.labels[labelIndex]).GetName()).Append("\"");
+						builder.Append("\"").Append(((NameValueRecord)this.labels[labelIndex]).GetName()).Append("\"");
 						found = true;
 						break;
 					}
@@ -1528,7 +1528,7 @@ namespace GraphMail
 		{
 			for (int index = 0; index < this.messages.Count; index++)
 			{
-				MessageSummary message = (MessageSummary)this.messages[index];
+				GmailMessageRecord message = (GmailMessageRecord)this.messages[index];
 				if (message.GetId().Equals(messageId))
 				{
 					this.messages.Remove(message);

@@ -100,7 +100,7 @@ namespace GraphMail
 		private CertificateHandle sslAcceptServerCert;
 		private CertificateHandle sslCert;
 		private int sslProvider;
-		private MessageFields account = new MessageFields();
+		private MailerAccount account = new MailerAccount();
 		private int serviceProvider = ProviderAmazonSes;
 		private IEngineHost host = null;
 		private TextBuffer mimeBuffer = new TextBuffer();
@@ -167,7 +167,7 @@ namespace GraphMail
 
 		public string GetBcc()
 		{
-			return ((IMailerBase)mailer).GetBcc();
+			return ((MailerBase)mailer).GetBcc();
 		}
 		public string GetCc()
 		{
@@ -199,7 +199,7 @@ namespace GraphMail
 		}
 		public string GetReplyTo()
 		{
-			return ((IMailerBase)mailer).GetReplyTo();
+			return ((MailerBase)mailer).GetReplyTo();
 		}
 		public string GetSendTo()
 		{
@@ -212,7 +212,7 @@ namespace GraphMail
 
 		public void SetBcc(string value)
 		{
-			((IMailerBase)mailer).SetBcc(value);
+			((MailerBase)mailer).SetBcc(value);
 		}
 		public void SetCc(string value)
 		{
@@ -333,11 +333,11 @@ namespace GraphMail
 			sslProvider = value;
 		}
 
-		public MessageFields GetAccount()
+		public MailerAccount GetAccount()
 		{
 			return account;
 		}
-		public void SetAccount(MessageFields value)
+		public void SetAccount(MailerAccount value)
 		{
 			account = value;
 		}
@@ -808,7 +808,7 @@ namespace GraphMail
 				{
 					if (mailEngine == null)
 					{
-						SmtpEventForwarder forwarder = new SmtpEventForwarder(this);
+						SesEventForwarder forwarder = new SesEventForwarder(this);
 						mailEngine = new MailEngine(forwarder, syncLock);
 					}
 
@@ -818,7 +818,7 @@ namespace GraphMail
 				{
 					if (gmailClient == null)
 					{
-						PopEventForwarder forwarder = new PopEventForwarder(this);
+						GmailEventForwarder forwarder = new GmailEventForwarder(this);
 						gmailClient = new GmailClient(forwarder, syncLock);
 					}
 
@@ -828,7 +828,7 @@ namespace GraphMail
 				{
 					if (graphClient == null)
 					{
-						ImapEventForwarder forwarder = new ImapEventForwarder(this);
+						Office365EventForwarder forwarder = new Office365EventForwarder(this);
 						graphClient = new MailGraphClient(forwarder, syncLock);
 					}
 
@@ -852,7 +852,7 @@ namespace GraphMail
 					mailEngine.SetSslCert(sslCert);
 					mailEngine.SetSslAcceptServerCert(sslAcceptServerCert);
 					mailEngine.SetSslProvider(sslProvider);
-					((IEngineCredentials)mailEngine).ResetAccessKeyId(account.GetAccessKey());
+					((AmazonClient)mailEngine).ResetAccessKeyId(account.GetAccessKey());
 					mailEngine.ResetSecretKey(account.GetSecretKey());
 					mailEngine.SetProxy(proxy);
 					mailEngine.SetFirewall(firewall);
@@ -898,7 +898,7 @@ namespace GraphMail
 			mailer.BuildBody();
 			mailer.AddHeaders();
 
-			msg.Append(((IMailerBase)mailer).GetHeaderBlock());
+			msg.Append(((MailerBase)mailer).GetHeaderBlock());
 			msg.Append("\r\n");
 			msg.AppendRawBytes(mailer.GetBodyBytes());
 
@@ -971,13 +971,13 @@ namespace GraphMail
 	/// Passes the Amazon SES engine's log and security events to the owning MailService; the identity
 	/// list event is ignored.
 	/// </summary>
-	internal sealed class SmtpEventForwarder : ISesEngineHost, IMailObject
+	internal sealed class SesEventForwarder : ISesEngineHost, IMailObject
 	{
 		protected internal MailService owner; // parent class instance
 
 		internal static byte[] sharedBuffer;
 
-		public SmtpEventForwarder(MailService value)
+		public SesEventForwarder(MailService value)
 		{
 			owner = value;
 		}
@@ -1007,11 +1007,11 @@ namespace GraphMail
 	/// Passes the Gmail client's log and security events to the owner; transfer and message events
 	/// are ignored.
 	/// </summary>
-	internal sealed class PopEventForwarder : IGmailEngineHost, IMailObject
+	internal sealed class GmailEventForwarder : IGmailEngineHost, IMailObject
 	{
 		protected internal MailService owner; // parent class instance
 
-		public PopEventForwarder(MailService value)
+		public GmailEventForwarder(MailService value)
 		{
 			owner = value;
 		}
@@ -1054,11 +1054,11 @@ namespace GraphMail
 	/// Passes the Graph client's log and security events to the owner; list and transfer events are
 	/// ignored.
 	/// </summary>
-	internal sealed class ImapEventForwarder : IGraphEngineHost, IMailObject
+	internal sealed class Office365EventForwarder : IGraphEngineHost, IMailObject
 	{
 		protected internal MailService owner; // parent class instance
 
-		public ImapEventForwarder(MailService value)
+		public Office365EventForwarder(MailService value)
 		{
 			owner = value;
 		}
@@ -1100,7 +1100,7 @@ namespace GraphMail
 		}
 	}
 
-	internal sealed class MessageFields : DataRecord
+	internal sealed class MailerAccount : DataRecord
 	{
 		private string accessKey = "";
 		private string secretKey = "";
@@ -1140,7 +1140,7 @@ namespace GraphMail
 		}
 	}
 
-	internal sealed class LoginCredentials : DataRecord
+	internal sealed class NameValueRecord : DataRecord
 	{
 		private string name;
 		private string valueText;
@@ -1164,7 +1164,7 @@ namespace GraphMail
 		}
 	}
 
-	internal sealed class MessageSummary : DataRecord
+	internal sealed class GmailMessageRecord : DataRecord
 	{
 		private string id;
 		private string threadId;
@@ -1302,7 +1302,7 @@ namespace GraphMail
 		}
 	}
 
-	internal sealed class AttachmentInfo : DataRecord
+	internal sealed class GmailPartRecord : DataRecord
 	{
 		private string partId;
 		private string attachmentId;

@@ -10,7 +10,7 @@ namespace GraphMail
 	/// headers. ComposeMessage puts them on a body and splits the encoded message into the header
 	/// block GetHeaderBlock() and the body bytes.
 	/// </summary>
-	internal class IMailerBase : EngineBase
+	internal class MailerBase : EngineBase
 	{
 		private string bcc = "";
 		private string cc = "";
@@ -27,7 +27,7 @@ namespace GraphMail
 		private string headerBlock = "";
 		protected internal byte[] bodyBytes = new byte[0];
 
-		public IMailerBase(object syncRoot) : base(syncRoot)
+		public MailerBase(object syncRoot) : base(syncRoot)
 		{
 		}
 

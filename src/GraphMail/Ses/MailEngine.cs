@@ -11,7 +11,7 @@ namespace GraphMail
 	/// properties live in a MailerCore, which composes the raw MIME message unless a prebuilt one
 	/// is given through the MIMEMessage setting.
 	/// </summary>
-	internal sealed class MailEngine : IEngineCredentials, ISesEngineHost, IMailObject
+	internal sealed class MailEngine : AmazonClient, ISesEngineHost, IMailObject
 	{
 		private ISesEngineHost host = null;
 		private object syncRoot;
@@ -51,11 +51,11 @@ namespace GraphMail
 		// BCc
 		public string GetBcc()
 		{
-			return ((IMailerBase)composer).GetBcc();
+			return ((MailerBase)composer).GetBcc();
 		}
 		public void SetBcc(string value)
 		{
-			((IMailerBase)composer).SetBcc(value);
+			((MailerBase)composer).SetBcc(value);
 		}
 
 		// Cc
@@ -141,7 +141,7 @@ namespace GraphMail
 		// ReplyTo
 		public string GetReplyTo()
 		{
-			return ((IMailerBase)composer).GetReplyTo();
+			return ((MailerBase)composer).GetReplyTo();
 		}
 		public void SetReplyTo(string value)
 		{
@@ -280,7 +280,7 @@ namespace GraphMail
 			{
 				composer.BuildBody();
 				composer.AddHeaders();
-				byte[] head = Encoding.ASCII.GetBytes(((IMailerBase)composer).GetHeaderBlock() + "\r\n");
+				byte[] head = Encoding.ASCII.GetBytes(((MailerBase)composer).GetHeaderBlock() + "\r\n");
 				byte[] body = composer.GetBodyBytes();
 				raw = new byte[head.Length + body.Length];
 				head.CopyTo(raw, 0);
@@ -311,7 +311,7 @@ namespace GraphMail
 		private static void AddDestinations(ArrayList destinations, string addresses)
 		{
 			MK.InternetAddressList list = new MK.InternetAddressList();
-			IMailerBase.AddAddresses(list, addresses);
+			MailerBase.AddAddresses(list, addresses);
 			foreach (MK.MailboxAddress mailbox in list.Mailboxes)
 			{
 				destinations.Add(mailbox.Address);

@@ -11,7 +11,7 @@ namespace GraphMail
 	/// the body, AddHeaders() puts the headers on it; then GetHeaderBlock() and GetBodyBytes() give the
 	/// header block and the body.
 	/// </summary>
-	internal sealed class MailerCore : IMailerBase
+	internal sealed class MailerCore : MailerBase
 	{
 		private string messageHtml = "";
 		private string messageText = "";

@@ -96,7 +96,7 @@ public class Amazonses : Component, ISesEngineHost, IMailObject {
       obj = new MailEngine(this, syncObj);
       obj.SetProductName("CloudMail");
       ((EngineRoot) obj).SetBuildNumber("8669");
-      ((IEngineCredentials) obj).ResetAccessKeyId("");
+      ((AmazonClient) obj).ResetAccessKeyId("");
       // These calls seed the defaults the designer attributes declare: empty strings for the
       // address and body fields, 0 for Importance and SSLProvider, and 60 for Timeout. The setter
       // mapping is BCc=A, Cc=k, DeliveryNotificationTo=q, From=xZ, MessageHTML=G, MessageText=c,
@@ -467,14 +467,14 @@ public class Amazonses : Component, ISesEngineHost, IMailObject {
   public string AccessKey {
     get{
         try {
-          return ((IEngineCredentials) obj).GetAccessKeyId();
+          return ((AmazonClient) obj).GetAccessKeyId();
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
     }
     set{
         try {
-          ((IEngineCredentials) obj).ResetAccessKeyId(value);
+          ((AmazonClient) obj).ResetAccessKeyId(value);
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       

@@ -412,7 +412,7 @@ namespace nsoftware.CloudMail {
 		public CloudMailerAccount Account {
 			get {
 				try {
-					GraphMail.MessageFields fields = m_cloudmailer.GetAccount();
+					GraphMail.MailerAccount fields = m_cloudmailer.GetAccount();
 					// Each read builds a new wrapper around the engine's current object. A null
 					// from the engine stays null.
 					return fields == null ? null : new CloudMailerAccount(fields);

@@ -10,17 +10,17 @@ namespace nsoftware.CloudMail {
   /// </summary>
   [TypeConverter(typeof(ExpandableObjectConverter))]
   public class GLMessageInfo : ICloneable {
-    private MessageSummary obj = null;
+    private GmailMessageRecord obj = null;
 
     public GLMessageInfo() {
-      obj = new MessageSummary();
+      obj = new GmailMessageRecord();
     }
 
-    internal GLMessageInfo(MessageSummary obj) {
+    internal GLMessageInfo(GmailMessageRecord obj) {
       this.obj = obj;
     }
 
-    internal MessageSummary Unwrap() {
+    internal GmailMessageRecord Unwrap() {
       return obj;
     }
 
@@ -91,7 +91,7 @@ namespace nsoftware.CloudMail {
     }
 
     public Object Clone() {
-      MessageSummary copy = new MessageSummary();
+      GmailMessageRecord copy = new GmailMessageRecord();
       copy.SetId(obj.GetId());
       copy.SetThreadId(obj.GetThreadId());
       copy.SetHistoryId(obj.GetHistoryId());
@@ -115,17 +115,17 @@ namespace nsoftware.CloudMail {
   /// </summary>
   [TypeConverter(typeof(ExpandableObjectConverter))]
   public class GLMessageHeader : ICloneable {
-    private LoginCredentials obj = null;
+    private NameValueRecord obj = null;
 
     public GLMessageHeader() {
-      obj = new LoginCredentials();
+      obj = new NameValueRecord();
     }
 
-    internal GLMessageHeader(LoginCredentials obj) {
+    internal GLMessageHeader(NameValueRecord obj) {
       this.obj = obj;
     }
 
-    internal LoginCredentials Unwrap() {
+    internal NameValueRecord Unwrap() {
       return obj;
     }
 
@@ -140,7 +140,7 @@ namespace nsoftware.CloudMail {
     }
 
     public Object Clone() {
-      LoginCredentials copy = new LoginCredentials();
+      NameValueRecord copy = new NameValueRecord();
       copy.SetName(obj.GetName());
       copy.SetValue(obj.GetValue());
       return new GLMessageHeader(copy);
@@ -152,13 +152,13 @@ namespace nsoftware.CloudMail {
   /// </summary>
   [TypeConverter(typeof(ExpandableObjectConverter))]
   public class GLMessagePart : ICloneable {
-    private AttachmentInfo obj = null;
+    private GmailPartRecord obj = null;
 
-    internal GLMessagePart(AttachmentInfo obj) {
+    internal GLMessagePart(GmailPartRecord obj) {
       this.obj = obj;
     }
 
-    internal AttachmentInfo Unwrap() {
+    internal GmailPartRecord Unwrap() {
       return obj;
     }
 
@@ -196,7 +196,7 @@ namespace nsoftware.CloudMail {
     }
 
     public Object Clone() {
-      AttachmentInfo copy = new AttachmentInfo();
+      GmailPartRecord copy = new GmailPartRecord();
       copy.SetPartId(obj.GetPartId());
       copy.SetAttachmentId(obj.GetAttachmentId());
       copy.SetFileName(obj.GetFileName());

@@ -171,7 +171,7 @@ namespace nsoftware.CloudMail {
     }
 
     internal override GLMessageInfo Wrap(object o) {
-      return new GLMessageInfo((GraphMail.MessageSummary)o);
+      return new GLMessageInfo((GraphMail.GmailMessageRecord)o);
     }
 
     internal override object Unwrap(GLMessageInfo value) {
@@ -188,7 +188,7 @@ namespace nsoftware.CloudMail {
     }
 
     internal override GLMessageHeader Wrap(object o) {
-      return new GLMessageHeader((GraphMail.LoginCredentials)o);
+      return new GLMessageHeader((GraphMail.NameValueRecord)o);
     }
 
     internal override object Unwrap(GLMessageHeader value) {
@@ -205,7 +205,7 @@ namespace nsoftware.CloudMail {
     }
 
     internal override GLMessagePart Wrap(object o) {
-      return new GLMessagePart((GraphMail.AttachmentInfo)o);
+      return new GLMessagePart((GraphMail.GmailPartRecord)o);
     }
 
     internal override object Unwrap(GLMessagePart value) {

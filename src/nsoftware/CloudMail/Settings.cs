@@ -429,17 +429,17 @@ namespace nsoftware.CloudMail {
   /// </summary>
   [TypeConverter(typeof(ExpandableObjectConverter))]
   public class CloudMailerAccount {
-    private MessageFields obj = null;
+    private MailerAccount obj = null;
 
     public CloudMailerAccount() {
-      obj = new MessageFields();
+      obj = new MailerAccount();
     }
 
-    internal CloudMailerAccount(MessageFields obj) {
+    internal CloudMailerAccount(MailerAccount obj) {
       this.obj = obj;
     }
 
-    internal MessageFields Unwrap() {
+    internal MailerAccount Unwrap() {
       return obj;
     }
 
