@@ -10,7 +10,7 @@ namespace GraphMail {
     public async Task ListAttachments(string messageid) {
       // Every public method checks its required ids before building a URL, so no request is built
       // from an empty id.
-      if (StringHelper.IsNullOrEmpty(messageid)) throw new CloudMailException2(1301, "Error: The message id cannot be null.");
+      if (MailUtils.IsNullOrEmpty(messageid)) throw new CloudMailException2(1301, "Error: The message id cannot be null.");
       BuildRequestUrl(13, messageid, select);
 
       await ExecuteRequestAsync(13);
@@ -23,7 +23,7 @@ namespace GraphMail {
     /// <param name="name">Attachment name</param>
     /// <param name="pathorfiledata">File path or data</param>
     public async Task AddAttachment(string messageid,string name,string pathorfiledata) {
-      if( StringHelper.IsNullOrEmpty( messageid ) )
+      if( MailUtils.IsNullOrEmpty( messageid ) )
         throw new CloudMailException2( 1301 , "Error: The message id cannot be null." );
 
       Attachment attachment = null;
@@ -114,12 +114,12 @@ namespace GraphMail {
     /// <param name="messageid2">Related message ID</param>
     /// <param name="name">Message name</param>
     public async Task AddItemAttachment(string messageid,string messageid2,string name) {
-      if( StringHelper.IsNullOrEmpty( messageid ) )
+      if( MailUtils.IsNullOrEmpty( messageid ) )
         throw new CloudMailException2( 1301 , "Error: The message id cannot be null." );
 
       // A related message id is optional. When it is given, it is checked first, and operation 13
       // runs on it as well when includeNestedItemAttachments is set after that check.
-      if( !StringHelper.IsNullOrEmpty( messageid2 ) ) {
+      if( !MailUtils.IsNullOrEmpty( messageid2 ) ) {
         BuildRequestUrl( 7 , messageid2 );
         await ExecuteRequestAsync( 7 );
 
@@ -145,9 +145,9 @@ namespace GraphMail {
     /// <param name="messageid">Message ID</param>
     /// <param name="attachmentid">Attachment ID</param>
     public async Task FetchAttachment(string messageid,string attachmentid) {
-      if( StringHelper.IsNullOrEmpty( messageid ) )
+      if( MailUtils.IsNullOrEmpty( messageid ) )
         throw new CloudMailException2( 1301 , "Error: The message id cannot be null." );
-      if( StringHelper.IsNullOrEmpty( attachmentid ) )
+      if( MailUtils.IsNullOrEmpty( attachmentid ) )
         throw new CloudMailException2( 1301 , "Error: The attachment id cannot be null." );
 
       BuildRequestUrl( 15 , messageid , attachmentid );
@@ -161,9 +161,9 @@ namespace GraphMail {
     /// <param name="messageid">Message ID</param>
     /// <param name="attachmentid">Attachment ID</param>
     public async Task DeleteAttachment(string messageid,string attachmentid) {
-      if( StringHelper.IsNullOrEmpty( messageid ) )
+      if( MailUtils.IsNullOrEmpty( messageid ) )
         throw new CloudMailException2( 1301 , "Error: The message id cannot be null." );
-      if( StringHelper.IsNullOrEmpty( attachmentid ) )
+      if( MailUtils.IsNullOrEmpty( attachmentid ) )
         throw new CloudMailException2( 1301 , "Error: The attachment id cannot be null." );
 
       BuildRequestUrl( 16 , messageid , attachmentid );
@@ -186,9 +186,9 @@ namespace GraphMail {
     /// <param name="displayname">Display name</param>
     /// <param name="color">Color of category</param>
     public async Task CreateCategory(string displayname,string color) {
-      if( StringHelper.IsNullOrEmpty( displayname ) )
+      if( MailUtils.IsNullOrEmpty( displayname ) )
         throw new CloudMailException2( 1301 , "Error: The display name cannot be null." );
-      if( StringHelper.IsNullOrEmpty( color ) )
+      if( MailUtils.IsNullOrEmpty( color ) )
         throw new CloudMailException2( 1301 , "Error: The color cannot be null." );
 
       BuildRequestUrl( 18 );
@@ -203,7 +203,7 @@ namespace GraphMail {
     public async Task GetCategory(string categoryid) {
       // This check and the one in DeleteCategory use the constructor without the 1301 code that the
       // other checks pass.
-      if( StringHelper.IsNullOrEmpty( categoryid ) )
+      if( MailUtils.IsNullOrEmpty( categoryid ) )
         throw new CloudMailException2( "Error: The category id cannot be null." );
 
       BuildRequestUrl( 19 , categoryid );
@@ -217,9 +217,9 @@ namespace GraphMail {
     /// <param name="categoryid">Category ID</param>
     /// <param name="color">Color of category</param>
     public async Task UpdateCategory(string categoryid,string color) {
-      if( StringHelper.IsNullOrEmpty( categoryid ) )
+      if( MailUtils.IsNullOrEmpty( categoryid ) )
         throw new CloudMailException2( 1301 , "Error: The category id cannot be null." );
-      if( StringHelper.IsNullOrEmpty( color ) )
+      if( MailUtils.IsNullOrEmpty( color ) )
         throw new CloudMailException2( 1301 , "Error: The color cannot be null." );
 
       BuildRequestUrl( 20 , categoryid );
@@ -232,7 +232,7 @@ namespace GraphMail {
     /// </summary>
     /// <param name="categoryid">Category ID</param>
     public async Task DeleteCategory(string categoryid) {
-      if( StringHelper.IsNullOrEmpty( categoryid ) )
+      if( MailUtils.IsNullOrEmpty( categoryid ) )
         throw new CloudMailException2( "Error: The category id cannot be null." );
 
       BuildRequestUrl( 21 , categoryid );
@@ -243,7 +243,7 @@ namespace GraphMail {
     public async Task ListFolders(string folderid) {
       // An empty folder id picks operation 22 and any other id picks 23, so an empty id is allowed
       // and is still passed to the URL builder.
-      int operation = StringHelper.IsNullOrEmpty( folderid ) ? 22 : 23;
+      int operation = MailUtils.IsNullOrEmpty( folderid ) ? 22 : 23;
       BuildRequestUrl( operation , folderid );
 
       await ExecuteRequestAsync( operation );
@@ -257,7 +257,7 @@ namespace GraphMail {
     public async Task ListChanges(string messageid,int position) {
       // An empty message id picks operation 24 and any other id picks 2, so an empty id is not
       // rejected here.
-      int operation = StringHelper.IsNullOrEmpty( messageid ) ? 24 : 2;
+      int operation = MailUtils.IsNullOrEmpty( messageid ) ? 24 : 2;
       BuildRequestUrl( operation , messageid , select );
       await ExecuteRequestAsync( operation , position );
     }
@@ -268,12 +268,12 @@ namespace GraphMail {
     /// <param name="foldername">Folder name</param>
     /// <param name="parentfolderid">Folder ID of parent folder.</param>
     public async Task CreateFolder(string foldername,string parentfolderid) {
-      if( StringHelper.IsNullOrEmpty( foldername ) )
+      if( MailUtils.IsNullOrEmpty( foldername ) )
         throw new CloudMailException2( 1301 , "Error: The folder name cannot be null." );
 
       // Without a parent folder id the folder is created through operation 25; with one it is
       // created under that parent through 26.
-      int operation = StringHelper.IsNullOrEmpty( parentfolderid ) ? 25 : 26;
+      int operation = MailUtils.IsNullOrEmpty( parentfolderid ) ? 25 : 26;
       BuildRequestUrl( operation , parentfolderid );
 
       await ExecuteRequestAsync( operation , foldername );
@@ -284,7 +284,7 @@ namespace GraphMail {
     /// </summary>
     /// <param name="folderid">Mail folder ID</param>
     public async Task GetFolder(string folderid) {
-      if( StringHelper.IsNullOrEmpty( folderid ) )
+      if( MailUtils.IsNullOrEmpty( folderid ) )
         throw new CloudMailException2( 1301 , "Error: The folder id cannot be null." );
 
       BuildRequestUrl( 27 , folderid );
@@ -297,7 +297,7 @@ namespace GraphMail {
     /// </summary>
     /// <param name="folderid">Mail folder ID</param>
     public async Task DeleteFolder(string folderid) {
-      if( StringHelper.IsNullOrEmpty( folderid ) )
+      if( MailUtils.IsNullOrEmpty( folderid ) )
         throw new CloudMailException2( 1301 , "Error: The folder id cannot be null." );
 
       BuildRequestUrl( 29 , folderid );
@@ -311,12 +311,12 @@ namespace GraphMail {
     /// <param name="folderid">Mail folder ID</param>
     /// <param name="destfolderid">The destination folder ID</param>
     public async Task CopyFolder(string folderid,string destfolderid) {
-      if( StringHelper.IsNullOrEmpty( folderid ) )
+      if( MailUtils.IsNullOrEmpty( folderid ) )
         throw new CloudMailException2( 1301 , "Error: The folder id cannot be null." );
 
       // An empty destination is replaced with the root folder name rather than rejected, and a log
       // entry records the substitution.
-      if( StringHelper.IsNullOrEmpty( destfolderid ) ) {
+      if( MailUtils.IsNullOrEmpty( destfolderid ) ) {
         LogWarning( "Dest Folder ID is null, use 'msgfolderroot' instead." );
         destfolderid = "msgfolderroot";
       }
@@ -332,9 +332,9 @@ namespace GraphMail {
     /// <param name="folderid">Mail folder ID</param>
     /// <param name="name">The destination folder ID</param>
     public async Task MoveFolder(string folderid,string name) {
-      if( StringHelper.IsNullOrEmpty( folderid ) )
+      if( MailUtils.IsNullOrEmpty( folderid ) )
         throw new CloudMailException2( 1301 , "Error: The folder id cannot be null." );
-      if( StringHelper.IsNullOrEmpty( name ) )
+      if( MailUtils.IsNullOrEmpty( name ) )
         throw new CloudMailException2( 1301 , "Error: The name cannot be null." );
 
       BuildRequestUrl( 31 , folderid );

@@ -77,7 +77,7 @@ namespace GraphMail
             case 20:
               // Takes the encoded content once step 20 has finished, so step 26 can test its
               // length.
-              this.ContentBase64 = StringHelper.MimeString(this.Uploader.GetEncoded());
+              this.ContentBase64 = MailUtils.ToMimeText(this.Uploader.GetEncoded());
               // A file opened for this attachment is closed once it is encoded. A caller's stream is
               // left as it is.
               if (this.ContentStream is ByteContentStream) this.ContentStream.Close();

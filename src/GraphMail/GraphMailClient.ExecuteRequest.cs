@@ -10,7 +10,7 @@ namespace GraphMail {
   internal async Task ExecuteRequestAsync(int request, object arg1, object arg2){
     // Renews the token first when the client reports it can and the response format is empty, so
     // the requests below carry the fresh value from oauthClient.A().
-    if (oauthClient.IsEnabled() && oauthClient.CanGetToken() && StringHelper.IsNullOrEmpty(authorization)){
+    if (oauthClient.IsEnabled() && oauthClient.CanGetToken() && MailUtils.IsNullOrEmpty(authorization)){
       await oauthClient.RefreshAsync(false);
       SetAuthorization(oauthClient.GetAuthorizationHeader());
     }
@@ -18,7 +18,7 @@ namespace GraphMail {
       case 0:
       case 1:
       case 36: {
-        SetOtherHeaders(!StringHelper.IsNullOrEmpty(preferHeader) ? "Prefer:" + preferHeader : "");
+        SetOtherHeaders(!MailUtils.IsNullOrEmpty(preferHeader) ? "Prefer:" + preferHeader : "");
         await HttpSendCodeAsync(1);
         await ParseResponseAsync();
         // When @odata.nextLink is absent, messagesNextLink is cleared to an empty string so the caller can
@@ -71,7 +71,7 @@ namespace GraphMail {
       }
       case 3: {
         string nextToken = await BuildMessageJsonAsync();
-        SetRequestData(StringHelper.Utf8Bytes(nextToken));
+        SetRequestData(MailUtils.EncodeUtf8(nextToken));
         await HttpSendAsync(2);
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
@@ -89,7 +89,7 @@ namespace GraphMail {
         break;
       }
       case 7: {
-        SetOtherHeaders(!StringHelper.IsNullOrEmpty(preferHeader) ? "Prefer:" + preferHeader : "");
+        SetOtherHeaders(!MailUtils.IsNullOrEmpty(preferHeader) ? "Prefer:" + preferHeader : "");
         await HttpSendAsync(1);
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
@@ -99,7 +99,7 @@ namespace GraphMail {
         break;
       }
       case 38: {
-        SetOtherHeaders(!StringHelper.IsNullOrEmpty(preferHeader) ? "Prefer:" + preferHeader : "");
+        SetOtherHeaders(!MailUtils.IsNullOrEmpty(preferHeader) ? "Prefer:" + preferHeader : "");
         await HttpSendAsync(1);
         messageContent.Clear();
         messageContent.Append(GetResponseBody());
@@ -108,7 +108,7 @@ namespace GraphMail {
       }
       case 8: {
         string messageJson = await SaveMessage((string)arg1);
-        SetRequestData(StringHelper.Utf8Bytes(messageJson));
+        SetRequestData(MailUtils.EncodeUtf8(messageJson));
         try {
           // The PATCH verb is reset in finally, so a failed update cannot leave later requests
           // sending PATCH.
@@ -138,7 +138,7 @@ namespace GraphMail {
         await requestJson.OpenObjectAsync();
         await requestJson.WriteMemberAsync("destinationId", (string)arg1, 2);
         await requestJson.CloseObjectAsync();
-        SetRequestData(StringHelper.Utf8Bytes(requestJson.GetOutput()));
+        SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
         await HttpSendAsync(2);
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
@@ -147,7 +147,7 @@ namespace GraphMail {
       }
       case 12: {
         await requestJson.ResetAsync();
-        SetRequestData(StringHelper.Utf8Bytes(requestJson.GetOutput()));
+        SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
         await HttpSendAsync(2);
         break;
       }
@@ -188,19 +188,19 @@ namespace GraphMail {
           catch (System.IO.IOException readError) {
             throw new CloudMailException2((Exception)readError);
           }
-          name = StringHelper.Base64String(responseInfo.ToArray());
+          name = MailUtils.Base64Encode(responseInfo.ToArray());
         }
         else if (total == 3){
-          name = StringHelper.Base64String(lastPayload.GetContentBytes());
+          name = MailUtils.Base64Encode(lastPayload.GetContentBytes());
         }
         else {
-          name = StringHelper.Base64String(GraphMail.FileContent.ReadAllBytes(lastPayload.GetLocalFile()));
+          name = MailUtils.Base64Encode(FileBytes.Read(lastPayload.GetLocalFile()));
         }
         await requestJson.ResetAsync();
         if (lastPayload.GetODataType().Equals("#microsoft.graph.itemAttachment")){
           // An item attachment whose first field is empty but second field is not is sent as that
           // raw value unchanged, and no body is built.
-          if (StringHelper.IsNullOrEmpty(lastPayload.GetItemMessageId()) && !StringHelper.IsNullOrEmpty(lastPayload.GetItemJson())){
+          if (MailUtils.IsNullOrEmpty(lastPayload.GetItemMessageId()) && !MailUtils.IsNullOrEmpty(lastPayload.GetItemJson())){
             await requestJson.ReplaceOutputAsync(lastPayload.GetItemJson());
           }
           else {
@@ -216,7 +216,7 @@ namespace GraphMail {
             // closing brace, so more fields can be added before the object is closed.
             int index = sourceItem.GetJson().IndexOf("\"id\"", StringComparison.Ordinal);
             int chunkSize = sourceItem.GetJson().LastIndexOf("}", StringComparison.Ordinal);
-            contentType += StringHelper.SubstringBetween(sourceItem.GetJson(), index, chunkSize);
+            contentType += MailUtils.SubstringRange(sourceItem.GetJson(), index, chunkSize);
             if (lastPayload.GetItemJson().Length > 0){
               contentType = contentType + "," + lastPayload.GetItemJson();
             }
@@ -225,7 +225,7 @@ namespace GraphMail {
             if (includeNestedItemAttachments){
               contentType += ",";
               responseJson.MoveTo("/json/value");
-              string fileName = StringHelper.SubstringBetween(responseJson.GetSource(), responseJson.GetCurrent().start, responseJson.GetCurrent().end);
+              string fileName = MailUtils.SubstringRange(responseJson.GetSource(), responseJson.GetCurrent().start, responseJson.GetCurrent().end);
               contentType = contentType + "\"attachments\":" + fileName;
             }
             contentType += "}";
@@ -247,7 +247,7 @@ namespace GraphMail {
           }
           await requestJson.CloseObjectAsync();
         }
-        SetRequestData(StringHelper.Utf8Bytes(requestJson.GetOutput()));
+        SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
         await HttpSendAsync(2);
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
@@ -286,7 +286,7 @@ namespace GraphMail {
         await requestJson.WriteMemberAsync("displayName", (string)arg1, 2);
         await requestJson.WriteMemberAsync("color", (string)arg2, 2);
         await requestJson.CloseObjectAsync();
-        SetRequestData(StringHelper.Utf8Bytes(requestJson.GetOutput()));
+        SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
         await HttpSendAsync(2);
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
@@ -309,7 +309,7 @@ namespace GraphMail {
         await requestJson.OpenObjectAsync();
         await requestJson.WriteMemberAsync("color", (string)arg1, 2);
         await requestJson.CloseObjectAsync();
-        SetRequestData(StringHelper.Utf8Bytes(requestJson.GetOutput()));
+        SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
         try {
           SetVerbOverride("PATCH");
           await HttpSendAsync(2);
@@ -375,7 +375,7 @@ namespace GraphMail {
         await requestJson.OpenObjectAsync();
         await requestJson.WriteMemberAsync("displayName", (string)arg1, 2);
         await requestJson.CloseObjectAsync();
-        SetRequestData(StringHelper.Utf8Bytes(requestJson.GetOutput()));
+        SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
         await HttpSendAsync(2);
         await ParseResponseAsync();
         responseJson.MoveTo("/json");
@@ -396,7 +396,7 @@ namespace GraphMail {
         await requestJson.OpenObjectAsync();
         await requestJson.WriteMemberAsync("displayName", (string)arg1, 2);
         await requestJson.CloseObjectAsync();
-        SetRequestData(StringHelper.Utf8Bytes(requestJson.GetOutput()));
+        SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
         try {
           SetVerbOverride("PATCH");
           await HttpSendAsync(2);
@@ -417,7 +417,7 @@ namespace GraphMail {
         await requestJson.OpenObjectAsync();
         await requestJson.WriteMemberAsync("destinationId", (string)arg1, 2);
         await requestJson.CloseObjectAsync();
-        SetRequestData(StringHelper.Utf8Bytes(requestJson.GetOutput()));
+        SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
         await HttpSendAsync(2);
         break;
       }
@@ -429,7 +429,7 @@ namespace GraphMail {
         // A null flag is sent as an empty value.
         await requestJson.WriteMemberAsync("saveToSentItems", arg1?.ToString() ?? "", 4);
         await requestJson.CloseObjectAsync();
-        SetRequestData(StringHelper.Utf8Bytes(requestJson.GetOutput()));
+        SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
         await HttpSendAsync(2);
         break;
       }
@@ -439,7 +439,7 @@ namespace GraphMail {
           // Sending a MIME message needs a text/plain body; the finally block restores the JSON
           // content type even when the request fails.
           SetContentType("text/plain");
-          SetRequestData(StringHelper.Base64Bytes(StringHelper.MimeBytes(mimeText)));
+          SetRequestData(MailUtils.Base64EncodeToBytes(MailUtils.ToMimeBytes(mimeText)));
           await HttpSendAsync(2);
         }
         finally {
@@ -464,7 +464,7 @@ namespace GraphMail {
           await requestJson.WriteMemberAsync("message", messageJson, 6);
         }
         await requestJson.CloseObjectAsync();
-        SetRequestData(StringHelper.Utf8Bytes(requestJson.GetOutput()));
+        SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
         await HttpSendAsync(2);
         break;
       }
@@ -485,14 +485,14 @@ namespace GraphMail {
           await requestJson.WriteMemberAsync("message", messageJson, 6);
         }
         await requestJson.CloseObjectAsync();
-        SetRequestData(StringHelper.Utf8Bytes(requestJson.GetOutput()));
+        SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
         await HttpSendAsync(2);
         break;
       }
       case 37: {
         string httpMethod = (string)arg1;
         string body = (string)arg2;
-        if (body.Length > 0) SetRequestData(StringHelper.Utf8Bytes(body));
+        if (body.Length > 0) SetRequestData(MailUtils.EncodeUtf8(body));
         // Here the first argument is used as the HTTP verb for a raw request, with an optional
         // body; the send clears it, so later requests use their own verbs again.
         SetVerbOverride(httpMethod);
@@ -519,7 +519,7 @@ namespace GraphMail {
         }
         await requestJson.CloseObjectAsync();
         await requestJson.CloseObjectAsync();
-        SetRequestData(StringHelper.Utf8Bytes(requestJson.GetOutput()));
+        SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
         await HttpSendAsync(2);
         await ParseResponseAsync();
         bool hasUploadUrl = await responseJson.TryMoveToAsync("/json/uploadUrl");
@@ -593,14 +593,14 @@ namespace GraphMail {
         }
         // The new attachment id is read from the Location response header of the last chunk, not
         // from a JSON body.
-        string[] headerLines = StringHelper.Split(GetResponseHeaders(), "\r\n");
+        string[] headerLines = MailUtils.Split(GetResponseHeaders(), "\r\n");
         for (int i = 0; i < headerLines.Length; i++){
           string line = headerLines[i];
           if (line.StartsWith("Location:", StringComparison.Ordinal)){
-            string location = StringHelper.SubstringFrom(line, line.IndexOf(":", StringComparison.Ordinal) + 1);
+            string location = MailUtils.SubstringFrom(line, line.IndexOf(":", StringComparison.Ordinal) + 1);
             // Takes the text after "Attachments('" (13 characters) and drops the last two
             // characters, the closing quote and bracket, leaving the bare id.
-            location = StringHelper.SubstringBetween(location, location.IndexOf("Attachments('", StringComparison.Ordinal) + 13, location.Length - 2);
+            location = MailUtils.SubstringRange(location, location.IndexOf("Attachments('", StringComparison.Ordinal) + 13, location.Length - 2);
             attachment.SetId(location);
             attachments.Insert(0, attachment);
             break;

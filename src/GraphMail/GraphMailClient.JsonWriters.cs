@@ -11,7 +11,7 @@ namespace GraphMail {
       }
       // Entries are split on commas, so a display name that itself holds a comma is cut into two
       // entries.
-      string[] parts = StringHelper.SplitList(input, ",", true);
+      string[] parts = MailUtils.SplitList(input, ",", true);
       for (int index = 0; index < parts.Length; index++) {
         await requestJson.OpenObjectAsync();
         await requestJson.WriteNameAsync("emailAddress");
@@ -23,8 +23,8 @@ namespace GraphMail {
           string displayName = "";
           string address = "";
           if (separatorIndex > 0) {
-            displayName = StringHelper.SubstringBetween(parts[index], 1, separatorIndex);
-            address = StringHelper.SubstringFrom(parts[index], separatorIndex + 2);
+            displayName = MailUtils.SubstringRange(parts[index], 1, separatorIndex);
+            address = MailUtils.SubstringFrom(parts[index], separatorIndex + 2);
           }
           else {
             address = parts[index];
@@ -46,10 +46,10 @@ namespace GraphMail {
 
     private async Task WriteHeaderArrayAsync(string input) {
       await requestJson.OpenArrayAsync();
-      string[] parts = StringHelper.SplitList(input, ",", true);
+      string[] parts = MailUtils.SplitList(input, ",", true);
       for (int index = 0; index < parts.Length; index++) {
         // Entries that do not split into exactly one name and one value are dropped without error.
-        string[] pair = StringHelper.SplitList(parts[index], ":", true);
+        string[] pair = MailUtils.SplitList(parts[index], ":", true);
         if (pair.Length != 2)
           continue;
         string headerName = pair[0];
@@ -67,7 +67,7 @@ namespace GraphMail {
       await responseJson.ResetAsync();
       responseJson.SetBuildTree(true);
       responseJson.SetParseOption(3);
-      responseJson.AddInput(StringHelper.BytesToString(GetResponseBody()));
+      responseJson.AddInput(MailUtils.DecodeUtf8(GetResponseBody()));
       await responseJson.ParseAsync();
     }
 
@@ -85,7 +85,7 @@ namespace GraphMail {
 
     private async Task WriteValueAsync(ContactStore store, string key, string value, int limit, bool forceSend) {
       // An empty value is written only when the caller forces it.
-      if (forceSend || !StringHelper.IsNullOrEmpty(value)) {
+      if (forceSend || !MailUtils.IsNullOrEmpty(value)) {
         await store.WriteMemberAsync(key, value, limit);
       }
     }
@@ -96,14 +96,14 @@ namespace GraphMail {
 
     private async Task WriteHeaderPropertyAsync(ContactStore store, string key, string name) {
       // Nothing, not even the key, is written for an empty name.
-      if (!StringHelper.IsNullOrEmpty(name)) {
+      if (!MailUtils.IsNullOrEmpty(name)) {
         await store.WriteNameAsync(key);
         await WriteHeaderArrayAsync(name);
       }
     }
 
     private async Task WriteAddressPropertyAsync(ContactStore store, string key, string name, bool skipCheck, bool recursive) {
-      if (skipCheck || !StringHelper.IsNullOrEmpty(name)) {
+      if (skipCheck || !MailUtils.IsNullOrEmpty(name)) {
         await store.WriteNameAsync(key);
         await WriteAddressesAsync(name, recursive);
       }

@@ -230,7 +230,7 @@ namespace GraphMail
 			}
 			else
 			{
-				if (StringHelper.IsNullOrEmpty(messageId)) throw new CloudMailException2(1301, "Error: The message id cannot be null.");
+				if (MailUtils.IsNullOrEmpty(messageId)) throw new CloudMailException2(1301, "Error: The message id cannot be null.");
 				if (mode == 3)
 				{
 					request = 4;
@@ -250,22 +250,22 @@ namespace GraphMail
 
 		public async Task SendDraft(string messageId)
 		{
-			if (StringHelper.IsNullOrEmpty(messageId)) throw new CloudMailException2(1301, "Error: The message id cannot be null.");
+			if (MailUtils.IsNullOrEmpty(messageId)) throw new CloudMailException2(1301, "Error: The message id cannot be null.");
 			BuildRequestUrl(12, messageId);
 			await ExecuteRequestAsync(12);
 		}
 
 		public async Task RenameFolder(string folderId, string newName)
 		{
-			if (StringHelper.IsNullOrEmpty(folderId)) throw new CloudMailException2(1301, "Error: The folder id cannot be null.");
-			if (StringHelper.IsNullOrEmpty(newName)) throw new CloudMailException2(1301, "Error: The new folder name cannot be null.");
+			if (MailUtils.IsNullOrEmpty(folderId)) throw new CloudMailException2(1301, "Error: The folder id cannot be null.");
+			if (MailUtils.IsNullOrEmpty(newName)) throw new CloudMailException2(1301, "Error: The new folder name cannot be null.");
 			BuildRequestUrl(28, folderId);
 			await ExecuteRequestAsync(28, newName);
 		}
 
 		public async Task Search(string searchKey)
 		{
-			if (StringHelper.IsNullOrEmpty(searchKey)) throw new CloudMailException2(1301, "Error: The search key cannot be null.");
+			if (MailUtils.IsNullOrEmpty(searchKey)) throw new CloudMailException2(1301, "Error: The search key cannot be null.");
 			BuildRequestUrl(36, "", searchKey, select);
 			await ExecuteRequestAsync(36);
 		}
@@ -276,8 +276,8 @@ namespace GraphMail
 		/// </summary>
 		public async Task SendCustomRequest(string httpMethod, string url, string body)
 		{
-			if (StringHelper.IsNullOrEmpty(httpMethod)) throw new CloudMailException2(1301, "Error: http method cannot be null.");
-			if (StringHelper.IsNullOrEmpty(url)) throw new CloudMailException2(1301, "Error: url cannot be null.");
+			if (MailUtils.IsNullOrEmpty(httpMethod)) throw new CloudMailException2(1301, "Error: http method cannot be null.");
+			if (MailUtils.IsNullOrEmpty(url)) throw new CloudMailException2(1301, "Error: url cannot be null.");
 			string requestUrl = url;
 			if (!url.StartsWith(protocol.ToLower(System.Globalization.CultureInfo.InvariantCulture), StringComparison.Ordinal))
 			{
@@ -338,7 +338,7 @@ namespace GraphMail
 		{
 			AttachmentLoader message = new AttachmentLoader();
 			// The raw JSON is kept so item attachments can reuse the message body later.
-			message.SetJson(StringHelper.SubstringBetween(responseJson.GetSource(), node.start, node.end));
+			message.SetJson(MailUtils.SubstringRange(responseJson.GetSource(), node.start, node.end));
 			JsonNode child = node.GetFirstChild();
 			while (child != null)
 			{
@@ -441,7 +441,7 @@ namespace GraphMail
 		{
 			Attachment attachment = new Attachment();
 			// The raw JSON is kept for the AttachmentJSON setting.
-			attachment.SetJson(StringHelper.SubstringBetween(responseJson.GetSource(), node.start, node.end));
+			attachment.SetJson(MailUtils.SubstringRange(responseJson.GetSource(), node.start, node.end));
 			for (JsonNode child = node.GetFirstChild(); child != null; child = child.GetNextSibling())
 			{
 				if (child.GetValueType() == 5) continue;

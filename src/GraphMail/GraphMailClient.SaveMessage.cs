@@ -54,7 +54,7 @@ namespace GraphMail
 			{
 				// The stored categories are one comma-separated string, split here into separate
 				// array elements.
-				string[] categories = StringHelper.SplitList(loader.GetCategories(), ",", true);
+				string[] categories = MailUtils.SplitList(loader.GetCategories(), ",", true);
 				await requestJson.WriteNameAsync("categories");
 				await requestJson.OpenArrayAsync();
 				int i = 0;

@@ -106,7 +106,7 @@ namespace GraphMail {
             // TransferredData is read-only; a write with this name is not matched here and falls
             // through to the later handlers.
             if (Query.IsNamed("TransferredData") && Query.IsRead()) {
-              result = StringHelper.BytesToString(Owner.GetResponseBody());
+              result = MailUtils.DecodeUtf8(Owner.GetResponseBody());
               break;
             }
             if (Query.IsNamed("FolderPageSize")) {
@@ -303,8 +303,8 @@ namespace GraphMail {
               requestPath = Query.GetSettingName();
               // The cut uses the length of "OAuth", 5 characters, and does not check that the name
               // really starts with that text.
-              requestPath = StringHelper.SubstringFrom(requestPath, "OAuth".Length);
-              if (!StringHelper.IsNullOrEmpty(Query.GetIndexString())) {
+              requestPath = MailUtils.SubstringFrom(requestPath, "OAuth".Length);
+              if (!MailUtils.IsNullOrEmpty(Query.GetIndexString())) {
                 requestPath = requestPath + "[" + Query.GetIndexString() + "]";
               }
               if (!Query.IsRead()) {
@@ -520,7 +520,7 @@ namespace GraphMail {
         try {
           TaskAwaiter awaiter;
           if (state != 0) {
-            request = StringHelper.IsNullOrEmpty(FolderId) ? 0 : 1;
+            request = MailUtils.IsNullOrEmpty(FolderId) ? 0 : 1;
             // The URL is built before the await because ExecuteRequestAsync is given the same kind;
             // both steps must use the same request kind.
             Owner.BuildRequestUrl(request, FolderId, Owner.select, Filter);
@@ -568,7 +568,7 @@ namespace GraphMail {
           if (state != 0) {
             // Error 1301 is raised before any request is built, so a missing id never reaches the
             // network.
-            if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
+            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
             Owner.BuildRequestUrl(7, MessageId, Owner.select);
             awaiter = Owner.ExecuteRequestAsync(7).GetAwaiter();
             if (!awaiter.IsCompleted) {
@@ -612,7 +612,7 @@ namespace GraphMail {
         try {
           TaskAwaiter awaiter;
           if (state != 0) {
-            if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
+            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
             Owner.BuildRequestUrl(38, MessageId);
             awaiter = Owner.ExecuteRequestAsync(38).GetAwaiter();
             if (!awaiter.IsCompleted) {
@@ -656,7 +656,7 @@ namespace GraphMail {
         try {
           TaskAwaiter awaiter;
           if (state != 0) {
-            if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
+            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
             Owner.BuildRequestUrl(8, MessageId);
             awaiter = Owner.ExecuteRequestAsync(8, MessageId).GetAwaiter();
             if (!awaiter.IsCompleted) {
@@ -700,7 +700,7 @@ namespace GraphMail {
         try {
           TaskAwaiter awaiter;
           if (state != 0) {
-            if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
+            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
             Owner.BuildRequestUrl(9, MessageId);
             awaiter = Owner.ExecuteRequestAsync(9, MessageId).GetAwaiter();
             if (!awaiter.IsCompleted) {
@@ -746,8 +746,8 @@ namespace GraphMail {
         try {
           TaskAwaiter awaiter;
           if (state != 0) {
-            if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
-            if (StringHelper.IsNullOrEmpty(DestinationId)) throw new GraphMail.CloudMailException2(1301, "Error: The dest message id cannot be null.");
+            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
+            if (MailUtils.IsNullOrEmpty(DestinationId)) throw new GraphMail.CloudMailException2(1301, "Error: The dest message id cannot be null.");
             Owner.BuildRequestUrl(10, MessageId);
             awaiter = Owner.ExecuteRequestAsync(10, DestinationId).GetAwaiter();
             if (!awaiter.IsCompleted) {
@@ -792,8 +792,8 @@ namespace GraphMail {
         try {
           TaskAwaiter awaiter;
           if (state != 0) {
-            if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
-            if (StringHelper.IsNullOrEmpty(DestinationId)) throw new GraphMail.CloudMailException2(1301, "Error: The dest message id cannot be null.");
+            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
+            if (MailUtils.IsNullOrEmpty(DestinationId)) throw new GraphMail.CloudMailException2(1301, "Error: The dest message id cannot be null.");
             Owner.BuildRequestUrl(11, MessageId);
             awaiter = Owner.ExecuteRequestAsync(11, DestinationId).GetAwaiter();
             if (!awaiter.IsCompleted) {
@@ -899,8 +899,8 @@ namespace GraphMail {
         try {
           TaskAwaiter awaiter;
           if (state != 0) {
-            if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
-            if (StringHelper.IsNullOrEmpty(ToRecipients)) throw new GraphMail.CloudMailException2(1301, "Error: The toRecipients cannot be null.");
+            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
+            if (MailUtils.IsNullOrEmpty(ToRecipients)) throw new GraphMail.CloudMailException2(1301, "Error: The toRecipients cannot be null.");
             Owner.BuildRequestUrl(33, MessageId);
             // Comment is not checked, so a null or empty comment is passed on as given.
             awaiter = Owner.ExecuteRequestAsync(33, Comment, ToRecipients).GetAwaiter();
@@ -947,7 +947,7 @@ namespace GraphMail {
         try {
           TaskAwaiter awaiter;
           if (state != 0) {
-            if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
+            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
             Owner.BuildRequestUrl(34, MessageId);
             awaiter = Owner.ExecuteRequestAsync(34, Comment, Comment).GetAwaiter();
             if (!awaiter.IsCompleted) {
@@ -994,7 +994,7 @@ namespace GraphMail {
         try {
           TaskAwaiter awaiter;
           if (state != 0) {
-            if (StringHelper.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
+            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
             Owner.BuildRequestUrl(35, MessageId);
             awaiter = Owner.ExecuteRequestAsync(35, Comment).GetAwaiter();
             if (!awaiter.IsCompleted) {

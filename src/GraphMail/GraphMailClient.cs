@@ -360,22 +360,22 @@ namespace GraphMail
 					// listing) or, for a folder listing, when the link does not contain the
 					// requested folder id, so a page link from another folder is never followed.
 					// keepMessagesNextLink keeps the link regardless.
-					bool staleMessageLink = !StringHelper.IsNullOrEmpty(messagesNextLink) && (messages.Count == 0 || (operation == 1 && !messagesNextLink.Contains(resourceId)));
+					bool staleMessageLink = !MailUtils.IsNullOrEmpty(messagesNextLink) && (messages.Count == 0 || (operation == 1 && !messagesNextLink.Contains(resourceId)));
 					if (staleMessageLink && !keepMessagesNextLink)
 					{
 						messagesNextLink = "";
 					}
-					if (StringHelper.IsNullOrEmpty(messagesNextLink))
+					if (MailUtils.IsNullOrEmpty(messagesNextLink))
 					{
 						// Operation 0 lists the whole mailbox, operation 1 lists one folder; both
 						// start at the first page with $top set to messagePageSize.
 						url += operation == 0 ? "/messages" : "/mailFolders/" + resourceId + "/messages";
 						string query = "$top=" + messagePageSize.ToString();
-						if (!StringHelper.IsNullOrEmpty(arg))
+						if (!MailUtils.IsNullOrEmpty(arg))
 						{
 							query += "&$select=" + UrlEncode(arg, true);
 						}
-						if (!StringHelper.IsNullOrEmpty(extraArg))
+						if (!MailUtils.IsNullOrEmpty(extraArg))
 						{
 							query += "&$filter=" + UrlEncode(extraArg, true);
 						}
@@ -397,22 +397,22 @@ namespace GraphMail
 				{
 					// A search link is reused only if it still contains the encoded search text;
 					// searching for different text starts over from page one.
-					bool staleSearchLink = !StringHelper.IsNullOrEmpty(messagesNextLink) && (messages.Count == 0 || !messagesNextLink.Contains(UrlEncode(arg, true)));
+					bool staleSearchLink = !MailUtils.IsNullOrEmpty(messagesNextLink) && (messages.Count == 0 || !messagesNextLink.Contains(UrlEncode(arg, true)));
 					if (staleSearchLink && !keepMessagesNextLink)
 					{
 						messagesNextLink = "";
 					}
-					if (StringHelper.IsNullOrEmpty(messagesNextLink))
+					if (MailUtils.IsNullOrEmpty(messagesNextLink))
 					{
 						url += "/messages";
 						string query = "$top=" + messagePageSize.ToString();
-						if (!StringHelper.IsNullOrEmpty(arg))
+						if (!MailUtils.IsNullOrEmpty(arg))
 						{
 							// $search goes in arg and $select in extraArg here, the reverse of
 							// operations 0 and 1, where arg is $select and extraArg is $filter.
 							query += "&$search=" + UrlEncode(arg, true);
 						}
-						if (!StringHelper.IsNullOrEmpty(extraArg))
+						if (!MailUtils.IsNullOrEmpty(extraArg))
 						{
 							query += "&$select=" + UrlEncode(extraArg, true);
 						}
@@ -428,14 +428,14 @@ namespace GraphMail
 				case 2:
 					// Unlike the message listings, a delta link is discarded without regard to
 					// keepMessagesNextLink, whenever messages is empty or the link lacks the folder id.
-					if (!StringHelper.IsNullOrEmpty(deltaLink) && (messages.Count == 0 || !deltaLink.Contains(resourceId)))
+					if (!MailUtils.IsNullOrEmpty(deltaLink) && (messages.Count == 0 || !deltaLink.Contains(resourceId)))
 					{
 						deltaLink = "";
 					}
-					if (StringHelper.IsNullOrEmpty(deltaLink))
+					if (MailUtils.IsNullOrEmpty(deltaLink))
 					{
 						url += "/mailFolders/" + resourceId + "/messages/delta?$top=" + messagePageSize.ToString();
-						if (!StringHelper.IsNullOrEmpty(arg))
+						if (!MailUtils.IsNullOrEmpty(arg))
 						{
 							url += "&$select=" + UrlEncode(arg, true);
 						}
@@ -462,7 +462,7 @@ namespace GraphMail
 					break;
 				case 7:
 					url += "/messages/" + resourceId;
-					if (!StringHelper.IsNullOrEmpty(arg))
+					if (!MailUtils.IsNullOrEmpty(arg))
 					{
 						url += "?$select=" + UrlEncode(arg, true);
 					}
@@ -504,7 +504,7 @@ namespace GraphMail
 						// must be joined with "&"; the check below picks the separator.
 						url += "?$expand=microsoft.graph.itemattachment/item";
 					}
-					if (!StringHelper.IsNullOrEmpty(arg))
+					if (!MailUtils.IsNullOrEmpty(arg))
 					{
 						url += (url.Contains("?") ? "&" : "?") + "$select=" + UrlEncode(arg, true);
 					}
@@ -531,11 +531,11 @@ namespace GraphMail
 					// Folder paging restarts whenever folders is empty; the first-page
 					// branch clears that list, so callers must fill it before asking for the next
 					// page.
-					if (!StringHelper.IsNullOrEmpty(foldersNextLink) && folders.Count == 0)
+					if (!MailUtils.IsNullOrEmpty(foldersNextLink) && folders.Count == 0)
 					{
 						foldersNextLink = "";
 					}
-					if (StringHelper.IsNullOrEmpty(foldersNextLink))
+					if (MailUtils.IsNullOrEmpty(foldersNextLink))
 					{
 						url += "/mailFolders?$expand=childFolders&$top=" + folderPageSize.ToString();
 						folders.Clear();
@@ -551,14 +551,14 @@ namespace GraphMail
 				case 24:
 					// Folder delta shares deltaLink with message delta (operation 2), so switching
 					// between the two invalidates or misuses the other's link.
-					if (!StringHelper.IsNullOrEmpty(deltaLink) && folders.Count == 0)
+					if (!MailUtils.IsNullOrEmpty(deltaLink) && folders.Count == 0)
 					{
 						deltaLink = "";
 					}
-					if (StringHelper.IsNullOrEmpty(deltaLink))
+					if (MailUtils.IsNullOrEmpty(deltaLink))
 					{
 						url += "/mailFolders/delta";
-						if (!StringHelper.IsNullOrEmpty(arg))
+						if (!MailUtils.IsNullOrEmpty(arg))
 						{
 							url += "?$select=" + UrlEncode(arg, true);
 						}
@@ -572,11 +572,11 @@ namespace GraphMail
 				case 23:
 					// A child-folder page link is kept only if it contains the parent folder id,
 					// so listings of different parents do not mix pages.
-					if (!StringHelper.IsNullOrEmpty(foldersNextLink) && (folders.Count == 0 || !foldersNextLink.Contains(resourceId)))
+					if (!MailUtils.IsNullOrEmpty(foldersNextLink) && (folders.Count == 0 || !foldersNextLink.Contains(resourceId)))
 					{
 						foldersNextLink = "";
 					}
-					if (StringHelper.IsNullOrEmpty(foldersNextLink))
+					if (MailUtils.IsNullOrEmpty(foldersNextLink))
 					{
 						url += "/mailFolders/" + resourceId + "/childFolders?$expand=childFolders&$top=" + folderPageSize.ToString();
 						folders.Clear();

@@ -193,7 +193,7 @@ public void LoadRawData(byte[] data, int offset, int length)
 	/// </summary>
 	public byte[] GetRawBytes()
 	{
-		if (sourceMessage != null) return StringHelper.Utf8Bytes(sourceMessage.GetContent()); else return rawData;
+		if (sourceMessage != null) return MailUtils.EncodeUtf8(sourceMessage.GetContent()); else return rawData;
 	}
 	/// <summary>
 	/// This uses the same precedence as GetRawBytes. With a source message the message's content
@@ -221,7 +221,7 @@ public void LoadRawData(byte[] data, int offset, int length)
 		// Only a dot past position 0 triggers the split. A name with no dot, or a name like ".pdf"
 		// whose only dot is first, is looked up whole. ".pdf" then matches its key, while "pdf"
 		// misses because every key starts with a dot.
-		if (dotIndex > 0) extension = StringHelper.SubstringFrom(extension, dotIndex);
+		if (dotIndex > 0) extension = MailUtils.SubstringFrom(extension, dotIndex);
 		// On a miss contentType is left as it was, so a type set earlier survives an unknown
 		// extension.
 		if (contentTypes.Contains(extension)) {

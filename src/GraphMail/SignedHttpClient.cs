@@ -18,7 +18,7 @@ namespace GraphMail
     private TextBuffer nameOnlyQueryParams = new TextBuffer(); /* Name Only Query Params */
     protected internal AsyncXmlReplyReader XmlReply;
     protected internal AsyncJsonReplyReader JsonReply;
-    protected internal QuerySigner Query = new QuerySigner(); /* Amazon helper */
+    protected internal SignatureCalculator Query = new SignatureCalculator(); /* Amazon helper */
     private ConnectionSettings settings = null;
     private TextBuffer serviceName = new TextBuffer(); /* ServiceName */
     private TextBuffer region = new TextBuffer(); /* Region */
@@ -107,7 +107,7 @@ namespace GraphMail
       Query.AddParameter("SignatureVersion", "2");
       Query.AddParameter("SignatureMethod", "HmacSHA1");
       Query.AddTimestampParam();
-      Query.SetCanonicalString(GetSecretKey());
+      Query.SetSigningKey(GetSecretKey());
       return ret_code;
     }
 
@@ -162,7 +162,7 @@ namespace GraphMail
     protected internal void AppendTimestamp(TextBuffer dt)
     {
       TextBuffer utc = new TextBuffer();
-      QuerySigner.GetIso8601Timestamp(utc);
+      SignatureCalculator.GetIso8601Timestamp(utc);
       AppendParam("Timestamp", utc.GetText(), dt);
     }
 
@@ -318,18 +318,18 @@ namespace GraphMail
       isJsonContent = IsJsonResponse();
       if (isJsonContent)
       {
-        await JsonReply.ParseAsync(StringHelper.BytesToString(_b));
+        await JsonReply.ParseAsync(MailUtils.DecodeUtf8(_b));
       }
       else if (IsXmlResponse())
       {
-        await XmlReply.ParseAsync(StringHelper.BytesToString(_b));
+        await XmlReply.ParseAsync(MailUtils.DecodeUtf8(_b));
       }
       return ret_code;
     }
 
     protected internal int SetRequestBody(string val)
     {
-      SetRequestData(StringHelper.Latin1Bytes(val));
+      SetRequestData(MailUtils.ToRawBytes(val));
       return 0;
     }
 
@@ -386,7 +386,7 @@ namespace GraphMail
         if (xsra_flag || !await RouteVerbAsync(requestMethod, url))
           await HttpGetAsync(url);
       }
-      return StringHelper.BytesToString(GetResponseBody());
+      return MailUtils.DecodeUtf8(GetResponseBody());
     }
 
     private async Task<string> SendV2Async(string url)
@@ -432,7 +432,7 @@ namespace GraphMail
 
       await GetAsync();
 
-      return StringHelper.BytesToString(GetResponseBody());
+      return MailUtils.DecodeUtf8(GetResponseBody());
     }
 
     private async Task<string> SendV4Async(string url)
@@ -520,13 +520,13 @@ namespace GraphMail
       SignWithHeaders(payqueryparam.GetText());
 
       await RunQueryAsync();
-      return StringHelper.BytesToString(GetResponseBody());
+      return MailUtils.DecodeUtf8(GetResponseBody());
     }
 
     public async Task<string> ReadValueAsync(string key)
     {
       XmlReply.SetBuildTree(true);
-      await XmlReply.ParseAsync(StringHelper.BytesToString(GetResponseBody()));
+      await XmlReply.ParseAsync(MailUtils.DecodeUtf8(GetResponseBody()));
       if (XmlReply.HasPath(key))
       {
         XmlReply.MoveTo(key);
@@ -574,7 +574,7 @@ namespace GraphMail
       if (cfg.IsNamed("TransferredData"))
       {
         if (cfg.IsRead())
-          return StringHelper.BytesToString(GetResponseBody());
+          return MailUtils.DecodeUtf8(GetResponseBody());
         else
           return "";
       }
@@ -604,7 +604,7 @@ namespace GraphMail
           throw new CloudMailException2(601, "You must set TransferredRequest to On first.");
 
         if (cfg.IsRead())
-          return StringHelper.Latin1String(TransferredRequestHeaders);
+          return MailUtils.ToRawText(TransferredRequestHeaders);
         return "";
       }
       else if (cfg.IsNamed("HTTPMethod"))
@@ -620,13 +620,13 @@ namespace GraphMail
           throw new CloudMailException2(601, "You must set TransferredRequest to On first.");
 
         if (cfg.IsRead())
-          return String.Concat(StringHelper.Latin1String(TransferredRequestHeaders), StringHelper.Latin1String(TransferredRequestBody.ToArray()));
+          return String.Concat(MailUtils.ToRawText(TransferredRequestHeaders), MailUtils.ToRawText(TransferredRequestBody.ToArray()));
         return "";
       }
       else if (cfg.IsNamed("FullResponse"))
       {
         if (cfg.IsRead())
-          return GetStatusLine() + "\r\n" + GetResponseHeaders() + "\r\n" + StringHelper.BytesToString(GetResponseBody());
+          return GetStatusLine() + "\r\n" + GetResponseHeaders() + "\r\n" + MailUtils.DecodeUtf8(GetResponseBody());
         return "";
       }
       else if (cfg.IsNamed("URL"))
@@ -730,7 +730,7 @@ namespace GraphMail
     {
       nvs.Clear();
 
-      string[] pairsArr = StringHelper.Split(query, delims);
+      string[] pairsArr = MailUtils.Split(query, delims);
       for (int i = 0; i < pairsArr.Length; i++)
       {
         if (pairsArr[i].Length <= 0) continue;
@@ -879,7 +879,7 @@ namespace GraphMail
           nameY.SetText(queryNames.Get(j));
           valueX.SetText(queryValues.Get(j));
 
-          if (QuerySigner.CompareOrdinal(nameX.GetText(), nameY.GetText()) > 0) // Swap name and values
+          if (SignatureCalculator.CompareOrdinal(nameX.GetText(), nameY.GetText()) > 0) // Swap name and values
           {
             queryNames.Set(i, nameY.GetText());
             queryNames.Set(j, nameX.GetText());
@@ -923,7 +923,7 @@ namespace GraphMail
           nameY.SetText(n.Get(j));
           valueX.SetText(v.Get(j));
 
-          if (QuerySigner.CompareOrdinal(nameX.GetText(), nameY.GetText()) > 0) // Swap name and values
+          if (SignatureCalculator.CompareOrdinal(nameX.GetText(), nameY.GetText()) > 0) // Swap name and values
           {
             n.Set(i, nameY.GetText());
             n.Set(j, nameX.GetText());
@@ -1012,7 +1012,7 @@ namespace GraphMail
       TextBuffer host = new TextBuffer();
       TextBuffer signedHeadersStr = new TextBuffer();
 
-      QuerySigner.GetTimestamps(datestr, utcstr);
+      SignatureCalculator.GetTimestamps(datestr, utcstr);
       this.AddHeader("Date", datestr.GetText());
       this.AddHeader("x-amz-date", utcstr.GetText());
 
@@ -1155,7 +1155,7 @@ namespace GraphMail
 
     protected internal void ComputeHash(TextBuffer payload, string hash, int uppercase, TextBuffer dest)
     {
-      byte[] _b = StringHelper.Latin1Bytes(payload.GetText());
+      byte[] _b = MailUtils.ToRawBytes(payload.GetText());
       byte[] _hashed = new byte[0];
       try
       {
@@ -1180,9 +1180,9 @@ namespace GraphMail
 
     protected internal void EncodeBase64(TextBuffer src, TextBuffer dest)
     {
-      byte[] bytes = StringHelper.Latin1Bytes(src.GetText());
+      byte[] bytes = MailUtils.ToRawBytes(src.GetText());
       byte[] hexBytes = SessionContext.ToHex(bytes, false);
-      dest.Append(StringHelper.Decode(hexBytes, "US-ASCII"));
+      dest.Append(MailUtils.DecodeText(hexBytes, "US-ASCII"));
     }
 
     protected internal override void WriteHeaders(HeaderWriter s)

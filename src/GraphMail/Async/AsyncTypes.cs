@@ -191,40 +191,6 @@ namespace GraphMail
 		public Task ParseAsync(string text) { Load(text); return Task.CompletedTask; }
 	}
 
-	/// <summary>
-	/// The Amazon query signer; the work is SignatureCalculator's.
-	/// </summary>
-	internal sealed class QuerySigner
-	{
-		private readonly SignatureCalculator calculator = new SignatureCalculator();
-
-		public int ResetParameters() { return calculator.ResetParameters(); }
-
-		public int AddParameter(string name, string value) { return calculator.AddParameter(name, value); }
-
-		public int AddTimestampParam() { return calculator.AddTimestampParam(); }
-
-		public int SetCanonicalString(string key) { return calculator.SetSigningKey(key); }
-
-		public int SignQuery(string url, TextBuffer output, string method) { return calculator.SignQuery(url, output, method); }
-
-		public int ComputeHmacCore(TextBuffer key, TextBuffer data, string algorithm, TextBuffer output, bool encode) { return calculator.ComputeHmacCore(key, data, algorithm, output, encode); }
-
-		public static int GetIso8601Timestamp(TextBuffer output) { return SignatureCalculator.GetIso8601Timestamp(output); }
-
-		public static int GetTimestamps(TextBuffer dateHeader, TextBuffer amzDate) { return SignatureCalculator.GetTimestamps(dateHeader, amzDate); }
-
-		public static int CompareOrdinal(string first, string second) { return SignatureCalculator.CompareOrdinal(first, second); }
-	}
-
-	internal partial class FileHandle
-	{
-	}
-
-	internal static partial class HmacProvider
-	{
-	}
-
 	internal partial class OAuthClient
 	{
 

@@ -153,14 +153,6 @@ namespace GraphMail
 		}
 	}
 
-	internal static class TextConverter
-	{
-		public static string DecodeText(byte[] data, string charset)
-		{
-			return MailUtils.DecodeText(data, charset);
-		}
-	}
-
 	internal static class MessageWaiter
 	{
 		/// <summary>

@@ -46,7 +46,7 @@ namespace nsoftware.CloudMail {
     internal bool _Accept;
 
     public string CertEncoded {
-      get { return TextConverter.DecodeText(_CertEncodedB, Charset); }
+      get { return MailUtils.DecodeText(_CertEncodedB, Charset); }
     }
 
     public byte[] CertEncodedB {
@@ -122,7 +122,7 @@ namespace nsoftware.CloudMail {
     internal bool _Accept;
 
     public string CertEncoded {
-      get { return TextConverter.DecodeText(_CertEncodedB, Charset); }
+      get { return MailUtils.DecodeText(_CertEncodedB, Charset); }
     }
 
     public byte[] CertEncodedB {
@@ -198,7 +198,7 @@ namespace nsoftware.CloudMail {
     internal bool _Accept;
 
     public string CertEncoded {
-      get { return TextConverter.DecodeText(_CertEncodedB, Charset); }
+      get { return MailUtils.DecodeText(_CertEncodedB, Charset); }
     }
 
     public byte[] CertEncodedB {
@@ -274,7 +274,7 @@ namespace nsoftware.CloudMail {
     internal bool _Accept;
 
     public string CertEncoded {
-      get { return TextConverter.DecodeText(_CertEncodedB, Charset); }
+      get { return MailUtils.DecodeText(_CertEncodedB, Charset); }
     }
 
     public byte[] CertEncodedB {
@@ -328,7 +328,7 @@ namespace nsoftware.CloudMail {
     }
 
     public string Text {
-      get { return TextConverter.DecodeText(_TextB, Charset); }
+      get { return MailUtils.DecodeText(_TextB, Charset); }
     }
 
     public byte[] TextB {
@@ -356,7 +356,7 @@ namespace nsoftware.CloudMail {
     }
 
     public string Text {
-      get { return TextConverter.DecodeText(_TextB, Charset); }
+      get { return MailUtils.DecodeText(_TextB, Charset); }
     }
 
     public byte[] TextB {
@@ -505,7 +505,7 @@ namespace nsoftware.CloudMail {
     }
 
     public string ContentBytes {
-      get { return TextConverter.DecodeText(_ContentBytesB, Charset); }
+      get { return MailUtils.DecodeText(_ContentBytesB, Charset); }
     }
 
     public byte[] ContentBytesB {

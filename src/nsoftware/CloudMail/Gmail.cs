@@ -433,7 +433,7 @@ namespace nsoftware.CloudMail {
     try {
       // Decoding depends on the charset at read time, so changing the charset setting changes what
       // this returns for the same bytes.
-      return TextConverter.DecodeText(obj.GetAttachmentBytes(), ((EngineRoot) obj).GetCharsetName());
+      return MailUtils.DecodeText(obj.GetAttachmentBytes(), ((EngineRoot) obj).GetCharsetName());
       }
       catch (MailException e) {
         throw new CloudMailGmailException(e);
@@ -545,7 +545,7 @@ namespace nsoftware.CloudMail {
     public string Message {
       get { 
     try {
-      return TextConverter.DecodeText(obj.GetRawBytes(), ((EngineRoot) obj).GetCharsetName());
+      return MailUtils.DecodeText(obj.GetRawBytes(), ((EngineRoot) obj).GetCharsetName());
       }
       catch (MailException e) {
         throw new CloudMailGmailException(e);

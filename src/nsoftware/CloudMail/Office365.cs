@@ -952,7 +952,7 @@ obj.SetSslProvider(0);
 			try {
 				// Decodes the same bytes as MessageB, using the engine's current charset, so
 				// changing that charset changes this string for the same message.
-				return TextConverter.DecodeText(obj.GetRawMessageBytes(), ((EngineRoot)obj).GetCharsetName());
+				return MailUtils.DecodeText(obj.GetRawMessageBytes(), ((EngineRoot)obj).GetCharsetName());
 			} catch (MailException e) {
 				throw new CloudMailOffice365Exception(e);
 			}

@@ -64,7 +64,7 @@ namespace nsoftware.CloudMail {
     public string Data {
       get {
         try {
-          return TextConverter.DecodeText(obj.GetData(), obj.GetEncoding());
+          return MailUtils.DecodeText(obj.GetData(), obj.GetEncoding());
         } catch (MailException ex) {
           throw new CloudMailException(ex);
         }

@@ -97,7 +97,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             }, null);
             // Polls in 10 ms slices until the posted delegate has finished. If the context never
             // runs posted work, this thread stays here.
-            while(!finished) { ThreadWaiter.Wait(syncObj, 10); }
+            while(!finished) { MessageWaiter.Wait(syncObj, 10); }
           }
         }
 

@@ -1,6 +1,0 @@
-namespace GraphMail
-{
-	internal partial class SignedHttpClient
-	{
-	}
-}
