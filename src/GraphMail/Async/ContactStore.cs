@@ -16,7 +16,7 @@ namespace GraphMail
 		/// <summary>
 		/// Resets the document.
 		/// </summary>
-		public new Task ResetAsync() { Reset(); return Task.CompletedTask; }
+		public Task ResetAsync() { Reset(); return Task.CompletedTask; }
 
 		public Task ParseAsync() { ParseInput(); return Task.CompletedTask; }
 
@@ -52,11 +52,11 @@ namespace GraphMail
 
 		public Task WriteMemberAsync(string name, string value, int valueType) { WriteMember(name, value, valueType); return Task.CompletedTask; }
 
-		public new Task WriteValueAsync(string value, int valueType) { base.WriteValue(value, valueType); return Task.CompletedTask; }
+		public Task WriteValueAsync(string value, int valueType) { base.WriteValue(value, valueType); return Task.CompletedTask; }
 
 		/// <summary>
 		/// Replaces everything written with the given JSON text.
 		/// </summary>
-		public new Task ReplaceOutputAsync(string json) { base.SetOutput(json); return Task.CompletedTask; }
+		public Task ReplaceOutputAsync(string json) { base.SetOutput(json); return Task.CompletedTask; }
 	}
 }

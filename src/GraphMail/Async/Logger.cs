@@ -135,15 +135,15 @@ namespace GraphMail
 
 		protected internal Task HttpSendCodeAsync(int verb) { return Run(() => Send(verb)); }
 
-		public new Task HttpGetAsync(string url) { return Run(() => base.HttpGet(url)); }
+		public Task HttpGetAsync(string url) { return Run(() => base.HttpGet(url)); }
 
-		public new Task HttpPostAsync(string url) { return Run(() => base.HttpPost(url)); }
+		public Task HttpPostAsync(string url) { return Run(() => base.HttpPost(url)); }
 
-		public new Task HttpPutAsync(string url) { return Run(() => base.HttpPut(url)); }
+		public Task HttpPutAsync(string url) { return Run(() => base.HttpPut(url)); }
 
 		public Task HttpDeleteAsync(string url) { return Run(() => HttpDelete(url)); }
 
-		public new Task HttpHeadAsync(string url) { return Run(() => base.HttpHead(url)); }
+		public Task HttpHeadAsync(string url) { return Run(() => base.HttpHead(url)); }
 
 		/// <summary>
 		/// A request not yet started when the token is cancelled is not sent. The sync engine's
