@@ -167,7 +167,7 @@ namespace GraphMail
 
 		public string GetBcc()
 		{
-			return ((MailerBase)mailer).GetBcc();
+			return mailer.GetBcc();
 		}
 		public string GetCc()
 		{
@@ -199,7 +199,7 @@ namespace GraphMail
 		}
 		public string GetReplyTo()
 		{
-			return ((MailerBase)mailer).GetReplyTo();
+			return mailer.GetReplyTo();
 		}
 		public string GetSendTo()
 		{
@@ -212,7 +212,7 @@ namespace GraphMail
 
 		public void SetBcc(string value)
 		{
-			((MailerBase)mailer).SetBcc(value);
+			mailer.SetBcc(value);
 		}
 		public void SetCc(string value)
 		{
@@ -682,7 +682,7 @@ namespace GraphMail
 					CloseOutputStream();
 				}
 
-				return MailUtils.DecodeText(result, ((EngineRoot)this).Charset.GetName());
+				return MailUtils.DecodeText(result, this.Charset.GetName());
 			}
 			else
 			{
@@ -852,7 +852,7 @@ namespace GraphMail
 					mailEngine.SetSslCert(sslCert);
 					mailEngine.SetSslAcceptServerCert(sslAcceptServerCert);
 					mailEngine.SetSslProvider(sslProvider);
-					((AmazonClient)mailEngine).ResetAccessKeyId(account.GetAccessKey());
+					mailEngine.ResetAccessKeyId(account.GetAccessKey());
 					mailEngine.ResetSecretKey(account.GetSecretKey());
 					mailEngine.SetProxy(proxy);
 					mailEngine.SetFirewall(firewall);
@@ -898,7 +898,7 @@ namespace GraphMail
 			mailer.BuildBody();
 			mailer.AddHeaders();
 
-			msg.Append(((MailerBase)mailer).GetHeaderBlock());
+			msg.Append(mailer.GetHeaderBlock());
 			msg.Append("\r\n");
 			msg.AppendRawBytes(mailer.GetBodyBytes());
 

@@ -120,7 +120,7 @@ namespace GraphMail
 
 		int ISslConfig.GetSslProvider() { return GetSslProvider(); }
 
-		string ICharsetProvider.GetCharset() { return ((EngineRoot)this).GetCharsetName(); }
+		string ICharsetProvider.GetCharset() { return this.GetCharsetName(); }
 
 		int ICharsetProvider.LengthOf(string value) { return LengthOf(value); }
 

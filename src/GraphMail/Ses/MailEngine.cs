@@ -51,11 +51,11 @@ namespace GraphMail
 		// BCc
 		public string GetBcc()
 		{
-			return ((MailerBase)composer).GetBcc();
+			return composer.GetBcc();
 		}
 		public void SetBcc(string value)
 		{
-			((MailerBase)composer).SetBcc(value);
+			composer.SetBcc(value);
 		}
 
 		// Cc
@@ -141,7 +141,7 @@ namespace GraphMail
 		// ReplyTo
 		public string GetReplyTo()
 		{
-			return ((MailerBase)composer).GetReplyTo();
+			return composer.GetReplyTo();
 		}
 		public void SetReplyTo(string value)
 		{
@@ -280,7 +280,7 @@ namespace GraphMail
 			{
 				composer.BuildBody();
 				composer.AddHeaders();
-				byte[] head = Encoding.ASCII.GetBytes(((MailerBase)composer).GetHeaderBlock() + "\r\n");
+				byte[] head = Encoding.ASCII.GetBytes(composer.GetHeaderBlock() + "\r\n");
 				byte[] body = composer.GetBodyBytes();
 				raw = new byte[head.Length + body.Length];
 				head.CopyTo(raw, 0);

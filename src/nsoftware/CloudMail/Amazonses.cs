@@ -95,8 +95,8 @@ public class Amazonses : Component, ISesEngineHost, IMailObject {
       syncObj = new Object();
       obj = new MailEngine(this, syncObj);
       obj.SetProductName("CloudMail");
-      ((EngineRoot) obj).SetBuildNumber("8669");
-      ((AmazonClient) obj).ResetAccessKeyId("");
+      obj.SetBuildNumber("8669");
+      obj.ResetAccessKeyId("");
       // These calls seed the defaults the designer attributes declare: empty strings for the
       // address and body fields, 0 for Importance and SSLProvider, and 60 for Timeout. The setter
       // mapping is BCc=A, Cc=k, DeliveryNotificationTo=q, From=xZ, MessageHTML=G, MessageText=c,
@@ -240,7 +240,7 @@ public class Amazonses : Component, ISesEngineHost, IMailObject {
   public void FireError(int errorCode, string description) {
     if (OnError != null) {
       AmazonsesErrorEventArgs e = new AmazonsesErrorEventArgs();
-      e.Charset = ((EngineRoot) obj).GetCharsetName();
+      e.Charset = obj.GetCharsetName();
       e._ErrorCode = errorCode;
       e._Description = description;
 
@@ -275,7 +275,7 @@ public class Amazonses : Component, ISesEngineHost, IMailObject {
   public void FireIdentityList(string identity) {
     if (OnIdentityList != null) {
       AmazonsesIdentityListEventArgs e = new AmazonsesIdentityListEventArgs();
-      e.Charset = ((EngineRoot) obj).GetCharsetName();
+      e.Charset = obj.GetCharsetName();
       e._Identity = identity;
 
       try {
@@ -305,7 +305,7 @@ public class Amazonses : Component, ISesEngineHost, IMailObject {
   public void FireLog(int logLevel, string message, string logType) {
     if (OnLog != null) {
       AmazonsesLogEventArgs e = new AmazonsesLogEventArgs();
-      e.Charset = ((EngineRoot) obj).GetCharsetName();
+      e.Charset = obj.GetCharsetName();
       e._LogLevel = logLevel;
       e._Message = message;
       e._LogType = logType;
@@ -337,7 +337,7 @@ public class Amazonses : Component, ISesEngineHost, IMailObject {
   public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
     if (OnSSLServerAuthentication != null) {
       AmazonsesSSLServerAuthenticationEventArgs e = new AmazonsesSSLServerAuthenticationEventArgs();
-      e.Charset = ((EngineRoot) obj).GetCharsetName();
+      e.Charset = obj.GetCharsetName();
       e._CertEncodedB = certEncoded;
       e._CertSubject = certSubject;
       e._CertIssuer = certIssuer;
@@ -376,7 +376,7 @@ public class Amazonses : Component, ISesEngineHost, IMailObject {
   public void FireSSLStatus(string message) {
     if (OnSSLStatus != null) {
       AmazonsesSSLStatusEventArgs e = new AmazonsesSSLStatusEventArgs();
-      e.Charset = ((EngineRoot) obj).GetCharsetName();
+      e.Charset = obj.GetCharsetName();
       e._Message = message;
 
       try {
@@ -446,7 +446,7 @@ public class Amazonses : Component, ISesEngineHost, IMailObject {
     // The getter goes through IEngineConfig while the setter uses the engine's own KY overload.
     // The lock object used by InvokeEvent is syncObj, which was passed to the engine at
     // construction.
-    get {return ((EngineRoot) obj).GetSyncRoot();}
+    get {return obj.GetSyncRoot();}
     set {obj.SetSyncRoot(value);}
   }
 
@@ -467,14 +467,14 @@ public class Amazonses : Component, ISesEngineHost, IMailObject {
   public string AccessKey {
     get{
         try {
-          return ((AmazonClient) obj).GetAccessKeyId();
+          return obj.GetAccessKeyId();
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
     }
     set{
         try {
-          ((AmazonClient) obj).ResetAccessKeyId(value);
+          obj.ResetAccessKeyId(value);
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
@@ -1233,7 +1233,7 @@ public class Amazonses : Component, ISesEngineHost, IMailObject {
         try {
           // Read through IAsyncEngine but written with KK. The constructor seeds 60, and -1 is
           // documented as no timeout.
-          return ((EngineBase) obj).GetOperationTimeout();
+          return obj.GetOperationTimeout();
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
       
@@ -1327,7 +1327,7 @@ public class Amazonses : Component, ISesEngineHost, IMailObject {
   public void DoEvents() {
     RTKCheck();
     try {
-      ((EngineBase) obj).DoEvents();
+      obj.DoEvents();
     }
     catch(MailException e) { throw new CloudMailAmazonsesException(e); }
     

@@ -33,7 +33,7 @@ namespace nsoftware.CloudMail {
         syncObj = new object();
         obj = new GmailClient(this, syncObj);
         obj.SetProductName("CloudMail");
-        ((EngineRoot)obj).SetBuildNumber("8669");
+        obj.SetBuildNumber("8669");
         // Matches the [DefaultValue(true)] on AutoDecodeParts and the sslpAutomatic default on
         // SSLProvider, which is set as 0 on the next line. Designer serialisation skips properties
         // equal to these defaults, so the two must stay in step.
@@ -145,7 +145,7 @@ namespace nsoftware.CloudMail {
     public void FireError(int errorCode, string description) {
       if (OnError != null) {
         GmailErrorEventArgs e = new GmailErrorEventArgs();
-        e.Charset = ((EngineRoot)obj).GetCharsetName();
+        e.Charset = obj.GetCharsetName();
         e._ErrorCode = errorCode;
         e._Description = description;
         try {
@@ -172,7 +172,7 @@ namespace nsoftware.CloudMail {
     public void FireLog(int logLevel, string message, string logType) {
       if (OnLog != null) {
         GmailLogEventArgs e = new GmailLogEventArgs();
-        e.Charset = ((EngineRoot)obj).GetCharsetName();
+        e.Charset = obj.GetCharsetName();
         e._LogLevel = logLevel;
         e._Message = message;
         e._LogType = logType;
@@ -199,7 +199,7 @@ namespace nsoftware.CloudMail {
     public void FireMessageHeader(string field, string value) {
       if (OnMessageHeader != null) {
         GmailMessageHeaderEventArgs e = new GmailMessageHeaderEventArgs();
-        e.Charset = ((EngineRoot)obj).GetCharsetName();
+        e.Charset = obj.GetCharsetName();
         e._Field = field;
         e._Value = value;
         try {
@@ -222,7 +222,7 @@ namespace nsoftware.CloudMail {
     public void FireMessageInfo(string id, string threadId, string historyId, string internalDate, string subject, string labels, string from, string sentTo, string cc, string bcc, string snippet, int size) {
       if (OnMessageInfo != null) {
         GmailMessageInfoEventArgs e = new GmailMessageInfoEventArgs();
-        e.Charset = ((EngineRoot)obj).GetCharsetName();
+        e.Charset = obj.GetCharsetName();
         e._Id = id;
         e._ThreadId = threadId;
         e._HistoryId = historyId;
@@ -255,7 +255,7 @@ namespace nsoftware.CloudMail {
     public void FireMessagePart(string id, string attachmentId, string filename, string contentType, int size, string data) {
       if (OnMessagePart != null) {
         GmailMessagePartEventArgs e = new GmailMessagePartEventArgs();
-        e.Charset = ((EngineRoot)obj).GetCharsetName();
+        e.Charset = obj.GetCharsetName();
         e._Id = id;
         e._AttachmentId = attachmentId;
         e._Filename = filename;
@@ -282,7 +282,7 @@ namespace nsoftware.CloudMail {
     public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
       if (OnSSLServerAuthentication != null) {
         GmailSSLServerAuthenticationEventArgs e = new GmailSSLServerAuthenticationEventArgs();
-        e.Charset = ((EngineRoot)obj).GetCharsetName();
+        e.Charset = obj.GetCharsetName();
         e._CertEncodedB = certEncoded;
         e._CertSubject = certSubject;
         e._CertIssuer = certIssuer;
@@ -314,7 +314,7 @@ namespace nsoftware.CloudMail {
     public void FireSSLStatus(string message) {
       if (OnSSLStatus != null) {
         GmailSSLStatusEventArgs e = new GmailSSLStatusEventArgs();
-        e.Charset = ((EngineRoot)obj).GetCharsetName();
+        e.Charset = obj.GetCharsetName();
         e._Message = message;
         try {
           if (invoker != null && !Object.ReferenceEquals(invoker, SynchronizationContext.Current)) {
@@ -336,7 +336,7 @@ namespace nsoftware.CloudMail {
     public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) {
       if (OnTransfer != null) {
         GmailTransferEventArgs e = new GmailTransferEventArgs();
-        e.Charset = ((EngineRoot)obj).GetCharsetName();
+        e.Charset = obj.GetCharsetName();
         e._Direction = direction;
         e._BytesTransferred = bytesTransferred;
         e._PercentDone = percentDone;
@@ -433,7 +433,7 @@ namespace nsoftware.CloudMail {
     try {
       // Decoding depends on the charset at read time, so changing the charset setting changes what
       // this returns for the same bytes.
-      return MailUtils.DecodeText(obj.GetAttachmentBytes(), ((EngineRoot) obj).GetCharsetName());
+      return MailUtils.DecodeText(obj.GetAttachmentBytes(), obj.GetCharsetName());
       }
       catch (MailException e) {
         throw new CloudMailGmailException(e);
@@ -545,7 +545,7 @@ namespace nsoftware.CloudMail {
     public string Message {
       get { 
     try {
-      return MailUtils.DecodeText(obj.GetRawBytes(), ((EngineRoot) obj).GetCharsetName());
+      return MailUtils.DecodeText(obj.GetRawBytes(), obj.GetCharsetName());
       }
       catch (MailException e) {
         throw new CloudMailGmailException(e);

@@ -31,7 +31,7 @@ namespace nsoftware.CloudMail {
 			Office365AttachmentListEventArgs e = new Office365AttachmentListEventArgs();
 			// The argument object carries the engine's current charset, so its string members are
 			// decoded the same way as the rest of the component.
-			e.Charset = ((EngineRoot)obj).GetCharsetName();
+			e.Charset = obj.GetCharsetName();
 			e._Id = id;
 			e._Name = name;
 			e._ContentType = contentType;
@@ -64,7 +64,7 @@ namespace nsoftware.CloudMail {
 	{
 		if (onCategoryList != null) {
 			Office365CategoryListEventArgs e = new Office365CategoryListEventArgs();
-			e.Charset = ((EngineRoot)obj).GetCharsetName();
+			e.Charset = obj.GetCharsetName();
 			e._Id = id;
 			e._DisplayName = displayName;
 			e._Color = color;
@@ -86,7 +86,7 @@ namespace nsoftware.CloudMail {
 	{
 		if (onError != null) {
 			Office365ErrorEventArgs e = new Office365ErrorEventArgs();
-			e.Charset = ((EngineRoot)obj).GetCharsetName();
+			e.Charset = obj.GetCharsetName();
 			e._ErrorCode = errorCode;
 			e._Description = description;
 			try {
@@ -108,7 +108,7 @@ namespace nsoftware.CloudMail {
 	{
 		if (onFolderList != null) {
 			Office365FolderListEventArgs e = new Office365FolderListEventArgs();
-			e.Charset = ((EngineRoot)obj).GetCharsetName();
+			e.Charset = obj.GetCharsetName();
 			e._Id = id;
 			e._DisplayName = displayName;
 			e._ParentFolderId = parentFolderId;
@@ -133,7 +133,7 @@ namespace nsoftware.CloudMail {
 	{
 		if (onLog != null) {
 			Office365LogEventArgs e = new Office365LogEventArgs();
-			e.Charset = ((EngineRoot)obj).GetCharsetName();
+			e.Charset = obj.GetCharsetName();
 			e._LogLevel = logLevel;
 			e._Message = message;
 			e._LogType = logType;
@@ -155,7 +155,7 @@ namespace nsoftware.CloudMail {
 	{
 		if (onMessageList != null) {
 			Office365MessageListEventArgs e = new Office365MessageListEventArgs();
-			e.Charset = ((EngineRoot)obj).GetCharsetName();
+			e.Charset = obj.GetCharsetName();
 			e._Id = id;
 			e._Subject = subject;
 			e._MessageSender = messageSender;
@@ -187,7 +187,7 @@ namespace nsoftware.CloudMail {
 	{
 		if (onSSLServerAuthentication != null) {
 			Office365SSLServerAuthenticationEventArgs e = new Office365SSLServerAuthenticationEventArgs();
-			e.Charset = ((EngineRoot)obj).GetCharsetName();
+			e.Charset = obj.GetCharsetName();
 			e._CertEncodedB = certEncoded;
 			e._CertSubject = certSubject;
 			e._CertIssuer = certIssuer;
@@ -215,7 +215,7 @@ namespace nsoftware.CloudMail {
 	{
 		if (onSSLStatus != null) {
 			Office365SSLStatusEventArgs e = new Office365SSLStatusEventArgs();
-			e.Charset = ((EngineRoot)obj).GetCharsetName();
+			e.Charset = obj.GetCharsetName();
 			e._Message = message;
 			try {
 				if (invoker != null && !ReferenceEquals(invoker, SynchronizationContext.Current)) {
@@ -235,7 +235,7 @@ namespace nsoftware.CloudMail {
 	{
 		if (onTransfer != null) {
 			Office365TransferEventArgs e = new Office365TransferEventArgs();
-			e.Charset = ((EngineRoot)obj).GetCharsetName();
+			e.Charset = obj.GetCharsetName();
 			e._Direction = direction;
 			e._BytesTransferred = bytesTransferred;
 			e._PercentDone = percentDone;
@@ -308,8 +308,8 @@ namespace nsoftware.CloudMail {
 		try {
             syncObj = new object();
 			obj = new MailGraphClient(this, syncObj);
-			((EngineRoot)obj).SetProductName("CloudMail");
-			((EngineRoot)obj).SetBuildNumber("8669");
+			obj.SetProductName("CloudMail");
+			obj.SetBuildNumber("8669");
 			// These starting values match the DefaultValue attributes of the receipt properties,
 			// so designer serialization does not write them out.
 			obj.SetDeliveryReceiptRequested(false);
@@ -710,7 +710,7 @@ obj.SetSslProvider(0);
 	[Browsable(false)]
 	[Description("Gets or sets an object that can be used to synchronize access to this component.")]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-	public object SyncRoot { get { return ((EngineRoot)obj).GetSyncRoot(); } set { obj.SetSyncRoot(value); } }
+	public object SyncRoot { get { return obj.GetSyncRoot(); } set { obj.SetSyncRoot(value); } }
 
 	
 	// Runtime Properties
@@ -952,7 +952,7 @@ obj.SetSslProvider(0);
 			try {
 				// Decodes the same bytes as MessageB, using the engine's current charset, so
 				// changing that charset changes this string for the same message.
-				return MailUtils.DecodeText(obj.GetRawMessageBytes(), ((EngineRoot)obj).GetCharsetName());
+				return MailUtils.DecodeText(obj.GetRawMessageBytes(), obj.GetCharsetName());
 			} catch (MailException e) {
 				throw new CloudMailOffice365Exception(e);
 			}
