@@ -1,9 +1,9 @@
 namespace GraphMail
 {
 	/// <summary>
-	/// Sealed error type; carries code and message to CloudMailException2 unchanged.
+	/// Sealed error type; carries code and message to AsyncMailException unchanged.
 	/// </summary>
-	internal sealed class GraphException : CloudMailException2
+	internal sealed class GraphException : AsyncMailException
 	{
 		public GraphException(int code, string message) : base(code, message)
 		{

@@ -10,7 +10,7 @@ namespace GraphMail {
     public async Task ListAttachments(string messageid) {
       // Every public method checks its required ids before building a URL, so no request is built
       // from an empty id.
-      if (MailUtils.IsNullOrEmpty(messageid)) throw new CloudMailException2(1301, "Error: The message id cannot be null.");
+      if (MailUtils.IsNullOrEmpty(messageid)) throw new AsyncMailException(1301, "Error: The message id cannot be null.");
       BuildRequestUrl(13, messageid, select);
 
       await ExecuteRequestAsync(13);
@@ -24,7 +24,7 @@ namespace GraphMail {
     /// <param name="pathorfiledata">File path or data</param>
     public async Task AddAttachment(string messageid,string name,string pathorfiledata) {
       if( MailUtils.IsNullOrEmpty( messageid ) )
-        throw new CloudMailException2( 1301 , "Error: The message id cannot be null." );
+        throw new AsyncMailException( 1301 , "Error: The message id cannot be null." );
 
       Attachment attachment = null;
       FileHandle fileHandler = null;
@@ -47,7 +47,7 @@ namespace GraphMail {
         // With no path or data, the first selected item is the attachment to send, and it must
         // exist.
         if( outgoingAttachments.Count == 0 )
-          throw new CloudMailException2( 1301 , "Error: The local file and attachment is null." );
+          throw new AsyncMailException( 1301 , "Error: The local file and attachment is null." );
 
         attachment = Attachment.From( outgoingAttachments[ 0 ] );
         Exception sizeError = null;
@@ -81,17 +81,17 @@ namespace GraphMail {
           attachment.SetSourceKind( 3 );
         }
         if( ( fileSize == 0L ) && ( sizeError != null ) )
-          throw new CloudMailException2( sizeError );
+          throw new AsyncMailException( sizeError );
       }
 
       // Only the path-argument branch can reach here with a handler that fails this check; the
       // fallback branch already cleared it.
       if( ( fileHandler != null ) && !fileHandler.Exists() )
-        throw new CloudMailException2( 1301 , "Error: The input file does not exist." );
+        throw new AsyncMailException( 1301 , "Error: The input file does not exist." );
       // 157286400 bytes is 150 * 1024 * 1024, the 150M named in the message. The check runs before
       // the cast below, so a size that passed always fits in an int.
       if( fileSize > 157286400L )
-        throw new CloudMailException2( 1301 , "Error: The input file is too large, the max file size is 150M." );
+        throw new AsyncMailException( 1301 , "Error: The input file is too large, the max file size is 150M." );
 
       // Safe from overflow only because the 150M limit was enforced just above.
       attachment.SetSize( ( int )fileSize );
@@ -115,7 +115,7 @@ namespace GraphMail {
     /// <param name="name">Message name</param>
     public async Task AddItemAttachment(string messageid,string messageid2,string name) {
       if( MailUtils.IsNullOrEmpty( messageid ) )
-        throw new CloudMailException2( 1301 , "Error: The message id cannot be null." );
+        throw new AsyncMailException( 1301 , "Error: The message id cannot be null." );
 
       // A related message id is optional. When it is given, it is checked first, and operation 13
       // runs on it as well when includeNestedItemAttachments is set after that check.
@@ -146,9 +146,9 @@ namespace GraphMail {
     /// <param name="attachmentid">Attachment ID</param>
     public async Task FetchAttachment(string messageid,string attachmentid) {
       if( MailUtils.IsNullOrEmpty( messageid ) )
-        throw new CloudMailException2( 1301 , "Error: The message id cannot be null." );
+        throw new AsyncMailException( 1301 , "Error: The message id cannot be null." );
       if( MailUtils.IsNullOrEmpty( attachmentid ) )
-        throw new CloudMailException2( 1301 , "Error: The attachment id cannot be null." );
+        throw new AsyncMailException( 1301 , "Error: The attachment id cannot be null." );
 
       BuildRequestUrl( 15 , messageid , attachmentid );
 
@@ -162,9 +162,9 @@ namespace GraphMail {
     /// <param name="attachmentid">Attachment ID</param>
     public async Task DeleteAttachment(string messageid,string attachmentid) {
       if( MailUtils.IsNullOrEmpty( messageid ) )
-        throw new CloudMailException2( 1301 , "Error: The message id cannot be null." );
+        throw new AsyncMailException( 1301 , "Error: The message id cannot be null." );
       if( MailUtils.IsNullOrEmpty( attachmentid ) )
-        throw new CloudMailException2( 1301 , "Error: The attachment id cannot be null." );
+        throw new AsyncMailException( 1301 , "Error: The attachment id cannot be null." );
 
       BuildRequestUrl( 16 , messageid , attachmentid );
 
@@ -187,9 +187,9 @@ namespace GraphMail {
     /// <param name="color">Color of category</param>
     public async Task CreateCategory(string displayname,string color) {
       if( MailUtils.IsNullOrEmpty( displayname ) )
-        throw new CloudMailException2( 1301 , "Error: The display name cannot be null." );
+        throw new AsyncMailException( 1301 , "Error: The display name cannot be null." );
       if( MailUtils.IsNullOrEmpty( color ) )
-        throw new CloudMailException2( 1301 , "Error: The color cannot be null." );
+        throw new AsyncMailException( 1301 , "Error: The color cannot be null." );
 
       BuildRequestUrl( 18 );
 
@@ -204,7 +204,7 @@ namespace GraphMail {
       // This check and the one in DeleteCategory use the constructor without the 1301 code that the
       // other checks pass.
       if( MailUtils.IsNullOrEmpty( categoryid ) )
-        throw new CloudMailException2( "Error: The category id cannot be null." );
+        throw new AsyncMailException( "Error: The category id cannot be null." );
 
       BuildRequestUrl( 19 , categoryid );
 
@@ -218,9 +218,9 @@ namespace GraphMail {
     /// <param name="color">Color of category</param>
     public async Task UpdateCategory(string categoryid,string color) {
       if( MailUtils.IsNullOrEmpty( categoryid ) )
-        throw new CloudMailException2( 1301 , "Error: The category id cannot be null." );
+        throw new AsyncMailException( 1301 , "Error: The category id cannot be null." );
       if( MailUtils.IsNullOrEmpty( color ) )
-        throw new CloudMailException2( 1301 , "Error: The color cannot be null." );
+        throw new AsyncMailException( 1301 , "Error: The color cannot be null." );
 
       BuildRequestUrl( 20 , categoryid );
 
@@ -233,7 +233,7 @@ namespace GraphMail {
     /// <param name="categoryid">Category ID</param>
     public async Task DeleteCategory(string categoryid) {
       if( MailUtils.IsNullOrEmpty( categoryid ) )
-        throw new CloudMailException2( "Error: The category id cannot be null." );
+        throw new AsyncMailException( "Error: The category id cannot be null." );
 
       BuildRequestUrl( 21 , categoryid );
 
@@ -269,7 +269,7 @@ namespace GraphMail {
     /// <param name="parentfolderid">Folder ID of parent folder.</param>
     public async Task CreateFolder(string foldername,string parentfolderid) {
       if( MailUtils.IsNullOrEmpty( foldername ) )
-        throw new CloudMailException2( 1301 , "Error: The folder name cannot be null." );
+        throw new AsyncMailException( 1301 , "Error: The folder name cannot be null." );
 
       // Without a parent folder id the folder is created through operation 25; with one it is
       // created under that parent through 26.
@@ -285,7 +285,7 @@ namespace GraphMail {
     /// <param name="folderid">Mail folder ID</param>
     public async Task GetFolder(string folderid) {
       if( MailUtils.IsNullOrEmpty( folderid ) )
-        throw new CloudMailException2( 1301 , "Error: The folder id cannot be null." );
+        throw new AsyncMailException( 1301 , "Error: The folder id cannot be null." );
 
       BuildRequestUrl( 27 , folderid );
 
@@ -298,7 +298,7 @@ namespace GraphMail {
     /// <param name="folderid">Mail folder ID</param>
     public async Task DeleteFolder(string folderid) {
       if( MailUtils.IsNullOrEmpty( folderid ) )
-        throw new CloudMailException2( 1301 , "Error: The folder id cannot be null." );
+        throw new AsyncMailException( 1301 , "Error: The folder id cannot be null." );
 
       BuildRequestUrl( 29 , folderid );
 
@@ -312,7 +312,7 @@ namespace GraphMail {
     /// <param name="destfolderid">The destination folder ID</param>
     public async Task CopyFolder(string folderid,string destfolderid) {
       if( MailUtils.IsNullOrEmpty( folderid ) )
-        throw new CloudMailException2( 1301 , "Error: The folder id cannot be null." );
+        throw new AsyncMailException( 1301 , "Error: The folder id cannot be null." );
 
       // An empty destination is replaced with the root folder name rather than rejected, and a log
       // entry records the substitution.
@@ -333,9 +333,9 @@ namespace GraphMail {
     /// <param name="name">The destination folder ID</param>
     public async Task MoveFolder(string folderid,string name) {
       if( MailUtils.IsNullOrEmpty( folderid ) )
-        throw new CloudMailException2( 1301 , "Error: The folder id cannot be null." );
+        throw new AsyncMailException( 1301 , "Error: The folder id cannot be null." );
       if( MailUtils.IsNullOrEmpty( name ) )
-        throw new CloudMailException2( 1301 , "Error: The name cannot be null." );
+        throw new AsyncMailException( 1301 , "Error: The name cannot be null." );
 
       BuildRequestUrl( 31 , folderid );
 

@@ -186,7 +186,7 @@ namespace GraphMail {
             if (closeStreamAfterTransfer) lastPayload.GetStream().Close();
           }
           catch (System.IO.IOException readError) {
-            throw new CloudMailException2((Exception)readError);
+            throw new AsyncMailException((Exception)readError);
           }
           name = MailUtils.Base64Encode(responseInfo.ToArray());
         }
@@ -527,10 +527,10 @@ namespace GraphMail {
           SetUrl(responseJson.GetText());
         } else {
           // A missing uploadUrl stops the upload before any bytes are read from the source.
-          throw new CloudMailException2(1301, "Create upload session failed.");
+          throw new AsyncMailException(1301, "Create upload session failed.");
         }
         byte[] buffer = new byte[attachmentFragmentSize];
-        AttachmentStream2 source = null;
+        AsyncAttachmentStream source = null;
         try {
           if (attachment.GetSourceKind() == 1){
             source = attachment.GetStream();
@@ -541,7 +541,7 @@ namespace GraphMail {
           }
         }
         catch (System.IO.IOException ioError) {
-          throw new CloudMailException2((Exception)ioError);
+          throw new AsyncMailException((Exception)ioError);
         }
         while (offset < attachment.GetSize()){
           int bytesRead = 0;
@@ -556,7 +556,7 @@ namespace GraphMail {
             bytesRead = await source.ReadAsync(buffer, 0, length);
           }
           catch (System.IO.IOException readError) {
-            throw new CloudMailException2((Exception)readError);
+            throw new AsyncMailException((Exception)readError);
           }
           SetRequestData(buffer, 0, bytesRead);
           // The header value is saved here and put back in the finally block, so the chunk PUT

@@ -230,7 +230,7 @@ namespace GraphMail
 			}
 			else
 			{
-				if (MailUtils.IsNullOrEmpty(messageId)) throw new CloudMailException2(1301, "Error: The message id cannot be null.");
+				if (MailUtils.IsNullOrEmpty(messageId)) throw new AsyncMailException(1301, "Error: The message id cannot be null.");
 				if (mode == 3)
 				{
 					request = 4;
@@ -250,22 +250,22 @@ namespace GraphMail
 
 		public async Task SendDraft(string messageId)
 		{
-			if (MailUtils.IsNullOrEmpty(messageId)) throw new CloudMailException2(1301, "Error: The message id cannot be null.");
+			if (MailUtils.IsNullOrEmpty(messageId)) throw new AsyncMailException(1301, "Error: The message id cannot be null.");
 			BuildRequestUrl(12, messageId);
 			await ExecuteRequestAsync(12);
 		}
 
 		public async Task RenameFolder(string folderId, string newName)
 		{
-			if (MailUtils.IsNullOrEmpty(folderId)) throw new CloudMailException2(1301, "Error: The folder id cannot be null.");
-			if (MailUtils.IsNullOrEmpty(newName)) throw new CloudMailException2(1301, "Error: The new folder name cannot be null.");
+			if (MailUtils.IsNullOrEmpty(folderId)) throw new AsyncMailException(1301, "Error: The folder id cannot be null.");
+			if (MailUtils.IsNullOrEmpty(newName)) throw new AsyncMailException(1301, "Error: The new folder name cannot be null.");
 			BuildRequestUrl(28, folderId);
 			await ExecuteRequestAsync(28, newName);
 		}
 
 		public async Task Search(string searchKey)
 		{
-			if (MailUtils.IsNullOrEmpty(searchKey)) throw new CloudMailException2(1301, "Error: The search key cannot be null.");
+			if (MailUtils.IsNullOrEmpty(searchKey)) throw new AsyncMailException(1301, "Error: The search key cannot be null.");
 			BuildRequestUrl(36, "", searchKey, select);
 			await ExecuteRequestAsync(36);
 		}
@@ -276,8 +276,8 @@ namespace GraphMail
 		/// </summary>
 		public async Task SendCustomRequest(string httpMethod, string url, string body)
 		{
-			if (MailUtils.IsNullOrEmpty(httpMethod)) throw new CloudMailException2(1301, "Error: http method cannot be null.");
-			if (MailUtils.IsNullOrEmpty(url)) throw new CloudMailException2(1301, "Error: url cannot be null.");
+			if (MailUtils.IsNullOrEmpty(httpMethod)) throw new AsyncMailException(1301, "Error: http method cannot be null.");
+			if (MailUtils.IsNullOrEmpty(url)) throw new AsyncMailException(1301, "Error: url cannot be null.");
 			string requestUrl = url;
 			if (!url.StartsWith(protocol.ToLower(System.Globalization.CultureInfo.InvariantCulture), StringComparison.Ordinal))
 			{
@@ -288,9 +288,9 @@ namespace GraphMail
 			await ExecuteRequestAsync(37, httpMethod, body ?? "");
 		}
 
-		public async Task SetAttachmentInStream(int index, AttachmentStream2 stream)
+		public async Task SetAttachmentInStream(int index, AsyncAttachmentStream stream)
 		{
-			if (!(outgoingAttachments.Count > index)) throw new CloudMailException2(1301, "Error: Bad Message Attachments size.");
+			if (!(outgoingAttachments.Count > index)) throw new AsyncMailException(1301, "Error: Bad Message Attachments size.");
 			((MessageAttachment)outgoingAttachments[index]).SetInputStream(stream);
 		}
 
@@ -647,7 +647,7 @@ namespace GraphMail
 			private TaskAwaiter PendingAwaiter;
 			private int AttachmentIndex;
 			private Attachment CurrentAttachment;
-			private AttachmentStream2 ContentStream;
+			private AsyncAttachmentStream ContentStream;
 			private SessionContext Uploader;
 			private string ContentBase64;
 			private FileHandle FileReader;

@@ -391,7 +391,7 @@ namespace GraphMail {
               // Only item attachments carry an embedded message. Any other OData type throws, so
               // asking for these fields on a file attachment fails instead of returning an empty
               // string.
-              if (!currentAttachment.GetODataType().Equals("#microsoft.graph.itemAttachment")) throw new GraphMail.CloudMailException2("Error: attachemnt type is " + currentAttachment.GetODataType());
+              if (!currentAttachment.GetODataType().Equals("#microsoft.graph.itemAttachment")) throw new GraphMail.AsyncMailException("Error: attachemnt type is " + currentAttachment.GetODataType());
               // An item attachment with no item gives an empty string for every field.
               if (currentAttachment.GetItem() != null) {
                 if (Query.IsNamed("ItemAttachmentFrom")) {
@@ -568,7 +568,7 @@ namespace GraphMail {
           if (state != 0) {
             // Error 1301 is raised before any request is built, so a missing id never reaches the
             // network.
-            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
+            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.AsyncMailException(1301, "Error: The message id cannot be null.");
             Owner.BuildRequestUrl(7, MessageId, Owner.select);
             awaiter = Owner.ExecuteRequestAsync(7).GetAwaiter();
             if (!awaiter.IsCompleted) {
@@ -612,7 +612,7 @@ namespace GraphMail {
         try {
           TaskAwaiter awaiter;
           if (state != 0) {
-            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
+            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.AsyncMailException(1301, "Error: The message id cannot be null.");
             Owner.BuildRequestUrl(38, MessageId);
             awaiter = Owner.ExecuteRequestAsync(38).GetAwaiter();
             if (!awaiter.IsCompleted) {
@@ -656,7 +656,7 @@ namespace GraphMail {
         try {
           TaskAwaiter awaiter;
           if (state != 0) {
-            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
+            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.AsyncMailException(1301, "Error: The message id cannot be null.");
             Owner.BuildRequestUrl(8, MessageId);
             awaiter = Owner.ExecuteRequestAsync(8, MessageId).GetAwaiter();
             if (!awaiter.IsCompleted) {
@@ -700,7 +700,7 @@ namespace GraphMail {
         try {
           TaskAwaiter awaiter;
           if (state != 0) {
-            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
+            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.AsyncMailException(1301, "Error: The message id cannot be null.");
             Owner.BuildRequestUrl(9, MessageId);
             awaiter = Owner.ExecuteRequestAsync(9, MessageId).GetAwaiter();
             if (!awaiter.IsCompleted) {
@@ -746,8 +746,8 @@ namespace GraphMail {
         try {
           TaskAwaiter awaiter;
           if (state != 0) {
-            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
-            if (MailUtils.IsNullOrEmpty(DestinationId)) throw new GraphMail.CloudMailException2(1301, "Error: The dest message id cannot be null.");
+            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.AsyncMailException(1301, "Error: The message id cannot be null.");
+            if (MailUtils.IsNullOrEmpty(DestinationId)) throw new GraphMail.AsyncMailException(1301, "Error: The dest message id cannot be null.");
             Owner.BuildRequestUrl(10, MessageId);
             awaiter = Owner.ExecuteRequestAsync(10, DestinationId).GetAwaiter();
             if (!awaiter.IsCompleted) {
@@ -792,8 +792,8 @@ namespace GraphMail {
         try {
           TaskAwaiter awaiter;
           if (state != 0) {
-            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
-            if (MailUtils.IsNullOrEmpty(DestinationId)) throw new GraphMail.CloudMailException2(1301, "Error: The dest message id cannot be null.");
+            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.AsyncMailException(1301, "Error: The message id cannot be null.");
+            if (MailUtils.IsNullOrEmpty(DestinationId)) throw new GraphMail.AsyncMailException(1301, "Error: The dest message id cannot be null.");
             Owner.BuildRequestUrl(11, MessageId);
             awaiter = Owner.ExecuteRequestAsync(11, DestinationId).GetAwaiter();
             if (!awaiter.IsCompleted) {
@@ -899,8 +899,8 @@ namespace GraphMail {
         try {
           TaskAwaiter awaiter;
           if (state != 0) {
-            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
-            if (MailUtils.IsNullOrEmpty(ToRecipients)) throw new GraphMail.CloudMailException2(1301, "Error: The toRecipients cannot be null.");
+            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.AsyncMailException(1301, "Error: The message id cannot be null.");
+            if (MailUtils.IsNullOrEmpty(ToRecipients)) throw new GraphMail.AsyncMailException(1301, "Error: The toRecipients cannot be null.");
             Owner.BuildRequestUrl(33, MessageId);
             // Comment is not checked, so a null or empty comment is passed on as given.
             awaiter = Owner.ExecuteRequestAsync(33, Comment, ToRecipients).GetAwaiter();
@@ -947,7 +947,7 @@ namespace GraphMail {
         try {
           TaskAwaiter awaiter;
           if (state != 0) {
-            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
+            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.AsyncMailException(1301, "Error: The message id cannot be null.");
             Owner.BuildRequestUrl(34, MessageId);
             awaiter = Owner.ExecuteRequestAsync(34, Comment, Comment).GetAwaiter();
             if (!awaiter.IsCompleted) {
@@ -994,7 +994,7 @@ namespace GraphMail {
         try {
           TaskAwaiter awaiter;
           if (state != 0) {
-            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.CloudMailException2(1301, "Error: The message id cannot be null.");
+            if (MailUtils.IsNullOrEmpty(MessageId)) throw new GraphMail.AsyncMailException(1301, "Error: The message id cannot be null.");
             Owner.BuildRequestUrl(35, MessageId);
             awaiter = Owner.ExecuteRequestAsync(35, Comment).GetAwaiter();
             if (!awaiter.IsCompleted) {

@@ -29,7 +29,7 @@ namespace GraphMail {
 	/// <summary>
 	/// A stream has no path, so the extension given here is the only one set.
 	/// </summary>
-	public FileAttachment(string fileExtension, AttachmentStream2 source) : this("", fileExtension, source) {
+	public FileAttachment(string fileExtension, AsyncAttachmentStream source) : this("", fileExtension, source) {
 	}
 	int retryCount = 0;
 	bool isCompressed = false;
@@ -44,7 +44,7 @@ namespace GraphMail {
 	string altText = "";
 	string transferEncoding = "";
 	string charset = "";
-	AttachmentStream2 source = null;
+	AsyncAttachmentStream source = null;
 	byte[] rawData = null;
 	/// <summary>
 	/// When set, this message supplies both the bytes and the content type, overriding rawData and
@@ -57,7 +57,7 @@ namespace GraphMail {
 	/// Neither string may be null, because both are read through Length before anything else.
 	/// Callers pass "" to mean absent, as the shorter overloads do.
 	/// </summary>
-	public FileAttachment(string filePath, string fileExtension, AttachmentStream2 source) {
+	public FileAttachment(string filePath, string fileExtension, AsyncAttachmentStream source) {
 		if (filePath.Length > 0) {
 			SetFilePath(filePath);
 			// The extension taken from the path is set first so that an explicit fileExtension,
@@ -123,7 +123,7 @@ public void SetFileExtension(string value) {
 public void SetCharset(string value) {
 	charset = value;
 }
-public void SetSource(AttachmentStream2 value) {
+public void SetSource(AsyncAttachmentStream value) {
 	source = value;
 }
 public void SetSourceMessage(MailMessage2 value) {
@@ -169,7 +169,7 @@ public string GetFileExtension() {
 public string GetCharset() {
 	return charset;
 }
-public AttachmentStream2 GetSource() {
+public AsyncAttachmentStream GetSource() {
 	return source;
 }
 public MailMessage2 GetSourceMessage() {

@@ -269,7 +269,7 @@ namespace GraphMail
           await HttpHeadAsync(_url.GetText());
         }
       }
-      catch(CloudMailException2 e)
+      catch(AsyncMailException e)
       {
         TextBuffer r = new TextBuffer();
         TextBuffer str = new TextBuffer();
@@ -311,7 +311,7 @@ namespace GraphMail
           }
         }
         if (str.GetLength() == 0) throw e;
-        throw new CloudMailException2(601, str.GetText());
+        throw new AsyncMailException(601, str.GetText());
       }
       // Parse data
       _b = GetResponseBody();
@@ -345,7 +345,7 @@ namespace GraphMail
       if (requestData is object && ((ICharsetProvider)this).LengthOf(requestData) > 0)
       {
         if (!SignCustomRequest)
-          throw new CloudMailException2(601, "This component only supports GETs. You cannot use this method to PUT custom requests containing RequestData.");
+          throw new AsyncMailException(601, "This component only supports GETs. You cannot use this method to PUT custom requests containing RequestData.");
       
         TextBuffer mthd = new TextBuffer();
         TextBuffer rqh = new TextBuffer();
@@ -601,7 +601,7 @@ namespace GraphMail
       else if (cfg.IsNamed("SentHeaders"))
       {
         if (!IsTransferredRequestOn())
-          throw new CloudMailException2(601, "You must set TransferredRequest to On first.");
+          throw new AsyncMailException(601, "You must set TransferredRequest to On first.");
 
         if (cfg.IsRead())
           return MailUtils.ToRawText(TransferredRequestHeaders);
@@ -617,7 +617,7 @@ namespace GraphMail
       else if (cfg.IsNamed("FullRequest"))
       {
         if (!IsTransferredRequestOn())
-          throw new CloudMailException2(601, "You must set TransferredRequest to On first.");
+          throw new AsyncMailException(601, "You must set TransferredRequest to On first.");
 
         if (cfg.IsRead())
           return String.Concat(MailUtils.ToRawText(TransferredRequestHeaders), MailUtils.ToRawText(TransferredRequestBody.ToArray()));
@@ -1163,7 +1163,7 @@ namespace GraphMail
       }
       catch (Exception)
       {
-        throw new CloudMailException2(601, "Error when using hashing data with hash method '" + hash + "'.");
+        throw new AsyncMailException(601, "Error when using hashing data with hash method '" + hash + "'.");
       }
       dest.Clear();
       if (uppercase == 0)

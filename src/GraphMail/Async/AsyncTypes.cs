@@ -8,27 +8,27 @@ namespace GraphMail
 	/// The async engines' error. It is a MailException, so the sync parts it runs on report their
 	/// errors in the same form; From turns one of those into this type.
 	/// </summary>
-	internal class CloudMailException2 : MailException
+	internal class AsyncMailException : MailException
 	{
-		public CloudMailException2(string message) : base(message)
+		public AsyncMailException(string message) : base(message)
 		{
 		}
 
-		public CloudMailException2(Exception inner) : base(inner)
+		public AsyncMailException(Exception inner) : base(inner)
 		{
 		}
 
-		public CloudMailException2(int code, string message) : base(code, message)
+		public AsyncMailException(int code, string message) : base(code, message)
 		{
 		}
 
-		public CloudMailException2(Exception inner, int code, string message) : base(inner, code, message)
+		public AsyncMailException(Exception inner, int code, string message) : base(inner, code, message)
 		{
 		}
 
-		internal static CloudMailException2 From(MailException error)
+		internal static AsyncMailException From(MailException error)
 		{
-			return error as CloudMailException2 ?? new CloudMailException2(error, error.GetCode(), error.GetDescription());
+			return error as AsyncMailException ?? new AsyncMailException(error, error.GetCode(), error.GetDescription());
 		}
 	}
 
@@ -42,16 +42,16 @@ namespace GraphMail
 	/// <summary>
 	/// The async engines' stream; its reads return tasks.
 	/// </summary>
-	internal class AttachmentStream2 : AttachmentStream
+	internal class AsyncAttachmentStream : AttachmentStream
 	{
-		internal static new AttachmentStream2 From(Stream s) { return s == null || s is AttachmentStream2 ? (AttachmentStream2)s : new AttachmentStream2 { inner = s }; }
+		internal static new AsyncAttachmentStream From(Stream s) { return s == null || s is AsyncAttachmentStream ? (AsyncAttachmentStream)s : new AsyncAttachmentStream { inner = s }; }
 
 		public Task<int> ReadAsync(byte[] buffer) { return Task.FromResult(ReadFully(buffer)); }
 
 		public Task<int> ReadAsync(byte[] buffer, int offset, int length) { return Task.FromResult(ReadFully(buffer, offset, length)); }
 	}
 
-	internal sealed class MemoryContentStream : AttachmentStream2
+	internal sealed class MemoryContentStream : AsyncAttachmentStream
 	{
 		public MemoryContentStream(byte[] data)
 		{
@@ -62,7 +62,7 @@ namespace GraphMail
 	/// <summary>
 	/// Reads a file; a missing file throws IOException.
 	/// </summary>
-	internal sealed class ByteContentStream : AttachmentStream2
+	internal sealed class ByteContentStream : AsyncAttachmentStream
 	{
 		public ByteContentStream(string path)
 		{
@@ -87,11 +87,11 @@ namespace GraphMail
 		{
 		}
 
-		public AttachmentCore(string name, AttachmentStream2 source) : base(name, source)
+		public AttachmentCore(string name, AsyncAttachmentStream source) : base(name, source)
 		{
 		}
 
-		public AttachmentCore(string name, AttachmentStream2 source, string encoding) : base(name, source)
+		public AttachmentCore(string name, AsyncAttachmentStream source, string encoding) : base(name, source)
 		{
 			SetCharset(encoding);
 		}
@@ -162,7 +162,7 @@ namespace GraphMail
 		{
 		}
 
-		public Task SetInputStreamAsync(AttachmentStream2 stream) { SetInputStream(stream); return Task.CompletedTask; }
+		public Task SetInputStreamAsync(AsyncAttachmentStream stream) { SetInputStream(stream); return Task.CompletedTask; }
 
 		/// <summary>
 		/// Encodes the input.
@@ -202,7 +202,7 @@ namespace GraphMail
 			}
 			catch (MailException error)
 			{
-				return Task.FromException<string>(CloudMailException2.From(error));
+				return Task.FromException<string>(AsyncMailException.From(error));
 			}
 		}
 
@@ -219,7 +219,7 @@ namespace GraphMail
 				}
 				catch (MailException error)
 				{
-					throw CloudMailException2.From(error);
+					throw AsyncMailException.From(error);
 				}
 			});
 		}

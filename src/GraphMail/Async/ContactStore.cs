@@ -36,7 +36,7 @@ namespace GraphMail
 			}
 			catch (MailException error)
 			{
-				throw CloudMailException2.From(error);
+				throw AsyncMailException.From(error);
 			}
 		}
 

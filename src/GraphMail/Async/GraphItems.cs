@@ -40,7 +40,7 @@ namespace GraphMail
 		/// <summary>
 		/// The attachment's stream as an async stream.
 		/// </summary>
-		public AttachmentStream2 GetStream() { return AttachmentStream2.From(GetInputStream()); }
+		public AsyncAttachmentStream GetStream() { return AsyncAttachmentStream.From(GetInputStream()); }
 
 		public AttachmentLoader GetItem() { return (AttachmentLoader)GetItemMessage(); }
 	}

@@ -147,7 +147,7 @@ namespace GraphMail
 
 		/// <summary>
 		/// A request not yet started when the token is cancelled is not sent. The sync engine's
-		/// errors come out as CloudMailException2.
+		/// errors come out as AsyncMailException.
 		/// </summary>
 		private Task Run(Action request)
 		{
@@ -161,7 +161,7 @@ namespace GraphMail
 				}
 				catch (MailException error)
 				{
-					throw CloudMailException2.From(error);
+					throw AsyncMailException.From(error);
 				}
 			});
 		}

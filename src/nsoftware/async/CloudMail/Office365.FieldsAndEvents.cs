@@ -85,7 +85,7 @@ namespace nsoftware.@async.CloudMail {
         obj.SetDeliveryReceiptRequested(false);
         obj.SetReadReceiptRequested(false);
         obj.SetSslProvider((int)Office365SSLProviders.sslpAutomatic);
-      } catch (CloudMailException2) { }
+      } catch (AsyncMailException) { }
 
       if (rtk != null) {
         this.rtk = rtk;
@@ -145,7 +145,7 @@ namespace nsoftware.@async.CloudMail {
     /// <summary>
     /// An engine error that ends a call whose token was cancelled is the cancellation.
     /// </summary>
-    private void CheckCancelException(CloudMailException2 ex) {
+    private void CheckCancelException(AsyncMailException ex) {
       CancellationToken token = obj.GetCancellationToken();
       if (token.IsCancellationRequested) throw new OperationCanceledException(ex.GetDescription(), ex, token);
     }
@@ -292,7 +292,7 @@ namespace nsoftware.@async.CloudMail {
         }
       }
       catch (Exception ex) {
-        CloudMailException2 ce = new CloudMailException2(ex, -1, "An unhandled error occurred in the " + eventName + " event handler: " + ex.Message);
+        AsyncMailException ce = new AsyncMailException(ex, -1, "An unhandled error occurred in the " + eventName + " event handler: " + ex.Message);
         if (eventName != "Error") ReportEventError(ce);
         obj.ReportHandlerError(ce);
       }

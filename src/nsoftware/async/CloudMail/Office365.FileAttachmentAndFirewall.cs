@@ -43,9 +43,9 @@ namespace nsoftware.@async.CloudMail {
           // The token is stored on the shared object rather than passed to the call, so it must be
           // set before the call and reset afterwards.
           obj.SetCancellationToken(cancellationToken);
-          await obj.SetAttachmentInStream(index, GraphMail.AttachmentStream2.From(inputStream));
+          await obj.SetAttachmentInStream(index, GraphMail.AsyncAttachmentStream.From(inputStream));
         }
-        catch (GraphMail.CloudMailException2 ex) {
+        catch (GraphMail.AsyncMailException ex) {
           // Called before wrapping, so any exception it throws replaces the wrapped one.
           CheckCancelException(ex);
           throw new CloudMailOffice365Exception(ex);
@@ -78,7 +78,7 @@ namespace nsoftware.@async.CloudMail {
           obj.SetCancellationToken(cancellationToken);
           await obj.Update(id);
         }
-        catch (GraphMail.CloudMailException2 ex) {
+        catch (GraphMail.AsyncMailException ex) {
           // Called before wrapping, so any exception it throws replaces the wrapped one.
           CheckCancelException(ex);
           throw new CloudMailOffice365Exception(ex);
@@ -114,7 +114,7 @@ namespace nsoftware.@async.CloudMail {
           obj.SetCancellationToken(cancellationToken);
           await obj.UpdateCategory(id, color);
         }
-        catch (GraphMail.CloudMailException2 ex) {
+        catch (GraphMail.AsyncMailException ex) {
           // Called before wrapping, so any exception it throws replaces the wrapped one.
           CheckCancelException(ex);
           throw new CloudMailOffice365Exception(ex);
@@ -240,7 +240,7 @@ namespace nsoftware.@async.CloudMail {
       ///   File contents
       /// </param>
       public FileAttachment(string name, Stream inputStream) {
-        obj = new GraphMail.AttachmentCore(name, GraphMail.AttachmentStream2.From(inputStream));
+        obj = new GraphMail.AttachmentCore(name, GraphMail.AsyncAttachmentStream.From(inputStream));
       }
 
 
@@ -257,7 +257,7 @@ namespace nsoftware.@async.CloudMail {
       ///   Encoding used for text attachments
       /// </param>
       public FileAttachment(string name, Stream inputStream, string encoding) {
-        obj = new GraphMail.AttachmentCore(name, GraphMail.AttachmentStream2.From(inputStream), encoding);
+        obj = new GraphMail.AttachmentCore(name, GraphMail.AsyncAttachmentStream.From(inputStream), encoding);
       }
 
 
@@ -284,7 +284,7 @@ namespace nsoftware.@async.CloudMail {
             // Returns whatever the underlying object gives. The setter copies its input, but the
             // getter does not copy on the way out.
             return obj.GetRawBytes();
-          } catch (GraphMail.CloudMailException2 ex) {
+          } catch (GraphMail.AsyncMailException ex) {
             throw new CloudMailException(ex);
           }
         }
@@ -294,7 +294,7 @@ namespace nsoftware.@async.CloudMail {
             // The array is cloned, so later changes to the caller's array do not alter the
             // attachment. Null is passed through unchanged.
             obj.SetRawData(value != null? (byte[])value.Clone() : null);
-          } catch (GraphMail.CloudMailException2 ex) {
+          } catch (GraphMail.AsyncMailException ex) {
             throw new CloudMailException(ex);
           }
         }
@@ -308,7 +308,7 @@ namespace nsoftware.@async.CloudMail {
             // Decodes the stored bytes with the encoding held on the object, so Data and DataB
             // show the same content.
             return GraphMail.TextCodec.Decode(obj.GetRawBytes(), obj.GetCharset());
-          } catch (GraphMail.CloudMailException2 ex) {
+          } catch (GraphMail.AsyncMailException ex) {
             throw new CloudMailException(ex);
           }
         }
@@ -318,7 +318,7 @@ namespace nsoftware.@async.CloudMail {
             // Encodes with the same stored encoding, so the text round-trips through the Data
             // getter.
             obj.SetRawData(GraphMail.TextCodec.Encode(value, obj.GetCharset()));
-          } catch (GraphMail.CloudMailException2 ex) {
+          } catch (GraphMail.AsyncMailException ex) {
             throw new CloudMailException(ex);
           }
         }
@@ -344,7 +344,7 @@ namespace nsoftware.@async.CloudMail {
         try {
           // Range checks on offset and length are left to the underlying object.
           obj.LoadRawData(data, offset, length);
-        } catch (GraphMail.CloudMailException2 ex) {
+        } catch (GraphMail.AsyncMailException ex) {
           throw new CloudMailException(ex);
         }
       }
@@ -357,7 +357,7 @@ namespace nsoftware.@async.CloudMail {
         get {
           try {
             return obj.GetFilePath();
-          } catch (GraphMail.CloudMailException2 ex) {
+          } catch (GraphMail.AsyncMailException ex) {
             throw new CloudMailException(ex);
           }
         }
@@ -365,7 +365,7 @@ namespace nsoftware.@async.CloudMail {
         set {
           try {
             obj.SetFilePath(value);
-          } catch (GraphMail.CloudMailException2 ex) {
+          } catch (GraphMail.AsyncMailException ex) {
             throw new CloudMailException(ex);
           }
         }
@@ -384,15 +384,15 @@ namespace nsoftware.@async.CloudMail {
           try {
             // Returns the stream wrapper the setter stored, which is itself a Stream.
             return obj.GetSource();
-          } catch (GraphMail.CloudMailException2 ex) {
+          } catch (GraphMail.AsyncMailException ex) {
             throw new CloudMailException(ex);
           }
         }
 
         set {
           try {
-            obj.SetSource(GraphMail.AttachmentStream2.From(value));
-          } catch (GraphMail.CloudMailException2 ex) {
+            obj.SetSource(GraphMail.AsyncAttachmentStream.From(value));
+          } catch (GraphMail.AsyncMailException ex) {
             throw new CloudMailException(ex);
           }
         }
@@ -406,7 +406,7 @@ namespace nsoftware.@async.CloudMail {
         get {
           try {
             return obj.GetFileExtension();
-          } catch (GraphMail.CloudMailException2 ex) {
+          } catch (GraphMail.AsyncMailException ex) {
             throw new CloudMailException(ex);
           }
         }
@@ -414,7 +414,7 @@ namespace nsoftware.@async.CloudMail {
         set {
           try {
             obj.SetFileExtension(value);
-          } catch (GraphMail.CloudMailException2 ex) {
+          } catch (GraphMail.AsyncMailException ex) {
             throw new CloudMailException(ex);
           }
         }
@@ -822,7 +822,7 @@ namespace nsoftware.@async.CloudMail {
         get {
           try {
             return obj.GetAutoDetect();
-          } catch (GraphMail.CloudMailException2 ex) {
+          } catch (GraphMail.AsyncMailException ex) {
             throw new CloudMailException(ex);
           }
         }
@@ -830,7 +830,7 @@ namespace nsoftware.@async.CloudMail {
         set {
           try {
             obj.SetAutoDetect(value);
-          } catch (GraphMail.CloudMailException2 ex) {
+          } catch (GraphMail.AsyncMailException ex) {
             throw new CloudMailException(ex);
           }
         }
@@ -846,7 +846,7 @@ namespace nsoftware.@async.CloudMail {
             // The stored integer is cast straight to the enum. The cast does not check that the
             // value is a defined member.
             return (FirewallTypes)obj.GetFirewallType();
-          } catch (GraphMail.CloudMailException2 ex) {
+          } catch (GraphMail.AsyncMailException ex) {
             throw new CloudMailException(ex);
           }
         }
@@ -855,7 +855,7 @@ namespace nsoftware.@async.CloudMail {
           try {
             // The enum is stored as its integer value.
             obj.SetFirewallType((int)value);
-          } catch (GraphMail.CloudMailException2 ex) {
+          } catch (GraphMail.AsyncMailException ex) {
             throw new CloudMailException(ex);
           }
         }
@@ -869,7 +869,7 @@ namespace nsoftware.@async.CloudMail {
         get {
           try {
             return obj.GetHost();
-          } catch (GraphMail.CloudMailException2 ex) {
+          } catch (GraphMail.AsyncMailException ex) {
             throw new CloudMailException(ex);
           }
         }
@@ -877,7 +877,7 @@ namespace nsoftware.@async.CloudMail {
         set {
           try {
             obj.SetHost(value);
-          } catch (GraphMail.CloudMailException2 ex) {
+          } catch (GraphMail.AsyncMailException ex) {
             throw new CloudMailException(ex);
           }
         }
@@ -891,7 +891,7 @@ namespace nsoftware.@async.CloudMail {
         get {
           try {
             return obj.GetPassword();
-          } catch (GraphMail.CloudMailException2 ex) {
+          } catch (GraphMail.AsyncMailException ex) {
             throw new CloudMailException(ex);
           }
         }
@@ -899,7 +899,7 @@ namespace nsoftware.@async.CloudMail {
         set {
           try {
             obj.SetPassword(value);
-          } catch (GraphMail.CloudMailException2 ex) {
+          } catch (GraphMail.AsyncMailException ex) {
             throw new CloudMailException(ex);
           }
         }
@@ -913,7 +913,7 @@ namespace nsoftware.@async.CloudMail {
         get {
           try {
             return obj.GetPort();
-          } catch (GraphMail.CloudMailException2 ex) {
+          } catch (GraphMail.AsyncMailException ex) {
             throw new CloudMailException(ex);
           }
         }
@@ -921,7 +921,7 @@ namespace nsoftware.@async.CloudMail {
         set {
           try {
             obj.SetPort(value);
-          } catch (GraphMail.CloudMailException2 ex) {
+          } catch (GraphMail.AsyncMailException ex) {
             throw new CloudMailException(ex);
           }
         }
@@ -935,7 +935,7 @@ namespace nsoftware.@async.CloudMail {
         get {
           try {
             return obj.GetUser();
-          } catch (GraphMail.CloudMailException2 ex) {
+          } catch (GraphMail.AsyncMailException ex) {
             throw new CloudMailException(ex);
           }
         }
@@ -943,7 +943,7 @@ namespace nsoftware.@async.CloudMail {
         set {
           try {
             obj.SetUser(value);
-          } catch (GraphMail.CloudMailException2 ex) {
+          } catch (GraphMail.AsyncMailException ex) {
             throw new CloudMailException(ex);
           }
         }

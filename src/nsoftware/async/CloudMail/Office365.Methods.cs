@@ -45,7 +45,7 @@ namespace nsoftware.@async.CloudMail {
 				// waiting does not replace the token of the call that is running.
 				this.obj.SetCancellationToken(cancellationToken);
 				await this.obj.AddAttachment(messageId, name, localFile);
-			} catch (CloudMailException2 ex) {
+			} catch (AsyncMailException ex) {
 				// Runs before the wrap. If it throws, that exception reaches the caller in place
 				// of the CloudMailOffice365Exception below.
 				CheckCancelException(ex);
@@ -76,7 +76,7 @@ namespace nsoftware.@async.CloudMail {
 			try {
 				this.obj.SetCancellationToken(cancellationToken);
 				await this.obj.AddItemAttachment(messageId, msgToAttachId, itemJSON);
-			} catch (CloudMailException2 ex) {
+			} catch (AsyncMailException ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);
 			} finally {
@@ -101,7 +101,7 @@ namespace nsoftware.@async.CloudMail {
 			try {
 				this.obj.SetCancellationToken(cancellationToken);
 				await this.obj.Authorize();
-			} catch (CloudMailException2 ex) {
+			} catch (AsyncMailException ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);
 			} finally {
@@ -164,7 +164,7 @@ namespace nsoftware.@async.CloudMail {
 			try {
 				this.obj.SetCancellationToken(cancellationToken);
 				await this.obj.MoveFolder(id, destFolderId);
-			} catch (CloudMailException2 ex) {
+			} catch (AsyncMailException ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);
 			} finally {
@@ -181,7 +181,7 @@ namespace nsoftware.@async.CloudMail {
 			try {
 				this.obj.SetCancellationToken(cancellationToken);
 				await this.obj.MoveMessage(id, destinationId);
-			} catch (CloudMailException2 ex) {
+			} catch (AsyncMailException ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);
 			} finally {
@@ -198,7 +198,7 @@ namespace nsoftware.@async.CloudMail {
 			try {
 				this.obj.SetCancellationToken(cancellationToken);
 				await this.obj.RenameFolder(folderId, newName);
-			} catch (CloudMailException2 ex) {
+			} catch (AsyncMailException ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);
 			} finally {
@@ -215,7 +215,7 @@ namespace nsoftware.@async.CloudMail {
 			try {
 				this.obj.SetCancellationToken(cancellationToken);
 				await this.obj.Reply(id, messageHTML);
-			} catch (CloudMailException2 ex) {
+			} catch (AsyncMailException ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);
 			} finally {
@@ -232,7 +232,7 @@ namespace nsoftware.@async.CloudMail {
 			try {
 				this.obj.SetCancellationToken(cancellationToken);
 				await this.obj.ReplyAll(id, messageHTML);
-			} catch (CloudMailException2 ex) {
+			} catch (AsyncMailException ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);
 			} finally {
@@ -253,7 +253,7 @@ namespace nsoftware.@async.CloudMail {
 			try {
 				this.obj.SetCancellationToken(cancellationToken);
 				this.obj.Reset();
-			} catch (CloudMailException2 ex) {
+			} catch (AsyncMailException ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);
 			} finally {
@@ -270,7 +270,7 @@ namespace nsoftware.@async.CloudMail {
 			try {
 				this.obj.SetCancellationToken(cancellationToken);
 				await this.obj.Search(searchKey);
-			} catch (CloudMailException2 ex) {
+			} catch (AsyncMailException ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);
 			} finally {
@@ -291,7 +291,7 @@ namespace nsoftware.@async.CloudMail {
 			try {
 				this.obj.SetCancellationToken(cancellationToken);
 				await this.obj.SendCustomRequest(HTTPMethod, URL, postData);
-			} catch (CloudMailException2 ex) {
+			} catch (AsyncMailException ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);
 			} finally {
@@ -308,7 +308,7 @@ namespace nsoftware.@async.CloudMail {
 			try {
 				this.obj.SetCancellationToken(cancellationToken);
 				await this.obj.SendDraft(id);
-			} catch (CloudMailException2 ex) {
+			} catch (AsyncMailException ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);
 			} finally {
@@ -328,7 +328,7 @@ namespace nsoftware.@async.CloudMail {
 			try {
 				this.obj.SetCancellationToken(cancellationToken);
 				await this.obj.SendMail(saveToSentItems);
-			} catch (CloudMailException2 ex) {
+			} catch (AsyncMailException ex) {
 				CheckCancelException(ex);
 				throw new CloudMailOffice365Exception(ex);
 			} finally {

@@ -48,7 +48,7 @@ namespace nsoftware.@async.CloudMail {
         obj.SetCancellationToken(cancellationToken);
         return await obj.Config(configurationString);
       }
-      catch (GraphMail.CloudMailException2 ex) {
+      catch (GraphMail.AsyncMailException ex) {
         // CheckCancelException runs first so a cancellation can leave as its own exception; any
         // other service error is wrapped in CloudMailOffice365Exception with the original kept as
         // the inner cause.
@@ -83,7 +83,7 @@ namespace nsoftware.@async.CloudMail {
       obj.SetCancellationToken(cancellationToken);
       await obj.Copy(id, destinationId);
     }
-    catch (GraphMail.CloudMailException2 ex) {
+    catch (GraphMail.AsyncMailException ex) {
       CheckCancelException(ex);
       throw new CloudMailOffice365Exception(ex);
     }
@@ -110,7 +110,7 @@ namespace nsoftware.@async.CloudMail {
       obj.SetCancellationToken(cancellationToken);
       await obj.CopyFolder(id, destFolderID);
     }
-    catch (GraphMail.CloudMailException2 ex) {
+    catch (GraphMail.AsyncMailException ex) {
       CheckCancelException(ex);
       throw new CloudMailOffice365Exception(ex);
     }
@@ -132,7 +132,7 @@ namespace nsoftware.@async.CloudMail {
       obj.SetCancellationToken(cancellationToken);
       await obj.CreateCategory(displayName, color);
     }
-    catch (GraphMail.CloudMailException2 ex) {
+    catch (GraphMail.AsyncMailException ex) {
       CheckCancelException(ex);
       throw new CloudMailOffice365Exception(ex);
     }
@@ -156,7 +156,7 @@ namespace nsoftware.@async.CloudMail {
       obj.SetCancellationToken(cancellationToken);
       await obj.CreateDraft(draftType, id);
     }
-    catch (GraphMail.CloudMailException2 ex) {
+    catch (GraphMail.AsyncMailException ex) {
       CheckCancelException(ex);
       throw new CloudMailOffice365Exception(ex);
     }
@@ -183,7 +183,7 @@ namespace nsoftware.@async.CloudMail {
       obj.SetCancellationToken(cancellationToken);
       await obj.CreateFolder(folderName, parentFolderId);
     }
-    catch (GraphMail.CloudMailException2 ex) {
+    catch (GraphMail.AsyncMailException ex) {
       CheckCancelException(ex);
       throw new CloudMailOffice365Exception(ex);
     }
@@ -206,7 +206,7 @@ namespace nsoftware.@async.CloudMail {
       obj.SetCancellationToken(cancellationToken);
       await obj.Delete(id);
     }
-    catch (GraphMail.CloudMailException2 ex) {
+    catch (GraphMail.AsyncMailException ex) {
       CheckCancelException(ex);
       throw new CloudMailOffice365Exception(ex);
     }
@@ -231,7 +231,7 @@ namespace nsoftware.@async.CloudMail {
       obj.SetCancellationToken(cancellationToken);
       await obj.DeleteAttachment(id, attachmentId);
     }
-    catch (GraphMail.CloudMailException2 ex) {
+    catch (GraphMail.AsyncMailException ex) {
       CheckCancelException(ex);
       throw new CloudMailOffice365Exception(ex);
     }
@@ -261,7 +261,7 @@ namespace nsoftware.@async.CloudMail {
       obj.SetCancellationToken(cancellationToken);
       await obj.DeleteCategory(id);
     }
-    catch (GraphMail.CloudMailException2 ex) {
+    catch (GraphMail.AsyncMailException ex) {
       CheckCancelException(ex);
       throw new CloudMailOffice365Exception(ex);
     }
@@ -282,7 +282,7 @@ namespace nsoftware.@async.CloudMail {
       obj.SetCancellationToken(cancellationToken);
       await obj.DeleteFolder(id);
     }
-    catch (GraphMail.CloudMailException2 ex) {
+    catch (GraphMail.AsyncMailException ex) {
       CheckCancelException(ex);
       throw new CloudMailOffice365Exception(ex);
     }
@@ -312,7 +312,7 @@ namespace nsoftware.@async.CloudMail {
       obj.SetCancellationToken(cancellationToken);
       await obj.FetchAttachment(id, attachmentId);
     }
-    catch (GraphMail.CloudMailException2 ex) {
+    catch (GraphMail.AsyncMailException ex) {
       CheckCancelException(ex);
       throw new CloudMailOffice365Exception(ex);
     }

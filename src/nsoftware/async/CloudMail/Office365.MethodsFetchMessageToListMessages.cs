@@ -21,7 +21,7 @@ namespace nsoftware.@async.CloudMail {
     /// <returns>A task representing the asynchronous operation.</returns>
     public async Task FetchMessage(string id, CancellationToken cancellationToken) {
       // A caught service failure is checked for cancellation and then wrapped. Only
-      // CloudMailException2 is translated; any other exception, including one from the semaphore
+      // AsyncMailException is translated; any other exception, including one from the semaphore
       // wait, passes through unwrapped.
       // Runs before the semaphore is touched, so if it throws, no guard is taken and none is
       // released.
@@ -43,7 +43,7 @@ namespace nsoftware.@async.CloudMail {
           // Completes with no result; the fetched data is left on obj for the component to expose.
           return;
         }
-        catch (CloudMailException2 ex) {
+        catch (AsyncMailException ex) {
           // Runs before the wrap, so any exception it throws replaces the
           // CloudMailOffice365Exception below.
           CheckCancelException(ex);
@@ -92,7 +92,7 @@ namespace nsoftware.@async.CloudMail {
 
           return;
         }
-        catch (CloudMailException2 ex) {
+        catch (AsyncMailException ex) {
           CheckCancelException(ex);
           // Wrapped only after CheckCancelException has had the chance to throw instead.
           throw new CloudMailOffice365Exception(ex);
@@ -135,7 +135,7 @@ namespace nsoftware.@async.CloudMail {
 
           return;
         }
-        catch (CloudMailException2 ex) {
+        catch (AsyncMailException ex) {
           CheckCancelException(ex);
           throw new CloudMailOffice365Exception(ex);
         }
@@ -174,7 +174,7 @@ namespace nsoftware.@async.CloudMail {
 
           return;
         }
-        catch (CloudMailException2 ex) {
+        catch (AsyncMailException ex) {
           CheckCancelException(ex);
           throw new CloudMailOffice365Exception(ex);
         }
@@ -212,7 +212,7 @@ namespace nsoftware.@async.CloudMail {
 
           return;
         }
-        catch (CloudMailException2 ex) {
+        catch (AsyncMailException ex) {
           CheckCancelException(ex);
           throw new CloudMailOffice365Exception(ex);
         }
@@ -252,7 +252,7 @@ namespace nsoftware.@async.CloudMail {
 
           return;
         }
-        catch (CloudMailException2 ex) {
+        catch (AsyncMailException ex) {
           CheckCancelException(ex);
           throw new CloudMailOffice365Exception(ex);
         }
@@ -290,7 +290,7 @@ namespace nsoftware.@async.CloudMail {
 
           return;
         }
-        catch (CloudMailException2 ex) {
+        catch (AsyncMailException ex) {
           CheckCancelException(ex);
           throw new CloudMailOffice365Exception(ex);
         }
@@ -327,7 +327,7 @@ namespace nsoftware.@async.CloudMail {
 
           return;
         }
-        catch (CloudMailException2 ex) {
+        catch (AsyncMailException ex) {
           CheckCancelException(ex);
           throw new CloudMailOffice365Exception(ex);
         }
@@ -368,7 +368,7 @@ namespace nsoftware.@async.CloudMail {
 
           return;
         }
-        catch (CloudMailException2 ex) {
+        catch (AsyncMailException ex) {
           CheckCancelException(ex);
           throw new CloudMailOffice365Exception(ex);
         }
@@ -405,7 +405,7 @@ namespace nsoftware.@async.CloudMail {
 
           return;
         }
-        catch (CloudMailException2 ex) {
+        catch (AsyncMailException ex) {
           CheckCancelException(ex);
           throw new CloudMailOffice365Exception(ex);
         }
@@ -446,7 +446,7 @@ namespace nsoftware.@async.CloudMail {
 
           return;
         }
-        catch (CloudMailException2 ex) {
+        catch (AsyncMailException ex) {
           CheckCancelException(ex);
           throw new CloudMailOffice365Exception(ex);
         }

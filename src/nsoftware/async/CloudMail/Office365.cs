@@ -34,7 +34,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
               }
             }
             catch (Exception ex) {
-              CloudMailException2 ce = new CloudMailException2(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);
+              AsyncMailException ce = new AsyncMailException(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);
               ReportEventError(ce);
               obj.ReportHandlerError(ce);
             }
@@ -46,7 +46,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
         /// exception thrown by the Error handler is not caught here and propagates to
         /// FireTransfer's caller.
         /// </summary>
-        private void ReportEventError(CloudMailException2 ce) {
+        private void ReportEventError(AsyncMailException ce) {
           if (onError != null) {
             Office365ErrorEventArgs e = new Office365ErrorEventArgs();
             // Error code and description come from the wrapped exception, so for handler failures
@@ -122,14 +122,14 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
         [ComponentModel.DesignerSerializationVisibility(ComponentModel.DesignerSerializationVisibility.Content), ComponentModel.Browsable(false), ComponentModel.Category("Office365"), ComponentModel.Description("Collection of attachments listed by the server.")]
         public OLAttachmentList Attachments {
           get {
-            // Every accessor below turns CloudMailException2 into CloudMailOffice365Exception, so
+            // Every accessor below turns AsyncMailException into CloudMailOffice365Exception, so
             // callers only ever see the public exception type. Other exception types pass through
             // unchanged.
             try {
               // Each read builds a new list wrapper over the core's current IDs. Keep the result
               // rather than re-reading the property inside a loop.
               return new OLAttachmentList(obj.GetAttachments(), false);
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -141,12 +141,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           get {
             try {
               return obj.GetAuthorization();
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
               obj.SetAuthorization(value);
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -159,7 +159,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             try {
               // Like the other list properties, this builds a fresh wrapper on every read.
               return new OLCategoryList(obj.GetCategories(), false);
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -173,12 +173,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
               // The marker is passed through to the core as given. An empty string is the declared
               // default.
               return obj.GetDeltaLink();
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
               obj.SetDeltaLink(value);
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -194,14 +194,14 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
               FirewallCore r = obj.GetFirewall();
               return r == null ? null : new Firewall(r);
             }
-            catch(CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            catch(AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
               // Null clears the setting. Otherwise the core object inside the wrapper is stored,
               // not a copy, so later changes made through the same wrapper reach the component.
               obj.SetFirewall(value == null ? null : value.Unwrap());
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -224,7 +224,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
               // The list reflects folders the core has loaded so far. It is empty until a listing
               // call has filled it.
               return new OLFolderList(obj.GetFolders(), false);
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -238,12 +238,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
               // Holds the position for the next folder page. Passing it back on a later call
               // resumes paging from there.
               return obj.GetFoldersNextLink();
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
               obj.SetFoldersNextLink(value);
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -257,12 +257,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
               // Holds the position for the next message page, kept separately from the folder
               // marker.
               return obj.GetMessagesNextLink();
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
               obj.SetMessagesNextLink(value);
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -275,7 +275,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
             try {
               // Returns the undecoded bytes, for content that may not survive decoding into text.
               return obj.GetMessageContent();
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -289,7 +289,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
               // Decodes the same bytes with the core's current charset. Changing the charset
               // changes what this property returns without any new download.
               return TextCodec.Decode(obj.GetMessageContent(), ((ICharsetProvider)obj).GetCharset());
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -303,7 +303,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
               // Holds the attachments to send with a message. It is a separate list from
               // Attachments, which holds what the server listed.
               return new OLAttachmentList(obj.GetOutgoingAttachments(), false);
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -315,12 +315,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           get {
             try {
               return obj.GetBccRecipients();
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
               obj.SetBccRecipients(value);
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -332,12 +332,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           get {
             try {
               return obj.GetBodyContent();
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
               obj.SetBodyContent(value);
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -349,12 +349,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           get {
             try {
               return obj.GetBodyContentType();
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
               obj.SetBodyContentType(value);
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -366,12 +366,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           get {
             try {
               return obj.GetCcRecipients();
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
               obj.SetCcRecipients(value);
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -383,12 +383,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           get {
             try {
               return obj.IsDeliveryReceiptRequested();
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
               obj.SetDeliveryReceiptRequested(value);
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -400,12 +400,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           get {
             try {
               return obj.GetFromAddress();
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
               obj.SetFromAddress(value);
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -417,12 +417,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           get {
             try {
               return obj.GetImportance();
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
               obj.SetImportance(value);
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -436,7 +436,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
               // This list is filled by retrieval calls and is rebuilt as a new wrapper on each
               // read.
               return new OLMessageInfoList(obj.GetMessages(), false);
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -448,12 +448,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           get {
             try {
               return obj.GetInternetMessageHeaders();
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
               obj.SetInternetMessageHeaders(value);
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -465,12 +465,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           get {
             try {
               return obj.IsReadReceiptRequested();
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
               obj.SetReadReceiptRequested(value);
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -482,12 +482,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           get {
             try {
               return obj.GetReplyToRecipients();
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
               obj.SetReplyToRecipients(value);
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -499,12 +499,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           get {
             try {
               return obj.GetSubject();
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
               obj.SetSubject(value);
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -516,12 +516,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           get {
             try {
               return obj.GetToRecipients();
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
               obj.SetToRecipients(value);
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -533,12 +533,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           get {
             try {
               return obj.GetDeltaNextLink();
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
               obj.SetDeltaNextLink(value);
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -554,7 +554,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
               OAuthConfig r = obj.GetOAuthState();
               return r == null ? null : new OAuthSettings(r);
             }
-            catch(CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            catch(AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -578,14 +578,14 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
               ProxySettings r = obj.GetProxy();
               return r == null ? null : new Proxy(r);
             }
-            catch(CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            catch(AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
               // As with Firewall, the wrapped core object is stored directly, and null clears the
               // setting.
               obj.SetProxy(value == null ? null : value.Unwrap());
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -606,12 +606,12 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
           get {
             try {
               return obj.GetSelect();
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
               obj.SetSelect(value);
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -628,13 +628,13 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
               CertificateHandle r = ((ISslConfig)obj).GetSslAcceptServerCert();
               return r == null ? null : new Certificate(r);
             }
-            catch(CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            catch(AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
               // Null removes the accepted-certificate override.
               obj.SetSslAcceptServerCert(value == null ? null : value.Unwrap());
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -657,13 +657,13 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
               CertificateHandle r = ((ISslConfig)obj).GetSslCert();
               return r == null ? null : new Certificate(r);
             }
-            catch(CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            catch(AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
               // Null removes the client certificate.
               obj.SetSslCert(value == null ? null : value.Unwrap());
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -685,13 +685,13 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
               // The core stores the provider as an int. A value with no matching enum member comes
               // back as an unnamed enum value, not as an error.
               return (Office365SSLProviders)((ISslConfig)obj).GetSslProvider();
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
           set {
             try {
               // The enum's underlying int is passed through unchecked.
               obj.SetSslProvider((int) value);
-            } catch (CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            } catch (AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
@@ -707,7 +707,7 @@ public void FireTransfer(int direction, long bytesTransferred, int percentDone, 
               CertificateHandle r = ((ISslConfig)obj).GetSslServerCert();
               return r == null ? null : new Certificate(r);
             }
-            catch(CloudMailException2 ex) { throw new CloudMailOffice365Exception(ex); }
+            catch(AsyncMailException ex) { throw new CloudMailOffice365Exception(ex); }
           }
         }
 
