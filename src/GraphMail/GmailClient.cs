@@ -1143,12 +1143,6 @@ namespace GraphMail
 			return part;
 		}
 
-		/// <summary>
-		/// Fields are stored in MessageSummary setters whose names do not match: id goes to
-		/// Subject, threadId to From, historyId to To, internalDate to Cc, snippet to HtmlBody,
-		/// sizeEstimate to Priority, labelIds to ReplyTo. Other code reads the id back through
-		/// GetSubject, so this mapping must stay consistent everywhere.
-		/// </summary>
 		private GmailMessageRecord ParseMessage(JsonNode messageNode)
 		{
 			GmailMessageRecord message = new GmailMessageRecord();
@@ -1240,8 +1234,8 @@ namespace GraphMail
 							message.SetCc(headerValue);
 						else if (headerName.Equals("Bcc"))
 							message.SetBcc(headerValue);
-						// Headers and labels reuse LoginCredentials as a name/value pair: UserName
-						// holds the name or id, Password holds the value or display name.
+						// Headers and labels are name/value pairs: the name or id, and the value or
+						// display name.
 						NameValueRecord header = new NameValueRecord();
 						header.SetName(headerName);
 						header.SetValue(headerValue);

@@ -134,8 +134,8 @@ namespace GraphMail
         {
           this.CurrentAttachment = Attachment.From(this.Owner.outgoingAttachments[this.AttachmentIndex]);
           this.ContentStream = null;
-          // A missing content type falls back to the value of q(), and to "text/plain" when that
-          // is empty too.
+          // A missing content type is resolved from the attachment's name, and is "text/plain" when
+          // the name is empty too.
           if (this.CurrentAttachment.GetContentType().Length == 0)
           {
             if (this.CurrentAttachment.GetName().Length > 0)

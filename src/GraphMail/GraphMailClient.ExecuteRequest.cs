@@ -9,7 +9,7 @@ namespace GraphMail {
   /// </summary>
   internal async Task ExecuteRequestAsync(int request, object arg1, object arg2){
     // Renews the token first when the client reports it can and the response format is empty, so
-    // the requests below carry the fresh value from oauthClient.A().
+    // the requests below carry the fresh value from oauthClient.GetAuthorizationHeader().
     if (oauthClient.IsEnabled() && oauthClient.CanGetToken() && MailUtils.IsNullOrEmpty(authorization)){
       await oauthClient.RefreshAsync(false);
       SetAuthorization(oauthClient.GetAuthorizationHeader());

@@ -80,7 +80,7 @@ namespace GraphMail {
             result = attachmentJson;
             break;
           // Names are tested in a fixed order and the first match wins. Names the OAuth client
-          // claims through CanHandle are decided after the X navigation names and before LogLevel,
+          // claims through IsOwnSetting are decided after the X navigation names and before LogLevel,
           // so adding a local name that the OAuth client also claims only works if it is tested
           // above that check.
           default:
@@ -143,7 +143,7 @@ namespace GraphMail {
                 result = Owner.queryParamNames.Count().ToString();
                 break;
               }
-              // GetInt is called twice on the same Query; both lists receive whatever each call
+              // GetIntValue is called twice on the same Query; both lists receive whatever each call
               // returns.
               Owner.queryParamNames.Resize(Query.GetIntValue());
               Owner.queryParamValues.Resize(Query.GetIntValue());
@@ -254,7 +254,7 @@ namespace GraphMail {
                 result = "";
                 break;
               }
-              // Every child is cast to FolderInfo; a child of any other type makes the cast throw,
+              // Every child is cast to JsonNode; a child of any other type makes the cast throw,
               // and the exception goes to the task.
               result = ((JsonNode)Owner.responseJson.GetChildren()[childIndex]).GetName();
               break;
@@ -460,7 +460,7 @@ namespace GraphMail {
     }
     /// <summary>
     /// Refreshes the OAuth token, then applies the new authorization to this client.
-    /// ApplyAuthorization runs only after the refresh completes without error; a failed refresh
+    /// SetAuthorization runs only after the refresh completes without error; a failed refresh
     /// leaves the earlier authorization in place.
     /// </summary>
     private sealed class AuthorizeStateMachine : IAsyncStateMachine {

@@ -623,12 +623,12 @@ namespace GraphMail
 			string name = "";
 			string address = "";
 			// The name and address fields sit one level below the recipient entry, hence the two
-			// r() calls before walking siblings.
+			// GetFirstChild() calls before walking siblings.
 			JsonNode child = recipient.GetFirstChild().GetFirstChild();
 			while (child != null)
 			{
-				// Children whose I() is 5 are skipped both here and in FormatRecipients.
-				if (child.GetValueType() != 5)
+				// Null children are skipped both here and in FormatRecipients.
+				if (child.GetValueType() != JsonNode.TypeNull)
 				{
 					if (child.GetName().Equals("name"))
 					{

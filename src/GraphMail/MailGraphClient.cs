@@ -2199,7 +2199,7 @@ break;
 }
 }
 /// <summary>
-/// Events are forwarded only when the owner implements IMailEngineHost. Otherwise they are dropped.
+/// Events are forwarded only when the owner implements IGraphEngineHost. Otherwise they are dropped.
 /// </summary>
 public override void FireLog(int level, String message, String logType) {
 if (host != null) {

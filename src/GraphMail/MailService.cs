@@ -727,7 +727,7 @@ namespace GraphMail
 
 		/// <summary>
 		/// Send passes 1; any other nonzero action claims the busy slot and returns at once, and 0
-		/// skips it and goes to base.KB.
+		/// skips it and goes to base.DefaultAction.
 		/// </summary>
 		private void DoAction(int action)
 		{
@@ -946,7 +946,7 @@ namespace GraphMail
 		}
 
 		/// <summary>
-		/// Events reach the host only when the parent passed in implements IMailClient3; otherwise
+		/// Events reach the host only when the parent passed in implements IEngineHost; otherwise
 		/// they are dropped.
 		/// </summary>
 		public void FireLog(int logLevel, string message, string logType)

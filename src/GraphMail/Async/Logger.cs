@@ -37,7 +37,7 @@ namespace GraphMail
 	}
 
 	/// <summary>
-	/// The HTTP base of the async engines: the sync engine (IStatusProvider). Requests run on the sync transport in a worker thread, so the tasks complete when
+	/// The HTTP base of the async engines: the sync engine (HttpEngine). Requests run on the sync transport in a worker thread, so the tasks complete when
 	/// the request has. A token handed over with SetCancellationToken interrupts the request that
 	/// is running when it is cancelled.
 	/// </summary>

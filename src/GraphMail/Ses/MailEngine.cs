@@ -338,7 +338,8 @@ namespace GraphMail
 			}
 			identityMarker = ReadValue(result + "NextToken");
 			// Events fire after the page is read, so a handler may use the engine; an error a
-			// handler reports (n) is raised by q() afterwards. Interrupt stops the events.
+			// handler reports (ReportHandlerError) is raised by ThrowHandlerError afterwards.
+			// Interrupt stops the events.
 			BeginOperation();
 			try
 			{

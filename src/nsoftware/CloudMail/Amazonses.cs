@@ -98,9 +98,7 @@ public class Amazonses : Component, ISesEngineHost, IMailObject {
       obj.SetBuildNumber("8669");
       obj.ResetAccessKeyId("");
       // These calls seed the defaults the designer attributes declare: empty strings for the
-      // address and body fields, 0 for Importance and SSLProvider, and 60 for Timeout. The setter
-      // mapping is BCc=A, Cc=k, DeliveryNotificationTo=q, From=xZ, MessageHTML=G, MessageText=c,
-      // ReadReceiptTo=I, ReplyTo=e, SecretKey=b, SendTo=TM, Subject=TT, Timeout=KK.
+      // address and body fields, 0 for Importance and SSLProvider, and 60 for Timeout.
       obj.SetBcc("");
       obj.SetCc("");
       obj.SetDeliveryNotificationTo("");
@@ -443,7 +441,6 @@ public class Amazonses : Component, ISesEngineHost, IMailObject {
   [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
   [Description("Gets or sets an object that can be used to synchronize access to this component.")]
   public object SyncRoot {
-    // The getter goes through IEngineConfig while the setter uses the engine's own KY overload.
     // The lock object used by InvokeEvent is syncObj, which was passed to the engine at
     // construction.
     get {return obj.GetSyncRoot();}
@@ -1231,8 +1228,7 @@ public class Amazonses : Component, ISesEngineHost, IMailObject {
   public int Timeout {
     get{
         try {
-          // Read through IAsyncEngine but written with KK. The constructor seeds 60, and -1 is
-          // documented as no timeout.
+          // The constructor seeds 60, and -1 is documented as no timeout.
           return obj.GetOperationTimeout();
         }
         catch(MailException e) { throw new CloudMailAmazonsesException(e); }
@@ -1448,7 +1444,7 @@ public class Amazonses : Component, ISesEngineHost, IMailObject {
   public void Reset() {
     RTKCheck();
     try {
-      // Resets engine state through Kh. The RuntimeLicense key, InvokeThrough and the rtk_pass
+      // Resets engine state through ResetEngine. The RuntimeLicense key, InvokeThrough and the rtk_pass
       // flag are held by this wrapper and are left unchanged.
       obj.ResetEngine();
     }
@@ -1467,8 +1463,8 @@ public class Amazonses : Component, ISesEngineHost, IMailObject {
     RTKCheck();
     try {
       // Send errors arrive as MailException and are rethrown as CloudMailAmazonsesException.
-      // Handler exceptions raised during the send are passed to the engine through obj.n instead
-      // of being thrown here.
+      // Handler exceptions raised during the send are passed to the engine through
+      // ReportHandlerError instead of being thrown here.
       obj.Send();
     }
     catch(MailException e) { throw new CloudMailAmazonsesException(e); }
@@ -1525,8 +1521,6 @@ public class Amazonses : Component, ISesEngineHost, IMailObject {
   public void SetIdentityFeedbackForwarding(string identity, bool forwardingEnabled) {
     RTKCheck();
     try {
-      // This two-argument A overload is different from the one-argument BCc setter and the
-      // three-argument notification-topic overload.
       obj.SetIdentityFeedbackForwarding(identity, forwardingEnabled);
     }
     catch(MailException e) { throw new CloudMailAmazonsesException(e); }

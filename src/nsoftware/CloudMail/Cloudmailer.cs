@@ -189,7 +189,7 @@ namespace nsoftware.CloudMail {
 		/// </summary>
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			// syncObj is held for the whole wait, so other threads locking syncObj stay blocked
-			// until the posted handler completes. MessageWaiter.X is given syncObj and a 10 ms
+			// until the posted handler completes. MessageWaiter.Wait is given syncObj and a 10 ms
 			// interval on each pass.
 			lock (this.syncObj) {
 				var finished = false;

@@ -1183,10 +1183,6 @@ namespace nsoftware.CloudMail {
         throw new CloudMailGmailException(e);
       }
     }
-    /// <summary>
-    /// Calls the engine's parameterless KY, which is a different overload from the SyncRoot
-    /// setter's KY(value).
-    /// </summary>
     public void Interrupt() {
       RTKCheck();
     try {
