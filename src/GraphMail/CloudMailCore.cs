@@ -8,8 +8,8 @@ using nsoftware.CloudMail;
 
 namespace GraphMail {
   internal class AmazonClient : HttpEngine {
-    protected internal XmlReplyReader textReader;
-    protected internal JsonReplyReader xmlReader;
+    protected internal XmlReplyReader xmlReader;
+    protected internal JsonReplyReader jsonReader;
     bool disposed;
     bool isJsonResponse;
     protected internal bool signCustomRequests;
@@ -35,8 +35,8 @@ namespace GraphMail {
 
     public AmazonClient(object owner, object context) : base(owner, context) {
       if(owner is OwnerClient) ownerClient = (OwnerClient)owner;
-      textReader = new XmlReplyReader(null, this);
-      xmlReader = new JsonReplyReader(null, this);
+      xmlReader = new XmlReplyReader(null, this);
+      jsonReader = new JsonReplyReader(null, this);
       this.signCustomRequests = true;
 
       disposed = false;
@@ -107,10 +107,10 @@ namespace GraphMail {
       this.SetVerbOverride("GET");
       base.ClearRequestAndResponse();
       ClearHeaders();
-      textReader.Reset();
-      textReader.SetBuildTree(true);
       xmlReader.Reset();
       xmlReader.SetBuildTree(true);
+      jsonReader.Reset();
+      jsonReader.SetBuildTree(true);
       return 0;
     }
 
@@ -145,9 +145,9 @@ namespace GraphMail {
     protected internal void ReadResponseValue(string path, TextBuffer value)  {
       value.Clear();
       if(isJsonResponse) {
-        if(xmlReader.HasPath(path)) {
-          xmlReader.MoveTo(path);
-          value.SetText(xmlReader.GetToken());
+        if(jsonReader.HasPath(path)) {
+          jsonReader.MoveTo(path);
+          value.SetText(jsonReader.GetToken());
           if(value.EqualsText("null")) {
             value.Clear();
           }
@@ -156,9 +156,9 @@ namespace GraphMail {
           }
         }
       } else {
-        if(textReader.HasPath(path)) {
-          textReader.MoveTo(path);
-          value.SetText(textReader.GetText());
+        if(xmlReader.HasPath(path)) {
+          xmlReader.MoveTo(path);
+          value.SetText(xmlReader.GetText());
         }
       }
     }
@@ -187,11 +187,11 @@ namespace GraphMail {
       if(reset) {
         ResetRequestState();
       }
+      jsonReader.Reset();
+      jsonReader.SetBuildTree(true);
+
       xmlReader.Reset();
       xmlReader.SetBuildTree(true);
-
-      textReader.Reset();
-      textReader.SetBuildTree(true);
 
       try {
       TextBuffer target = new TextBuffer();
@@ -228,7 +228,7 @@ namespace GraphMail {
         if(response.GetLength() != 0) {
           isJsonResponse = this.IsJsonResponse();
           if(isJsonResponse) {
-            xmlReader.Load(response.GetText());
+            jsonReader.Load(response.GetText());
             TextBuffer part = new TextBuffer();
             this.ReadResponseValue(errorCodePath.GetText(), part);
             if(part.GetLength() > 0) {
@@ -240,15 +240,15 @@ namespace GraphMail {
             errorText.Append(part.GetText());
           }
           else if(IsXmlResponse()) {
-            textReader.Load(response.GetText());
-            if(textReader.HasPath(errorCodePath.GetText())) {
-              textReader.MoveTo(errorCodePath.GetText());
-              errorText.SetText(textReader.GetText());
+            xmlReader.Load(response.GetText());
+            if(xmlReader.HasPath(errorCodePath.GetText())) {
+              xmlReader.MoveTo(errorCodePath.GetText());
+              errorText.SetText(xmlReader.GetText());
               errorText.AppendChar(':');
             }
-            if(textReader.HasPath(errorMessagePath.GetText())) {
-              textReader.MoveTo(errorMessagePath.GetText());
-              errorText.Append(textReader.GetText());
+            if(xmlReader.HasPath(errorMessagePath.GetText())) {
+              xmlReader.MoveTo(errorMessagePath.GetText());
+              errorText.Append(xmlReader.GetText());
             }
           }
         }
@@ -258,10 +258,10 @@ namespace GraphMail {
       }
       isJsonResponse = this.IsJsonResponse();
       if(isJsonResponse) {
-        xmlReader.Load(MailUtils.DecodeUtf8(GetResponseBody()));
+        jsonReader.Load(MailUtils.DecodeUtf8(GetResponseBody()));
       }
       else if(IsXmlResponse()) {
-        textReader.Load(MailUtils.DecodeUtf8(GetResponseBody()));
+        xmlReader.Load(MailUtils.DecodeUtf8(GetResponseBody()));
       }
       return 0;
     }
@@ -453,11 +453,11 @@ namespace GraphMail {
     }
 
     public string GetResponseText(string path) {
-      textReader.SetBuildTree(true);
-      textReader.Load(MailUtils.DecodeUtf8(GetResponseBody()));
-      if(textReader.HasPath(path)) {
-        textReader.MoveTo(path);
-        return textReader.GetText();
+      xmlReader.SetBuildTree(true);
+      xmlReader.Load(MailUtils.DecodeUtf8(GetResponseBody()));
+      if(xmlReader.HasPath(path)) {
+        xmlReader.MoveTo(path);
+        return xmlReader.GetText();
       }
       return null;
     }
@@ -566,14 +566,14 @@ namespace GraphMail {
       }
       else if(query.IsNamed("XPath")) {
         if(query.IsRead()) {
-          return xmlReader.GetPath();
+          return jsonReader.GetPath();
         }
-        xmlReader.MoveTo(query.GetValue());
+        jsonReader.MoveTo(query.GetValue());
         return "";
       }
       else if(query.IsNamed("XText")) {
         if(query.IsRead()) {
-          return xmlReader.GetToken();
+          return jsonReader.GetToken();
         }
       }
       return base.GetProperty(query);

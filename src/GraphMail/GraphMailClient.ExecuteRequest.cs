@@ -136,7 +136,7 @@ namespace GraphMail {
       case 11: {
         await requestJson.ResetAsync();
         await requestJson.OpenObjectAsync();
-        await requestJson.WriteMemberAsync("destinationId", (string)arg1, 2);
+        await requestJson.WriteMemberAsync("destinationId", (string)arg1, JsonDocument.ValueString);
         await requestJson.CloseObjectAsync();
         SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
         await HttpSendAsync(2);
@@ -208,8 +208,8 @@ namespace GraphMail {
             // must have been fetched or created before this call.
             AttachmentLoader sourceItem = (AttachmentLoader)messages[0];
             await requestJson.OpenObjectAsync();
-            await requestJson.WriteMemberAsync("@odata.type", lastPayload.GetODataType(), 2);
-            await requestJson.WriteMemberAsync("name", sourceItem.GetSubject(), 2);
+            await requestJson.WriteMemberAsync("@odata.type", lastPayload.GetODataType(), JsonDocument.ValueString);
+            await requestJson.WriteMemberAsync("name", sourceItem.GetSubject(), JsonDocument.ValueString);
             await requestJson.WriteNameAsync("item");
             string contentType = "{\"@odata.type\":\"microsoft.graph.message\",";
             // Copies the cached message JSON from its "id" key up to, but not including, the final
@@ -235,15 +235,15 @@ namespace GraphMail {
         }
         else {
           await requestJson.OpenObjectAsync();
-          await requestJson.WriteMemberAsync("@odata.type", "#microsoft.graph.fileAttachment", 2);
-          await requestJson.WriteMemberAsync("name", lastPayload.GetName(), 2);
-          await requestJson.WriteMemberAsync("contentBytes", name, 2);
-          await requestJson.WriteMemberAsync("contentType", lastPayload.GetContentType(), 2);
+          await requestJson.WriteMemberAsync("@odata.type", "#microsoft.graph.fileAttachment", JsonDocument.ValueString);
+          await requestJson.WriteMemberAsync("name", lastPayload.GetName(), JsonDocument.ValueString);
+          await requestJson.WriteMemberAsync("contentBytes", name, JsonDocument.ValueString);
+          await requestJson.WriteMemberAsync("contentType", lastPayload.GetContentType(), JsonDocument.ValueString);
           if (lastPayload.GetContentId().Length > 0){
-            await requestJson.WriteMemberAsync("contentId", lastPayload.GetContentId(), 2);
+            await requestJson.WriteMemberAsync("contentId", lastPayload.GetContentId(), JsonDocument.ValueString);
           }
           if (lastPayload.IsInline()){
-            await requestJson.WriteMemberAsync("isInline", lastPayload.IsInline().ToString(), 4);
+            await requestJson.WriteMemberAsync("isInline", lastPayload.IsInline().ToString(), JsonDocument.ValueBoolean);
           }
           await requestJson.CloseObjectAsync();
         }
@@ -283,8 +283,8 @@ namespace GraphMail {
       case 18: {
         await requestJson.ResetAsync();
         await requestJson.OpenObjectAsync();
-        await requestJson.WriteMemberAsync("displayName", (string)arg1, 2);
-        await requestJson.WriteMemberAsync("color", (string)arg2, 2);
+        await requestJson.WriteMemberAsync("displayName", (string)arg1, JsonDocument.ValueString);
+        await requestJson.WriteMemberAsync("color", (string)arg2, JsonDocument.ValueString);
         await requestJson.CloseObjectAsync();
         SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
         await HttpSendAsync(2);
@@ -307,7 +307,7 @@ namespace GraphMail {
       case 20: {
         await requestJson.ResetAsync();
         await requestJson.OpenObjectAsync();
-        await requestJson.WriteMemberAsync("color", (string)arg1, 2);
+        await requestJson.WriteMemberAsync("color", (string)arg1, JsonDocument.ValueString);
         await requestJson.CloseObjectAsync();
         SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
         try {
@@ -373,7 +373,7 @@ namespace GraphMail {
       case 26: {
         await requestJson.ResetAsync();
         await requestJson.OpenObjectAsync();
-        await requestJson.WriteMemberAsync("displayName", (string)arg1, 2);
+        await requestJson.WriteMemberAsync("displayName", (string)arg1, JsonDocument.ValueString);
         await requestJson.CloseObjectAsync();
         SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
         await HttpSendAsync(2);
@@ -394,7 +394,7 @@ namespace GraphMail {
       case 28: {
         await requestJson.ResetAsync();
         await requestJson.OpenObjectAsync();
-        await requestJson.WriteMemberAsync("displayName", (string)arg1, 2);
+        await requestJson.WriteMemberAsync("displayName", (string)arg1, JsonDocument.ValueString);
         await requestJson.CloseObjectAsync();
         SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
         try {
@@ -415,7 +415,7 @@ namespace GraphMail {
       case 31: {
         await requestJson.ResetAsync();
         await requestJson.OpenObjectAsync();
-        await requestJson.WriteMemberAsync("destinationId", (string)arg1, 2);
+        await requestJson.WriteMemberAsync("destinationId", (string)arg1, JsonDocument.ValueString);
         await requestJson.CloseObjectAsync();
         SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
         await HttpSendAsync(2);
@@ -427,7 +427,7 @@ namespace GraphMail {
         await requestJson.OpenObjectAsync();
         await requestJson.WriteMemberAsync("message", downloadUrl, 6);
         // A null flag is sent as an empty value.
-        await requestJson.WriteMemberAsync("saveToSentItems", arg1?.ToString() ?? "", 4);
+        await requestJson.WriteMemberAsync("saveToSentItems", arg1?.ToString() ?? "", JsonDocument.ValueBoolean);
         await requestJson.CloseObjectAsync();
         SetRequestData(MailUtils.EncodeUtf8(requestJson.GetOutput()));
         await HttpSendAsync(2);
@@ -480,7 +480,7 @@ namespace GraphMail {
         }
         await requestJson.ResetAsync();
         await requestJson.OpenObjectAsync();
-        await requestJson.WriteMemberAsync("comment", comment, 2);
+        await requestJson.WriteMemberAsync("comment", comment, JsonDocument.ValueString);
         if (messageJson.Length > 0){
           await requestJson.WriteMemberAsync("message", messageJson, 6);
         }
@@ -507,15 +507,15 @@ namespace GraphMail {
         await requestJson.OpenObjectAsync();
         await requestJson.WriteNameAsync("AttachmentItem");
         await requestJson.OpenObjectAsync();
-        await requestJson.WriteMemberAsync("attachmentType", "file", 2);
-        await requestJson.WriteMemberAsync("name", attachment.GetName(), 2);
+        await requestJson.WriteMemberAsync("attachmentType", "file", JsonDocument.ValueString);
+        await requestJson.WriteMemberAsync("name", attachment.GetName(), JsonDocument.ValueString);
         await requestJson.WriteMemberAsync("size", attachment.GetSize().ToString(), 3);
-        await requestJson.WriteMemberAsync("contentType", attachment.GetContentType(), 2);
+        await requestJson.WriteMemberAsync("contentType", attachment.GetContentType(), JsonDocument.ValueString);
         if (attachment.GetContentId().Length > 0){
-          await requestJson.WriteMemberAsync("contentId", attachment.GetContentId(), 2);
+          await requestJson.WriteMemberAsync("contentId", attachment.GetContentId(), JsonDocument.ValueString);
         }
         if (attachment.IsInline()){
-          await requestJson.WriteMemberAsync("isInline", attachment.IsInline().ToString(), 4);
+          await requestJson.WriteMemberAsync("isInline", attachment.IsInline().ToString(), JsonDocument.ValueBoolean);
         }
         await requestJson.CloseObjectAsync();
         await requestJson.CloseObjectAsync();

@@ -72,7 +72,7 @@ namespace GraphMail {
     }
 
     private async Task WriteBoolAsync(ContactStore store, string key, bool flag) {
-      await store.WriteMemberAsync(key, flag.ToString(), 4);
+      await store.WriteMemberAsync(key, flag.ToString(), JsonDocument.ValueBoolean);
     }
 
     private async Task WriteIntAsync(ContactStore store, string key, int count) {

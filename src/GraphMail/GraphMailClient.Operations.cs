@@ -342,7 +342,7 @@ namespace GraphMail
 			JsonNode child = node.GetFirstChild();
 			while (child != null)
 			{
-				if (child.GetValueType() == 5)
+				if (child.GetValueType() == JsonNode.TypeNull)
 				{
 					child = child.GetNextSibling();
 					continue;
@@ -444,7 +444,7 @@ namespace GraphMail
 			attachment.SetJson(MailUtils.SubstringRange(responseJson.GetSource(), node.start, node.end));
 			for (JsonNode child = node.GetFirstChild(); child != null; child = child.GetNextSibling())
 			{
-				if (child.GetValueType() == 5) continue;
+				if (child.GetValueType() == JsonNode.TypeNull) continue;
 				string key = child.GetName();
 				if (key.Equals("id")) attachment.SetId(child.GetText());
 				else if (key.Equals("name")) attachment.SetName(child.GetText());
@@ -466,7 +466,7 @@ namespace GraphMail
 			MailCategory category = new MailCategory();
 			for (JsonNode child = node.GetFirstChild(); child != null; child = child.GetNextSibling())
 			{
-				if (child.GetValueType() == 5) continue;
+				if (child.GetValueType() == JsonNode.TypeNull) continue;
 				string key = child.GetName();
 				if (key.Equals("id")) category.SetId(child.GetText());
 				else if (key.Equals("displayName")) category.SetDisplayName(child.GetText());
@@ -480,7 +480,7 @@ namespace GraphMail
 			MailFolder folder = new MailFolder();
 			for (JsonNode child = node.GetFirstChild(); child != null; child = child.GetNextSibling())
 			{
-				if (child.GetValueType() == 5) continue;
+				if (child.GetValueType() == JsonNode.TypeNull) continue;
 				string key = child.GetName();
 				if (key.Equals("id")) folder.SetId(child.GetText());
 				else if (key.Equals("displayName")) folder.SetDisplayName(child.GetText());

@@ -60,7 +60,7 @@ namespace GraphMail
 				int i = 0;
 				while (i < categories.Length)
 				{
-					await requestJson.WriteValueAsync(categories[i], 2);
+					await requestJson.WriteValueAsync(categories[i], JsonDocument.ValueString);
 					i++;
 				}
 				await requestJson.CloseArrayAsync();

@@ -654,7 +654,7 @@ namespace GraphMail
 			JsonNode entry = recipients.GetFirstChild();
 			while (entry != null)
 			{
-				if (entry.GetValueType() != 5)
+				if (entry.GetValueType() != JsonNode.TypeNull)
 				{
 					// Entries are joined with a bare comma and no space; an empty list gives "".
 					// An entry that formats as "" still adds a comma.

@@ -332,7 +332,7 @@ namespace GraphMail
 			ExecuteGet();
 			string result = "/ListIdentitiesResponse/ListIdentitiesResult/";
 			identities.Clear();
-			for (int i = 1; textReader.HasPath(result + "Identities/member[" + i + "]"); i++)
+			for (int i = 1; xmlReader.HasPath(result + "Identities/member[" + i + "]"); i++)
 			{
 				identities.Add(new IdentityRecord(ReadValue(result + "Identities/member[" + i + "]")));
 			}
@@ -377,7 +377,7 @@ namespace GraphMail
 			ExecuteGet();
 			identities.Clear();
 			string entries = "/" + action + "Response/" + action + "Result/" + kinds[attrType] + "Attributes/entry";
-			for (int i = 1; textReader.HasPath(entries + "[" + i + "]"); i++)
+			for (int i = 1; xmlReader.HasPath(entries + "[" + i + "]"); i++)
 			{
 				string entry = entries + "[" + i + "]/";
 				IdentityRecord record = new IdentityRecord(ReadValue(entry + "key"));
@@ -391,7 +391,7 @@ namespace GraphMail
 					record.SetDkimEnabled(ReadValue(entry + "value/DkimEnabled"));
 					record.SetDkimVerificationStatus(ReadValue(entry + "value/DkimVerificationStatus"));
 					string tokens = "";
-					for (int t = 1; textReader.HasPath(entry + "value/DkimTokens/member[" + t + "]"); t++)
+					for (int t = 1; xmlReader.HasPath(entry + "value/DkimTokens/member[" + t + "]"); t++)
 					{
 						tokens += ((t > 1) ? "," : "") + ReadValue(entry + "value/DkimTokens/member[" + t + "]");
 					}
@@ -488,7 +488,7 @@ namespace GraphMail
 			ExecuteGet();
 			dataPoints.Clear();
 			string points = "/GetSendStatisticsResponse/GetSendStatisticsResult/SendDataPoints/member";
-			for (int i = 1; textReader.HasPath(points + "[" + i + "]"); i++)
+			for (int i = 1; xmlReader.HasPath(points + "[" + i + "]"); i++)
 			{
 				string point = points + "[" + i + "]/";
 				dataPoints.Add(new SendDataPoint(ReadValue(point + "Timestamp"), ReadValue(point + "DeliveryAttempts"), ReadValue(point + "Bounces"), ReadValue(point + "Complaints"), ReadValue(point + "Rejects")));

@@ -110,7 +110,7 @@ public class Amazonses : Component, ISesEngineHost, IMailObject {
       obj.SetReplyTo("");
       obj.ResetSecretKey("");
       obj.SetSendTo("");
-      obj.SetSslProvider(0);
+      obj.SetSslProvider((int)AmazonsesSSLProviders.sslpAutomatic);
       obj.SetSubject("");
       obj.SetOperationTimeout(60);
     }catch (MailException e) {}

@@ -264,7 +264,7 @@ namespace nsoftware.CloudMail {
 				m_cloudmailer.SetReadReceiptTo("");
 				m_cloudmailer.SetReplyTo("");
 				m_cloudmailer.SetSendTo("");
-				m_cloudmailer.SetSslProvider(0);
+				m_cloudmailer.SetSslProvider((int)CloudmailerSSLProviders.sslpAutomatic);
 				m_cloudmailer.SetSubject("");
 			} catch (GraphMail.MailException) {
 			}

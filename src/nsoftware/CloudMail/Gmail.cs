@@ -38,7 +38,7 @@ namespace nsoftware.CloudMail {
         // SSLProvider, which is set as 0 on the next line. Designer serialisation skips properties
         // equal to these defaults, so the two must stay in step.
         obj.SetDecodeData(true);
-        obj.SetSslProvider(0);
+        obj.SetSslProvider((int)GmailSSLProviders.sslpAutomatic);
       } catch (MailException ce) {} 
       if (rtk != null) {
         this.rtk = rtk;

@@ -315,7 +315,7 @@ namespace nsoftware.CloudMail {
 			obj.SetDeliveryReceiptRequested(false);
 obj.SetReadReceiptRequested(false);
 // The starting value sent to the SSL provider setting.
-obj.SetSslProvider(0);
+obj.SetSslProvider((int)Office365SSLProviders.sslpAutomatic);
 		} catch (MailException) { }
 
 		// When a runtime key is passed in, it is used instead of the LicenseManager path.
