@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 
 namespace GraphMail {
-  internal sealed partial class GraphMailClient : Logger, IMailClient, IConfigurable {
+  internal sealed partial class GraphMailClient : AsyncHttpEngine, IMailClient, IConfigurable {
     /// <summary>
     /// List the attachments of a message.
     /// </summary>

@@ -174,7 +174,7 @@ namespace GraphMail
             this.ContentStream = new MemoryContentStream(this.CurrentAttachment.GetContentBytes());
           }
           // A new uploader is made for each attachment, so encoding starts fresh for every item.
-          this.Uploader = new SessionContext(null, new object());
+          this.Uploader = new AsyncBase64Encoder(null, new object());
           this.Uploader.SetFormat(1);
           this.Uploader.SetWrapLines(false);
         }

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 
 namespace GraphMail {
-  internal sealed partial class GraphMailClient : Logger, IMailClient, IConfigurable {
+  internal sealed partial class GraphMailClient : AsyncHttpEngine, IMailClient, IConfigurable {
   /// <summary>
   /// Dispatches on an operation code after the request has been sent, parsing the JSON response
   /// into the cached lists; a code that matches no case does nothing.
@@ -206,7 +206,7 @@ namespace GraphMail {
           else {
             // Builds the item attachment from the message at the front of messages, so a message
             // must have been fetched or created before this call.
-            AttachmentLoader sourceItem = (AttachmentLoader)messages[0];
+            AsyncMailMessage sourceItem = (AsyncMailMessage)messages[0];
             await requestJson.OpenObjectAsync();
             await requestJson.WriteMemberAsync("@odata.type", lastPayload.GetODataType(), JsonDocument.ValueString);
             await requestJson.WriteMemberAsync("name", sourceItem.GetSubject(), JsonDocument.ValueString);

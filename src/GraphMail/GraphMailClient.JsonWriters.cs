@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 
 namespace GraphMail {
-  internal sealed partial class GraphMailClient : Logger, IMailClient, IConfigurable {
+  internal sealed partial class GraphMailClient : AsyncHttpEngine, IMailClient, IConfigurable {
     private async Task WriteAddressesAsync(string input, bool shouldSync) {
       // Only when asked does this method open and close the enclosing list, so callers can nest it
       // inside a list they already opened.
@@ -71,30 +71,30 @@ namespace GraphMail {
       await responseJson.ParseAsync();
     }
 
-    private async Task WriteBoolAsync(ContactStore store, string key, bool flag) {
+    private async Task WriteBoolAsync(AsyncJsonDocument store, string key, bool flag) {
       await store.WriteMemberAsync(key, flag.ToString(), JsonDocument.ValueBoolean);
     }
 
-    private async Task WriteIntAsync(ContactStore store, string key, int count) {
+    private async Task WriteIntAsync(AsyncJsonDocument store, string key, int count) {
       await store.WriteMemberAsync(key, count.ToString(), 3);
     }
 
-    private async Task WriteStringAsync(ContactStore store, string key, string tag) {
+    private async Task WriteStringAsync(AsyncJsonDocument store, string key, string tag) {
       await WriteValueAsync(store, key, tag, 2, false);
     }
 
-    private async Task WriteValueAsync(ContactStore store, string key, string value, int limit, bool forceSend) {
+    private async Task WriteValueAsync(AsyncJsonDocument store, string key, string value, int limit, bool forceSend) {
       // An empty value is written only when the caller forces it.
       if (forceSend || !MailUtils.IsNullOrEmpty(value)) {
         await store.WriteMemberAsync(key, value, limit);
       }
     }
 
-    private async Task WriteAddressListAsync(ContactStore store, string key, string value) {
+    private async Task WriteAddressListAsync(AsyncJsonDocument store, string key, string value) {
       await WriteAddressPropertyAsync(store, key, value, false, true);
     }
 
-    private async Task WriteHeaderPropertyAsync(ContactStore store, string key, string name) {
+    private async Task WriteHeaderPropertyAsync(AsyncJsonDocument store, string key, string name) {
       // Nothing, not even the key, is written for an empty name.
       if (!MailUtils.IsNullOrEmpty(name)) {
         await store.WriteNameAsync(key);
@@ -102,20 +102,20 @@ namespace GraphMail {
       }
     }
 
-    private async Task WriteAddressPropertyAsync(ContactStore store, string key, string name, bool skipCheck, bool recursive) {
+    private async Task WriteAddressPropertyAsync(AsyncJsonDocument store, string key, string name, bool skipCheck, bool recursive) {
       if (skipCheck || !MailUtils.IsNullOrEmpty(name)) {
         await store.WriteNameAsync(key);
         await WriteAddressesAsync(name, recursive);
       }
     }
 
-    private async Task WriteChangedBoolAsync(ContactStore store, AttachmentLoader validator, string key, bool includeCount) {
+    private async Task WriteChangedBoolAsync(AsyncJsonDocument store, AsyncMailMessage validator, string key, bool includeCount) {
       if (validator.IsChanged(key)) {
         await WriteValueAsync(store, key, includeCount.ToString(), 4, true);
       }
     }
 
-    private async Task WriteChangedIntAsync(ContactStore store, AttachmentLoader validator, string key, int count) {
+    private async Task WriteChangedIntAsync(AsyncJsonDocument store, AsyncMailMessage validator, string key, int count) {
       if (validator.IsChanged(key)) {
         await WriteValueAsync(store, key, count.ToString(), 3, true);
       }

@@ -32,7 +32,7 @@ namespace GraphMail
 			return ExecuteRequestAsync(39, attachment);
 		}
 
-		private Task<string> BaseGetPropertyAsync(RequestContext query)
+		private Task<string> BaseGetPropertyAsync(AsyncConfigQuery query)
 		{
 			return base.GetPropertyAsync(query);
 		}
@@ -62,7 +62,7 @@ namespace GraphMail
 			return machine.Builder.Task;
 		}
 
-		protected internal override Task<string> GetPropertyAsync(RequestContext query)
+		protected internal override Task<string> GetPropertyAsync(AsyncConfigQuery query)
 		{
 			GetPropertyStateMachine machine = new GetPropertyStateMachine();
 			machine.Builder = AsyncTaskMethodBuilder<string>.Create();
@@ -334,9 +334,9 @@ namespace GraphMail
 			base.ResetHttpState();
 		}
 
-		private AttachmentLoader ParseMessage(JsonNode node)
+		private AsyncMailMessage ParseMessage(JsonNode node)
 		{
-			AttachmentLoader message = new AttachmentLoader();
+			AsyncMailMessage message = new AsyncMailMessage();
 			// The raw JSON is kept so item attachments can reuse the message body later.
 			message.SetJson(MailUtils.SubstringRange(responseJson.GetSource(), node.start, node.end));
 			JsonNode child = node.GetFirstChild();
@@ -544,22 +544,22 @@ namespace GraphMail
 		/// Only fields the message reports as changed go into the update; a cleared field is sent
 		/// empty.
 		/// </summary>
-		private async Task WriteChangedStringAsync(ContactStore store, AttachmentLoader message, string name, string value)
+		private async Task WriteChangedStringAsync(AsyncJsonDocument store, AsyncMailMessage message, string name, string value)
 		{
 			if (message.IsChanged(name)) await WriteValueAsync(store, name, value, 2, true);
 		}
 
-		private async Task WriteChangedRawAsync(ContactStore store, AttachmentLoader message, string name, string value, int valueType)
+		private async Task WriteChangedRawAsync(AsyncJsonDocument store, AsyncMailMessage message, string name, string value, int valueType)
 		{
 			if (message.IsChanged(name)) await WriteValueAsync(store, name, value, valueType, true);
 		}
 
-		private async Task WriteChangedAddressListAsync(ContactStore store, AttachmentLoader message, string name, string value)
+		private async Task WriteChangedAddressListAsync(AsyncJsonDocument store, AsyncMailMessage message, string name, string value)
 		{
 			if (message.IsChanged(name)) await WriteAddressPropertyAsync(store, name, value, true, true);
 		}
 
-		private async Task WriteChangedAddressesAsync(ContactStore store, AttachmentLoader message, string name, string value, bool asArray)
+		private async Task WriteChangedAddressesAsync(AsyncJsonDocument store, AsyncMailMessage message, string name, string value, bool asArray)
 		{
 			if (message.IsChanged(name)) await WriteAddressPropertyAsync(store, name, value, true, asArray);
 		}
@@ -617,7 +617,7 @@ namespace GraphMail
 			public int State;
 			public AsyncTaskMethodBuilder<string> Builder;
 			public GraphMailClient Owner;
-			public RequestContext Query;
+			public AsyncConfigQuery Query;
 			private TaskAwaiter<string> pendingAwaiter;
 			private string awaitedValue;
 			private string oauthResult;
@@ -648,7 +648,7 @@ namespace GraphMail
 			private int AttachmentIndex;
 			private Attachment CurrentAttachment;
 			private AsyncAttachmentStream ContentStream;
-			private SessionContext Uploader;
+			private AsyncBase64Encoder Uploader;
 			private string ContentBase64;
 			private FileHandle FileReader;
 			private IOException IoError;

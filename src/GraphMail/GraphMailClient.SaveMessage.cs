@@ -1,6 +1,6 @@
 namespace GraphMail
 {
-	internal sealed partial class GraphMailClient : Logger, IMailClient, IConfigurable
+	internal sealed partial class GraphMailClient : AsyncHttpEngine, IMailClient, IConfigurable
 	{
 
 		/// <summary>
@@ -9,11 +9,11 @@ namespace GraphMail
 		/// </summary>
 		public async System.Threading.Tasks.Task<string> SaveMessage(string messageId)
 		{
-			AttachmentLoader loader = null;
+			AsyncMailMessage loader = null;
 			int index = 0;
 			for (; index < messages.Count; index++)
 			{
-				loader = (AttachmentLoader)messages[index];
+				loader = (AsyncMailMessage)messages[index];
 				if (loader.GetId().Equals(messageId))
 				{
 					break;

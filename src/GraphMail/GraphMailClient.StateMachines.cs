@@ -5,7 +5,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Runtime.CompilerServices;
 namespace GraphMail {
-  internal sealed partial class GraphMailClient : GraphMail.Logger, GraphMail.IMailClient, GraphMail.IConfigurable 
+  internal sealed partial class GraphMailClient : GraphMail.AsyncHttpEngine, GraphMail.IMailClient, GraphMail.IConfigurable 
   {
     private sealed partial class GetPropertyStateMachine : IAsyncStateMachine {
       /// <summary>
@@ -310,7 +310,7 @@ namespace GraphMail {
               if (!Query.IsRead()) {
                 requestPath = requestPath + "=" + Query.GetValue();
               }
-              awaiter = Owner.oauthClient.ConfigAsync(new RequestContext(requestPath)).GetAwaiter();
+              awaiter = Owner.oauthClient.ConfigAsync(new AsyncConfigQuery(requestPath)).GetAwaiter();
               if (!awaiter.IsCompleted) {
                 State = 1;
                 pendingAwaiter = awaiter;

@@ -2,7 +2,7 @@ using System;
 
 namespace GraphMail
 {
-	internal sealed partial class GraphMailClient : Logger, IMailClient, IConfigurable
+	internal sealed partial class GraphMailClient : AsyncHttpEngine, IMailClient, IConfigurable
 	{
 		private bool closeStreamAfterTransfer = true;
 
@@ -84,9 +84,9 @@ namespace GraphMail
 
 		private bool keepMessagesNextLink = false;
 
-		private ContactStore requestJson = null;
+		private AsyncJsonDocument requestJson = null;
 
-		private ContactStore responseJson = null;
+		private AsyncJsonDocument responseJson = null;
 
 		private OAuthClient oauthClient = null;
 
@@ -99,8 +99,8 @@ namespace GraphMail
 				host = (IMailClient)owner;
 			}
 			SetContentType("application/json");
-			requestJson = new ContactStore(null, context);
-			responseJson = new ContactStore(null, context);
+			requestJson = new AsyncJsonDocument(null, context);
+			responseJson = new AsyncJsonDocument(null, context);
 			oauthClient = new OAuthClient(null, context, this);
 			oauthClient.Reset("https://login.microsoftonline.com/common/oauth2/v2.0/authorize", "https://login.microsoftonline.com/common/oauth2/v2.0/token", "offline_access mail.readwrite mail.send user.read");
 		}

@@ -2,8 +2,8 @@ namespace GraphMail
 {
     internal sealed class KerberosLogSink : LogTarget
     {
-		private Logger eventLogger = null;
-		public KerberosLogSink(object owner, object lockObj, Logger logger) : base(owner, lockObj)
+		private AsyncHttpEngine eventLogger = null;
+		public KerberosLogSink(object owner, object lockObj, AsyncHttpEngine logger) : base(owner, lockObj)
 		{
 			eventLogger = logger;
 		}

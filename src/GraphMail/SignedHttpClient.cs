@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 namespace GraphMail
 {
   // Base class for Amazon cloud providers.
-  internal partial class SignedHttpClient : Logger
+  internal partial class SignedHttpClient : AsyncHttpEngine
   {
     protected internal bool SignCustomRequest;
     private TextBuffer accessKeyId = new TextBuffer(); /* AccessKeyId */
@@ -569,7 +569,7 @@ namespace GraphMail
       return false;
     }
 
-    protected internal override async Task<string> GetPropertyAsync(RequestContext cfg)
+    protected internal override async Task<string> GetPropertyAsync(AsyncConfigQuery cfg)
     {
       if (cfg.IsNamed("TransferredData"))
       {
@@ -1181,7 +1181,7 @@ namespace GraphMail
     protected internal void EncodeBase64(TextBuffer src, TextBuffer dest)
     {
       byte[] bytes = MailUtils.ToRawBytes(src.GetText());
-      byte[] hexBytes = SessionContext.ToHex(bytes, false);
+      byte[] hexBytes = AsyncBase64Encoder.ToHex(bytes, false);
       dest.Append(MailUtils.DecodeText(hexBytes, "US-ASCII"));
     }
 

@@ -146,9 +146,9 @@ namespace GraphMail
 	/// <summary>
 	/// A configuration request of the async engines.
 	/// </summary>
-	internal sealed class RequestContext : ConfigQuery
+	internal sealed class AsyncConfigQuery : ConfigQuery
 	{
-		public RequestContext(string text) : base(text)
+		public AsyncConfigQuery(string text) : base(text)
 		{
 		}
 	}
@@ -156,9 +156,9 @@ namespace GraphMail
 	/// <summary>
 	/// The Base64 encoder, with the steps the async engines await.
 	/// </summary>
-	internal sealed class SessionContext : Base64Encoder
+	internal sealed class AsyncBase64Encoder : Base64Encoder
 	{
-		public SessionContext(object owner, object context) : base(owner, context)
+		public AsyncBase64Encoder(object owner, object context) : base(owner, context)
 		{
 		}
 
@@ -194,7 +194,7 @@ namespace GraphMail
 	internal partial class OAuthClient
 	{
 
-		public Task<string> ConfigAsync(RequestContext query)
+		public Task<string> ConfigAsync(AsyncConfigQuery query)
 		{
 			try
 			{

@@ -42,13 +42,13 @@ namespace GraphMail
 		/// </summary>
 		public AsyncAttachmentStream GetStream() { return AsyncAttachmentStream.From(GetInputStream()); }
 
-		public AttachmentLoader GetItem() { return (AttachmentLoader)GetItemMessage(); }
+		public AsyncMailMessage GetItem() { return (AsyncMailMessage)GetItemMessage(); }
 	}
 
 	/// <summary>
 	/// A Graph message as the async engine reads it: the sync record.
 	/// </summary>
-	internal class AttachmentLoader : MailMessage
+	internal class AsyncMailMessage : MailMessage
 	{
 	}
 }

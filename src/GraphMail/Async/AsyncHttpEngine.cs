@@ -41,13 +41,13 @@ namespace GraphMail
 	/// the request has. A token handed over with SetCancellationToken interrupts the request that
 	/// is running when it is cancelled.
 	/// </summary>
-	internal class Logger : HttpEngine, ICharsetProvider, ISslConfig
+	internal class AsyncHttpEngine : HttpEngine, ICharsetProvider, ISslConfig
 	{
 		private CancellationToken cancellation = CancellationToken.None;
 
 		private CancellationTokenRegistration cancellationRegistration;
 
-		public Logger(object owner, object context) : base(owner, context)
+		public AsyncHttpEngine(object owner, object context) : base(owner, context)
 		{
 		}
 
@@ -82,13 +82,13 @@ namespace GraphMail
 
 		public Task<string> Config(string configurationString)
 		{
-			return GetPropertyAsync(new RequestContext(configurationString));
+			return GetPropertyAsync(new AsyncConfigQuery(configurationString));
 		}
 
 		/// <summary>
 		/// The config virtual; the base answers the HTTP settings of the sync engine.
 		/// </summary>
-		protected internal virtual Task<string> GetPropertyAsync(RequestContext query)
+		protected internal virtual Task<string> GetPropertyAsync(AsyncConfigQuery query)
 		{
 			return Task.FromResult(GetProperty(query));
 		}

@@ -7,9 +7,9 @@ namespace GraphMail
 	/// The JSON reader and writer of the async engine: JsonDocument. The
 	/// parts finish at once; they return tasks because the engine awaits them.
 	/// </summary>
-	internal sealed class ContactStore : JsonDocument
+	internal sealed class AsyncJsonDocument : JsonDocument
 	{
-		public ContactStore(object owner, object context) : base(owner, context)
+		public AsyncJsonDocument(object owner, object context) : base(owner, context)
 		{
 		}
 
